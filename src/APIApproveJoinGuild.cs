@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+/// <summary>
+/// Request that approves a pending join request; the caller supplies the body.
+/// </summary>
+public class APIApproveJoinGuild : APIBase<Dictionary<string, object>>
+{
+    #region public
+
+    /// <summary>
+    /// Counterpart of deny_request in APIDenyJoinGuild.
+    /// </summary>
+    public const string API_URL = "{0}/api/guild/approve_request";
+
+    public APIApproveJoinGuild()
+    {
+    }
+
+    /// <summary>
+    /// Returns false, so an approval is not sent again by this class.
+    /// </summary>
+    public override bool IsRetry() {
+        return false;
+    }
+
+    public override bool IsGUI() {
+        return true;
+    }
+
+    #endregion
+
+    #region protected
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    public override Dictionary<string, string> GetHeader() {
+        return HeaderHelper.AfterLogin();
+    }
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        // Returns only the response "body" object.
+        var body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+
+    protected override API_GROUP_TYPE apiGroupType
+    {
+        get
+        {
+            return API_GROUP_TYPE.API_GUILD;
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Offline counterpart of APIArenaEndBattle. It returns the raw "body" dictionary unchanged, so
+/// callers handle missing fields.
+/// </summary>
+public class APIArenaEndBattleOffline : APIBase<Dictionary<string, object>>
+{
+    /// <summary>
+    /// {0} is filled with SettingHelper.SERVER_URL. Keep this path distinct from end_battle.
+    /// </summary>
+    public const string API_URL = @"{0}/api/arena/end_battle_offline";
+
+    public APIArenaEndBattleOffline() { }
+
+    public override bool IsRetry() { return false; }
+
+    public override bool IsGUI() { return true; }
+
+    // APIのURLを取得
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    // HTTPヘッダを取得
+    public override Dictionary<string, string> GetHeader()
+    {
+        return HeaderHelper.AfterLogin();
+    }
+
+    // サーバからの返答を解釈し、返却する値に変換
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+}

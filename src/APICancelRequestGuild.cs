@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+/// <summary>
+/// Request that withdraws the player's own pending join request.
+/// </summary>
+public class APICancelRequestGuild : APIBase<Dictionary<string, object>>
+{
+    #region public
+
+    /// <summary>
+    /// "{0}" is filled with SettingHelper.SERVER_URL when GetUrl is called.
+    /// </summary>
+    public const string API_URL = "{0}/api/guild/cancel_request";
+
+    public APICancelRequestGuild()
+    {
+    }
+
+    public override bool IsRetry() {
+        return false;
+    }
+
+    public override bool IsGUI() {
+        return true;
+    }
+
+    #endregion
+
+    #region protected
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    public override Dictionary<string, string> GetHeader() {
+        return HeaderHelper.AfterLogin();
+    }
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        // Returns only the response "body" object.
+        var body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+
+    protected override API_GROUP_TYPE apiGroupType
+    {
+        get
+        {
+            return API_GROUP_TYPE.API_GUILD;
+        }
+    }
+
+    /// <summary>
+    /// Returns false, like the other requests sent by a player who may not be in a guild yet.
+    /// </summary>
+    protected override bool IsUseGuildSW()
+    {
+        return false;
+    }
+
+    #endregion
+}

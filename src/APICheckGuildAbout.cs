@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+/// <summary>
+/// Request that checks a guild description, as when a guild is created.
+/// </summary>
+public class APICheckGuildAbout : APIBase<Dictionary<string, object>>
+{
+    #region public
+
+    /// <summary>
+    /// Differs from check_change_guild_about, which is the check used for an existing guild.
+    /// </summary>
+    public const string API_URL = "{0}/api/guild/check_guild_about";
+
+    public APICheckGuildAbout()
+    {
+    }
+
+    public override bool IsRetry() {
+        return false;
+    }
+
+    public override bool IsGUI() {
+        return true;
+    }
+
+    #endregion
+
+    #region protected
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    
+
+    public override Dictionary<string, string> GetHeader() {
+        return HeaderHelper.AfterLogin();
+    }
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        // Returns only the response "body" object, so the caller reads the check result from it.
+        var body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+
+    protected override API_GROUP_TYPE apiGroupType
+    {
+        get
+        {
+            return API_GROUP_TYPE.API_GUILD;
+        }
+    }
+
+    /// <summary>
+    /// Returns false, as the other name, mark and about checks in this folder do.
+    /// </summary>
+    protected override bool IsUseGuildSW()
+    {
+        return false;
+    }
+
+    #endregion
+}

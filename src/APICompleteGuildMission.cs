@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+/// <summary>
+/// Request that posts to the guild join path and returns the response "body" object.
+/// </summary>
+public class APICompleteGuildMission : APIBase<Dictionary<string, object>>
+{
+    #region public
+
+    /// <summary>
+    /// Same path as APIJoinGuild and APIAddBlackList.
+    /// </summary>
+    public const string API_URL = "{0}/api/guild/join";
+
+    public APICompleteGuildMission()
+    {
+    }
+
+    public override bool IsRetry() {
+        return false;
+    }
+
+    public override bool IsGUI() {
+        return true;
+    }
+
+    #endregion
+
+    #region protected
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    public override Dictionary<string, string> GetHeader() {
+        return HeaderHelper.AfterLogin();
+    }
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        // Returns only the response "body" object.
+        var body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+
+    /// <summary>
+    /// Groups this request under API_GUILD; IsUseGuildSW keeps the base behaviour.
+    /// </summary>
+    protected override API_GROUP_TYPE apiGroupType
+    {
+        get
+        {
+            return API_GROUP_TYPE.API_GUILD;
+        }
+    }
+
+    #endregion
+}

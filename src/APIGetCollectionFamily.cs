@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+
+/// <summary>
+/// Collection family request. Only the "body" object is returned, which is null when the reply has
+/// none.
+/// </summary>
+public class APIGetCollectionFamily : APIBase<Dictionary<string, object>>
+{
+    public const string API_URL = "{0}/api/collection/get_collection_family";
+
+
+    public override bool IsRetry()
+    {
+        return false;
+    }
+
+
+    public override bool IsGUI()
+    {
+        return true;
+    }
+
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+
+    public override Dictionary<string, string> GetHeader()
+    {
+        return HeaderHelper.AfterLogin();
+    }
+
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
+        return body;
+    }
+}

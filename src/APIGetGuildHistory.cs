@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+/// <summary>
+/// Request for the guild history log; the caller supplies the body.
+/// </summary>
+public class APIGetGuildHistory : APIBase<Dictionary<string, object>>
+{
+    #region public
+
+    /// <summary>
+    /// "{0}" is filled with SettingHelper.SERVER_URL when GetUrl is called.
+    /// </summary>
+    public const string API_URL = "{0}/api/guild/history";
+
+    public APIGetGuildHistory()
+    {
+    }
+
+    public override bool IsRetry() {
+        return false;
+    }
+
+    public override bool IsGUI() {
+        return true;
+    }
+
+    #endregion
+
+    #region protected
+
+    public override string GetUrl()
+    {
+        return string.Format(API_URL, SettingHelper.SERVER_URL);
+    }
+
+    public override Dictionary<string, string> GetHeader() {
+        return HeaderHelper.AfterLogin();
+    }
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        // Returns the response "body" object as is; the caller reads the history entries from it.
+        var body = JsonParser.GetDict(dict, "body");
+        return body;
+    }
+
+    /// <summary>
+    /// Groups this request under API_GUILD; IsUseGuildSW keeps the base behaviour.
+    /// </summary>
+    protected override API_GROUP_TYPE apiGroupType
+    {
+        get
+        {
+            return API_GROUP_TYPE.API_GUILD;
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+public class APIInitGachiRank : APIBase<Dictionary<string, object>> {
+	public const string API_GACHI_INIT_LEVEL = "{0}/api/gachimode/init_level";
+
+	/// <summary>
+	/// No body is set here, so any level parameters must be added by the caller.
+	/// </summary>
+	public APIInitGachiRank() {
+	}
+
+	public override bool IsRetry() {
+		return false;
+	}
+
+	public override bool IsGUI() {
+		return true;
+	}
+
+	public override string GetUrl() {
+		return string.Format(API_GACHI_INIT_LEVEL, SettingHelper.SERVER_URL);
+	}
+
+	public override Dictionary<string, string> GetHeader(){
+		return HeaderHelper.AfterLogin ();
+	}
+
+	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict) {
+		// Returns null when the response has no "body" dictionary, so callers must check before
+		// reading it.
+		Dictionary<string, object> body = JsonParser.GetDict (dict, "body", null);
+		return body;
+	}
+
+}

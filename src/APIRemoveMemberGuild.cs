@@ -1,0 +1,83 @@
+using UnityEngine;
+using System.Collections.Generic;
+using AppData;
+
+/// <summary>
+/// Guild削除（脱退）
+/// </summary>
+public class APIRemoveMemberGuild : APIBase<Dictionary<string, object>>
+{
+	#region Variable
+
+	/// <summary>
+	/// API URL
+	/// </summary>
+	public const string API_URL = "{0}/api/guild/kick_member";
+
+	#endregion //Variable
+
+
+
+	#region Property
+	/// <summary>
+	/// APIグループの種類
+	/// </summary>
+	protected override API_GROUP_TYPE apiGroupType
+	{
+		get
+		{
+			return API_GROUP_TYPE.API_GUILD;
+		}
+	}
+
+	#endregion //Property
+
+
+
+	#region API Methods
+
+	/// <summary>
+	/// リトライするかどうか
+	/// </summary>
+	public override bool IsRetry()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// エラー時にGUI表示するか
+	/// </summary>
+	public override bool IsGUI()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// API URLを取得
+	/// </summary>
+	public override string GetUrl()
+	{
+		return string.Format(API_URL, SettingHelper.SERVER_URL);
+	}
+
+	/// <summary>
+	/// DictionaryからBodyを生成し、返す
+	/// </summary>
+	public override Dictionary<string, string> GetHeader()
+	{
+		// Post-login header, so this call needs an active session.
+		return HeaderHelper.AfterLogin();
+	}
+
+	/// <summary>
+	/// レスポンスのパース
+	/// </summary>
+	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+	{
+		// Only the "body" object is returned; callers read any kick result from it.
+		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
+		return body;
+	}
+
+	#endregion //API Methods
+}

@@ -1,0 +1,87 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// 検索したGuild情報取得API
+/// </summary>
+public class APISearchGuild : APIBase<Dictionary<string, object>>
+{
+	#region Variable
+
+	/// <summary>
+	/// API URL
+	/// </summary>
+	public const string API_URL = "{0}/api/guild/search";
+
+	#endregion //Variable
+
+
+
+	#region Property
+	/// <summary>
+	/// APIグループの種類
+	/// </summary>
+	protected override API_GROUP_TYPE apiGroupType
+	{
+		get
+		{
+			return API_GROUP_TYPE.API_GUILD;
+		}
+	}
+
+	#endregion //Property
+
+
+	#region API Methods
+
+	/// <summary>
+	/// リトライするかどうか
+	/// </summary>
+	public override bool IsRetry()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// エラー時にGUI表示するか
+	/// </summary>
+	public override bool IsGUI()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// API URLを取得
+	/// </summary>
+	public override string GetUrl()
+	{
+		return string.Format(API_URL, SettingHelper.SERVER_URL);
+	}
+
+	/// <summary>
+	/// DictionaryからBodyを生成し、返す
+	/// </summary>
+	public override Dictionary<string, string> GetHeader()
+	{
+		return HeaderHelper.AfterLogin();
+	}
+
+	/// <summary>
+	/// レスポンスのパース
+	/// </summary>
+	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+	{
+		// Only the "body" object holds the search results that are returned.
+		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
+		return body;
+	}
+
+	/// <summary>
+	/// Search must work while the user is not in a guild, so the guild switch check is skipped.
+	/// </summary>
+	protected override bool IsUseGuildSW()
+	{
+		return false;
+	}
+	#endregion //API Methods
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Stage history request. Only the "body" object is returned, which is null if the reply has none.
+/// </summary>
+public class APIStageHistory : APIBase<Dictionary<string, object>>
+{
+    public const string API_REQUEST_STAGE_HISTORY = "{0}/api/quest/stagehistory";
+
+
+    public override bool IsRetry()
+    {
+        return false;
+    }
+
+
+    public override bool IsGUI()
+    {
+        return true;
+    }
+
+
+    public override string GetUrl()
+    {
+        return string.Format(API_REQUEST_STAGE_HISTORY, SettingHelper.SERVER_URL);
+    }
+
+
+    public override Dictionary<string, string> GetHeader()
+    {
+        return HeaderHelper.AfterLogin();
+    }
+
+
+    public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
+    {
+        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
+        return body;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// POSITION is zero and is the default.
+/// </summary>
+public enum AssessType
+{
+	POSITION,
+	DAMAGE,
+	BUFF
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// NONE is zero, meaning no badge.
+/// </summary>
+public enum BadgeTypeEnum
+{
+	NONE,
+	KINGBOSS,
+	DANGER,
+	EASY
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// NONE is zero for an unset box.
+/// </summary>
+public enum BoxTypeEnum
+{
+	NONE,
+	MONSTER,
+	SKILL,
+	MATERIAL
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds only NONE, which is zero.
+/// </summary>
+public enum BuffFilterTypeEnum
+{
+	NONE
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Change callback that receives only the value after the change.
+/// </summary>
+public delegate void CRUDOnChange<T>(T after);

@@ -1,0 +1,17 @@
+/// <summary>
+/// EQUIP_RUNE is zero, so an unset condition reads as EQUIP_RUNE; values follow declaration order.
+/// </summary>
+public enum ChallengeMissionConditionTypeEnum
+{
+	EQUIP_RUNE,
+	EQUIP_RUNE_INIT_MONSTER,
+	MONSTER_TOTAL_EFFORT,
+	INIT_MONSTER_TOTAL_EFFORT,
+	EVO_MONSTER,
+	MAX_LEVEL_MONSTER,
+	OVER_LIMIT_MONSTER,
+	REBIRTH_INIT_MONSTER,
+	MAX_LEVEL_INIT_MONSTER_AFTER_REBIRTH,
+	CLEAR_STAGE_AND_GET_MONSTER,
+	USE_QUEST_TICKET
+}

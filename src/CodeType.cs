@@ -1,0 +1,9 @@
+/// <summary>
+/// Lowercase member names match their text form exactly, so renaming them changes ToString and
+/// Enum.Parse results.
+/// </summary>
+public enum CodeType
+{
+	serialcode,
+	invitation
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// NORMAL is zero and is the default series.
+/// </summary>
+public enum CollectionSeriesTypeEnum
+{
+	NORMAL,
+	LIMIT
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// NONE is zero, meaning no condition.
+/// </summary>
+public enum ConditionTypeEnum
+{
+	NONE,
+	ALWAYS,
+	HP
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// There is no NONE member, so a default-initialised field holds SINGLE_BATTLE (0).
+/// </summary>
+public enum CustomTutorialType
+{
+	SINGLE_BATTLE,
+	SINGLE_BATTLE_ITEM,
+	SINGLE_BAD_STATUS,
+	MONSTER_LEVEL_UP,
+	EVRARIO_POINT_EXCHANGE_RUNE,
+	MONSTER_REBIRTH,
+	FIRST_USING_DIAMOND,
+	FIRST_DEFEAT_BOSS,
+	FIRST_GACHA_FIVE_STAR,
+	SINGLE_CHOSE_TARGET,
+}

@@ -1,0 +1,23 @@
+using UnityEngine.UI;
+using UnityEngine;
+using Logger = SmartLib.Logging.Logger;
+using System.Runtime.CompilerServices;
+using UnityEngine.SocialPlatforms;
+using UnityEngine.Purchasing;
+using Foundation.Databinding.Model;
+using Foundation.Databinding;
+
+public class DialogBlockInvited : DialogTimeScaleContext
+{
+    public DialogBlockInvited() {}
+
+	protected override void FixDialog()
+	{
+		// The value 51 is passed unchanged to the base layout helper.
+		FixDialogContext(51);
+	}
+    public void OnClickOk()
+    {
+		Hide();
+    }
+}

@@ -1,0 +1,462 @@
+using System;
+using System.Collections.Generic;
+using Foundation.Databinding.Model;
+using UI;
+using UnityEngine;
+
+/// <summary>
+/// Dialog showing the pass bonus status: remaining days, the next reward and the list of daily
+/// rewards, plus the chosen monsters when the pass is TYPE_TWO.
+/// </summary>
+public class DialogStatusPassBonusViewModel : DialogContext
+{
+	public GameObject MainPanel;
+
+	[SerializeField]
+	private bool _isShowCurrentReward;
+
+	[SerializeField]
+	private bool _isShowSecondMonster;
+
+	private AppData.UserPassBonus PassBonusPackage;
+
+	private int currentIndex;
+
+	private PassBonusService passBonusService = SF.Get<PassBonusService>();
+
+	public ObservableCollection<RewardPassBonus> ListReward = new ObservableCollection<RewardPassBonus>();
+
+	public ObservableCollection<RewardPassBonusIcon> ListNextReward = new ObservableCollection<RewardPassBonusIcon>();
+
+	[SerializeField]
+	private string _remainDay = string.Empty;
+
+	[SerializeField]
+	private string _nextIndex = string.Empty;
+
+	[SerializeField]
+	private string _effectDay = string.Empty;
+
+	[SerializeField]
+	private string _imageMonster1 = string.Empty;
+
+	[SerializeField]
+	private string _imageMonster2 = string.Empty;
+
+	[SerializeField]
+	private string _titleHeader = string.Empty;
+
+	/// <summary>
+	/// Day index the reward list was last built for; -1 forces the first build.
+	/// </summary>
+	private int preReward = -1;
+
+	public bool IsShowCurrentReward
+	{
+		get
+		{
+			return _isShowCurrentReward;
+		}
+		set
+		{
+			_isShowCurrentReward = value;
+			NotifyProperty("IsShowCurrentReward", value);
+		}
+	}
+
+	public bool IsShowSecondMonster
+	{
+		get
+		{
+			return _isShowSecondMonster;
+		}
+		set
+		{
+			_isShowSecondMonster = value;
+			NotifyProperty("IsShowSecondMonster", value);
+		}
+	}
+
+	public string RemainDay
+	{
+		get
+		{
+			return _remainDay;
+		}
+		set
+		{
+			_remainDay = value;
+			NotifyProperty("RemainDay", value);
+		}
+	}
+
+	public string NextIndex
+	{
+		get
+		{
+			return _nextIndex;
+		}
+		set
+		{
+			_nextIndex = value;
+			NotifyProperty("NextIndex", value);
+		}
+	}
+
+	public string EffectDay
+	{
+		get
+		{
+			return _effectDay;
+		}
+		set
+		{
+			_effectDay = value;
+			NotifyProperty("EffectDay", value);
+		}
+	}
+
+	public string ImageMonster1
+	{
+		get
+		{
+			return _imageMonster1;
+		}
+		set
+		{
+			_imageMonster1 = value;
+			NotifyProperty("ImageMonster1", value);
+		}
+	}
+
+	public string ImageMonster2
+	{
+		get
+		{
+			return _imageMonster2;
+		}
+		set
+		{
+			_imageMonster2 = value;
+			NotifyProperty("ImageMonster2", value);
+		}
+	}
+
+	public string TitleHeader
+	{
+		get
+		{
+			return _titleHeader;
+		}
+		set
+		{
+			_titleHeader = value;
+			NotifyProperty("TitleHeader", value);
+		}
+	}
+
+	public DialogStatusPassBonusViewModel()
+	{
+	}
+
+	/// <summary>
+	/// args[0] must be the AppData.UserPassBonus; anything else leaves the dialog unfilled. The raw
+	/// values are set first because CheckUiStatus wraps RemainDay and NextIndex in format strings,
+	/// so their order matters.
+	/// </summary>
+	public override void PassParams(params object[] args)
+	{
+		base.PassParams(args);
+		PassBonusPackage = args[0] as AppData.UserPassBonus;
+		if (PassBonusPackage != null)
+		{
+			RemainDay = passBonusService.RemainDay().ToString();
+			currentIndex = passBonusService.CurrentDay();
+			// Shown day number is one-based: currentIndex 3 shows 4.
+			NextIndex = (currentIndex + 1).ToString();
+			GetNextReward();
+			GetRewardList();
+			CheckUiStatus();
+			EffectDay = PassBonusPackage.MasterPassBonus.EffectDay.ToString();
+		}
+	}
+
+	/// <summary>
+	/// Formats the raw RemainDay and NextIndex text, so it must run once per PassParams; a second
+	/// call would format the already formatted text again.
+	/// </summary>
+	public void CheckUiStatus()
+	{
+		if (PassBonusPackage.MasterPassBonus.PassBonusType != MonpassTypeEnum.TYPE_TWO)
+		{
+			RemainDay = string.Format(GameDefine.PASS_BONUS_STATUS_TYPE_1, RemainDay);
+			NextIndex = string.Format(GameDefine.PASS_BONUS_REWARD_TYPE_1, NextIndex);
+			return;
+		}
+		NextIndex = string.Format(GameDefine.PASS_BONUS_REWARD_TYPE_2, NextIndex);
+		if (PassBonusPackage.PackageChoiceType == MonsterChoiceFirstSecondEnum.MONSTER_ONE)
+		{
+			TitleHeader = GameDefine.PASS_BONUS_HEADER_SINGLE;
+			AppData.MasterMonster masterMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
+			if (masterMonster != null)
+			{
+				ImageMonster1 = masterMonster.ThumbnailImageId;
+			}
+			IsShowSecondMonster = false;
+			RemainDay = string.Format(GameDefine.PASS_BONUS_STATUS_SINGLE, RemainDay);
+		}
+		else
+		{
+			TitleHeader = GameDefine.PASS_BONUS_HEADER_DOUBLE;
+			AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
+			if (masterMonster2 != null)
+			{
+				ImageMonster1 = masterMonster2.ThumbnailImageId;
+			}
+			AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceTwo);
+			if (masterMonster3 != null)
+			{
+				ImageMonster2 = masterMonster3.ThumbnailImageId;
+			}
+			IsShowSecondMonster = true;
+			RemainDay = string.Format(GameDefine.PASS_BONUS_STATUS_DOUBLE, RemainDay);
+		}
+	}
+
+	public void OnDetailMonsterClick()
+	{
+		DialogCallBack(1);
+	}
+
+	public void OnDetailMonster1Click()
+	{
+		DialogCallBack(1);
+	}
+
+	public void OnDetailMonster2Click()
+	{
+		DialogCallBack(2);
+	}
+
+	public void OnCloseDialog()
+	{
+		DialogCallBack(0);
+	}
+
+	/// <summary>
+	/// The panel height depends on whether a next reward exists: 385 with the next reward row, 515
+	/// without it.
+	/// </summary>
+	public void GetNextReward()
+	{
+		ListNextReward.Clear();
+		AppData.MasterGameReward nextReward = passBonusService.GetNextReward();
+		if (nextReward != null)
+		{
+			IsShowCurrentReward = true;
+			List<RewardPassBonusIcon> list = new List<RewardPassBonusIcon>();
+			GetRewardItem(nextReward, list, false, true);
+			foreach (RewardPassBonusIcon item in list)
+			{
+				ListNextReward.Add(item);
+			}
+			MainPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(MainPanel.GetComponent<RectTransform>().sizeDelta.x, 385f);
+		}
+		else
+		{
+			IsShowCurrentReward = false;
+			MainPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(MainPanel.GetComponent<RectTransform>().sizeDelta.x, 515f);
+		}
+	}
+
+	/// <summary>
+	/// Rebuilds only when the current day changed since the last build.
+	/// </summary>
+	public void GetRewardList()
+	{
+		if (preReward != currentIndex)
+		{
+			ListReward.Clear();
+			int num = 0;
+			List<RewardPassBonus> list = new List<RewardPassBonus>();
+			List<AppData.MasterGameReward> currentListRewardExceptNext = passBonusService.GetCurrentListRewardExceptNext();
+			for (int i = 0; i < currentListRewardExceptNext.Count; i++)
+			{
+				// Entries before currentIndex are marked as already received.
+				bool flag = i < currentIndex;
+				// Skips the day number of the current day, whose reward is shown as the next
+				// reward. With currentIndex 2 the labels run 1, 2, 4, 5 and so on.
+				if (num == currentIndex)
+				{
+					num++;
+				}
+				List<RewardPassBonusIcon> list2 = new List<RewardPassBonusIcon>();
+				GetRewardItem(currentListRewardExceptNext[i], list2, flag, false, num + 1);
+				list.Add(new RewardPassBonus((num + 1).ToString(), list2, flag));
+				num++;
+			}
+			// Puts upcoming days first, then received days in reverse. With currentIndex 2 and
+			// four entries the order is list[2], list[3], list[1], list[0].
+			for (int j = currentIndex; j < list.Count; j++)
+			{
+				ListReward.Add(list[j]);
+			}
+			for (int num2 = currentIndex - 1; num2 >= 0; num2--)
+			{
+				ListReward.Add(list[num2]);
+			}
+			preReward = currentIndex;
+		}
+	}
+
+	/// <summary>
+	/// Adds at most two icons per reward for the listed types, taken in this order: diamonds,
+	/// monsters, jewels, materials, quest tickets, items. The stamp, gold and point block is added
+	/// only while fewer than two icons are present, and can push the total past two. TYPE_TWO
+	/// monster icons are always appended after that.
+	/// </summary>
+	public void GetRewardItem(AppData.MasterGameReward item, List<RewardPassBonusIcon> reward1, bool isGotReward = false, bool isNextDay = false, int dayindex = 0)
+	{
+		if (item.Diamond > 0)
+		{
+			reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_DIAMOND", item.Diamond, false, null, isGotReward));
+		}
+		for (int i = 0; i < item.MasterMonsterList.Count; i++)
+		{
+			if (reward1.Count < 2)
+			{
+				// The master lists and the quantity lists are indexed together, so they must be
+				// the same length and in the same order.
+				reward1.Add(new RewardPassBonusIcon(item.MasterMonsterList[i].ThumbnailImageId, item.MonsterList[i].Num, false, null, isGotReward));
+				continue;
+			}
+			break;
+		}
+		for (int j = 0; j < item.MasterJewelList.Count; j++)
+		{
+			if (reward1.Count < 2)
+			{
+				reward1.Add(new RewardPassBonusIcon(item.MasterJewelList[j].Image, item.JewelList[j].Num, true, item.MasterJewelList[j].MasterSkill, isGotReward));
+				continue;
+			}
+			break;
+		}
+		for (int k = 0; k < item.MaterialList.Count; k++)
+		{
+			if (reward1.Count < 2)
+			{
+				// Material icons always pass false for the received flag, unlike the other icon
+				// types.
+				reward1.Add(new RewardPassBonusIcon(item.MasterMaterialList[k].IconId, item.MaterialList[k].Num, false, null, false));
+				continue;
+			}
+			break;
+		}
+		for (int l = 0; l < item.MasterQuestTicket.Count; l++)
+		{
+			if (reward1.Count < 2)
+			{
+				reward1.Add(new RewardPassBonusIcon(item.MasterQuestTicket[l].ImageId, item.QuestTicketList[l].Num, false, null, isGotReward));
+				continue;
+			}
+			break;
+		}
+		for (int m = 0; m < item.MasterItemList.Count; m++)
+		{
+			if (reward1.Count < 2)
+			{
+				reward1.Add(new RewardPassBonusIcon(item.MasterItemList[m].IconId, item.ItemList[m].Num, false, null, isGotReward));
+				continue;
+			}
+			break;
+		}
+		if (reward1.Count < 2)
+		{
+			AppData.MasterStamp masterStamp = SF.Get<StampService>().FindById(item.StampId);
+			if (masterStamp != null)
+			{
+				reward1.Add(new RewardPassBonusIcon(masterStamp.IconId, 1, false, null, isGotReward));
+			}
+			if (item.Gold > 0)
+			{
+				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_GOLD", item.Gold, false, null, isGotReward));
+			}
+			if (item.EvraRioPoint > 0)
+			{
+				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_BATTLE_POINT", item.EvraRioPoint, false, null, isGotReward));
+			}
+			if (item.FriendPoint > 0)
+			{
+				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_FRIEND_POINT", item.FriendPoint, false, null, isGotReward));
+			}
+			if (item.RareMedal > 0)
+			{
+				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_RARE_MEDAL", item.RareMedal, false, null, isGotReward));
+			}
+		}
+		if (PassBonusPackage.MasterPassBonus.PassBonusType != MonpassTypeEnum.TYPE_TWO)
+		{
+			return;
+		}
+		// The next reward passes isNextDay and has no dayindex, so it uses the day after
+		// currentIndex instead.
+		int num = dayindex;
+		if (isNextDay)
+		{
+			num = currentIndex + 1;
+		}
+		// Only the first entry matching the day is used in either list.
+		if (PassBonusPackage.PackageChoiceType == MonsterChoiceFirstSecondEnum.MONSTER_ONE)
+		{
+			foreach (CommonObj.MonsterReceiveDay receiveMonsterSingle in PassBonusPackage.MasterPassBonus.ReceiveMonsterSingleList)
+			{
+				if (receiveMonsterSingle.Day == num && receiveMonsterSingle.MonsterFirstQuantity > 0)
+				{
+					AppData.MasterMonster masterMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
+					if (masterMonster != null)
+					{
+						reward1.Add(new RewardPassBonusIcon(masterMonster.ThumbnailImageId, receiveMonsterSingle.MonsterFirstQuantity, false, null, isGotReward));
+					}
+					break;
+				}
+			}
+			return;
+		}
+		foreach (CommonObj.MonsterReceiveDay item2 in PassBonusPackage.MasterPassBonus.ReceiveMonsterDoubleList)
+		{
+			if (item2.Day == num)
+			{
+				if (item2.MonsterFirstQuantity > 0)
+				{
+					string text = PassBonusPackage.MonsterChoiceOne;
+					// MonsterFirst selects which chosen monster the first quantity refers to; it
+					// defaults to choice one.
+					if (item2.MonsterFirst == MonsterTypeEnum.MONSTER_TWO)
+					{
+						text = PassBonusPackage.MonsterChoiceTwo;
+					}
+					AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(text);
+					if (masterMonster2 != null)
+					{
+						reward1.Add(new RewardPassBonusIcon(masterMonster2.ThumbnailImageId, item2.MonsterFirstQuantity, false, null, isGotReward));
+					}
+				}
+				if (item2.MonsterSecondQuantity > 0)
+				{
+					string text2 = PassBonusPackage.MonsterChoiceTwo;
+					// MonsterSecond defaults to choice two.
+					if (item2.MonsterSecond == MonsterTypeEnum.MONSTER_ONE)
+					{
+						text2 = PassBonusPackage.MonsterChoiceOne;
+					}
+					AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(text2);
+					if (masterMonster3 != null)
+					{
+						reward1.Add(new RewardPassBonusIcon(masterMonster3.ThumbnailImageId, item2.MonsterSecondQuantity, false, null, isGotReward));
+					}
+				}
+				break;
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// NONE is 0, DIAMOND 1, up to GACHA_STEPUP at 7.
+/// </summary>
+public enum DiamondPackageTypeEnum
+{
+	NONE, DIAMOND, ONE_TIME, PASS_BONUS, SPECIAL_SHOP, GACHA_CAMPAIGN_MONSTER, GACHA_CAMPAIGN_SKILL, GACHA_STEPUP
+}

@@ -1,0 +1,27 @@
+/// <summary>
+/// There is no NONE member: DIAMOND_FREE is 0, so a default-initialised field means free diamonds.
+/// </summary>
+public enum EntityTypeEnum
+{
+	DIAMOND_FREE,
+	DIAMOND_BOUGHT,
+	MATERIAL,	
+	BERRY,
+	GOLD,
+	FRIEND_POINT,
+	FOR_FREE,
+	REAL_CURRENCY,
+	KIM,
+	MEDAL,
+	EVRARIO_POINT,
+	TICKET,
+	SKILL_JEWEL,
+	FUSION_MATERIAL_MONSTER,
+	MONSTER_U4STAR,
+	MONSTER_5STAR,
+	MONSTER_6STAR,
+	ARENA_MEDAL,
+	BOOST_ITEM,
+	HEROES_CHALLENGE_MEDAL,
+	HEROES_CHALLENGE_RESET_MEDICINE
+}

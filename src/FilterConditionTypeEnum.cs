@@ -1,0 +1,22 @@
+/// <summary>
+/// There is no NONE member: REGISTER_VERSION is 0 and CUSTOMER_ID is 15.
+/// </summary>
+public enum FilterConditionTypeEnum
+{
+	REGISTER_VERSION,
+	REGISTER_DATE,
+	LAST_LOGIN,
+	FIRST_MEET_REWARD,
+	DEVICE_TYPE,
+	BUY_COIN,
+	DIAMOND,
+	TOTAL_LOGIN,
+	WIN_EVRARIO,
+	LOSE_EVRARIO,
+	WIN_GACHI,
+	LOSE_GACHI,
+	PLAY_PVP,
+	USER_RANK,
+	USER_ID,
+	CUSTOMER_ID
+}

@@ -1,0 +1,9 @@
+namespace Google
+{
+    internal interface FutureAPIImpl<T>
+    {
+        bool Pending { get; }
+        GoogleSignInStatusCode Status { get; }
+        T Result { get; }
+    }
+}

@@ -1,0 +1,18 @@
+/// <summary>
+/// RARE_GACHA is 0, so there is no unset value.
+/// </summary>
+public enum GuildMessageTypeEnum
+{
+	RARE_GACHA,
+	RARE_SKILL,
+	RANK_UP,
+	CLEAR_ULTIMATE_OR_EXCELLENT,
+	LIMIT_MONSTER,
+	TOP_100_ARENA,
+	REACH_100_WIN_ARENA,
+	JOIN_GUILD,
+	APPOINTED_TO_SUBMASTER,
+	CHANGE_NEWS,
+	COMPLETE_GROUP_CHALLENGE,
+	TRAINING_ARENA
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using SimpleJSON;
+
+class InfoWSTest : MonoBehaviour
+{
+    void Start()
+    {
+        Create();
+    }
+
+    void Update()
+    {
+
+    }
+
+    private void Create()
+    {
+        InfoWSResultService infoWSResultService = SF.Get<InfoWSResultService>();
+
+        infoWSResultService.Run();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// NONE is the only named value, so any other integer stays unnamed.
+/// </summary>
+public enum KillerAttributeTypeEnum
+{
+	NONE
+}

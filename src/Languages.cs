@@ -1,0 +1,7 @@
+/// <summary>
+/// English is 0 and is the default.
+/// </summary>
+public enum Languages {
+	English,
+	Japanese
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// NONE is 0.
+/// </summary>
+public enum LimitType
+{
+    NONE, SINGLE, MULTI
+}

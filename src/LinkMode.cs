@@ -1,0 +1,6 @@
+/// <summary>
+/// ALL is 0 and is the default.
+/// </summary>
+public enum LinkMode {
+    ALL, SINGLE, MULTI
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// AND is 0 and is the default combinator.
+/// </summary>
+public enum LogicTypeEnum
+{
+	AND, OR
+}

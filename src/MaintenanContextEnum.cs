@@ -1,0 +1,34 @@
+/// <summary>
+/// MISSION is 0, so there is no unset value. Values follow declaration order up to ARENA_RANKING at
+/// 26.
+/// </summary>
+public enum MaintenanContextEnum
+{
+	MISSION,
+	GIFTBOX,
+	QUEST,
+	PVP,
+	MONSTER_BOX,
+	TEAM_EDIT,
+	STRENGTHEN,
+	EVOLUTION,
+	REBIRTH,
+	SKILL_BOX,
+	SELL_MONSTER,
+	SELL_SKILL,
+	RENTAL,
+	COLLECTION,
+	MATERIAL,
+	MONSTER_ITEM,
+	GACHA,
+	SHOP,
+	FRIEND,
+	HELP,
+	OPTION,
+	RANK_RECORD,
+	PURCHASE_INFO,
+	CHANGE_NICK_NAME,
+	BACKUP_DATA,
+	ARENA_BATTLE,
+	ARENA_RANKING
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ALL is 0; the other two names are mixed case and are used as written.
+/// </summary>
+public enum MasterCRMEventType {	
+	ALL, Reception, Attracting
+}

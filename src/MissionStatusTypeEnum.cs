@@ -1,0 +1,13 @@
+/// <summary>
+/// DONE is 0, so a default-initialised status reads as DONE, not NEW.
+/// </summary>
+public enum MissionStatusTypeEnum
+{
+	DONE,
+	COMPLETED,
+	NEW,
+	VIEWED,
+	EXPIRED,
+	PRECOMPLETED,
+	NOT_COMPLETED
+}

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Linq;
+
+public class RandomService
+{
+    public static Dictionary<int, System.Random> RandomDict = new Dictionary<int, System.Random>();
+
+    public RandomService()
+    {
+    }
+
+    /// <summary>
+    /// Process random a element in dict
+    /// </summary>
+    /// <param name="elements">List key value</param>
+    /// <param name="totalRate">Total rate (10000 => 100%)</param>
+    /// <returns></returns>
+    public static T ProcessRandom<T>(Dictionary<T, int> elements, int totalRate = 100, int seed = 0)
+    {
+
+        // Avoid read/write data together
+        {
+            KeyValuePair<T, int> rateSuccess = new KeyValuePair<T, int>();
+            foreach (KeyValuePair<T, int> e in elements)
+            {
+                if (totalRate == e.Value)
+                {
+                    // return rate 100%
+                    rateSuccess = e;
+                    break;
+                }
+            }
+            if (rateSuccess.Value != 0)
+            {
+                return rateSuccess.Key;
+            }
+            else if (totalRate <= 0)
+            {
+                return default(T);
+            }
+        }
+
+        // Random process
+        int ret = GetRandom(seed).Next(1, totalRate);
+        int total = 0;
+        {
+            foreach (KeyValuePair<T, int> e in elements)
+            {
+                total += e.Value;
+                if (ret <= total)
+                {
+                    return e.Key;
+                }
+            }
+        }
+
+        // Fail return default
+        return default(T);
+    }
+
+    public static void AddValueToDict<T>(ref Dictionary<T, int> dict, T key, int value)
+    {
+        if (!dict.ContainsKey(key))
+        {
+            dict.Add(key, value);
+        }
+        else
+        {
+            dict[key] += value;
+        }
+    }
+
+    public static int RandomRange(int min, int max, int seed = 0)
+    {
+        return GetRandom(seed).Next(min, max + 1);
+    }
+
+    public static float RandomRangeFloat(float min, float max, int seed = 0)
+    {
+        return (float)(GetRandom(seed).NextDouble() * (max + 1 - min) + min);
+    }
+
+    public static System.Random GetRandom(int seed = 0)
+    {
+        // get default seed by time
+        if (seed == 0)
+        {
+            seed = (int)(TimeHelper.CurrentTimeStamp() / 1000);
+        }
+
+        // create random by seed
+        if (!RandomDict.ContainsKey(seed))
+        {
+            RandomDict.Add(seed, new System.Random(seed));
+        }
+        return RandomDict[seed];
+    }
+
+    private static List<string> NamesDefault = new List<string>();
+    public static string GenerateJpName()
+    {
+        if (NamesDefault.Count == 0)
+        {
+            NamesDefault = GameDefine.DEFAULT_JP_NAME.ToList();
+        }
+        string random = NamesDefault[RandomRange(0, NamesDefault.Count - 1)];
+        NamesDefault.Remove(random);
+        return random;
+    }
+
+    public static bool RandomSuccess(int rate, int seed = 0)
+    {
+        return RandomRange(1, 100, seed) <= rate;
+    }
+
+    public static void Reset()
+    {
+        RandomDict.Clear();
+        NamesDefault.Clear();
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using Foundation.Databinding.View;
+using Foundation.Databinding.Manager;
+using Foundation.Databinding.Model;
+using Foundation.Databinding.Event;
+
+/// <summary>
+/// Empty behaviour with no logic.
+/// </summary>
+public class RewardItemViewModel : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+}

@@ -1,0 +1,180 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using BriteLix;
+
+/// <summary>
+/// Caches downloaded textures and the sprites made from them, both keyed by resource id, until
+/// cleared.
+/// </summary>
+public class TextureGachaManager : Singleton<TextureGachaManager>
+{
+    private Dictionary<string, Texture2D> dictCache = new Dictionary<string, Texture2D>();
+
+    private Dictionary<string, Sprite> spriteCache = new Dictionary<string, Sprite>();
+
+    private CRUD<AppData.MasterResource> crud
+    {
+        get { return CRUDFactory.GetCRUDByModel<AppData.MasterResource>(); }
+    }
+
+    /// <summary>
+    /// The callback may run at once, from cache, or later after a download; a null id answers null.
+    /// </summary>
+    public void LoadResourceToSprite(string resourceId, System.Action<Sprite> action)
+    {
+        if(resourceId == null)
+        {
+            action(null);
+            return;
+        }
+
+        Sprite s;
+
+        if(spriteCache.TryGetValue(resourceId, out s))
+        {
+            action(s);
+        }
+        else
+        {
+            Texture2D t;
+
+            if (dictCache.TryGetValue(resourceId, out t))
+            {
+                // The sprite covers the whole texture with its pivot at the bottom-left corner.
+                s = SpriteUtil.Create(t, new Rect(0, 0, t.width, t.height), Vector2.zero);
+
+                action(s);
+
+                // The callback runs before the sprite is cached, so a callback that asks for the
+                // same id again builds a second sprite.
+                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, s);
+            }
+            else
+            {
+                StartCoroutine(LoadTextureAndCreateSprite(resourceId, action));
+            }
+        }
+    }
+
+    private IEnumerator LoadTextureAndCreateSprite(string resourceId, System.Action<Sprite> action)
+    {
+        System.Action<Texture2D> cb = delegate(Texture2D texture)
+        {
+            if (texture != null)
+            {
+                var s = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+
+                // A sprite already stored under this id wins; the new one is still passed on but
+                // not cached.
+                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, s);
+
+                action(s);
+            }
+            else
+            {
+                action(null);
+            }
+        };
+
+        yield return (StartCoroutine(LoadTexture(resourceId, cb)));
+    }
+
+    /// <summary>
+    /// Finishes within one frame; the texture arrives through the service callback. A download
+    /// error, or an id with no master record, answers null.
+    /// </summary>
+    internal IEnumerator LoadTexture(string resourceId, System.Action<Texture2D> action, bool isCache = true)
+    {
+        System.Action<System.Action, Error, string> errorCallback = delegate (System.Action a1, Error e, string err)
+        {
+            action(null);
+        };
+
+        System.Action<string, Texture2D> cb = delegate(string str, Texture2D textture2D)
+        {
+            // With isCache false the texture is only handed on, and the caller owns it.
+            if (isCache && !dictCache.ContainsKey(resourceId)) dictCache.Add(resourceId, textture2D);
+
+            action(textture2D);
+        };
+
+        var master = crud.FindById(resourceId);
+
+        if (master != null)
+        {
+            WWWTexture2DService.GetTexture2D(master, cb, errorCallback);
+        }
+        else
+        {
+            action(null);
+        }
+
+        yield break;
+    }
+
+    private void Update()
+    {
+    }
+
+    public void DestroyCache()
+    {
+        foreach (var kvp in dictCache)
+        {
+            var t = kvp.Value;
+
+            if (t != null)
+            {
+                // DestroyImmediate with true also destroys assets, so every sprite and image still
+                // showing these textures loses them.
+                Object.DestroyImmediate(t, true);
+                t = null;
+            }
+        }
+
+        foreach (var kvp in spriteCache)
+        {
+            var t = kvp.Value;
+
+            if (t != null)
+            {
+                Object.DestroyImmediate(t, true);
+                t = null;
+            }
+        }
+
+        dictCache.Clear();
+        spriteCache.Clear();
+    }
+
+    public static new TextureGachaManager Instance
+    {
+        get { return (TextureGachaManager)Singleton<TextureGachaManager>.mInstance; }
+        set { Singleton<TextureGachaManager>.mInstance = value; }
+    }
+
+    /// <summary>
+    /// Destroys and forgets the texture and sprite for one id; ids in neither cache are ignored.
+    /// </summary>
+    public void ClearCacheById(string id)
+    {
+        if (!dictCache.ContainsKey(id) && !spriteCache.ContainsKey(id)) return;
+
+        Texture2D t;
+
+        if (dictCache.TryGetValue(id, out t))
+        {
+            Object.DestroyImmediate(t, true);
+            t = null;
+            dictCache.Remove(id);
+        }
+        Sprite t2;
+
+        if (spriteCache.TryGetValue(id, out t2))
+        {
+            Object.DestroyImmediate(t2, true);
+            t2 = null;
+            spriteCache.Remove(id);
+        }
+    }
+}

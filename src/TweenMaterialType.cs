@@ -1,0 +1,7 @@
+/// <summary>
+/// Single member, so a default TweenMaterialType is SKILL_BG_EFFECT.
+/// </summary>
+public enum TweenMaterialType
+{
+    SKILL_BG_EFFECT, // スキルBGエフェクト
+}
