@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 /// <summary>
 /// Request for the active_guild endpoint; it sends no body of its own.
 /// </summary>

@@ -1,6 +1,5 @@
 using MiniJSON;
 using System.Collections.Generic;
-using Norneria.Task;
 
 /// <summary>
 /// Fetches CRM events with retry on. Only the "body" object is returned, which is null if missing.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 
 /// <summary>
 /// Request that sends one event id to the CRM update endpoint and returns the response "body"

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 /// <summary>
 /// Request that checks a guild name, as when a guild is created.
 /// </summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 /// <summary>
 /// Daily guild check-in request; the class name differs from the file name.
 /// </summary>

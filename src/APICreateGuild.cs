@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Manager;
 /// <summary>
 /// Request that creates a guild; the caller supplies the body.
 /// </summary>

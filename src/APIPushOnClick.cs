@@ -1,7 +1,6 @@
 using UnityEngine;
 using MiniJSON;
 using System.Collections.Generic;
-using Norneria.Task;
 
 /// <summary>
 /// Returns the reply as a JSON string by serializing the parsed dictionary again, so callers get

@@ -1,6 +1,5 @@
 using MiniJSON;
 using System.Collections.Generic;
-using Norneria.Task;
 
 /// <summary>
 /// Registration request. It is sent with pre-login headers because no session exists yet.

@@ -1,6 +1,5 @@
 using MiniJSON;
 using System.Collections.Generic;
-using Norneria.Task;
 using UnityEngine;
 
 /// <summary>

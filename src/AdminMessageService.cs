@@ -4,7 +4,6 @@ using System.Linq;
 using BriteLix;
 using UnityEngine;
 using AppData;
-using BeldaRa;
 
 public class AdminMessageService : IService {
     public void Init() { }

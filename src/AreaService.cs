@@ -3,18 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using CommonErrorDialog;
 using GarveTec;
-using GameVars;
 using BriteLix;
-using ItemEffectRuleNamespace;
-using AbilityRuleNamespace;
-using SkillRuleNamespace;
-using NGUI.Meshing;
-using MeLib.Business.DataAccessLayer;
-using StageRuleNamespace;
 using AppData;
-using CommonObj;
+using static CommonObj;
 
 public class AreaService : DomainService<UserArea>, IService {
     public string TimeGuerrilaUI = string.Empty;

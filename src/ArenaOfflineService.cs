@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Gameprotobuf;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using UnityEngine;
 
 public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>, BriteLix.IService {

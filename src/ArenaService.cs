@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using GarveTec;
 using Gameprotobuf;
 using BriteLix;

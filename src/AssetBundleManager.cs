@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using Spine.Unity;
 using Spine;
 using Battle;
-using EventLog;
 using AppData;
 
 public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {

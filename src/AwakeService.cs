@@ -5,7 +5,6 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 #if LOGGER
-	using Cysharp.Text;
 #endif	
 
 

@@ -3,10 +3,8 @@ using System.Collections;
 using System;
 using UnityEngine.UI;
 using GarveTec;
-using SimpleFramework;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;
-using Foundation.Databinding.Implemetation;
 using System.Collections.Generic;
 using AppData;
 

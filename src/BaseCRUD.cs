@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AppData;
-using Util;
 
 public abstract class BaseCRUD : ICRUD
 {

@@ -2,14 +2,12 @@ using AppData;
 using Battle;
 using Gameprotobuf;
 using System.Linq;
-using ArgModels;
 using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Unility;
 using Run = Unility.Run;
-using ModuleWebViewServices;
 using TMPro;
 
 #region BattleViewModel

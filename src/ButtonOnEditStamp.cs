@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Foundation.Databinding;
-using CustomUIControls;
 
-using Foundation.Databinding.Binders;
 using UnityEngine.EventSystems;
 
 /// <summary>

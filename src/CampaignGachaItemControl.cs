@@ -1,5 +1,4 @@
 using UnityEngine;
-using Foundation.Databinding.Extension;
 
 /// <summary>
 /// One day's prize cell in the campaign popup; each property setter pushes its new value to the

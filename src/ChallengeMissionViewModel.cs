@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 using AppData;
-using AppHelper;
-using teps;
 
 
 public class ChallengeMissionViewModel : ModuleContext

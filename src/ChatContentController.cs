@@ -1,4 +1,3 @@
-using Cysharp.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;

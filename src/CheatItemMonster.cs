@@ -1,5 +1,4 @@
 using UnityEngine;
-using Foundation.Databinding.Extension;
 
 /// <summary>
 /// Debug list entry; the data binding sets DataEnum, and a click passes it to the dialog.

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using AppData;
 using UnityEngine.EventSystems;
-using DanielLochner.Assets.SimpleScrollSnap;
 using Foundation.Databinding.Components;
 using TMPro;
 

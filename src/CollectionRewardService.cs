@@ -2,10 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommonObj;
+using static CommonObj;
 using System.Runtime.CompilerServices;
 using MiniJSON;
-using Valrenex;
 using AppData;
 using BriteLix;
 

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using BriteLix;
-using Monster;
-using Monster.Guild;
 #if FB_EXISTS
-using Facebook.Unity;
 #endif
 
 public class CommonLogicManager : BriteLix.Singleton<CommonLogicManager>

@@ -1,6 +1,4 @@
-using GameDefine;
 using System.Collections.Generic;
-using Server;
 using System.Linq;
 using AppData;
 /// <summary>

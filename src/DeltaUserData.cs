@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// One change to user data; the set methods return this so calls can be chained.

@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum AlertStatus
-{
-    ALERT,
-    BANNED
-}
-
 public class DialogArenaPenaltyViewModel : DialogContext
 {
     private string _contentText;

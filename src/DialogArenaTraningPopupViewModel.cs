@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using SharedData;
 
 /// <summary>
 /// Training tips popup: plays each TipData's ListText lines in order with a typewriter effect, then

@@ -2,8 +2,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using Logger = SmartLib.Logging.Logger;
 using System.Runtime.CompilerServices;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.Purchasing;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;
 

@@ -5,8 +5,6 @@ using UnityEngine;
 using System;
 using Logger = SmartLib.Logging.Logger;
 using System.Runtime.CompilerServices;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.Purchasing;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;
 

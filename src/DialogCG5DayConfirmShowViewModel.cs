@@ -1,6 +1,4 @@
 using UnityEngine;
-using Foundation.Databinding.Extension;
-using App.ModelExtension.AppData;
 using AppData;
 
 public class DialogCG5DayConfirmShowViewModel : DialogContext {

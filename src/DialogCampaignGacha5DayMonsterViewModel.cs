@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Foundation.Databinding.Extension;
-using App.ModelExtension.AppData;
 using AppData;
 using System.Collections.Generic;
 using System;

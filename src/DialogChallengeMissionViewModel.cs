@@ -2,8 +2,6 @@ using System.Linq;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Prime31;
-using UI.Common;
 using TMPro;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Nightmare;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;

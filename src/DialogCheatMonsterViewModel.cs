@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Foundation.Databinding.Model;
 using UnityEngine;
 using UnityEngine.UI;
-using Services;
 using Foundation.Databinding;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
-using Assets.Scripts.Scenario;
 using AppData;
 using Battle;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AppData;
 using Foundation;
-using Foundation.Tasks;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using transient;
-using Foundation.MessageObject;
 
 [BasicView]
 public class DialogConfirmMonsterTutorialViewModel : DialogContext

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Foundation.Task;
-using Packet;
 
 /// <summary>
 /// Confirmation dialog for a solo team: three own monsters plus the helper's friend monster.

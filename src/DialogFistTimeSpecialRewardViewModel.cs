@@ -1,4 +1,3 @@
-using Assets.ValbeRoCmn;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

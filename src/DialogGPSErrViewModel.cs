@@ -1,4 +1,3 @@
-using Raltero;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Endless.Gacha;
 using GarveTec;
 using MiniJSON;
 using System;

@@ -1,7 +1,6 @@
 using AppData;
 using Foundation.Databinding.Components;
 using Foundation.Databinding.Model;
-using Foundation.Tasks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Raltero;
-using SRF;
 using System;
 
 /// <summary>

@@ -1,13 +1,10 @@
-using Raltero;
 using UnityEngine;
 using UnityEngine.UI;
-using Foundation.Databinding.ValueTypes;
 using Foundation.Databinding;
 using Foundation.Databinding.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Foundation.DebugTools;
 using System.Linq;
 using TMPro;
 

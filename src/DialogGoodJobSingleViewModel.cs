@@ -1,4 +1,3 @@
-using Raltero;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using AppData;
-using CommonObj;
-using FormulaBase;
+using static CommonObj;
 using UI;
 using GrowthPackUI;
 using System.Linq;
-using Definition;
 
 /// <summary>
 /// Dialog that lists each stage of a growth pack with its reward icons, greys out stages already

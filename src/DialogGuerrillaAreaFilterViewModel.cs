@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Foundation.DataBinding;
 
 /// <summary>
 /// Filter dialog for the event area list. Its choices go back to the controller passed in

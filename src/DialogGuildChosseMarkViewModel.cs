@@ -1,18 +1,14 @@
-using MsgPack.Serialization;
 
 using UnityEngine;
 using System.Collections;
-using Foundation.Databinding.Middle;
-using Foundation.Databinding.Extension;
 using Foundation.Databinding.Model;
 using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
-using Foundation.BeNaturalScrollRect;
 using System.Linq;
 
 using AppData;
-using CommonObj;
+using static CommonObj;
 
 /// <summary>
 /// Guild emblem picker. It returns the selected mark's Id, not the MarkId that is displayed, and

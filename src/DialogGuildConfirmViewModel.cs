@@ -1,10 +1,7 @@
 using Foundation.Databinding;
-using Foundation.Debugger;
-using Facebook.Unity;
-using AlraVik;
 using UnityEngine;
 using AppData;
-using CommonObj;
+using static CommonObj;
 
 /// <summary>
 /// Generic confirmation dialog with yes, no and an optional third button or newbie hint, filled

@@ -1,13 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using Foundation.Databinding.Components;
-using DG.Tweening;
 using System.Collections.Generic;
 using Foundation.Databinding.Model;
 using AppData;
 using System;
 using UI;
-using CommonObj;
+using static CommonObj;
 
 /// <summary>
 /// End-of-season dialog: shows the guild ranking and rewards first, then on close the personal

@@ -1,5 +1,4 @@
 using AppData;
-using Foundation.Databinding.Extensions;
 
 /// <summary>
 /// Dialog for using a challenge recovery item. It shows the current count and the count after one

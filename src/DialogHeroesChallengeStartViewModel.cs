@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Foundation.Databinding.Extensions;
 using AppData;
 using Battle;
 using System.Collections;

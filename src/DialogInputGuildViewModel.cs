@@ -1,13 +1,10 @@
 using UnityEngine;
-using Foundation.Databinding.Middle;
 using System.Collections.Generic;
-using Foundation.Databinding.Extension;
 using Foundation.Databinding.Model;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using System;
 using UnityEngine.UI;
-using Prepare.File;
 
 /// <summary>
 /// Text entry dialog. The number of args picks the mode: 1 means guild name when true and

@@ -1,6 +1,4 @@
 using Foundation.Databinding.Model;
-using Foundation.EventBus;
-using Foundation.Tasks;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Foundation.DataBinding;
-using LitJson;
 
 /// <summary>
 /// Shares a co-op room invite through LINE. The service connection is kept open so the room stays

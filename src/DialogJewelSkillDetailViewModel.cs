@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AppData;
 using Foundation;
-using Foundation.Tasks;
 using UnityEngine;
 
 /// <summary>

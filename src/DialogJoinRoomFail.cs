@@ -1,5 +1,4 @@
 using UnityEngine;
-using Foundation.DataBinding;
 
 /// <summary>
 /// Shows why joining a room failed.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Core;
 using AppData;
 using Battle;
 using UnityEngine;

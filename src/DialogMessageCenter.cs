@@ -1,9 +1,7 @@
 using UnityEngine;
-using Foundation.Databinding.Middle;
-using Foundation.Databinding.Extension;
 using Foundation.Databinding.Model;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using Foundation.Task;
-using Packet;
 
 public class DialogMessageHeroesChallengeViewModel : DialogContext
 {

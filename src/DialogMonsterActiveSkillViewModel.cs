@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Foundation.Task;
-using SkillPopUp;
 using Spine;
 using Foundation.Databinding.View;
 using Foundation.Databinding;

@@ -1,9 +1,7 @@
 using System;
-using Foundation.DataBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using MultiData;
-using LitJson;
 
 /// <summary>
 /// Read-only summary of a room's join conditions. It also places itself next to where the player

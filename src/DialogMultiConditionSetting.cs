@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Foundation.DataBinding;
-using LitJson;
 
 /// <summary>
 /// Editor for the host's room conditions. The edited RoomSetting is returned through the Btn_Ok

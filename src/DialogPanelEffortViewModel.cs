@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppData;
-using Ext;
 using System.Collections.Generic;
 
 public class DialogPanelEffortViewModel : DialogContext

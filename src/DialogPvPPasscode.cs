@@ -6,7 +6,6 @@ using Foundation.Databinding;
 using AppData;
 using UnityEngine.EventSystems;
 
-using Foundation.Tasks;
 
 /// <summary>
 /// Dialog that turns a room passcode on or off and validates it before handing the RoomSetting back

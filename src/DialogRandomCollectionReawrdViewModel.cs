@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AppData;
-using SkillEffect;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

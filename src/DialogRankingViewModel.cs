@@ -8,8 +8,6 @@ using UnityEngine.UI;
 using Foundation.Databinding.Model;
 
 using MiniJSON;
-using UnityStandardAssets.ImageEffects;
-using Database;
 
 public class DialogRankingViewModel : DialogContext
 {

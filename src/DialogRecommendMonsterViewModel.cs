@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CommonObj;
+using static CommonObj;
 using AppData;
 using UI;
 using Foundation.Databinding.Model;

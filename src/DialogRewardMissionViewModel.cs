@@ -1,5 +1,5 @@
 using AppData;
-using CommonObj;
+using static CommonObj;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using System.Collections;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using UnityEngine;
-using CommonObj;
+using static CommonObj;
 
 public class DialogRewardPassBonusViewModel : DialogContext
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Foundation.DataBinding;
 
 /// <summary>
 /// Offers a room to join. Join returns the room through the Btn_Ok callback.

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Foundation.Databinding;
 using AppData;
 
-using Foundation.Tasks;
 using TMPro;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Services;
-using Battle.BattleAI;
 
 /// <summary>
 /// Lists battle simulation results with a tally, and opens the step log of a chosen result.

@@ -3,7 +3,7 @@ using Foundation.Databinding.View;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SF;
+using static SF;
 using AppData;
 using System.Linq;
 

@@ -3,9 +3,8 @@ using Foundation.Databinding.View;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SF;
+using static SF;
 using AppData;
-using Foundation.Log;
 
 /// <summary>
 /// Same dialog as the friend version, backed by SceneHelperSelectionViewModel, with an optional

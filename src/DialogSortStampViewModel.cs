@@ -1,10 +1,7 @@
 using UnityEngine;
 using Foundation.Databinding;
-using Foundation.Databinding.Generic;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
-using CustomUIControls;
 
 /// <summary>
 /// Dialog for choosing the stamp filter and sort order. IsDefault follows every change made to

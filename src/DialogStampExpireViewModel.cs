@@ -1,10 +1,7 @@
 using UnityEngine;
 using Foundation.Databinding;
-using Foundation.Databinding.Generic;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
-using CustomUIControls;
 
 public class DialogStampExpireViewModel : DialogContext
 {

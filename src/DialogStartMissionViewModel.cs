@@ -1,10 +1,6 @@
 using UnityEngine;
 using Foundation;
 using Foundation.Databinding;
-using Foundation.Databinding.Converter;
-using Foundation.Databinding.JsonStore;
-using Earth;
-using Game;
 using AppData;
 using UnityEngine.UI;
 

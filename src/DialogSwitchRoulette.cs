@@ -2,7 +2,6 @@ using System;
 using TMPro;
 
 using BriteLix;
-using AB.Res;
 using UnityEngine;
 using UnityEngine.UI;
 

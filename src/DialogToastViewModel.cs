@@ -4,13 +4,11 @@ using Foundation.Databinding.Model;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Services;
 using Foundation.Databinding;
 using Battle;
 using TMPro;
 using AppData;
 using Spine.Unity;
-using Globals;
 
 [BasicView]
 public class DialogToastViewModel : DialogContext

@@ -3,7 +3,6 @@
 using System.Collections;
 using UnityEngine;
 using Foundation.Databinding;
-using UserPreferenceContext;
 
 public class DialogWebViewViewModel : DialogContext
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Foundation.Task;
 using Foundation.Databinding.View;
 using Foundation.Databinding;
 using Foundation.Databinding.Model;

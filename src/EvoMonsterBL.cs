@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using Constant;
 using System.Collections.Generic;
 using System.Linq;
 public class EvoMonsterBL : IBusinessLogic

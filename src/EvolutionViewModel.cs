@@ -1,4 +1,3 @@
-using MasterData;
 using AppData;
 using System.Collections;
 using System.Collections.Generic;

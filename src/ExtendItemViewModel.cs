@@ -1,6 +1,5 @@
 using UnityEngine;
 using Foundation.Databinding.View;
-using Foundation.Databinding.Manager;
 using TMPro;
 using UnityEngine.UI;
 

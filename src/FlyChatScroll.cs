@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Cysharp.Text;
 using EnhancedUI;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Cysharp.Text;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
-using FirebaseWebViewUnity;
 using UnityEngine;
-using Mg.ModelView;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using TMPro;

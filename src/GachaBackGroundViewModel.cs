@@ -1,4 +1,3 @@
-using IgstCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;

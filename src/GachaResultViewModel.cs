@@ -1,7 +1,5 @@
 using AppData;
 using Foundation.Databinding.View;
-using Foundation.Tasks;
-using Foundation.Tasks.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

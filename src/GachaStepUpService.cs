@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using Core.database.source;
-using Logic;
 
 /// <summary>
 /// Tracks each player's progress through step-up premium-currency draws: one UserGachaStepUp row

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
 using AppData;
-using SRFE;
 
 public class GameSettingService
 {

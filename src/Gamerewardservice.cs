@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using AppData;
-using MasterData;
-using N2.DB;
 using GarveTec;
-using CommonObj;
+using static CommonObj;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using AppData;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CommonObj;
+using static CommonObj;
 using GarveTec;
 using UnityEngine;
 

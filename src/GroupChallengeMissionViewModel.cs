@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Prime31;
 
 /// <summary>
 /// One mission-group row: title, clear stamp, progress text and bar, and its per-mission child

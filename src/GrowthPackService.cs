@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using BriteLix;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Foundation.Databinding.View;
-using Foundation.Tasks;
 using Foundation.Databinding.Model;
 
 /// <summary>

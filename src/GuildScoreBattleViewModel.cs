@@ -7,14 +7,9 @@ using System.Collections;
 using UI;
 using UnityEngine. UI;
 using TMPro;
-using UnityEngine.Networking;
 using Gameprotobuf;
-using Proto;
 using Spine.Unity;
-using UI.Edit_Team;
 using Foundation.Databinding;
-using KitchenHelper;
-using MondraLWF;
 using UnityEngine. EventSystems;
 
 public class GuildScoreBattleViewModel : SceneContext

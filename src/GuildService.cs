@@ -1,14 +1,11 @@
 using AppData;
 using CodeStage.AntiCheat.ObscuredTypes;
-using FirebaseWrapper;
 using GarveTec;
 using Guildprotobuf;
 using BriteLix;
-using NativeMethods;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TutorialCutscene;
 using UnityEngine;
 using Action = System.Action;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BriteLix;
-using DG.Tweening;
 using Com.Lanbeto.Noti5.Protobuf;
 
 public class InfoWSResultService : IService

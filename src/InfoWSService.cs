@@ -1,9 +1,6 @@
 using UnityEngine;
-using RestSharpNoHttpClient;
-using DG.Tweening;
 using BriteLix;
 using System;
-using Evretro.WebSocket.Client;
 using Com.Lanbeto.Noti5.Protobuf;
 
 public class InfoWSService : IService

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
 
 class InfoWSTest : MonoBehaviour
 {

@@ -10,8 +10,6 @@ using Spine;
 using TMPro;
 using UnityEngine.Profiling;
 using UnityEngine.UI;
-using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
 using AppData;
 
 /// <summary>

@@ -7,7 +7,6 @@ using Foundation.Databinding.View;
 using Foundation.Databinding.Model;
 using UnityEngine.UI;
 using AppData;
-using UnityEngine.SceneManagement;
 using TMPro;
 
 /// <summary>

@@ -1,11 +1,8 @@
-using Foundation.Localization;
 using System;
 using System.Collections.Generic;
 using TMPro;
-using Foundation.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using ModestTree;
 
 /// <summary>
 /// Three-slot looping carousel of result pages. Slot 1 is the current page, and slots 0 and 2 are

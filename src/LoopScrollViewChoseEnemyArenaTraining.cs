@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AppData;
 using Foundation.Databinding;
-using Foundation.EasingCore;
-using Foundation.Tasks;
 using UnityEngine.UI;
 /// <summary>
 /// Three-panel carousel of the player's teams plus one generated training team added at the end.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AppData;
 using Foundation.Databinding;
-using Foundation.EasingCore;
-using Foundation.Tasks;
 
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

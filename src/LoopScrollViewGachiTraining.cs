@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using AppData;
 using Foundation.Databinding;
-using Foundation.EasingCore;
-using Foundation.Tasks;
 /// <summary>
 /// Carousel variant that reads from listUserTeam, with a generated training team appended as the
 /// last page.

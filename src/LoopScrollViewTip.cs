@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Foundation.Databinding;
-using Foundation.Databinding.Markup;
 using System.Collections.Generic;
 using AppData;
 using Foundation.Databinding.Components;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using CommonObj;
+using static CommonObj;
 
 //アリーナの戦うNPCの種類のマスター///
 public class MasterArenaBotsCondition : JsonSerializer

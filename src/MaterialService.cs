@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppData;
-using NKCore;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using CommonObj;
-using Core.database.source;
-using Logic;
+using static CommonObj;
 
 /// <summary>
 /// Handles rare-medal exchanges for materials, skill jewels or monsters, using the

@@ -5,7 +5,7 @@ using UnityEngine;
 using GarveTec;
 using UI;
 using AppData;
-using CommonObj;
+using static CommonObj;
 
 public class MissionService : DomainService<MasterMission>, BriteLix.IService
 {

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AppData;
-using BansheeGz.BGSpline.Curve;
-using BansheeGz.BGSpline.Example;
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 
 /// <summary>
 /// Drives the push mission strip: arrow position, flash marker and the fade from the current reward

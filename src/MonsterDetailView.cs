@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using AppData;
 using Battle;
-using CylinderAsset;
 using Foundation.Databinding.Model;
 using Spine.Unity;
 using UnityEngine;

@@ -1,9 +1,6 @@
 using AppData;
 using Foundation.Databinding;
-using Foundation.Databinding.Layout;
 using Foundation.Databinding.Model;
-using Foundation.Databinding.Shortcuts;
-using Foundation.Databinding.Shortcuts.ListView;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using AppData;
 using Rentalprotobuf;
-using eventproxy;
 using UnityEngine;
 using System.Collections.Generic;
 using Foundation.Databinding.Model;

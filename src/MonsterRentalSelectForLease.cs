@@ -1,11 +1,5 @@
 using UnityEngine;
 using AppData;
-using Foundation.Databinding.Manager;
-using Network.Packet.Request;
-using Network.Packet.Response;
-using Common;
-using Monster;
-using Network;
 using Foundation.Databinding.View;
 
 /// <summary>

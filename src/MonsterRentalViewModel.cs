@@ -2,8 +2,6 @@ using UnityEngine;
 using AppData;
 using System.Collections.Generic;
 using Foundation.Databinding.View;
-using Foundation.Databinding.Manager;
-using Rental;
 
 /// <summary>
 /// Rental hub: lend slots left, lent count, the monster currently borrowed, and early return.

@@ -2,14 +2,9 @@ using UnityEngine;
 using System.Collections;
 using AppData;
 using System.Collections.Generic;
-using Foundation.Databinding.Manager;
 using Foundation.Databinding.View;
 using Foundation.Databinding.Model;
-using Foundation.Databinding.Event;
-using Network;
-using Rental;
 using Rentalprotobuf;
-using Inspectors;
 using System;
 using Logger = Foundation.Databinding.Logger;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Text;
 using System.Linq;
-using UnityEngine.Assertions;
 using System.Text.RegularExpressions;
 using BattleProto;
 using Gameprotobuf;

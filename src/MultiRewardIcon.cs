@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Foundation.Databinding.View;
 using Foundation.Databinding.Model;
 using Foundation;
-using CommonObj;
+using static CommonObj;
 using Gameprotobuf;
 
 

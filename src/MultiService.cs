@@ -7,10 +7,8 @@
 using System;
 using System.Collections.Generic;
 using Battle;
-using DG.Tweening;
 using Gameprotobuf;
 using BriteLix;
-using MondraLWF;
 using UnityEngine;
 using WebSocketSharp;
 

@@ -5,7 +5,6 @@ using Foundation.Databinding.Model;
 using Foundation;
 using Battle;
 using Foundation.Databinding;
-using Common;
 using LWF;
 using AppData;
 

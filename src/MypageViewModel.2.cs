@@ -1,8 +1,5 @@
 using AppData;
-using Experimental.GeneratedMonoModding;
 using GarveTec;
-using MondraLWF;
-using spinesharp;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,14 +5,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using BradaLinModel;
 using System.Linq;
 using UnityEngine.UI;
 using System.Text;
 using System;
-using BestHTTP.WebSocket;
-using BestHTTP;
-using SimpleJSON;
 
 /// <summary>
 /// マイページのビューモデル

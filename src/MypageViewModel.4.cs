@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Foundation.DomainRepositories.Models;
-using Foundation.DomainServices.Services;
 using UnityEngine;
-using brave;
 
 public partial class MypageViewModel : SceneContext
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Foundation;
 using System;
 using System.Linq;
-using Foundation.Log;
  
 public partial class MypageViewModel : SceneContext
 {

@@ -1,4 +1,4 @@
-using CommonObj;
+using static CommonObj;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using ObscuredTypes;
 
 /// <summary>
 /// Static pass-through to AndroidInterface.Instance, so every member needs that instance to be

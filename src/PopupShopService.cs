@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using Facebook.MiniJSON;
-using CommonObj;
+using static CommonObj;
 using Battle;
 
 /// <summary>

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
-using Foundation.Databinding.Middle;
 using System.Collections.Generic;
-using Foundation.Databinding.Extension;
 using Foundation.Databinding.Model;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using System;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 
 using Gameprotobuf;
-using Foundation.Databinding.Layout;
 using Foundation.Databinding.View;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Gameprotobuf;
-using Foundation.Databinding.Layout;
 using Foundation.Databinding.View;
 
 /// <summary>

@@ -1,14 +1,11 @@
 using CollectionSelectEvent = AppData.CollectionSelectEvent<AppData.UserMonster>;
 using System;
-using Foundation.Tasks;
 using UnityEngine;
 using AppData;
-using DG.DOTweenUI;
 using UL2 = MyUILib.Listener;
 using UD2 = MyUILib.Distributor;
 using System.Linq;
 using MyUILib;
-using UniRx;
 
 /// <summary>
 /// Shows a monster's rebirth cost and eligibility, and routes the main button to skill learning,

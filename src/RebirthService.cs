@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using AppData;
-using CommonObj;
-using Foundation.Base;
-using Foundation.SystemFramework;
+using static CommonObj;
 
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using AppData;
 using UnityEngine;
-using LitJson;
 using BriteLix;
 
 /// <summary>

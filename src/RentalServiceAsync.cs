@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sanguo.SanguoLifeCycle;
 
 /// <summary>
 /// Thin wrappers over the rental APIs; each passes its inputs and callBackFunct back through

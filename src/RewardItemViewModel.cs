@@ -1,8 +1,6 @@
 using UnityEngine;
 using Foundation.Databinding.View;
-using Foundation.Databinding.Manager;
 using Foundation.Databinding.Model;
-using Foundation.Databinding.Event;
 
 /// <summary>
 /// Empty behaviour with no logic.

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using BattleProto;
 using Battle;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

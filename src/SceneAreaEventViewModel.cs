@@ -1,7 +1,6 @@
 #define LOGGER
 
 using Foundation.Databinding.Model;
-using Foundation.Log;
 using System;
 using System.Collections;
 using System.Collections.Generic;

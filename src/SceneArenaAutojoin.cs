@@ -1,9 +1,7 @@
 using Battle;
-using SkyGear.ElephantSdk;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using better;
 using UnityEngine;
 using UnityEngine.UI;
 using static SR;

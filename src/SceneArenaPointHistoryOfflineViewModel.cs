@@ -5,7 +5,6 @@ using AppData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DataStr;
 
 using UnityEngine.UI;
 

@@ -3,16 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 using BriteLix;
-using FazLib.CRUD;
-using FazLib.Databinding.Runtime;
-using FazLib.Databinding.Runtime.Attributes;
 
 using Foundation.Databinding.Model;
 
 using Spine.Unity;
 using Spine;
-using Spine.Unity.Modules;
-using Spine.Unity.Modules.AttachmentTools;
 using AppData;
 using UnityEngine;
 

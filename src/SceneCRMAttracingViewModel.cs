@@ -1,12 +1,8 @@
 using UnityEngine;
 using Foundation.Databinding;
-using Foundation.Databinding.Generic;
 
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using CustomUIControls;
-using UnityEngine.Networking;
 
 
 /// <summary>

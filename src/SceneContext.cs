@@ -6,8 +6,6 @@ using System.Linq;
 using UnityEngine.EventSystems;
 using System;
 using TMPro;
-using ModuleReponsive;
-using ModulePopup;
 
 [BasicView]
 public abstract class SceneContext : BaseContext

@@ -8,7 +8,6 @@ using FacebookMessage;
 using UnityEngine.UI;
 
 using BriteLix;
-using Foundation.Databinding.Sequences.Tweeners;
 
 /// <summary>
 /// Screen view model for one monster's evolution and fusion panels. When both are available they

@@ -3,9 +3,8 @@ using Battle;
 using Foundation.Databinding.Model;
 using UnityEngine;
 using System.Collections.Generic;
-using DataTable;
+using static DataTable;
 using Gameprotobuf;
-using AppRequest;
 using System.Collections;
 
 /// <summary>

@@ -1,12 +1,8 @@
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Gameprotobuf;
 using PvPData;
 using UnityEngine.Events;
-using UniRx;
-using MondraModels;
-using MondraLWF;
 using Foundation.Databinding.Model;
 
 /// <summary>

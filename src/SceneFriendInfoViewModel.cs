@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppData;
-using AppServices;
 using Foundation.Databinding.View;
 using System.Collections.Generic;
 

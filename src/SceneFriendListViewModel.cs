@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppData;
-using AppServices;
 
 public class SceneFriendListViewModel : SceneContext
 {

@@ -4,7 +4,6 @@ using Foundation.Databinding.Binding;
 using Foundation.Databinding.View;
 using UnityEngine;
 using AppData;
-using MyCustomTool;
 using UnityEngine.UI;
 
 #region Define

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Battle;
 using FarmCore;
-using MoonMaiden.Graph.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;

@@ -2,9 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using AppData;
-using DG.Tweening;
 using UnityEngine.UI;
-using CommonObj;
+using static CommonObj;
 
 public class SceneGachiTraningTutorialAViewModel : SceneGachiViewModel
 {

@@ -2,17 +2,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SRF;
 using Foundation.Databinding.Model;
-using StartScene;
 using UI;
 using UnityEngine;
-using PlayerUnit;
-using UnityEngine.SceneManagement;
-using IA;
 using UnityEngine.UI;
-using Line;
-using CommonObj;
+using static CommonObj;
 using TMPro;
 
 /// <summary>

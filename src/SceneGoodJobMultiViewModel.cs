@@ -3,17 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Foundation;
 using AppData;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using LostPolygon.AndroidBridge.MessageCanary;
-using LostPolygon.AndroidBridge;
-using Db;
 using System.Collections.ObjectModel;
-using Facebook.Messager;
 using Gameprotobuf;
-using Newtonsoft.Json;
-using Lormezo;
-using Lormezo.FeedGacha;
 using Foundation.Databinding.Model;
 
 /// <summary>

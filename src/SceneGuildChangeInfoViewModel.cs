@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using AppData;
-using cs;
-using cs_bignum;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using AppData;
-using StringResource;
 
 public class SceneGuildMemberInfoViewModel : SceneContext
 {

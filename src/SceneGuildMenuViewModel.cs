@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppData;
-using DanielLochner.Assets;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AppData;
 using System.Linq;
-using SharedSource.Scripts;
 using Foundation.Databinding.Model;
 using System.Collections;
 

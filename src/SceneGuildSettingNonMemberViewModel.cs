@@ -1,4 +1,3 @@
-using DanielLochner.Assets;
 using UnityEngine;
 
 /// <summary>

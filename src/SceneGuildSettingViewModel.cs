@@ -1,5 +1,4 @@
 using AppData;
-using DanielLochner.Assets;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,13 +7,6 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
 
-public enum RankingStatus
-{
-    NONE = 0,
-    UP = 1,
-    DOWN = 2
-}
-
 public class SceneGuildTopViewModel : SceneContext
 {
     public enum HelpTypeEnum

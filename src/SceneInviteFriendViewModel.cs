@@ -1,5 +1,4 @@
 using UnityEngine;
-using AppServices;
 using AppData;
 
 public class SceneInviteFriendViewModel : SceneContext

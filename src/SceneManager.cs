@@ -8,10 +8,8 @@ using Battle;
 using MiniJSON;
 using System.ComponentModel;
 using FacebookMessage;
-using Facebook;
 using GarveTec;
 
-using SmartLocalization;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using Firebase.Messaging;

@@ -1,7 +1,6 @@
 using AppData;
 using MyUILib;
 using UnityEngine;
-using Utilities;
 
 public class OnMaterialHolding : MonoBehaviour {
     private MaterialService materialService = SF.Get<MaterialService>();

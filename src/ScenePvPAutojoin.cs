@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Gameprotobuf;
-using SkillSystem;
-using SkillEffect;
 using Spine.Unity;
-using DarkTonic.MasterAudio;
-using Utility;
-using FarmMessageSpace;
 
 /// <summary>
 /// Matchmaking screen: polls for a 1v1 room every 2 seconds, creates its own room when told a match

@@ -3,10 +3,6 @@ using UnityEngine;
 using LWF;
 using Gameprotobuf;
 using UnityEngine.UI;
-using DG.Tweening;
-using Utility;
-using Greyzone;
-using UnityEngine.Purchasing;
 
 /// <summary>
 /// Host-side screen for choosing the team size; Apply sends it and returns to the room.

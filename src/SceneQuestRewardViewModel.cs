@@ -5,12 +5,11 @@ using Foundation.Databinding.Model;
 using System.Linq;
 using AppData;
 using Gameprotobuf;
-using CommonObj;
+using static CommonObj;
 using MultiData;
 using UnityEngine;
 using Battle;
 using UnityEngine.UI;
-using MasterData;
 using Foundation.Databinding.View;
 
 /// <summary>

@@ -1,13 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 using Foundation.Databinding.Components;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using AppData;
 using UI;
 using UnityEngine;
-using CommonObj;
+using static CommonObj;
 using Foundation.Databinding;
 using UnityEngine.UI;
 

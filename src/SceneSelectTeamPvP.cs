@@ -1,20 +1,16 @@
 using AppData;
 
-using DG.Tweening;
 
 using UI;
 
-using UnityEngine.Networking;
 using UnityEngine.EventSystems;
 
 using BriteLix;
 
 using UnityEngine;
 
-using CommonObj;
+using static CommonObj;
 
-using ServerAPI;
-using Monster;
 using System;
 
 /// <summary>

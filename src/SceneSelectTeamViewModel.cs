@@ -4,7 +4,6 @@ using UnityEngine;
 using AppData;
 using Battle;
 using UnityEngine.UI;
-using PlayMakerUnity;
 using System.Collections.Generic;
 
 public class SceneSelectTeamViewModel : SceneContext

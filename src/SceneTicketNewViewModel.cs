@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Foundation.Databinding.Model;
 
 using AppData;
-using SkillModel;
 
 /// <summary>
 /// 티켓(달성형) 퀘스트, 티켓(달성형) 멀티 퀘스트 진입 공통뷰

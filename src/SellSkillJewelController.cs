@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using AppData;
-using Foundation.Databinding.Core;
 using UnityEngine;
 using UnityEngine.UI;
 

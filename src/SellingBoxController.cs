@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using AppData;
 using Foundation;
 using Foundation.Databinding.Model;
-using Foundation.Sound;
-using Foundation.Tasks;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Services;
-using Battle.BattleAI;
 
 /// <summary>
 /// One row used both for a simulation summary and for a single step line.

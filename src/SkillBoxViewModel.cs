@@ -1,5 +1,4 @@
 using AppData;
-using Foundation.Databinding.Core;
 using Foundation.Databinding.Model;
 using MiniJSON;
 using System;

@@ -1,6 +1,4 @@
-using Foundation.Databinding.Binding.Converter;
 using Foundation.Databinding.Components;
-using Foundation.Databinding.Markup;
 using Foundation.Databinding.Model;
 using UnityEngine;
 using Foundation.Databinding.View;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using FENRIFEN.SaveData;
-using FENRIFEN;
 
 /// <summary>
 /// Holds only compile-time constants, so their values are copied into each assembly that reads them

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppData;
-using JsonFx.Json;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,10 +1,8 @@
-using MonsterLove.StateMachine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Foundation.Databinding.Model;
 using UnityEngine;
-using DG.Tweening;
 using AppData;
 using System;
 

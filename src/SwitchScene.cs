@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameScene;
 
 /// <summary>
 /// Hooks for UI events that move SceneManager to the context set in the inspector.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppData;
 
-using DordarioPackage.UserServer;
 
 using Foundation.Databinding;
 

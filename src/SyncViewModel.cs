@@ -1,13 +1,10 @@
 using System;
 using System.IO;
 using AppData;
-using Network;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using GarbageCollection;
-using Ionic.Zlib;
 using Battle;
 using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;

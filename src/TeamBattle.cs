@@ -1,8 +1,6 @@
 using Foundation.Databinding;
 using System.Collections;
-using FoundationUnity.Databinding.Extension;
 using UnityEngine;
-using BM;
 
 [SerializeField]
 public class TeamBattle : ModuleContext

@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Util;
 
 /// <summary>
 /// Binds up to three team members to their detail views and over-limit displays.

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using AppData;
-using Foundation.Base;
-using Foundation.SystemFramework;
 
 /// <summary>
 /// Owns the player's quest ticket counts and the per-day history rows that track when each batch of

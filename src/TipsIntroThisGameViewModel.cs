@@ -1,6 +1,4 @@
-using Gameframework;
 using UnityEngine;
-using Thinking;
 using AppData;
 
 public class TipsIntroThisGameViewModel : MonoBehaviour

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SM.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

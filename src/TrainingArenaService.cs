@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System;
 using AppData;
 using BattleProto;
-using CommonObj;
+using static CommonObj;
 using Gameprotobuf;
 using System.Linq;
-using Mvc.Automation;
-using MondraLWF;
 using UnityEngine;
 using Battle;
 

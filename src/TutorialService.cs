@@ -1,14 +1,12 @@
 using Battle;
-using Core;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 public static class TutorialService
 {

@@ -1,5 +1,4 @@
 using Foundation.Databinding;
-using Foundation.Databinding.Extension;
 using UnityEngine.UI;
 using UnityEngine;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Linq;
-using Foundation.EventBus;
-using Foundation.View;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;

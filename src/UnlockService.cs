@@ -1,5 +1,4 @@
 using System.Linq;
-using Utage;
 public class UnlockService
 {
     UserPreferenceService userPreferenceService;

@@ -3,11 +3,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using App.Utils;
 using AppData;
 using UnityEngine;
 using GarveTec;
-using Gpm.Ui;
 using Logger = GarveTec.Logger;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using AppData;
-using CommonObj;
+using static CommonObj;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppData;
-using AppData.Parser;
 using System.Text;
-using MasterData;
 using BriteLix;
 using System.Linq;
 

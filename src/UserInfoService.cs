@@ -3,14 +3,10 @@ using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJson;
 using AppData;
 using GarveTec;
-using FullSerializer;
 using System.Text;
 using BriteLix;
-using Unity.Linq;
-using UniRx.Async;
 
 public class UserInfoService : DomainService<UserInfo>,IService
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using AppData;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
-using Foundation.Databinding.Event;
 
 /// <summary>
 /// Binds one lease row and refreshes its remaining-time text whenever the data changes.

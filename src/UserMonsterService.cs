@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using AppData;
-using AppData.Parser;
-using MasterData;
 using GarveTec;
 
 /// <summary>

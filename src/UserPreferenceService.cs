@@ -1,13 +1,9 @@
 using UnityEngine;
 using GarveTec;
 using System;
-using FullSerializer;
-using Connection;
 using BriteLix;
 using System.Collections.Generic;
-using Unity.Linq;
 using System.Linq;
-using UniRx.Async;
 
 /// <summary>
 /// 【ドメインなクラス】ユーザーの設定などを保持するクラス

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System;
@@ -8,7 +7,6 @@ using System.Runtime;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Keeps rental transactions recorded locally so unfinished rentals can be re-checked with the

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using AppData;
-using CommonObj;
+using static CommonObj;
 public class UserSkillJewelService : DomainService<UserSkillJewel>
 {
     private CRUD<UserMonster> userMonsterCrud;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using AppData;
-using Newtonsoft.Json;
 using System;
 
 public class WWWTextMeshProFontServer

@@ -1,6 +1,4 @@
-using UniRx;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 public class WinArenaControl : MonoBehaviour

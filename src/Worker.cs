@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Threading;
-using MagicTween;
-using UnityEngine.SceneManagement;
 using Battle;
 
 [System.Serializable]

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using MagicTween;
-using LayerLab.ArtKit2D;
 
 
 [System.Serializable]

@@ -1,6 +1,5 @@
 using MiniJSON;
-using MelviZa;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

@@ -1,6 +1,5 @@
 using Gameprotobuf;
 using System.Collections.Generic;
-using Constant;
 
 namespace AppData 
 {

@@ -2,15 +2,7 @@ using UnityEngine;
 using BriteLix;
 using System.Text;
 using WebSocketSharp;
-using Booster.Communication;
-using Booster;
-using Booster.UI;
-using Booster.Model;
-using Booster.Scene;
-using Booster.View;
-using Booster.Net;
 using Foundation.Databinding.Model;
-using VoltronDLL.Scene;
 
 namespace AppData
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MiniJSON;
 using UnityEngine;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

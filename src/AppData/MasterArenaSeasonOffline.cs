@@ -1,7 +1,5 @@
 using Master;
 using MiniJSON;
-using Candlelight;
-using Gs2.Core;
 using UnityEngine;
 
 namespace AppData

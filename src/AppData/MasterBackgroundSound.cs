@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Master;
 using MiniJSON;
-using Candlelight;
-using Gs2.Core;
 using UnityEngine;
-using Candlelight.UI;
 
 namespace AppData
 {

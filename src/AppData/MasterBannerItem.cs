@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Master;
 using MiniJSON;
-using Candlelight;
-using Gs2.Core;
 using UnityEngine;
 
 namespace AppData

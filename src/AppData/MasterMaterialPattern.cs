@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MiniJSON;
-using Model;
 
 namespace AppData
 {

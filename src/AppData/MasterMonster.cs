@@ -1,4 +1,4 @@
-using CommonObj;
+using static CommonObj;
 using System.Collections.Generic;
 using MiniJSON;
 

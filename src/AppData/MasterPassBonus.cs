@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
-using Global;
-using Master.GamePlay;
 using System;
 using System.Linq;
 

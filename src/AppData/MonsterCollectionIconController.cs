@@ -1,10 +1,5 @@
 using UnityEngine;
-using Foundation.AssetBundles.UI;
-using Foundation.DataManager;
-using Foundation.Databinding.Controller;
-using Foundation.Databinding.Data;
 using Foundation.Databinding.Model;
-using Foundation.Tasks;
 
 namespace AppData
 {

@@ -1,10 +1,7 @@
 using System;
 using Foundation.Databinding.Components;
 using UnityEngine;
-using Foundation.Databinding.Base;
 using Foundation.Databinding.Model;
-using Foundation.Databinding.Markup;
-using Foundation.Databinding.Binding.Converter;
 
 namespace AppData
 {

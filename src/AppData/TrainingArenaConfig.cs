@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MiniJSON;
-using MelviZa;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

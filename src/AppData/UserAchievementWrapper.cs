@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiniJSON;
-using CommonObj;
-using PVPSupportLib;
+using static CommonObj;
 
 namespace AppData
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using MiniJSON;
 using Gameprotobuf;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData
 {

@@ -1,4 +1,4 @@
-using CommonObj;
+using static CommonObj;
 using MiniJSON;
 
 namespace AppData

@@ -1,4 +1,4 @@
-using CommonObj;
+using static CommonObj;
 using MiniJSON;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ namespace AppData
 	using System.Collections.Generic;
 	using System;
 	using JsonData = MiniJSON.Json;
-	using App;
 	/// <summary>
 	/// Per-series collection and reward state; Id is the series id and also the
 	/// MasterCollectionReward id.

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using MiniJSON;
 using Master;
-using GarbageCollect;
-using SM;
 
 namespace AppData
 {

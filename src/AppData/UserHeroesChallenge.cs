@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using MiniJSON;
-using CommonObj;
+using static CommonObj;
 
 namespace AppData {
     /// <summary>

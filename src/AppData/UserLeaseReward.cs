@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MiniJSON;
-using AppServices;
 
 namespace AppData
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MiniJSON;
-using AppServices;
-using UniRx;
 
 namespace AppData
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using MiniJSON;
 using System;
-using AppServices;
-using UniRx;
 
 namespace AppData
 {

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MiniJSON;
 using System;
-using AppServices;
 using System.Linq;
-using UniRx;
 
 namespace AppData
 {

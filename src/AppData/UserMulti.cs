@@ -1,8 +1,4 @@
 using UnityEngine;
-using GameLogic;
-using GameEntity;
-using GameUI;
-using UnityEngine.SceneManagement;
 using MiniJSON;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using MiniJSON;
-using ServerResponseData;
 using UnityEngine;
 
 #endregion

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Foundation;
-using TelderoModel;
 using MiniJSON;
 using UnityEngine;
 using StringTable = Master.StringTable;

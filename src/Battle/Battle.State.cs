@@ -5,7 +5,6 @@ using Debug = UnityEngine.Debug;
 using PerformSkillSet = System.Collections.Generic.HashSet<Performance.PerformSkill>;
 using StateForgeCandidates = System.Collections.Generic.HashSet<int>;
 using StateForgePlan = System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<long, int>>;
-using UnityEngine.Assertions;
 
 namespace Battle
 {

@@ -1,6 +1,3 @@
-using Constant;
-using SkillEffects;
-using BattleStates;
 using System.Linq;
 
 namespace Battle

@@ -4,9 +4,7 @@ using System.Linq;
 using AppData;
 using Gameprotobuf;
 using UnityEngine;
-using CommonObj;
-using MasterData;
-using SRF;
+using static CommonObj;
 using ValueType = Gameprotobuf.ValueType;
 
 namespace Battle

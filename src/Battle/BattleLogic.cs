@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using AppData;
-using CommonObj;
+using static CommonObj;
 
 namespace Battle
 {

@@ -1,10 +1,9 @@
 namespace Battle
 {
     using System.Collections.Generic;
-    using CommonObj;
+    using static CommonObj;
     using MasterStage = AppData.MasterStage;
     using UnityEngine;
-    using Unity.Linq;
     using AppData;
 	using System;
 	using System.Linq;

@@ -1,19 +1,11 @@
 using System.Collections.Generic;
 using AppData;
-using Lanbeto;
-using Lanbeto.CommonLogic;
 using System.Linq;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using Lanbeto.Boss;
-using ProtoBuf;
 using UnityEngine;
-using UnityEngine.Assertions;
 using BattleProto;
-using BattleProto.Logic;
-using CodeStage.AntiCheat.Storage;
-using SkeletonAnimator;
 
 namespace Battle {
     public class BattleService {

@@ -1,8 +1,5 @@
 #define LOGGER
 
-using Effect;
-using PaintIn3D;
-using Plugins.MondraLWF;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppData;
-using App;
-using CommonObj;
+using static CommonObj;
 using UnityEngine;
-using Gpm.Ui;
-using DG.Tweening;
-using Battle.Param;
-using Battle.Simulation;
 using CodeStage.AntiCheat.ObscuredTypes;
 using PvPData;
 

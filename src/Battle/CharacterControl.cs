@@ -1,16 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BehaviorDesigner.Runtime;
-using DarkTonic.CoverFlowInChinese;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using Spine;
 using Spine.Unity;
-using DG.Tweening;
-using FingerGestures.Internal;
-using Game;
 
 namespace Battle
 {

@@ -1,7 +1,4 @@
-using Game;
-using Metagames;
 using UnityEngine;
-using MetagamesNS;
 namespace Battle
 {
     public static class CharacterExt

@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using SO;
-using Enviroment;
 using TMPro;
 using UnityEngine.UI;
 

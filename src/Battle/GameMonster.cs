@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using UnityEngine.EventSystems;
-using RTLTMPro;
 using FacebookMessage;
-using UnityTimer;
 using TMPro;
 using Spine;
 

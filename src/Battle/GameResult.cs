@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ArenaData;
 using AppData;
 
-using Game;
 
 namespace Battle
 {

@@ -5,7 +5,6 @@ using System.Collections;
 using UnityEngine.UI;
 using System.Linq;
 using Foundation.Databinding;
-using Foundation.Databinding.Event;
 using AppData;
 using MiniJSON;
 using TMPro;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using BattleProto;
-using Common;
 using Gameprotobuf;
 
 namespace Battle

@@ -1,4 +1,3 @@
-using Common;
 using Gameprotobuf;
 using UnityEngine;
 

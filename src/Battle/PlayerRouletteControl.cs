@@ -5,8 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
-using DG.Tweening;
-using App;
 using TMPro;
 using AppData;
 

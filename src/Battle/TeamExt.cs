@@ -1,12 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game;
 using System.Linq;
 using System;
-using ArenaData;
 using AppData;
-using BattleNS.Events;
-using Metagames;
 namespace Battle
 {
 	public static class TeamExt

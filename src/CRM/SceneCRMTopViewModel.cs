@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 
 using Foundation.Databinding;
-using Foundation.Databinding.Core;
-using Foundation.Databinding.Generic;
 using Foundation.Databinding.View;
 
 using System.Collections.Generic;

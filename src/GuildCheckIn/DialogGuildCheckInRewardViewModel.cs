@@ -1,10 +1,8 @@
 using UnityEngine;
-using Foundation.Databinding.Middle;
 using System.Collections.Generic;
-using Foundation.Databinding.Extension;
 using Foundation.Databinding.Model;
 using AppData;
-using CommonObj;
+using static CommonObj;
 using System;
 
 namespace GuildCheckIn

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 
 
-using SmallJSON;
-using Foundation.Task;
 
 
 using Foundation.Databinding.View;
-using Foundation.Tasks;
 
 
 

@@ -4,13 +4,11 @@ using System.Linq;
 using Foundation.Databinding.Model;
 using UnityEngine;
 using UnityEngine.UI;
-using Services;
 using Foundation.Databinding;
 using Battle;
 using TMPro;
 using AppData;
 using Spine.Unity;
-using Globals;
 
 
 namespace HierarchyView

@@ -1,7 +1,7 @@
 #define LOGGER
 
 using AppData;
-using CommonObj;
+using static CommonObj;
 using UnityEngine;
 
 namespace MultiData

@@ -2,7 +2,6 @@ using System;
 using Battle;
 using BattleProto;
 using Gameprotobuf;
-using Network;
 using AppData;
 
 namespace MultiData

@@ -5,12 +5,10 @@ using UnityEngine.UI;
 using TMPro;
 using Foundation.Databinding.View;
 using Foundation.Databinding.Model;
-using Constant;
 using BattleProto;
 using MultiData;
-using HouseData;
 using Gameprotobuf;
-using CommonObj;
+using static CommonObj;
 
 /// <summary>
 /// Shows one room slot: host message, icon, title, guild flags, bot marker and kick button, all

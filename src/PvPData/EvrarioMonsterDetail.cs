@@ -1,6 +1,6 @@
 using AppData;
 using UnityEngine;
-using DataTable;
+using static DataTable;
 using Gameprotobuf;
 
 namespace PvPData

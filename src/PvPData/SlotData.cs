@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using AppData;
 using BattleProto;
-using Framework;
 using Gameprotobuf;
 
 #endregion

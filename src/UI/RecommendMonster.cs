@@ -1,6 +1,5 @@
 using Foundation.Databinding.Model;
 using AppData;
-using MonsterLove.StateMachine;
 
 namespace UI
 {

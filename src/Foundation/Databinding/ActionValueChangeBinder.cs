@@ -7,7 +7,6 @@ namespace Foundation.Databinding
 	using UnityEngine.Serialization;
 
 	using Foundation.Databinding.View;
-	using Foundation.Databinding.Utils;
 
 	/// <summary>
 	/// Triggers an event when the bound value changes.

@@ -3,11 +3,9 @@ namespace Foundation.Databinding.Components
 	using System;
 	using UnityEngine;
 	using UnityEngine.UI;
-	using UnityEngine.SceneManagement;
 	using UnityEngine.Events;
 
 	using Foundation.Databinding.View;
-	using Foundation.Databinding.Utils;
 
 	/// <summary>
 	/// Button to trigger an event when clicked.

@@ -3,7 +3,6 @@ using System.Collections;
 using Foundation.Databinding.View;
 using UnityEngine;
 using UnityEngine.UI;
-using LoggerExtension;
 
 namespace Foundation.Databinding.Components
 {

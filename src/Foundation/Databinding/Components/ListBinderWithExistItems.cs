@@ -7,7 +7,6 @@ using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using UnityEngine;
 using UnityEngine.Events;
-using LoggerExtension;
 #pragma warning disable 0414
 
 namespace Foundation.Databinding.Components
