@@ -1,5 +1,4 @@
 using UnityEngine;
-using Screens.MypageScene;
 
 /// <summary>
 /// Flies this object to the header's diamond or gold holder. The diamond trip takes 1 second and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Screens.MypageScene;
 
 /// <summary>
 /// Slides this object 450 local units to the right over 3 seconds, then destroys it.

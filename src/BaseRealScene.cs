@@ -124,7 +124,7 @@ public class BaseRealScene : MonoBehaviour
                 // Any force dialog not fully hidden swallows the back key.
                 foreach (DialogContext dialogContext in ForceDialogBackClick)
                 {
-                    if (dialogContext != null && dialogContext.Status != DialogContext.Progress.HIDE)
+                    if (dialogContext != null && dialogContext.Status != DialogContext.ContextStatus.HIDE)
                     {
                         return;
                     }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Unility;
-using Run = Unility.Run;
 using TMPro;
 
 #region BattleViewModel

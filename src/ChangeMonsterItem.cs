@@ -1,5 +1,4 @@
 using UnityEngine;
-using Screens.MypageScene;
 using Foundation.Databinding.View;
 using Foundation.Databinding;
 using AppData;

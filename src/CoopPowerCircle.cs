@@ -4,7 +4,7 @@ using System.Linq;
 using Battle;
 using UnityEngine;
 
-[Foundation.Databinding.View.BasicView()]
+[BasicView()]
 public class CoopPowerCircle : BetterBehaviour {
     /// <summary>
     /// 24 segments of 15 degrees each make a full circle, matching the -15 * i rotations.

@@ -3,6 +3,7 @@ using System;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using UnityEngine;
+using UI;
 
 public class DialogRewardGrowthPackViewModel : DialogContext
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using UnityEngine;
+using UI;
 using static CommonObj;
 
 public class DialogRewardPassBonusViewModel : DialogContext

@@ -6,6 +6,17 @@ using System.Collections.Generic;
 /// </summary>
 public class DomainService<T> where T : class, JsonSerializer, new() {
     protected CRUD<T> crud;
+    protected CRUD<T> fda { get { return crud; } set { crud = value; } }
+    protected CRUD<T> _crud { get { return crud; } set { crud = value; } }
+    protected CRUD<T> crudDB { get { return crud; } set { crud = value; } }
+    protected CRUD<T> _dao { get { return crud; } set { crud = value; } }
+    protected CRUD<T> _cRUD { get { return crud; } set { crud = value; } }
+    protected CRUD<T> userCrud { get { return crud; } set { crud = value; } }
+    protected CRUD<T> DB { get { return crud; } set { crud = value; } }
+    protected CRUD<T> Crud { get { return crud; } set { crud = value; } }
+    protected CRUD<T> CRUD { get { return crud; } set { crud = value; } }
+    protected CRUD<T> _daCrud { get { return crud; } set { crud = value; } }
+    protected CRUD<T> crudTable { get { return crud; } set { crud = value; } }
 
     public DomainService() {
     }

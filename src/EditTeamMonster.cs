@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Screens.MypageScene;
 
 using Foundation.Databinding.View;
 using Foundation.Databinding;
@@ -53,11 +52,11 @@ public class EditTeamMonster : SceneContext
 
 	}
 
-	protected override Screens.MypageScene.FooterButtonType ActiveFooterButton
+	protected override FooterButtonType ActiveFooterButton
 	{
 		get
 		{
-			return Screens.MypageScene.FooterButtonType.MONSTER;
+			return FooterButtonType.MONSTER;
 		}
 	}
 	protected override void Awake()

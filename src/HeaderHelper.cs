@@ -73,7 +73,7 @@ public class HeaderHelper
     /// <summary>
     /// Goes through the Token setter so that the cached headers are invalidated.
     /// </summary>
-    public static void OnUpdateToken(string token, bool isAlpha)
+    public static void OnUpdateToken(string token, bool isAlpha = false)
     {
         HeaderHelper.Token = token;
         _isAlpha = isAlpha;

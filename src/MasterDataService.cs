@@ -229,7 +229,7 @@ public class MasterDataService
             long nextSegment = JsonParser.GetLong(body, "next_segment", 0);
             bool endOfData = JsonParser.GetBool(body, "end_of_data", false);
             errorReason = string.Empty;
-            StorageHelper.Begin();
+            StorageHelper.Begin(false);
 
             foreach (object obj in data)
             {
@@ -249,7 +249,7 @@ public class MasterDataService
             // The new version is written inside the same transaction as the rows, so the stored
             // version never gets ahead of the data it describes.
             StorageManager.SetMasterVersion(nextSegment);
-            StorageHelper.Commit();
+            StorageHelper.Commit(false);
 
             // onDone and the version comparison need the main thread, so wait is released there.
             // Otherwise the coroutine could resume before onDone has run.
@@ -268,7 +268,7 @@ public class MasterDataService
         }
         catch (Exception e)
         {
-            StorageHelper.Rollback();
+            StorageHelper.Rollback(false);
             GoogleAnalyticHelper.Instance.LogExceptionMainThread("FetchDataFromServer Error :" + tmpId + "-" + e.ToString());
             errorReason = "Parse " + masterModel + "-" + tmpId;
             error = true;
@@ -656,12 +656,12 @@ public class MasterDataService
 		try
 		{
 			Logger.Log("Start QueryInitMaster");
-			StorageHelper.Begin();
-			StorageManager.DropAllTable();
+			StorageHelper.Begin(false);
+			StorageManager.DropAllTable(false);
             if (ob is System.IO.StreamReader)
 			    InsertFromStream(ob as System.IO.StreamReader);
             else InsertFromString(ob.ToString());
-			StorageHelper.Commit();
+			StorageHelper.Commit(false);
 			Logger.Log("Batch insert finish " + DateTime.Now);
 			// Run only after the commit, so the metadata and cache reload see the new tables.
 			MetaTableService.ForceFullTable();
@@ -682,7 +682,7 @@ public class MasterDataService
 		string line;
         while ((line = reader.ReadLine()) != null)
         {
-        	StorageManager.Execute(line);
+        	StorageManager.Execute(line, false);
         }
 	}
 
@@ -697,7 +697,7 @@ public class MasterDataService
 
         foreach (var line in lines)
         {
-            StorageManager.Execute(line);
+            StorageManager.Execute(line, false);
         }
     }
 	
@@ -708,12 +708,12 @@ public class MasterDataService
 	private static void DeleteMasterData()
 	{
 		string query = "PRAGMA writable_schema = 1;";
-		StorageManager.Execute(query);
+		StorageManager.Execute(query, false);
 		
 		query = "delete from sqlite_master where type = 'table';";
-		StorageManager.Execute(query);
+		StorageManager.Execute(query, false);
 		
 		query = "PRAGMA writable_schema = 0;";
-		StorageManager.Execute(query);
+		StorageManager.Execute(query, false);
 	}
 }

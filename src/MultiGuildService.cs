@@ -740,7 +740,7 @@ public class MultiGuildService : Singleton<MultiGuildService>
 						timeDone = Time.time;
 						if (onErrorGUI != null)
 						{
-							onErrorGUI(MultiGuildService._Instance.IsOpen ? Error.TimeOut : Error.NotNetwork);
+							onErrorGUI(MultiGuildService._Instance.IsOpen ? Error.TIME_OUT : Error.CONNECTION);
 						}
 					}
 

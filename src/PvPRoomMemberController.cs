@@ -5,7 +5,7 @@ using Foundation.Databinding.View;
 /// <summary>
 /// One room slot; assigning DataInstance rebinds and recomputes the loading and empty flags.
 /// </summary>
-public class PvPRoomMemberController : ModuleContext, Foundation.Databinding.Binding.IBinding
+public class PvPRoomMemberController : ModuleContext, IBinding
 {
 	public SceneEvrarioRoom roomController;
 

@@ -142,7 +142,7 @@ public abstract class SceneContext : BaseContext
     {
         get
         {
-            if (_currentContextEnum == ContextEnum.None)
+            if (_currentContextEnum == ContextEnum.NONE)
             {
                 string realName = this.gameObject.name;
 

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 
 #region Define
 
-using EventControl = Foundation.Databinding.BindingEvent.EventControl;
 
 #endregion
 

@@ -317,7 +317,7 @@ public class SceneManager : Singleton<SceneManager> {
         set { mInstance = value; }
     }
 
-	public void SwitchRealScene(string sceneName, ContextEnum contextEnum, params object[] args){
+	public void SwitchRealScene(string sceneName, ContextEnum contextEnum = ContextEnum.NONE, params object[] args){
 		if (m_isLoadRealScene) {
 			return;
 		}

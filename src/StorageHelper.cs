@@ -21,7 +21,7 @@ public class StorageHelper : StorageManager
     {
     }
 
-    public static bool Begin(bool isUser)
+    public static bool Begin(bool isUser = true)
     {
         if (isUser)
         {
@@ -36,7 +36,7 @@ public class StorageHelper : StorageManager
         return Execute(TRANSACTION_BEGIN, isUser);
     }
 
-    public static bool Commit(bool isUser)
+    public static bool Commit(bool isUser = true)
     {
         if (isUser)
         {
@@ -49,7 +49,7 @@ public class StorageHelper : StorageManager
         return Execute(TRANSACTION_COMMIT, isUser);
     }
 
-    public static void Rollback(bool isUser)
+    public static void Rollback(bool isUser = true)
     {
         if (isUser)
         {

@@ -798,7 +798,7 @@ public class StorageManager
         {
             foreach (MasterModelEnum modelEnum in Enum.GetValues(typeof(MasterModelEnum)))
             {
-                if (modelEnum == MasterModelEnum.None)
+                if (modelEnum == MasterModelEnum.NONE)
                 {
                     continue;
                 }

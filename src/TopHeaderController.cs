@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-[Foundation.Databinding.View.BasicView()]
+[BasicView()]
 public class TopHeaderController : CommonModuleContext
 {
 	public TextMeshProUGUI Title;

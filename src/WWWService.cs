@@ -139,7 +139,7 @@ public class WWWService
             if (Time.time - time > AppData.GameSetting.LocalFileTimeout ()) {
                 Logger.Log ("WWWService.FetchLocalResource Time out exception", fileName);
 
-                Common.Win.Run.ShowMsgError ("FetchLocalResource Time out exception", resourcePath);
+                Run.ShowMsgError ("FetchLocalResource Time out exception", resourcePath);
                 onErrorGUI (null, Error.TIME_OUT, "Time out exception");
                 yield break;
             }
@@ -151,7 +151,7 @@ public class WWWService
             if (onErrorGUI != null) {
 
                 Logger.Log ("WWWService.FetchLocalResource Unknown exception", fileName);
-                Common.Win.Run.ShowMsgError ("FetchLocalResource Unknown exception", resourcePath);
+                Run.ShowMsgError ("FetchLocalResource Unknown exception", resourcePath);
                 onErrorGUI (null, Error.UNKNOWN_EXCEPTION, "Unknown exception");
             }
         }
@@ -205,7 +205,7 @@ public class WWWService
                 if (onErrorGUI != null && !_guiError) {
                     _guiError = true;
                     onErrorGUI (resume, err, errorStr);
-                    Common.Win.Run.ShowMsgError ("Download error - Id: " + itemId, dlResource.ResourceUrl);
+                    Run.ShowMsgError ("Download error - Id: " + itemId, dlResource.ResourceUrl);
                 }
                 isFetchingResource = false;
 

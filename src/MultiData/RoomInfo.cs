@@ -298,7 +298,7 @@ namespace MultiData
 			// RequireCondition is true when the room does not match the given team; in that case
 			// the lock, rank limit, blink flags and message fields keep whatever values they had
 			// before this call.
-			RequireCondition = !MultiData.MultiManager._Instance.IsMatchingRoom(showRoom, currentTeam);
+			RequireCondition = !MultiManager._Instance.IsMatchingRoom(showRoom, currentTeam);
 
 			if (RequireCondition) 
 			{

@@ -1,0 +1,7 @@
+/// <summary>
+/// Callback index of a dialog's single button.
+/// </summary>
+public enum DIALOG_METHOD
+{
+    BUTTON = 0,
+}

@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine (UnityEngine.Debug): writes log lines to the console (stdout) and raises
+// Application.logMessageReceived; Debug.Silent turns the console output off.
+using System;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        /// <summary>When true nothing is written to the console (the log event is still raised).</summary>
+        public static bool Silent { get; set; }
+        public static bool isDebugBuild { get { return true; } }
+        public static bool developerConsoleVisible { get; set; }
+
+        static readonly object s_Lock = new object();
+
+        internal static void Write(LogType type, object message, Object context, string stackTrace = null)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            if (!Silent)
+            {
+                lock (s_Lock)
+                {
+                    string prefix = type == LogType.Log ? "" : "[" + type + "] ";
+                    Console.Out.WriteLine(prefix + text);
+                    Console.Out.Flush();
+                }
+            }
+            Application.RaiseLog(text, stackTrace ?? (type == LogType.Log ? "" : new StackTrace(2, false).ToString()), type);
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message, null); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), context); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, context); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), context); }
+        public static void LogError(object message) { Write(LogType.Error, message, null); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), context); }
+        public static void LogException(Exception exception) { LogException(exception, null); }
+        public static void LogException(Exception exception, Object context)
+        {
+            if (exception == null) return;
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.StackTrace ?? "");
+        }
+        public static void LogAssertion(object message) { Write(LogType.Assert, message, null); }
+
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
+        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
+        public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
+        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args), null); }
+
+        public static void Break() { }
+        public static void ClearDeveloperConsole() { }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+    }
+}

@@ -1,0 +1,104 @@
+// Stand-in for the Unity engine's prefab assets: a prefab is a JSON view file
+//   {"name":"X","rect":true,"active":true,"tag":"Untagged","layer":5,"components":["TypeName","UnityEngine.CanvasGroup"],
+//    "children":[{"name":"...","components":[...],"children":[...]}]}
+// (component names are full or simple type names of any loaded assembly; "rect" makes RectTransforms, inherited by
+// children unless they say otherwise). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
+using System;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class PrefabLoader
+    {
+        /// <summary>Reads a prefab file into a template GameObject (null and an error log when unreadable).</summary>
+        public static GameObject Load(string file, string defaultName)
+        {
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
+                    return FromJson(doc.RootElement, defaultName, false);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Prefab file " + file + " could not be read: " + e.Message);
+                return null;
+            }
+        }
+
+        /// <summary>Builds a template GameObject from JSON text in the prefab format.</summary>
+        public static GameObject FromJsonText(string json, string defaultName)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
+                return FromJson(doc.RootElement, defaultName, false);
+        }
+
+        static GameObject FromJson(JsonElement e, string defaultName, bool parentRect)
+        {
+            string name = Str(e, "name") ?? defaultName ?? "GameObject";
+            bool rect = Bool(e, "rect") ?? parentRect;
+            GameObject go = new GameObject(name, rect, true);
+            go.m_ActiveSelf = Bool(e, "active") ?? true;
+            string tag = Str(e, "tag");
+            if (tag != null) go.tag = tag;
+            JsonElement v;
+            if (e.TryGetProperty("layer", out v) && v.ValueKind == JsonValueKind.Number) go.layer = v.GetInt32();
+            if (rect && go.m_Transform is RectTransform rt)
+            {
+                Vector2? size = Vec2(e, "size");
+                if (size.HasValue) rt.sizeDelta = size.Value;
+                Vector2? amin = Vec2(e, "anchorMin"), amax = Vec2(e, "anchorMax"), piv = Vec2(e, "pivot");
+                if (amin.HasValue) rt.anchorMin = amin.Value;
+                if (amax.HasValue) rt.anchorMax = amax.Value;
+                if (piv.HasValue) rt.pivot = piv.Value;
+            }
+            if (e.TryGetProperty("components", out v) && v.ValueKind == JsonValueKind.Array)
+            {
+                foreach (JsonElement c in v.EnumerateArray())
+                {
+                    string tn = c.ValueKind == JsonValueKind.String ? c.GetString() : null;
+                    if (string.IsNullOrEmpty(tn)) continue;
+                    Type t = EngineLoop.ResolveType(tn);
+                    if (t == null || !typeof(Component).IsAssignableFrom(t))
+                    {
+                        Debug.LogWarning("Prefab " + name + ": unknown component type '" + tn + "'");
+                        continue;
+                    }
+                    go.AddComponent(t);
+                }
+            }
+            if (e.TryGetProperty("children", out v) && v.ValueKind == JsonValueKind.Array)
+            {
+                foreach (JsonElement ch in v.EnumerateArray())
+                {
+                    GameObject child = FromJson(ch, "GameObject", rect);
+                    child.m_Transform.m_Parent = go.m_Transform;
+                    go.m_Transform.m_Children.Add(child.m_Transform);
+                }
+            }
+            return go;
+        }
+
+        static string Str(JsonElement e, string p)
+        {
+            JsonElement v;
+            return e.TryGetProperty(p, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
+        }
+
+        static bool? Bool(JsonElement e, string p)
+        {
+            JsonElement v;
+            if (!e.TryGetProperty(p, out v)) return null;
+            if (v.ValueKind == JsonValueKind.True) return true;
+            if (v.ValueKind == JsonValueKind.False) return false;
+            return null;
+        }
+
+        static Vector2? Vec2(JsonElement e, string p)
+        {
+            JsonElement v;
+            if (!e.TryGetProperty(p, out v) || v.ValueKind != JsonValueKind.Array || v.GetArrayLength() < 2) return null;
+            return new Vector2((float)v[0].GetDouble(), (float)v[1].GetDouble());
+        }
+    }
+}
