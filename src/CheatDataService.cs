@@ -198,7 +198,7 @@ public class CheatDataService : DomainService<UserInfo>, BriteLix.IService
 		};
 
 		// The error handler shows a message only for a non-200 status; otherwise it does nothing.
-		api.OnErrorGUI = (BriteLix.APIBase<string> apiBase, string s) =>
+		api.OnErrorGUI = (APIBase<string> apiBase, string s) =>
 		{
 			if (api.StatusCode != 200)
 			{

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using Logger = SmartLib.Logging.Logger;
 using System.Runtime.CompilerServices;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;

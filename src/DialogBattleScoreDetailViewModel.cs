@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
 using System;
-using Logger = SmartLib.Logging.Logger;
 using System.Runtime.CompilerServices;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;

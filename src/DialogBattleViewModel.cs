@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using System;
-using Logger = SmartLib.Logging.Logger;
 using System.Runtime.CompilerServices;
 using Foundation.Databinding.Model;
 using Foundation.Databinding;

@@ -6,7 +6,6 @@ using UnityEngine;
 using System;
 using System.Diagnostics;
 using UnityEngine.UI;
-using Logger = SmartLib.Logging.Logger;
 
 [BasicView]
 public class DialogBuyCoinBattleViewModel : DialogTimeScaleContext

@@ -1,5 +1,6 @@
 using AppData;
 using Rentalprotobuf;
+using UserMonster = AppData.UserMonster;
 using UnityEngine;
 using System.Collections.Generic;
 using Foundation.Databinding.Model;

@@ -8,7 +8,7 @@ public static class RunUtils
 {
     private static readonly List<Run> liveRuns = new List<Run>();
 
-    public static Run AddTo(Run run)
+    public static Run AddTo(this Run run)
     {
         if (run != null)
         {

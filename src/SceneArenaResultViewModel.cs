@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Logger = SMLogger.Base.Logger;
 
 public class SceneArenaResultViewModel : SceneContext
 {

@@ -162,6 +162,10 @@ public abstract class SceneContext : BaseContext
 
     protected abstract FooterButtonType ActiveFooterButton { get; }
 
+    protected virtual void OnApplicationQuit()
+    {
+    }
+
     #region Unity Method
     /// <summary>
     /// Makes sure a Canvas, CanvasGroup and GraphicRaycaster exist, so later code can use them

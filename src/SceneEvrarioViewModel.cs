@@ -434,7 +434,7 @@ public class SceneEvrarioViewModel : SceneContext
         if (userInfo.EvraRioPoint >= 10)
         {
             //Check event exchange rune is open or not
-            AppData.MasterCustomTutorial ct = this.cutomTutorialService.GetCustomTutorial(Gameprotobuf.CustomTutorialType.EVRARIO_POINT_EXCHANGE_RUNE);
+            AppData.MasterCustomTutorial ct = this.cutomTutorialService.GetCustomTutorial(CustomTutorialType.EVRARIO_POINT_EXCHANGE_RUNE);
             if (ct != null && TutorialManager.IsFinishTutorial)
             {
                 // Pop up Exchange Rune event
@@ -455,7 +455,7 @@ public class SceneEvrarioViewModel : SceneContext
         {
             AppData.UserMission mission4 = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_4);
 
-            if(mission4 != null && mission4.StatusType == Gameprotobuf.UserMissionStatusType.ACHIEVE)
+            if(mission4 != null && mission4.StatusType == MissionStatusTypeEnum.COMPLETED)
             {
                 SceneManager.Instance.MainMenuViewModel.FooterButtons[2].LockButton(false, false, false);
                 SceneManager.Instance.MainMenuViewModel.FooterButtons[3].LockButton(false, false, false);

@@ -6,7 +6,6 @@ using FarmCore;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;
-using Logger = FarmCore.Logger;
 
 /// <summary>
 /// View model for the training arena screen: drives the tutorial popups, arrows and blink effect on

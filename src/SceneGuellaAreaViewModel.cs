@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Foundation.Databinding;
 using Foundation.Databinding.View;
+using Foundation.Databinding.Model;
 using AppData;
 using MiniJSON;
                      

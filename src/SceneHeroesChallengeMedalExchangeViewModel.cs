@@ -28,7 +28,7 @@ public class SceneHeroesChallengeMedalExchangeViewModel : SceneContext
         }
     }
 
-    protected override AppData.FooterButtonType ActiveFooterButton
+    protected override FooterButtonType ActiveFooterButton
     {
         get
         {

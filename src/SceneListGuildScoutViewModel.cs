@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Foundation.Databinding.Model;
+using AppData;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Foundation.Databinding.Model;
+using AppData;
 
 /// <summary>
 /// Lists the users this guild has invited, with a "cancel all" action that mirrors the

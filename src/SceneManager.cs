@@ -1298,7 +1298,7 @@ public class SceneManager : Singleton<SceneManager> {
         }
     }
 
-    public void TimeScale(bool run, float _timeScale = -1) {
+    public void TimeScale(bool run = true, float _timeScale = -1) {
         if (_timeScale > 0) {
             timeScale = _timeScale;
         }

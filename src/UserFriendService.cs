@@ -6,7 +6,6 @@ using System.Linq;
 using AppData;
 using UnityEngine;
 using GarveTec;
-using Logger = GarveTec.Logger;
 
 /// <summary>
 /// UserFriend Service

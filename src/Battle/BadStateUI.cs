@@ -724,7 +724,7 @@ namespace Battle
         /// Plays the first sound whose type matches. A matching entry with no sound stays silent
         /// and stops the search.
         /// </summary>
-        public void PlaySound(Battle.StatusTypeEnum statusType)
+        public void PlaySound(StatusTypeEnum statusType)
         {
             if (statusSounds != null)
             {

@@ -5,7 +5,6 @@ using AppData;
 using Gameprotobuf;
 using UnityEngine;
 using static CommonObj;
-using ValueType = Gameprotobuf.ValueType;
 
 namespace Battle
 {
@@ -110,7 +109,7 @@ namespace Battle
                 // example, 150 of 400 HP gives 37. If every listed ally has a maxHp of zero, this
                 // divides by zero.
                 var teamHp = 100 * totalHp / totalMaxHp;
-                if (masterMonster.AllyHpObj.ConstraintType != ConstraintTypeEnum.None)
+                if (masterMonster.AllyHpObj.ConstraintType != FilterConstraintTypeEnum.NONE)
                 {
                     if (!SF.Get<UserFilterService>().Operation(teamHp.ToString(), masterMonster.AllyHpObj.ConstraintType, masterMonster.AllyHpObj.Hp.ToString()))
                     {

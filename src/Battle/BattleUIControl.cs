@@ -53,9 +53,9 @@ namespace Battle
 
 		public GameObject goGetCoin;
 
-		public Text arenaTimeRemain;
+		public UnityEngine.UI.Text arenaTimeRemain;
 
-		public Text arenaEnemyName;
+		public UnityEngine.UI.Text arenaEnemyName;
 
 		public TextMeshPro scoreLabel;
 

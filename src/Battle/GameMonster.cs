@@ -93,7 +93,7 @@ namespace Battle
 		private string AssetBundleId;
 
 		public GameObject enemyName;
-		public Text enemyNameText;
+		public UnityEngine.UI.Text enemyNameText;
 		public Transform AwakeEffectTransfrom;
 
 		private const float CAMERA_MONSTER_HEIGHT_TO_DISTANCE = 1.25f;

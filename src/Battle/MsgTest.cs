@@ -13,11 +13,11 @@ namespace Battle
 
         public InputField ipSize;
 
-        public Text txtSent;
+        public UnityEngine.UI.Text txtSent;
 
-        public Text txtReceive;
+        public UnityEngine.UI.Text txtReceive;
 
-        public Text txtReceiveSize;
+        public UnityEngine.UI.Text txtReceiveSize;
 
         public Run rSent;
 

@@ -18,7 +18,7 @@ namespace Battle
 
 		public GameObject pushPanel;
 		public CanvasGroup curPlayerName;
-		public Text CurPlayerName;
+		public UnityEngine.UI.Text CurPlayerName;
 
 		public AttachPrefab goCutinLoop;
 		public AttachPrefab goCutInWin;

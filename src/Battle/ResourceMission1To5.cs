@@ -4,7 +4,6 @@ using AppData;
 using Object = UnityEngine.Object;
 using System;
 using Battle;
-using Logger = UnityCommonForMissionV2.CommonUtility.LoggerUnityCommon;
 
 /// <summary>
 /// Builds the flat list of resource ids to download before the early tutorial missions. Ids are

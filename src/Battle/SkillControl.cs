@@ -484,7 +484,7 @@ namespace Battle
                                 BattleLogic.BigFight(model, rs.bigFight);
                                 // A draw is Draw, otherwise the winner is compared with this
                                 // client's team.
-                                var status = rs.bigFight == PlayerEnum.Draw
+                                var status = rs.bigFight == TeamEnum.None
                                     ? AniSpecialSkillResult.StatusResult.Draw
                                     : rs.bigFight == battle.MyTeam()
                                         ? AniSpecialSkillResult.StatusResult.Win

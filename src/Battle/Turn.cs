@@ -260,6 +260,6 @@ namespace Battle
     public class TurnResult
     {
         public Character attacker;
-        public Battle.Roulette.Result roltResult;
+        public Roulette.Result roltResult;
     }
 }

@@ -3,6 +3,7 @@ using Battle;
 using BattleProto;
 using Gameprotobuf;
 using AppData;
+using UserMonster = AppData.UserMonster;
 
 namespace MultiData
 {

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's prefab art: a copy of a prefab template gets, for each null serialized reference
 // (public or [SerializeField], not [HideInInspector], of type GameObject, Transform/RectTransform or a concrete
 // Component type) of each component, a blank child object named after the field that carries that type, so a screen
-// opens without its art. Arrays and lists stay empty.
+// opens without its art; a child that the prefab file already names after the field is wired instead. Arrays and lists
+// stay empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,13 @@ namespace UnityEngine
                 if (f.IsDefined(typeof(HideInInspector), false)) continue;
                 Object cur = f.GetValue(c) as Object;
                 if (cur) continue;
+                Transform named = c.m_GameObject.m_Transform.m_Children.Find(x => x.m_GameObject.name == f.Name);
+                if (named != null)
+                {
+                    GameObject g = named.m_GameObject;
+                    f.SetValue(c, t == typeof(GameObject) ? g : t == typeof(Transform) || t == typeof(RectTransform) ? (Object)named : g.GetComponent(t) ?? g.AddComponent(t));
+                    continue;
+                }
                 bool rect = c.m_GameObject.m_Transform is RectTransform || t == typeof(RectTransform);
                 GameObject child = new GameObject(f.Name, rect, c.m_GameObject.m_IsTemplate);
                 child.m_Placeholder = true;

@@ -2,7 +2,7 @@
 //   {"name":"X","rect":true,"active":true,"tag":"Untagged","layer":5,"components":["TypeName","UnityEngine.CanvasGroup"],
 //    "children":[{"name":"...","components":[...],"children":[...]}]}
 // (component names are full or simple type names of any loaded assembly; "rect" makes RectTransforms, inherited by
-// children unless they say otherwise). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
+// children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -67,6 +67,21 @@ namespace UnityEngine
                     go.AddComponent(t);
                 }
             }
+            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
+                foreach (JsonProperty comp in v.EnumerateObject())
+                {
+                    Component c = Array.Find(go.m_Components.ToArray(), x => x.GetType().Name == comp.Name || x.GetType().FullName == comp.Name);
+                    if (c == null || comp.Value.ValueKind != JsonValueKind.Object) continue;
+                    foreach (JsonProperty f in comp.Value.EnumerateObject())
+                    {
+                        System.Reflection.FieldInfo fi = c.GetType().GetField(f.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                        if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
+                        object val = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString()
+                            : f.Value.ValueKind == JsonValueKind.Number ? (object)f.Value.GetDouble()
+                            : (object)(f.Value.ValueKind == JsonValueKind.True);
+                        fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, val.ToString()) : Convert.ChangeType(val, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    }
+                }
             if (e.TryGetProperty("children", out v) && v.ValueKind == JsonValueKind.Array)
             {
                 foreach (JsonElement ch in v.EnumerateArray())

@@ -1,0 +1,159 @@
+namespace Gameprotobuf
+{
+	/// <summary>
+	/// The room has a new host.
+	/// </summary>
+	[global::System.Serializable]
+	public class ChangeMasterMsg
+	{
+		public ChangeMasterMsg() {}
+
+		public string MasterId { get; set; }
+
+		public static ChangeMasterMsg Deserialize(global::System.IO.Stream stream)
+		{
+			ChangeMasterMsg instance = new ChangeMasterMsg();
+			Deserialize(stream, instance);
+			return instance;
+		}
+
+		public static ChangeMasterMsg DeserializeLengthDelimited(global::System.IO.Stream stream)
+		{
+			ChangeMasterMsg instance = new ChangeMasterMsg();
+			DeserializeLengthDelimited(stream, instance);
+			return instance;
+		}
+
+		public static ChangeMasterMsg DeserializeLength(global::System.IO.Stream stream, int length)
+		{
+			ChangeMasterMsg instance = new ChangeMasterMsg();
+			DeserializeLength(stream, length, instance);
+			return instance;
+		}
+
+		public static ChangeMasterMsg Deserialize(byte[] buffer)
+		{
+			ChangeMasterMsg instance = new ChangeMasterMsg();
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static ChangeMasterMsg Deserialize(byte[] buffer, ChangeMasterMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static ChangeMasterMsg Deserialize(global::System.IO.Stream stream, ChangeMasterMsg instance)
+		{
+			while (true)
+			{
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						return instance;
+					case 10:
+						instance.MasterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static ChangeMasterMsg DeserializeLengthDelimited(global::System.IO.Stream stream, ChangeMasterMsg instance)
+		{
+			long limit = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+			limit += stream.Position;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.MasterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static ChangeMasterMsg DeserializeLength(global::System.IO.Stream stream, int length, ChangeMasterMsg instance)
+		{
+			long limit = stream.Position + length;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.MasterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static void Serialize(global::System.IO.Stream stream, ChangeMasterMsg instance)
+		{
+			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
+			if (instance.MasterId != null)
+			{
+				stream.WriteByte(10);
+				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.MasterId));
+			}
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
+		}
+
+		public static byte[] SerializeToBytes(ChangeMasterMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream())
+			{
+				Serialize(ms, instance);
+				return ms.ToArray();
+			}
+		}
+
+		public static void SerializeLengthDelimited(global::System.IO.Stream stream, ChangeMasterMsg instance)
+		{
+			byte[] buffer = SerializeToBytes(instance);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, (uint)buffer.Length);
+			stream.Write(buffer, 0, buffer.Length);
+		}
+	}
+}

@@ -1,0 +1,159 @@
+namespace Gameprotobuf
+{
+	/// <summary>
+	/// The room was closed.
+	/// </summary>
+	[global::System.Serializable]
+	public class CloseRoomMsg
+	{
+		public CloseRoomMsg() {}
+
+		public string RoomId { get; set; }
+
+		public static CloseRoomMsg Deserialize(global::System.IO.Stream stream)
+		{
+			CloseRoomMsg instance = new CloseRoomMsg();
+			Deserialize(stream, instance);
+			return instance;
+		}
+
+		public static CloseRoomMsg DeserializeLengthDelimited(global::System.IO.Stream stream)
+		{
+			CloseRoomMsg instance = new CloseRoomMsg();
+			DeserializeLengthDelimited(stream, instance);
+			return instance;
+		}
+
+		public static CloseRoomMsg DeserializeLength(global::System.IO.Stream stream, int length)
+		{
+			CloseRoomMsg instance = new CloseRoomMsg();
+			DeserializeLength(stream, length, instance);
+			return instance;
+		}
+
+		public static CloseRoomMsg Deserialize(byte[] buffer)
+		{
+			CloseRoomMsg instance = new CloseRoomMsg();
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static CloseRoomMsg Deserialize(byte[] buffer, CloseRoomMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static CloseRoomMsg Deserialize(global::System.IO.Stream stream, CloseRoomMsg instance)
+		{
+			while (true)
+			{
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						return instance;
+					case 10:
+						instance.RoomId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static CloseRoomMsg DeserializeLengthDelimited(global::System.IO.Stream stream, CloseRoomMsg instance)
+		{
+			long limit = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+			limit += stream.Position;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.RoomId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static CloseRoomMsg DeserializeLength(global::System.IO.Stream stream, int length, CloseRoomMsg instance)
+		{
+			long limit = stream.Position + length;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.RoomId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static void Serialize(global::System.IO.Stream stream, CloseRoomMsg instance)
+		{
+			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
+			if (instance.RoomId != null)
+			{
+				stream.WriteByte(10);
+				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.RoomId));
+			}
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
+		}
+
+		public static byte[] SerializeToBytes(CloseRoomMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream())
+			{
+				Serialize(ms, instance);
+				return ms.ToArray();
+			}
+		}
+
+		public static void SerializeLengthDelimited(global::System.IO.Stream stream, CloseRoomMsg instance)
+		{
+			byte[] buffer = SerializeToBytes(instance);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, (uint)buffer.Length);
+			stream.Write(buffer, 0, buffer.Length);
+		}
+	}
+}

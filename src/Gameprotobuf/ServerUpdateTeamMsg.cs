@@ -1,0 +1,171 @@
+namespace Gameprotobuf
+{
+	/// <summary>
+	/// The server's slot and team of every member.
+	/// </summary>
+	[global::System.Serializable]
+	public class ServerUpdateTeamMsg
+	{
+		public ServerUpdateTeamMsg() {}
+
+		public global::System.Collections.Generic.List<TeamInfo> TeamInfos { get; set; }
+
+		public static ServerUpdateTeamMsg Deserialize(global::System.IO.Stream stream)
+		{
+			ServerUpdateTeamMsg instance = new ServerUpdateTeamMsg();
+			Deserialize(stream, instance);
+			return instance;
+		}
+
+		public static ServerUpdateTeamMsg DeserializeLengthDelimited(global::System.IO.Stream stream)
+		{
+			ServerUpdateTeamMsg instance = new ServerUpdateTeamMsg();
+			DeserializeLengthDelimited(stream, instance);
+			return instance;
+		}
+
+		public static ServerUpdateTeamMsg DeserializeLength(global::System.IO.Stream stream, int length)
+		{
+			ServerUpdateTeamMsg instance = new ServerUpdateTeamMsg();
+			DeserializeLength(stream, length, instance);
+			return instance;
+		}
+
+		public static ServerUpdateTeamMsg Deserialize(byte[] buffer)
+		{
+			ServerUpdateTeamMsg instance = new ServerUpdateTeamMsg();
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static ServerUpdateTeamMsg Deserialize(byte[] buffer, ServerUpdateTeamMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static ServerUpdateTeamMsg Deserialize(global::System.IO.Stream stream, ServerUpdateTeamMsg instance)
+		{
+			if (instance.TeamInfos == null)
+				instance.TeamInfos = new global::System.Collections.Generic.List<TeamInfo>();
+			while (true)
+			{
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						return instance;
+					case 10:
+						instance.TeamInfos.Add(TeamInfo.DeserializeLengthDelimited(stream));
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static ServerUpdateTeamMsg DeserializeLengthDelimited(global::System.IO.Stream stream, ServerUpdateTeamMsg instance)
+		{
+			if (instance.TeamInfos == null)
+				instance.TeamInfos = new global::System.Collections.Generic.List<TeamInfo>();
+			long limit = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+			limit += stream.Position;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.TeamInfos.Add(TeamInfo.DeserializeLengthDelimited(stream));
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static ServerUpdateTeamMsg DeserializeLength(global::System.IO.Stream stream, int length, ServerUpdateTeamMsg instance)
+		{
+			if (instance.TeamInfos == null)
+				instance.TeamInfos = new global::System.Collections.Generic.List<TeamInfo>();
+			long limit = stream.Position + length;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.TeamInfos.Add(TeamInfo.DeserializeLengthDelimited(stream));
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static void Serialize(global::System.IO.Stream stream, ServerUpdateTeamMsg instance)
+		{
+			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
+			if (instance.TeamInfos != null)
+			{
+				foreach (var element in instance.TeamInfos)
+				{
+					stream.WriteByte(10);
+					ms.SetLength(0);
+					TeamInfo.Serialize(ms, element);
+					global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, (uint)ms.Length);
+					stream.Write(ms.GetBuffer(), 0, (int)ms.Length);
+				}
+			}
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
+		}
+
+		public static byte[] SerializeToBytes(ServerUpdateTeamMsg instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream())
+			{
+				Serialize(ms, instance);
+				return ms.ToArray();
+			}
+		}
+
+		public static void SerializeLengthDelimited(global::System.IO.Stream stream, ServerUpdateTeamMsg instance)
+		{
+			byte[] buffer = SerializeToBytes(instance);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, (uint)buffer.Length);
+			stream.Write(buffer, 0, buffer.Length);
+		}
+	}
+}

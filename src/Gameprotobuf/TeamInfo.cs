@@ -1,0 +1,185 @@
+namespace Gameprotobuf
+{
+	/// <summary>
+	/// One member's slot and team.
+	/// </summary>
+	[global::System.Serializable]
+	public class TeamInfo
+	{
+		public TeamInfo() {}
+
+		public string UserId { get; set; }
+
+		public uint Slot { get; set; }
+
+		public PlayerTeam Team { get; set; }
+
+		public static TeamInfo Deserialize(global::System.IO.Stream stream)
+		{
+			TeamInfo instance = new TeamInfo();
+			Deserialize(stream, instance);
+			return instance;
+		}
+
+		public static TeamInfo DeserializeLengthDelimited(global::System.IO.Stream stream)
+		{
+			TeamInfo instance = new TeamInfo();
+			DeserializeLengthDelimited(stream, instance);
+			return instance;
+		}
+
+		public static TeamInfo DeserializeLength(global::System.IO.Stream stream, int length)
+		{
+			TeamInfo instance = new TeamInfo();
+			DeserializeLength(stream, length, instance);
+			return instance;
+		}
+
+		public static TeamInfo Deserialize(byte[] buffer)
+		{
+			TeamInfo instance = new TeamInfo();
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static TeamInfo Deserialize(byte[] buffer, TeamInfo instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream(buffer))
+				Deserialize(ms, instance);
+			return instance;
+		}
+
+		public static TeamInfo Deserialize(global::System.IO.Stream stream, TeamInfo instance)
+		{
+			while (true)
+			{
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						return instance;
+					case 10:
+						instance.UserId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					case 16:
+						instance.Slot = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+						continue;
+					case 24:
+						instance.Team = (PlayerTeam)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static TeamInfo DeserializeLengthDelimited(global::System.IO.Stream stream, TeamInfo instance)
+		{
+			long limit = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+			limit += stream.Position;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.UserId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					case 16:
+						instance.Slot = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+						continue;
+					case 24:
+						instance.Team = (PlayerTeam)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static TeamInfo DeserializeLength(global::System.IO.Stream stream, int length, TeamInfo instance)
+		{
+			long limit = stream.Position + length;
+			while (true)
+			{
+				if (stream.Position >= limit)
+				{
+					if (stream.Position == limit)
+						return instance;
+					else
+						throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Read past max limit");
+				}
+				int t = stream.ReadByte();
+				switch (t)
+				{
+					case -1:
+						throw new global::System.IO.EndOfStreamException();
+					case 10:
+						instance.UserId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
+						continue;
+					case 16:
+						instance.Slot = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt32(stream);
+						continue;
+					case 24:
+						instance.Team = (PlayerTeam)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
+					default:
+						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
+						if (key.Field == 0)
+							throw new global::SilentOrbit.ProtocolBuffers.ProtocolBufferException("Invalid field id: 0, something went wrong in the stream");
+						global::SilentOrbit.ProtocolBuffers.ProtocolParser.SkipKey(stream, key);
+						continue;
+				}
+			}
+		}
+
+		public static void Serialize(global::System.IO.Stream stream, TeamInfo instance)
+		{
+			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
+			if (instance.UserId != null)
+			{
+				stream.WriteByte(10);
+				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.UserId));
+			}
+			stream.WriteByte(16);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, instance.Slot);
+			stream.WriteByte(24);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, (ulong)instance.Team);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
+		}
+
+		public static byte[] SerializeToBytes(TeamInfo instance)
+		{
+			using (var ms = new global::System.IO.MemoryStream())
+			{
+				Serialize(ms, instance);
+				return ms.ToArray();
+			}
+		}
+
+		public static void SerializeLengthDelimited(global::System.IO.Stream stream, TeamInfo instance)
+		{
+			byte[] buffer = SerializeToBytes(instance);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt32(stream, (uint)buffer.Length);
+			stream.Write(buffer, 0, buffer.Length);
+		}
+	}
+}

@@ -1,0 +1,272 @@
+// Stand-in of the game's server: its small in-memory state. Sessions (checkstatus: id -> key), registered users with
+// their login token, the data they uploaded (sync_user_data, backup_data), the records the server itself adds for a
+// user (sync_server_data), their push tokens and action logs. Optionally kept in a JSON file (Server.StateFile), so a
+// client that keeps its local data can log in again after the server restarts. All members lock the state.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public sealed class Session
+    {
+        public string Id { get; set; }
+        public string Key { get; set; }
+        public long Created { get; set; }
+        public Dictionary<string, string> Headers { get; set; } = new Dictionary<string, string>();
+    }
+
+    /// <summary>One record the server made for a user, sent by sync_server_data to a client older than Version.</summary>
+    public sealed class ServerRecord
+    {
+        public long Version { get; set; }
+        public string Type { get; set; }
+        public string Action { get; set; }
+        public string Id { get; set; }
+        public string Data { get; set; }
+    }
+
+    public sealed class User
+    {
+        public string UserId { get; set; }
+        public string UserKey { get; set; }
+        public string Nickname { get; set; }
+        public long RegisterDate { get; set; }
+        public string RegisterApiId { get; set; }
+        /// <summary>The register request's device fields (vendor ids, android_id, imei, serial_number, root flags...).</summary>
+        public Dictionary<string, string> Device { get; set; } = new Dictionary<string, string>();
+        public string Token { get; set; }
+        public string SessionId { get; set; }
+        public long LastLogin { get; set; }
+        public int LoginCount { get; set; }
+        public List<string> PushTokens { get; set; } = new List<string>();
+        /// <summary>The user's data as uploaded: table (user model name) -> record id -> record JSON text.</summary>
+        public Dictionary<string, Dictionary<string, string>> Data { get; set; } = new Dictionary<string, Dictionary<string, string>>();
+        public long LastSyncTime { get; set; }
+        public int SyncCount { get; set; }
+        public string LastLogicType { get; set; }
+        public long LastBackupTime { get; set; }
+        public string LastBackupDigest { get; set; }
+        public int BackupCount { get; set; }
+        public List<ServerRecord> ServerRecords { get; set; } = new List<ServerRecord>();
+        public long ServerDataVersion { get; set; }
+        /// <summary>Uploaded action log entries (each ActionWriter.ToDict as JSON text).</summary>
+        public List<string> ActionLogs { get; set; } = new List<string>();
+        public bool IsAlpha { get; set; }
+        /// <summary>Friends' user ids, and the ids of users whose friend request waits for this user.</summary>
+        public List<string> Friends { get; set; } = new List<string>();
+        public List<string> FriendRequests { get; set; } = new List<string>();
+
+        public void SetRecord(string table, string id, string json)
+        {
+            Dictionary<string, string> t;
+            if (!Data.TryGetValue(table, out t))
+            {
+                t = new Dictionary<string, string>();
+                Data[table] = t;
+            }
+            t[id] = json;
+        }
+
+        public bool RemoveRecord(string table, string id)
+        {
+            Dictionary<string, string> t;
+            return Data.TryGetValue(table, out t) && t.Remove(id);
+        }
+
+        public string GetRecord(string table, string id)
+        {
+            Dictionary<string, string> t;
+            string v;
+            return Data.TryGetValue(table, out t) && t.TryGetValue(id, out v) ? v : null;
+        }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int RecordCount
+        {
+            get { int n = 0; foreach (var t in Data.Values) n += t.Count; return n; }
+        }
+    }
+
+    public sealed class State
+    {
+        private readonly object _lock = new object();
+
+        public Dictionary<string, Session> Sessions { get; set; } = new Dictionary<string, Session>();
+        public Dictionary<string, User> Users { get; set; } = new Dictionary<string, User>();
+        /// <summary>Action logs sent without a known user (token unknown).</summary>
+        public List<string> OrphanActionLogs { get; set; } = new List<string>();
+        /// <summary>The next user id handed out by register (9 digits, the id players search friends by).</summary>
+        public long NextUserNumber { get; set; } = 100000001;
+        /// <summary>Error reports the client sent to /api/log/retry (query text).</summary>
+        public List<string> ClientErrorLogs { get; set; } = new List<string>();
+
+        /// <summary>The records a newly registered user starts with (download_user_data with no data uploaded yet, or
+        /// with "is_init_data"). Default: the user's UserInfo row built from the registration. Tests and the host may
+        /// replace it.</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public Func<User, List<ServerRecord>> InitialUserData { get; set; }
+
+        public object SyncRoot { get { return _lock; } }
+
+        public State()
+        {
+            InitialUserData = DefaultInitialUserData;
+        }
+
+        public static List<ServerRecord> DefaultInitialUserData(User user)
+        {
+            JsonObject info = new JsonObject
+            {
+                ["id"] = user.UserId,
+                ["nickname"] = user.Nickname ?? string.Empty,
+                ["customer_id"] = user.UserId,
+                ["rank"] = 1,
+                ["register_date"] = user.RegisterDate,
+            };
+            return new List<ServerRecord>
+            {
+                new ServerRecord { Type = "UserInfo", Action = "INSERT", Id = user.UserId, Data = info.ToJsonString() }
+            };
+        }
+
+        public Session NewSession()
+        {
+            lock (_lock)
+            {
+                Session s = new Session { Id = Guid.NewGuid().ToString("N"), Key = Security.NewSessionKey(), Created = Clock.NowMs() };
+                Sessions[s.Id] = s;
+                return s;
+            }
+        }
+
+        public Session FindSession(string id)
+        {
+            if (string.IsNullOrEmpty(id)) return null;
+            lock (_lock)
+            {
+                Session s;
+                return Sessions.TryGetValue(id, out s) ? s : null;
+            }
+        }
+
+        public User FindUser(string userId)
+        {
+            if (string.IsNullOrEmpty(userId)) return null;
+            lock (_lock)
+            {
+                User u;
+                return Users.TryGetValue(userId, out u) ? u : null;
+            }
+        }
+
+        public User FindUserByToken(string token)
+        {
+            if (string.IsNullOrEmpty(token)) return null;
+            lock (_lock)
+            {
+                return Users.Values.FirstOrDefault(u => u.Token == token);
+            }
+        }
+
+        public User Register(string nickname, string userKey, Dictionary<string, string> device, string apiId)
+        {
+            lock (_lock)
+            {
+                // A resent register (the client retries with the same api_id) gets the same account.
+                if (!string.IsNullOrEmpty(apiId))
+                {
+                    User again = Users.Values.FirstOrDefault(u => u.RegisterApiId == apiId);
+                    if (again != null) return again;
+                }
+                while (Users.ContainsKey(NextUserNumber.ToString())) NextUserNumber++;
+                User user = new User
+                {
+                    UserId = NextUserNumber.ToString(),
+                    UserKey = userKey,
+                    Nickname = nickname,
+                    RegisterDate = Clock.NowMs(),
+                    RegisterApiId = apiId,
+                    Device = device ?? new Dictionary<string, string>()
+                };
+                NextUserNumber++;
+                Users[user.UserId] = user;
+                return user;
+            }
+        }
+
+        /// <summary>Adds a record the server made for the user (a gift, a friend...), sent by the next sync_server_data.</summary>
+        public ServerRecord AddServerRecord(string userId, string type, string id, string dataJson, string action = "INSERT")
+        {
+            lock (_lock)
+            {
+                User u = FindUser(userId);
+                if (u == null) throw new ArgumentException("unknown user " + userId);
+                u.ServerDataVersion++;
+                ServerRecord r = new ServerRecord { Version = u.ServerDataVersion, Type = type, Id = id, Action = action, Data = dataJson };
+                u.ServerRecords.Add(r);
+                // The server's copy of the user's data holds the change too.
+                if (action == "DELETE")
+                {
+                    Dictionary<string, string> t;
+                    if (u.Data.TryGetValue(type, out t)) t.Remove(id);
+                }
+                else
+                {
+                    u.SetRecord(type, id, dataJson);
+                }
+                return r;
+            }
+        }
+
+        // ---- file ----
+        private static readonly JsonSerializerOptions FileOptions = new JsonSerializerOptions { WriteIndented = true };
+
+        public void SaveTo(string path)
+        {
+            if (string.IsNullOrEmpty(path)) return;
+            string json;
+            lock (_lock)
+            {
+                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs }, FileOptions);
+            }
+            string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
+            string tmp = path + ".tmp";
+            File.WriteAllText(tmp, json);
+            File.Move(tmp, path, true);
+        }
+
+        public void LoadFrom(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path)) return;
+            Saved s = JsonSerializer.Deserialize<Saved>(File.ReadAllText(path));
+            if (s == null) return;
+            lock (_lock)
+            {
+                Users = s.Users ?? new Dictionary<string, User>();
+                NextUserNumber = s.NextUserNumber > 0 ? s.NextUserNumber : NextUserNumber;
+                OrphanActionLogs = s.OrphanActionLogs ?? new List<string>();
+            }
+        }
+
+        private sealed class Saved
+        {
+            public Dictionary<string, User> Users { get; set; }
+            public long NextUserNumber { get; set; }
+            public List<string> OrphanActionLogs { get; set; }
+        }
+    }
+
+    public static class Clock
+    {
+        /// <summary>Milliseconds since 1970 (UTC), the unit of the client's time stamps (TimeHelper.CurrentTimeStamp).</summary>
+        public static long NowMs()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+    }
+}
