@@ -78,7 +78,7 @@ public class AniGameOver : MonoBehaviour
 				if(CommonLogicManager.Instance.PassParamsSingleRetry != null || 
 				CommonLogicManager.Instance.PassParamsMultiRetry != null) {
 					AppData.UserStage userStage = SF.Get<StageService>().FindById(battleControl.model.stage.Id);
-					if(userStage != null && userStage.StatusType == AppData.StatusTypeEnum.SUCCESS) {
+					if(userStage != null && userStage.StatusType == QuestStatusTypeEnum.COMPLETED) {
 						DialogTipsBattleViewModel viewmodel = GameObject.FindObjectOfType<DialogTipsBattleViewModel>();
 						if(viewmodel != null) {
 							viewmodel.ShowButtonRetry();
@@ -95,7 +95,7 @@ public class AniGameOver : MonoBehaviour
 				if(battleControl.model.Mine != null && battleControl.model.Mine.Master &&
 				CommonLogicManager.Instance.PassParamsMultiRetry != null) {
 					AppData.UserStage userStage = SF.Get<StageService>().FindById(battleControl.model.stage.Id);
-					if(userStage != null && userStage.StatusType == AppData.StatusTypeEnum.SUCCESS) {
+					if(userStage != null && userStage.StatusType == QuestStatusTypeEnum.COMPLETED) {
 						DialogTipsBattleViewModel viewmodel = GameObject.FindObjectOfType<DialogTipsBattleViewModel>();
 						if(viewmodel != null) {
 							viewmodel.ShowButtonRetry();
@@ -317,7 +317,7 @@ public class AniGameOver : MonoBehaviour
 			userMissionV1 = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
 		}
 		
-		if (userMissionV1 != null && userMissionV1.StatusType == AppData.StatusTypeEnum.SUCCESS) {
+		if (userMissionV1 != null && userMissionV1.StatusType == MissionStatusTypeEnum.DONE) {
 			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_BUY_COIN, null, null);
 		} else {
 			SceneManager.Instance.ShowForceMessageDialog(GameDefine.BLOCK_SHOP, string.Empty);
@@ -339,7 +339,7 @@ public class CheckGameOverHaveRetry {
 				if(CommonLogicManager.Instance.PassParamsSingleRetry != null || 
 				CommonLogicManager.Instance.PassParamsMultiRetry != null) {
 					AppData.UserStage userStage = SF.Get<StageService>().FindById(battleControl.model.stage.Id);
-					if(userStage != null && userStage.StatusType == AppData.StatusTypeEnum.SUCCESS) {
+					if(userStage != null && userStage.StatusType == QuestStatusTypeEnum.COMPLETED) {
 						return true;
 					} else {
 						return false;
@@ -350,7 +350,7 @@ public class CheckGameOverHaveRetry {
 				if(battleControl.model.Mine != null && battleControl.model.Mine.Master &&
 				CommonLogicManager.Instance.PassParamsMultiRetry != null) {
 					AppData.UserStage userStage = SF.Get<StageService>().FindById(battleControl.model.stage.Id);
-					if(userStage != null && userStage.StatusType == AppData.StatusTypeEnum.SUCCESS) {
+					if(userStage != null && userStage.StatusType == QuestStatusTypeEnum.COMPLETED) {
 						return true;
 					}
 				}

@@ -1,3 +1,5 @@
+namespace AppData
+{
 /// <summary>
 /// Screen identifiers with implicit values; NONE is zero.
 /// </summary>
@@ -39,4 +41,5 @@ public enum AppTypeEnum
 	BACKUP,
 	CRM_PAGE_LIST,
 	CRM_PAGE_TOP
+}
 }

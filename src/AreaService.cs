@@ -550,7 +550,7 @@ public class AreaService : DomainService<UserArea>, IService {
     public void UnlockSpecialArea(string missionId) {
         MasterMission mission = CRUDFactory.GetCRUDByModel<MasterMission>().FindById(missionId);
         if (mission != null) {
-            foreach (Item item in mission.AreaList) {
+            foreach (CommonObj.Item item in mission.AreaList) {
                 UserArea userArea = _userAreaCrud.FindById(item.Id);
                 // Only areas never completed (CompletedDate 0) are activated.
                 if (userArea != null && userArea.CompletedDate == 0) {

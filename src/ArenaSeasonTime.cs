@@ -7,5 +7,10 @@ public enum ArenaSeasonTime
 	BATTLE_TIME,
 	STATISTIC_TIME,
 	REWARD_TIME,
-	NEXT_SEASON
+	NEXT_SEASON,
+	// Names the arena screens use for "no season running", which GetArenaSeasonTime returns as
+	// NONE.
+	NONE_TIME = NONE,
+	NON_SEASON = NONE,
+	NULL = NONE
 }

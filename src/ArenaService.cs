@@ -1193,7 +1193,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			// is rewarded only once.
 			if (currentSeason.StatusType != ArenaStatus.PROGRESSING)
 				return;
-			currentSeason.ParseObjectFromServer(data);
+			currentSeason.ParseObjectFromServer(data, true);
 			currentSeason.StatusType = ArenaStatus.RECEIVED_REWARD;
 			currentSeason.RankingRewardId = data.GetString("ranking_reward");
 			currentSeason.MvpPlayRewardId = data.GetString("play_reward");
@@ -1989,7 +1989,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			// background thread.
 			if (dic.StatusType == ArenaStatus.PROGRESSING)
 			{
-				dic.ParseObjectFromServer(serverData);
+				dic.ParseObjectFromServer(serverData, true);
 				crud.Update(dic);
 			}
 		});

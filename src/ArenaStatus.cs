@@ -6,5 +6,9 @@ public enum ArenaStatus
 	NONE,
 	RECEIVED_REWARD,
 	SHOW_POPUP,
-	DONE
+	DONE,
+	// A season record is created with the default status and takes the server's data only while
+	// in progress, so the online (PROGRESSING) and offline (DOING) names both stand for zero.
+	PROGRESSING = NONE,
+	DOING = NONE
 }

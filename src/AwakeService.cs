@@ -189,7 +189,7 @@ public class AwakeService : DomainService<AppData.UserMonster>, BriteLix.IServic
         {
             for (int i = 0; i < listUserMonster.Count; i++)
             {
-                if (listUserMonster[i].IsInTeam || listUserMonster[i].RentalStatusType != RentalStatusTypeEnum.UNRENTAL || listUserMonster[i].IsFavourite || listUserMonster[i].IsLocked)
+                if (listUserMonster[i].IsInTeam || listUserMonster[i].RentalStatusType != RentalStatusTypeEnum.NONE || listUserMonster[i].IsFavourite || listUserMonster[i].IsLocked)
                 {
                     continue;
                 }

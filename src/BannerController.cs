@@ -470,7 +470,7 @@ public class BannerController : ModuleContext
         if (!VersionControl.IsApplyPushMissionV2) { missionHighBond = missionService.GetUserMission(GameDefine.MISSION_4); }
         else { missionHighBond = missionService.GetUserMission(GameDefine.MISSION_VER2_4); }
         //check mission
-        if (missionHighBond != null && missionHighBond.StatusType != MissionStatusTypeEnum.COMPLETED && missionHighBond.StatusType != MissionStatusTypeEnum.IN_PROGRESS) {
+        if (missionHighBond != null && missionHighBond.StatusType != MissionStatusTypeEnum.COMPLETED && missionHighBond.StatusType != MissionStatusTypeEnum.DONE) {
             return false;
         }
 

@@ -617,4 +617,14 @@ public class BaseContext : CommonBehaviour
         SHOW_TRANSITION,
         ZOOM_IN,
     }
+
+    /// <summary>
+    /// Index of a yes/no dialog's callback passed to DialogCallBack: YES calls the first, NO the
+    /// second.
+    /// </summary>
+    public enum ResultType
+    {
+        YES,
+        NO,
+    }
 }

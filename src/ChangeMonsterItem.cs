@@ -20,7 +20,7 @@ public class ChangeMonsterItem : MonoBehaviour
 		if(VersionControl.IsApplyPushMissionV2)
 		{
 			UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_18);
-			if (mission != null && mission.StatusType != MissionStatusTypeEnum.COMPLETE)
+			if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
 			{
 			    SceneManager.Instance.ShowMessageDialog(" ", 
 					string.Format(GameDefine.BLOCK_ARENA_MEDAL_MSG_NEW_USER,CommonLogicManager.Instance.Event_Init_Name),null);

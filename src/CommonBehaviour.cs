@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using Foundation.Databinding.Model;
 using Foundation.Databinding.View;
 using UnityEngine;
@@ -51,6 +52,26 @@ public class CommonBehaviour : ObservableBehaviour
     public void NotifyProperty<T>(string memberName, T value)
     {
         ((ObservableBehaviour)this).NotifyProperty(memberName, (object)value);
+    }
+
+    /// <summary>
+    /// Name of the property or field an expression reads, e.g. "IsShow" for () => IsShow, so a
+    /// setter can notify its own name without writing it as text.
+    /// </summary>
+    public string GetMemberName<T>(Expression<Func<T>> memberExpression)
+    {
+        Expression body = memberExpression.Body;
+        UnaryExpression unary = body as UnaryExpression;
+        if (unary != null)
+        {
+            body = unary.Operand;
+        }
+        MemberExpression member = body as MemberExpression;
+        if (member == null)
+        {
+            throw new ArgumentException("The expression must read a property or field.", "memberExpression");
+        }
+        return member.Member.Name;
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using System.ComponentModel;
 /// of the prefab or scene loaded to show it, so navigation code can open a screen by entry instead
 /// of by string. Every value is set explicitly. Inserting, removing or reordering entries therefore
 /// leaves the other numbers unchanged. A new entry should take the next free number, which after
-/// the last entry here is 496. Keep both the number and the Description of an existing entry,
+/// the last entry here is 498. Keep both the number and the Description of an existing entry,
 /// because code that stores or compares the number, or loads by the name, relies on them.
 /// </summary>
 public enum ContextEnum
@@ -1066,4 +1066,12 @@ public enum ContextEnum
 	/// </summary>
 	[Description("DialogKingBossTeamWarning")]
 	DIALOG_KINGBOS_TEAM_WARNING = 495,
+	/// <summary>
+	/// Master league variants of the season end dialog (DIALOG_GACHI_END) and of the arena result
+	/// (SCENE_ARENA_RESULT), chosen when the season or result is in the master league.
+	/// </summary>
+	[Description("DialogGachiEndSeasonMaster")]
+	DIALOG_GACHI_END_MASTER = 496,
+	[Description("SceneArenaResultMaster")]
+	SCENE_ARENA_RESULT_MASTER = 497,
 }

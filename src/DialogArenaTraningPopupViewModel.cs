@@ -308,7 +308,7 @@ public class DialogArenaTraningPopupViewModel : DialogContext
         Vector3 newPosition = this.Popup.transform.position;
         newPosition.x = newPosition.x + 1f;
 
-        if (tip.MonsterType == MonsterType.Zozo)
+        if (tip.MonsterType == MONSTER_TYPE.MONSTER_TYPE_CENTER)
         {
             Popup.gameObject.transform.localPosition = this.PopupPos1.transform.localPosition;
             MonsterImage.gameObject.transform.localPosition = this.MonsterImagePos1.transform.localPosition;
@@ -396,8 +396,8 @@ public class DialogArenaTraningPopupViewModel : DialogContext
             Popup.SetActive(false);
             // The popup stays hidden while the monster moves, and setUpPos runs only after the
             // tween has finished.
-            LeanTween.moveLocal(MonsterImage, tip.MonsterType == MonsterType.Zozo ? this.MonsterImagePos1.transform.localPosition : this.MonsterImagePos2.transform.localPosition, timeFade);
-            LeanTween.scale(MonsterImage, tip.MonsterType == MonsterType.Zozo ? this.MonsterImagePos1.transform.localScale : this.MonsterImagePos2.transform.localScale, timeFade).setOnComplete(() => {
+            LeanTween.moveLocal(MonsterImage, tip.MonsterType == MONSTER_TYPE.MONSTER_TYPE_CENTER ? this.MonsterImagePos1.transform.localPosition : this.MonsterImagePos2.transform.localPosition, timeFade);
+            LeanTween.scale(MonsterImage, tip.MonsterType == MONSTER_TYPE.MONSTER_TYPE_CENTER ? this.MonsterImagePos1.transform.localScale : this.MonsterImagePos2.transform.localScale, timeFade).setOnComplete(() => {
                 Popup.SetActive(true);
                 this.setUpPos(tip);
                 CanvasGroup PopupCanvasGroup = Popup.GetComponent<CanvasGroup>();
@@ -433,7 +433,7 @@ public class DialogArenaTraningPopupViewModel : DialogContext
 
         string txt = tip.ListText[index];
         // fix offset text
-        if (tip.MonsterType == MonsterType.Zozo)
+        if (tip.MonsterType == MONSTER_TYPE.MONSTER_TYPE_CENTER)
         {
             textPro.rectTransform.offsetMax = new Vector2(textPro.rectTransform.offsetMax.x, 0);
             textPro.alignment = TextAnchor.MiddleCenter;

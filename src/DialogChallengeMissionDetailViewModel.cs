@@ -296,7 +296,7 @@ public class DialogChallengeMissionDetailViewModel : ModuleContext
 		case LinkMissionType.OPEN_TICKET_TYPE_SINGLE:
 			// The ticket screen opens only when the player holds at least one ticket and the
 			// gating mission exists and is in progress; otherwise a blocking message is shown.
-			if (sumTicket > 0 && userMission != null && userMission.StatusType == AppData.UserMission.MissionStatusType.IN_PROGRESS)
+			if (sumTicket > 0 && userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
 			{
 				SceneManager.Instance.SwitchState(ContextEnum.SCENE_TICKET_NEW, null);
 			}
@@ -318,7 +318,7 @@ public class DialogChallengeMissionDetailViewModel : ModuleContext
 			SceneManager.Instance.SwitchState(ContextEnum.SCENE_MULTI_EVENT, MultiType.EVERYONE);
 			break;
 		case LinkMissionType.OPEN_TICKET_TYPE_MULTI:
-			if (sumTicket > 0 && userMission != null && userMission.StatusType == AppData.UserMission.MissionStatusType.IN_PROGRESS)
+			if (sumTicket > 0 && userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
 			{
 				SceneManager.Instance.SwitchState(ContextEnum.SCENE_MULTI_TICKET, MultiType.EVERYONE);
 			}

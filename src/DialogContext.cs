@@ -190,7 +190,7 @@ public class DialogContext : ModuleContext
         return Callbacks;
     }
 
-    protected void DialogCallBack(int index, params object[] args)
+    protected void DialogCallBack(int index = 0, params object[] args)
     {
         // Blocks double taps: one callback per show, reopened only in AfterShow.
         if (ClickEnable == false)

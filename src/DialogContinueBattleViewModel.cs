@@ -39,13 +39,13 @@ public class DialogContinueBattleViewModel : DialogTimeScaleContext
         base.AfterShow();
 
         BattleControl battleControl = Ref.Battle();
-        if (battleControl.model.BattleInfo == BattleEnum.UnderGround)
+        if (battleControl.model.BattleInfo == BattleType.NORMAL)
         {
             // In the UnderGround battle the clock is paused, unless the game is replaying an
             // end-game turn.
             if (!(battleControl.InResumeSegment && battleControl.resume.turn.info.type == TurnEnum.EndGame))
             {
-                battleControl.PauseTimeScale();
+                battleControl.PauseTimeScale(true);
             }
         }
 

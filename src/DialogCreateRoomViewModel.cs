@@ -149,7 +149,7 @@ public class DialogCreateRoomViewModel : DialogContext
         {
             // A missing user mission counts as not cleared, so the block stays on.
             var block = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_ID_65);
-            if (block != null && block.StatusType == MissionStatus.CLEAR)
+            if (block != null && block.StatusType == MissionStatusTypeEnum.DONE)
             {
                 _isBlockTicket = false;
             }
@@ -186,7 +186,7 @@ public class DialogCreateRoomViewModel : DialogContext
     {
         UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_13);
         // A missing mission record leaves BlockEvent false, so the event rooms stay open.
-        if (mission != null && mission.StatusType != MissionStatus.CLEAR)
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
         {
             masterMission = mission.MasterMission;
             Mission_13_Name = masterMission.PopupStartTitle;

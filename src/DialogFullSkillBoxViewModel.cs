@@ -45,7 +45,7 @@ public class DialogFullSkillBoxViewModel : DialogContext
 
 		// Without the accomplished mission, only the shop-blocked message appears and the dialog
 		// stays open.
-		if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.ACCOMPLISHED)
+		if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_EXTEND_SKILL_BOX, new object[0]);
 			base.DialogCallBack(0, new object[0]);

@@ -237,7 +237,7 @@ public class DialogGachaRareViewModel : DialogContext
 				if (MasterGacha.GachaType == GachaTypeEnum.RARE_SKILL_GACHA)
 				{
 					var currentMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_10);
-					if (currentMission != null && (currentMission.StatusType == MissionStatusTypeEnum.ACTIVE || currentMission.StatusType == MissionStatusTypeEnum.COMPLETED))
+					if (currentMission != null && (currentMission.StatusType == MissionStatusTypeEnum.DONE || currentMission.StatusType == MissionStatusTypeEnum.COMPLETED))
 					{
 						SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_GACHA_RARE_NOT_ENOUGH_DIAMOND);
 						return;
@@ -312,7 +312,7 @@ public class DialogGachaRareViewModel : DialogContext
             {
 				// Passes true only when mission 10 exists in a state other than active or
 				// completed.
-				if (currentMission != null && currentMission.StatusType != MissionStatusTypeEnum.ACTIVE &&
+				if (currentMission != null && currentMission.StatusType != MissionStatusTypeEnum.DONE &&
 				                               currentMission.StatusType != MissionStatusTypeEnum.COMPLETED)
 				{
 					playGachaResult = gachaService.PlayGacha(MasterGacha.Id, Quantity, true, string.Empty,

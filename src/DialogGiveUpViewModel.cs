@@ -42,7 +42,7 @@ public class DialogGiveUpViewModel : DialogTimeScaleContext
     public override void AfterShow ()
     {
         base.AfterShow ();
-        if (Ref.Battle().model.BattleInfo == Battle.BattleInfoEnum.NORMAL) {
+        if (Ref.Battle().model.BattleInfo == Battle.BattleType.NORMAL) {
             // In a normal battle, time is paused unless a resumed battle is already at its
             // end-game turn.
             if (!Ref.Battle().InResumeSegment || Ref.Battle().resume.turn.info.type != Battle.TurnEnum.EndGame) {

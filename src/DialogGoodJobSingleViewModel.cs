@@ -69,7 +69,7 @@ public class DialogGoodJobSingleViewModel : SceneContext
         }else{
             mission = missionService.GetUserMission(GameDefine.MISSION_VER2_11);
         }
-        if (!TutorialService.IsTutorial() && mission != null && mission.StatusType != AppData.MissionStatus.TYPE_HAD_RECEIVED_REWARD){
+        if (!TutorialService.IsTutorial() && mission != null && mission.StatusType != MissionStatusTypeEnum.DONE){
             foreach(var t in Mission0)
             {
                 t.SetActive(true);
@@ -436,7 +436,7 @@ public class DialogGoodJobSingleViewModel : SceneContext
         }
         // The coin shop opens only after the mission reward has been received; otherwise the shop
         // is blocked.
-        if (mission != null && mission.StatusType == AppData.MissionStatus.TYPE_HAD_RECEIVED_REWARD) {
+        if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE) {
             SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_BUY_COIN, null);
         } else {
             SceneManager.Instance.ShowForceMessageDialog(GameDefine.BLOCK_SHOP, string.Empty);
@@ -453,7 +453,7 @@ public class DialogGoodJobSingleViewModel : SceneContext
 					MainController.userArea.AreaType != AreaTypeEnum.HEROES_CHALLENGE) {
 					if (CommonLogicManager.Instance.PassParamsSingleRetry != null ||CommonLogicManager.Instance.PassParamsMultiRetry !=null) {
                         var userStage = SF.Get<StageService> ().FindById (MainController.userStage.Id);
-						if (userStage .StatusType == AppData.StageStatus.TYPE_AVAILABLE) {
+						if (userStage .StatusType == QuestStatusTypeEnum.COMPLETED) {
 							GridLayoutGroup.cellSize = new Vector2 (300, 75);
 							ButtonRetry.SetActive (true);
 						}

@@ -260,7 +260,7 @@ public class DialogIntroduceAreaRewardViewModel : DialogContext
 
         if (userMission != null)
         {
-            if (userMission.StatusType != MissionStatusTypeEnum.COMPLETED && userMission.StatusType != MissionStatusTypeEnum.CONTINUED)
+            if (userMission.StatusType != MissionStatusTypeEnum.COMPLETED && userMission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 return;
             }

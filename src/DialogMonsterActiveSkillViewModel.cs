@@ -129,7 +129,7 @@ public class DialogMonsterActiveSkillViewModel : DialogContext
     void CheckPushMission()
     {
         AppData.UserMission mission1 = missionService.GetUserMission(GameDefine.MISSION_2);
-        if (mission1 != null && mission1.StatusType != MissionStatusTypeEnum.COMPLETE)
+        if (mission1 != null && mission1.StatusType != MissionStatusTypeEnum.DONE)
         {
             IsLockSkillBtn = true;
         }

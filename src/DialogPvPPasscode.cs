@@ -127,7 +127,7 @@ public class DialogPvPPasscode : DialogContext
         {
             roomSetting.PassCode = null;
         }
-        this.DialogCallBack((int)Button.OK, roomSetting);
+        this.DialogCallBack((int)DialogEnum.OK, roomSetting);
     }
 
     public void Reshow(params object[] args)

@@ -186,6 +186,6 @@ public class DialogSelectMonsterPvP : DialogContext {
     public void Apply()
     {
         MultiManager._Instance.UserSelectMonster(this.Data.Id, this.selectedMonster, false);
-        this.DialogCallBack ((int)Button.OK);
+        this.DialogCallBack ((int)DialogEnum.OK);
 	}
 }

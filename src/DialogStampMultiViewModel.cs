@@ -6,6 +6,7 @@ using AppData;
 using BattleProto;
 using UnityEngine.UI;
 using TMPro;
+using Player = Battle.Player;
 public class DialogStampMultiViewModel : DialogContext {
 	private bool isFirstPage = true;
 	public RectTransform ScrollView;

@@ -45,7 +45,7 @@ public class EvolutionService : DomainService<AppData.UserMonster>
     public List<AppData.UserMonster> GetMonstersAvailableEvolution()
     {
         return SF.Get<MonsterService>().GetAllUserMonster().Where(m => m.Level == m.MaxLevel &&
-            !m.IsMaxEvoAndFusion && m.RentalStatusType == AppData.RentalStatusType.NONE
+            !m.IsMaxEvoAndFusion && m.RentalStatusType == RentalStatusTypeEnum.NONE
             && m.IsInTeam == false && (m.MasterMonster.FusionObj != null || m.MasterMonster.EvolutionObj != null)).ToList();
     }
     
@@ -62,7 +62,7 @@ public class EvolutionService : DomainService<AppData.UserMonster>
         if (monster == null) return false;
         // The master returned by FindMasterMonsterById is used without a null check.
         var comLv = userCrud.GetListAll().Where(s =>
-            s.MasterMonster.FamiyId == master.FamiyId && s.RentalStatusType == AppData.RentalStatusType.NONE
+            s.MasterMonster.FamiyId == master.FamiyId && s.RentalStatusType == RentalStatusTypeEnum.NONE
             && !s.IsFavourite && !s.IsLocked && !s.IsInTeam)
             .Sum(s => s.OverLimitLevel + 1) - 1;
         return comLv >= overlimit;
@@ -178,7 +178,7 @@ public class EvolutionService : DomainService<AppData.UserMonster>
             return result;
         }
 
-        if (monsterInfo.RentalStatusType != AppData.RentalStatusType.NONE)
+        if (monsterInfo.RentalStatusType != RentalStatusTypeEnum.NONE)
         {
             result.result = BusinessResult.FAIL;
             result.errorCode = BusinessResult.ERROR_CODE_IN_RENTAL;

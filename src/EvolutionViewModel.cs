@@ -542,7 +542,7 @@ public class EvolutionViewModel : SceneContext
             UserMission userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_12);
             // An active mission 12 in any status other than NORMAL locks sorting and the details
             // view.
-            if (userMission != null && userMission.IsActived && userMission.StatusType != MissionStatusTypeEnum.NORMAL)
+            if (userMission != null && userMission.IsActived && userMission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 mainController.IsLockSortBtn = true;
                 mainController.IsLockDetails = true;

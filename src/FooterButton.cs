@@ -312,7 +312,7 @@ public class FooterButton : MonoBehaviour
 	{
 		Arrow.SetActive(showArrow);
 	}
-    public void UnlockLoopBtn(bool isUnlock, bool isGacha = false)
+    public void UnlockLoopBtn(bool isUnlock = true, bool isGacha = false)
     {
         if (isUnlock)
         {
@@ -418,7 +418,7 @@ public class FooterButton : MonoBehaviour
         }
     }
 
-    public void resetActiveText(bool isNotActive)
+    public void resetActiveText(bool isNotActive = true)
     {
         if(isNotActive)
         {

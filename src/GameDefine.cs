@@ -46,7 +46,7 @@ public static class GameDefine
     public const string AREA_MISSION_7 = "7";
     public const string AREA_NEW_ADD_IN_LIST_ID = "AREA_NEW_ADD_IN_LIST_ID";
     public const string AREA_NEW_RELEASE_ID = "AREA_NEW_RELEASE_ID";
-    public const string AREA_TUTORIAL = "1";
+    public const string AREA_TUTORIAL = "99999";
     public const string ARENA_IS_FINISH_MSG = "Arena is finish.";
     public const string ARENA_LEAGUE_LAST_DAY_MESSAGE = "Arena league last day.";
     public const string ARENA_LEAGUE_MAIN_HISTORY = "Arena league main history.";
@@ -452,7 +452,7 @@ public static class GameDefine
     public const string GACHA_RECOMMEND = "recommend";
     public const string GACHA_STEPUP_REWARD_BONUS_MSG = "Gacha stepup reward bonus.";
     public const string GACHA_STEP_UP = "GACHA_STEP_UP";
-    public const string GACHA_TUTORIAL = "1";
+    public const string GACHA_TUTORIAL = "99999";
     public const string GACHI_NOTICE_START_TIME_DETAIL = "Gachi notice start time detail. {0} {1}";
     public const string GACHI_NOT_ENOUGH_ARENA_MEDAL_MSG = "Gachi not enough arena medal.";
     public const string GACHI_NOT_ENOUGH_ARENA_MEDAL_TITLE = "Gachi Not Enough Arena Medal";
@@ -1215,7 +1215,7 @@ public static class GameDefine
     public const string SPECIAL_OK = "Special ok";
     public const string SPECIAL_SHOP_PACKAGE_ID = "SPECIAL_SHOP_PACKAGE_ID";
     public const string STAGE_SPECIAL_REWARD_ID = "STAGE_SPECIAL_REWARD_ID";
-    public const string STAGE_TUTORIAL = "1";
+    public const string STAGE_TUTORIAL = "99999";
     public const string STAMINA_IS_FULL_NOT_RECOVERY = "Stamina is full not recovery.";
     public const string STAMINA_IS_FULL_NOT_RECOVERY_TITLE = "Stamina Is Full Not Recovery";
     public const int STAMINA_LOW = 10;

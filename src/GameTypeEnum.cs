@@ -976,7 +976,16 @@ public enum TrainingArenaTutorialStageEnum : int
 	RANDOM_MATCHING,
 	RANDOM_MATCHING_STEP2,
 	TRAINING_TUTORIAL_C,
-	COMPLETED
+	COMPLETED,
+	/// <summary>
+	/// Step 5 of tutorial A ends the hand-picked (selection) matches: below it the player chooses
+	/// the enemy, from it on matching is automatic, and tutorial B is the first step there. Each
+	/// tutorial's first step is the tutorial itself (B, B_STEP_2...), so C_STEP_1 is C. The arena
+	/// proper (counted in points, not wins) starts once training is completed.
+	/// </summary>
+	TRAINING_TUTORIAL_A_STEP_5 = TRAINING_TUTORIAL_B,
+	TRAINING_TUTORIAL_C_STEP_1 = TRAINING_TUTORIAL_C,
+	ARENA_RECOVERY1 = COMPLETED
 }
 public enum TransitionType : int
 {

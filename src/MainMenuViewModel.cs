@@ -71,7 +71,7 @@ public class MainMenuViewModel : CommonModuleContext
 
 			// The gacha badges are stricter than OnCheckShowBadgeInFooter. Once the gate mission
 			// exists, only UNLOCK lets the badge through, and COMPLETED hides it.
-			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.UNLOCK)
+			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				_isGachaMonster5Star = false;
 			}
@@ -100,7 +100,7 @@ public class MainMenuViewModel : CommonModuleContext
 				userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
 			}
 
-			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.UNLOCK)
+			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				_isGachaFree = false;
 			}
@@ -190,7 +190,7 @@ public class MainMenuViewModel : CommonModuleContext
 			mission4 = missionService.GetUserMission(GameDefine.MISSION_VER2_10);
 		}
 
-		if (mission4 != null && mission4.StatusType == MissionStatusTypeEnum.UNLOCK &&
+		if (mission4 != null && mission4.StatusType == MissionStatusTypeEnum.DONE &&
 		    FooterButtons[5].LockBtn.activeInHierarchy == false)
 		{
 			// The stamp badge also requires the footer gate, so it stays off during the tutorial.
@@ -303,7 +303,7 @@ public class MainMenuViewModel : CommonModuleContext
 				userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
 			}
 
-			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.UNLOCK)
+			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				_isShowNewGacha = false;
 			}
@@ -387,7 +387,7 @@ public class MainMenuViewModel : CommonModuleContext
 				userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
 			}
 
-			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.UNLOCK)
+			if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				isHavingMission = true;
 			}
@@ -1165,7 +1165,7 @@ public class MainMenuViewModel : CommonModuleContext
 		// Footer badges are allowed when the gate mission is missing, COMPLETED or UNLOCK. Any
 		// other status suppresses them, and so does a running tutorial.
 		if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.COMPLETED &&
-		    userMission.StatusType != MissionStatusTypeEnum.UNLOCK)
+		    userMission.StatusType != MissionStatusTypeEnum.DONE)
 		{
 			return false;
 		}

@@ -1758,11 +1758,11 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
         // An explicit stage list overrides the area-type and difficulty filters. An empty stage
         // list means any stage that passes those filters.
-        List<Item> stageList = userMission.MasterMission.StageList;
+        List<CommonObj.Item> stageList = userMission.MasterMission.StageList;
         if (stageList != null && stageList.Count > 0)
         {
             List<string> missionStageIds = new List<string>();
-            foreach (Item i in stageList)
+            foreach (CommonObj.Item i in stageList)
             {
                 missionStageIds.Add(i.Id);
             }
@@ -1985,11 +1985,11 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
         {
             if (mission.IsCheckMission)
             {
-                List<Item> monsterList = mission.MasterMission.MonsterList;
+                List<CommonObj.Item> monsterList = mission.MasterMission.MonsterList;
                 if (monsterList != null && monsterList.Count > 0)
                 {
                     List<string> missionMonterIds = new List<string>();
-                    foreach (Item i in monsterList)
+                    foreach (CommonObj.Item i in monsterList)
                     {
                         missionMonterIds.Add(i.Id);
                     }
@@ -2043,7 +2043,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
             if (mission.IsCheckMission)
             {
                 //check kiem tra theo skillId
-                List<Item> skillIds = mission.MasterMission.SkillList;
+                List<CommonObj.Item> skillIds = mission.MasterMission.SkillList;
                 if (skillIds != null && skillIds.Count > 0)
                 {
                     List<string> missionSkillIdsCompare = skillIds.Select(skill => skill.Id).ToList();
@@ -2574,7 +2574,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
                         CRUDFactory.GetCRUDByModel<UserArea>().Update(mUserArea);
                     }
 
-                    foreach (Item stage in area.StageList)
+                    foreach (CommonObj.Item stage in area.StageList)
                     {
                         UserStage mUserQuest = CRUDFactory.GetCRUDByModel<UserStage>().FindById(stage.Id, true);
                         if (mUserQuest == null)

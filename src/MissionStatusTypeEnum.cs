@@ -9,5 +9,7 @@ public enum MissionStatusTypeEnum
 	VIEWED,
 	EXPIRED,
 	PRECOMPLETED,
-	NOT_COMPLETED
+	NOT_COMPLETED,
+	// The finished state (reward taken) as most readers name it; same value as DONE.
+	NONE = DONE
 }

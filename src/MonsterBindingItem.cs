@@ -144,7 +144,7 @@ public class MonsterBindingItem : MonoBehaviour, IBinding, ISort, IPointerUpHand
                 AppData.UserMission mission = SF.Get<MissionService>().GetUserMissionActive (GameDefine.MISSION_VER2_5);
                 // While mission MISSION_VER2_5 is active and not cleared, the detail screen stays
                 // closed. A missing mission does not block it.
-                if (mission != null && mission.StatusType != AppData.UserMission.StatusTypeEnum.MISSION_STATUS_CLEAR)
+                if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
                 {
                     return;
                 }
@@ -624,13 +624,13 @@ public class MonsterBindingItem : MonoBehaviour, IBinding, ISort, IPointerUpHand
             if (iconController.IsShowRental)
             {
                 topStatus.text = RENTAL_TEXT;
-                topStatus.color = iconController.UserMonster.RentalStatusType == AppData.RentalStatusTypeEnum.RENTAL ? Color.red : Color.white;
+                topStatus.color = iconController.UserMonster.RentalStatusType == RentalStatusTypeEnum.RENTAL ? Color.red : Color.white;
                 ActiveImage(limitGO, false);
             }
             else if (iconController.IsShowDuration)
             {
                 topStatus.text = iconController.DurationString;
-                topStatus.color = iconController.UserMonster.RentalStatusType == AppData.RentalStatusTypeEnum.RENTAL ? Color.red : Color.white;
+                topStatus.color = iconController.UserMonster.RentalStatusType == RentalStatusTypeEnum.RENTAL ? Color.red : Color.white;
                 ActiveImage(limitGO, false);
             }
             else if (iconController.IsRebirth)

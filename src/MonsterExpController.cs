@@ -515,7 +515,7 @@ public class MonsterExpController : ModuleContext
             }
             // Rental monsters and monsters already at max level gain no experience, so ExpGain
             // stays 0 and the animation is skipped.
-            if (OldMonster.RentalStatusType == RentalStatusType.NONE && OldMonster.Level != OldMonster.MaxLevel)
+            if (OldMonster.RentalStatusType == RentalStatusTypeEnum.NONE && OldMonster.Level != OldMonster.MaxLevel)
             {
                 ExpGain = mainController.mainController.result.TotalWaveExp;
                 RemainExp = GameDefine.REMAIN_EXP_TEXT + (OldMonster.ExpNextLevel - OldMonster.Exp);

@@ -166,14 +166,14 @@ public class MonsterMenuViewModel : SceneContext
         // Only stores the MISSION_VER2_13 title for the rebirth lock message; the field `mission`
         // is overwritten just below.
         mission = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
-        if (mission != null && mission.StatusType != MissionStatusTypeEnum.COMPLETE)
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
         {
             Mission_13_Name = mission.MasterMission.PopupStartTitle;
         }
 
         MypageViewModel mypageViewModel = (MypageViewModel)SceneManager.Instance.GetRef(ContextEnum.SCENE_MYPAGE);
         mission = missionService.GetUserMission(mypageViewModel.MissionId);
-        if (mission != null && mission.StatusType != MissionStatusTypeEnum.COMPLETE)
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
         {
             if (mission.Id == GameDefine.MISSION_VER2_2 || mission.Id == GameDefine.MISSION_VER2_10 || mission.Id == GameDefine.MISSION_VER2_13)
             {
@@ -219,7 +219,7 @@ public class MonsterMenuViewModel : SceneContext
     {
         IsShowLockEvolution = false;
         AppData.UserMission missionTemp = missionService.GetUserMission(GameDefine.MISSION_VER2_11);
-        if (missionTemp != null && missionTemp.StatusType != MissionStatusTypeEnum.COMPLETE)
+        if (missionTemp != null && missionTemp.StatusType != MissionStatusTypeEnum.DONE)
         {
             AppData.MasterMission masterMissionTemp = missionService.FindById(GameDefine.MISSION_VER2_12);
             if (masterMissionTemp != null) {
@@ -243,7 +243,7 @@ public class MonsterMenuViewModel : SceneContext
         // BlockEditTeam is only ever switched on here, never off, so it stays active once shown.
         IsShowLockEditTeam = false;
         AppData.UserMission missionTemp = missionService.GetUserMission(GameDefine.MISSION_VER2_4);
-        if (missionTemp != null && missionTemp.StatusType != MissionStatusTypeEnum.COMPLETE)
+        if (missionTemp != null && missionTemp.StatusType != MissionStatusTypeEnum.DONE)
         {
             AppData.MasterMission masterMissionTemp = missionService.FindById(GameDefine.MISSION_VER2_5);
             if (masterMissionTemp != null)
@@ -400,7 +400,7 @@ public class MonsterMenuViewModel : SceneContext
         // A local that hides the `mission` field, so this check does not change the mission used
         // by AfterHide.
         var mission = missionService.GetUserMission (GameDefine.MISSION_VER2_13);
-        if (mission != null && mission.StatusType != MissionStatusTypeEnum.COMPLETE) {
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE) {
             Mission13TitleAwake = mission.MasterMission.PopupStartTitle;
             BlockAwake.SetActive (true);
         } else {

@@ -96,7 +96,7 @@ public class MonsterRentalSelectForLease : SceneContext
         mainController.OnClickDisableMonster += OnSelectMonsterDisable;
         // Locked, in-team, favourite, already rented or fusion-material monsters cannot be lent.
         mainController.AddDisableFilter ((monsterIcon) => {
-            return monsterIcon.UserMonster.IsLocked || monsterIcon.UserMonster.IsInTeam || monsterIcon.UserMonster.IsFavourite || monsterIcon.UserMonster.RentalStatusType != RentalStatusType.NONE || monsterIcon.UserMonster.MasterMonster.MonsterType==MonsterType.MATERIAL_FUSION;
+            return monsterIcon.UserMonster.IsLocked || monsterIcon.UserMonster.IsInTeam || monsterIcon.UserMonster.IsFavourite || monsterIcon.UserMonster.RentalStatusType != RentalStatusTypeEnum.NONE || monsterIcon.UserMonster.MasterMonster.MonsterType==MonsterType.MATERIAL_FUSION;
         });
     }
 
@@ -141,7 +141,7 @@ public class MonsterRentalSelectForLease : SceneContext
                 {
                     //ここでチェックとりあわず、選択モンとと渡しだけ！
 
-                    if (monster.UserMonster.RentalStatusType == RentalStatusType.NONE)
+                    if (monster.UserMonster.RentalStatusType == RentalStatusTypeEnum.NONE)
                     {
                         selectedMonster = monster.UserMonster;
                         SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_MONSTER_RENTAL_GPS, MonsterRentalGPS.KindOfRental.RENTAL, monster.UserMonster);

@@ -11,6 +11,8 @@ using BriteLix;
 using Battle;
 using WebSocketSharp;
 using Firebase.Messaging;
+using Player = BattleProto.Player;
+using MasterStage = AppData.MasterStage;
 
 #region OPERATION
 

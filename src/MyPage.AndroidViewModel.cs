@@ -17,16 +17,16 @@ public partial class MypageViewModel : SceneContext{
     public void CheckCheckPointPushMission(){
         if(!IsApplyPushMissionV2){
     		AppData.UserMission _userMission4 = missionService.GetUserMission (GameDefine.MISSION_4);
-    		if (_userMission4 != null && _userMission4.StatusType == MissionStatusEnum.ACTIVE) {
+    		if (_userMission4 != null && _userMission4.StatusType == MissionStatusTypeEnum.DONE) {
     			_isDoneMission4 = true;
     		}
         }else{
             AppData.UserMission _tempUserMission13Ver2 = missionService.GetUserMission (GameDefine.MISSION_VER2_13);
-            if (_tempUserMission13Ver2 != null && _tempUserMission13Ver2.StatusType == MissionStatusEnum.ACTIVE) {
+            if (_tempUserMission13Ver2 != null && _tempUserMission13Ver2.StatusType == MissionStatusTypeEnum.DONE) {
                 _isDoneMission13Ver2 = true;
             }
             AppData.UserMission _tempUserMission4Ver2 = missionService.GetUserMission (GameDefine.MISSION_VER2_5);
-            if (_tempUserMission4Ver2 != null && _tempUserMission4Ver2.StatusType == MissionStatusEnum.ACTIVE) {
+            if (_tempUserMission4Ver2 != null && _tempUserMission4Ver2.StatusType == MissionStatusTypeEnum.DONE) {
                 _isDoneMission4 = true;
             }
         }
@@ -61,7 +61,7 @@ public partial class MypageViewModel : SceneContext{
                 SF.Get<MasterAppSettingService>().GetConfig<AppData.IntroGameConfig>().IntroResource10
             ));
             AppData.UserMission _userMission18 = missionService.GetUserMission(GameDefine.MISSION_VER2_18);
-            if (isForce || (_userMission18 != null && _userMission18.StatusType == MissionStatusEnum.ACTIVE)) {
+            if (isForce || (_userMission18 != null && _userMission18.StatusType == MissionStatusTypeEnum.DONE)) {
                 if(!string.IsNullOrEmpty(SF.Get<MasterAppSettingService>().GetConfig<AppData.IntroGameConfig>().IntroResource5)){
                     SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_INTRO_GAME,null, new object[] {
                             SF.Get<MasterAppSettingService>().GetConfig<AppData.IntroGameConfig>().IntroResource5,
@@ -125,7 +125,7 @@ public partial class MypageViewModel : SceneContext{
         // mission 18 is active counts as a request for the banner.
         if(SF.Get<UserPreferenceService>().FindKey(GameDefine.KEY_SHOW_BANNER_UNLOCK_GACHI) == null && IsApplyPushMissionV2){
             AppData.UserMission _userMission18 = missionService.GetUserMission(GameDefine.MISSION_VER2_18);
-            if(_userMission18 != null && _userMission18.StatusType == MissionStatusEnum.ACTIVE){
+            if(_userMission18 != null && _userMission18.StatusType == MissionStatusTypeEnum.DONE){
                 isShowUnlock = true;
             }
         }
@@ -263,7 +263,7 @@ public partial class MypageViewModel : SceneContext{
             IsUnlockArena = true;
         }else{
             AppData.UserMission _userMission18 = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_18);
-            if(_userMission18 != null && _userMission18.StatusType == MissionStatusEnum.ACTIVE && !SF.Get<AreaService>().CheckStartInitSpecialArea()){
+            if(_userMission18 != null && _userMission18.StatusType == MissionStatusTypeEnum.DONE && !SF.Get<AreaService>().CheckStartInitSpecialArea()){
                 IsUnlockArena = true;
             }
         }

@@ -342,7 +342,7 @@ public class NormalQuestBindingItem : MonoBehaviour, IBinding
 					bool isRewardBtn = (int.Parse(iconController.UserArea.Id) < 20 || int.Parse(iconController.UserArea.Id) == 25) ; // khu vuc hien thi nut reward
 					// A closed area with a reward button hides the button, the detail animation
 					// and the banner, whatever value is.
-					if (iconController.UserArea.StatusType == QuestStatusTypeEnum.CLOSED && isRewardBtn)
+					if (iconController.UserArea.StatusType == QuestStatusTypeEnum.COMPLETED && isRewardBtn)
 					{
 						setActiveGO(btnIntroduceRewardGO, false);
 						if (btnDetailGO != null)

@@ -39,7 +39,7 @@ public class RebirthService : DomainService<MasterRebirth>
 		// Only monsters that meet the main rebirth conditions and have a rebirth master entry are
 		// listed.
 		return userMonsters.Where(m => m.Level == m.MaxLevel
-		                               && m.RentalStatusType == RentalStatusType.None
+		                               && m.RentalStatusType == RentalStatusTypeEnum.NONE
 		                               && m.MasterMonster.MasterRebirth != null).ToList();
 	}
 
@@ -70,7 +70,7 @@ public class RebirthService : DomainService<MasterRebirth>
 			return result;
 		}
 		
-		if (userMonster.RentalStatusType != RentalStatusType.None)
+		if (userMonster.RentalStatusType != RentalStatusTypeEnum.NONE)
 		{
 			result.errorCode = BusinessResult.ERROR_CODE_IN_RENTAL;
 			result.errorMessage = BusinessResult.ERROR_MESSAGE_IN_RENTAL;

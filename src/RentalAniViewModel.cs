@@ -184,7 +184,7 @@ public class RentalAniViewModel : SceneContext
 		rentalGo.SetActive (true);
 		// The animator trigger names must equal the enum names; NEW_RENTAL reuses the RENTAL
 		// trigger.
-		if (rentalType != RentalStatusTypeEnum.NEW_RENTAL ) 
+		if (rentalType != RentalStatusTypeEnum.NONE ) 
 		{
 			aniRental.SetTrigger (rentalType.ToString ());
 		} 

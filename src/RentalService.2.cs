@@ -149,7 +149,7 @@ public class RentalService : DomainService<UserMonster>, IService
         }
         // Only a monster in NORMAL rental status can be offered, so one already rented or leased
         // is rejected.
-        if (userMonster.RentalStatusType != RentalStatusTypeEnum.NORMAL){
+        if (userMonster.RentalStatusType != RentalStatusTypeEnum.NONE){
             result.errorCode =RentalServiceResult.ERROR_CODE_RENTAL_NOT_READY;
             result.errorMessage =RentalServiceResult.ERROR_MESSAGE_RENTAL_NOT_READY;
             return false;

@@ -8,6 +8,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Character = Battle.Character;
+using Turn = Battle.Turn;
+using State = Battle.State;
+using Skill = Battle.Skill;
+using EffectResult = Battle.EffectResult;
 
 /// <summary>
 /// Skill wheel for one character. The wheel has 24 points of 15 degrees each, and skills take runs
@@ -149,7 +154,7 @@ public class Roulette : MonoBehaviour
                     rouSkill.Active(team.CoopCheckFull(skill.startPoint, skill.startPoint + skill.numPoint), isChao,
                         isSealed);
                     if (rouSkill.isCoop)
-                        rouSkill.ShowInfo();
+                        rouSkill.ShowInfo(true);
                 }
             }
             else

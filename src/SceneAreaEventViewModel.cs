@@ -1002,12 +1002,12 @@ public class SceneAreaEventViewModel : SceneContext
 
                 // The reward object, when it has a type, wins over the plain count: only a diamond
                 // reward with Num above 0 shows the badge.
-                IsShowAreaFirstClearReward = _userArea.StatusType != AppData.AreaStatusEnum.LOCK && _userArea.MasterArea.FirstClearRewad > 0;
+                IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewad > 0;
                 NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewad;
 
                 if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NO_VALUE)
                 {
-                    IsShowAreaFirstClearReward = _userArea.StatusType != AppData.AreaStatusEnum.LOCK && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
+                    IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
                     NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewadObj.Num;
                 }
 
@@ -1081,12 +1081,12 @@ public class SceneAreaEventViewModel : SceneContext
                 }
                 IsShowStage = true;
 
-                IsShowAreaFirstClearReward = _userArea.StatusType != AppData.AreaStatusEnum.LOCK && _userArea.MasterArea.FirstClearRewad > 0;
+                IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewad > 0;
                 NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewad;
 
                 if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NO_VALUE)
                 {
-                    IsShowAreaFirstClearReward = _userArea.StatusType != AppData.AreaStatusEnum.LOCK && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
+                    IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
                     NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewadObj.Num;
                 }
 
@@ -1295,7 +1295,7 @@ public class SceneAreaEventViewModel : SceneContext
                 var misson = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_13);
                 // Once this mission is unlocked, the newer confirm dialog is used instead of the
                 // low-stamina dialog.
-                if (misson != null && misson.StatusType != MissionStatusTypeEnum.LOCK)
+                if (misson != null && misson.StatusType != MissionStatusTypeEnum.DONE)
                 {
                     SceneManager.Instance.ShowConfirmNewDialog(GameDefine.HEADER_NOT_ENOUGHT_STAMINA, GameDefine.TITLE_NOT_ENOUGH_STAMINA, GameDefine.CONTENT_NOT_ENOUGH_STAMINA, new Callback(OnRegenStamina), null);
                 }

@@ -238,14 +238,14 @@ public class SceneAreaNormalViewModel : SceneContext
 
 			if (IsSingle)
 			{
-				if (mission1 != null && mission1.StatusType != MissionStatus.TYPE_COMPLETED)
+				if (mission1 != null && mission1.StatusType != MissionStatusTypeEnum.DONE)
 				{
 					StageId = mission1.MasterMission.StageId;
 					GetAreaPushMission(StageId);
 					isInMission = true;
 				}
-				else if (mission2 != null && mission2.StatusType == MissionStatus.TYPE_COMPLETED &&
-				         mission3 != null && mission3.StatusType != MissionStatus.TYPE_COMPLETED)
+				else if (mission2 != null && mission2.StatusType == MissionStatusTypeEnum.DONE &&
+				         mission3 != null && mission3.StatusType != MissionStatusTypeEnum.DONE)
 				{
 					StageId = mission3.MasterMission.StageId;
 					GetAreaPushMission(StageId);
@@ -271,14 +271,14 @@ public class SceneAreaNormalViewModel : SceneContext
 
 			if (IsSingle)
 			{
-				if (mission1 != null && mission1.StatusType != MissionStatus.TYPE_COMPLETED)
+				if (mission1 != null && mission1.StatusType != MissionStatusTypeEnum.DONE)
 				{
 					StageId = mission1.MasterMission.StageId;
 					GetAreaPushMission(StageId);
 					isInMission = true;
 				}
-				else if (mission2 != null && mission2.StatusType == MissionStatus.TYPE_COMPLETED &&
-				         mission3 != null && mission3.StatusType != MissionStatus.TYPE_COMPLETED)
+				else if (mission2 != null && mission2.StatusType == MissionStatusTypeEnum.DONE &&
+				         mission3 != null && mission3.StatusType != MissionStatusTypeEnum.DONE)
 				{
 					StageId = mission3.MasterMission.StageId;
 					GetAreaPushMission(StageId);
@@ -305,7 +305,7 @@ public class SceneAreaNormalViewModel : SceneContext
 		for (int i = 0; i < CurrentQuests.Count; i++)
 		{
 			if (CurrentQuests[i].UserArea != null && CurrentQuests[i].UserArea.IsActived &&
-			    CurrentQuests[i].UserArea.StatusType != AreaStatus.TYPE_COMPLETE)
+			    CurrentQuests[i].UserArea.StatusType != QuestStatusTypeEnum.COMPLETED)
 			{
 				LatestAreaNew = CurrentQuests[i];
 
@@ -361,7 +361,7 @@ public class SceneAreaNormalViewModel : SceneContext
 		if (!VersionControl.IsApplyPushMissionV2)
 		{
 			var clm = missionService.GetUserMission(GameDefine.MISSION_4);
-			if (clm != null && clm.StatusType != MissionStatus.TYPE_COMPLETED)
+			if (clm != null && clm.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				Mission[1].SetActive(true);
 
@@ -371,7 +371,7 @@ public class SceneAreaNormalViewModel : SceneContext
 		else
 		{
 			var clm = missionService.GetUserMission(GameDefine.MISSION_VER2_9);
-			if (clm != null && clm.StatusType != MissionStatus.TYPE_COMPLETED)
+			if (clm != null && clm.StatusType != MissionStatusTypeEnum.DONE)
 			{
 				Mission[1].SetActive(true);
 
@@ -719,7 +719,7 @@ public class SceneAreaNormalViewModel : SceneContext
 			{
 				for (int i = 0; i < allStage.Count; i++)
 				{
-					if (allStage[i].StatusType != StageStatus.TYPE_COMPLETE)
+					if (allStage[i].StatusType != QuestStatusTypeEnum.COMPLETED)
 					{
 						if (allStage[i].MasterStage != null)
 							MsgBlockFutureArea = string.Format(GameDefine.CLICK_BLOCK_FUTURE_AREA_MSG, allStage[i].MasterStage.StageNo);
@@ -787,7 +787,7 @@ public class SceneAreaNormalViewModel : SceneContext
 				indexRelease++;
 			else
 			{
-				if (area != null && area.IsActived && area.StatusType != AreaStatus.TYPE_COMPLETE && !isCheckBadge)
+				if (area != null && area.IsActived && area.StatusType != QuestStatusTypeEnum.COMPLETED && !isCheckBadge)
 				{
 					isCheckBadge = true;
 					curCheckBadge = area;
@@ -1091,7 +1091,7 @@ public class SceneAreaNormalViewModel : SceneContext
 					if (CurUserInfo.Stamina < CurUserInfo.StaminaMax)
 					{
 						var mission13 = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
-						if (mission13 != null && mission13.StatusType != MissionStatus.TYPE_COMPLETED)
+						if (mission13 != null && mission13.StatusType != MissionStatusTypeEnum.DONE)
 							SceneManager.Instance.ShowConfirmNewDialog(GameDefine.HEADER_NOT_ENOUGHT_STAMINA, GameDefine.TITLE_NOT_ENOUGH_STAMINA,
 								GameDefine.CONTENT_NOT_ENOUGH_STAMINA, OnRegenStamina);
 						else
@@ -1136,7 +1136,7 @@ public class SceneAreaNormalViewModel : SceneContext
 
 		// The diamond shop opens only after the gating mission is completed. Otherwise a block
 		// message is shown.
-		if (clm != null && clm.StatusType == MissionStatus.TYPE_COMPLETED)
+		if (clm != null && clm.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_BUY_DIAMOND);
 		}
@@ -1200,7 +1200,7 @@ public class SceneAreaNormalViewModel : SceneContext
 		}
 
 		if (CurSelectArea != null && CurSelectArea.MasterArea != null && CurSelectArea.MasterArea.IsSettingIntroduceClear
-		    && CurSelectArea.StatusType != AreaStatus.TYPE_COMPLETE &&
+		    && CurSelectArea.StatusType != QuestStatusTypeEnum.COMPLETED &&
 			IsShowStage)
 		{
 			ShowbtnReward = true;

@@ -4,10 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static SR;
 using System.Linq;
 using BattleProto;
 using Gameprotobuf;
+using Player = BattleProto.Player;
 
 /// <summary>
 /// Screen model for ranked-arena auto-matching. It polls for a room every 2 s, joins one or hosts
@@ -799,7 +799,7 @@ public class SceneArenaAutojoin : SceneContext
         // room's callbacks are suppressed during the scene switch. AfterShow sets it back to
         // false.
         SceneManager.Instance.SkipShowSystemDialog = true;
-        MultiManager._Instance.ClearQuitRoomCache();
+        MultiManager._Instance.ClearQuitRoomCache(false);
         RemoveAllEventListener();
 
         monsters = new Dictionary<AppData.UserMonster, string>();
@@ -981,13 +981,13 @@ public class SceneArenaAutojoin : SceneContext
             if (currentUser.isOfflineSeason())
             {
 
-                int myScore = arenaOfflineService.CalcArenaPoint(currentUser);
+                int myScore = arenaOfflineService.CalcArenaPoint(currentUser, 0);
                 DescriptionText = string.Format(GameDefine.AUTOJOIN_INFO_TEXT_NONE_ITEM, myScore);
             }
             else
             {
 
-                int myScore = arenaService.CalcArenaPoint(currentUser);
+                int myScore = arenaService.CalcArenaPoint(currentUser, 0);
                 DescriptionText = string.Format(GameDefine.AUTOJOIN_INFO_TEXT_NONE_ITEM, myScore);
             }
         }

@@ -843,7 +843,7 @@ public abstract class SceneContext : BaseContext
     /// Acts only when this context is the current state. It hides the header first, then shows it
     /// after IsReadyShow if asked.
     /// </summary>
-    public void isShowTopHeader(bool isShow, bool isShowBtnBack, string title, ContextEnum backTo)
+    public void isShowTopHeader(bool isShow, bool isShowBtnBack, string title, ContextEnum backTo = ContextEnum.NONE)
     {
         if (SceneManager.Instance.CurrentState == null || !SceneManager.Instance.CurrentState.Context.Equals(this))
         {

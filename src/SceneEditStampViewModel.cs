@@ -423,7 +423,7 @@ public class SceneEditStampViewModel : SceneContext
         if (VersionControl.IsApplyPushMissionV2)
         {
             UserMission userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_10);
-            if (userMission != null && userMission.StatusType != global::MissionStatus.NOT_ACCOMPLISHED)
+            if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 missionName_10 = userMission.MasterMission.PopupStartTitle;
                 IsBlockShopStamp = true;

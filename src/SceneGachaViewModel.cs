@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Foundation.Databinding.Binding;
 using Foundation.Databinding.View;
 using UnityEngine;
 using AppData;

@@ -541,7 +541,7 @@ public class SceneGoodJobMultiViewModel : SceneContext
             && CommonLogicManager.Instance.PassParamsMultiRetry != null)
         {
             UserStage userStage = SF.Get<StageService>().FindById(MainController.userStage.Id);
-            if (userStage.StatusType == StageStatusEnum.COMPLETED)
+            if (userStage.StatusType == QuestStatusTypeEnum.COMPLETED)
             {
                 GridLayoutGroup.cellSize= new Vector2(300, 75);
                 ButtonRetry.SetActive(true);

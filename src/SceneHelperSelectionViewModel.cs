@@ -341,13 +341,13 @@ public class SceneHelperSelectionViewModel : SceneContext
             mission_2 = missionService.GetUserMission(GameDefine.MISSION_VER2_3);
         }
 
-        if (mission != null && mission.StatusType != StatusTypeEnum.NONE)
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission = true;
         }
         // mission_2 is read without a null check, so this needs the third mission to exist
         // whenever the second is present and still NONE.
-        if (mission_1 != null && mission_1.StatusType == StatusTypeEnum.NONE && mission_2.StatusType != StatusTypeEnum.NONE)
+        if (mission_1 != null && mission_1.StatusType == MissionStatusTypeEnum.DONE && mission_2.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission3 = true;
         }
@@ -357,7 +357,7 @@ public class SceneHelperSelectionViewModel : SceneContext
             AppData.UserMission mission_3 = missionService.GetUserMission(GameDefine.MISSION_VER2_4);
             // Mission 4 counts as active only once mission 3 is still NONE and mission 4 has
             // started.
-            if (mission_3 != null && mission_2.StatusType == StatusTypeEnum.NONE && mission_3.StatusType != StatusTypeEnum.NONE)
+            if (mission_3 != null && mission_2.StatusType == MissionStatusTypeEnum.DONE && mission_3.StatusType != MissionStatusTypeEnum.DONE)
             {
                 isInMission4 = true;
             }
@@ -457,11 +457,11 @@ public class SceneHelperSelectionViewModel : SceneContext
             mission_2 = missionService.GetUserMission(GameDefine.MISSION_VER2_3);
         }
 
-        if (mission != null && mission.StatusType != StatusTypeEnum.NONE)
+        if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission = true;
         }
-        if (mission_1 != null && mission_1.StatusType == StatusTypeEnum.NONE && mission_2.StatusType != StatusTypeEnum.NONE)
+        if (mission_1 != null && mission_1.StatusType == MissionStatusTypeEnum.DONE && mission_2.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission3 = true;
         }
@@ -469,7 +469,7 @@ public class SceneHelperSelectionViewModel : SceneContext
         if (VersionControl.IsApplyPushMissionV2)
         {
             AppData.UserMission mission_3 = missionService.GetUserMission(GameDefine.MISSION_VER2_4);
-            if (mission_3 != null && mission_2.StatusType == StatusTypeEnum.NONE && mission_3.StatusType != StatusTypeEnum.NONE)
+            if (mission_3 != null && mission_2.StatusType == MissionStatusTypeEnum.DONE && mission_3.StatusType != MissionStatusTypeEnum.DONE)
             {
                 isInMission4 = true;
             }
@@ -1023,7 +1023,7 @@ public class SceneHelperSelectionViewModel : SceneContext
             switch (_Id)
             {
                 case 2://Water
-                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != StatusTypeEnum.NONE)
+                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                     {
                         TutorialService.ShowDialogAttribute(AttributeTypeEnum.WATER);
                     }
@@ -1032,7 +1032,7 @@ public class SceneHelperSelectionViewModel : SceneContext
                     AttributePanel.SetActive(true);
                     break;
                 case 3://Fire
-                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != StatusTypeEnum.NONE)
+                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                     {
                         TutorialService.ShowDialogAttribute(AttributeTypeEnum.FIRE);
                     }
@@ -1040,7 +1040,7 @@ public class SceneHelperSelectionViewModel : SceneContext
                     AttributePanel.SetActive(true);
                     break;
                 case 4://Tree
-                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != StatusTypeEnum.NONE)
+                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                     {
                         TutorialService.ShowDialogAttribute(AttributeTypeEnum.TREE);
                     }
@@ -1048,7 +1048,7 @@ public class SceneHelperSelectionViewModel : SceneContext
                     AttributePanel.SetActive(true);
                     break;
                 case 5://Light
-                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != StatusTypeEnum.NONE)
+                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                     {
                         TutorialService.ShowDialogAttribute(AttributeTypeEnum.LIGHT);
                     }
@@ -1056,7 +1056,7 @@ public class SceneHelperSelectionViewModel : SceneContext
                     AttributePanel.SetActive(true);
                     break;
                 case 6://Dark
-                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != StatusTypeEnum.NONE)
+                    if (userArea.UserStageList[0].Id == userStage.StageId && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                     {
                         TutorialService.ShowDialogAttribute(AttributeTypeEnum.DARK);
                     }

@@ -451,14 +451,14 @@ public class SceneHeroesChallengeRankingViewModel : SceneContext
         // No season id is passed, so LoadData falls back to the default season unless the dialog's
         // callback supplies one.
         object[] @params = new object[] { FromSceneTypeEnum.SCENE_HEROES_CHALLENGE_RANKING, RankingShowType, CurrentTab };
-        BaseContext.Callback[] callbacks = DialogContext.CreateCallBacks(null, LoadData);
+        var callbacks = DialogContext.CreateCallBacks(null, LoadData);
         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_ARENA_SELECT_SEASON_RANKING, callbacks, @params);
     }
 
     public void OnClickSelectGetTypeBtn()
     {
         object[] @params = new object[] { SeasonGetData, FromSceneTypeEnum.SCENE_HEROES_CHALLENGE_RANKING, CurrentTab, AreaTypeSelect};
-        BaseContext.Callback[] callbacks = DialogContext.CreateCallBacks(null, LoadData);
+        var callbacks = DialogContext.CreateCallBacks(null, LoadData);
         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_ARENA_SELECT_RANKING, callbacks, @params);
     }
 

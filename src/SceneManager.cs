@@ -1816,7 +1816,7 @@ public class SceneManager : Singleton<SceneManager> {
         return false;
     }
 
-    public bool IsUnHandleError(int statusCode, Dictionary<string, object> dict, BaseContext.Callback callBack) {
+    public bool IsUnHandleError(int statusCode, Dictionary<string, object> dict, BaseContext.Callback callBack = null) {
         string serverMsg = JsonParser.GetString(dict, "server_msg");
         string redirectScreen = JsonParser.GetString(dict, "redirect_screen");
         string redirectParam = JsonParser.GetString(dict, "redirect_param");
@@ -2314,7 +2314,7 @@ public class SceneManager : Singleton<SceneManager> {
     }
 
     public int CurDialogWithOutHandle = 0;
-    public void ShowMessageDialog(string title, string content, BaseContext.Callback callback = null, params object[] callbackParams) {
+    public void ShowMessageDialog(string title, string content = "", BaseContext.Callback callback = null, params object[] callbackParams) {
         DialogQueueItem item = new DialogQueueItem(ContextEnum.DIALOG_MESSAGE, null, title, content, callback, callbackParams);
         AddDialogToQueue(item);
     }
@@ -2322,7 +2322,7 @@ public class SceneManager : Singleton<SceneManager> {
         ShowDialogWithoutHandle(ContextEnum.DIALOG_SYSTEM_MESSAGE, null, title, content, callback, callbackParams);
 		ForceDialogLayer++;
     }
-	public void ShowForceMessageDialog(string title, string content, BaseContext.Callback callback = null, params object[] callbackParams) {
+	public void ShowForceMessageDialog(string title, string content = "", BaseContext.Callback callback = null, params object[] callbackParams) {
 		ShowDialogWithoutHandle(ContextEnum.DIALOG_MESSAGE, null, title, content, callback, callbackParams);
 		ForceDialogLayer++;
 	}
@@ -2346,7 +2346,7 @@ public class SceneManager : Singleton<SceneManager> {
         AddDialogToQueue(item);
     }
 
-    public void ShowCustomDialog(ContextEnum contextEnum, List<BaseContext.Callback> callbacks, params object[] args) {
+    public void ShowCustomDialog(ContextEnum contextEnum, List<BaseContext.Callback> callbacks = null, params object[] args) {
         DialogQueueItem item = new DialogQueueItem(contextEnum, callbacks, args);
         AddDialogToQueue(item);
     }
@@ -2386,7 +2386,7 @@ public class SceneManager : Singleton<SceneManager> {
 
     public int ForceDialogLayer = GameDefine.LAYER_FORCE_DIALOG_DEFAULT;
     public List<DialogContext> ListDialogWithoutHandle = new List<DialogContext>();
-    public void ShowDialogWithoutHandle(ContextEnum contextEnum, List<BaseContext.Callback> callbacks, params object[] args) {
+    public void ShowDialogWithoutHandle(ContextEnum contextEnum, List<BaseContext.Callback> callbacks = null, params object[] args) {
         HideWebView();
         StartCoroutine(ShowDialogWithoutHandleInternal(contextEnum, callbacks, args));
     }

@@ -787,7 +787,7 @@ public class SceneMaterialQuestViewModel : SceneContext
                 if (CurUserInfo.Stamina < CurUserInfo.StaminaMax)
                 {
                     UserMission userMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_13);
-                    if (userMission != null && userMission.StatusType != MissionStatusType.CLOSED)
+                    if (userMission != null && userMission.StatusType != MissionStatusTypeEnum.DONE)
                     {
                         SceneManager.Instance.ShowConfirmNewDialog(
                         GameDefine.HEADER_NOT_ENOUGHT_STAMINA, GameDefine.TITLE_NOT_ENOUGH_STAMINA, GameDefine.CONTENT_NOT_ENOUGH_STAMINA,

@@ -1463,7 +1463,7 @@ public class SceneQuestRewardViewModel : SceneContext
 				{
 					// Only owned monsters that took part get experience. Rented ones are copied
 					// into currentMonsters unchanged.
-					if (listString.Contains (monster.Id) && monster.RentalStatusType == RentalStatusTypeEnum.OWNED) {
+					if (listString.Contains (monster.Id) && monster.RentalStatusType == RentalStatusTypeEnum.NONE) {
 						monster.IsNew = false;
 						StrengthenBL.StrengthenBLResult strenghtenResult = strengthenBL.MonsterLevelUp (monster, result.TotalWaveExp, true);
 						// listNewSkill and listMonsterLearnSkill are filled side by side, so the

@@ -398,7 +398,7 @@ public class SceneRoomListViewModel : SceneContext
 
         AppData.UserMission userMission = missionService.GetUserMission(mission);
 
-        if (userMission != null && (userMission.StatusType != MissionStatusTypeEnum.COMPLETE))
+        if (userMission != null && (userMission.StatusType != MissionStatusTypeEnum.DONE))
         {
             return false;
         }

@@ -586,7 +586,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
                     {
                         if (userStage != null)
                         {
-                            if (userStage.StatusType != StageStatusTypeEnum.START)
+                            if (userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
                             {
                                 CheckShowArrowMission(GameDefine.MISSION_5);
                                 if (!IsShowArrow)
@@ -798,7 +798,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 				 // Retry data is stored only for a host whose stage is still in START status and
 				 // which is not a heroes-challenge area. Every other entry clears it, so an old
 				 // retry can't be replayed.
-				 if (userStage.StatusType == StageStatusTypeEnum.START && userArea.MasterArea.AreaType != AreaTypeEnum.HEROES_CHALLENGE) {
+				 if (userStage.StatusType == QuestStatusTypeEnum.COMPLETED && userArea.MasterArea.AreaType != AreaTypeEnum.HEROES_CHALLENGE) {
 					var returnSence = SceneManager.Instance.GetLastState();
 					if (returnSence != null){
 						CommonLogicManager.Instance.QuestScene = returnSence.ContextEnum;
@@ -904,7 +904,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 	{
 		if (userStage != null)
         {
-            if (userStage.StatusType != StageStatusTypeEnum.START)
+            if (userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
             {
                 AppData.UserMission missionMulti = missionService.GetUserMission(missionId);
                 if (missionMulti != null)

@@ -296,7 +296,7 @@ public class SceneSelectTeamViewModel : SceneContext
     {
         UserMission userMission5 = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
 
-        if (userMission5 == null || userMission5.StatusType != MissionStatusTypeEnum.OPEN)
+        if (userMission5 == null || userMission5.StatusType != MissionStatusTypeEnum.DONE)
         {
             foreach (var item in Mission0)
             {
@@ -357,7 +357,7 @@ public class SceneSelectTeamViewModel : SceneContext
         UserMission userMission1 = missionService.GetUserMission(GameDefine.MISSION_2);
         UserMission userMission2 = missionService.GetUserMission(GameDefine.MISSION_3);
 
-        if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.OPEN)
+        if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission1 = true;
             scrControl.MoveTo(1);
@@ -373,7 +373,7 @@ public class SceneSelectTeamViewModel : SceneContext
             scrControl.BlockScroll = false;
         }
 
-        if (userMission1 != null && userMission2 != null && userMission1.StatusType == MissionStatusTypeEnum.OPEN && userMission2.StatusType != MissionStatusTypeEnum.OPEN)
+        if (userMission1 != null && userMission2 != null && userMission1.StatusType == MissionStatusTypeEnum.DONE && userMission2.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission3 = true;
         }
@@ -388,17 +388,17 @@ public class SceneSelectTeamViewModel : SceneContext
         // that mission 65, exists and is not OPEN.
         if (userArea.Id == "2")
         {
-            if (userStage != null && userStage.StatusType != StageStatusTypeEnum.CLEARED)
+            if (userStage != null && userStage.StatusType != QuestStatusTypeEnum.COMPLETED)
             {
                 userMission0 = missionService.GetUserMission(GameDefine.MISSION_5);
-                if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.OPEN)
+                if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.DONE)
                 {
                     RedArrow.SetActive(true);
                 }
                 else
                 {
                     userMission0 = missionService.GetUserMission(GameDefine.MISSION_ID_65);
-                    if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.OPEN)
+                    if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.DONE)
                         RedArrow.SetActive(true);
                     else
                         RedArrow.SetActive(false);
@@ -930,13 +930,13 @@ public class SceneSelectTeamViewModel : SceneContext
         UserMission currentMission = missionService.GetUserMission(id);
         UserMission previousMission = missionService.GetUserMission(prevMissionId.ToString());
 
-        if (previousMission == null || previousMission.StatusType != MissionStatusTypeEnum.OPEN)
+        if (previousMission == null || previousMission.StatusType != MissionStatusTypeEnum.DONE)
         {
             return -1;
         }
 
-        if (previousMission.StatusType == MissionStatusTypeEnum.OPEN && 
-            currentMission != null && currentMission.StatusType != MissionStatusTypeEnum.OPEN)
+        if (previousMission.StatusType == MissionStatusTypeEnum.DONE && 
+            currentMission != null && currentMission.StatusType != MissionStatusTypeEnum.DONE)
         {
             return 0; // step 0
         }
@@ -1087,7 +1087,7 @@ public class SceneSelectTeamViewModel : SceneContext
 
         // Only cleared stages outside heroes challenge get retry params, which OnClickBack uses to
         // go to helper selection.
-        if (userStage.StatusType == StageStatusTypeEnum.CLEARED && userArea.MasterArea.AreaType != AreaTypeEnum.HEROES_CHALLENGE)
+        if (userStage.StatusType == QuestStatusTypeEnum.COMPLETED && userArea.MasterArea.AreaType != AreaTypeEnum.HEROES_CHALLENGE)
         {
             CommonLogicManager.Instance.PassParamsSingleRetry = new PassParamsSingleRetry(HelperFriend, userArea, userStage, IsTicketEvent, KillerMonster, CommonLogicManager.Instance.QuestScene);
         }

@@ -866,7 +866,7 @@ public class SceneTicketNewViewModel : SceneContext
             if ((int)this.CurUserInfo.Stamina < CurUserInfo.StaminaMax)
             {
                 UserMission missionStamina = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_13);
-                if (missionStamina != null && missionStamina.StatusType != StatusTypeEnum.STATUS_0)
+                if (missionStamina != null && missionStamina.StatusType != MissionStatusTypeEnum.DONE)
                 {
 					SceneManager.Instance.ShowConfirmNewDialog (GameDefine.HEADER_NOT_ENOUGHT_STAMINA, GameDefine.TITLE_NOT_ENOUGH_STAMINA, 
 						GameDefine.CONTENT_NOT_ENOUGH_STAMINA, OnRegenStamina, null, null, null);
@@ -913,7 +913,7 @@ public class SceneTicketNewViewModel : SceneContext
         }
         // The diamond shop opens only when the mission is in STATUS_0. Otherwise the shop is
         // blocked with a message.
-        if (userMission != null && userMission.StatusType == StatusTypeEnum.STATUS_0)
+        if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
         {
             SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_BUY_DIAMOND);
         }

@@ -754,7 +754,7 @@ public class SkillBoxViewModel : SceneContext
 
     public void OnSortClick()
     {
-        DialogContext context = DialogContext.CreateCallBacks(
+        var context = DialogContext.CreateCallBacks(
         new BaseContext.Callback(OnConfirmSort)
         );
         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_SORT_SKILL, context);

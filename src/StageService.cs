@@ -2017,7 +2017,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
             {
                 if (masterArea.AreaType == AreaTypeEnum.GUERRILLA)
                 {
-                    missionService.CheckCompleteMission(AppData.MissionConditionTypeEnum.QUEST_CLEAR_GUERILLA);
+                    missionService.CheckCompleteMission(MissionConditionTypeEnum.QUEST_CLEAR_GUERILLA);
                 }
 
                 if (VersionControl.IsApplyPushMissionV2 && uArea != null &&  uArea.Id == areaService.GetInitSpecialArea() && userStage.MasterStage.DifficultType != DifficultTypeEnum.ULTIMATE)
@@ -2371,7 +2371,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
             }
         }
 
-        missionService.CheckCompleteMission(AppData.MissionConditionTypeEnum.MONSTER_OVERLIMIT_LEVEL);
+        missionService.CheckCompleteMission(MissionConditionTypeEnum.MONSTER_OVERLIMIT_LEVEL);
 
         Battle.BattleService.RemoveResume();
 

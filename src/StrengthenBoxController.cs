@@ -1443,12 +1443,12 @@ public class StrengthenBoxController : SceneContext
             mission = missionService.GetUserMission(GameDefine.MISSION_VER2_2);
             if (mission != null)
             {
-                if (mission.StatusType == MissionStatusTypeEnum.ACHIEVED)
+                if (mission.StatusType == MissionStatusTypeEnum.DONE)
                 {
                     mission = missionService.GetUserMission(GameDefine.MISSION_VER2_10);
                     if (mission != null)
                     {
-                        if (mission.StatusType == MissionStatusTypeEnum.ACHIEVED)
+                        if (mission.StatusType == MissionStatusTypeEnum.DONE)
                         {
                             mission = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
                         }

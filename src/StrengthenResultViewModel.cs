@@ -466,10 +466,10 @@ public class StrengthenResultViewModel : SceneContext
         else
         {
             mission = missionService.GetUserMission(GameDefine.MISSION_VER2_2);
-            if (mission != null && mission.StatusType == MissionStatusTypeEnum.INIT)
+            if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
             {
                 mission = missionService.GetUserMission(GameDefine.MISSION_VER2_10);
-                if (mission != null && mission.StatusType == MissionStatusTypeEnum.INIT)
+                if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
                 {
                     mission = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
                 }

@@ -139,7 +139,7 @@ public class TopHeaderController : CommonModuleContext
 
 		// None means step back through the scene history; any other value jumps straight to that
 		// context. Missing back params become an empty array.
-		if (this._backTo == ContextEnum.None) {
+		if (this._backTo == ContextEnum.NONE) {
 			if (backParams != null) {
 				SceneManager.Instance.SwitchBackState (backParams);
 			} else {
@@ -163,7 +163,7 @@ public class TopHeaderController : CommonModuleContext
 	{
 		object[] backParams = _currentScene != null ? _currentScene.GetBackParams () : null;
 
-		if (this._backTo == ContextEnum.None) {
+		if (this._backTo == ContextEnum.NONE) {
 			if (backParams != null) {
 				SceneManager.Instance.SwitchBackState (backParams);
 			} else {

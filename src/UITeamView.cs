@@ -1079,7 +1079,7 @@ public class UITeamView : ModuleContext
             {
                 currentMission = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
             }
-            if (currentMission != null && currentMission.StatusType == AppData.UserMission.UserMissionStatus.CLEAR)
+            if (currentMission != null && currentMission.StatusType == MissionStatusTypeEnum.DONE)
             {
                 var md = (MypageViewModel)SceneManager.Instance.GetRef(ContextEnum.SCENE_MYPAGE);
                 if (md != null)

@@ -37,7 +37,7 @@ namespace AppData
                 return;
             }
 
-            this.ParseObjectFromServer (data);
+            this.ParseObjectFromServer (data, true);
 
             // UserInfo is always created, even when "user_info_common" is absent, so GetGuildInfo
             // can read it without a null check.

@@ -4,6 +4,7 @@ using static CommonObj;
 
 namespace AppData
 {
+    using Item = CommonObj.Item;
     /// <summary>
     /// Guild settings. The setters are public, so other code can overwrite these values after
     /// Deserialize has run.

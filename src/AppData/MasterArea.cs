@@ -7,6 +7,7 @@ using static CommonObj;
 
 namespace AppData
 {
+    using Item = CommonObj.Item;
   //エリアのマスター///
   public class MasterArea : JsonSerializer
   {

@@ -5,6 +5,7 @@ using static CommonObj;
 
 namespace AppData
 {
+    using Item = CommonObj.Item;
   /// <summary>
   /// Campaign that applies to the areas in AreaList, limited by the StartDate and EndDate window
   /// and the listed days of the week.

@@ -7,6 +7,7 @@ using static CommonObj;
 
 namespace AppData
 {
+  using Item = CommonObj.Item;
   public class MasterArenaCondition : JsonSerializer
   {
 

@@ -253,7 +253,7 @@ namespace AppData
 
 				DescriptionConfirm = JsonParser.GetString(data, "description_confirm", string.Empty);
 
-				UserFilterList = AppData.CommonObj.Item.ParseList(JsonParser.GetListDict(data, "user_filter_list",null));
+				UserFilterList = CommonObj.Item.ParseList(JsonParser.GetListDict(data, "user_filter_list",null));
 
 				LimitBuyType = JsonParser.ParseEnumDefault<LimitBuyTypeEnum>(JsonParser.GetString(data, "limit_buy_type", String.Empty));
 

@@ -189,7 +189,7 @@ namespace AppData {
                 IsNew = false;
                 ButtonStatus = StatusButtonEnum.COMPLETED;
                 IsComplete = true;
-            } else if (CurMission.StatusType == MissionStatusTypeEnum.ARCHIVED) {
+            } else if (CurMission.StatusType == MissionStatusTypeEnum.DONE) {
                 IsNew = false;
                 ButtonStatus = StatusButtonEnum.DONE;
                 if (CurMission != null && CurMission.MasterMission.SubType == SubTypeEnum.MAIN && mainController.IsShowBtnClose) {
@@ -392,7 +392,7 @@ namespace AppData {
                 List<UserMission> listSub = _userMission.SubMissionList;
 
                 for (int i = 0; i < listSub.Count; i++) {
-                     if ((listSub[i]).StatusType == MissionStatusTypeEnum.COMPLETED || (listSub[i]).StatusType == MissionStatusTypeEnum.ARCHIVED) {
+                     if ((listSub[i]).StatusType == MissionStatusTypeEnum.COMPLETED || (listSub[i]).StatusType == MissionStatusTypeEnum.DONE) {
                         listDone.Add(listSub[i]);
                     }
                 }

@@ -897,7 +897,7 @@ namespace AppData
 				var mission = SF.Get<MissionService> ().GetUserMission (GameDefine.MISSION_5);
 				// MISSION_5 is checked first; MISSION_ID_65 is checked only when MISSION_5 does
 				// not match a stage of this area. BadgeMission is set only when a match is found.
-				if (mission != null && mission.StatusType != MissionStatusTypeEnum.RECEIVED && this.MasterArea != null) {
+				if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE && this.MasterArea != null) {
 					foreach (var stage in this.MasterArea.StageList) {
 						if (stage.Id == mission.MasterMission.StageId) {
 							BadgeMission = string.Format (GameDefine.BADGE_IN_AREA_LIST, mission.MasterMission.PopupStartTitle);
@@ -906,7 +906,7 @@ namespace AppData
 					}
 				}
 				mission = SF.Get<MissionService> ().GetUserMission (GameDefine.MISSION_ID_65);
-				if (mission != null && mission.StatusType != MissionStatusTypeEnum.RECEIVED && this.MasterArea != null) {
+				if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE && this.MasterArea != null) {
 					foreach (var stage in this.MasterArea.StageList) {
 						if (stage.Id == mission.MasterMission.StageId) {
 							BadgeMission = string.Format (GameDefine.BADGE_IN_AREA_LIST, mission.MasterMission.PopupStartTitle);

@@ -160,7 +160,7 @@ namespace AppData
                 // A very hard stage in a special area costs nothing once it has been cleared.
                 if (userArea.MasterArea.AreaType == AreaTypeEnum.SPECIAL &&
                     MasterStage.DifficultType == DifficultTypeEnum.VERY_HARD
-                    && StatusType != QuestStatusTypeEnum.NONCLEAR) return 0;
+                    && StatusType != QuestStatusTypeEnum.COMPLETED) return 0;
                 // Rounds half up. For example, 15 becomes (int)(7.5 + 0.5) = 8.
                 if (userArea.GetCampaignList(0L).ContainsKey(CampaignTypeEnum.HALF_STAMINA_COST))
                     stamina = (int) (stamina / 2.0f + 0.5);
@@ -214,7 +214,7 @@ namespace AppData
             get
             {
                 if (MasterStage.FirstClearRewardType == FirstClearRewardType.FIRST_CLEAR &&
-                    StatusType == QuestStatusTypeEnum.NONCLEAR
+                    StatusType == QuestStatusTypeEnum.COMPLETED
                     || MasterStage.FirstClearRewardType == FirstClearRewardType.NO_CONTINUE && IsReceivedNoContinue
                     || MasterStage.FirstClearRewardType == FirstClearRewardType.SINGLE && IsReceivedSingle
                 )
@@ -259,13 +259,13 @@ namespace AppData
                 // check mission
                 var userMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_5);
                 if (userMission != null)
-                    if (userMission.StatusType != QuestStatusTypeEnum.NONCLEAR)
+                    if (userMission.StatusType != MissionStatusTypeEnum.DONE)
                         if (MasterStage != null && MasterStage.Id == userMission.MasterMission.StageId)
                             return true;
 
                 userMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_ID_65);
                 if (userMission != null)
-                    if (userMission.StatusType != QuestStatusTypeEnum.NONCLEAR)
+                    if (userMission.StatusType != MissionStatusTypeEnum.DONE)
                         if (MasterStage != null && MasterStage.Id == userMission.MasterMission.StageId)
                             return true;
 
@@ -325,7 +325,7 @@ namespace AppData
                 switch (MasterStage.FirstClearRewardType)
                 {
                     case FirstClearRewardType.FIRST_CLEAR:
-                        if (StatusType == QuestStatusTypeEnum.NONCLEAR) IsReceivedFirstClear = true;
+                        if (StatusType == QuestStatusTypeEnum.COMPLETED) IsReceivedFirstClear = true;
 
                         return IsReceivedFirstClear;
                     case FirstClearRewardType.NO_CONTINUE:

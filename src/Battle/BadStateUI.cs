@@ -636,7 +636,7 @@ namespace Battle
                         // The tutorial is shown only in story battles, when an enemy's active
                         // skill puts a state on a player character.
                         if (CharAtkCtr != null && fromActiveSkill && CharAtkCtr.isEnemy && !CharCtr.isEnemy && Ref.Battle().model
-                                .BattleInfo == Battle.BattleType.Story && StatusCheck)
+                                .BattleInfo == Battle.BattleType.NORMAL && StatusCheck)
                         {
                             var isShowBadStatus = StageTutorial.Instance.IsShowStatus(state);
                             if (isShowBadStatus)

@@ -9,5 +9,7 @@ namespace Battle
         PVP,
         CHECK_POINT,
         MULTI_BOT,
+        // A normal battle (a quest fought alone), the mode whose clock the pause dialogs stop.
+        NORMAL = SINGLE,
 	}
 }

@@ -35,7 +35,7 @@ namespace Battle
         {
             get { return battleCtr.networkView; }
         }
-        public bool isNeedPause { get { return battleCtr.model.BattleInfo == BattleType.NEW_PVP && !(battleCtr.InResumeSegment && battleCtr.resume.turn.info.type == TurnEnum.EndGame); } }
+        public bool isNeedPause { get { return battleCtr.model.BattleInfo == BattleType.NORMAL && !(battleCtr.InResumeSegment && battleCtr.resume.turn.info.type == TurnEnum.EndGame); } }
         public void ShowPopup(Action yes = null, Action no = null, int type = 0)
         {
             var userInfoService = SF.Get<UserInfoService>();
@@ -52,7 +52,7 @@ namespace Battle
                     {
                         if (battleCtr.model.curTurn.info.type == TurnEnum.EndGame && battleCtr.model.curTurn.info.team == TeamEnum.TeamA)
                         {
-                            if (battleCtr.model.BattleInfo == BattleType.NEW_PVP)
+                            if (battleCtr.model.BattleInfo == BattleType.NORMAL)
                                 battleCtr.PauseTimeScale(false);
                             return;
                         }
@@ -60,7 +60,7 @@ namespace Battle
                         // happens only when the host answers with Status 1.
                         if (BattleLogic.CheckSpendDiamondContinue())
                         {
-                            if (this.battleCtr.model.BattleInfo == BattleType.NEW_PVP)
+                            if (this.battleCtr.model.BattleInfo == BattleType.NORMAL)
                                 this.battleCtr.PauseTimeScale(false);
 
                             var result = new BattleProto.ContinueResult
@@ -111,7 +111,7 @@ namespace Battle
                     new BaseContext.Callback(
                         cancel =>
                         {
-                            if (battleCtr.model.BattleInfo == BattleType.NEW_PVP)
+                            if (battleCtr.model.BattleInfo == BattleType.NORMAL)
                                 battleCtr.PauseTimeScale(false);
                             ActionUtils.Exec(no);
                         })), userInfoService.FindOne().Diamond);
@@ -130,7 +130,7 @@ namespace Battle
             SceneManager.Instance.HideAllDialog();
             ShowPopup(() =>
             {
-                if (battleCtr.model.BattleInfo == BattleType.NEW_PVP)
+                if (battleCtr.model.BattleInfo == BattleType.NORMAL)
                     battleCtr.PauseTimeScale(false);
                 ActionUtils.Exec(yes);
             }, () =>
@@ -158,7 +158,7 @@ namespace Battle
                     }), new BaseContext.Callback(cancel =>
                    {
                        if (EndGameContinue) return;
-                       if (battleCtr.model.BattleInfo == BattleType.NEW_PVP)
+                       if (battleCtr.model.BattleInfo == BattleType.NORMAL)
                            battleCtr.PauseTimeScale(false);
                        ActionUtils.Exec(no);
                    })), battleCtr.battleUI.GetGoldNumber(), battleCtr.battleUI.DropOther, battleCtr.battleUI.DropMonster3, battleCtr.battleUI.DropMonster4);

@@ -1,6 +1,7 @@
 #pragma warning disable 1591, 0612, 0618, 3021
 
 using scg = global::System.Collections.Generic;
+using ItemNum = global::CommonObj.ItemNum;
 namespace BattleProto {
 
   #region Messages

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.IO;
 using pb = global::SilentOrbit.ProtocolBuffers;
+using ItemNum = global::CommonObj.ItemNum;
 namespace BattleProto {
   #region Messages
   /// <summary>

@@ -4,7 +4,7 @@ namespace BriteLix
 {
     public class SceneState
     {
-        public SceneState ( SceneContext context, ContextEnum contextEnum, Vector3 position, string localState)
+        public SceneState ( SceneContext context, ContextEnum contextEnum, Vector3 position, string localState = "")
         {
             LocalState = localState;
             Context = context;

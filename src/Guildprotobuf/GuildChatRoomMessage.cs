@@ -24,7 +24,11 @@ namespace Guildprotobuf
 
 		public string NotifyType { get; set; }
 
-		public long Time { get; set; }
+		/// <summary>
+		/// Height of the chat row showing this line, worked out once by the chat list; not sent. -1
+		/// until then.
+		/// </summary>
+		public float RowHeight { get; set; } = -1f;
 
 		public static GuildChatRoomMessage Deserialize(global::System.IO.Stream stream)
 		{
@@ -95,9 +99,6 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 72:
-						instance.Time = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -150,9 +151,6 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 72:
-						instance.Time = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -204,9 +202,6 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 72:
-						instance.Time = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -245,8 +240,6 @@ namespace Guildprotobuf
 				stream.WriteByte(66);
 				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.NotifyType));
 			}
-			stream.WriteByte(72);
-			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, (ulong)instance.Time);
 			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
 		}
 

@@ -311,7 +311,7 @@ namespace MultiData
 				if (!IsLockStage && VersionControl.IsApplyPushMissionV2 && area.AreaType != AreaTypeEnum.NORMAL)
 				{
 					UserMission mis = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_13);
-					if (mis != null && mis.StatusType != MissionStatusType.Receive) 
+					if (mis != null && mis.StatusType != MissionStatusTypeEnum.DONE) 
 					{
 						IsLockStage = true;
 					}

@@ -8,8 +8,6 @@ namespace Rentalprotobuf
 	{
 		public User() {}
 
-		public string Id { get; set; }
-
 		public string Name { get; set; }
 
 		public byte[] CustomData { get; set; }
@@ -60,12 +58,9 @@ namespace Rentalprotobuf
 					case -1:
 						return instance;
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
 						instance.Name = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 26:
+					case 18:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -97,12 +92,9 @@ namespace Rentalprotobuf
 					case -1:
 						throw new global::System.IO.EndOfStreamException();
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
 						instance.Name = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 26:
+					case 18:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -133,12 +125,9 @@ namespace Rentalprotobuf
 					case -1:
 						throw new global::System.IO.EndOfStreamException();
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
 						instance.Name = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
-					case 26:
+					case 18:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -154,19 +143,14 @@ namespace Rentalprotobuf
 		public static void Serialize(global::System.IO.Stream stream, User instance)
 		{
 			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
-			if (instance.Id != null)
-			{
-				stream.WriteByte(10);
-				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.Id));
-			}
 			if (instance.Name != null)
 			{
-				stream.WriteByte(18);
+				stream.WriteByte(10);
 				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.Name));
 			}
 			if (instance.CustomData != null)
 			{
-				stream.WriteByte(26);
+				stream.WriteByte(18);
 				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, instance.CustomData);
 			}
 			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);

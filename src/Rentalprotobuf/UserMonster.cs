@@ -1,27 +1,13 @@
 namespace Rentalprotobuf
 {
 	/// <summary>
-	/// The monster offered in a rental session: what a search lists, plus the full monster
-	/// (a serialized RentalHelperProto.UserMonster) in CustomData.
+	/// The monster offered in a rental session: CustomData is the full monster, a serialized
+	/// RentalHelperProto.UserMonster.
 	/// </summary>
 	[global::System.Serializable]
 	public class UserMonster
 	{
 		public UserMonster() {}
-
-		public string Id { get; set; }
-
-		public string MonsterId { get; set; }
-
-		public int Level { get; set; }
-
-		public int OverLimitLevel { get; set; }
-
-		public bool IsMaxLevel { get; set; }
-
-		public string ThumbnailImageId { get; set; }
-
-		public long MonsterPower { get; set; }
 
 		public byte[] CustomData { get; set; }
 
@@ -71,27 +57,6 @@ namespace Rentalprotobuf
 					case -1:
 						return instance;
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
-						instance.MonsterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 24:
-						instance.Level = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 32:
-						instance.OverLimitLevel = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 40:
-						instance.IsMaxLevel = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBool(stream);
-						continue;
-					case 50:
-						instance.ThumbnailImageId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 56:
-						instance.MonsterPower = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 66:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -123,27 +88,6 @@ namespace Rentalprotobuf
 					case -1:
 						throw new global::System.IO.EndOfStreamException();
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
-						instance.MonsterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 24:
-						instance.Level = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 32:
-						instance.OverLimitLevel = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 40:
-						instance.IsMaxLevel = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBool(stream);
-						continue;
-					case 50:
-						instance.ThumbnailImageId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 56:
-						instance.MonsterPower = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 66:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -174,27 +118,6 @@ namespace Rentalprotobuf
 					case -1:
 						throw new global::System.IO.EndOfStreamException();
 					case 10:
-						instance.Id = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 18:
-						instance.MonsterId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 24:
-						instance.Level = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 32:
-						instance.OverLimitLevel = (int)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 40:
-						instance.IsMaxLevel = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBool(stream);
-						continue;
-					case 50:
-						instance.ThumbnailImageId = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
-						continue;
-					case 56:
-						instance.MonsterPower = (long)global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
-						continue;
-					case 66:
 						instance.CustomData = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadBytes(stream);
 						continue;
 					default:
@@ -210,32 +133,9 @@ namespace Rentalprotobuf
 		public static void Serialize(global::System.IO.Stream stream, UserMonster instance)
 		{
 			var ms = global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Pop();
-			if (instance.Id != null)
-			{
-				stream.WriteByte(10);
-				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.Id));
-			}
-			if (instance.MonsterId != null)
-			{
-				stream.WriteByte(18);
-				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.MonsterId));
-			}
-			stream.WriteByte(24);
-			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, (ulong)instance.Level);
-			stream.WriteByte(32);
-			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, (ulong)instance.OverLimitLevel);
-			stream.WriteByte(40);
-			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBool(stream, instance.IsMaxLevel);
-			if (instance.ThumbnailImageId != null)
-			{
-				stream.WriteByte(50);
-				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.ThumbnailImageId));
-			}
-			stream.WriteByte(56);
-			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, (ulong)instance.MonsterPower);
 			if (instance.CustomData != null)
 			{
-				stream.WriteByte(66);
+				stream.WriteByte(10);
 				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, instance.CustomData);
 			}
 			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);

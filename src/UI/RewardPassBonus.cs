@@ -40,7 +40,7 @@ namespace UI
         /// Counts of 1 or less show no number at all, for example 1 gives "" and 3 gives "x3". A
         /// color tag is always added in front, so NumReward is never truly empty.
         /// </summary>
-        public RewardPassBonusIcon(string _image, int _numReward, bool _isSkill, AppData.MasterSkill _skillJewel, bool _isGotReward = false, bool _isShowTextSample = false)
+        public RewardPassBonusIcon(string _image, int _numReward, bool _isSkill = false, AppData.MasterSkill _skillJewel = null, bool _isGotReward = false, bool _isShowTextSample = false)
         {
             Image = _image;
             if (_numReward > 1)
