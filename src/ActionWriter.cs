@@ -91,9 +91,10 @@ public class ActionWriter : BaseModel, UserModel, JsonSerializer
         return MiniJSON.Json.Serialize(dict);
     }
 
-    public void SetUserInfo(AppData.UserInfo userInfo)
+    public ActionWriter SetUserInfo(AppData.UserInfo userInfo)
     {
         this.userInfo = userInfo;
+        return this;
     }
 
     /// <summary>

@@ -36,7 +36,7 @@ public class AniGameTitle : MonoBehaviour
 					bg01.sprite = s;
 					Logger.Log("bg_game_title_1 Load Success");
 				}
-			}, new Vector2(0.5f, 0.5f),isShared:true); 
+			}, new Vector2(0.5f, 0.5f),isCache:true); 
 
 		StreamingTextureManager.Instance.LoadLocalImageToSprite("Images/BGScene/bg_game_title_2.jpg",(s) => {
 				Logger.Log("bg_game_title_2 Load");
@@ -45,7 +45,7 @@ public class AniGameTitle : MonoBehaviour
 					bg02.sprite = s;
 					Logger.Log("bg_game_title_2 Load Success");
 				}
-			}, new Vector2(0.5f, 0.5f),isShared:true); 
+			}, new Vector2(0.5f, 0.5f),isCache:true); 
 	}
 
 	void Start() {

@@ -180,7 +180,7 @@ public class AreaService : DomainService<UserArea>, IService {
             // Only stages whose first-clear reward is always given and paid in diamonds. The first
             // match is returned, otherwise null.
             UserStage userStage = userArea.UserStageList.FirstOrDefault(s => s.MasterStage != null && s.MasterStage.FirstClearReward != null
-                && s.MasterStage.FirstClearRewardType == FirstClearRewardTypeEnum.ALWAYS && s.MasterStage.FirstClearReward.RewardType == RewardTypeEnum.DIAMOND);
+                && s.MasterStage.FirstClearRewardType == FirstClearRewardType.FIRST_CLEAR && s.MasterStage.FirstClearReward.RewardType == RewardTypeEnum.DIAMOND);
             return userStage;
         }
         return null;
@@ -725,7 +725,7 @@ public class AreaService : DomainService<UserArea>, IService {
             // Open only while one of the player's groups has a guerrilla slot running now, on a
             // matching weekday.
             UserInfo userInfo = userCrud.FindOne();
-            MasterGuerrillaQuest masterGuerrillaQuest = guerrillaCrud.GetListAll().FirstOrDefault(g => g.AreaId == areaId && userInfo != null && userInfo.GroupTypeList.Contains(g.GroupType) && TimeHelper.InTime(g.StartTime, g.EndTime, g.DayOfWeekTypeList));
+            MasterGuerrillaQuest masterGuerrillaQuest = guerrillaCrud.GetListAll().FirstOrDefault(g => g.AreaId == areaId && userInfo != null && userInfo.GroupTypeList.Contains(g.GroupType) && TimeHelper.InTime(g.StartTime, g.EndTime) && TimeHelper.InDayOfWeek(g.DayOfWeekTypeList, DayOfWeekTypeEnum.NONE));
             if (masterGuerrillaQuest == null) {
                 ActiveArea(areaId, false);
                 result.result = BusinessResult.FAIL;
@@ -1115,7 +1115,7 @@ public class AreaService : DomainService<UserArea>, IService {
     public bool CheckIndateGuerrillaQuest(UserArea userArea) {
         if (userArea.MasterArea != null && userArea.MasterArea.AreaType == AreaTypeEnum.GUERRILLA) {
             UserInfo userInfo = userCrud.FindOne();
-            MasterGuerrillaQuest masterGuerrillaQuest = guerrillaCrud.GetListAll().FirstOrDefault(g => g.AreaId == userArea.Id && userInfo != null && userInfo.GroupTypeList.Contains(g.GroupType) && TimeHelper.InTime(g.StartTime, g.EndTime, g.DayOfWeekTypeList));
+            MasterGuerrillaQuest masterGuerrillaQuest = guerrillaCrud.GetListAll().FirstOrDefault(g => g.AreaId == userArea.Id && userInfo != null && userInfo.GroupTypeList.Contains(g.GroupType) && TimeHelper.InTime(g.StartTime, g.EndTime) && TimeHelper.InDayOfWeek(g.DayOfWeekTypeList, DayOfWeekTypeEnum.NONE));
             if (masterGuerrillaQuest != null) {
                 return true;
             }

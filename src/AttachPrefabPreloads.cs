@@ -20,7 +20,7 @@ public class AttachPrefabPreloads : BetterBehaviour {
 	/// </summary>
 	public IEnumerator StartTurn() {
 		while(!NcEffectBehaviour.IsSafe()) {
-			this.LogWarningFormat("Some Battle Prefabs Loading....");
+			Logger.LogWarningFormat(this, "Some Battle Prefabs Loading....");
 			yield return null;
 		}
 		if (iResetPosition) {

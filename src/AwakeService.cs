@@ -449,7 +449,7 @@ public class AwakeService : DomainService<AppData.UserMonster>, BriteLix.IServic
     /// Get Effect Monster
     /// </summary>
     /// <returns></returns>
-    public string GetEffectAwake(AppData.UserMonster UserMonster, bool isBattle)
+    public string GetEffectAwake(AppData.UserMonster UserMonster, bool isBattle = false)
     {
         string effect = string.Empty;
         if (UserMonster != null && UserMonster.Awake > 0)

@@ -2,6 +2,7 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using HeroesChallengeConfig = AppData.HeroesChallengeConfig;
 
 /// <summary>
 /// Final-result panel for a challenge run. It shows the bonus breakdown and counts the total up

@@ -8,6 +8,7 @@ using System.Collections;
 using UnityEngine;
 using Unility;
 using TMPro;
+using Reward = CommonObj.Reward;
 
 #region BattleViewModel
 public partial class BattleViewModel : SceneContext
@@ -917,9 +918,9 @@ public partial class BattleViewModel : SceneContext
     {
         // When a tutorial step waits for the win tip, it takes over and calls SelectBattleDrop
         // itself instead of the dialog.
-        if (EventNotifier<TutorialEvent>.Inst.HasEvent(TutorialEvent.ON_SHOW_WIN_TIP))
+        if (EventNotifier<TutorialEvent>.Inst.HasEvent(TutorialEventDefine.ON_SHOW_WIN_TIP))
         {
-            EventNotifier<TutorialEvent>.Inst.Notify(TutorialEvent.ON_SHOW_WIN_TIP, (Action)delegate
+            EventNotifier<TutorialEvent>.Inst.Notify(TutorialEventDefine.ON_SHOW_WIN_TIP, (Action)delegate
             {
                 SelectBattleDrop();
             });

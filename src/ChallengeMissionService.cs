@@ -403,7 +403,7 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
         }
         else
         {
-            missions = notCompleteMissions.Where(s => s.ConditionType == ChallengeMissionConditionTypeEnum.None
+            missions = notCompleteMissions.Where(s => s.ConditionType == ChallengeMissionConditionTypeEnum.EQUIP_RUNE
                                                         && IsOkSourceType(userMonster, s.SourceTypeList)
                                                         && IsOkRarityType(userMonster, s.RarityTypeList)
                                                         && s.RuneList.Any(r => r.Id == runeId)).ToList();
@@ -514,7 +514,7 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
             var masterMonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(monsterId);
             if (masterMonster != null && masterMonster.MasterMonsterFamily != null)
             {
-                if (masterMonster.RarityType >= RarityTypeEnum.SR 
+                if (masterMonster.RarityType >= RarityTypeEnum.FOUR 
                     && masterMonster.MasterMonsterFamily.SourceType == MonsterSourceTypeEnum.EVENT_QUEST)
                 {
                     CompleteMission(missions);

@@ -210,7 +210,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         _seriesUpdate = new Dictionary<string, bool>();
         _familyUpdate = new Dictionary<string, bool>();
 
-        StorageHelper.Begin(isBulk:true);
+        StorageHelper.Begin(isUser: true);
         for (var i = 0; i < lstCollections.Count; i++)
         {
             var userCollection = GetUserCollectionReward(lstCollections[i].Id);
@@ -250,7 +250,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         // updates.
         CheckViewCollection(true);
 
-        StorageHelper.Commit(isBulk:true);
+        StorageHelper.Commit(isUser: true);
         UserDataSyncService.SyncForLogic(DataLogicType.COLLECTION_REWARD);
     }
     
@@ -380,7 +380,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
             return;
         }
 
-        StorageHelper.Begin(isBulk: true);
+        StorageHelper.Begin(isUser: true);
 
         _seriesUpdate = new Dictionary<string, bool>();
         _familyUpdate = new Dictionary<string, bool>();
@@ -494,7 +494,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
 
         }
 
-        StorageHelper.Commit(isBulk: true);
+        StorageHelper.Commit(isUser: true);
         UserDataSyncService.SyncForLogic(DataLogicType.COLLECTION_REWARD);
     }
 
@@ -667,7 +667,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         {
             return;
         }
-        StorageHelper.Begin(isBulk:true);
+        StorageHelper.Begin(isUser: true);
 
         foreach (MasterMonster monster in lstMonster)
         {
@@ -690,7 +690,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
                 Update(userCollection);
             }
         }
-        StorageHelper.Commit(isBulk:true);
+        StorageHelper.Commit(isUser: true);
 
         UserDataSyncService.SyncForLogic(DataLogicType.COLLECTION_REWARD);
     }
@@ -1335,7 +1335,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         {
             if (retry != null)
             {
-                SceneManager.Instance.ShowLoading(isShowOutGame: true, isProtection: true);
+                SceneManager.Instance.ShowLoading(true, true);
                 retry();
             }
         });

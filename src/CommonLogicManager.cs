@@ -197,7 +197,7 @@ public class CommonLogicManager : BriteLix.Singleton<CommonLogicManager>
             GachaService _gachaService = SF.Get<GachaService>();
             Logger.Log("Retry package one time: " + masterOneTimeShop.Id);
             _PopupService.CompleteOneTimeShop(masterOneTimeShop.Id, _diamondPackage.Id);
-            if (masterOneTimeShop.PackageType == PackageTypeEnum.GACHA)
+            if (masterOneTimeShop.PackageType == PackageType.GACHA)
             {
                 string gachaId = _userPreferenceService.GetString(GameDefine.GACHA_PACKAGE_ID + _diamondPackage.Id);
                 AppData.MasterGacha masterGacha = _gachaService.FindById(gachaId);
@@ -229,7 +229,7 @@ public class CommonLogicManager : BriteLix.Singleton<CommonLogicManager>
                             totalCumulativeReal = Achievement.TotalCumulativeReal;
                         }
 
-#if UNITY_EDITOR
+#if UNITY_EDITOR || !(UNITY_IPHONE || UNITY_ANDROID)
                         GarveTec.TransactionBuilder.TransactionServer transactionServer = GarveTec.TransactionBuilder.TransactionServer.DUMMY;
 #elif UNITY_IPHONE
                         GarveTec.TransactionBuilder.TransactionServer transactionServer = GarveTec.TransactionBuilder.TransactionServer.APPLE;
@@ -286,7 +286,7 @@ public class CommonLogicManager : BriteLix.Singleton<CommonLogicManager>
                     totalCumulativeReal = Achievement.TotalCumulativeReal;
                 }
 
-#if UNITY_EDITOR
+#if UNITY_EDITOR || !(UNITY_IPHONE || UNITY_ANDROID)
                 GarveTec.TransactionBuilder.TransactionServer transactionServer = GarveTec.TransactionBuilder.TransactionServer.DUMMY;
 #elif UNITY_IPHONE
                 GarveTec.TransactionBuilder.TransactionServer transactionServer = GarveTec.TransactionBuilder.TransactionServer.APPLE;
@@ -440,7 +440,7 @@ public class CommonLogicManager : BriteLix.Singleton<CommonLogicManager>
                 {
                     Instance.IsPlayGachaCampaign = true;
                     Instance.backScene = ContextEnum.SCENE_MYPAGE;
-                    if (originalItem.MasterGachaCampaign.GachaCampaignType == GachaCampaignTypeEnum.GACHA_MONSTER)
+                    if (originalItem.MasterGachaCampaign.GachaCampaignType == GachaCampaignTypeEnum.GACHA_MONSTER_BATCH)
                     {
                         SceneManager.Instance.SwitchState(ContextEnum.SCENE_ANIMATION_GACHA, buyResult.lstUserMonster, buyResult.lstUserSkillJewel, 0, string.Empty, AniGachaType.MONSTER, null, buyResult.ListUserMaterialGacha());
                     }

@@ -109,7 +109,7 @@ public class DialogBuyCoinBattleViewModel : DialogTimeScaleContext
         SceneManager.Instance.ShowLoading(true, true);
         yield return StartCoroutine(shopService.VerifyPurchase(userDiamonReceipt, status =>
         {
-            if (status == VerifyStatus.Success)
+            if (status == VerifyStatus.VerifyDone)
             {
                 BaseContext.Callback successCallback = (ps) =>
                 {
@@ -192,7 +192,7 @@ public class DialogBuyCoinBattleViewModel : DialogTimeScaleContext
         if (list.Count != DiamondPackages.Count)
         {
             DiamondPackages.Clear();
-            DiamondPackages.Add(list);
+            DiamondPackages.AddRange(list);
         }
 
         // The container is reset a moment later in unscaled time, so the reset also happens while

@@ -198,7 +198,7 @@ public class DialogBuyGrowthPackViewModel : DialogContext
 			{
 
 				// Success case
-				if (status == VerifyStatus.VerifyPendingSuccess)
+				if (status == VerifyStatus.VerifyDone)
 				{
 					BaseContext.Callback showDialog = (ps) =>
 					{	

@@ -172,7 +172,7 @@ public class DialogConfirmGachaStepUpViewModel : DialogContext
             // The animation type follows the step's gacha type: RARE_MONSTER_GACHA shows monsters,
             // any other type shows skill jewels.
             SceneManager.Instance.SwitchState(ContextEnum.SCENE_ANIMATION_GACHA, playGachaResult.lstUserMonster, playGachaResult.lstUserSkillJewel, MasterGachaStep.BatchQuantity, 
-                MasterGacha.Id, MasterGachaStep.GachaType == GachaTypeEnum.RARE_MONSTER_GACHA? AniGachaType.GachaMonster : AniGachaType.GachaSkillJewel, MasterGachaStep,
+                MasterGacha.Id, MasterGachaStep.GachaType == GachaTypeEnum.RARE_MONSTER_GACHA? AniGachaType.MONSTER : AniGachaType.SKILL, MasterGachaStep,
                 new List<UserMaterial>()); 
         }
         else
@@ -263,7 +263,7 @@ public class DialogConfirmGachaStepUpViewModel : DialogContext
         bool waitVerify = true;
         yield return StartCoroutine(SF.Get<ShopService>().VerifyPurchase(userDiamonReceipt, (status) =>
         {
-            if (status == VerifyStatus.Verified)
+            if (status == VerifyStatus.VerifyDone)
             {
                 var callback = new BaseContext.Callback((ps) =>
                 {

@@ -442,14 +442,14 @@ public class DialogEnterBattleViewModel : ModuleContext
 	}
 	
     /// <summary>
-    /// Reopens the dialog that matches the controller's remembered quest state. AreaSelect and
-    /// ShowQuest go straight to the quest dialog without a hide animation. Any other state maps its
+    /// Reopens the dialog that matches the controller's remembered quest state.
+    /// ShowQuest goes straight to the quest dialog without a hide animation. Any other state maps its
     /// quest type to the matching click handler.
     /// </summary>
     public void CheckDialogState() {
         _isIgnoreFirstTimeAni = true;
 
-        if (mainController.CurQuestEnum == MypageViewModel.QuestEnum.AreaSelect || mainController.CurQuestEnum == MypageViewModel.QuestEnum.ShowQuest) {
+        if (mainController.CurQuestEnum == MypageViewModel.QuestEnum.ShowQuest) {
             isNormal = true;
         } else {
             isNormal = false;

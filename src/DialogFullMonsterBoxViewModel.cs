@@ -43,7 +43,7 @@ public class DialogFullMonsterBoxViewModel : DialogContext
 
 		// Until that mission is accomplished, a shop-blocked message is shown and this dialog
 		// stays open.
-		if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.ACCOMPLISHED)
+		if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_EXTEND_MONSTER_BOX, new object[0]);
 			base.DialogCallBack(0, new object[0]);

@@ -268,7 +268,7 @@ public class DialogGachaRareViewModel : DialogContext
 		// fix normal sale
 		if (MasterGacha.GachaType == GachaTypeEnum.RARE_MONSTER_GACHA)
 		{
-			if (MasterGacha.DiscountType != FecBusinessEnum.DiscountTypeEnum.NONE)
+			if (MasterGacha.DiscountType != DiscountTypeEnum.NONE)
 			{
 				int numberPrice = SF.Get<GachaService>().GetDiscountPrice(MasterGacha.Id, 0);
 				if (numberPrice != -1 && Quantity == 1)

@@ -72,7 +72,7 @@ public class DialogIntroduceLoginRewardViewModel : DialogContext
             ShowIntroduceType = (ShowIntroduceType) args[0];
 
             var config = SF.Get<MasterAppSettingService>().GetConfig<AppData.LoginResourceConfig>();
-            if (ShowIntroduceType == ShowIntroduceType.A)
+            if (ShowIntroduceType == ShowIntroduceType.DayNorman)
             {
                 ImageId = config != null ? config.PopupAImageId : string.Empty;
                 if (userinfo != null)
@@ -130,7 +130,7 @@ public class DialogIntroduceLoginRewardViewModel : DialogContext
                 .SetInt(GameDefine.SHOW_APEAL_POPUP_LOGIN, (int) userinfo.TotalLogin);
             yield return new WaitForSeconds(0.5f);
 
-            if (ShowIntroduceType == ShowIntroduceType.A)
+            if (ShowIntroduceType == ShowIntroduceType.DayNorman)
             {
                 // Only an exact milestone count animates, matching the strict greater-than checks
                 // in PassParams.
@@ -166,7 +166,7 @@ public class DialogIntroduceLoginRewardViewModel : DialogContext
     public override void BeforeHide()
     {
         base.BeforeHide();
-        if (ShowIntroduceType == ShowIntroduceType.A)
+        if (ShowIntroduceType == ShowIntroduceType.DayNorman)
         {
             // Fades the day text back out; only type A faded it in.
             LeanTween.value(gameObject, 1, 0, 0.25f).setOnUpdate(UpdateValue);
@@ -188,7 +188,7 @@ public class DialogIntroduceLoginRewardViewModel : DialogContext
     public override void AfterHide()
     {
         base.AfterHide();
-        if (ShowIntroduceType == ShowIntroduceType.A)
+        if (ShowIntroduceType == ShowIntroduceType.DayNorman)
         {
             // Indexes listGet with listAnimation's count, so listGet must have at least as many
             // entries.

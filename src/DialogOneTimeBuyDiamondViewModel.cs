@@ -345,7 +345,7 @@ public class DialogOneTimeBuyDiamondViewModel : DialogContext
 		SceneManager.Instance.ShowLoading(true, true);
         yield return StartCoroutine(shopService.VerifyPurchase(userDiamondReceipt, (status) => {
 
-            if (status == VerifyStatus.VerifySuccess)
+            if (status == VerifyStatus.VerifyDone)
             {
                 Callback onCompleteVerify = (ps) =>
                 {

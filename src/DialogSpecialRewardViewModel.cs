@@ -149,7 +149,7 @@ public class DialogSpecialRewardViewModel : DialogContext
         }
         else
         {
-            LANBETOLog.LogScreen("DIALOG_SPECIAL_REWARD");
+            LANBETOLog.LogScreen("DIALOG_SPECIAL_REWARD", null);
             if ((MasterSpecialReward == null) ||
                 (MasterSpecialReward.Id != masterSpecialReward.Id))
             {
@@ -232,7 +232,7 @@ public class DialogSpecialRewardViewModel : DialogContext
             // Nothing to show: the dialog closes itself right away.
             if (MasterSpecialReward == null)
             {
-                DialogCallBack((int)(QuestEnum.BTN_END));
+                DialogCallBack((int)(GameDefine.ButtonCallback.Ok));
                 ActiveShowAnimation(false);
                 return;
             }
@@ -324,7 +324,7 @@ public class DialogSpecialRewardViewModel : DialogContext
         else
         {
             SceneManager.Instance.HideLoading();
-            DialogCallBack((int)(QuestEnum.BTN_END));
+            DialogCallBack((int)(GameDefine.ButtonCallback.Ok));
             ActiveShowAnimation(false);
         }
     }
@@ -539,7 +539,7 @@ public class DialogSpecialRewardViewModel : DialogContext
         // The pending reward is removed on close, so the next PassParams finds no reward and this
         // dialog closes itself.
         SF.Get<SpecialRewardService>().RemoveSpecialReward(true);
-        DialogCallBack((int)(QuestEnum.BTN_END));
+        DialogCallBack((int)(GameDefine.ButtonCallback.Ok));
         ActiveShowAnimation(false);
     }
     #endregion Method Binding

@@ -194,7 +194,7 @@ public class DialogStatusPassBonusViewModel : DialogContext
 			return;
 		}
 		NextIndex = string.Format(GameDefine.PASS_BONUS_REWARD_TYPE_2, NextIndex);
-		if (PassBonusPackage.PackageChoiceType == MonsterChoiceFirstSecondEnum.MONSTER_ONE)
+		if (PassBonusPackage.PackageChoiceType == MonpassPackageChoice.SINGLE)
 		{
 			TitleHeader = GameDefine.PASS_BONUS_HEADER_SINGLE;
 			AppData.MasterMonster masterMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
@@ -406,7 +406,7 @@ public class DialogStatusPassBonusViewModel : DialogContext
 			num = currentIndex + 1;
 		}
 		// Only the first entry matching the day is used in either list.
-		if (PassBonusPackage.PackageChoiceType == MonsterChoiceFirstSecondEnum.MONSTER_ONE)
+		if (PassBonusPackage.PackageChoiceType == MonpassPackageChoice.SINGLE)
 		{
 			foreach (CommonObj.MonsterReceiveDay receiveMonsterSingle in PassBonusPackage.MasterPassBonus.ReceiveMonsterSingleList)
 			{

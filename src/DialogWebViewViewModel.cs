@@ -247,7 +247,7 @@ public class DialogWebViewViewModel : DialogContext
             IsShowTextHelperPoint = false;
             TextHelperPoint = string.Empty;
 
-            if (curWebType == HelpViewModel.WebStaticType.HowToPlay)
+            if (curWebType == HelpViewModel.WebStaticType.Help)
             {
                 url = "1";
             }

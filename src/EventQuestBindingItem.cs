@@ -425,7 +425,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 		if(!IsLockArea && iconController.UserArea.MasterArea != null && iconController.UserArea.MasterArea.IsForMonpassUser) {
 			// Play-limit text is formatted with the played count and the limit, by reset period,
 			// for example 2 of 5 daily.
-			if(iconController.UserArea.MasterArea.ResetType != LimitBuyTypeEnum.NONE) {
+			if(iconController.UserArea.MasterArea.ResetType != LimitBuyTypeEnum.INFINITY) {
 				int playtime = iconController.UserArea.CurrentPlayTime;
 				int total = iconController.UserArea.MasterArea.LimitPlayTimes;
 				string str = string.Empty;
@@ -495,7 +495,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 			// place of the rotating header, unless it is a monpass area that already shows the
 			// header.
 			setActiveGO(bgBlack, !iconController.UserArea.IsActived);
-			if(iconController.UserArea.MasterArea.ResetType != LimitBuyTypeEnum.NONE)
+			if(iconController.UserArea.MasterArea.ResetType != LimitBuyTypeEnum.INFINITY)
 			{
 				if(iconController.UserArea.MasterArea.IsForMonpassUser && headerTopRight.activeSelf)
 				{

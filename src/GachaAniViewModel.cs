@@ -139,7 +139,7 @@ public class GachaAniViewModel : SceneContext
             var userMonster = SF.Get<MonsterService>().GetUserMonsterById(userMonsterId);
             if (userMonster != null)
             {
-                AppData.UserMonsterNew userMonsterNew = new AppData.UserMonsterNew(userMonster);
+                AppData.UserMonsterNew userMonsterNew = new AppData.UserMonsterNew(userMonster, userMonster.IsNew);
                 listMonster.Add(userMonsterNew);
             }
 
@@ -986,7 +986,7 @@ public class GachaAniViewModel : SceneContext
 
         if (SceneManager.Instance.NextState == ContextEnum.SCENE_ANIMATION_NEW_MONSTER)
         {
-            yield return StartCoroutine(FadeOutBlack(null, effectTime: 0.25f));
+            yield return StartCoroutine(FadeOutBlack(null, transitionTime: 0.25f));
         }
         else
         {

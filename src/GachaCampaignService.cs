@@ -94,8 +94,8 @@ public class GachaCampaignService : DomainService<UserGachaCampaign>, BriteLix.I
             if (userGachaCampaign.MasterGachaCampaign != null && userGachaCampaign.MasterGachaCampaign.GachaCampaignType == campaignType)
             {
                 if (userGachaCampaign.MasterGachaCampaign.GachaShowType == campaignShow 
-                    || userGachaCampaign.MasterGachaCampaign.GachaShowType == GachaShowTypeEnum.NONE
-                    || campaignShow == GachaShowTypeEnum.NONE)
+                    || userGachaCampaign.MasterGachaCampaign.GachaShowType == GachaShowTypeEnum.HOME_GACHA
+                    || campaignShow == GachaShowTypeEnum.HOME_GACHA)
                 {
                     lstChange.Add(userGachaCampaign);
                 }

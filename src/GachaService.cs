@@ -244,7 +244,7 @@ public class GachaService : DomainService<MasterGacha>, IService
         }
         else
         {
-            if (gacha.LimitBuyType != LimitBuyType.None)
+            if (gacha.LimitBuyType != LimitBuyTypeEnum.INFINITY)
             {
                 var crud = CRUDFactory.GetCRUDByModel<UserGacha>();
                 var userGacha = crud.FindById(gacha.Id);

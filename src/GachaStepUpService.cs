@@ -228,7 +228,7 @@ public class GachaStepUpService : DomainService<UserGachaStepUp>, BriteLix.IServ
                 if (userStepUp.CurrentStep >= userStepUp.MasterGachaStepUp.StepInfoList.Count)
                 {
                     //Reset Step to first step
-                    if (userStepUp.MasterGachaStepUp.EndStepType == GachaStepUpEndTypeEnum.RESET)
+                    if (userStepUp.MasterGachaStepUp.EndStepType == EndStepTypeEnum.RESET)
                     {
                         userStepUp.CurrentStep = 1;
                     }

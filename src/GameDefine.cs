@@ -339,7 +339,7 @@ public static class GameDefine
     public const string DAY_JOIN = "Day join. {0} {1} {2}";
     public const float DEFAULT_API_BACKUP_TIMEOUT = 60f;
     public const float DEFAULT_API_TIMEOUT = 30f;
-    public const string DEFAULT_BACKUP_IN_START_GAME = "Default backup in start game.";
+    public const bool DEFAULT_BACKUP_IN_START_GAME = false;
     public const int DEFAULT_CRITICAL_FREE_SPACE_REQUEST = 50;
     public const long DEFAULT_DELTA_TIME_LIMIT = 300L;
     public const bool DEFAULT_ENABLE_CHECKSUM_FILE = false;
@@ -348,9 +348,9 @@ public static class GameDefine
     public const bool DEFAULT_IS_FORCE_BACKUP_ALL_DATA = false;
     public const bool DEFAULT_IS_SHOW_BACKUP_DATA = true;
     public static readonly string[] DEFAULT_JP_NAME = new string[] { "Sakura", "Haruto", "Yui", "Sota", "Hina", "Ren", "Aoi", "Yuto", "Mei", "Riku" };
-    public const string DEFAULT_LOCAL_FILE_TIMEOUT = "Default local file timeout.";
+    public const float DEFAULT_LOCAL_FILE_TIMEOUT = 5f;
     public const int DEFAULT_MAX_COMPLETE_PORT_THREAD = 8;
-    public const string DEFAULT_MAX_SYNC_PENDING_LOGIC = "Default max sync pending logic.";
+    public const int DEFAULT_MAX_SYNC_PENDING_LOGIC = 50;
     public const int DEFAULT_MAX_WORKER_THREAD = 8;
     public const int DEFAULT_MINIMUM_FREE_SPACE_START_UP = 50;
     public const int DEFAULT_MIN_FREE_SPACE_FOR_UPDATE = 200;
@@ -360,7 +360,7 @@ public static class GameDefine
     public const string DEFAULT_PLAY_OFF_BATTLE_HISTORY = "Default play off battle history.";
     public const int DEFAULT_RANDOM_ANIM_FULL_COMPLETE = 30;
     public const float DEFAULT_TIME_FOR_SYNCE_BATTLE = 5f;
-    public const string DEFAULT_VARIATION_DATA_PROCESS = "Default variation data process.";
+    public const bool DEFAULT_VARIATION_DATA_PROCESS = false;
     public const string DENY_B = "Deny";
     public const string DENY_MEMBER_CONFIRM = "Deny member confirm. {0}";
     public const string DENY_MEMBER_FISNISH = "Deny member finished. {0}";

@@ -806,7 +806,7 @@ public class GiftboxService : DomainService<UserGift>
     /// Builds one gift per non-empty reward field by reflection. Each FieldMapper names the reward
     /// property to read and the gift property to write. A null rewardInfo yields an empty list.
     /// </summary>
-    public List<UserGift> GameRewardToGift(MasterGameReward rewardInfo, SourceTypeEnum giftSource, string eventId = "",
+    public List<UserGift> GameRewardToGift(MasterGameReward rewardInfo, SourceTypeEnum giftSource = SourceTypeEnum.NONE, string eventId = "",
         string description = "")
     {
         var giftList = new List<UserGift>();

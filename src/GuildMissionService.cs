@@ -75,7 +75,7 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
 
             }
 
-            if (MG.AreaType != EnumAreaType.NOMAL)
+            if (MG.AreaType != AreaTypeEnum.NORMAL)
             {
                 var area = SF.Get<StageService>().GetArea(stageId);
                 if (area != null && area.AreaType == MG.AreaType)

@@ -703,7 +703,7 @@ public class GuildScoreBattleViewModel : SceneContext
                 for (int i = 0; i < userTeam.UserMonsterList.Count; i++)
                 {
                     // Teams holding any rented monster are rejected here and sent to team editing.
-                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalMonsterStatus.NONE)
+                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalStatusTypeEnum.NONE)
                     {
                         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_GUILD_CONFIRM, DialogContext.CreateCallBacks(new BaseContext.Callback(OnClickToEditTeam)), GameDefine.BLOCK_TEAM_RENTAL_TITLE, GameDefine.BLOCK_TEAM_RENTAL_MESSAGE, GameDefine.BLOCK_TEAM_EDITTEAM, GameDefine.BLOCK_TEAM_CANCEL);
                         BlockScene.SetActive(false);
@@ -760,7 +760,7 @@ public class GuildScoreBattleViewModel : SceneContext
                 UserTeam userTeam = SF.Get<TeamService>().GetCurrentTeam();
                 for (int i = 0; i < userTeam.UserMonsterList.Count; i++)
                 {
-                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalMonsterStatus.NONE)
+                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalStatusTypeEnum.NONE)
                     {
                         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_GUILD_CONFIRM, DialogContext.CreateCallBacks(new BaseContext.Callback(OnClickToEditTeam)), GameDefine.BLOCK_TEAM_RENTAL_TITLE, GameDefine.BLOCK_TEAM_RENTAL_MESSAGE, GameDefine.BLOCK_TEAM_EDITTEAM, GameDefine.BLOCK_TEAM_CANCEL);
                         BlockScene.SetActive(false);
@@ -817,7 +817,7 @@ public class GuildScoreBattleViewModel : SceneContext
                 UserTeam userTeam = SF.Get<TeamService>().GetCurrentTeam();
                 for (int i = 0; i < userTeam.UserMonsterList.Count; i++)
                 {
-                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalMonsterStatus.NONE)
+                    if (userTeam.UserMonsterList[i] != null && userTeam.UserMonsterList[i].RentalStatusType != RentalStatusTypeEnum.NONE)
                     {
                         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_GUILD_CONFIRM, DialogContext.CreateCallBacks(new BaseContext.Callback(OnClickToEditTeam)), GameDefine.BLOCK_TEAM_RENTAL_TITLE, GameDefine.BLOCK_TEAM_RENTAL_MESSAGE, GameDefine.BLOCK_TEAM_EDITTEAM, GameDefine.BLOCK_TEAM_CANCEL);
                         BlockScene.SetActive(false);

@@ -65,7 +65,7 @@ public class LoadImageBG : MonoBehaviour
 		{ 
             // Exceptions thrown while starting the load are logged and swallowed; action is then
             // never called.
-            TextureManager.Instance.LoadBackgroundImage(bgType, action);
+            TextureManager.Instance.LoadBackgroundImage(bgType, action, true);
 		}
 		catch
 		{

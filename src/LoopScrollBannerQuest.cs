@@ -70,12 +70,12 @@ public class ItemBannerQuest : MonoBehaviour
                 CountUserClickAction action = new CountUserClickAction(CountUserClickAction.ClickTargetTypeEnum.BANNER_QUEST,BannerQuest.BannerId);
                 action.Write();
 
-                var log = new LANBETOLog.LANBETOLogBuilder();
+                var log = new GarveTec.LANBETOLogBuilder();
                 log.SetName("COUNT_USER_CLICK")
                    .Append("click_target_type", action.ClickTargetType)
                    .Append("target_value", action.TargetValue)
                    .Append("raw_value", action.RawValue);
-                LANBETOLog.LANBETOLog.LogEvent(log);
+                GarveTec.LANBETOLog.LogEvent(log);
             }
 
             SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QUEST_EVENT_TYPE, DialogContext.CreateCallBacks(OnCheckCloseDialogBattle), url, BannerQuest.BattleTypeEnum);

@@ -87,7 +87,7 @@ public class LoopScrollViewTeamBattle : ModuleContext
             if (VersionControl.IsApplyPushMissionV2)
             {
                 UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-                if (mission == null || mission.StatusType != MissionSave.MISSION_STATUS_TYPE.DOING)
+                if (mission == null || mission.StatusType != MissionStatusTypeEnum.DONE)
                 {
                     scrollRect.enabled = false;
                 }
@@ -95,7 +95,7 @@ public class LoopScrollViewTeamBattle : ModuleContext
             else
             {
                 UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_1);
-                if (mission != null && mission.StatusType != MissionSave.MISSION_STATUS_TYPE.DOING)
+                if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
                 {
                     scrollRect.enabled = false;
                 }
@@ -333,7 +333,7 @@ public class LoopScrollViewTeamBattle : ModuleContext
             }
 
             UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-            if(mission == null || mission.StatusType != MissionSave.MISSION_STATUS_TYPE.DOING)
+            if(mission == null || mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 scrollRect.enabled = false;
                 return false;
@@ -342,7 +342,7 @@ public class LoopScrollViewTeamBattle : ModuleContext
         else
         {
             UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_1);
-            if (mission != null && mission.StatusType != MissionSave.MISSION_STATUS_TYPE.DOING)
+            if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 scrollRect.enabled = false;
                 return false;

@@ -256,7 +256,7 @@ public class LoopScrollViewTeamBattleMulti : ModuleContext
             // In the newer mission flow, scrolling needs this mission to be ACTIVE and no
             // BlockScroll; the older flow blocks only when the mission exists and is not ACTIVE.
             AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-            if (mission == null || mission.StatusType != AppData.UserMission.Status.ACTIVE)
+            if (mission == null || mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 scrollRect.enabled = false;
                 return false;
@@ -265,7 +265,7 @@ public class LoopScrollViewTeamBattleMulti : ModuleContext
         else
         {
             AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_1);
-            if (mission != null && mission.StatusType != AppData.UserMission.Status.ACTIVE)
+            if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 scrollRect.enabled = false;
                 return false;

@@ -48,7 +48,7 @@ public class LoopScrollViewTeamMonster : ModuleContext
             if(VersionControl.IsApplyPushMissionV2)
             {
                 UserMission mission = SF.Get<MissionService>().GetUserMissionActive(GameDefine.MISSION_VER2_5);
-                if (mission != null && mission.StatusType == MissionSave.MISSION_STATUS_TYPE.DOING)
+                if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
                 {
                     scrollRect.enabled = !value;
                 }

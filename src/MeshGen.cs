@@ -73,7 +73,7 @@ public class MeshGen : MonoBehaviour
 
 
 	
-	public void SetUVAttribute(AttributeTypeEnum attribute, SkillAliasTypeEnum SkillAliasType, bool isLit, bool isMiss, bool isCoop, bool isChao, bool isSeal)
+	public void SetUVAttribute(AttributeTypeEnum attribute, SkillAliasTypeEnum SkillAliasType, bool isLit, bool isMiss, bool isCoop = false, bool isChao = false, bool isSeal = false)
     {
         int count = mesh.uv.Length;
         Vector2[] uvs = new Vector2[count];

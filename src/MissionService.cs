@@ -596,7 +596,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
     {
         BusinessResult result = new BusinessResult();
 
-        if (userMonster.IsMaxLevel && userMonster.MasterMonster.MonsterType == MonsterTypeEnum.NORMAL)
+        if (userMonster.IsMaxLevel && userMonster.MasterMonster.MonsterType == MonsterType.NORMAL)
         {
             switch (userMonster.Rarity)
             {
@@ -1524,7 +1524,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
             if (mission.MissionType == MissionTypeEnum.PUSH_MISSION && isActived)
             {
                 //for log
-                TutorialAction tutorialAction = new TutorialAction(userMissionId);
+                TutorialAction tutorialAction = new TutorialAction(userMissionId, false);
                 tutorialAction.Write();
                 if (tutorialAction.TutorialPoint != 0)
                 {

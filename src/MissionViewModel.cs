@@ -243,7 +243,7 @@ public class MissionViewModel : SceneContext
         if (IsBack && CurSelectMission != null)
         {
             if (!IsLockMission || (IsLockMission && CurSelectMission.MasterMission != null && CurSelectMission.MasterMission.PageType == PageType.PAGE_1))
-                if (CurSelectMission.StatusType == MissionMapEnum.MISSIONMAP_INPROGRESS)
+                if (CurSelectMission.StatusType == MissionStatusTypeEnum.DONE)
                 {
                     if (isLinkMissionDone)
                     {
@@ -253,7 +253,7 @@ public class MissionViewModel : SceneContext
                     {
                         foreach (var sm in CurSelectMission.SubMissionList)
                         {
-                            if (sm.StatusType != MissionMapEnum.MISSIONMAP_INPROGRESS)
+                            if (sm.StatusType != MissionStatusTypeEnum.DONE)
                             {
                                 isAutoSnap = true;
                                 break;
@@ -958,7 +958,7 @@ public class MissionViewModel : SceneContext
 		{
 			UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_18);
 
-			if (mission != null && mission.StatusType == MissionMapEnum.MISSIONMAP_INPROGRESS && !SF.Get<AreaService>().CheckStartInitSpecialArea()) {
+			if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE && !SF.Get<AreaService>().CheckStartInitSpecialArea()) {
 				IsShowGuildMission = true;
 			}
 		}

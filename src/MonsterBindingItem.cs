@@ -363,22 +363,22 @@ public class MonsterBindingItem : MonoBehaviour, IBinding, ISort, IPointerUpHand
         }
     }
 
-    public AppData.MonsterType SetMonsterType
+    public MonsterType SetMonsterType
     {
         set
         {
             switch (value)
             {
-                case AppData.MonsterType.NORMAL:
-                case AppData.MonsterType.MATERIAL_FUSION:
+                case MonsterType.NORMAL:
+                case MonsterType.MATERIAL_FUSION:
                     ActiveImage(goldGO, false);
                     ActiveImage(expGO, false);
                     break;
-                case AppData.MonsterType.EXP:
+                case MonsterType.EXP:
                     ActiveImage(goldGO, false);
                     ActiveImage(expGO, true);
                     break;
-                case AppData.MonsterType.GOLD:
+                case MonsterType.GOLD:
                     ActiveImage(goldGO, true);
                     ActiveImage(expGO, false);
                     break;

@@ -400,7 +400,7 @@ public class MonsterBoxViewModel : SceneContext
 
         // A lease that is new and in progress is tracked as rental; any other lease whose icon is
         // cached is dropped from both maps so the next list rebuild makes a fresh icon.
-        if (!listRental.ContainsKey(lease.UserMonster.Id) && lease.StatusType == UserLeaseStatusTypeEnum.IN_PROGRESS)
+        if (!listRental.ContainsKey(lease.UserMonster.Id) && lease.StatusType == UserRentalStatusEnum.RENTAL)
         {
             listRental.Add(lease.UserMonster.Id, lease.UserMonster);
         }

@@ -7,14 +7,14 @@ public class MonsterEventTicketDrop
     public MonsterEventTicketDrop(string thumbnailImageId, bool isAvailable, string areaId, string monsterId)
     {
         ThumbnailImageId = thumbnailImageId;
-        IsAvailable = isAvailable;
+        IsEventRunning = isAvailable;
         AreaId = areaId;
         MonsterId = monsterId;
     }
 
     public string ThumbnailImageId { get; private set; }
 
-    public bool IsAvailable { get; private set; }
+    public bool IsEventRunning { get; set; }
 
     public string AreaId { get; private set; }
 

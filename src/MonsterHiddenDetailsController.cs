@@ -84,7 +84,7 @@ public class MonsterHiddenDetailsController : SceneContext
                 foreach (var item in userMonster.PassiveSkill.ListMasterPassiveEffect)
                 {
                     // Only unconditional tolerance effects against a real bad status are listed.
-                    if (item.EffectType == PassiveEffectTypeEnum.STATE_TOLERANCE && item.StatusType != BadStatusEnum.None && item.ConditionList.Count == 0)
+                    if (item.EffectType == PassiveEffectTypeEnum.STATE_TOLERANCE && item.StatusType != StatusTypeEnum.NONE && item.ConditionList.Count == 0)
                     {
                         listEffectSkillTolerance.Add(item);
                     }

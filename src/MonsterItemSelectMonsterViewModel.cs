@@ -94,7 +94,7 @@ public class MonsterItemSelectMonsterViewModel : SceneContext
         mainController.OnClickSortAction += OnClickSort;
         mainController.OnClickAction += OnChooseMonsterEdit;
         // Rented monsters and fusion-material monsters cannot be chosen to receive a rune.
-        mainController.AddDisableFilter(monsterIcon => monsterIcon.UserMonster.RentalStatusType != RentalType.NO_RENTAL
+        mainController.AddDisableFilter(monsterIcon => monsterIcon.UserMonster.RentalStatusType != RentalStatusTypeEnum.NONE
                                                         || monsterIcon.UserMonster.MasterMonster.MonsterType == MonsterType.MATERIAL_FUSION);
         mainController.OnClickDisableMonster += OnSelectMonsterDisable;
         mainController.IsShowRuneBanner = true;

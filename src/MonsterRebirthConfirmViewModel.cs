@@ -239,7 +239,7 @@ public class MonsterRebirthConfirmViewModel : SceneContext
             MonsterThumnail.sprite = spr;
             isReadyShow = true;
             UIIndicator.Hide();
-        }, true);
+        });
 
         // Slot panels exist only for 4 and 6 skills; any other count, or the out-of-range slot,
         // shows neither panel.

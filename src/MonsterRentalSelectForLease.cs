@@ -90,7 +90,7 @@ public class MonsterRentalSelectForLease : SceneContext
         _isSelected = true;
         mainController.Show ();
         mainController.isSmallBox = false;
-        mainController.Init (isInteractable: true);
+        mainController.Init (true);
         mainController.OnClickAction += OnChooseMonsterLease;
         mainController.OnClickSortAction+=OnClickSort;
         mainController.OnClickDisableMonster += OnSelectMonsterDisable;

@@ -6,7 +6,6 @@ using Foundation.Databinding.View;
 using Foundation.Databinding.Model;
 using Rentalprotobuf;
 using System;
-using Logger = Foundation.Databinding.Logger;
 
 /// <summary>
 /// Guest search: connects over a websocket, lists nearby lenders and joins one session.

@@ -872,7 +872,7 @@ public class MonsterService : DomainService<UserMonster>, BriteLix.IService {
         for (var i=0; i < allMonsterUser.Count(); i++){
             var userMonster = allMonsterUser[i];
             // only for normal quest
-            if (userMonster.MasterMonster.MonsterType != MonsterTypeEnum.NONE) {
+            if (userMonster.MasterMonster.MonsterType != MonsterType.NORMAL) {
                 continue;
             }
             

@@ -289,7 +289,7 @@ public class MultiGuildService : Singleton<MultiGuildService>
 	{
 		if (!IsOpen)
 		{
-			return IsOpenOrConnecting ? WebSocketNetworkStatus.Connecting : WebSocketNetworkStatus.Close;
+			return IsOpenOrConnecting ? WebSocketNetworkStatus.Conecting : WebSocketNetworkStatus.Close;
 		}
 			
 		float timePingDate = 0;

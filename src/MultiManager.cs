@@ -13,6 +13,8 @@ using WebSocketSharp;
 using Firebase.Messaging;
 using Player = BattleProto.Player;
 using MasterStage = AppData.MasterStage;
+using MasterArenaSeason = AppData.MasterArenaSeason;
+using MasterArenaSeasonOffline = AppData.MasterArenaSeasonOffline;
 
 #region OPERATION
 
@@ -1300,7 +1302,7 @@ public class MultiManager : Singleton<MultiManager> {
     /// kept for a reconnect. With true, everything is torn down and the next Connect rebuilds the
     /// service.
     /// </summary>
-    public void Disconnect(bool resetService) {
+    public void Disconnect(bool resetService = true) {
         if (!resetService) {
             try {
                 Logger.LogWarningFormat(gameObject, "Close web socket");
@@ -2773,7 +2775,7 @@ public class MultiManager : Singleton<MultiManager> {
         // A mission with no record counts as finished, and so does a missing mission service...
         // wait, no: a missing service counts as not finished. Only a record that exists and is not
         // COMPLETED blocks.
-        if (missionData != null && missionData.StatusType != AppData.MissionStatusType.COMPLETED) {
+        if (missionData != null && missionData.StatusType != MissionStatusTypeEnum.COMPLETED) {
             Logger.Log("IsFinishMission -- cachedRoomSetting=null -- " + mission);
             return false;
         }

@@ -433,7 +433,7 @@ public partial class MypageViewModel : SceneContext
                     var missionData = chalengeMissionService.GetUserChallengeMission("2");
                     if (isDone == true && missionData != null)
                     {
-                        if (missionData.StatusType == MissionStatusTypeEnum.COMPLETED || missionData.StatusType == MissionStatusTypeEnum.CONFIRMED)
+                        if (missionData.StatusType == MissionStatusTypeEnum.COMPLETED || missionData.StatusType == MissionStatusTypeEnum.DONE)
                         {
                             userPreferenceService.SetBool(GameDefine.PRE_BADGE_EFFORT_NEED_SHOW, true);
                             needshowPresentMission = true;
@@ -499,7 +499,7 @@ public partial class MypageViewModel : SceneContext
         var missionLevel4 = missionService.GetUserMission(GameDefine.MISSION_4);
         // Footer buttons 2, 3 and 5, news and booking stay locked until mission 4 is confirmed.
         // With no mission 4 record at all, they count as unlocked.
-        if (missionLevel4 != null && missionLevel4.StatusType != MissionStatusTypeEnum.CONFIRMED)
+        if (missionLevel4 != null && missionLevel4.StatusType != MissionStatusTypeEnum.DONE)
         {
             SceneManager.Instance.MainMenuViewModel.FooterButtons[2].LockButton(true);
             SceneManager.Instance.MainMenuViewModel.FooterButtons[5].LockButton(true);
@@ -517,7 +517,7 @@ public partial class MypageViewModel : SceneContext
         // A pre-completed push mission takes over: with no reward dialogs queued, its start dialog
         // opens and the screen stays blocked. If reward dialogs are queued, the rest is deferred
         // to a later pass.
-        _preUserMission = missionService.PrecompletedPushMission.FirstOrDefault();
+        _preUserMission = missionService.PrecompletedPushMission.Values.FirstOrDefault();
         if (listgift.Count == 0)
         {
             if (_preUserMission != null)
@@ -841,7 +841,7 @@ public partial class MypageViewModel : SceneContext
         {
             // In the V2 flow, PvP is checked only after the guild push mission is confirmed.
             var missionPushGuild = missionService.GetUserMission(GameDefine.MISSION_VER2_18);
-            if (missionPushGuild != null && missionPushGuild.StatusType == MissionStatusTypeEnum.CONFIRMED)
+            if (missionPushGuild != null && missionPushGuild.StatusType == MissionStatusTypeEnum.DONE)
             {
                 this.CheckPvp();
             }

@@ -42,7 +42,7 @@ public partial class MypageViewModel : SceneContext
 				if (valierTeam.result != BusinessResult.SUCCESS)return;
 				// Indexes the first monster of the current team, so a valid team is assumed to
 				// have at least one monster. The team's level is passed as the search level.
-				APIMultiSearchRoom api = new APIMultiSearchRoom(false,0,999, tsrv.GetCurrentTeam().UserMonsterList[0].Level);
+				APIMultiSearchRoom api = new APIMultiSearchRoom(false,0,999, tsrv.GetCurrentTeam().UserMonsterList[0].Level, null, false, null);
 				api.OnComplete = delegate(bool result) {
 					ShowBadgeMultiRoom = result;
 				};
@@ -198,7 +198,7 @@ public partial class MypageViewModel : SceneContext
 			mission    = missionService.GetUserMission(GameDefine.MISSION_4);
 		else
 			mission    = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
-		if (TutorialService.IsTutorial() || (mission != null && mission.StatusType != MissionStatusTypeEnum.CLEAR)) return;
+		if (TutorialService.IsTutorial() || (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)) return;
 		NewsService newsService = SF.Get<NewsService>();
 		List<AppData.MasterNews> newsListAvailable = newsService.GetAllNewsAvailable();
 		if (newsListAvailable.Count <= 0) return;
@@ -216,7 +216,7 @@ public partial class MypageViewModel : SceneContext
 			mission    = missionService.GetUserMission(GameDefine.MISSION_1);
 		else
 			mission    = missionService.GetUserMission(GameDefine.MISSION_VER2_1);
-		if (TutorialService.IsTutorial() || (mission != null && mission.StatusType != MissionStatusTypeEnum.CLEAR)) return;
+		if (TutorialService.IsTutorial() || (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)) return;
 		int helperTime 	  	 =  userPreferenceService.GetHelpedTime();
 		int goodJob		  	 =	userPreferenceService.GetNumGoodJob();
 		int goodJobTotal 	 = userInfoService.FindOne().GoodJob;
@@ -269,7 +269,7 @@ public partial class MypageViewModel : SceneContext
 	/// opened, and shows the arrow again when the cached push mission is a quest or event-init
 	/// clear.
 	/// </summary>
-	public void ActiveModuleEnterBattle(bool isActive)
+	public void ActiveModuleEnterBattle(bool isActive = true)
 	{
 		if(!isActive)
 		{
@@ -484,7 +484,7 @@ public partial class MypageViewModel : SceneContext
 		AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
 		// Gacha opens only after the v2 gate mission is cleared. Otherwise the lock message is
 		// shown.
-		if (mission != null && mission.StatusType == MissionStatusTypeEnum.CLEAR)
+		if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchState(ContextEnum.SCENE_GACHA);
 		}
@@ -497,7 +497,7 @@ public partial class MypageViewModel : SceneContext
 	public void OnClickMoveToSpecialShop(params object[] args)
 	{
 		AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-		if (mission != null && mission.StatusType == MissionStatusTypeEnum.CLEAR)
+		if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchState(ContextEnum.SCENE_SPECIAL_SHOP);
 		}

@@ -374,7 +374,7 @@ public partial class MypageViewModel : SceneContext
                         var userSession = SF.Get<HeroesChallengeService>().GetCurrentUserSeason();
                         // The sending-reward message is shown only while the user's season is
                         // still in progress.
-                        if (userSession !=null && userSession.StatusType == UserStatusTypeEnum.STATUS_IN_PROGRESS)
+                        if (userSession !=null && userSession.StatusType == HeroesChallengeStatus.NONE)
                         {
                             //set message before time
                             StatisticAndReward.text = GameDefine.TITLE_ARENA_MODE_SENDING_REWARD;

@@ -176,7 +176,7 @@ public class PopupShopService : DomainService<UserOneTimeShop>
     public void UnlockPopup(PvpModeType pvpMode, bool isWin) {
         var resultType = isWin ? ResultTypeEnum.WIN : ResultTypeEnum.LOSE;
         var listPopup = GetInactivePopup().Where(s => s.MasterOneTimeShop.SceneType == SceneTypeEnum.PVP_RESULT
-                                                    && (s.MasterOneTimeShop.PvpType == PvpModeType.NONE || s.MasterOneTimeShop.PvpType == pvpMode)
+                                                    && (s.MasterOneTimeShop.PvpType == PvpModeType.ALL || s.MasterOneTimeShop.PvpType == pvpMode)
                                                     && (s.MasterOneTimeShop.ResultType == ResultTypeEnum.NONE || s.MasterOneTimeShop.ResultType == resultType));
         foreach(var popup in listPopup) {
             ActiveOneTimeShop(popup.Id);

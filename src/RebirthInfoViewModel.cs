@@ -1,4 +1,3 @@
-using CollectionSelectEvent = AppData.CollectionSelectEvent<AppData.UserMonster>;
 using System;
 using UnityEngine;
 using AppData;

@@ -676,7 +676,7 @@ public class RentalService : DomainService<UserMonster>, IService
 
         // A lease that is missing, already rewarded, or still in NONE status yields no gift. This
         // keeps a lease from paying out twice.
-        if (userLeaseObj == null || userLeaseObj.IsReward || userLeaseObj.StatusType==UserRentalStatusEnum.NONE){
+        if (userLeaseObj == null || userLeaseObj.IsReward || userLeaseObj.StatusType==UserRentalStatusEnum.RENTAL){
             result.result = BusinessResult.FAIL;
             result.errorCode = RentalService.RentalServiceResult.ERROR_CODE_RENTAL_REWARD_INVALID;
             result.errorMessage = RentalService.RentalServiceResult.ERROR_MESSAGE_RETAL_REWARD_INVALID;

@@ -1005,7 +1005,7 @@ public class SceneAreaEventViewModel : SceneContext
                 IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewad > 0;
                 NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewad;
 
-                if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NO_VALUE)
+                if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NONE)
                 {
                     IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
                     NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewadObj.Num;
@@ -1084,7 +1084,7 @@ public class SceneAreaEventViewModel : SceneContext
                 IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewad > 0;
                 NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewad;
 
-                if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NO_VALUE)
+                if (_userArea.MasterArea.FirstClearRewadObj != null && _userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NONE)
                 {
                     IsShowAreaFirstClearReward = _userArea.StatusType != QuestStatusTypeEnum.COMPLETED && _userArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && _userArea.MasterArea.FirstClearRewadObj.Num > 0;
                     NumAreaFirstClearReward = _userArea.MasterArea.FirstClearRewadObj.Num;

@@ -427,7 +427,7 @@ public class SceneArenaAutojoin : SceneContext
                     allowbotRule2 = isActiveBootRule2();
                 }
 
-                MultiManager._Instance.SearchRoomPvP(roomType, rs, true, team.UserMonsterList, page, total, allowbotRule1: allowbotRule1, allowbotRule2: allowbotRule2);
+                MultiManager._Instance.SearchRoomPvP(roomType, rs, true, team.UserMonsterList, page, total, allowBotRule1: allowbotRule1, allowBotRule2: allowbotRule2);
 
             }
             else
@@ -644,7 +644,7 @@ public class SceneArenaAutojoin : SceneContext
         var team = SF.Get<TeamService>().GetCurrentTeam();
         
         MultiManager._Instance.CreateRoomPvP(roomType, MultiManager._Instance.Me.Nickname, null, team.UserMonsterList, 1, 1, false, false, 0,
-            userSeason.ArenaRank, userSeason.ArenaClass.ToString(), statusLeague: currentUser.StatusLeague.ToString(), limitDame: team.LimitDameArena);
+            userSeason.ArenaRank, userSeason.ArenaClass.ToString(), statusLeague: currentUser.StatusLeague.ToString(), arenaDameFactor: team.LimitDameArena);
     }
 
     public void OnCreatedRoom(Gameprotobuf.AcceptRoomMsg msg)

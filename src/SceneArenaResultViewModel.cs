@@ -1,3 +1,4 @@
+using Battle;
 using Foundation.Databinding.View;
 using Gameprotobuf;
 using System;

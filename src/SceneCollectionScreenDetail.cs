@@ -483,13 +483,13 @@ public class SceneCollectionScreenDetail : SceneContext
 		LstFamilySort = UserCollectionReward.MasterCollectionReward.ListFamily;
 		if (IsMyself)
 		{
-			SceneManager.Instance.ShowLoading(isInxecutable: true, isShowAnim: true);
+			SceneManager.Instance.ShowLoading(true, true);
 			LstFamilyInit = SF.Get<CollectionRewardService>().GetListUserFamily(UserCollectionReward.Id);
 			InitData();
 		}
 		else if (!string.IsNullOrEmpty(ViewUserId))
 		{
-			SceneManager.Instance.ShowLoading(isInxecutable: true, isShowAnim: true);
+			SceneManager.Instance.ShowLoading(true, true);
 			SF.Get<CollectionRewardService>().GetCustomerCollectionFamily(ViewUserId, LstFamilySort, OnGetCustomerFamilySuccess, OnGetCustomerFamilyFail);
 		}
 		else
@@ -644,7 +644,7 @@ public class SceneCollectionScreenDetail : SceneContext
 		// while a monster is zoomed. The cancel sound plays in every case.
 		if (!IsShowAnimation && base.Status == BaseContext.ContextStatus.SHOW && currentZoom == null)
 		{
-			SceneManager.Instance.SwitchBackState(IsMyself ? ViewMode.MYSELF : ViewMode.FRIEND, sortCollectionType, ViewUserId, LastScrollValue);
+			SceneManager.Instance.SwitchBackState(IsMyself ? ViewMode.Myselft : ViewMode.Customer, sortCollectionType, ViewUserId, LastScrollValue);
 		}
 		if (SoundManager._Instance != null)
 		{

@@ -76,7 +76,7 @@ public class SceneEditStampViewModel : SceneContext
     public StampIconViewModel currentStampIconViewModel = null;
     public StampIconBoxData currentStampIconBoxData;
     StampIconControl currentStampSelect = null;
-    public FilterStampType filterStampType = FilterStampType.NONE;
+    public FilterStampType filterStampType = FilterStampType.ALL;
     public SortStampType sortStampType = SortStampType.NONE;
     float _alPhaValue = 0;
     MissionService missionService = SF.Get<MissionService>();
@@ -403,7 +403,7 @@ public class SceneEditStampViewModel : SceneContext
     }
     void CheckIsSortOrFilter()
     {
-        if (filterStampType != FilterStampType.NONE || sortStampType != SortStampType.NONE)
+        if (filterStampType != FilterStampType.ALL || sortStampType != SortStampType.NONE)
         {
             IsSortOrFilter = true;
         }

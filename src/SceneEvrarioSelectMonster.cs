@@ -8,6 +8,7 @@ using Spine.Unity;
 using System;
 using Gameprotobuf;
 using Foundation.Databinding.Model;
+using UserMonster = AppData.UserMonster;
 
 public class SceneEvrarioSelectMonster : SceneContext
 {

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using AppData;
+using static CommonObj;
 
 /// <summary>
 /// Offline version of the arena top screen; each override points the shared arena screen at the

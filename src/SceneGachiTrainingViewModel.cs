@@ -2,7 +2,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Battle;
-using FarmCore;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;

@@ -205,7 +205,7 @@ public class SceneGachiTraningTutorialAViewModel : SceneGachiViewModel
             {
                 foreach (AppData.UserMonster monster in userTeamSelected.UserMonsterList)
                 {
-                    if (monster != null && monster.RentalStatusType != RentalStatusType.NONE_RENTAL)
+                    if (monster != null && monster.RentalStatusType != RentalStatusTypeEnum.NONE)
                     {
                         containRentMonster = true;
                     }

@@ -1294,7 +1294,7 @@ public class SceneGachiViewModel : SceneContext {
         AppData.MasterGameReward tempGame = gamerewardservice.FindById(item.Id);
         if (tempGame != null)
         {
-            List<AppData.UserGift> listReward = GiftboxService.GameRewardToGift(tempGame);
+            List<AppData.UserGift> listReward = GiftboxService.GameRewardToGift(tempGame, SourceTypeEnum.NONE);
             int tempState = 0;
             if (currentUser != null)
             {

@@ -206,7 +206,7 @@ public class SceneGuildSettingViewModel : SceneContext
 		if (IsArbitrary != isArbitrary)
 		{
 			changeArbitrary = isArbitrary;
-			SF.Get<GuildService>().UpdateMemberInfo(userGuild.Id, null, iconChat: null, isAcceptPromote: isArbitrary, null, null, OnChangeComplete, OnErrChangeSetting);
+			SF.Get<GuildService>().UpdateMemberInfo(userGuild.Id, null, chatIcon: null, isAcceptPromote: isArbitrary, null, null, OnChangeComplete, OnErrChangeSetting);
 		}
 	}
 

@@ -105,7 +105,7 @@ public class ScenePvPAutojoin : SceneContext
     void StartSearch()
     {
         requireBot = true;
-        MultiManager._Instance.Connect(auto_connect: true, alwaysSendHB: true);
+        MultiManager._Instance.Connect(true, true);
         MultiManager._Instance.OnSearchRoomCallback = OnSearchRoomResult;
         // Restarts the countdown; with TIME_OUT 120 and botTime 30, the bot check in Update
         // triggers once timer falls below 90.
@@ -151,7 +151,7 @@ public class ScenePvPAutojoin : SceneContext
             else
             {
                 MultiManager._Instance.OnWebsoketOpen = OnReconnectOK;
-                MultiManager._Instance.Connect(auto_connect: true, alwaysSendHB: true);
+                MultiManager._Instance.Connect(true, true);
             }
         }
     }
@@ -258,7 +258,7 @@ public class ScenePvPAutojoin : SceneContext
             if (MultiManager._Instance.Service == null || !MultiManager._Instance.Service.IsOpenOrConnecting)
             {
                 MultiManager._Instance.OnWebsoketOpen = OnReconnectOK;
-                MultiManager._Instance.Connect(auto_connect: true, alwaysSendHB: true);
+                MultiManager._Instance.Connect(true, true);
             }
         }
         if (searching)

@@ -698,10 +698,10 @@ public class SceneQuestRewardViewModel : SceneContext
 		// During the tutorial, a loading overlay stays up until downloading reaches STEP_3 or no
 		// download threads remain. It checks once per second.
 		if (!TutorialManager.IsFinishTutorial
-		    && SF.Get<UserPreferenceService> ().DownloadStep < DownloadStepType.STEP_3 && GameSetting.DownloadThread() > 0) {
+		    && SF.Get<UserPreferenceService> ().DownloadStep < ResourceService.DownloadStepType.TUTORIAL_STEP_3 && GameSetting.DownloadThread() > 0) {
 			SceneManager.Instance.ShowLoading (true, true);
 			yield return null;
-			while (SF.Get<UserPreferenceService> ().DownloadStep < DownloadStepType.STEP_3 && GameSetting.DownloadThread() > 0)
+			while (SF.Get<UserPreferenceService> ().DownloadStep < ResourceService.DownloadStepType.TUTORIAL_STEP_3 && GameSetting.DownloadThread() > 0)
 			{
 				yield return new WaitForSeconds (1f);
 			}
@@ -1227,7 +1227,7 @@ public class SceneQuestRewardViewModel : SceneContext
 			// Killer rewards are only shown here for quests, or for multiplayer games without a
 			// multiplayer reward. Otherwise they are shown inside the multiplayer bonus branch
 			// below.
-			if ((model.BattleInfo == BattleType.QUEST || (model.BattleInfo == BattleType.MULTI && result.MultiReward.Count == 0) ) && !preShowKillerReward && result.KillerReward.Count > 0) {
+			if ((model.BattleInfo == BattleType.SINGLE || (model.BattleInfo == BattleType.MULTI && result.MultiReward.Count == 0) ) && !preShowKillerReward && result.KillerReward.Count > 0) {
 				ShowMainTab = false;
 				StartAnimKillerReward = false;
 				IsShowKillerReward = true;
@@ -1268,7 +1268,7 @@ public class SceneQuestRewardViewModel : SceneContext
             {
 				// The special reward dialog waits until the multiplayer or killer reward
 				// animations have finished. Until then, taps do nothing.
-				if ((MultiBonusReward && !isDoneAnimMulti) || (model.BattleInfo == BattleType.QUEST && result.KillerReward.Count > 0 && !isDoneKillerRewardAnim)) {
+				if ((MultiBonusReward && !isDoneAnimMulti) || (model.BattleInfo == BattleType.SINGLE && result.KillerReward.Count > 0 && !isDoneKillerRewardAnim)) {
 					return;
 				}
 				IsShowKillerReward = false;

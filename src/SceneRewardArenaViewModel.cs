@@ -367,7 +367,7 @@ public class SceneRewardArenaViewModel : SceneContext {
     private IEnumerator CreateRewardItem(RewardRange item) {
         MasterGameReward gameReward = gamerewardservice.FindById(item.RewardId);
         if (gameReward != null) {
-            List<UserGift> listReward = this.GiftboxService.GameRewardToGift(gameReward);
+            List<UserGift> listReward = this.GiftboxService.GameRewardToGift(gameReward, SourceTypeEnum.NONE);
             // This local hides the field of the same name. The rank list count stays within this
             // method.
             int totalReward = listReward.Count;
@@ -391,7 +391,7 @@ public class SceneRewardArenaViewModel : SceneContext {
     private IEnumerator CreateRewarArenaPointItem(ItemNum item) {
         MasterGameReward gameReward = gamerewardservice.FindById(item.Id);
         if (gameReward != null) {
-            List<UserGift> listReward = this.GiftboxService.GameRewardToGift(gameReward);
+            List<UserGift> listReward = this.GiftboxService.GameRewardToGift(gameReward, SourceTypeEnum.NONE);
             totalReward = listReward.Count;
             int CurrentPoint = 0;
             if (curUserArenaSeason != null) {

@@ -268,7 +268,7 @@ public class SceneRoomListViewModel : SceneContext
 
         AppData.UserTeam team = CurTeam;
 
-        BusinessResult resultBusiness = teamService.IsValidTeam(team.Id);
+        BusinessResultData resultBusiness = teamService.IsValidTeam(team.Id);
         if (resultBusiness.result != BusinessResult.SUCCESS)
         {
             SceneManager.Instance.ShowMessageDialog(GameDefine.TITLE_VALIDATE_TEAM, GameDefine.CONTENT_VALIDATE_TEAM);
@@ -339,7 +339,7 @@ public class SceneRoomListViewModel : SceneContext
         AppData.MasterStage stage = SF.Get<StageService>().GetMasterStage(room.StageId);
         if (stage != null)
         {
-            if (BattleMode == BattleMode.MULTI)
+            if (BattleMode == BattleMode.NORMAL)
             {
                 var newRoom = new MultiData.RoomInfo(room, false, CurTeam);
                 for (int i = 0; i < RoomList.Count; i++)
@@ -459,7 +459,7 @@ public class SceneRoomListViewModel : SceneContext
         if (BattleMode != BattleMode.SCORE_BATTLE)
             teamService.SetCurrentTeam(scrControl.CurrentTeam.ToString());
 
-        BusinessResult resultBusiness = teamService.IsValidTeam(CurTeam.Id);
+        BusinessResultData resultBusiness = teamService.IsValidTeam(CurTeam.Id);
         if (resultBusiness.result != BusinessResult.SUCCESS)
         {
             SceneManager.Instance.ShowMessageDialog(GameDefine.TITLE_VALIDATE_TEAM, GameDefine.CONTENT_VALIDATE_TEAM);
@@ -572,7 +572,7 @@ public class SceneRoomListViewModel : SceneContext
                 SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_ATTRIBUTE_WARNING,
                                                        DialogContext.CreateCallBacks((arg) =>
                                                                   {
-                                                                      if (BattleMode == BattleMode.MULTI)
+                                                                      if (BattleMode == BattleMode.NORMAL)
                                                                       {
                                                                           // Set before switching so BeforeHide does not store
                                                                           // the scrolled team again, and OnPageChange ignores
@@ -599,7 +599,7 @@ public class SceneRoomListViewModel : SceneContext
                 SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_KINGBOS_TEAM_WARNING,
                                                        DialogContext.CreateCallBacks((arg) =>
                                                                   {
-                                                                      if (BattleMode == BattleMode.MULTI)
+                                                                      if (BattleMode == BattleMode.NORMAL)
                                                                       {
                                                                           isSwitchState = true;
                                                                           SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_ROOM, MultiType.EVERYONE,
@@ -614,7 +614,7 @@ public class SceneRoomListViewModel : SceneContext
                                                                   }),
                                                                   string.Empty, message, GameDefine.MESSAGE_DIALOG_ALERT_KINGBOSS_TEAM_OK, GameDefine.MESSAGE_DIALOG_ALERT_KINGBOSS_TEAM_CANCEL);
             }
-            else if (BattleMode == BattleMode.MULTI)
+            else if (BattleMode == BattleMode.NORMAL)
             {
                 isSwitchState = true;
                 SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_ROOM, MultiType.EVERYONE, MultiRole.GUEST, roomSetting, CurSelectRoom.Id);
@@ -912,7 +912,7 @@ public class SceneRoomListViewModel : SceneContext
             int newTeam = scrControl.CurrentTeam;
             TeamIndex = newTeam;
             CurTeam = teamService.FindById(newTeam.ToString());
-            BusinessResult resultBusiness = teamService.IsValidTeam(CurTeam.Id);
+            BusinessResultData resultBusiness = teamService.IsValidTeam(CurTeam.Id);
             if (resultBusiness.result != BusinessResult.SUCCESS)
             {
                 SceneManager.Instance.ShowMessageDialog(GameDefine.TITLE_VALIDATE_TEAM, GameDefine.CONTENT_VALIDATE_TEAM);

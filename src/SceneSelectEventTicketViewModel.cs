@@ -113,20 +113,20 @@ public class SceneSelectEventTicketViewModel : SceneContext
                 // NONE or SINGLE is treated as Multi.
                 if (curUserArea.MasterArea.LimitType == LimitType.NONE)
                 {
-                    SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                           cbs: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
+                    SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                           callbacks: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
                                                            args: new object[] { DialogEventBannerViewModel.DialogEventType.UnlockEvent, monsterTmp, userArea.MasterArea.Title });
                 }
                 else if (curUserArea.MasterArea.LimitType == LimitType.SINGLE)
                 {
-                    SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                           cbs: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
+                    SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                           callbacks: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
                                                            args: new object[] { DialogEventBannerViewModel.DialogEventType.Single, monsterTmp, userArea.MasterArea.Title });
                 }
                 else
                 {
-                    SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                           cbs: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
+                    SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                           callbacks: DialogContext.CreateCallBacks(new Callback(OnSwitchToUnlockEvent), new Callback(RefreshMonsterState)),
                                                            args: new object[] { DialogEventBannerViewModel.DialogEventType.Multi, monsterTmp, userArea.MasterArea.Title });
                 }
             }
@@ -140,20 +140,20 @@ public class SceneSelectEventTicketViewModel : SceneContext
                 {
                     if (curUserArea.MasterArea.LimitType == LimitType.NONE)
                     {
-                        SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                               cbs: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
+                        SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                               callbacks: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
                                                                args: new object[] { DialogEventBannerViewModel.DialogEventType.LockedEvent, monsterTmp, userArea.MasterArea.Title });
                     }
                     else if (curUserArea.MasterArea.LimitType == LimitType.SINGLE)
                     {
-                        SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                               cbs: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
+                        SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                               callbacks: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
                                                                args: new object[] { DialogEventBannerViewModel.DialogEventType.Single, monsterTmp, userArea.MasterArea.Title });
                     }
                     else
                     {
-                        SceneManager.Instance.ShowCustomDialog(name: ContextEnum.DIALOG_EVENT_BANNER,
-                                                               cbs: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
+                        SceneManager.Instance.ShowCustomDialog(contextEnum: ContextEnum.DIALOG_EVENT_BANNER,
+                                                               callbacks: DialogContext.CreateCallBacks(new Callback(ConfirmSwitchSceneEvent), new Callback(RefreshMonsterState)),
                                                                args: new object[] { DialogEventBannerViewModel.DialogEventType.Multi, monsterTmp, userArea.MasterArea.Title });
                     }
                 }

@@ -420,7 +420,7 @@ public class SceneSelectMonsterMonPassViewModel : SceneContext
 		// The callback clears waitVerify, so the loop below keeps the loading screen up until a
 		// result is handled. On a resumed receipt this includes the wait for the dialog to close.
 		yield return StartCoroutine (this.shopService.VerifyPurchase (userDiamonReceipt, (status) => {
-			if (status == VerifyStatus.VerifyOK) {
+			if (status == VerifyStatus.VerifyDone) {
 				BaseContext.Callback okCallback = (ps) => {
 					MasterDiamondPackage package = PassBonusPackage.DiamondPackageDouble;
 

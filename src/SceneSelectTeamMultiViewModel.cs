@@ -668,7 +668,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
                     KillerMonster = args[4] as AppData.UserMonster;
                 } else { //GEUST
                     IsHost = false;
-                    if (multiType != MultiType.RANDOM) { // QR code/Line
+                    if (multiType != MultiType.EVERYONE) { // QR code/Line
 						curRoomSetting = args [1] as RoomSetting;
 						curRoomId = args [2].ToString ();
 						Logger.Log("Stage------------" + args [4], string.Empty, string.Empty);
@@ -720,7 +720,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 				AreaInfo = stageService.GetArea(masterStage.Id).Title + "\n" + masterStage.Title;
             }
 
-            if (IsHost || multiType == MultiType.RANDOM) {
+            if (IsHost || multiType == MultiType.EVERYONE) {
                 IsShowConditionBtn = true;
             } else {
                 IsShowConditionBtn = false;
@@ -787,7 +787,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 
             // Computer allies are only offered to a host of a random-match room, so QR and Line
             // hosts have them turned off.
-            if(multiType != MultiType.RANDOM && isHost)
+            if(multiType != MultiType.EVERYONE && isHost)
             {
                 Debug.Log(multiType);
                 CanSettingCom = false;
@@ -1197,7 +1197,7 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 							}
 						}
 
-						if (multiType == MultiType.RANDOM) {
+						if (multiType == MultiType.EVERYONE) {
 							SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_ROOM_LIST, curRoomSetting);
 
 						} else {

@@ -255,13 +255,13 @@ public partial class SceneShopViewModel : SceneContext
         if (VersionControl.IsApplyPushMissionV2)
         {
             AppData.UserMission mission = this.missionService.GetUserMission(GameDefine.MISSION_VER2_13);
-            if (mission != null && mission.StatusType != Mission.StatusTypeConstants.InActive)
+            if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 this.missionName_13 = mission.MasterMission.PopupStartTitle;
                 this.IsBlockTicketExchange = true;
             }
             mission = this.missionService.GetUserMission(GameDefine.MISSION_VER2_10);
-            if (mission != null && mission.StatusType != Mission.StatusTypeConstants.InActive)
+            if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
             {
                 this.missionName_10 = mission.MasterMission.PopupStartTitle;
                 this.IsBlockStamp = true;
@@ -270,7 +270,7 @@ public partial class SceneShopViewModel : SceneContext
             // is inactive and the special area has not started. A missing mission therefore keeps
             // them blocked.
             mission = this.missionService.GetUserMission(GameDefine.MISSION_VER2_18);
-            if (mission != null && mission.StatusType == Mission.StatusTypeConstants.InActive && !SF.Get<AreaService>().CheckStartInitSpecialArea())
+            if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE && !SF.Get<AreaService>().CheckStartInitSpecialArea())
             {
                 this.IsBlockArenaMedal = false;
                 this.IsBlockRuneShop = false;

@@ -574,7 +574,7 @@ public class SceneSpecialShopViewModel : SceneContext
             {
                 // NONE goods need no scene change; gacha goods open the animation scene or skip
                 // straight to the results.
-                if(master.GoodsType == GoodsTypeEnum.NONE)
+                if(master.GoodsType == GoodsTypeEnum.ITEM)
                 {
                     
                 }

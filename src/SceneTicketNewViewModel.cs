@@ -1037,7 +1037,7 @@ public class SceneTicketNewViewModel : SceneContext
             }
             else
             {
-                DialogEnterBattleViewModel.QuestType type = DialogEnterBattleViewModel.QuestType.NONE;
+                DialogEnterBattleViewModel.QuestType type = DialogEnterBattleViewModel.QuestType.None;
                 if (multiType == MultiType.EVERYONE)
                 {
                     type = DialogEnterBattleViewModel.QuestType.MultiNormal;

@@ -1226,7 +1226,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
     public List<UserInfoCommon> GenerateTempUser(string stageId, int num)
     {
         List<MasterMonster> lstMasterMonster = monsterCrud.GetListAll().Where(s => ValidateConditionMonster(s.Id, stageId).result == BusinessResult.SUCCESS
-            && s.RarityType >= RarityTypeEnum.R5).ToList();
+            && s.RarityType >= RarityTypeEnum.FIVE).ToList();
         List<UserInfoCommon> lstTemp = new List<UserInfoCommon>();
         System.Random rnd = new System.Random();
         for (int i = 0; i < num; i++)
@@ -1436,7 +1436,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
                         && userInfo.CustomerId != tmp.CustomerId
                         && tmp.Leader != null
                         && tmp.Leader.MasterMonster != null
-                        && tmp.Leader.MasterMonster.RarityType >= RarityTypeEnum.R5
+                        && tmp.Leader.MasterMonster.RarityType >= RarityTypeEnum.FIVE
                         && tmp.Leader.IsMaxLevel)
                 {
                     tempList.Add(tmp);
@@ -1453,7 +1453,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
                     && s.CustomerId != userInfo.CustomerId
                     && s.Leader != null
                     && s.Leader.MasterMonster != null
-                    && s.Leader.MasterMonster.RarityType >= RarityTypeEnum.R5
+                    && s.Leader.MasterMonster.RarityType >= RarityTypeEnum.FIVE
                     && s.Leader.IsMaxLevel
                     && !lstCustomerId.Contains(s.CustomerId)).OrderBy(s => rnd.Next()).Take(remain);
             tempList.AddRange(lstHistoryMonster);
@@ -1485,7 +1485,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
                         && userInfo.CustomerId != tmp.CustomerId
                         && tmp.Leader != null
                         && tmp.Leader.MasterMonster != null
-                        && tmp.Leader.MasterMonster.RarityType >= RarityTypeEnum.R5
+                        && tmp.Leader.MasterMonster.RarityType >= RarityTypeEnum.FIVE
                         && tmp.Leader.IsMaxLevel)
                 {
                     tempList.Add(tmp);
@@ -2674,18 +2674,18 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
         int gold = model.lstDropReward.Where(s => s.RewardType == RewardTypeEnum.GOLD).Sum(s => s.Num);
         string pvpType = $"{roomDto.MaxPlayerA}vs{roomDto.MaxPlayerB}";
         ActionLogType actionLogType =
-            model.IsGachi ? ActionLogType.GACHI_MATCH_START : ActionLogType.EVRARIO_MATCH_START;
+            model.IsGachi ? ActionLogType.BATTLE_ARENA_START : ActionLogType.BATTLE_PVP_RESULT_START;
         if (model.IsTrainingArena)
         {
             actionLogType = ActionLogType.TRAINING_ARENA_START;
         }
 
         ResultTypeEnum result = model.BattleResult.TeamWin == model.Mine.team ? ResultTypeEnum.WIN : ResultTypeEnum.LOSE;
-        PvpModeType pvpMode = model.IsGachi ? PvpModeType.GACHI : PvpModeType.WAWA;
+        PvpModeType pvpMode = model.IsGachi ? PvpModeType.ARENA : PvpModeType.EVRARIO;
 
         if (gold > 0 || (model.IsGachi && isEndArena))
         {
-            actionLogType = model.IsGachi ? ActionLogType.GACHI_MATCH_END : ActionLogType.EVRARIO_MATCH_END;
+            actionLogType = model.IsGachi ? ActionLogType.BATTLE_ARENA_END : ActionLogType.BATTLE_PVP_RESULT_END;
             if (model.IsTrainingArena)
             {
                 actionLogType = ActionLogType.TRAINING_ARENA_END;
@@ -2805,7 +2805,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
             .Append("total_fever", model.BattleResult.TotalFever)
             .Append("total_coop", model.BattleResult.TotalCoop)
             .Append("total_turn", model.BattleResult.TotalTurn)
-            .Append("total_continue", model.BattleResult.TotalContinue)
+            .Append("total_continue", model.TotalContinue)
             .Append("duration", model.BattleResult.Duration)
             .Append("team_win", model.BattleResult.TeamWin)
             .Append("gold", gold)

@@ -818,7 +818,7 @@ public class StageTutorial : Singleton<StageTutorial>
             Utils.ActiveObject(root, false);
             roulette.onUpdateTrigger = (status) =>
             {
-                if (status == PlayerRouletteControl.TriggerStatus.ReadySlide)
+                if (status == PlayerRouletteControl.TriggerStatus.Left)
                 {
                     Utils.ActiveObject(root, false);
                 }

@@ -139,7 +139,7 @@ public class StampService : DomainService<MasterStamp>, IService
             case SortStampType.LAST_RECEIVE:
                 listStamp = listStamp.OrderByDescending(o => o.ReceivedDate).ToList();
                 break;
-            case SortStampType.A2Z:
+            case SortStampType.ALPHABET_JP:
                 // Titles compare case-insensitively under Japanese culture rules, so ordering
                 // follows that culture rather than ordinal order.
                 CultureInfo provider = new CultureInfo("ja-JP");

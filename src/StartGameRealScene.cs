@@ -177,8 +177,8 @@ public class StartGameRealScene : BaseRealScene
                 {
                     Loom.Current.StartCoroutine(GUIAsyncController.WaitForRetry(resume, error, errorStr));
                 };
-                ResourceService.SetFetchResourceCallback(null, onErrorFetch);
-                yield return ResourceService.FetchResource(resources);
+                ResourceService.SetFetchResourceCallback(null, onErrorFetch, null);
+                yield return ResourceService.FetchResource(resources, ResourceService.DownloadStepType.NONE);
             }
             //Load font
             if (PathHelper.MasterResourceExists(defaultFontId))

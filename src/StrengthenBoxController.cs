@@ -1464,9 +1464,9 @@ public class StrengthenBoxController : SceneContext
                 isInMission2 = true;
                 // disable buttons in mission
                 SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.MONSTER].LockButton(true);
-                SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.SUMMON].LockButton(true);
+                SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.GACHA].LockButton(true);
                 SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.FRIEND].LockButton(true);
-                SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.SUMMON].ShowArrow(false);
+                SceneManager.Instance.MainMenuViewModel.FooterButtons[(int)FooterButtonType.GACHA].ShowArrow(false);
                 mainController.IsLockSortBtn = true;
                 mainController.IsLockDetails = true;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using AppData;
 using System.Collections;
 using System.Collections.Generic;
@@ -706,7 +707,7 @@ public class SyncViewModel : ModuleContext
             yield return shopService.VerifyPurchase(userDiamondReceipt, (status) =>
             {
                 Logger.Log("IAP Verify Done with status " + status);
-                if (status == VerifyStatus.Success)
+                if (status == VerifyStatus.VerifyDone)
                 {
                     showAddCoin = true;
 
@@ -2656,7 +2657,7 @@ public class SyncViewModel : ModuleContext
                 ThreadUtil.ForceRunMainThread(() =>
                 {
                     GoogleAnalyticHelper.getInstance().LogTiming(GADefine.TimingCategory.TIME_TO_DOWNLOAD_RESOURCE,
-                        detalTime, format: GADefine.Format.DEFAULT_STRING_VALUE);
+                        detalTime, GADefine.Format.DEFAULT_STRING_VALUE, GADefine.Format.DEFAULT_STRING_VALUE);
                 });
             }
         }

@@ -40,6 +40,42 @@ public static class ThreadUtil
         }
     }
 
+    /// <summary>
+    /// Run with the outcome split: onSuccess when the work finished, onFailed with the exception it
+    /// threw; either runs on the main thread.
+    /// </summary>
+    public static void Run(Action work, Action onSuccess, Action<Exception> onFailed)
+    {
+        Exception error = null;
+        Run(() =>
+        {
+            try
+            {
+                if (work != null)
+                {
+                    work();
+                }
+            }
+            catch (Exception e)
+            {
+                error = e;
+            }
+        }, () =>
+        {
+            if (error == null)
+            {
+                if (onSuccess != null)
+                {
+                    onSuccess();
+                }
+            }
+            else if (onFailed != null)
+            {
+                onFailed(error);
+            }
+        });
+    }
+
     public static void ForceRun(Action work, Action done = null)
     {
         Loom.RunAsync(work ?? (() => { }), done);

@@ -9,6 +9,7 @@ using Gameprotobuf;
 using System.Linq;
 using UnityEngine;
 using Battle;
+using UserMonster = AppData.UserMonster;
 
 // ReSharper disable once CheckNamespace
 public class TrainingArenaService : BriteLix.IService
@@ -698,7 +699,7 @@ public class TrainingArenaService : BriteLix.IService
 
     private bool IsDiffTeamPower(MasterGroupArenaTip masterGroupArenaTip, List<UserMonster> userTeam)
     {
-        if (masterGroupArenaTip.OperationType == ComparisonOperatorEnum.NONE)
+        if (masterGroupArenaTip.OperationType == FilterConstraintTypeEnum.NONE)
         {
             return true;
         }

@@ -765,7 +765,7 @@ public static class TutorialService
     public static bool IsEnableStageTutorial()
     {
         var battle = Ref.Battle();
-        if (battle != null && battle.model.BattleInfo == BattleType.SOLO && !IsTutorial())
+        if (battle != null && battle.model.BattleInfo == BattleType.SINGLE && !IsTutorial())
         {
             return true;
         }
@@ -1430,7 +1430,7 @@ public static class TutorialService
 
         var model = Ref.Battle().model;
 
-        if (model.BattleInfo == BattleType.SOLO)
+        if (model.BattleInfo == BattleType.SINGLE)
         {
             FinishList(model);
         }
@@ -2200,7 +2200,7 @@ public static class TutorialService
     /// </summary>
     public static bool OnlyFirstCheckPoint(Battle.Battle model)
     {
-        if (model.BattleInfo == BattleType.SOLO || model.BattleInfo == BattleType.CHECK_POINT)
+        if (model.BattleInfo == BattleType.SINGLE || model.BattleInfo == BattleType.CHECK_POINT)
         {
             if (IsStage(model, 1, 3))
             {

@@ -148,7 +148,7 @@ public class UIRewardQuest : ModuleContext
         if (!isHelper)
         {
             IsFirstClear = false;
-            if(type == FirstClearRewardType.FIRST || type == FirstClearRewardType.NONE)
+            if(type == FirstClearRewardType.FIRST_CLEAR || type == FirstClearRewardType.NONE)
             {
                 IsFirstClear = true;
                 RewardText = GameDefine.FIRST_CLEAR_REWARD;

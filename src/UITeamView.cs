@@ -1173,7 +1173,7 @@ public class UITeamView : ModuleContext
         AppData.UserMonster userMonster = listMonster[monsterIndex];
         AppData.UserMonster newUserMonster = SF.Get<MonsterService>().FindById(userMonster.Id);
 
-        if (newUserMonster != null && newUserMonster.RentalStatusType == AppData.UserMonster.UserMonsterRentalStatus.NON_RENTAL && TutorialManager.IsFinishTutorial)
+        if (newUserMonster != null && newUserMonster.RentalStatusType == RentalStatusTypeEnum.NONE && TutorialManager.IsFinishTutorial)
         {
             SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_PANEL_EFFORT, null, listMonster[monsterIndex].Id);
         }
@@ -1237,7 +1237,7 @@ public class UITeamView : ModuleContext
             {
                 if (AwakesPanel[i].transform.childCount != 0)
                 {
-                    AwakesPanel[i].transform.GetChild(0).gameObject.ActiveObject(isShow);
+                    Battle.Utils.ActiveObject(AwakesPanel[i].transform.GetChild(0).gameObject, isShow);
                 }
             }
         }

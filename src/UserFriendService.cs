@@ -547,7 +547,7 @@ public class UserFriendService : DomainService<UserFriend>, BriteLix.IService
                 if (userInfoCommon.Leader != null)
                 {
                     //save monster collection to db
-                    userMonsterCollectionService.Save(userInfoCommon.Leader.MonsterId.ToString());
+                    userMonsterCollectionService.Save(userInfoCommon.Leader.MonsterId.ToString(), 2);
                 }
             }
         }
@@ -656,7 +656,7 @@ public class UserFriendService : DomainService<UserFriend>, BriteLix.IService
                 }
                 // Accepting makes the record a friend and rejecting marks it rejected; either way
                 // IsNew is set, so it counts toward the badge if it becomes a friend.
-                userFriend.FriendStatusType = isAccept ? FriendStatusTypeEnum.FRIEND : FriendStatusTypeEnum.REJECT;
+                userFriend.FriendStatusType = isAccept ? FriendStatusTypeEnum.FRIEND : FriendStatusTypeEnum.CANCEL;
                 userFriend.ModifiedDate = TimeHelper.CurrentTimeStamp();
 
                 userFriend.IsNew = true;
@@ -943,7 +943,7 @@ public class UserFriendService : DomainService<UserFriend>, BriteLix.IService
                 if (userInfoCommon.Leader != null)
                 {
                     //save monster collection to db
-                    userMonsterCollectionService.Save(userInfoCommon.Leader.MonsterId.ToString());
+                    userMonsterCollectionService.Save(userInfoCommon.Leader.MonsterId.ToString(), 2);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using GarveTec;
+using AppData;
 using System;
 using BriteLix;
 using System.Collections.Generic;

@@ -331,7 +331,7 @@ namespace AppData
 				// reads all three. An ULTIMATE king-boss stage with no badge in the data is shown
 				// with the KINGBOSS badge. A badge set explicitly in the data is never
 				// overwritten.
-				if (DifficultType == DifficultTypeEnum.ULTIMATE && BadgeType == BadgeTypeEnum.None && IsKingBoss)
+				if (DifficultType == DifficultTypeEnum.ULTIMATE && BadgeType == BadgeTypeEnum.NONE && IsKingBoss)
 				{
 					BadgeType = BadgeTypeEnum.KINGBOSS;
 				}

@@ -34,7 +34,7 @@ namespace AppData
             UserMonster = userMonster;
         }
 
-        public event MonsterIconControllerChange OnChangeMonsterIcon;
+        public event AppData.MonsterIconControllerChange OnChangeMonsterIcon;
 
         public string SortKey
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static CommonObj;
 
 namespace AppData
 {
@@ -145,7 +146,7 @@ namespace AppData
 				// now today 09:00, so BeginDayTimeStamp is newer; PlayTimes becomes 0 and
 				// StartSessionDate becomes today 00:00. Reading it and then saving therefore
 				// persists the reset.
-				if (masterArea.IsMaterialOrGuerrilaArea && masterArea.ResetType != LimitBuyTypeEnum.NONE) {
+				if (masterArea.IsMaterialOrGuerrilaArea && masterArea.ResetType != LimitBuyTypeEnum.INFINITY) {
 					switch (masterArea.ResetType) {
 					case LimitBuyTypeEnum.DAILY:
 						var beginDayTimestamp = TimeHelper.BeginDayTimeStamp ();
@@ -181,7 +182,7 @@ namespace AppData
 		/// </summary>
 		public void IncreasePlayTime ()
 		{
-			if (this.MasterArea.IsMaterialOrGuerrilaArea && this.MasterArea.ResetType != LimitBuyTypeEnum.NONE) {
+			if (this.MasterArea.IsMaterialOrGuerrilaArea && this.MasterArea.ResetType != LimitBuyTypeEnum.INFINITY) {
 				// Goes through CurrentPlayTime, not PlayTimes, so a pending period reset happens
 				// before counting. The count is capped at LimitPlayTimes: with a limit of 3 and 3
 				// plays already, it stays 3. Areas without a reset type never count up.

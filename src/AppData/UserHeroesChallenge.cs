@@ -83,7 +83,7 @@ namespace AppData {
             obj.Add("data_reset", this.ResetBattleInfo.ToDict());
             // Season info is written only when the status is something other than nothing and the
             // info exists; a reload then finds no such key.
-            if((HeroesChallengeStatus.nothing != this.StatusType) && null != this.HeroesChallengeInfo)
+            if((HeroesChallengeStatus.NONE != this.StatusType) && null != this.HeroesChallengeInfo)
             {
                 obj.Add("heroes_challenge_season_info", this.HeroesChallengeInfo.ToDict());
             }

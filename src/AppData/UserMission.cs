@@ -164,14 +164,14 @@ namespace AppData
                 }
                 // Non-sub missions with no page are always open; sub missions with no page fall
                 // through to the main-mission check.
-                if ((MasterMission.SubType != SubTypeEnum.SUB) && (MasterMission.PageType == PageType.NONE))
+                if ((MasterMission.SubType != SubTypeEnum.SUB) && (MasterMission.PageType == PageType.PAGE_1))
                 {
                     return false;
                 }
                 if (MasterMission.SubType == SubTypeEnum.SUB)
                 {
                     var mainMisisonUser = FindMainMission;
-                    if (mainMisisonUser != null && mainMisisonUser.MasterMission != null && mainMisisonUser.MasterMission.PageType == PageType.NONE)
+                    if (mainMisisonUser != null && mainMisisonUser.MasterMission != null && mainMisisonUser.MasterMission.PageType == PageType.PAGE_1)
                     {
 						return false;
                     }

@@ -36,5 +36,11 @@ namespace Battle
                 action(arg1, arg2, arg3);
             }
         }
+
+        /// <summary>The function's value, or the type's default when there is no function.</summary>
+        public static T Exec<T>(this Func<T> func)
+        {
+            return func != null ? func() : default(T);
+        }
     }
 }

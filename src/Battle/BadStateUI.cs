@@ -526,7 +526,7 @@ namespace Battle
                                             }
                                             else
                                             {
-                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.None)
+                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.LEVEL_1)
                                                 {
                                                     obj = rouleteState.prefabs[0].gameObject; // bad effect of the Roullete (level_1)
                                                 }
@@ -561,7 +561,7 @@ namespace Battle
                                                 if (rouleteState.prefabs[3].playFx == null || !rouleteState.prefabs[3].playFx.gameObject.activeSelf)
                                                     rouleteState.prefabs[3].EnableImmediately();
 
-                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.None)
+                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.LEVEL_1)
                                                 {
                                                     if (rouleteState.prefabs[0].playFx == null || !rouleteState.prefabs[0].playFx.gameObject.activeSelf)
                                                         rouleteState.prefabs[0].EnableImmediately();
@@ -588,7 +588,7 @@ namespace Battle
                                             }
                                             else
                                             {
-                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.None)
+                                                if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.LEVEL_1)
                                                 {
                                                     if (rouleteState.prefabs[0].playFx == null || !rouleteState.prefabs[0].playFx.gameObject.activeSelf)
                                                         rouleteState.prefabs[0].EnableImmediately();
@@ -636,7 +636,7 @@ namespace Battle
                         // The tutorial is shown only in story battles, when an enemy's active
                         // skill puts a state on a player character.
                         if (CharAtkCtr != null && fromActiveSkill && CharAtkCtr.isEnemy && !CharCtr.isEnemy && Ref.Battle().model
-                                .BattleInfo == Battle.BattleType.NORMAL && StatusCheck)
+                                .BattleInfo == BattleType.NORMAL && StatusCheck)
                         {
                             var isShowBadStatus = StageTutorial.Instance.IsShowStatus(state);
                             if (isShowBadStatus)

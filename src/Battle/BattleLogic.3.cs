@@ -135,7 +135,7 @@ namespace Battle
   				}
   			}
 
-  			model.BattleResult.actionType = model.IsScoreBattle ? ActionLogType.STAGE_END_BATTLE_SCOREBATTLE : ActionLogType.STAGE_END_BATTLE;
+  			model.BattleResult.actionType = model.IsScoreBattle ? ActionLogType.HERO_CHALLENGE_BATTLE_RESULT_END : ActionLogType.BATTLE_RESULT_END;
 
   			// Simulated battles change the result model but never write the action log or the
   			// analytics event.
@@ -397,7 +397,7 @@ namespace Battle
   			Turn turn = model.curTurn;
   			if (turn.info.type != TurnEnum.Skill && turn.info.type != TurnEnum.NextWave) return;
 
-  			if (turn.info.skillType == SkillTypeEnum.FATAL_SKILL && turn.info.type != TurnEnum.NextWave)
+  			if (turn.info.skillType == SkillTypeEnum.Special && turn.info.type != TurnEnum.NextWave)
   			{
   				if (turn.character.PreparationReaction != null && turn.character.PreparationReaction.DisableCycle < 0)
   				{

@@ -61,13 +61,13 @@ namespace Battle {
         }
 
         public static string GetCommonUISkillAnimationId(MasterSkillEffect skillEffect) {
-            AnimationTypeEnum animationType = EffectGroup.IsAOE(skillEffect) ? AnimationTypeEnum.NIL : AnimationTypeEnum.SINGLE;
+            AnimationTypeEnum animationType = EffectGroup.IsAOE(skillEffect) ? AnimationTypeEnum.AOE : AnimationTypeEnum.UNIT;
             return AppSettingService.GetAnimation(animationType, skillEffect.AttributeType,
                                                   MasterAppSettingService.AnimationType.COMMON_UI);
         }
 
         public static string GetFeverEffectAnimationId(MasterSkillEffect skillEffect) {
-            AnimationTypeEnum animationType = EffectGroup.IsAOE(skillEffect) ? AnimationTypeEnum.NIL : AnimationTypeEnum.SINGLE;
+            AnimationTypeEnum animationType = EffectGroup.IsAOE(skillEffect) ? AnimationTypeEnum.AOE : AnimationTypeEnum.UNIT;
             return AppSettingService.GetAnimation(animationType, skillEffect.AttributeType,
                                                   MasterAppSettingService.AnimationType.FEVER);
         }
@@ -524,7 +524,7 @@ namespace Battle {
                     lstTextResult.Add(text.Comment);
                 }
             }
-            if (commentType != CommentType.NORMAL) {
+            if (commentType != CommentType.GAUGE) {
                 string text = CommentCrud.GetListAll().Where(c => c.CommentType == commentType).Select(c => c.Comment)
                                          .OrderBy(r => rand.Next()).FirstOrDefault();
                 if (text != null) {
@@ -696,7 +696,7 @@ namespace Battle {
         }
 
         public static MasterSummonMonster GetLithograpMonster(int seed) {
-            List<MasterSummonMonster> lstMonster = CRUDFactory.GetCRUDByModel<MasterSummonMonster>().GetListAll().Where(s => s.RankType == RankTypeEnum.NONE || s.RankType == RankTypeEnum.RANK_2).OrderBy(s => s.Id).ToList();
+            List<MasterSummonMonster> lstMonster = CRUDFactory.GetCRUDByModel<MasterSummonMonster>().GetListAll().Where(s => s.RankType == RankTypeEnum.RANK_1 || s.RankType == RankTypeEnum.RANK_2).OrderBy(s => s.Id).ToList();
 
             if (lstMonster.Count == 0) {
                 return null;

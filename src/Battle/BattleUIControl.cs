@@ -1338,7 +1338,7 @@ namespace Battle
 					{
 						// Both branches of this expression add 0, so the SNAKE_STATUS check
 						// currently changes no timing.
-						timeEffects += ((character.isEnemy || turn.ItemType != ItemTypeEnum.SNAKE_STATUS) ? 0f : 0f);
+						timeEffects += ((character.isEnemy || turn.ItemType != ItemTypeEnum.SURPRISED_STATUS) ? 0f : 0f);
 						if (!turn.IsMiss)
 						{
 							if (turn.ItemType != ItemTypeEnum.SUDDEN_DEATH)
@@ -1860,7 +1860,7 @@ namespace Battle
 					{
 						ReferSingleton<GameController>.Instance.camPath.Shake(teamCtr.critical.snakeValue);
 					}
-					SoundManager._Instance.PlaySFX((turn.info.team != battle.model.Mine.team) ? SoundTypeEnum.CRITICAL_ENEMY : SoundTypeEnum.CRITICAL);
+					SoundManager._Instance.PlaySFX((turn.info.team != battle.model.Mine.team) ? SoundTypeEnum.BE_CRITICAL : SoundTypeEnum.INVOKE_CRITICAL);
 				});
 			}));
 			return 1.5f;
@@ -2053,7 +2053,7 @@ namespace Battle
 			EffectTypeEnum effectType = masterSkillEffect.EffectType;
 			// These count as damage: attack effects, preparation reactions that damage allies or
 			// have no extra type, every fever hit, and passive HP drains with a negative value.
-			if (masterSkillEffect.IsAtkEffect || (effectType == EffectTypeEnum.REACTION_PREPARATION && (masterSkillEffect.ExtraEffectType == ExtraEffectTypeEnum.DAMAGE_ALLIES || masterSkillEffect.ExtraEffectType == ExtraEffectTypeEnum.NULL) ) || isFever || (effectResult.ResultType == ResultTypeEnum.PASSIVE_SKILL && effectResult.parameter == ParameterEnum.HP && effectResult.value < 0))
+			if (masterSkillEffect.IsAtkEffect || (effectType == EffectTypeEnum.REACTION_PREPARATION && (masterSkillEffect.ExtraEffectType == ExtraEffectTypeEnum.DAMAGE_ALLIES || masterSkillEffect.ExtraEffectType == default(ExtraEffectTypeEnum)) ) || isFever || (effectResult.ResultType == ResultTypeEnum.PASSIVE_SKILL && effectResult.parameter == ParameterEnum.HP && effectResult.value < 0))
 			{
 				if (!effectResult.skipShowDamage)
 				{

@@ -421,7 +421,7 @@ namespace Battle
             {
 	            PassiveEffectResult value = PassiveEffectList[i];
 
-	            PassiveEffectTypeEnum effectType = isCriticalType ? PassiveEffectTypeEnum.CHANGE_RANK_CRIT : PassiveEffectTypeEnum.CHANGE_RANK_PARAMETER;
+	            PassiveEffectTypeEnum effectType = isCriticalType ? PassiveEffectTypeEnum.CHANGE_CRITICAL : PassiveEffectTypeEnum.CHANGE_RANK_PARAMETER;
 	            
 	            // Only in non-critical mode is a last-applied rank passive also matched.
 	            if (value.passiveEffect.EffectType == PassiveEffectTypeEnum.LAST_CHANGE_RANK_PARAMETER &&

@@ -405,7 +405,7 @@ namespace Battle
         public long ConvertHp(long value, RecoveryTypeEnum type)
         {
             long _value = value;
-            if (type == RecoveryTypeEnum.Percent)
+            if (type == RecoveryTypeEnum.PERCENT)
             {
                 // A Percent value is read as a percent of MaxHP. For example, value 25 with MaxHP
                 // 4000 gives 0.25 * 4000 = 1000. The result is truncated toward zero, and MaxHP

@@ -164,7 +164,7 @@ namespace Battle
                    })), battleCtr.battleUI.GetGoldNumber(), battleCtr.battleUI.DropOther, battleCtr.battleUI.DropMonster3, battleCtr.battleUI.DropMonster4);
             }, type: 1);
             // Unlocks HideContinue on all clients so a new lose round can close the popup again.
-            networkView.UnLock(HideContinue, all: true);
+            networkView.UnLock(HideContinue, false);
         }
         public void MasterContinue(byte[] bytes)
         {
@@ -352,7 +352,7 @@ namespace Battle
             var curChar = battleCtr.teams[0].characters.FirstOrDefault(c => c != null && c.Player.Id.Equals(userId));
             // In this mode the continuing player's panel is moved above a 50% black overlay for 1
             // second before the turn finishes, then returned to its old parent.
-            if (battleCtr.IsMode(false, true)
+            if (battleCtr.IsMode(false, true, false)
                 && curChar != null
                 && curChar.monsterPanelItem != null)
             {

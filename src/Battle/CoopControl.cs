@@ -249,7 +249,7 @@ namespace Battle
 			monsterTarget = _enemys;
 
 			BtnStopEnable(false);
-			networkView.ChangePlayer();
+			networkView.ChangePlayer(null, null, string.Empty);
 			StartCoroutine(ActiveCoop());
 		}
 
@@ -433,7 +433,7 @@ namespace Battle
 			CharacterImageManager.Instance.LoadResourceToTexture(largeImageId, MonsterImageEnum.CHAIN_CUT_IN, delegate (TextureData td)
 			{
 				GameUtil.SetMaterialTexture(material, td);
-			}, useThread: false);
+			});
 		}
 
 		void EffectRoulette()
@@ -552,7 +552,7 @@ namespace Battle
             {
                 // Ownership changes for other players are watched so that control can be taken
                 // over in OnChangeCtr.
-                networkView.ChangePlayer(onChange: OnChangeCtr);
+                networkView.ChangePlayer(null, OnChangeCtr, string.Empty);
                 SyncRou();
             }
 		}
@@ -858,7 +858,7 @@ namespace Battle
                 runTimeOut.Abort();
             }
 			
-            networkView.ChangePlayer();
+            networkView.ChangePlayer(null, null, string.Empty);
             RunUtils.AbortSafe(pleaseStopRun);
             pleaseStop.gameObject.SetActiveIfNot(false);
 
@@ -999,7 +999,7 @@ namespace Battle
 					summonMonster,
           turn,
 					null,
-					onFinished: (timeShow) =>
+					loadAnimationCallBack: (timeShow) =>
 					{
             Logger.LogMe("Finish loading summon monster");
                         EnableAllGaugeRank(false);
@@ -1062,7 +1062,7 @@ namespace Battle
 			foreach (var coopRoulette in coopRoulettes)
 			{
 				coopRoulette.roulette = GameUtil.Clone(prefab, coopRoulette.position);
-				coopRoulette.roulette.CloneSkills();
+				coopRoulette.roulette.CloneSkills(6);
 			}
 		}
 

@@ -590,7 +590,7 @@ namespace Battle
         {
 
             var team = player.team;
-            if (team == TeamEnum.none)
+            if (team == TeamEnum.None)
             {
                 return;
             }
@@ -687,7 +687,7 @@ namespace Battle
 
                         cutInLoop.SetTexture(new TextureData[] { tex });
                     }
-                }, autoLoad: false);
+                });
             });
 
             float time = 0;
@@ -696,7 +696,7 @@ namespace Battle
             var skip = !BattleService.IsAtkEffect(charControl.character.specialSkill);
 
             /////////Choose monter to hit
-            if (battleCtr.model.BattleInfo != default(BattleInfo))
+            if (battleCtr.model.BattleInfo != default(BattleType))
             {
                 if (!skip)
                 {
@@ -781,9 +781,9 @@ namespace Battle
                                     this.playerVsEnemy.EnableImmediately(0f);
                                     this.playerVsEnemy.SetTexture(new TextureData[] { left, right });
                                 }
-                            }, autoLoad: false);
+                            });
                         });
-                    }, autoLoad: false);
+                    });
                 });
                 RunUtils.AddTo(Run.After(
                     0.8f,
@@ -1031,7 +1031,7 @@ namespace Battle
 
             // The damage factor is taken from the final synced percent and captured here, before
             // the delayed result callback runs.
-            float enemyDamageFactor = Factor(percent, IsPvP);
+            float enemyDamageFactor = Factor((float)percent, IsPvP);
 
             RunUtils.AddTo(Run.After(0.2f, () =>
             {
@@ -1192,7 +1192,7 @@ namespace Battle
                     {
                         enemyLose.Enabled();
                         enemyLose.SetTexture(new TextureData[] { tex });
-                    }, autoLoad: false);
+                    });
                 });
                 playerWin.Enabled(2f);
             }
@@ -1205,7 +1205,7 @@ namespace Battle
                     {
                         enemyWin.Enabled();
                         enemyWin.SetTexture(new TextureData[] { tex });
-                    }, autoLoad: false);
+                    });
                 });
             }
 
@@ -1244,7 +1244,7 @@ namespace Battle
                 {
                     enemyLose.Enabled();
                     enemyLose.SetTexture(new TextureData[] { tex });
-                }, autoLoad: false);
+                });
             });
 
             return ret;

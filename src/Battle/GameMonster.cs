@@ -208,10 +208,10 @@ namespace Battle
 			bool hasParalys = false;
 			// Freeze and paralysis come from the skills' status lists, not from StatusList. Each
 			// one adds only one icon however many skills carry it.
-			for (int index = 0; index < _char.activeSkills.Length; index++)
+			for (int index = 0; index < _char.activeSkills.Count; index++)
 			{
 				Skill skill = _char.activeSkills[index];
-				for (int j = 0; j < skill.skillStatus.Length; j++) {
+				for (int j = 0; j < skill.skillStatus.Count; j++) {
 					StatusTypeEnum statusType = skill.skillStatus[j];
 					if (statusType == StatusTypeEnum.FREEZED)
 						hasFreeze = true;

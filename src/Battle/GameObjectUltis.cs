@@ -13,6 +13,17 @@ namespace Battle
             }
         }
 
+        /// <summary>The nearest ancestor (not the object itself) named parentName, or null when there is none.</summary>
+        public static GameObject GetParent(this GameObject obj, string parentName)
+        {
+            Transform parent = obj != null ? obj.transform.parent : null;
+            while (parent != null && parent.name != parentName)
+            {
+                parent = parent.parent;
+            }
+            return parent != null ? parent.gameObject : null;
+        }
+
         /// <summary>Sets the text of every child named childName under the component's object.</summary>
         public static void TextForChildren(Component parent, string childName, string text)
         {

@@ -18,12 +18,12 @@ namespace Battle
             return list[rnd.Next(list.Count)];
         }
 
-        /// <summary>Fisher-Yates shuffle in place.</summary>
-        public static void Shuffle<T>(List<T> list, Random random = null)
+        /// <summary>Fisher-Yates shuffle in place; returns the same list.</summary>
+        public static List<T> Shuffle<T>(this List<T> list, Random random = null)
         {
             if (list == null)
             {
-                return;
+                return list;
             }
             Random rnd = random ?? SharedRandom;
             for (int i = list.Count - 1; i > 0; i--)
@@ -33,6 +33,13 @@ namespace Battle
                 list[i] = list[j];
                 list[j] = tmp;
             }
+            return list;
+        }
+
+        /// <summary>Each element converted; an empty list for a null one.</summary>
+        public static List<TOut> ConvertList<TIn, TOut>(this List<TIn> list, Func<TIn, TOut> convert)
+        {
+            return list == null ? new List<TOut>() : list.ConvertAll(i => convert(i));
         }
 
         public static bool IsEmpty<T>(List<T> list)

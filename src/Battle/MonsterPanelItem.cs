@@ -32,7 +32,7 @@ namespace Battle
         public HpControl hpControl;
         public AddChild buffEffect;
         public AddChild deBuffEffect;
-        public Text lbPlayerName;
+        public UnityEngine.UI.Text lbPlayerName;
         public GameObject lbThink;
         public GameObject syncIcon;
         public GameObject lbWarning;
@@ -682,7 +682,7 @@ namespace Battle
         /// The sound plays only when neither slot currently has an effect, so showing the second
         /// item right after the first does not play it twice.
         /// </summary>
-        public void ShowItemEffect(MonsterItemType itemEffectType, bool isFirstIcon)
+        public void ShowItemEffect(MonsterItemType itemEffectType, bool isFirstIcon = true)
         {
             // this.itemEffectType is the field; the parameter of the same name is the new type.
             if (this.itemEffectType == MonsterItemType.None && itemEffectType2 == MonsterItemType.None)

@@ -256,7 +256,7 @@ namespace Battle
 
 			//룰렛 마스크 원본을 다시 원상 복구
 			TextureManager.Instance.LoadResourceToSprite(SF.Get<MasterAppSettingService>().GetConfig<CommonResource>().Mask6RouletteImage, 
-				(sprite) => { OnSpriteLoaded(mask6Roulette, sprite); }, UsePackingOption: false);
+				(sprite) => { OnSpriteLoaded(mask6Roulette, sprite); });
 		}
 
 		//한 컷 기준으로 코스트가 허용되면 슬라이더 인디케이션하기
@@ -678,7 +678,7 @@ namespace Battle
 
 				Utils.AfterFrame( 1, () =>
 				{
-					SoundManager._Instance.PlaySFX( (ishow == true) ? SoundTypeEnum.ROULETTE_OPEN : SoundTypeEnum.ROULETTE_CLOSE );
+					SoundManager._Instance.PlaySFX( (ishow == true) ? SoundTypeEnum.DEVICE_ON : SoundTypeEnum.DEVICE_OFF );
 				} );
 
 				// Cancelling earlier tweens first stops an older show/hide still running from

@@ -119,7 +119,7 @@ namespace Battle
 			// OnNext and OnStop must be registered before any RPC arrives. StartAction clears and
 			// unlocks them once the gauge is shown.
 			networkView.AddRpc(OnNext, "OnNext", true, true, true);
-			networkView.AddRpc(OnStop, "OnStop", true, true, true).CheckPoint(serverCheck: true, clientCheck: false);
+			networkView.AddRpc(OnStop, "OnStop", true, true, true).CheckPoint(true, false);
 		}
 
 		private void Start ()
@@ -250,7 +250,7 @@ namespace Battle
 
 		private void StartAction(SpecialActionEnum specialAction)
 		{
-			specialSkillAction.Active(specialAction);
+			specialSkillAction.Active(specialAction, false);
 
 			switch(specialAction)
 			{

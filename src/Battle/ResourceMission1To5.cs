@@ -254,7 +254,7 @@ public class ResourceMission1To5
 
 						MasterArea mArea1 = uArea1.MasterArea;
 
-						for (int i = 0; i < mArea1.StageIds.Length; i++) {
+						for (int i = 0; i < mArea1.StageIds.Count; i++) {
 								MasterStage mStage = SF.Get<StageService> ().FindMasterStage (mArea1.StageIds [i]);
 
 								if (mStage != null) {

@@ -118,7 +118,7 @@ namespace Battle
 			positionRoot.localEulerAngles = new Vector3(0, 0, -itemResult.RoulettePointIdx * 15 - 7.5f);
 
 			bar.gameObject.SetActiveIfNot(false);
-			if (Ref.Battle().IsMode(mbss: true, isQuest: true) && itemResult.ItemWidth > 1)
+			if (Ref.Battle().IsMode(true, true, false) && itemResult.ItemWidth > 1)
 			{
                 //幅2以上のルーレットアイテムは（水晶、残り2ターンの星（できたら）、神聖剣、おとりのメダル）なので
                 bar.gameObject.SetActiveIfNot(true);

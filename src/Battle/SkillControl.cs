@@ -71,7 +71,7 @@ namespace Battle
                 turn = _turn;
                 lockTarget = null;
                 character = battle.teams.CharacterByCode(turn.character.code);
-                character.TurnOn();
+                character.TurnOn(true);
 
                 character.roulette.ActiveFullMp(character.character.IsCanSpecSkill());
                 if (!character.isEnemy)
@@ -485,10 +485,10 @@ namespace Battle
                                 // A draw is Draw, otherwise the winner is compared with this
                                 // client's team.
                                 var status = rs.bigFight == TeamEnum.None
-                                    ? AniSpecialSkillResult.StatusResult.Draw
+                                    ? AniSpecialSkillResult.StatusResult.DRAW
                                     : rs.bigFight == battle.MyTeam()
-                                        ? AniSpecialSkillResult.StatusResult.Win
-                                        : AniSpecialSkillResult.StatusResult.Lose;
+                                        ? AniSpecialSkillResult.StatusResult.WIN
+                                        : AniSpecialSkillResult.StatusResult.LOSE;
 
                                 battle.battleUI.EffectBigFightResult(status, actionSkill);
                             };
@@ -819,7 +819,7 @@ namespace Battle
 
         private void OnSyncPostion()
         {
-            networkView.RpcOther(SyncPostion);
+            networkView.RpcOther(SyncPostion, null);
         }
 
         private void SyncRou(byte[] msg)

@@ -67,7 +67,7 @@ namespace Battle
                     cc.SetCharacter(_char);
                     cc.UpdateStatus();
                     Utils.AfterFrame(i + 1, () => cc.UpdateUI());
-                    if (_battleCtr.IsMode(_battle: true, _raid: true))
+                    if (_battleCtr.IsMode(true, true, false))
                     {
                         // In the raid mode check both roulette speeds are set to 0.2, so the
                         // current and previous speed start equal.

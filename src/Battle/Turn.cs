@@ -36,6 +36,23 @@ namespace Battle
 
         }
 
+        /// <summary>
+        /// Lets the acting character use its roulette this turn: its own disable cycles and those
+        /// of its preparation reaction are dropped.
+        /// </summary>
+        public void RemoveDisableCycle()
+        {
+            if (character == null)
+            {
+                return;
+            }
+            character.DisableCycle = 0;
+            if (character.PreparationReaction != null && character.PreparationReaction.DisableCycle > 0)
+            {
+                character.PreparationReaction.DisableCycle = 0;
+            }
+        }
+
         /**
          * 技がミスかどうか
          */ 

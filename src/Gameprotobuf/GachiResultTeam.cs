@@ -5,8 +5,8 @@ namespace Gameprotobuf
 	/// </summary>
 	public static class GachiResultTeam
 	{
-		public const int GACHI_RESULT_LOSE = 0;
+		public const int GACHI_RESULT_DRAW = 0;
 		public const int GACHI_RESULT_WIN = 1;
-		public const int GACHI_RESULT_DRAW = 2;
+		public const int GACHI_RESULT_LOSE = 2;
 	}
 }

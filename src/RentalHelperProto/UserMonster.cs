@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using static CommonObj;
+using static BattleProto.ItemNumProto;
 
 namespace RentalHelperProto
 {

@@ -14,6 +14,7 @@ public class LTDescr
         Move,
         MoveRect,
         MoveLocal,
+        MoveLocalPath,
         MoveLocalX,
         MoveLocalY,
         MoveLocalZ,
@@ -47,6 +48,7 @@ public class LTDescr
     internal LeanTweenType ease = LeanTweenType.linear;
     internal Vector3 from;
     internal Vector3 to;
+    internal Vector3[] path;
     internal Color fromColor;
     internal Color toColor;
     internal bool hasFrom;

@@ -53,6 +53,15 @@ public static class LeanTween
         return Vector(LTDescr.Kind.MoveLocal, gameObject, null, to, time);
     }
 
+    /// <summary>Moves the local position along a path of cubic Bezier segments: points (start, control, control, end),
+    /// then (control, control, end) for each further segment.</summary>
+    public static LTDescr moveLocal(GameObject gameObject, Vector3[] path, float time)
+    {
+        LTDescr d = Vector(LTDescr.Kind.MoveLocalPath, gameObject, null, path[path.Length - 1], time);
+        d.path = path;
+        return d;
+    }
+
     public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
     {
         return Single(LTDescr.Kind.MoveLocalX, gameObject, null, to, time);
@@ -410,6 +419,17 @@ public static class LeanTween
         }
     }
 
+    private static Vector3 Bezier(Vector3[] p, float t)
+    {
+        int segments = Math.Max(1, (p.Length - 1) / 3);
+        float s = Mathf.Clamp01(t) * segments;
+        int i = Math.Min((int)s, segments - 1);
+        float u = s - i, w = 1f - u;
+        int k = i * 3;
+        if (k + 3 >= p.Length) return p[p.Length - 1];
+        return p[k] * (w * w * w) + p[k + 1] * (3f * w * w * u) + p[k + 2] * (3f * w * u * u) + p[k + 3] * (u * u * u);
+    }
+
     private static Vector3 Same(float v)
     {
         return new Vector3(v, v, v);
@@ -437,6 +457,7 @@ public static class LeanTween
             case LTDescr.Kind.Move: tr.position = v; reported = e; break;
             case LTDescr.Kind.MoveRect: ((RectTransform)d.component).anchoredPosition3D = v; reported = e; break;
             case LTDescr.Kind.MoveLocal: tr.localPosition = v; reported = e; break;
+            case LTDescr.Kind.MoveLocalPath: tr.localPosition = Bezier(d.path, e); reported = e; break;
             case LTDescr.Kind.MoveLocalX: { Vector3 p = tr.localPosition; p.x = v.x; tr.localPosition = p; break; }
             case LTDescr.Kind.MoveLocalY: { Vector3 p = tr.localPosition; p.y = v.x; tr.localPosition = p; break; }
             case LTDescr.Kind.MoveLocalZ: { Vector3 p = tr.localPosition; p.z = v.x; tr.localPosition = p; break; }

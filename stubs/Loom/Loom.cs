@@ -2,7 +2,7 @@
 // Loom.Initialize() makes the one Loom object (a MonoBehaviour on a GameObject kept across scene loads),
 // Loom.Current is it (the game starts and stops coroutines on it), Loom.QueueOnMainThread(action) queues work that
 // Loom's Update runs on the main thread in the next frame of the engine loop, and Loom.RunAsync(action, onComplete)
-// runs work on a thread-pool thread (then queues onComplete, when given, for the main thread). Background work is
+// (or, with a delay, once that much game time has passed) runs work on a thread-pool thread (then queues onComplete, when given, for the main thread). Background work is
 // registered with the engine stand-in's loop, so a frame waits a little for it as it does for web requests.
 using System;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ public class Loom : MonoBehaviour
 {
     private static readonly object QueueLock = new object();
     private static readonly List<Action> Queued = new List<Action>();
+    private static readonly List<KeyValuePair<float, Action>> Delayed = new List<KeyValuePair<float, Action>>();
     private static Loom current;
 
     /// <summary>The Loom object (made by Initialize when there is none yet).</summary>
@@ -47,6 +48,24 @@ public class Loom : MonoBehaviour
         lock (QueueLock)
         {
             Queued.Add(action);
+        }
+    }
+
+    /// <summary>Queues an action for the main thread to run once delay seconds of game time have passed.</summary>
+    public static void QueueOnMainThread(Action action, float delay)
+    {
+        if (delay <= 0f)
+        {
+            QueueOnMainThread(action);
+            return;
+        }
+        if (action == null)
+        {
+            return;
+        }
+        lock (QueueLock)
+        {
+            Delayed.Add(new KeyValuePair<float, Action>(delay, action));
         }
     }
 
@@ -102,6 +121,17 @@ public class Loom : MonoBehaviour
         Action[] actions;
         lock (QueueLock)
         {
+            for (int i = Delayed.Count - 1; i >= 0; i--)
+            {
+                float left = Delayed[i].Key - Time.deltaTime;
+                if (left > 0f)
+                {
+                    Delayed[i] = new KeyValuePair<float, Action>(left, Delayed[i].Value);
+                    continue;
+                }
+                Queued.Add(Delayed[i].Value);
+                Delayed.RemoveAt(i);
+            }
             if (Queued.Count == 0)
             {
                 return;

@@ -58,6 +58,26 @@ namespace Foundation.Databinding.Model
             }
         }
 
+        // Generic so that Add(null) still means one null item (type inference fails on null).
+        public void Add<TItem>(IEnumerable<TItem> items) where TItem : T
+        {
+            if (items == null) return;
+            foreach (TItem item in new List<TItem>(items))
+            {
+                Add(item);
+            }
+        }
+
+        /// <summary>Removes each of the given items that the collection holds.</summary>
+        public void Remove(IEnumerable<T> items)
+        {
+            if (items == null) return;
+            foreach (T item in new List<T>(items))
+            {
+                Remove(item);
+            }
+        }
+
         public void Insert(int index, T item)
         {
             _items.Insert(index, item);

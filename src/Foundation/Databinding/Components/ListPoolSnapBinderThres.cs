@@ -538,7 +538,7 @@ namespace Foundation.Databinding.Components
 
             // Done once the rounded positions are within 2 units of the target. The item is then
             // set exactly on the target so no error builds up.
-            var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(rect.anchoredPosition.y), Mathf.RoundToInt(target), 2f);
+            var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(rect.anchoredPosition.y), Mathf.RoundToInt(target), 2);
             if (isRounded)
             {
                 rect.anchoredPosition = new Vector2(rect.anchoredPosition.x, target);
@@ -600,7 +600,7 @@ namespace Foundation.Databinding.Components
                     }
                 }
 
-                var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(RectTransform.anchoredPosition.y), Mathf.RoundToInt(targetSnap), 2f);
+                var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(RectTransform.anchoredPosition.y), Mathf.RoundToInt(targetSnap), 2);
                 if (isRounded && isCompleteMoveItem)
                 {
                     RectTransform.anchoredPosition = new Vector2(RectTransform.anchoredPosition.x, targetSnap);
@@ -636,7 +636,7 @@ namespace Foundation.Databinding.Components
 
                 // Positions are compared as percentages within 2, so the snap ends once it is
                 // within about 0.02 of the target.
-                var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(ScrollRectThreshold.verticalNormalizedPosition * 100), Mathf.RoundToInt(targetAutoSnap * 100), 2f);
+                var isRounded = Battle.Utils.RoughlyEqual(Mathf.RoundToInt(ScrollRectThreshold.verticalNormalizedPosition * 100), Mathf.RoundToInt(targetAutoSnap * 100), 2);
                 if (isRounded)
                 {
                     ScrollRectThreshold.verticalNormalizedPosition = targetAutoSnap;
