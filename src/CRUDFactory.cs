@@ -144,7 +144,7 @@ public class CRUDFactory
 		bool persistent = true;
 		if (isUser && typeof(BaseModel).IsAssignableFrom(type))
 		{
-			StorageTypeEnum storage = ((BaseModel)Activator.CreateInstance(type)).StorageType();
+			StorageTypeEnum storage = ((BaseModel)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type)).StorageType();
 			persistent = storage != StorageTypeEnum.CacheOnly && storage != StorageTypeEnum.SyncOnly;
 		}
 		crud.SetTableName(name, isUser, persistent, persistent);

@@ -306,12 +306,14 @@ public class JsonParser
 		return result;
 	}
 
+	// The lists of plain values below give an empty list for a missing key when no default is given: their callers
+	// (e.g. UserInfo's group list check) count the result at once.
 	public static List<string> GetListString(IDictionary<string, object> data, string key, List<string> defaultValue = null)
 	{
 		IList list = GetRawList(data, key);
 		if (list == null)
 		{
-			return defaultValue;
+			return defaultValue ?? new List<string>();
 		}
 		List<string> result = new List<string>();
 		foreach (object item in list)
@@ -337,7 +339,7 @@ public class JsonParser
 		IList list = GetRawList(data, key);
 		if (list == null)
 		{
-			return defaultValue;
+			return defaultValue ?? new List<int>();
 		}
 		List<int> result = new List<int>();
 		foreach (object item in list)
@@ -356,7 +358,7 @@ public class JsonParser
 		IList list = GetRawList(data, key);
 		if (list == null)
 		{
-			return defaultValue;
+			return defaultValue ?? new List<long>();
 		}
 		List<long> result = new List<long>();
 		foreach (object item in list)
@@ -378,7 +380,7 @@ public class JsonParser
 		IList list = GetRawList(data, key);
 		if (list == null)
 		{
-			return defaultValue;
+			return defaultValue ?? new List<T>();
 		}
 		List<T> result = new List<T>();
 		foreach (object item in list)

@@ -2,6 +2,8 @@
 //   /api/data/sync_action_data  {"actions":[ActionWriter.ToDict()...]} (ActionLogSyncService.Sync) -> each entry is
 //                               kept with the user (State.User.ActionLogs); body {count, total}. The client ignores
 //                               the content and deletes the entries it sent.
+//   /lanbeto/event              one event of the game's own event log (GarveTec.LANBETOLog, posted to the action log
+//                               host): kept with its user_id's user (ActionLogs), else with the orphan logs; body {}.
 using System;
 using System.Text.Json.Nodes;
 
@@ -12,6 +14,16 @@ namespace GameServer
         public static void Map(Server s)
         {
             s.Map("/api/data/sync_action_data", Upload, Access.Token, mutates: true);
+            s.Map("/lanbeto/event", Event, Access.Open, mutates: true);
+        }
+
+        private static ApiReply Event(ApiCall call)
+        {
+            if (call.Json == null) return Envelope.Error(Envelope.INVALID_DATA, "an event is a JSON object");
+            string userId = call.Json["user_id"] != null ? call.Json["user_id"].ToString() : null;
+            User user = userId != null ? call.State.FindUser(userId) : null;
+            (user != null ? user.ActionLogs : call.State.OrphanActionLogs).Add(call.Json.ToJsonString());
+            return Envelope.Ok(call, new JsonObject());
         }
 
         private static ApiReply Upload(ApiCall call)

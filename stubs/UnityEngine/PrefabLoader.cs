@@ -2,7 +2,8 @@
 //   {"name":"X","rect":true,"active":true,"tag":"Untagged","layer":5,"components":["TypeName","UnityEngine.CanvasGroup"],
 //    "children":[{"name":"...","components":[...],"children":[...]}]}
 // (component names are full or simple type names of any loaded assembly; "rect" makes RectTransforms, inherited by
-// children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
+// children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component,
+// and an array of child paths fills an array or list field of objects or components). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -67,21 +68,6 @@ namespace UnityEngine
                     go.AddComponent(t);
                 }
             }
-            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
-                foreach (JsonProperty comp in v.EnumerateObject())
-                {
-                    Component c = Array.Find(go.m_Components.ToArray(), x => x.GetType().Name == comp.Name || x.GetType().FullName == comp.Name);
-                    if (c == null || comp.Value.ValueKind != JsonValueKind.Object) continue;
-                    foreach (JsonProperty f in comp.Value.EnumerateObject())
-                    {
-                        System.Reflection.FieldInfo fi = c.GetType().GetField(f.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                        if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
-                        object val = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString()
-                            : f.Value.ValueKind == JsonValueKind.Number ? (object)f.Value.GetDouble()
-                            : (object)(f.Value.ValueKind == JsonValueKind.True);
-                        fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, val.ToString()) : Convert.ChangeType(val, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
-                    }
-                }
             if (e.TryGetProperty("children", out v) && v.ValueKind == JsonValueKind.Array)
             {
                 foreach (JsonElement ch in v.EnumerateArray())
@@ -91,7 +77,44 @@ namespace UnityEngine
                     go.m_Transform.m_Children.Add(child.m_Transform);
                 }
             }
+            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
+                foreach (JsonProperty comp in v.EnumerateObject())
+                {
+                    Component c = Array.Find(go.m_Components.ToArray(), x => x.GetType().Name == comp.Name || x.GetType().FullName == comp.Name);
+                    if (c == null || comp.Value.ValueKind != JsonValueKind.Object) continue;
+                    foreach (JsonProperty f in comp.Value.EnumerateObject())
+                    {
+                        System.Reflection.FieldInfo fi = c.GetType().GetField(f.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                        if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
+                        if (f.Value.ValueKind == JsonValueKind.Array)
+                        {
+                            fi.SetValue(c, ChildRefs(go, fi.FieldType, f.Value));
+                            continue;
+                        }
+                        object val = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString()
+                            : f.Value.ValueKind == JsonValueKind.Number ? (object)f.Value.GetDouble()
+                            : (object)(f.Value.ValueKind == JsonValueKind.True);
+                        fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, val.ToString()) : Convert.ChangeType(val, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    }
+                }
             return go;
+        }
+
+        // An array or List<T> field of GameObjects or components, filled from child paths of the object ("a/b").
+        static object ChildRefs(GameObject go, Type fieldType, JsonElement paths)
+        {
+            Type item = fieldType.IsArray ? fieldType.GetElementType() : fieldType.GetGenericArguments()[0];
+            System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(item));
+            foreach (JsonElement p in paths.EnumerateArray())
+            {
+                Transform t = go.m_Transform.Find(p.GetString());
+                if (t == null) { Debug.LogWarning("Prefab " + go.name + ": no child " + p.GetString()); list.Add(null); continue; }
+                list.Add(item == typeof(GameObject) ? (object)t.m_GameObject : item == typeof(Transform) || item == typeof(RectTransform) ? t : t.m_GameObject.GetComponent(item));
+            }
+            if (!fieldType.IsArray) return list;
+            Array a = Array.CreateInstance(item, list.Count);
+            list.CopyTo(a, 0);
+            return a;
         }
 
         static string Str(JsonElement e, string p)
