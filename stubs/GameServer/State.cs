@@ -127,10 +127,22 @@ namespace GameServer
                 ["rank"] = 1,
                 ["register_date"] = user.RegisterDate,
             };
-            return new List<ServerRecord>
+            // The starter team: team "1" with one monster of each of the first three master monsters (61, 65, 69).
+            List<ServerRecord> records = new List<ServerRecord>();
+            JsonArray team = new JsonArray();
+            foreach (string monsterId in new[] { "61", "65", "69" })
             {
-                new ServerRecord { Type = "UserInfo", Action = "INSERT", Id = user.UserId, Data = info.ToJsonString() }
-            };
+                string id = user.UserId + "-" + monsterId;
+                team.Add(id);
+                JsonObject m = new JsonObject { ["id"] = id, ["monster_id"] = monsterId, ["level"] = 1, ["received_date"] = user.RegisterDate,
+                    ["active_skill_list"] = new JsonArray(), ["unlock_skill_list"] = new JsonArray(), ["action_history_list"] = new JsonArray(), ["unlock_skill_awake_list"] = new JsonArray() };
+                records.Add(new ServerRecord { Type = "UserMonster", Action = "INSERT", Id = id, Data = m.ToJsonString() });
+            }
+            records.Add(new ServerRecord { Type = "UserTeam", Action = "INSERT", Id = "1", Data = new JsonObject { ["id"] = "1", ["user_monster_id_list"] = team }.ToJsonString() });
+            info["current_team_id"] = "1";
+            info["monster_leader_id"] = (string)team[0];
+            records.Insert(0, new ServerRecord { Type = "UserInfo", Action = "INSERT", Id = user.UserId, Data = info.ToJsonString() });
+            return records;
         }
 
         public Session NewSession()

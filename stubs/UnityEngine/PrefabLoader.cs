@@ -3,7 +3,9 @@
 //    "children":[{"name":"...","components":[...],"children":[...]}]}
 // (component names are full or simple type names of any loaded assembly; "rect" makes RectTransforms, inherited by
 // children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component,
-// and an array of child paths fills an array or list field of objects or components). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
+// an array of child paths fills an array or list field of objects or components, a string path ("" = itself, ".." = its parent,
+// "../x" = a sibling) fills a reference field, a JSON object (or an array of them) fills a serialized class's fields,
+// and "a.b" names field b of the serialized object in field a). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -18,7 +20,7 @@ namespace UnityEngine
             try
             {
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
-                    return FromJson(doc.RootElement, defaultName, false);
+                    return FromJson(doc.RootElement, defaultName, false, null);
             }
             catch (Exception e)
             {
@@ -31,14 +33,19 @@ namespace UnityEngine
         public static GameObject FromJsonText(string json, string defaultName)
         {
             using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
-                return FromJson(doc.RootElement, defaultName, false);
+                return FromJson(doc.RootElement, defaultName, false, null);
         }
 
-        static GameObject FromJson(JsonElement e, string defaultName, bool parentRect)
+        static GameObject FromJson(JsonElement e, string defaultName, bool parentRect, Transform parent)
         {
             string name = Str(e, "name") ?? defaultName ?? "GameObject";
             bool rect = Bool(e, "rect") ?? parentRect;
             GameObject go = new GameObject(name, rect, true);
+            if (parent != null)
+            {
+                go.m_Transform.m_Parent = parent;
+                parent.m_Children.Add(go.m_Transform);
+            }
             go.m_ActiveSelf = Bool(e, "active") ?? true;
             string tag = Str(e, "tag");
             if (tag != null) go.tag = tag;
@@ -72,9 +79,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement ch in v.EnumerateArray())
                 {
-                    GameObject child = FromJson(ch, "GameObject", rect);
-                    child.m_Transform.m_Parent = go.m_Transform;
-                    go.m_Transform.m_Children.Add(child.m_Transform);
+                    FromJson(ch, "GameObject", rect, go.m_Transform);
                 }
             }
             if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
@@ -84,20 +89,59 @@ namespace UnityEngine
                     if (c == null || comp.Value.ValueKind != JsonValueKind.Object) continue;
                     foreach (JsonProperty f in comp.Value.EnumerateObject())
                     {
-                        System.Reflection.FieldInfo fi = c.GetType().GetField(f.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                        // "a.b" reaches field b of the serialized object in field a.
+                        object owner = c;
+                        string[] parts = f.Name.Split('.');
+                        for (int i = 0; i < parts.Length - 1 && owner != null; i++)
+                            owner = owner.GetType().GetField(parts[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(owner);
+                        System.Reflection.FieldInfo fi = owner?.GetType().GetField(parts[parts.Length - 1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                         if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
-                        if (f.Value.ValueKind == JsonValueKind.Array)
-                        {
-                            fi.SetValue(c, ChildRefs(go, fi.FieldType, f.Value));
-                            continue;
-                        }
-                        object val = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString()
-                            : f.Value.ValueKind == JsonValueKind.Number ? (object)f.Value.GetDouble()
-                            : (object)(f.Value.ValueKind == JsonValueKind.True);
-                        fi.SetValue(c, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, val.ToString()) : Convert.ChangeType(val, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                        SetField(go, owner, fi, f.Value);
                     }
                 }
             return go;
+        }
+
+        // One serialized value: a reference path for an object or component field, child paths or JSON objects (a
+        // serialized class's fields) for an array or list, else a plain value.
+        static void SetField(GameObject go, object owner, System.Reflection.FieldInfo fi, JsonElement value)
+        {
+            if (value.ValueKind == JsonValueKind.String && (fi.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fi.FieldType)))
+            {
+                // A reference: a path from the object ("" itself, ".." its parent).
+                Transform t = go.m_Transform;
+                foreach (string seg in value.GetString().Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    t = t == null ? null : seg == ".." ? t.m_Parent : t.Find(seg);
+                fi.SetValue(owner, t == null ? null : fi.FieldType == typeof(GameObject) ? (object)t.m_GameObject : fi.FieldType == typeof(Transform) || fi.FieldType == typeof(RectTransform) ? t : t.m_GameObject.GetComponent(fi.FieldType));
+                return;
+            }
+            if (value.ValueKind == JsonValueKind.Array)
+            {
+                fi.SetValue(owner, ChildRefs(go, fi.FieldType, value));
+                return;
+            }
+            if (value.ValueKind == JsonValueKind.Object)
+            {
+                fi.SetValue(owner, NewSerialized(go, fi.FieldType, value));
+                return;
+            }
+            object val = value.ValueKind == JsonValueKind.String ? value.GetString()
+                : value.ValueKind == JsonValueKind.Number ? (object)value.GetDouble()
+                : (object)(value.ValueKind == JsonValueKind.True);
+            fi.SetValue(owner, fi.FieldType.IsEnum ? Enum.Parse(fi.FieldType, val.ToString()) : Convert.ChangeType(val, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        // A new object of a serialized class, its fields set from a JSON object.
+        static object NewSerialized(GameObject go, Type t, JsonElement fields)
+        {
+            object o = Activator.CreateInstance(t, true);
+            foreach (JsonProperty p in fields.EnumerateObject())
+            {
+                System.Reflection.FieldInfo fi = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (fi == null) { Debug.LogWarning("Prefab " + go.name + ": no field " + t.Name + "." + p.Name); continue; }
+                SetField(go, o, fi, p.Value);
+            }
+            return o;
         }
 
         // An array or List<T> field of GameObjects or components, filled from child paths of the object ("a/b").
@@ -107,6 +151,7 @@ namespace UnityEngine
             System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(item));
             foreach (JsonElement p in paths.EnumerateArray())
             {
+                if (p.ValueKind == JsonValueKind.Object) { list.Add(NewSerialized(go, item, p)); continue; }
                 Transform t = go.m_Transform.Find(p.GetString());
                 if (t == null) { Debug.LogWarning("Prefab " + go.name + ": no child " + p.GetString()); list.Add(null); continue; }
                 list.Add(item == typeof(GameObject) ? (object)t.m_GameObject : item == typeof(Transform) || item == typeof(RectTransform) ? t : t.m_GameObject.GetComponent(item));
