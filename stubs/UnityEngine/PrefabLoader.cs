@@ -14,6 +14,8 @@ namespace UnityEngine
 {
     public static class PrefabLoader
     {
+        const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
         /// <summary>Reads a prefab file into a template GameObject (null and an error log when unreadable).</summary>
         public static GameObject Load(string file, string defaultName)
         {
@@ -93,8 +95,8 @@ namespace UnityEngine
                         object owner = c;
                         string[] parts = f.Name.Split('.');
                         for (int i = 0; i < parts.Length - 1 && owner != null; i++)
-                            owner = owner.GetType().GetField(parts[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(owner);
-                        System.Reflection.FieldInfo fi = owner?.GetType().GetField(parts[parts.Length - 1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                            owner = owner.GetType().GetField(parts[i], Fields)?.GetValue(owner);
+                        System.Reflection.FieldInfo fi = owner?.GetType().GetField(parts[parts.Length - 1], Fields);
                         if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
                         SetField(go, owner, fi, f.Value);
                     }
@@ -108,11 +110,7 @@ namespace UnityEngine
         {
             if (value.ValueKind == JsonValueKind.String && (fi.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fi.FieldType)))
             {
-                // A reference: a path from the object ("" itself, ".." its parent).
-                Transform t = go.m_Transform;
-                foreach (string seg in value.GetString().Split('/', StringSplitOptions.RemoveEmptyEntries))
-                    t = t == null ? null : seg == ".." ? t.m_Parent : t.Find(seg);
-                fi.SetValue(owner, t == null ? null : fi.FieldType == typeof(GameObject) ? (object)t.m_GameObject : fi.FieldType == typeof(Transform) || fi.FieldType == typeof(RectTransform) ? t : t.m_GameObject.GetComponent(fi.FieldType));
+                fi.SetValue(owner, Ref(go, value.GetString(), fi.FieldType));
                 return;
             }
             if (value.ValueKind == JsonValueKind.Array)
@@ -137,7 +135,7 @@ namespace UnityEngine
             object o = Activator.CreateInstance(t, true);
             foreach (JsonProperty p in fields.EnumerateObject())
             {
-                System.Reflection.FieldInfo fi = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                System.Reflection.FieldInfo fi = t.GetField(p.Name, Fields);
                 if (fi == null) { Debug.LogWarning("Prefab " + go.name + ": no field " + t.Name + "." + p.Name); continue; }
                 SetField(go, o, fi, p.Value);
             }
@@ -152,14 +150,26 @@ namespace UnityEngine
             foreach (JsonElement p in paths.EnumerateArray())
             {
                 if (p.ValueKind == JsonValueKind.Object) { list.Add(NewSerialized(go, item, p)); continue; }
-                Transform t = go.m_Transform.Find(p.GetString());
-                if (t == null) { Debug.LogWarning("Prefab " + go.name + ": no child " + p.GetString()); list.Add(null); continue; }
-                list.Add(item == typeof(GameObject) ? (object)t.m_GameObject : item == typeof(Transform) || item == typeof(RectTransform) ? t : t.m_GameObject.GetComponent(item));
+                object r = Ref(go, p.GetString(), item);
+                if (r == null) Debug.LogWarning("Prefab " + go.name + ": no child " + p.GetString());
+                list.Add(r);
             }
             if (!fieldType.IsArray) return list;
             Array a = Array.CreateInstance(item, list.Count);
             list.CopyTo(a, 0);
             return a;
+        }
+
+        // The object or component of the given type at a path from go ("" itself, ".." its parent, "a/b" a child).
+        static object Ref(GameObject go, string path, Type type)
+        {
+            Transform t = go.m_Transform;
+            foreach (string seg in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                t = t == null ? null : seg == ".." ? t.m_Parent : t.Find(seg);
+            if (t == null) return null;
+            if (type == typeof(GameObject)) return t.m_GameObject;
+            if (type == typeof(Transform) || type == typeof(RectTransform)) return t;
+            return t.m_GameObject.GetComponent(type);
         }
 
         static string Str(JsonElement e, string p)
