@@ -39,7 +39,7 @@ public class DialogMonsterInfoBattleViewmodel : ModuleContext
     [SerializeField]
     string _hpText = string.Empty;
 
-    public CharacterControl curCharacter;
+    [HideInInspector] public CharacterControl curCharacter;
     public InfoBattle infoTeam;
     // battle monster info
     [SerializeField]

@@ -125,6 +125,7 @@ public class DialogNewMonsterViewModel : DialogContext
     private void OnLoadMonsterSkeleton(string id)
     {
 		AssetBundleManager.Instance.LoadSkeleton (id, (skeletonAsset) => {
+			if (skeletonAsset == null) return;
 			skeleton.skeletonDataAsset = skeletonAsset;
 			skeleton.Reset ();
 			skeleton.Skeleton.A = 1;

@@ -1105,6 +1105,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
         UserMission userMission = _userMissionCrud.FindById(missionId, true);
         if (userMission.StatusType != MissionStatusTypeEnum.COMPLETED)
         {
+            result.result = BusinessResult.FAIL;
             result.errorCode = BusinessResult.ERROR_CODE_NOT_ENOUGH_CONDITIONS;
             result.errorMessage = BusinessResult.ERROR_MESSAGE_NOT_ENOUGH_CONDITIONS;
             return result;

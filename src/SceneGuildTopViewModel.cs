@@ -439,7 +439,8 @@ public class SceneGuildTopViewModel : SceneContext
     {
         long checkInDate = TimeHelper.BeginDayTimeStampJP(UserGuildMember.LastCheckIn);
         long currentDate = TimeHelper.BeginDayTimeStampJP(TimeHelper.CurrentTimeStamp());
-        IsCheckIn = checkInDate == currentDate;
+        // TimeHelper reads a time of 0 as "now"; 0 here means the member never checked in.
+        IsCheckIn = UserGuildMember.LastCheckIn > 0 && checkInDate == currentDate;
         IsShowHand = !IsCheckIn && SF.Get<UserPreferenceService>().GetBool(GameDefine.CLICKED_TIP1_GUILD, false);
     }
 

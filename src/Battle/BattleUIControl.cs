@@ -258,7 +258,7 @@ namespace Battle
 
 		private CustomTutorialService cutomTutorialService = SF.Get<CustomTutorialService>();
 
-        public GameMonster cameraTargetGameMonster;
+        [HideInInspector] public GameMonster cameraTargetGameMonster;
 
 		private List<Character> enemyDieList = new List<Character>();
 

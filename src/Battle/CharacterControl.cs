@@ -14,7 +14,7 @@ namespace Battle
     public class CharacterControl : MonoBehaviour
     {
         public Character character;
-        public Roulette roulette;
+        [HideInInspector] public Roulette roulette;
         public bool isEnemy = false;
         public Sprite sprAvatar;
         public Image imgAvatar;

@@ -151,7 +151,7 @@ namespace Battle
 		public List<CharacterControl> monsterCoop;
 		public List<CharacterControl> monsterTarget;
 		public List<CharacterControl> waits;
-		[SerializeField] CharacterControl curMonster;
+		[SerializeField, HideInInspector] CharacterControl curMonster;
 		public BattleControl battleCtr;
 		public int gauge;
 		public int preGauge;

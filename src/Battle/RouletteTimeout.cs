@@ -11,7 +11,7 @@ namespace Battle
     /// </summary>
     public class RouletteTimeout : MonoBehaviour
     {
-        public CharacterControl charControl;
+        [HideInInspector] public CharacterControl charControl;
         public GameObject goPositon;
         public Image sprProcess;
         public TextMeshProUGUI lbTimeRemain;

@@ -20,7 +20,7 @@ namespace Battle
 
 
         public BattleControl battle;
-        public CharacterControl character;
+        [HideInInspector] public CharacterControl character;
 
         public Turn turn;
         public bool IsTimeOut { get; set; }
@@ -119,6 +119,7 @@ namespace Battle
 
         public void SkillNormal()
         {
+            Debug.Log("TRACE SkillNormal " + character.name);
             var logS = new StringBuilder();
             logS.AppendFormat("SkillNormal ");
 
@@ -504,6 +505,7 @@ namespace Battle
 
         public void OnRouletteStop(Roulette.Result result)
         {
+            Debug.Log("TRACE RouletteStop " + character.name + " skill " + (result.skill != null && result.skill.masterSkill != null ? result.skill.masterSkill.Id : "-"));
             battle.battleUI.playerRoulette.ResetTrigger();
             // Sync RPCs are locked once the roulette stops so late position or result messages do
             // not move it again.
@@ -707,6 +709,7 @@ namespace Battle
 
         public void DoSkill(Battle model, Turn turn)
         {
+            Debug.Log("TRACE DoSkill " + (turn.useSkill != null && turn.useSkill.masterSkill != null ? turn.useSkill.masterSkill.Id + " factor " + (float)turn.useSkill.damageFactor + " skillEffects " + turn.useSkill.masterSkill.ListMasterSkillEffect.Count : "-") + " iSkip " + turn.iSkip + " type " + turn.info.skillType + " effects " + string.Join(";", turn.effects.Select(e => (e.target != null ? e.target.code : "-") + ":" + e.parameter + e.value + ":" + e.ResultType)));
             onDoSkill.Exec();
 
             foreach (var passiveEffectResult in turn.character.PassiveEffectList)

@@ -13,7 +13,7 @@ namespace Battle {
 
 		public void OnPointerDown (PointerEventData eventData) {
 			if (OnDown != null) {
-				OnDown (eventData);
+				try { OnDown (eventData); } catch (Exception e) { Debug.Log("TRACE EXC " + e); throw; }
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace GameServer
         /// src/Resources/Tutorial/adr/pro/master (the asset may also carry a file extension such as .txt or .bytes).</summary>
         public static string FindDefaultPath(string start = null)
         {
-            foreach (string origin in new[] { start, Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            foreach (string origin in new[] { start, Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Environment.GetEnvironmentVariable("GAME_RESOURCES") })
             {
                 if (string.IsNullOrEmpty(origin)) continue;
                 DirectoryInfo dir = new DirectoryInfo(origin);

@@ -102,12 +102,28 @@ namespace GameServer
             UserData.Map(this);
             ActionLog.Map(this);
             StartPath.Map(this);
+            Codes.Map(this);
+            MyPage.Map(this);
+            ServerTime.Map(this);
+            LoginBonus.Map(this);
+            Shop.Map(this);
+            Friends.Map(this);
+            Quest.Map(this);
+            Arena.Map(this);
+            Guild.Map(this);
         }
 
         /// <summary>Adds (or replaces) the handler of an API path such as "/api/user/login".</summary>
         public void Map(string path, ApiHandler handler, Access access, bool alwaysEncrypt = false, bool mutates = false)
         {
             _routes[Normalize(path)] = new Route { Handler = handler, Access = access, AlwaysEncrypt = alwaysEncrypt, Mutates = mutates };
+        }
+
+        /// <summary>The handler of an API path, or null (the guild socket's API tunnel runs it).</summary>
+        public ApiHandler HandlerOf(string path)
+        {
+            Route r;
+            return _routes.TryGetValue(Normalize(path), out r) ? r.Handler : null;
         }
 
         public bool Handles(string path)

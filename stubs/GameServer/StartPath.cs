@@ -21,10 +21,8 @@ namespace GameServer
 
         public static void Map(Server s)
         {
-            s.Map("/api/friend/syncfriend", SyncFriend, Access.Token);
             s.Map("/api/userinfo/getuserinfocommon", GetUserInfoCommon, Access.Token);
             s.Map("/api/quest/venturer", Venturer, Access.Token);
-            s.Map("/api/guild/get_my_guild", GetMyGuild, Access.Token);
         }
 
         /// <summary>The public profile of a user (UserInfoCommon.Deserialize keys), or null when it has no UserInfo.</summary>

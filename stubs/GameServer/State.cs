@@ -29,7 +29,7 @@ namespace GameServer
         public string Data { get; set; }
     }
 
-    public sealed class User
+    public sealed partial class User
     {
         public string UserId { get; set; }
         public string UserKey { get; set; }
@@ -91,7 +91,7 @@ namespace GameServer
         }
     }
 
-    public sealed class State
+    public sealed partial class State
     {
         private readonly object _lock = new object();
 
@@ -276,9 +276,12 @@ namespace GameServer
     public static class Clock
     {
         /// <summary>Milliseconds since 1970 (UTC), the unit of the client's time stamps (TimeHelper.CurrentTimeStamp).</summary>
+        /// <summary>Added to the machine clock, so the stand-in's time can run ahead (a new day) (ServerTime).</summary>
+        public static long OffsetMs { get; set; }
+
         public static long NowMs()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + OffsetMs;
         }
     }
 }

@@ -148,6 +148,21 @@ namespace GameServer
             return Envelope.Ok(call, Segment(records, user.ServerDataVersion));
         }
 
+        // A new monster with no active skills gets its family's roulette skills (skill_id/point), as the client's
+        // MonsterService.GetListSkill gives a monster it makes itself.
+        private static string StarterSkills(MasterStore master, string data)
+        {
+            JsonObject m = JsonNode.Parse(data) as JsonObject;
+            if (m == null || (m["active_skill_list"] is JsonArray have && have.Count > 0)) return data;
+            JsonObject monster = JsonNode.Parse(master.GetRow("MasterMonster", (string)m["monster_id"] ?? string.Empty) ?? "null") as JsonObject;
+            JsonObject family = monster == null ? null : JsonNode.Parse(master.GetRow("MasterMonsterFamily", monster["family_id"]?.ToString() ?? string.Empty) ?? "null") as JsonObject;
+            JsonArray skills = new JsonArray();
+            if (family?["roulette_point_list"] is JsonArray points)
+                foreach (JsonNode p in points) skills.Add(new JsonObject { ["id"] = p?["skill_id"]?.ToString(), ["num"] = (int?)p?["point"] ?? 0 });
+            m["active_skill_list"] = skills;
+            return m.ToJsonString();
+        }
+
         private static ApiReply DownloadUserData(ApiCall call)
         {
             User user = call.User;
@@ -158,7 +173,7 @@ namespace GameServer
                 foreach (ServerRecord r in call.State.InitialUserData(user))
                 {
                     if (r.Action == "DELETE") continue;
-                    user.SetRecord(r.Type, r.Id, r.Data);
+                    user.SetRecord(r.Type, r.Id, r.Type == "UserMonster" ? StarterSkills(call.Server.Master, r.Data) : r.Data);
                 }
                 call.Server.Log("download_user_data: " + (init ? "initial data again" : "initial data") + " for " + user.UserId + " (" + user.RecordCount + " records)");
             }

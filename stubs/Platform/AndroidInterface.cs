@@ -169,18 +169,14 @@ public class AndroidInterface
         NativeMessage.Send(objCallback, callbackSuccess, encryptedText);
     }
 
-    private const string PREF_SQL_CIPHER_KEY = "standin_device_sql_cipher_key";
-
-    /// <summary>A key made once for this install and kept in the device's preferences.</summary>
+    /// <summary>A key made once for this install and kept by the device (a file in the data folder, as the device's key
+    /// store outlives the game's preferences, which the game clears on a reset).</summary>
     public string GetSqlCipherKey()
     {
-        string key = PlayerPrefs.GetString(PREF_SQL_CIPHER_KEY, string.Empty);
-        if (string.IsNullOrEmpty(key))
-        {
-            key = Guid.NewGuid().ToString("N");
-            PlayerPrefs.SetString(PREF_SQL_CIPHER_KEY, key);
-            PlayerPrefs.Save();
-        }
+        string file = Path.Combine(Application.DataFolder, "device-sql-key.txt");
+        if (File.Exists(file)) return File.ReadAllText(file).Trim();
+        string key = Guid.NewGuid().ToString("N");
+        File.WriteAllText(file, key);
         return key;
     }
 

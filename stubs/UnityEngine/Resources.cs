@@ -16,7 +16,8 @@ namespace UnityEngine
         static readonly string[] TextExtensions = { ".txt", ".bytes", ".json", ".sql", ".xml", ".csv", ".html", ".htm", ".yaml", "" };
 
         /// <summary>The folder that stands for the game's Resources folders. Default: the first folder named
-        /// src/Resources found upward from the current directory or from the program's base directory.</summary>
+        /// src/Resources found upward from the current directory or from the program's base directory (or the folder
+        /// GAME_RESOURCES names, for a build kept outside the source tree).</summary>
         public static string RootFolder
         {
             get { if (s_Root == null) s_Root = FindDefaultRoot(); return s_Root; }
@@ -25,6 +26,8 @@ namespace UnityEngine
 
         static string FindDefaultRoot()
         {
+            string set = Environment.GetEnvironmentVariable("GAME_RESOURCES");
+            if (!string.IsNullOrEmpty(set)) return set;
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
                 for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)

@@ -21,7 +21,7 @@ namespace UnityEngine.UI
             set { m_OnClick = value; }
         }
 
-        void Press()
+        public void Press()
         {
             if (!IsActive() || !IsInteractable()) return;
             m_OnClick.Invoke();

@@ -1,0 +1,315 @@
+// Stand-in of the game's server: the arena paths (ArenaService, ArenaOfflineService), answered from the battle results
+// the clients sent. Each user has one record a season (online and offline apart): points, wins, losses, draws, give-ups,
+// disconnects, best damage, win streak, and the history of its battles. Point rule of this stand-in: a win gives
+// WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing.
+//   /api/arena/end_battle(_offline)   {room_id, season_id, win_type, winner, user_id_1, max_damage_1, total_damage_1,
+//                                     total_damage_2, over_time, ...} -> {data: ArenaResult}: the caller's (user_id_1)
+//                                     record updated by the result (the same room counts once)
+//   /api/arena/get_arena_achievement  {} -> {total_win, total_lose, total_draw, total_give_up, total_disconnect} of the
+//                                     caller over all seasons
+//   /api/arena/get_achivement(_offline) {user_id, season_list} -> {data: [season record], best_achievement: the record
+//                                     with the highest best point}
+//   /api/arena/get_ranking_list(_offline) {season_id, from_rank, to_rank} -> {data: [ranking rows], my_ranking, ranking_time}
+//   /api/arena/get_near_ranking       {season_id, distance} -> as above, the rows within distance of the caller's rank
+//   /api/arena/get_mvp_list           {season_id} -> {data: rows ordered by the highest damage dealt, ranking_time}
+//   /api/arena/get_top1_all_season    {} -> {data: the first-ranked row of each season}
+//   /api/arena/get_arena_point_history(_offline) {season_id, distance} -> {user_info_common, best_point, list_history:
+//                                     the caller's last `distance` battles, newest first}
+//   /api/arena/get_playoff_history    {season_id} -> as above, the play-off battles (none are played here)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    /// <summary>One battle in a user's arena history.</summary>
+    public sealed class ArenaBattleEntry
+    {
+        public string RoomId { get; set; }
+        public long Time { get; set; }
+        public long Point { get; set; }
+        public string Result { get; set; }
+        public int Index { get; set; }
+    }
+
+    /// <summary>A user's record of one arena season.</summary>
+    public sealed class ArenaSeasonRecord
+    {
+        public string UserId { get; set; }
+        public string SeasonId { get; set; }
+        public long Point { get; set; }
+        public long OldPoint { get; set; }
+        public long BestPoint { get; set; }
+        public int OldRank { get; set; }
+        public int Win { get; set; }
+        public int Lose { get; set; }
+        public int Draw { get; set; }
+        public int GiveUp { get; set; }
+        public int Disconnect { get; set; }
+        public long MaxDamage { get; set; }
+        public int Streak { get; set; }
+        /// <summary>The team of the last battle (deck_1 of end_battle, UserMonster objects), as JSON.</summary>
+        public string Deck { get; set; }
+        public List<ArenaBattleEntry> History { get; set; } = new List<ArenaBattleEntry>();
+    }
+
+    public sealed partial class State
+    {
+        /// <summary>Online arena records ("user/season" keys).</summary>
+        public Dictionary<string, ArenaSeasonRecord> ArenaRecords { get; set; } = new Dictionary<string, ArenaSeasonRecord>();
+        /// <summary>Offline arena records ("user/season" keys).</summary>
+        public Dictionary<string, ArenaSeasonRecord> ArenaOfflineRecords { get; set; } = new Dictionary<string, ArenaSeasonRecord>();
+    }
+
+    internal static class Arena
+    {
+        public const long WinPoint = 30;
+        public const long StreakPoint = 5;
+        public const long LossPoint = 15;
+
+        public static void Map(Server s)
+        {
+            s.Map("/api/arena/end_battle", c => EndBattle(c, c.State.ArenaRecords), Access.Token, mutates: true);
+            s.Map("/api/arena/end_battle_offline", c => EndBattle(c, c.State.ArenaOfflineRecords), Access.Token, mutates: true);
+            s.Map("/api/arena/get_arena_achievement", Totals, Access.Token);
+            s.Map("/api/arena/get_achivement", c => Achievement(c, c.State.ArenaRecords), Access.Token);
+            s.Map("/api/arena/get_achivement_offline", c => Achievement(c, c.State.ArenaOfflineRecords), Access.Token);
+            s.Map("/api/arena/get_ranking_list", c => Ranking(c, c.State.ArenaRecords, false), Access.Token);
+            s.Map("/api/arena/get_ranking_list_offline", c => Ranking(c, c.State.ArenaOfflineRecords, false), Access.Token);
+            s.Map("/api/arena/get_near_ranking", c => Ranking(c, c.State.ArenaRecords, true), Access.Token);
+            s.Map("/api/arena/get_mvp_list", Mvp, Access.Token);
+            s.Map("/api/arena/get_top1_all_season", Top1, Access.Token);
+            s.Map("/api/arena/get_arena_point_history", c => History(c, c.State.ArenaRecords, false), Access.Token);
+            s.Map("/api/arena/get_arena_point_history_offline", c => History(c, c.State.ArenaOfflineRecords, false), Access.Token);
+            s.Map("/api/arena/get_playoff_history", c => History(c, c.State.ArenaRecords, true), Access.Token);
+        }
+
+        private static ArenaSeasonRecord Record(Dictionary<string, ArenaSeasonRecord> table, string userId, string seasonId, bool create)
+        {
+            ArenaSeasonRecord r;
+            if (!table.TryGetValue(userId + "/" + seasonId, out r) && create)
+                table[userId + "/" + seasonId] = r = new ArenaSeasonRecord { UserId = userId, SeasonId = seasonId };
+            return r;
+        }
+
+        /// <summary>The season's records, best first (points, then wins, then fewer losses).</summary>
+        private static List<ArenaSeasonRecord> Ranked(Dictionary<string, ArenaSeasonRecord> table, string seasonId)
+        {
+            return table.Values.Where(r => r.SeasonId == seasonId)
+                .OrderByDescending(r => r.Point).ThenByDescending(r => r.Win).ThenBy(r => r.Lose).ThenBy(r => r.UserId, StringComparer.Ordinal).ToList();
+        }
+
+        private static int RankOf(Dictionary<string, ArenaSeasonRecord> table, ArenaSeasonRecord r)
+        {
+            return r == null ? 0 : Ranked(table, r.SeasonId).IndexOf(r) + 1;
+        }
+
+        /// <summary>A season record in UserArenaSeason.ParseObjectFromServer keys (plus the ranking row keys).</summary>
+        private static JsonObject Row(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, ArenaSeasonRecord r)
+        {
+            JsonObject o = new JsonObject
+            {
+                ["season_id"] = r.SeasonId,
+                ["old_rank"] = r.OldRank,
+                ["current_rank"] = RankOf(table, r),
+                ["current_point"] = r.Point,
+                ["current_rank_point"] = r.Point,
+                ["old_rank_point"] = r.OldPoint,
+                ["best_point"] = r.BestPoint,
+                ["win"] = r.Win,
+                ["lose"] = r.Lose,
+                ["draw"] = r.Draw,
+                ["lose_give_up"] = r.GiveUp,
+                ["lose_disconnect"] = r.Disconnect,
+                ["max_damage"] = r.MaxDamage,
+                ["super_win"] = r.Streak,
+                ["monster_list"] = (r.Deck == null ? null : JsonNode.Parse(r.Deck) as JsonArray) ?? new JsonArray(),
+            };
+            User u = call.State.FindUser(r.UserId);
+            JsonObject info = u == null ? null : StartPath.UserInfoCommon(u);
+            if (info != null) o["user_info_common"] = info;
+            return o;
+        }
+
+        private static ApiReply EndBattle(ApiCall call, Dictionary<string, ArenaSeasonRecord> table)
+        {
+            string seasonId = call.Str("season_id");
+            string roomId = call.Str("room_id", string.Empty);
+            if (string.IsNullOrEmpty(seasonId)) return Envelope.Error(Envelope.INVALID_DATA, "season_id is needed");
+            string me = call.User.UserId;
+            string winner = call.Str("winner", string.Empty);
+            string winType = call.Str("win_type", "NORMAL");
+            JsonObject data;
+            lock (call.State.SyncRoot)
+            {
+                ArenaSeasonRecord r = Record(table, me, seasonId, true);
+                int oldRank = RankOf(table, r);
+                long oldPoint = r.Point;
+                long battlePoint = 0;
+                string result;
+                if (r.History.Any(h => h.RoomId == roomId && roomId.Length > 0)) result = r.History.First(h => h.RoomId == roomId).Result;
+                else
+                {
+                    if (winner == me)
+                    {
+                        result = "WIN";
+                        battlePoint = WinPoint + StreakPoint * r.Streak;
+                        r.Win++;
+                        r.Streak++;
+                    }
+                    else if (winner.Length == 0 || winType == "DRAW")
+                    {
+                        result = "DRAW";
+                        r.Draw++;
+                        r.Streak = 0;
+                    }
+                    else
+                    {
+                        result = winType == "GIVE_UP" ? "GIVE_UP" : winType == "DISCONNECT" ? "DISCONNECT" : "LOSE";
+                        battlePoint = -Math.Min(LossPoint, r.Point);
+                        r.Lose++;
+                        if (result == "GIVE_UP") r.GiveUp++;
+                        if (result == "DISCONNECT") r.Disconnect++;
+                        r.Streak = 0;
+                    }
+                    r.OldPoint = r.Point;
+                    r.OldRank = oldRank;
+                    r.Point += battlePoint;
+                    r.BestPoint = Math.Max(r.BestPoint, r.Point);
+                    r.MaxDamage = Math.Max(r.MaxDamage, call.Long("max_damage_1"));
+                    JsonNode deck;
+                    if (call.Json.TryGetPropertyValue("deck_1", out deck) && deck is JsonArray) r.Deck = deck.ToJsonString();
+                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw });
+                }
+                data = Row(call, table, r);
+                data["old_rank"] = oldRank;
+                data["old_point"] = oldPoint;
+                data["battle_point"] = battlePoint;
+                data["battle_point_origin"] = battlePoint;
+                data["win_type"] = winType;
+                data["winner"] = winner;
+                data["over_time"] = call.Bool("over_time");
+                data["total_damage"] = call.Long("total_damage_1");
+                data["total_damage_enemy"] = call.Long("total_damage_2");
+                data["last_best_point"] = r.BestPoint;
+            }
+            return Envelope.Ok(call, new JsonObject { ["data"] = data });
+        }
+
+        private static ApiReply Totals(ApiCall call)
+        {
+            lock (call.State.SyncRoot)
+            {
+                List<ArenaSeasonRecord> mine = call.State.ArenaRecords.Values.Where(r => r.UserId == call.User.UserId).ToList();
+                return Envelope.Ok(call, new JsonObject
+                {
+                    ["total_win"] = mine.Sum(r => r.Win),
+                    ["total_lose"] = mine.Sum(r => r.Lose),
+                    ["total_draw"] = mine.Sum(r => r.Draw),
+                    ["total_give_up"] = mine.Sum(r => r.GiveUp),
+                    ["total_disconnect"] = mine.Sum(r => r.Disconnect),
+                });
+            }
+        }
+
+        private static IEnumerable<string> Seasons(ApiCall call)
+        {
+            JsonNode n;
+            if (call.Json != null && call.Json.TryGetPropertyValue("season_list", out n) && n is JsonArray a)
+                foreach (JsonNode s in a) if (s != null) yield return s.ToString();
+        }
+
+        private static ApiReply Achievement(ApiCall call, Dictionary<string, ArenaSeasonRecord> table)
+        {
+            string userId = call.Str("user_id", call.User.UserId);
+            JsonArray list = new JsonArray();
+            JsonObject best = new JsonObject();
+            lock (call.State.SyncRoot)
+            {
+                List<ArenaSeasonRecord> records = Seasons(call).Select(s => Record(table, userId, s, false)).Where(r => r != null).ToList();
+                foreach (ArenaSeasonRecord r in records) list.Add(Row(call, table, r));
+                ArenaSeasonRecord top = table.Values.Where(r => r.UserId == userId).OrderByDescending(r => r.BestPoint).FirstOrDefault();
+                if (top != null) best = Row(call, table, top);
+            }
+            return Envelope.Ok(call, new JsonObject { ["data"] = list, ["best_achievement"] = best });
+        }
+
+        private static ApiReply Ranking(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, bool near)
+        {
+            string seasonId = call.Str("season_id", "0");
+            JsonArray list = new JsonArray();
+            JsonObject mine = new JsonObject();
+            lock (call.State.SyncRoot)
+            {
+                List<ArenaSeasonRecord> ranked = Ranked(table, seasonId);
+                ArenaSeasonRecord me = Record(table, call.User.UserId, seasonId, false);
+                int myRank = me == null ? 0 : ranked.IndexOf(me) + 1;
+                long from, to;
+                if (near)
+                {
+                    long d = call.Long("distance", 5);
+                    from = myRank == 0 ? Math.Max(1, ranked.Count - d) : myRank - d;
+                    to = myRank == 0 ? ranked.Count : myRank + d;
+                }
+                else
+                {
+                    from = call.Long("from_rank", 1);
+                    to = call.Long("to_rank", ranked.Count);
+                }
+                for (int i = 0; i < ranked.Count; i++)
+                    if (i + 1 >= from && i + 1 <= to) list.Add(Row(call, table, ranked[i]));
+                if (me != null) mine = Row(call, table, me);
+            }
+            return Envelope.Ok(call, new JsonObject { ["data"] = list, ["my_ranking"] = mine, ["ranking_time"] = Clock.NowMs() });
+        }
+
+        private static ApiReply Mvp(ApiCall call)
+        {
+            string seasonId = call.Str("season_id", "0");
+            JsonArray list = new JsonArray();
+            lock (call.State.SyncRoot)
+                foreach (ArenaSeasonRecord r in call.State.ArenaRecords.Values.Where(r => r.SeasonId == seasonId && r.MaxDamage > 0)
+                             .OrderByDescending(r => r.MaxDamage).ThenBy(r => r.UserId, StringComparer.Ordinal).Take(10))
+                    list.Add(Row(call, call.State.ArenaRecords, r));
+            return Envelope.Ok(call, new JsonObject { ["data"] = list, ["ranking_time"] = Clock.NowMs() });
+        }
+
+        private static ApiReply Top1(ApiCall call)
+        {
+            JsonArray list = new JsonArray();
+            lock (call.State.SyncRoot)
+                foreach (string season in call.State.ArenaRecords.Values.Select(r => r.SeasonId).Distinct().OrderBy(s => s, StringComparer.Ordinal))
+                    list.Add(Row(call, call.State.ArenaRecords, Ranked(call.State.ArenaRecords, season)[0]));
+            return Envelope.Ok(call, new JsonObject { ["data"] = list });
+        }
+
+        private static ApiReply History(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, bool playOff)
+        {
+            string seasonId = call.Str("season_id", "0");
+            long distance = call.Long("distance", 100);
+            JsonArray list = new JsonArray();
+            JsonObject body = new JsonObject();
+            lock (call.State.SyncRoot)
+            {
+                ArenaSeasonRecord r = Record(table, call.User.UserId, seasonId, false);
+                if (r != null && !playOff)
+                    foreach (ArenaBattleEntry h in r.History.Take((int)Math.Max(0, distance)))
+                        list.Add(new JsonObject
+                        {
+                            ["room_id"] = h.RoomId,
+                            ["battle_time"] = h.Time,
+                            ["point_received"] = h.Point,
+                            ["battle_result"] = h.Result,
+                            ["battle_index"] = h.Index,
+                            ["league_index"] = 0,
+                        });
+                JsonObject info = StartPath.UserInfoCommon(call.User);
+                if (info != null) body["user_info_common"] = info;
+                body["best_point"] = r == null ? 0 : r.BestPoint;
+            }
+            body["list_history"] = list;
+            return Envelope.Ok(call, body);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in of the game's server: the My Page hub's paths.
+//   /api/multi/searchroom {is_alpha, min_point, max_point, user_point, pass_code, check_friend, lobby}
+//                         -> body.roomExist: whether an open co-op room of another player fits the search (the room's
+//                         point within min_point..max_point, the caller's user_point within the room's range, same
+//                         alpha flag, same pass code and lobby when given, the owner a friend when check_friend)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    /// <summary>An open co-op room as the search sees it.</summary>
+    public sealed class MultiRoom
+    {
+        public string RoomId { get; set; }
+        public string OwnerId { get; set; }
+        /// <summary>The room's own point (its owner's level).</summary>
+        public long Point { get; set; }
+        /// <summary>The range of user points the room accepts.</summary>
+        public long MinPoint { get; set; }
+        public long MaxPoint { get; set; } = long.MaxValue;
+        public bool IsAlpha { get; set; }
+        public string PassCode { get; set; }
+        public string Lobby { get; set; }
+        public bool IsOpen { get; set; } = true;
+    }
+
+    public sealed partial class State
+    {
+        /// <summary>Co-op rooms open for others to join.</summary>
+        public List<MultiRoom> MultiRooms { get; set; } = new List<MultiRoom>();
+    }
+
+    internal static class MyPage
+    {
+        public static void Map(Server s)
+        {
+            s.Map("/api/multi/searchroom", SearchRoom, Access.Token);
+        }
+
+        private static ApiReply SearchRoom(ApiCall call)
+        {
+            bool isAlpha = call.Bool("is_alpha");
+            long min = call.Long("min_point"), max = call.Long("max_point", long.MaxValue), point = call.Long("user_point");
+            string passCode = call.Str("pass_code"), lobby = call.Str("lobby");
+            bool checkFriend = call.Bool("check_friend");
+            bool exist;
+            lock (call.State.SyncRoot)
+            {
+                exist = call.State.MultiRooms.Any(r => r.IsOpen && r.OwnerId != call.User.UserId && r.IsAlpha == isAlpha
+                    && r.Point >= min && r.Point <= max && point >= r.MinPoint && point <= r.MaxPoint
+                    && (string.IsNullOrEmpty(passCode) || passCode == r.PassCode)
+                    && (string.IsNullOrEmpty(lobby) || lobby == r.Lobby)
+                    && (!checkFriend || call.User.Friends.Contains(r.OwnerId)));
+            }
+            return Envelope.Ok(call, new JsonObject { ["roomExist"] = exist });
+        }
+    }
+}
