@@ -5,39 +5,26 @@ using UnityEngine;
 
 /// <summary>
 /// Backup of the account to a signed-in social account, and its restore on a new device.
-/// Upload: backup_data with the social token and e-mail (the server keeps the synced user data
-/// under that account). Restore: validate_backup shows whose data it is (nickname, rank),
-/// verify_restored logs the device in as that account (its reply is a login reply), then the local
+/// Upload: backup_account with the social token and e-mail (the server keeps the synced user data
+/// under that account). Restore: check_restore_status shows whose data it is (nickname, rank),
+/// restore_account logs the device in as that account (its reply is a login reply), then the local
 /// user data is cleared and downloaded again from the server.
 /// </summary>
 public static class BackupHelper
 {
-    private static bool IsSuccessStatus(int status)
-    {
-        return status == 0 || status / 100 == 2;
-    }
-
     /// <summary>
     /// Sends the backup request. onSuccess gets the reply body; onError the status code.
     /// </summary>
     public static void StartUploadBackup(string socialToken, string email, Action<Dictionary<string, object>> onSuccess,
         Action<int> onError, MonoBehaviour owner)
     {
-        APIBackupData api = new APIBackupData();
-        Dictionary<string, object> body = ParameterHelper.UploadUserDBParams(socialToken);
-        body.Add("email", email);
-        api.Body = body;
+        APIUploadUserDB api = new APIUploadUserDB(socialToken);
+        api.Body.Add("email", email);
+        // The reply carries nothing the callers read (APIUploadUserDB keeps no content); reaching
+        // OnComplete is the success.
         api.OnComplete = (reply) =>
         {
-            int status = JsonParser.GetInt(reply, "status", 0);
-            if (IsSuccessStatus(status))
-            {
-                if (onSuccess != null) onSuccess(JsonParser.GetDict(reply, "body", null));
-            }
-            else
-            {
-                if (onError != null) onError(status);
-            }
+            if (onSuccess != null) onSuccess(null);
         };
         api.OnErrorGUI = (apiRef, message) =>
         {
@@ -121,10 +108,10 @@ public static class BackupHelper
     /// </summary>
     public static void StartDownloadBackup(string customerId, string socialToken, Action onSuccess, Action<string> onError)
     {
-        Loom.Current.StartCoroutine(DownloadBackup(onSuccess, onError));
+        Loom.Current.StartCoroutine(DownloadBackup(customerId, onSuccess, onError));
     }
 
-    private static IEnumerator DownloadBackup(Action onSuccess, Action<string> onError)
+    private static IEnumerator DownloadBackup(string customerId, Action onSuccess, Action<string> onError)
     {
         bool failed = false;
         string error = null;
@@ -168,6 +155,10 @@ public static class BackupHelper
         }
         else
         {
+            // This device now plays as the restored account, as registration would have set it.
+            UserAccountService account = SF.Get<UserAccountService>();
+            account.Init();
+            account.SetUserCode(customerId);
             if (onSuccess != null) onSuccess();
         }
     }

@@ -1585,7 +1585,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
         }
         long completedDate = TimeHelper.BeginDayTimeStamp(userMission.CompletedDate);
         long curDate = TimeHelper.BeginDayTimeStamp();
-        if (curDate > completedDate)
+        if (userMission.CompletedDate == 0 || curDate > completedDate)
         {
             this.CompleteMission(missionId);
         }

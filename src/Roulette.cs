@@ -520,7 +520,6 @@ public class Roulette : MonoBehaviour
     /// </summary>
     public Result GenTurnResult()
     {
-        if (SkillOfPoint(point) == null) { string dbg = "TRACE GenTurnResult point " + point + " ins " + skillsIns.Count + ":"; foreach (var sk in skillsIns) dbg += " [" + (sk == null ? "null" : sk.gameObject.activeSelf + " " + (sk.skill == null ? "noskill" : sk.skill.startPoint + "+" + sk.skill.numPoint)) + "]"; dbg += " active " + (character == null ? -1 : character.activeSkills.Count); Debug.Log(dbg); }
         var result = new Result
         {
             idxStop = point,

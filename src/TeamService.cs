@@ -140,11 +140,13 @@ public class TeamService : DomainService<UserTeam>, IService
         string id = userMonsterId ?? string.Empty;
         if (id != string.Empty)
         {
+            // A monster already elsewhere in the team trades places with the one at the target slot (a move when
+            // that slot is empty), as the team edit screen expects.
             for (int i = 0; i < team.UserMonsterIdList.Count; i++)
             {
                 if (i != position - 1 && team.UserMonsterIdList[i] == id)
                 {
-                    team.UserMonsterIdList[i] = string.Empty;
+                    team.UserMonsterIdList[i] = team.UserMonsterIdList[position - 1] ?? string.Empty;
                 }
             }
         }

@@ -18,6 +18,7 @@ public class TutorialMessageBox : MonoBehaviour
 
 	void Awake()
 	{
+		Debug.Log("TRACE TutorialMessageBox");
 		Instance = this;
 	}
 

@@ -1593,7 +1593,7 @@ namespace Battle
 
         public void OnNextTurn(Turn turn)
         {
-            Debug.Log("TRACE OnNextTurn " + turn.info.type + " " + (turn.character != null ? turn.character.code : "-") + " wave " + model.waves.Count + " hp " + string.Join(",", model.characters.Select(c => c.code + "=" + c.hp + "/" + c.maxHp)) + " effects " + string.Join(";", turn.effects.Select(e => (e.target != null ? e.target.code : "-") + ":" + e.parameter + e.value)));
+            Debug.Log("TRACE OnNextTurn " + turn.info.type + " " + (turn.character != null ? turn.character.code : "-") + " hp " + string.Join(",", model.characters.Select(c => c.code + "=" + c.hp + "/" + c.maxHp)));
             battleUI.UpdatePanelNumber();
             
 

@@ -119,7 +119,6 @@ namespace Battle
 
         public void SkillNormal()
         {
-            Debug.Log("TRACE SkillNormal " + character.name);
             var logS = new StringBuilder();
             logS.AppendFormat("SkillNormal ");
 
@@ -361,6 +360,7 @@ namespace Battle
 
         public void FinishSkill(float delayTime, Turn _turn)
         {
+            Debug.Log("TRACE FinishSkill " + delayTime);
             // Callbacks, the timeout and the special-skill RPC are shut off first so nothing can
             // start a second action while the finish delay runs.
             FixedAction();
@@ -505,7 +505,7 @@ namespace Battle
 
         public void OnRouletteStop(Roulette.Result result)
         {
-            Debug.Log("TRACE RouletteStop " + character.name + " skill " + (result.skill != null && result.skill.masterSkill != null ? result.skill.masterSkill.Id : "-"));
+            Debug.Log("TRACE RouletteStop " + result.skill.masterSkill.Id + " force " + forceSkillPoint);
             battle.battleUI.playerRoulette.ResetTrigger();
             // Sync RPCs are locked once the roulette stops so late position or result messages do
             // not move it again.
@@ -709,7 +709,6 @@ namespace Battle
 
         public void DoSkill(Battle model, Turn turn)
         {
-            Debug.Log("TRACE DoSkill " + (turn.useSkill != null && turn.useSkill.masterSkill != null ? turn.useSkill.masterSkill.Id + " factor " + (float)turn.useSkill.damageFactor + " skillEffects " + turn.useSkill.masterSkill.ListMasterSkillEffect.Count : "-") + " iSkip " + turn.iSkip + " type " + turn.info.skillType + " effects " + string.Join(";", turn.effects.Select(e => (e.target != null ? e.target.code : "-") + ":" + e.parameter + e.value + ":" + e.ResultType)));
             onDoSkill.Exec();
 
             foreach (var passiveEffectResult in turn.character.PassiveEffectList)
@@ -798,6 +797,7 @@ namespace Battle
 
         public void OnSyncRou(SyncRou data)
         {
+            Debug.Log("TRACE OnSyncRou " + character.name);
             IsHandleLogic(character, null, () =>
             {
                 FixedAction();
@@ -827,6 +827,7 @@ namespace Battle
 
         private void SyncRou(byte[] msg)
         {
+            Debug.Log("TRACE SyncRou");
             // Receiving a synced result ends all other input for the turn and stops any further
             // sync for this spin.
             FixedAction();

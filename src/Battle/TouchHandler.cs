@@ -13,7 +13,7 @@ namespace Battle {
 
 		public void OnPointerDown (PointerEventData eventData) {
 			if (OnDown != null) {
-				try { OnDown (eventData); } catch (Exception e) { Debug.Log("TRACE EXC " + e); throw; }
+				OnDown (eventData);
 			}
 		}
 

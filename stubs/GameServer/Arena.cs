@@ -9,7 +9,8 @@
 //                                     caller over all seasons
 //   /api/arena/get_achivement(_offline) {user_id, season_list} -> {data: [season record], best_achievement: the record
 //                                     with the highest best point}
-//   /api/arena/get_ranking_list(_offline) {season_id, from_rank, to_rank} -> {data: [ranking rows], my_ranking, ranking_time}
+//   /api/arena/get_ranking_list(_offline) {season_id, from_rank, to_rank} -> {data: [ranking rows], my_ranking (rank 0
+//                                     when the caller has no result that season), ranking_time}
 //   /api/arena/get_near_ranking       {season_id, distance} -> as above, the rows within distance of the caller's rank
 //   /api/arena/get_mvp_list           {season_id} -> {data: rows ordered by the highest damage dealt, ranking_time}
 //   /api/arena/get_top1_all_season    {} -> {data: the first-ranked row of each season}
@@ -102,7 +103,7 @@ namespace GameServer
 
         private static int RankOf(Dictionary<string, ArenaSeasonRecord> table, ArenaSeasonRecord r)
         {
-            return r == null ? 0 : Ranked(table, r.SeasonId).IndexOf(r) + 1;
+            return r == null ? 0 : Ranked(table, r.SeasonId).IndexOf(r) + 1;   // 0 for a record not in the table
         }
 
         /// <summary>A season record in UserArenaSeason.ParseObjectFromServer keys (plus the ranking row keys).</summary>
@@ -259,7 +260,8 @@ namespace GameServer
                 }
                 for (int i = 0; i < ranked.Count; i++)
                     if (i + 1 >= from && i + 1 <= to) list.Add(Row(call, table, ranked[i]));
-                if (me != null) mine = Row(call, table, me);
+                // A player without a result this season gets an unranked row (rank 0, no points).
+                mine = Row(call, table, me ?? new ArenaSeasonRecord { UserId = call.User.UserId, SeasonId = seasonId });
             }
             return Envelope.Ok(call, new JsonObject { ["data"] = list, ["my_ranking"] = mine, ["ranking_time"] = Clock.NowMs() });
         }

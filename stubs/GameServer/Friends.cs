@@ -1,12 +1,17 @@
 // Stand-in of the game's server: friends (FriendService, SyncUserFriend), between the users this server knows.
 //   /api/friend/syncfriend {} -> body {request: "id,id" (the waiting requests to and from this user), friend: "id,id"}
-//   /api/friend/search   {customer_id} -> body {user_info_common: UserInfoCommon} (empty body: no such user)
+//   /api/friend/search   {customer_id} -> body {user_info_common: UserInfoCommon} of the user with that customer id
+//                        (its UserInfo record's customer_id, else its user id; empty body: no such user)
 //   /api/friend/invite   {friend_id} -> {}: a request from this user waits for friend_id; 601 already friends,
 //                        604 already requested, 2 no such user
 //   /api/friend/response {friend_id ("id,id"), is_accept} -> {}: the waiting requests of those users are answered;
 //                        accepted ones make both users friends
 //   /api/friend/remove   {friend_id} -> {}: the two users are friends no more
 //   /api/friend/favorite {friend_id, method ADD|DELETE} -> {}: the friend is (no longer) one of this user's favourites
+//   /api/goodjob/go      {friend_id, action ADD|REMOVE|RESET} -> body {user_info_common}: this user's good-job vote for
+//                        friend_id is given (ADD) or taken back (REMOVE); RESET (friend_id: this user) sets the count of
+//                        votes received since the last reset back to 0. good_job: votes held, count_good_job: new ones
+//   /api/goodjob/has_voted {friend_id} -> body {has_voted}: whether this user's vote for friend_id stands
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +23,9 @@ namespace GameServer
     {
         /// <summary>The friends this user marked as favourites.</summary>
         public List<string> FavouriteFriends { get; set; } = new List<string>();
+        /// <summary>The users whose good-job vote for this user stands, and how many votes came since the last reset.</summary>
+        public List<string> GoodJobVoters { get; set; } = new List<string>();
+        public int NewGoodJobs { get; set; }
     }
 
     internal static class Friends
@@ -33,6 +41,8 @@ namespace GameServer
             s.Map("/api/friend/response", Response, Access.Token, false, true);
             s.Map("/api/friend/remove", Remove, Access.Token, false, true);
             s.Map("/api/friend/favorite", Favorite, Access.Token, false, true);
+            s.Map("/api/goodjob/go", GoodJob, Access.Token, false, true);
+            s.Map("/api/goodjob/has_voted", HasVoted, Access.Token);
         }
 
         private static ApiReply SyncFriend(ApiCall call)
@@ -47,11 +57,23 @@ namespace GameServer
 
         private static ApiReply Search(ApiCall call)
         {
-            User u = call.State.FindUser(call.Str("customer_id", string.Empty).Trim());
+            string customerId = call.Str("customer_id", string.Empty).Trim();
+            User u = call.State.Users.Values.FirstOrDefault(x => CustomerId(x) == customerId);
             JsonObject info = u == null || u == call.User ? null : StartPath.UserInfoCommon(u);
             JsonObject body = new JsonObject();
-            if (info != null) body["user_info_common"] = info;
+            if (info != null)
+            {
+                info["customer_id"] = customerId;
+                body["user_info_common"] = info;
+            }
             return Envelope.Ok(call, body);
+        }
+
+        /// <summary>The number players search a user by: its UserInfo record's customer_id, else its user id.</summary>
+        private static string CustomerId(User u)
+        {
+            JsonObject info = Envelope.ParseObject(u.GetRecord("UserInfo", u.UserId));
+            return (info == null ? null : Envelope.Str(info, "customer_id")) ?? u.UserId;
         }
 
         private static ApiReply Invite(ApiCall call)
@@ -106,6 +128,39 @@ namespace GameServer
             if (call.Str("method", "ADD") == "DELETE") me.FavouriteFriends.Remove(id);
             else if (!me.FavouriteFriends.Contains(id)) me.FavouriteFriends.Add(id);
             return Envelope.Ok(call, new JsonObject());
+        }
+
+        private static ApiReply GoodJob(ApiCall call)
+        {
+            User me = call.User;
+            User target = call.State.FindUser(call.Str("friend_id", string.Empty).Trim());
+            if (target == null) return Envelope.Error(Envelope.INVALID_DATA, "no such user");
+            string action = call.Str("action", "ADD");
+            if (action == "RESET")
+            {
+                if (target != me) return Envelope.Error(Envelope.INVALID_DATA, "only the user's own count is reset");
+                me.NewGoodJobs = 0;
+            }
+            else if (target == me) return Envelope.Error(Envelope.INVALID_DATA, "no vote for oneself");
+            else if (action == "REMOVE")
+            {
+                if (target.GoodJobVoters.Remove(me.UserId) && target.NewGoodJobs > 0) target.NewGoodJobs--;
+            }
+            else if (!target.GoodJobVoters.Contains(me.UserId))
+            {
+                target.GoodJobVoters.Add(me.UserId);
+                target.NewGoodJobs++;
+            }
+            JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.UserId, ["nickname"] = target.Nickname ?? string.Empty };
+            info["good_job"] = target.GoodJobVoters.Count;
+            info["count_good_job"] = target.NewGoodJobs;
+            return Envelope.Ok(call, new JsonObject { ["user_info_common"] = info });
+        }
+
+        private static ApiReply HasVoted(ApiCall call)
+        {
+            User target = call.State.FindUser(call.Str("friend_id", string.Empty).Trim());
+            return Envelope.Ok(call, new JsonObject { ["has_voted"] = target != null && target.GoodJobVoters.Contains(call.User.UserId) });
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in of the game's server: the guild paths (GuildService and the scout API classes), answered from a small
-// in-memory state of guilds, their members, join requests, scouts, history and chat (State.Guilds; memory only).
+// in-memory state of guilds, their members, join requests, scouts, history and chat (State.Guilds, kept in the
+// state file with the users).
 // What one call changes the next shows. Status codes are the ones the client's guild screens branch on:
 //   1001 guild full (approve), 1030 guild full (join), 1004 no such guild, 1006 bad name, 1007 bad about, 1013 same name, 1016 already in a guild,
 //   1020 not a member, 1022 not master/sub-master, 1023 no such request, 1027 members remain (disband),
@@ -84,16 +85,13 @@ namespace GameServer
     public sealed partial class State
     {
         /// <summary>Guilds by id.</summary>
-        [System.Text.Json.Serialization.JsonIgnore]
         public Dictionary<string, GuildRec> Guilds { get; set; } = new Dictionary<string, GuildRec>();
-        [System.Text.Json.Serialization.JsonIgnore]
         public long NextGuildNumber { get; set; } = 1;
         /// <summary>Users who turned scouting off (scout_setting false).</summary>
         [System.Text.Json.Serialization.JsonIgnore]
         public HashSet<string> ScoutOff { get; set; } = new HashSet<string>();
 
         /// <summary>Heroes Challenge scores: season id -> user id -> area id -> best score.</summary>
-        [System.Text.Json.Serialization.JsonIgnore]
         public Dictionary<string, Dictionary<string, Dictionary<string, long>>> HeroesScores { get; set; } = new Dictionary<string, Dictionary<string, Dictionary<string, long>>>();
 
         /// <summary>The guild the user is a member of, or null.</summary>
@@ -179,13 +177,12 @@ namespace GameServer
 
         public static JsonObject MemberInfo(State st, GuildRec g, GuildMemberRec m)
         {
-            User u = st.FindUser(m.UserId);
-            JsonObject info = u == null ? null : StartPath.UserInfoCommon(u);
+            JsonObject info = Common(st.FindUser(m.UserId), m.UserId);
             return new JsonObject
             {
                 ["user_id"] = m.UserId, ["guild_id"] = g.Id, ["mem_id"] = m.UserId, ["role"] = m.Role, ["avatar_id"] = m.AvatarId,
                 ["joined_at"] = m.JoinedAt, ["last_checkin"] = m.LastCheckin, ["total_checkin"] = m.TotalCheckin,
-                ["user_info_common"] = info ?? new JsonObject { ["id"] = m.UserId },
+                ["user_info_common"] = info,
                 ["chat_icon"] = m.ChatIcon, ["about"] = m.About, ["show_guild_chat_shortcut"] = m.ShowChatShortcut, ["accept_promote"] = m.AcceptPromote,
             };
         }
@@ -202,7 +199,7 @@ namespace GameServer
             {
                 User u = st.FindUser(r.Key);
                 a.Add(new JsonObject { ["user_id"] = r.Key, ["guild_id"] = g.Id, ["requested_at"] = r.Value, ["avatar_id"] = string.Empty,
-                    ["user_info_common"] = (u == null ? null : StartPath.UserInfoCommon(u)) ?? new JsonObject { ["id"] = r.Key } });
+                    ["user_info_common"] = Common(u, r.Key) });
             }
             return a;
         }
@@ -213,6 +210,14 @@ namespace GameServer
         }
 
         // ---- helpers ----
+        /// <summary>The public profile of a user (StartPath.UserInfoCommon), or its id and nickname when the user has no
+        /// data uploaded yet.</summary>
+        public static JsonObject Common(User u, string id)
+        {
+            JsonObject c = u == null ? null : StartPath.UserInfoCommon(u);
+            return c ?? new JsonObject { ["id"] = id, ["customer_id"] = id, ["nickname"] = u == null ? string.Empty : (u.Nickname ?? string.Empty) };
+        }
+
         private static long DayOf(long ms)
         {
             return ms / 86400000L;
@@ -680,6 +685,13 @@ namespace GameServer
             return call.Str("season_id") ?? "0";
         }
 
+        /// <summary>The asked area, or null for all areas (none, or the client's "global" area).</summary>
+        private static string Area(ApiCall call)
+        {
+            string a = call.Str("area_id");
+            return string.IsNullOrEmpty(a) || a == "global" ? null : a;
+        }
+
         private static Dictionary<string, Dictionary<string, long>> Scores(State st, string season)
         {
             Dictionary<string, Dictionary<string, long>> d;
@@ -759,7 +771,7 @@ namespace GameServer
                 ["personal_global_detail_area_list"] = Areas(st, season, me, null),
                 ["personal_guild_detail_area_list"] = g == null ? new JsonArray() : Areas(st, season, me, g),
                 ["guild_detail_area_list"] = g == null ? new JsonArray() : Areas(st, season, null, g),
-                ["user_info_common"] = StartPath.UserInfoCommon(call.User) ?? new JsonObject { ["id"] = me },
+                ["user_info_common"] = Guild.Common(call.User, me),
             };
         }
 
@@ -789,9 +801,9 @@ namespace GameServer
 
         private static ApiReply GuildRanking(ApiCall call)
         {
-            string season = Season(call), area = call.Str("area_id");
-            List<KeyValuePair<GuildRec, long>> guilds = Guilds(call.State, season, string.IsNullOrEmpty(area) ? null : area);
-            List<JsonObject> rows = guilds.Select((x, i) => new JsonObject { ["season_id"] = season, ["area_id"] = area ?? string.Empty, ["cur_rank"] = i + 1, ["old_rank"] = i + 1,
+            string season = Season(call), area = Area(call);
+            List<KeyValuePair<GuildRec, long>> guilds = Guilds(call.State, season, area);
+            List<JsonObject> rows = guilds.Select((x, i) => new JsonObject { ["season_id"] = season, ["area_id"] = call.Str("area_id") ?? string.Empty, ["cur_rank"] = i + 1, ["old_rank"] = i + 1,
                 ["cur_score"] = x.Value, ["guild_info_common"] = GuildCommon(x.Key) }).ToList();
             return Envelope.Ok(call, new JsonObject { ["data"] = Page(rows, call) });
         }
@@ -802,8 +814,8 @@ namespace GameServer
             return Players(call.State, season, area, g).Select((x, i) =>
             {
                 User u = call.State.FindUser(x.Key);
-                return new JsonObject { ["season_id"] = season, ["area_id"] = area ?? string.Empty, ["cur_rank"] = i + 1, ["old_rank"] = i + 1, ["cur_score"] = x.Value,
-                    ["global_ranking"] = RankOf(global, y => y == x.Key), ["user_info_common"] = (u == null ? null : StartPath.UserInfoCommon(u)) ?? new JsonObject { ["id"] = x.Key },
+                return new JsonObject { ["season_id"] = season, ["area_id"] = call.Str("area_id") ?? string.Empty, ["cur_rank"] = i + 1, ["old_rank"] = i + 1, ["cur_score"] = x.Value,
+                    ["global_ranking"] = RankOf(global, y => y == x.Key), ["user_info_common"] = Guild.Common(u, x.Key),
                     ["guild_info_common"] = call.State.GuildOf(x.Key) == null ? new JsonObject() : GuildCommon(call.State.GuildOf(x.Key)),
                     ["personal_detail_area_list"] = Areas(call.State, season, x.Key, null) };
             }).ToList();
@@ -811,10 +823,10 @@ namespace GameServer
 
         private static ApiReply PersonalRanking(ApiCall call)
         {
-            string season = Season(call), area = call.Str("area_id");
+            string season = Season(call), area = Area(call);
             GuildRec g = null;
             if (!call.Bool("is_global", true) && !call.State.Guilds.TryGetValue(call.Str("guild_id") ?? string.Empty, out g)) return Envelope.Error(Guild.NO_GUILD, "guild error 1004");
-            return Envelope.Ok(call, new JsonObject { ["data"] = Page(PersonalRows(call, season, string.IsNullOrEmpty(area) ? null : area, g), call) });
+            return Envelope.Ok(call, new JsonObject { ["data"] = Page(PersonalRows(call, season, area, g), call) });
         }
 
         private static ApiReply GuildDetail(ApiCall call)
@@ -859,7 +871,7 @@ namespace GameServer
                 {
                     ["season_id"] = season, ["guild_rank"] = g == null ? 0 : RankOf(Guilds(call.State, season, null), x => x == g), ["guild_score"] = g == null ? 0 : GuildScore(call.State, season, g),
                     ["guild_info_common"] = g == null ? new JsonObject() : GuildCommon(g), ["guild_detail_area_list"] = new JsonArray(),
-                    ["user_info_common"] = (u == null ? null : StartPath.UserInfoCommon(u)) ?? new JsonObject { ["id"] = userId },
+                    ["user_info_common"] = Guild.Common(u, userId),
                     ["personal_global_rank"] = RankOf(Players(call.State, season, null, null), x => x == userId), ["personal_global_score"] = score,
                     ["personal_guild_rank"] = g == null ? 0 : RankOf(Players(call.State, season, null, g), x => x == userId), ["personal_guild_score"] = score,
                     ["personal_global_detail_area_list"] = Areas(call.State, season, userId, null),

@@ -205,6 +205,7 @@ namespace GameServer
                 }
             }
             data = reply.ToJson().ToJsonString();
+            lock (s.CallLog) s.CallLog.Add("WS " + route + " -> " + reply.Status);
             s.Log("WS " + route + " -> " + reply.Status + (call.Encrypted ? " (encrypted) " : " ") + (data.Length > 300 ? data.Substring(0, 300) + "..." : data));
             if (call.Encrypted) data = Security.EncryptStringToBase64(data, key);
             Pb w = new Pb();

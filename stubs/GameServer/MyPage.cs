@@ -3,6 +3,8 @@
 //                         -> body.roomExist: whether an open co-op room of another player fits the search (the room's
 //                         point within min_point..max_point, the caller's user_point within the room's range, same
 //                         alpha flag, same pass code and lobby when given, the owner a friend when check_friend)
+//   /api/push/getinfo     {notification_id} -> body {notification_id, opened}: the push the player opened the game
+//                         from is counted for the user (a blank id is refused, 2)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,11 +34,18 @@ namespace GameServer
         public List<MultiRoom> MultiRooms { get; set; } = new List<MultiRoom>();
     }
 
+    public sealed partial class User
+    {
+        /// <summary>How often the user opened the game from each push notification (getinfo).</summary>
+        public Dictionary<string, int> OpenedPushes { get; set; } = new Dictionary<string, int>();
+    }
+
     internal static class MyPage
     {
         public static void Map(Server s)
         {
             s.Map("/api/multi/searchroom", SearchRoom, Access.Token);
+            s.Map("/api/push/getinfo", PushOnClick, Access.Token, mutates: true);
         }
 
         private static ApiReply SearchRoom(ApiCall call)
@@ -55,6 +64,19 @@ namespace GameServer
                     && (!checkFriend || call.User.Friends.Contains(r.OwnerId)));
             }
             return Envelope.Ok(call, new JsonObject { ["roomExist"] = exist });
+        }
+
+        private static ApiReply PushOnClick(ApiCall call)
+        {
+            string id = call.Str("notification_id");
+            if (string.IsNullOrEmpty(id)) return Envelope.Error(Envelope.INVALID_DATA, "getinfo needs a notification_id");
+            int opened;
+            lock (call.State.SyncRoot)
+            {
+                call.User.OpenedPushes.TryGetValue(id, out opened);
+                call.User.OpenedPushes[id] = ++opened;
+            }
+            return Envelope.Ok(call, new JsonObject { ["notification_id"] = id, ["opened"] = opened });
         }
     }
 }

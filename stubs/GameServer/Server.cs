@@ -103,11 +103,13 @@ namespace GameServer
             ActionLog.Map(this);
             StartPath.Map(this);
             Codes.Map(this);
+            Crm.Map(this);
             MyPage.Map(this);
             ServerTime.Map(this);
-            LoginBonus.Map(this);
+            Backup.Map(this);
             Shop.Map(this);
             Friends.Map(this);
+            Rental.Map(this);
             Quest.Map(this);
             Arena.Map(this);
             Guild.Map(this);

@@ -243,7 +243,7 @@ namespace GameServer
             string json;
             lock (_lock)
             {
-                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs }, FileOptions);
+                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs, Guilds = Guilds, NextGuildNumber = NextGuildNumber, HeroesScores = HeroesScores }, FileOptions);
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
@@ -262,6 +262,9 @@ namespace GameServer
                 Users = s.Users ?? new Dictionary<string, User>();
                 NextUserNumber = s.NextUserNumber > 0 ? s.NextUserNumber : NextUserNumber;
                 OrphanActionLogs = s.OrphanActionLogs ?? new List<string>();
+                Guilds = s.Guilds ?? new Dictionary<string, GuildRec>();
+                NextGuildNumber = s.NextGuildNumber > 0 ? s.NextGuildNumber : NextGuildNumber;
+                HeroesScores = s.HeroesScores ?? HeroesScores;
             }
         }
 
@@ -270,6 +273,9 @@ namespace GameServer
             public Dictionary<string, User> Users { get; set; }
             public long NextUserNumber { get; set; }
             public List<string> OrphanActionLogs { get; set; }
+            public Dictionary<string, GuildRec> Guilds { get; set; }
+            public long NextGuildNumber { get; set; }
+            public Dictionary<string, Dictionary<string, Dictionary<string, long>>> HeroesScores { get; set; }
         }
     }
 

@@ -43,7 +43,8 @@ public class GoogleSigninHelper
             return;
         }
         IsSignedIn = true;
-        Token = "local-" + Guid.NewGuid().ToString("N");
+        // The token names the account it was issued for (as an id token does), so a server can tell whose it is.
+        Token = "local:" + Email + ":" + Guid.NewGuid().ToString("N");
         string json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "token", Token }, { "email", Email } });
         callbackObject.SendMessage("LoginGooglePlusSuccess", json, SendMessageOptions.DontRequireReceiver);
     }

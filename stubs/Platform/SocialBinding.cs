@@ -31,6 +31,7 @@ public static class SocialBinding
         {
             Shared.Add(new Share { Network = network, Message = message, Subject = subject, ImagePath = imagePath });
         }
+        UnityEngine.Debug.Log("[SocialBinding] shared on " + network + ": " + message.Replace("\n", " / "));
         NativeMessage.Send(gameObjectName, successMethod, network);
     }
 

@@ -76,6 +76,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c.m_Destroyed) continue;
                 Component copy = EngineLoop.CreateComponent(c.GetType(), g);
+                copy.m_KeepNull = c.m_KeepNull;
                 g.m_Components.Add(copy);
                 map[c] = copy;
                 pairs.Add(new KeyValuePair<Component, Component>(c, copy));

@@ -8,6 +8,8 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_GameObject;
+        /// <summary>Reference fields the prefab file sets to null: they get no placeholder.</summary>
+        internal HashSet<string> m_KeepNull;
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine's prefab art: a copy of a prefab template gets, for each null serialized reference
 // (public or [SerializeField], not [HideInInspector], of type GameObject, Transform/RectTransform or a concrete
 // Component type) of each component, a blank child object named after the field that carries that type, so a screen
-// opens without its art; a child that the prefab file already names after the field is wired instead. Arrays and lists
-// stay empty.
+// opens without its art; a child that the prefab file already names after the field is wired instead; a field the prefab
+// file sets to null stays null. Arrays and lists stay empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 if (!(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))) continue;
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
-                if (f.IsDefined(typeof(HideInInspector), false)) continue;
+                if (f.IsDefined(typeof(HideInInspector), false) || (c.m_KeepNull != null && c.m_KeepNull.Contains(f.Name))) continue;
                 Object cur = f.GetValue(c) as Object;
                 if (cur) continue;
                 Transform named = c.m_GameObject.m_Transform.m_Children.Find(x => x.m_GameObject.name == f.Name);

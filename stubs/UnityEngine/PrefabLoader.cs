@@ -4,7 +4,7 @@
 // (component names are full or simple type names of any loaded assembly; "rect" makes RectTransforms, inherited by
 // children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component,
 // an array of child paths fills an array or list field of objects or components, a string path ("" = itself, ".." = its parent,
-// "../x" = a sibling) fills a reference field, a JSON object (or an array of them) fills a serialized class's fields,
+// "../x" = a sibling) fills a reference field, null keeps a reference field null (no placeholder), a JSON object (or an array of them) fills a serialized class's fields,
 // and "a.b" names field b of the serialized object in field a). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
 using System;
 using System.IO;
@@ -98,6 +98,7 @@ namespace UnityEngine
                             owner = owner.GetType().GetField(parts[i], Fields)?.GetValue(owner);
                         System.Reflection.FieldInfo fi = owner?.GetType().GetField(parts[parts.Length - 1], Fields);
                         if (fi == null) { Debug.LogWarning("Prefab " + name + ": no field " + comp.Name + "." + f.Name); continue; }
+                        if (f.Value.ValueKind == JsonValueKind.Null && owner == c) { (c.m_KeepNull ??= new System.Collections.Generic.HashSet<string>()).Add(fi.Name); continue; }
                         SetField(go, owner, fi, f.Value);
                     }
                 }
