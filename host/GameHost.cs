@@ -229,9 +229,22 @@ namespace Host
             int colon = pathAndMethod.LastIndexOf(':');
             if (colon >= 0)
             {
-                target = Resolve(target, pathAndMethod.Substring(0, colon));
+                string path = pathAndMethod.Substring(0, colon);
                 method = pathAndMethod.Substring(colon + 1);
+                GameObject shown = target;
+                // What is not under the shown dialog or screen (My Page's footer, a module beside the screen) is looked
+                // up under the scene's other root objects.
+                string first = path.Split('/')[0], rest = path.Substring(first.Length).TrimStart('/');
+                target = new[] { shown }.Concat(SceneRoots().Where(r => r != shown))
+                    .Select(r =>
+                    {
+                        try { return r != shown && (r.name == first || r.name == first + "(Clone)") ? Resolve(r, rest) : Resolve(r, path); }
+                        catch (ArgumentException) { return null; }
+                    })
+                    .FirstOrDefault(g => g != null) ?? Resolve(shown, path);
             }
+            GameObject holder = target;
+            args = args.Select(a => a is string t && t.StartsWith("@") ? Member(holder, t.Substring(1)) : a).ToArray();
             foreach (GameObject g in Walk(target))
                 foreach (MonoBehaviour c in g.GetComponents<MonoBehaviour>())
                 {
@@ -255,6 +268,33 @@ namespace Host
                     }
                 }
             throw new MissingMethodException("no public method " + method + " taking " + args.Length + " argument(s) on " + target.name + " or under it");
+        }
+
+        /// <summary>"@a[0].b" as an argument: what a list row or a view holds and passes on its tap, read from the public
+        /// fields and properties of the target's components (a[0]: the first item of list a).</summary>
+        static object Member(GameObject holder, string path)
+        {
+            foreach (MonoBehaviour c in holder.GetComponents<MonoBehaviour>())
+            {
+                object cur = c;
+                foreach (string part in path.Split('.'))
+                {
+                    if (cur == null) break;
+                    int br = part.IndexOf('[');
+                    string name = br >= 0 ? part.Substring(0, br) : part;
+                    Type t = cur.GetType();
+                    MemberInfo m = (MemberInfo)t.GetProperty(name) ?? t.GetField(name);
+                    cur = m is PropertyInfo p ? p.GetValue(cur) : m is FieldInfo f ? f.GetValue(cur) : null;
+                    if (br >= 0 && cur is IEnumerable items) cur = items.Cast<object>().ElementAt(int.Parse(part.Substring(br + 1, part.Length - br - 2)));
+                }
+                if (cur != null) return cur;
+            }
+            throw new ArgumentException("no member " + path + " on " + holder.name);
+        }
+
+        static IEnumerable<GameObject> SceneRoots()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeSelf).Select(t => t.gameObject);
         }
 
         /// <summary>The object and its active descendants, breadth first.</summary>
@@ -345,6 +385,14 @@ namespace Host
                     return true;
                 }
                 if (t == typeof(bool)) { bool b; if (!bool.TryParse(s, out b)) return false; v = b; return true; }
+                if (t == typeof(Vector2) || t == typeof(Vector3))
+                {
+                    // "x,y" or "x,y,z": a touch position or a drag.
+                    float[] f = s.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                    if (f.Length < 2) return false;
+                    v = t == typeof(Vector2) ? (object)new Vector2(f[0], f[1]) : new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
+                    return true;
+                }
                 if (t.IsPrimitive || t == typeof(decimal)) { v = Convert.ChangeType(s, t, CultureInfo.InvariantCulture); return true; }
             }
             catch (Exception) { return false; }

@@ -143,18 +143,18 @@ public class NewMonsterAniViewModel : SceneContext {
             MypageViewModel mypage = SceneManager.Instance.GetRef(ContextEnum.SCENE_MYPAGE, null, RefContextPositon.FORWARD) as MypageViewModel;
             if(mypage != null) {
                 if (!mypage.UiTeamView.CheckMasterMonsterInTeam(UserMonster)) {
-                    AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject);
+                    AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject, false);
                     AssetBundleManager.Instance.ClearCacheById(UserMonster.MasterMonster.AnimationId);
                 } else {
                     // Restores the shader so the kept skeleton still renders on the Mypage.
                     skeleton.customShaderName = "Spine/Skeleton";
                 }
             } else {
-                AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject);
+                AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject, false);
                 AssetBundleManager.Instance.ClearCacheById(UserMonster.MasterMonster.AnimationId);
             }
         } else {
-            AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject);
+            AssetBundleManager.Instance.ClearTextureSkeleton(skeleton.gameObject, false);
             AssetBundleManager.Instance.ClearCacheById(UserMonster.MasterMonster.AnimationId);
         }
 

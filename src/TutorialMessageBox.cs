@@ -18,7 +18,6 @@ public class TutorialMessageBox : MonoBehaviour
 
 	void Awake()
 	{
-		Debug.Log("TRACE TutorialMessageBox");
 		Instance = this;
 	}
 

@@ -1593,7 +1593,6 @@ namespace Battle
 
         public void OnNextTurn(Turn turn)
         {
-            Debug.Log("TRACE OnNextTurn " + turn.info.type + " " + (turn.character != null ? turn.character.code : "-") + " hp " + string.Join(",", model.characters.Select(c => c.code + "=" + c.hp + "/" + c.maxHp)));
             battleUI.UpdatePanelNumber();
             
 

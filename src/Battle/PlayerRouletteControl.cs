@@ -167,7 +167,6 @@ namespace Battle
 
 		void onStopDown( PointerEventData eventData )
 		{
-			Debug.Log("TRACE stop tweening " + isTweening + " disabled " + DisableStopButton + " action " + (OnStopAction != null) + " runs " + (Battle.skillControl.character != null ? Battle.skillControl.character.roulette.runs.Count + " " + (Battle.skillControl.character.roulette.runs.Count > 0 ? Battle.skillControl.character.roulette.runs[0].type.ToString() : "") : "-"));
 			if( isTweening || DisableStopButton == true )
 			{
 				return;

@@ -360,7 +360,6 @@ namespace Battle
 
         public void FinishSkill(float delayTime, Turn _turn)
         {
-            Debug.Log("TRACE FinishSkill " + delayTime);
             // Callbacks, the timeout and the special-skill RPC are shut off first so nothing can
             // start a second action while the finish delay runs.
             FixedAction();
@@ -505,7 +504,6 @@ namespace Battle
 
         public void OnRouletteStop(Roulette.Result result)
         {
-            Debug.Log("TRACE RouletteStop " + result.skill.masterSkill.Id + " force " + forceSkillPoint);
             battle.battleUI.playerRoulette.ResetTrigger();
             // Sync RPCs are locked once the roulette stops so late position or result messages do
             // not move it again.
@@ -797,7 +795,6 @@ namespace Battle
 
         public void OnSyncRou(SyncRou data)
         {
-            Debug.Log("TRACE OnSyncRou " + character.name);
             IsHandleLogic(character, null, () =>
             {
                 FixedAction();
@@ -827,7 +824,6 @@ namespace Battle
 
         private void SyncRou(byte[] msg)
         {
-            Debug.Log("TRACE SyncRou");
             // Receiving a synced result ends all other input for the turn and stops any further
             // sync for this spin.
             FixedAction();

@@ -2,7 +2,7 @@
 //   /api/system/checkstatus  plain {} -> {"status":200,"body":{"id":<session>,"ssk":<session key>}} (plain; the
 //                            client's AndroidInterface stand-in takes ssk as the key itself; SceneManager.CheckStatus)
 //   /api/system/startup      {device_id, api_id} -> the game settings (GameSetting.ParseObject), always encrypted
-//   /api/user/register       RegisterParams -> body.user_id (a new 9-digit id; a resent register gets the same one)
+//   /api/user/register       RegisterParams -> body.user_id (a new id of 24 hex digits, its 9-digit customer id beside it; a resent register gets the same one)
 //   /api/user/login          LoginParams -> body.token, is_user_alpha (user_key must match the registered one, else
 //                            409 DEVICE_CHANGED; an unknown user_id gives 410 USER_NOT_EXISTED)
 //   /api/system/time         -> body.time (server time, ms)

@@ -151,7 +151,7 @@ namespace GameServer
                 target.GoodJobVoters.Add(me.UserId);
                 target.NewGoodJobs++;
             }
-            JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.UserId, ["nickname"] = target.Nickname ?? string.Empty };
+            JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.CustomerId ?? target.UserId, ["nickname"] = target.Nickname ?? string.Empty };
             info["good_job"] = target.GoodJobVoters.Count;
             info["count_good_job"] = target.NewGoodJobs;
             return Envelope.Ok(call, new JsonObject { ["user_info_common"] = info });

@@ -1,11 +1,9 @@
 // Stand-in of the game's server: the other paths the client calls between login and My Page, answered from the users
 // the server knows and their uploaded data.
-//   /api/friend/syncfriend          {} -> body {request: "id,id", friend: "id,id"} (SyncUserFriend: comma-separated)
 //   /api/userinfo/getuserinfocommon {user_list: "id,id"} -> body {user_info_common_list: [UserInfoCommon]} for the
 //                                   known users among them (UserInfoServiceAsync / UserInfoCommonService)
 //   /api/quest/venturer             {num_venturer} -> body {user_venturer: [UserInfoCommon]}: up to num_venturer other
 //                                   users (StageService.OnRequestGetVenturerComplete keeps those with a leader)
-//   /api/guild/get_my_guild         {} -> body {has_guild: false} (no guilds exist yet; GuildService)
 // A UserInfoCommon is built from the user's copy: its UserInfo record (id, nickname, rank, dates, titles, class) and
 // "leader_obj", the UserMonster record named by monster_leader_id.
 using System;
@@ -31,7 +29,7 @@ namespace GameServer
             JsonObject info = Envelope.ParseObject(user.GetRecord("UserInfo", user.UserId));
             if (info == null && user.Data.ContainsKey("UserInfo")) info = Envelope.ParseObject(user.Data["UserInfo"].Values.FirstOrDefault());
             if (info == null) return null;
-            JsonObject c = new JsonObject { ["id"] = user.UserId, ["customer_id"] = user.UserId };
+            JsonObject c = new JsonObject { ["id"] = user.UserId, ["customer_id"] = user.CustomerId ?? user.UserId };
             foreach (string f in InfoFields)
             {
                 JsonNode n;
@@ -41,15 +39,6 @@ namespace GameServer
             JsonObject leader = Envelope.ParseObject(user.GetRecord("UserMonster", Envelope.Str(info, "monster_leader_id") ?? string.Empty));
             if (leader != null) c["leader_obj"] = leader;
             return c;
-        }
-
-        private static ApiReply SyncFriend(ApiCall call)
-        {
-            return Envelope.Ok(call, new JsonObject
-            {
-                ["request"] = string.Join(",", call.User.FriendRequests),
-                ["friend"] = string.Join(",", call.User.Friends),
-            });
         }
 
         private static ApiReply GetUserInfoCommon(ApiCall call)
@@ -76,11 +65,6 @@ namespace GameServer
                 if (c != null) list.Add(c);
             }
             return Envelope.Ok(call, new JsonObject { ["user_venturer"] = list });
-        }
-
-        private static ApiReply GetMyGuild(ApiCall call)
-        {
-            return Envelope.Ok(call, new JsonObject { ["has_guild"] = false });
         }
     }
 }

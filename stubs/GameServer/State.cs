@@ -31,7 +31,10 @@ namespace GameServer
 
     public sealed partial class User
     {
+        /// <summary>24 hex digits, the form the client checks (SyncUserFriend.IsUserIdFormat).</summary>
         public string UserId { get; set; }
+        /// <summary>The 9-digit number players search a user by (UserInfo.customer_id).</summary>
+        public string CustomerId { get; set; }
         public string UserKey { get; set; }
         public string Nickname { get; set; }
         public long RegisterDate { get; set; }
@@ -99,7 +102,7 @@ namespace GameServer
         public Dictionary<string, User> Users { get; set; } = new Dictionary<string, User>();
         /// <summary>Action logs sent without a known user (token unknown).</summary>
         public List<string> OrphanActionLogs { get; set; } = new List<string>();
-        /// <summary>The next user id handed out by register (9 digits, the id players search friends by).</summary>
+        /// <summary>The number of the next user register makes: its customer id, and in hex its user id.</summary>
         public long NextUserNumber { get; set; } = 100000001;
         /// <summary>Error reports the client sent to /api/log/retry (query text).</summary>
         public List<string> ClientErrorLogs { get; set; } = new List<string>();
@@ -123,7 +126,7 @@ namespace GameServer
             {
                 ["id"] = user.UserId,
                 ["nickname"] = user.Nickname ?? string.Empty,
-                ["customer_id"] = user.UserId,
+                ["customer_id"] = user.CustomerId ?? user.UserId,
                 ["rank"] = 1,
                 ["register_date"] = user.RegisterDate,
             };
@@ -171,7 +174,7 @@ namespace GameServer
             lock (_lock)
             {
                 User u;
-                return Users.TryGetValue(userId, out u) ? u : null;
+                return Users.TryGetValue(userId, out u) ? u : Users.Values.FirstOrDefault(x => x.CustomerId == userId);
             }
         }
 
@@ -194,10 +197,11 @@ namespace GameServer
                     User again = Users.Values.FirstOrDefault(u => u.RegisterApiId == apiId);
                     if (again != null) return again;
                 }
-                while (Users.ContainsKey(NextUserNumber.ToString())) NextUserNumber++;
+                while (Users.ContainsKey(NextUserNumber.ToString("x24"))) NextUserNumber++;
                 User user = new User
                 {
-                    UserId = NextUserNumber.ToString(),
+                    UserId = NextUserNumber.ToString("x24"),
+                    CustomerId = NextUserNumber.ToString(),
                     UserKey = userKey,
                     Nickname = nickname,
                     RegisterDate = Clock.NowMs(),

@@ -1,27 +1,30 @@
-using System.IO;
 using System.Linq;
 using Host;
 using Xunit;
 
-// The start as the host runs it: START_GAME, the title, terms accepted, registration on the server stand-in, sync,
-// and the first-run tutorial opening its battle screen with the registered user's data stored on the device.
+// The start as the host runs it (GameFixture): the title, registration on the server stand-in, sync, the tutorial,
+// and My Page showing the registered user's data stored on the device.
+[Collection("Game")]
 public class StartTests
 {
-    [Fact]
-    public void FirstStartRegistersAndOpensTheTutorialBattle()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-start-test-" + Path.GetRandomFileName());
-        using (GameHost game = GameHost.Start(dir, null, line => { }))
-        {
-            Assert.True(game.RunUntil(g => g.SceneName == RealSceneDefine.TITLE, 600));
-            game.RunUntilIdle();
-            game.Tap("TitleContentHandle:OnConfirmTnc", "true");
-            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
+    readonly GameHost game;
+    readonly GameFixture fixture;
 
-            GameServer.User user = game.Server.State.Users.Values.Single();
-            AppData.UserInfo info = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindById(user.UserId);
-            Assert.Equal(user.Nickname, info.Nickname);
-            Assert.Equal(RealSceneDefine.MY_PAGE, game.SceneName);
-        }
+    public StartTests(GameFixture fixture) { this.fixture = fixture; game = fixture.Game; }
+
+    [Fact]
+    public void FirstStartRegistersAndReachesMyPage()
+    {
+        Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
+        // The player is the first user registered (other tests register rivals and guild members later).
+        GameServer.User user = game.Server.State.Users.Values.OrderBy(u => u.UserId).First();
+        AppData.UserInfo info = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindById(user.UserId);
+        Assert.Equal(user.Nickname, info.Nickname);
+        Assert.Equal(RealSceneDefine.MY_PAGE, game.SceneName);
+        // The tutorial battle's first wave was won by the battle's rules, and the tutorial's steps after the battle
+        // (gacha, new monster, nickname) marked it finished.
+        Assert.True(fixture.FirstWaveCleared);
+        Assert.True(TutorialManager.IsFinishTutorial);
+        Assert.Equal(TutorialFinishStep.END, TutorialService.GetFinishStep());
     }
 }

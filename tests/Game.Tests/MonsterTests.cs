@@ -1,0 +1,337 @@
+using System;
+using System.Linq;
+using AppData;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The monster jobs (issue 12), played from My Page as the player taps: the footer's monster button, the monster menu's
+// entries, the box's icons, the screens' own buttons; each test ends back on My Page.
+// The footer and the shared monster box are not under the shown screen, so their taps go to the game's own objects
+// (FooterButton.SwitchScene, MonsterBoxViewModel.OnClickMonster with the icon the box shows).
+[Collection("Game")]
+public class MonsterTests
+{
+    readonly GameHost game;
+
+    public MonsterTests(GameFixture fixture) { game = fixture.Game; }
+
+    void Footer(int index)
+    {
+        UnityEngine.Object.FindObjectsOfType<FooterButton>().First(b => b.IndexButton == index).SwitchScene();
+        game.RunUntilIdle();
+    }
+
+    void TapAndWait(string method, params object[] args)
+    {
+        game.Tap(method, args);
+        game.RunUntilIdle();
+    }
+
+    static MonsterBoxViewModel Box { get { return UnityEngine.Object.FindObjectOfType<MonsterBoxViewModel>(); } }
+
+    void ClickIcon(UserMonster m)
+    {
+        Box.OnClickMonster(Box.monsterListMain.First(i => i.UserMonster.Id == m.Id));
+        game.RunUntilIdle();
+    }
+
+    void Home()
+    {
+        Footer(1);
+        Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
+        Assert.Null(game.TopDialog);
+    }
+
+    [Fact]
+    public void BoxDetailLockAndSort()
+    {
+        Footer(2);
+        Assert.Equal(ContextEnum.SCENE_MONSTER_MENU, game.CurrentScreenEnum);
+        TapAndWait("BtnMonsterBox:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_MONSTER_BOX_MAIN, game.CurrentScreenEnum);
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Assert.Equal(monsters.GetListAll().Count, Box.CurNumMonster);
+
+        // Detail of a monster, its lock toggled: saved on leaving the detail.
+        UserMonster m = monsters.GetListAll().First(x => !x.IsLocked);
+        bool before = m.IsFavourite;
+        ClickIcon(m);
+        Assert.Equal(ContextEnum.SCENE_MONSTER_DETAIL, game.CurrentScreenEnum);
+        Assert.Equal(m.Id, ((MonsterDetailView)game.CurrentScreen).UserMonster.Id);
+        TapAndWait("OnClickLockMonster");
+        TapAndWait("OnClickBack");
+        Assert.Equal(ContextEnum.SCENE_MONSTER_BOX_MAIN, game.CurrentScreenEnum);
+        Assert.Equal(!before, monsters.FindByIdFromDB(m.Id).IsFavourite);
+
+        // Sort by level: the box's sort changes and the list is ordered by it.
+        Box.OnSortClick();
+        game.RunUntilIdle();
+        DialogSortMonsterViewModel sort = (DialogSortMonsterViewModel)game.TopDialog;
+        sort.OnThisItemClick(sort.transform.Find("SortTypes/Level").gameObject);
+        TapAndWait("OnConfirmSort");
+        Assert.Null(game.TopDialog);
+        Assert.Equal(MonsterService.UserMonsterSortEnum.LV, Box.preSortType);
+        Assert.Equal(SF.Get<MonsterService>().GetList(MonsterService.UserMonsterSortEnum.LV).Select(x => x.Id), Box.monsterListMain.Select(i => i.UserMonster.Id));
+        Home();
+    }
+
+    // Test setup through the game's own services: new monsters as MonsterService creates them (as TutorialService gives
+    // its monster), and gold as a present received through GiftboxService (what the present box does). Masters 1001-1003
+    // are rows of the master seed.
+    static UserMonster Give(string masterId)
+    {
+        UserMonster m = MonsterService.CreateNewUserMonster(CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(masterId));
+        MonsterService.SaveNewUserMonsterFromList(new System.Collections.Generic.List<UserMonster> { m }, false, false);
+        return m;
+    }
+
+    static void GiveGold(int gold)
+    {
+        GiftboxService gifts = SF.Get<GiftboxService>();
+        UserGift g = new UserGift { PresentType = RewardTypeEnum.GOLD, Gold = gold };
+        gifts.SendGift(g);
+        Assert.Equal(BusinessResult.SUCCESS, gifts.ReceiveGift(g.Id).result);
+    }
+
+    [Fact]
+    public void StrengthenWithMaterials()
+    {
+        UserMonster baseMonster = Give("1001"), same = Give("1002"), other = Give("1003");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        GiveGold(5000);
+        long gold = (long)users.FindOne().Gold;
+        GameServer.User server = game.Server.State.Users.Values.OrderBy(u => u.UserId).First(); // the player: registered first
+        int logs = server.ActionLogs.Count;
+        Footer(2);
+        TapAndWait("BtnStrengthen:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_STRENGTHEN, game.CurrentScreenEnum);
+        ClickIcon(baseMonster);
+        Assert.Equal(ContextEnum.DIALOG_STRENGTHEN_CONFIRM, ((DialogStrengthenViewModel)game.TopDialog).CurrentContextEnum);
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(ContextEnum.SCENE_STRENGTHEN_INFO, game.CurrentScreenEnum);
+
+        // The harmless mistake: no material chosen shows the game's message and nothing changes.
+        TapAndWait("OnConfirmStrengthen");
+        Assert.Equal(GameDefine.NO_SELECTED_MONSTER_MESSAGE, ((DialogMessageViewModel)game.TopDialog).Title);
+        TapAndWait("OnClickOK");
+        Assert.Equal(1, CRUDFactory.GetCRUDByModel<UserMonster>().FindByIdFromDB(baseMonster.Id).Level);
+
+        TapAndWait("SelectSacrificedMonster");
+        ClickIcon(same);
+        ClickIcon(other);
+        TapAndWait("ConfirmSelectMonster");
+        TapAndWait("OnConfirmStrengthen");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_STRENGTHEN_RESULT, 3000));
+        game.RunUntilIdle();
+
+        // Exp: master exp x material level, x1.5 for the same attribute (150 + 100); gold: 200 x base level per material
+        // plus each material kind's rarity constant (2 x 200 + 2 x 500).
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        UserMonster after = monsters.FindByIdFromDB(baseMonster.Id);
+        UserMonster expected = monsters.FindByIdFromDB(baseMonster.Id).MonsterClone;
+        expected.Level = 1;
+        expected.Exp = 0;
+        new StrengthenBL().MonsterLevelUp(expected, 250, false);
+        Assert.Equal(expected.Level, after.Level);
+        Assert.Equal(expected.Exp, after.Exp);
+        Assert.True(after.Level > 1);
+        Assert.Null(monsters.FindByIdFromDB(same.Id));
+        Assert.Null(monsters.FindByIdFromDB(other.Id));
+        Assert.Equal(gold - 1400, (long)users.FindOne().Gold);
+        Assert.True(game.RunUntil(g => server.ActionLogs.Count > logs, 600));
+        Home();
+    }
+
+    [Fact]
+    public void EditTeam()
+    {
+        TeamService teams = SF.Get<TeamService>();
+        UserMonster fresh = Give("1002");
+        System.Collections.Generic.List<string> before = teams.FindById("1").UserMonsterIdList.ToList();
+        Footer(2);
+        TapAndWait("BtnEditTeam:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_EDIT_TEAM_MONSTER, game.CurrentScreenEnum);
+        TapAndWait("OnClickEdit");
+        Assert.Equal(ContextEnum.SCENE_EDIT_TEAM_SELECT_MONSTER, game.CurrentScreenEnum);
+        MonsterBoxEditTeamSelectController edit = (MonsterBoxEditTeamSelectController)game.CurrentScreen;
+        MonsterEditSelectMonsterInTeam Slot(int i) { return edit.GetComponentsInChildren<MonsterEditSelectMonsterInTeam>(true).First(x => x.name == "Slot" + i); }
+
+        // A slot, then a box monster: the monster takes the slot.
+        edit.OnClickMonsterInTeam(Slot(0));
+        game.RunUntilIdle();
+        ClickIcon(fresh);
+        Assert.Equal(new[] { fresh.Id, before[1], before[2] }, teams.FindById("1").UserMonsterIdList);
+
+        // Two slots: their monsters trade places.
+        edit.OnClickMonsterInTeam(Slot(1));
+        game.RunUntilIdle();
+        edit.OnClickMonsterInTeam(Slot(2));
+        game.RunUntilIdle();
+        Assert.Equal(new[] { fresh.Id, before[2], before[1] }, teams.FindById("1").UserMonsterIdList);
+
+        // Back as it was: a box monster, then a slot; and the two slots again.
+        ClickIcon(CRUDFactory.GetCRUDByModel<UserMonster>().FindById(before[0]));
+        edit.OnClickMonsterInTeam(Slot(0));
+        game.RunUntilIdle();
+        edit.OnClickMonsterInTeam(Slot(1));
+        game.RunUntilIdle();
+        edit.OnClickMonsterInTeam(Slot(2));
+        game.RunUntilIdle();
+        Assert.Equal(before, teams.FindById("1").UserMonsterIdList);
+        Home();
+        Assert.Equal("1", CRUDFactory.GetCRUDByModel<UserInfo>().FindOne().CurrentTeamId);
+    }
+
+    [Fact]
+    public void SellMonsters()
+    {
+        UserMonster a = Give("1002"), b = Give("1003");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        long gold = (long)users.FindOne().Gold;
+        Footer(2);
+        TapAndWait("BtnSellMonster:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_SELL_MONSTER, game.CurrentScreenEnum);
+
+        // The harmless mistake: a team monster is disabled in the sell box; tapping it selects nothing.
+        string leader = SF.Get<TeamService>().FindById("1").UserMonsterIdList[0];
+        ClickIcon(monsters.FindById(leader));
+        Assert.Empty(Box.selectedMonster);
+
+        ClickIcon(a);
+        ClickIcon(b);
+        TapAndWait("SellConfirm");
+        Assert.Equal(ContextEnum.DIALOG_SELLING_RARE_CONFIRM, ((DialogContext)game.TopDialog).CurrentContextEnum);
+        TapAndWait("OnClickYesBtn");
+        // Gold: each sold monster's master price (100 each).
+        Assert.Equal(gold + 200, (long)users.FindOne().Gold);
+        Assert.Null(monsters.FindByIdFromDB(a.Id));
+        Assert.Null(monsters.FindByIdFromDB(b.Id));
+        Assert.NotNull(monsters.FindByIdFromDB(leader));
+        Home();
+    }
+
+    [Fact]
+    public void MaterialExchange()
+    {
+        // Test setup: materials added through MaterialService (as rewards give them); master material 1 trades 5 for one of material 2.
+        MaterialService materials = SF.Get<MaterialService>();
+        Assert.Equal(BusinessResult.SUCCESS, materials.InsertMaterial("1", 3).result);
+        int have = materials.GetUserMaterialCount("1"), got = materials.GetUserMaterialCount("2");
+        Footer(2);
+        TapAndWait("BtnMaterial:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_MATERIAL, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        MaterialBoxController box = (MaterialBoxController)game.CurrentScreen;
+        // The list item's binding context, as the item's button passes it.
+        void ClickMaterial()
+        {
+            Foundation.Databinding.View.BindingContext item = new GameObject("MaterialItem").AddComponent<Foundation.Databinding.View.BindingContext>();
+            item.DataInstance = box.MaterialList.First(m => m.Id == "1");
+            box.OnMaterialClick(item);
+            game.RunUntilIdle();
+        }
+
+        if (have < 5)
+        {
+            // The harmless mistake: too few to trade shows the game's NG dialog and nothing changes.
+            ClickMaterial();
+            Assert.IsType<DialogNGMaterialViewModel>(game.TopDialog);
+            TapAndWait("OnClickBtnOk");
+            Assert.Equal(have, materials.GetUserMaterialCount("1"));
+            materials.InsertMaterial("1", 5 - have);
+            have = 5;
+        }
+        ClickMaterial();
+        Assert.IsType<DialogMaterialConfirmViewModel>(game.TopDialog);
+        TapAndWait("OnClickYesBtn");
+        Assert.IsType<DialogExchangeMaterialDone>(game.TopDialog);
+        TapAndWait("OnClickBtnOk");
+        Assert.Equal(have - 5, materials.GetUserMaterialCount("1"));
+        Assert.Equal(got + 1, materials.GetUserMaterialCount("2"));
+        Home();
+    }
+
+    [Fact]
+    public void Evolve()
+    {
+        // Master 1004 (max level 1) evolves into 1005 with material pattern 3001: one of material 2 and 500 gold.
+        UserMonster m = Give("1004");
+        MaterialService materials = SF.Get<MaterialService>();
+        materials.InsertMaterial("2", 1);
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        int mats = materials.GetUserMaterialCount("2");
+        Footer(2);
+        TapAndWait("BtnEvolution:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_EVOLUTION, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+
+        if ((long)users.FindOne().Gold < 500)
+        {
+            // The harmless mistake: too little gold shows the game's dialog and nothing changes.
+            ClickIcon(m);
+            Assert.Equal(ContextEnum.SCENE_EVOLUTION_ACTION, game.CurrentScreenEnum);
+            TapAndWait("OnEvolutionClick");
+            Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
+            TapAndWait("OnCancelClick");
+            Assert.Equal("1004", monsters.FindByIdFromDB(m.Id).MonsterId);
+            TapAndWait("OnClickBack");
+            GiveGold(1000);
+        }
+        long gold = (long)users.FindOne().Gold;
+        ClickIcon(m);
+        Assert.Equal(ContextEnum.SCENE_EVOLUTION_ACTION, game.CurrentScreenEnum);
+        TapAndWait("OnEvolutionClick");
+        Assert.IsType<DialogEvolutionConfirmViewModel>(game.TopDialog);
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(ContextEnum.SCENE_ANIMATION_EVOLUTION, game.CurrentScreenEnum);
+        UserMonster after = monsters.FindByIdFromDB(m.Id);
+        Assert.Equal("1005", after.MonsterId);
+        Assert.Equal(1, after.Level);
+        Assert.Equal(mats - 1, materials.GetUserMaterialCount("2"));
+        Assert.Equal(gold - 500, (long)users.FindOne().Gold);
+        Home();
+    }
+
+    [Fact]
+    public void Awake()
+    {
+        // Master 1008's family awakes by RARE_GACHA (max level 1, up to 3 awakes): one over-limit level and 500 gold.
+        UserMonster m = Give("1008");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Footer(2);
+        TapAndWait("BtnAwake:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_AWAKE, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+
+        // The harmless mistake: no over-limit level yet shows the game's message and nothing changes.
+        ClickIcon(m);
+        Assert.Equal(ContextEnum.SCENE_AWAKE_ACTION, game.CurrentScreenEnum);
+        TapAndWait("OnClickOk");
+        Assert.Equal(ContextEnum.DIALOG_MESSAGE, ((DialogContext)game.TopDialog).CurrentContextEnum);
+        TapAndWait("OnClickOK");
+        Assert.Equal(0, monsters.FindByIdFromDB(m.Id).Awake);
+
+        // Over-limit 1 (as strengthening with a copy gives) and enough gold: the monster awakes.
+        m = monsters.FindByIdFromDB(m.Id);
+        m.OverLimitLevel = 1;
+        SF.Get<MonsterService>().Update(m, false);
+        if ((long)users.FindOne().Gold < 500) GiveGold(1000);
+        long gold = (long)users.FindOne().Gold;
+        TapAndWait("OnClickOk");
+        Assert.IsType<DialogAwakeRareConfirmViewModel>(game.TopDialog);
+        TapAndWait("OnClickOK");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_DETAIL && g.TopDialog == null, 3000));
+        UserMonster after = monsters.FindByIdFromDB(m.Id);
+        Assert.Equal(1, after.Awake);
+        Assert.Equal(0, after.OverLimitLevel);
+        Assert.Equal(gold - 500, (long)users.FindOne().Gold);
+        TapAndWait("OnClickBack");
+        Assert.Equal(ContextEnum.SCENE_AWAKE, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        Home();
+    }
+}

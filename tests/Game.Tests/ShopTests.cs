@@ -1,0 +1,179 @@
+using System.Linq;
+using Host;
+using Xunit;
+
+// The shop jobs from My Page: the shop hub (restore stamina, extend the boxes with diamonds; too few diamonds shows the
+// game's message) and buying diamonds through the billing stand-in (unpaid stops there; paid goes to the server's
+// payload and verify).
+[Collection("Game")]
+public class ShopTests
+{
+    readonly GameHost game;
+
+    public ShopTests(GameFixture fixture) { game = fixture.Game; }
+
+    internal static void Footer(GameHost game, int index, ContextEnum expected)
+    {
+        game.Tap("ModuleMainMenu/FooterButton" + index + ":SwitchScene");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == expected && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.RunUntilIdle();
+    }
+
+    internal static void Home(GameHost game)
+    {
+        Footer(game, 1, ContextEnum.SCENE_MYPAGE);
+        Assert.Null(game.TopDialog);
+    }
+
+    internal static void Screen(GameHost game, string method, ContextEnum expected)
+    {
+        game.Tap(method);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == expected && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.RunUntilIdle();
+    }
+
+    internal static T Dialog<T>(GameHost game) where T : DialogContext
+    {
+        Assert.True(game.RunUntil(g => g.TopDialog is T && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600), game.State());
+        return (T)game.TopDialog;
+    }
+
+    internal static void Ok(GameHost game)
+    {
+        game.Tap("OnClickOK");
+        game.RunUntilIdle();
+    }
+
+    static AppData.UserInfo User() { return CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne(); }
+
+    static void SetUser(int diamonds, int stamina)
+    {
+        AppData.UserInfo u = User();
+        u.SetDiamondBought(0);
+        u.SetDiamondFree(diamonds);
+        typeof(AppData.UserInfo).GetProperty("Stamina").SetValue(u, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)stamina);
+        typeof(AppData.UserInfo).GetProperty("StaminaUpdateDate").SetValue(u, TimeHelper.CurrentTimeStamp());
+        CRUDFactory.GetCRUDByModel<AppData.UserInfo>().Update(u);
+    }
+
+    [Fact]
+    public void ShopHubRestoresStaminaAndExtendsBoxesWithDiamonds()
+    {
+        SetUser(10, 1);
+        Footer(game, 4, ContextEnum.SCENE_SHOP);
+        game.Tap("OnRestoreStaminaClick");
+        Dialog<DialogConfirmNewTypeViewModel>(game);
+        Ok(game);
+        Assert.Equal(GameDefine.STAMINA_RECOVERY_SUCCESS, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        AppData.UserInfo u = User();
+        Assert.Equal(1 + u.StaminaMax, (int)u.Stamina);
+        Assert.Equal(10 - GameDefine.RESTORE_STAMINA_COST, u.Diamond);
+
+        int box = u.MonterBox;
+        Screen(game, "OnClickExtendBox", ContextEnum.SCENE_EXTEND_BOX);
+        Screen(game, "OnExtendMonsterBoxClick", ContextEnum.SCENE_EXTEND_MONSTER_BOX);
+        SceneExtendMonsterBoxViewModel monsterBox = (SceneExtendMonsterBoxViewModel)game.CurrentScreen;
+        game.Tap("OnExtendClick");
+        Dialog<DialogConfirmNewTypeViewModel>(game);
+        Ok(game);
+        Assert.Equal(monsterBox.Title, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        u = User();
+        Assert.Equal(box + monsterBox.ExtendNum, (int)u.MonterBox);
+        Assert.Equal(10 - GameDefine.RESTORE_STAMINA_COST - monsterBox.Price, u.Diamond);
+
+        // Too few diamonds for the skill box: the game's message, and nothing changes.
+        SetUser(0, u.Stamina);
+        int skillBox = User().SkillBox;
+        Screen(game, "OnBackClick", ContextEnum.SCENE_EXTEND_BOX);
+        Screen(game, "OnExtendSkillBoxClick", ContextEnum.SCENE_EXTEND_SKILL_BOX);
+        game.Tap("OnExtendClick");
+        Dialog<DialogConfirmNewTypeViewModel>(game);
+        Ok(game);
+        Assert.Equal(GameDefine.NOT_ENOUGH_DIAMOND_MESSAGE, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BUY_DIAMOND, 600));
+        Assert.Equal(skillBox, (int)User().SkillBox);
+        Assert.Equal(0, User().Diamond);
+        Home(game);
+    }
+
+    [Fact]
+    public void BuyDiamondStopsAtTheUnpaidAnswerAndVerifiesWhenPaid()
+    {
+        SetUser(0, User().Stamina);
+        Footer(game, 4, ContextEnum.SCENE_SHOP);
+        Screen(game, "OnBuyDiamondClick", ContextEnum.SCENE_BUY_DIAMOND);
+        SceneBuyDiamond shop = (SceneBuyDiamond)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => shop.DiamondPackages.Count > 0, 300));
+        AppData.MasterDiamondPackage package = shop.DiamondPackages[0];
+        GameServer.User user = game.Server.State.FindUser(User().Id);
+
+        game.Tap("OnDiamonPackageClick", package);
+        DialogMessageViewModel refused = Dialog<DialogMessageViewModel>(game);
+        Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, refused.Title);
+        Assert.EndsWith(IAPBinding.IAPErrorPurchaseRefused, refused.Content);
+        Ok(game);
+        Assert.Equal(0, User().Diamond);
+        Assert.DoesNotContain(user.Payloads, p => p.Verified != 0);
+
+        IAPBinding.PurchaseAcceptedForTests = true;
+        try
+        {
+            game.Tap("OnDiamonPackageClick", package);
+            Assert.True(game.RunUntil(g => User().Diamond > 0, 600));
+            game.RunUntilIdle();
+        }
+        finally { IAPBinding.PurchaseAcceptedForTests = false; }
+        Assert.Equal(package.Diamond, User().Diamond);
+        Assert.Single(user.Payloads, p => p.Verified != 0 && p.ProductId == package.PackageCode);
+        while (game.TopDialog != null) Ok(game);
+        Home(game);
+    }
+
+    [Fact]
+    public void SpecialShopShowsMasterOffersAndBuysOnlyThroughBilling()
+    {
+        // The monthly pass row is the test's own: on sale, it would open its buy dialog on each arrival at My Page.
+        var passes = CRUDFactory.GetCRUDByModel<AppData.MasterPassBonus>();
+        AppData.MasterPassBonus pass = new AppData.MasterPassBonus();
+        pass.Deserialize("{\"id\":\"1\",\"title\":\"Monthly Pass\",\"description\":\"Daily rewards for 30 days\",\"start_date\":1700000000000,\"end_date\":1900000000000,\"effect_day\":30,\"diamond_package_adr_id\":\"3\",\"other_reward_list\":[],\"monster_for_choice_list\":[],\"receive_monster_single_list\":[],\"receive_monster_double_list\":[]}");
+        passes.Insert(pass);
+        try { SpecialShop(); }
+        finally { passes.Delete(pass.Id); }
+    }
+
+    void SpecialShop()
+    {
+        long diamonds = User().Diamond;
+        Footer(game, 4, ContextEnum.SCENE_SHOP);
+        Screen(game, "OnClickSpecialShop", ContextEnum.SCENE_SPECIAL_SHOP);
+        SceneSpecialShopViewModel shop = (SceneSpecialShopViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => shop.SpecialItem.Count > 0, 300));
+        ItemSpecialShopController offer = shop.SpecialItem.First(i => i.UserSpecialShop != null);
+        Assert.Equal("Special Pack", offer.UserSpecialShop.MasterSpecialShop.Title);
+
+        // A row's buy button: the billing stand-in answers unpaid, the game shows its message, nothing is bought.
+        int requests = IAPBinding.PurchaseRequests.Count;
+        Foundation.Databinding.View.BindingContext row = new UnityEngine.GameObject("row").AddComponent<Foundation.Databinding.View.BindingContext>();
+        row.DataInstance = offer;
+        game.Tap("OnBuySpecialItem", row);
+        DialogMessageViewModel refused = Dialog<DialogMessageViewModel>(game);
+        Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, refused.Title);
+        Assert.Equal(offer.UserSpecialShop.DiamondPackage.PackageCode, IAPBinding.PurchaseRequests.Skip(requests).Single());
+        Ok(game);
+        Assert.Equal(diamonds, User().Diamond);
+        Assert.Equal(0, offer.UserSpecialShop.BuyTimes);
+
+        // The monthly pass, shown from its master row, is bought through billing as well: unpaid, the game's message.
+        Assert.True(shop.IsShowPassBonus);
+        game.Tap("OnClickBuyPassBonus");
+        Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+        Assert.Equal(shop.PassBonusPackage.DiamondPackage.PackageCode, IAPBinding.PurchaseRequests.Last());
+        Ok(game);
+        Assert.Null(SF.Get<PassBonusService>().GetUserPassBonus());
+        Assert.Equal(diamonds, User().Diamond);
+        Home(game);
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The player's taps through the first-run tutorial after its battle: the quest reward, My Page's tutorial popup, the
+// footer's gacha button, the tutorial gacha and its lever, the new monster, the monster's detail, then the download
+// (sync) and the nickname, back on My Page with the tutorial finished.
+public static class Tutorial
+{
+    public static void Play(GameHost game)
+    {
+        TutorialBattle.Play(game);
+        QuestReward(game);
+        MyPage(game);
+    }
+
+    /// <summary>Taps the reward screen on until the tutorial goes to My Page.</summary>
+    public static void QuestReward(GameHost game)
+    {
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_QUEST_REWARD || g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 6000));
+        for (int i = 0; i < 30 && game.CurrentScreenEnum == ContextEnum.SCENE_QUEST_REWARD; i++)
+        {
+            QuestRewardMonsterController monsters = game.CurrentScreen.GetComponentInChildren<QuestRewardMonsterController>();
+            if (monsters != null && monsters.gameObject.activeInHierarchy) monsters.OnTabScreen();
+            else game.Tap("OnTabScreen");
+            game.RunUntilIdle();
+        }
+    }
+
+    /// <summary>From My Page right after the battle (finish step BATTLE) to My Page with the tutorial finished.</summary>
+    public static void MyPage(GameHost game)
+    {
+        Shown(game, ContextEnum.SCENE_MYPAGE);
+        // The diamonds popup, then the footer's gacha button the tutorial points at.
+        Assert.IsType<DialogTutorialAViewModel>(Dialog(game));
+        game.Tap("OnOKClick");
+        game.RunUntilIdle();
+        Press(Focus("gacha_btn"));
+        UnityEngine.Object.FindObjectsOfType<FooterButton>().First(f => f.IndexButton == 3).SwitchScene();
+        Shown(game, ContextEnum.SCENE_GACHA);
+
+        // The tutorial gacha: its one-roll button, then the lever pulled down on the animation screen.
+        Press(Focus("play_gacha_btn"));
+        game.Tap("OnClickOneGacha");
+        Shown(game, ContextEnum.SCENE_ANIMATION_GACHA);
+        GachaAniViewModel ani = (GachaAniViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => ani.arrowGo.activeSelf, 3000));
+        Vector3 p = ani.uiCamera.WorldToScreenPoint(ani.triggerRoot.position);
+        Vector2 center = new Vector2(p.x, p.y);
+        ani.UpdateDrag(center + new Vector2(0, 100), center + new Vector2(100, 0));
+        ani.EndDrag();
+        Shown(game, ContextEnum.SCENE_ANIMATION_NEW_MONSTER, 6000);
+
+        // The new monster: kept (not rolled again), its detail, its reveal dialog.
+        TapUntil(game, "OnClickMonster", g => g.TopDialog is DialogConfirmMonsterTutorialViewModel);
+        game.Tap("OkOnClick");
+        Shown(game, ContextEnum.SCENE_MONSTER_DETAIL);
+        Assert.IsType<DialogNewMonsterViewModel>(Dialog(game));
+        TapUntil(game, "OnClickOnDialog", g => g.SceneName == RealSceneDefine.SYNC);
+
+        // The download after the tutorial, then the nickname.
+        Assert.IsType<RegisterViewModel>(Dialog(game, 6000));
+        game.Tap("NickName:set_text", "Alice");
+        game.Tap("OnValidateText");
+        game.Tap("OnClickOK");
+        Shown(game, ContextEnum.SCENE_MYPAGE, 6000);
+    }
+
+    static void Shown(GameHost game, ContextEnum screen, int frames = 3000)
+    {
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == screen && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, frames), "not shown: " + screen + " (" + game.CurrentScreenEnum + ")");
+        game.RunUntilIdle();
+    }
+
+    /// <summary>Taps again each second (a player waiting for the animation) until cond holds.</summary>
+    static void TapUntil(GameHost game, string method, Func<GameHost, bool> cond)
+    {
+        for (int i = 0; i < 20 && !cond(game); i++)
+        {
+            game.Tap(method);
+            game.RunUntil(cond, 60);
+        }
+        Assert.True(cond(game), "no effect: " + method);
+        game.RunUntilIdle();
+    }
+
+    static DialogContext Dialog(GameHost game, int frames = 3000)
+    {
+        Assert.True(game.RunUntil(g => g.TopDialog != null && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, frames), "no dialog");
+        return game.TopDialog;
+    }
+
+    static TutorialFocus Focus(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<TutorialFocus>().First(f => f.name == name);
+    }
+
+    /// <summary>A tap on the button the tutorial points at runs its listeners (the tutorial's own).</summary>
+    static void Press(TutorialFocus focus)
+    {
+        Assert.True(focus.button.enabled);
+        focus.button.Press();
+    }
+}
