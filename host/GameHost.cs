@@ -235,13 +235,15 @@ namespace Host
                 // What is not under the shown dialog or screen (My Page's footer, a module beside the screen) is looked
                 // up under the scene's other root objects.
                 string first = path.Split('/')[0], rest = path.Substring(first.Length).TrimStart('/');
+                ArgumentException notUnderShown = null;
                 target = new[] { shown }.Concat(SceneRoots().Where(r => r != shown))
                     .Select(r =>
                     {
                         try { return r != shown && (r.name == first || r.name == first + "(Clone)") ? Resolve(r, rest) : Resolve(r, path); }
-                        catch (ArgumentException) { return null; }
+                        catch (ArgumentException e) { notUnderShown = notUnderShown ?? e; return null; }
                     })
-                    .FirstOrDefault(g => g != null) ?? Resolve(shown, path);
+                    .FirstOrDefault(g => g != null);
+                if (target == null) throw notUnderShown;
             }
             GameObject holder = target;
             args = args.Select(a => a is string t && t.StartsWith("@") ? Member(holder, t.Substring(1)) : a).ToArray();

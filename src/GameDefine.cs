@@ -967,7 +967,7 @@ public static class GameDefine
     public const string OTHER_AWAKE_CONDITION_TITLE = "Other Awake Condition";
     public const string OTHER_MATERIAL_AWAKE_CONDITION_MESSAGE = "Other material awake condition.";
     public const string OTHER_MATERIAL_AWAKE_CONDITION_TITLE = "Other Material Awake Condition";
-    public const int OUT_OF_RANGE_SKILL_SLOT = -1;
+    public const int OUT_OF_RANGE_SKILL_SLOT = 9;
     public const string OVER_TIME_SYNC_SCORE_HEROES_CHALLENGE = "Over time sync score heroes challenge.";
     public const string PANEL_ATTRIBUTE_HELPER = "Panel attribute helper. {0}";
     public const string PARALYSED = "Paralysed.";

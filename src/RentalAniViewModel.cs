@@ -124,7 +124,7 @@ public class RentalAniViewModel : SceneContext
 			// team; otherwise they are cleared.
 			if(!mypageVM.UiTeamView.CheckMasterMonsterInTeam(UserMonster))
 			{
-				AssetBundleManager.Instance.ClearTextureSkeleton(skeleton);
+				AssetBundleManager.Instance.ClearTextureSkeleton(skeleton, false);
 				AssetBundleManager.Instance.ClearCacheById(UserMonster.MasterMonster.AnimationId);
 			}
 			else
@@ -132,7 +132,7 @@ public class RentalAniViewModel : SceneContext
 		}
 		else
 		{
-			AssetBundleManager.Instance.ClearTextureSkeleton(skeleton);
+			AssetBundleManager.Instance.ClearTextureSkeleton(skeleton, false);
 			AssetBundleManager.Instance.ClearCacheById(UserMonster.MasterMonster.AnimationId);
 		}
 

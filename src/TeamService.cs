@@ -85,7 +85,8 @@ public class TeamService : DomainService<UserTeam>, IService
     }
 
     /// <summary>
-    /// The leader (slot 0) of the current team, or null when that slot is empty.
+    /// The leader (slot 0) of the current team, or null when that slot is empty. A copy read from the table, not the
+    /// box's record: PlayStage gives it a fresh id before publishing it as helper history.
     /// </summary>
     public UserMonster GetCurrentLeader()
     {
@@ -94,7 +95,8 @@ public class TeamService : DomainService<UserTeam>, IService
         {
             return null;
         }
-        return team.UserMonsterList.FirstOrDefault();
+        UserMonster leader = team.UserMonsterList.FirstOrDefault();
+        return leader == null ? null : SF.Get<MonsterService>().GetUserMonsterById(leader.Id, true);
     }
 
     private static void Normalize(UserTeam team)

@@ -154,7 +154,7 @@ public static class TimeHelper
         return (DayOfWeekTypeEnum)(int)GetJPTime().DayOfWeek;
     }
 
-    // ---- day, week, month boundaries (Japan time); time 0 means now ----
+    // ---- day, week, month boundaries (Japan time): of now, or of the time given (a stored 0, never, is the epoch's day) ----
 
     private static long Now(long time)
     {
@@ -166,38 +166,58 @@ public static class TimeHelper
         return (long)(DateTime.SpecifyKind(jpWall - JpOffset, DateTimeKind.Utc) - Epoch).TotalMilliseconds;
     }
 
-    public static long BeginDayTimeStamp(long time = 0)
+    public static long BeginDayTimeStamp()
     {
-        return JpWallToTimestamp(ConvertTickToDayTimeJP(Now(time)).Date);
+        return BeginDayTimeStamp(CurrentTimeStamp());
     }
 
-    public static long BeginDayTimeStampJP(long time = 0)
+    public static long BeginDayTimeStamp(long time)
+    {
+        return JpWallToTimestamp(ConvertTickToDayTimeJP(time).Date);
+    }
+
+    public static long BeginDayTimeStampJP(long time)
     {
         return BeginDayTimeStamp(time);
     }
 
     /// <summary>Start of the week (Monday 00:00) holding the time.</summary>
-    public static long BeginWeekTimeStamp(long time = 0)
+    public static long BeginWeekTimeStamp()
     {
-        DateTime day = ConvertTickToDayTimeJP(Now(time)).Date;
+        return BeginWeekTimeStamp(CurrentTimeStamp());
+    }
+
+    public static long BeginWeekTimeStamp(long time)
+    {
+        DateTime day = ConvertTickToDayTimeJP(time).Date;
         int sinceMonday = ((int)day.DayOfWeek + 6) % 7;
         return JpWallToTimestamp(day.AddDays(-sinceMonday));
     }
 
-    public static long BeginMonthTimeStamp(long time = 0)
+    public static long BeginMonthTimeStamp(long time)
     {
-        DateTime day = ConvertTickToDayTimeJP(Now(time)).Date;
+        DateTime day = ConvertTickToDayTimeJP(time).Date;
         return JpWallToTimestamp(new DateTime(day.Year, day.Month, 1));
     }
 
     /// <summary>End of the day holding the time (the next day's start).</summary>
-    public static long TimeToEndDay(long time = 0)
+    public static long TimeToEndDay()
+    {
+        return TimeToEndDay(CurrentTimeStamp());
+    }
+
+    public static long TimeToEndDay(long time)
     {
         return BeginDayTimeStamp(time) + MILISECOND_IN_DAY;
     }
 
     /// <summary>End of the week holding the time (the next Monday's start).</summary>
-    public static long TimeToEndWeek(long time = 0)
+    public static long TimeToEndWeek()
+    {
+        return TimeToEndWeek(CurrentTimeStamp());
+    }
+
+    public static long TimeToEndWeek(long time)
     {
         return BeginWeekTimeStamp(time) + 7L * MILISECOND_IN_DAY;
     }

@@ -19,6 +19,10 @@ namespace Battle
 		/// </summary>
 		public static void DoSkill(Battle model, Turn turn, ResultTypeEnum doType = ResultTypeEnum.SKILL)
 		{
+			if (doType == ResultTypeEnum.SKILL)
+			{
+				FillCoop(model, turn);
+			}
 			foreach (EffectResult effect in turn.effects.Where(e => e.ResultType == doType && e.target != null).ToList())
 			{
 				if (effect.isDisable)
@@ -84,6 +88,32 @@ namespace Battle
 			{
 				effect.isDisable = false;
 			}
+		}
+
+		/// <summary>
+		/// The roulette stop of a normal skill turn of a player's team (team A, either team in PvP) toggles the
+		/// stopped skill's parts of the team's co-op gauge (lit unless all are lit already, then cleared: the
+		/// removed gauge the tutorial explains). The stop that lights the whole gauge marks the turn iFullCoop; the
+		/// next turn is then the team's co-op summon. A skip or a miss lights nothing.
+		/// </summary>
+		static void FillCoop(Battle model, Turn turn)
+		{
+			if (turn.info == null || turn.info.type != TurnEnum.Skill || turn.info.skillType != SkillTypeEnum.Normal || turn.iSkip || turn.character == null)
+			{
+				return;
+			}
+			if (model.BattleInfo != BattleType.PVP && turn.character.team != TeamEnum.TeamA)
+			{
+				return;
+			}
+			Skill skill = turn.rouletteResult != null ? turn.rouletteResult.skill : null;
+			Team team = model.TeamOf(turn.character.team);
+			if (skill == null || team == null || (skill.masterSkill != null && skill.masterSkill.IsMiss))
+			{
+				return;
+			}
+			team.CoopFill(skill.startPoint, skill.startPoint + skill.numPoint);
+			turn.iFullCoop = team.IsCoopFull();
 		}
 
 		/// <summary>

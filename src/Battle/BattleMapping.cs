@@ -42,6 +42,7 @@ namespace Battle
 			Dictionary<UserMonster, string> characters = battleViewModel.UserMonsters;
 
 			battleModels.StartDate = TimeHelper.CurrentTimeStamp();
+			battleModels.IsUpdateStamina = true; // a new battle spends its stamina at its first check point (BattleService.ExportBattle)
 			if (battleModels.BattleInfo == BattleType.PVP) {
 				battleModels.stage = battleModels.IsGachi ? StageGachi() : StagePvP();
 				battleModels.SeasonId = battleViewModel.SeasonId;

@@ -3,12 +3,12 @@
 // disconnects, best damage, win streak, and the history of its battles. Point rule of this stand-in: a win gives
 // WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing.
 //   /api/arena/end_battle(_offline)   {room_id, season_id, win_type, winner, user_id_1, max_damage_1, total_damage_1,
-//                                     total_damage_2, over_time, ...} -> {data: ArenaResult}: the caller's (user_id_1)
-//                                     record updated by the result (the same room counts once)
+//                                     total_damage_2, over_time, died_user_monsters_1, ...} -> {data: ArenaResult}: the
+//                                     caller's (user_id_1) record updated by the result (the same room counts once)
 //   /api/arena/get_arena_achievement  {} -> {total_win, total_lose, total_draw, total_give_up, total_disconnect} of the
 //                                     caller over all seasons
 //   /api/arena/get_achivement(_offline) {user_id, season_list} -> {data: [season record], best_achievement: the record
-//                                     with the highest best point}
+//                                     with the highest best point, left out when there is none}
 //   /api/arena/get_ranking_list(_offline) {season_id, from_rank, to_rank} -> {data: [ranking rows], my_ranking (rank 0
 //                                     when the caller has no result that season), ranking_time}
 //   /api/arena/get_near_ranking       {season_id, distance} -> as above, the rows within distance of the caller's rank
@@ -194,6 +194,11 @@ namespace GameServer
                 data["total_damage"] = call.Long("total_damage_1");
                 data["total_damage_enemy"] = call.Long("total_damage_2");
                 data["last_best_point"] = r.BestPoint;
+                // No bonus points in this stand-in's point rule; the caller's monsters that died in this battle.
+                data["kill_monster_bonus_point"] = new JsonArray();
+                JsonNode died;
+                data["merged_died_user_monster_ids"] = call.Json.TryGetPropertyValue("died_user_monsters_1", out died) && died is JsonArray
+                    ? died.DeepClone() : new JsonArray();
             }
             return Envelope.Ok(call, new JsonObject { ["data"] = data });
         }
@@ -225,7 +230,7 @@ namespace GameServer
         {
             string userId = call.Str("user_id", call.User.UserId);
             JsonArray list = new JsonArray();
-            JsonObject best = new JsonObject();
+            JsonObject best = null;
             lock (call.State.SyncRoot)
             {
                 List<ArenaSeasonRecord> records = Seasons(call).Select(s => Record(table, userId, s, false)).Where(r => r != null).ToList();
@@ -233,7 +238,10 @@ namespace GameServer
                 ArenaSeasonRecord top = table.Values.Where(r => r.UserId == userId).OrderByDescending(r => r.BestPoint).FirstOrDefault();
                 if (top != null) best = Row(call, table, top);
             }
-            return Envelope.Ok(call, new JsonObject { ["data"] = list, ["best_achievement"] = best });
+            // No result in any season: no best record (the client reads a missing one as none).
+            JsonObject body = new JsonObject { ["data"] = list };
+            if (best != null) body["best_achievement"] = best;
+            return Envelope.Ok(call, body);
         }
 
         private static ApiReply Ranking(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, bool near)
@@ -305,6 +313,7 @@ namespace GameServer
                             ["battle_result"] = h.Result,
                             ["battle_index"] = h.Index,
                             ["league_index"] = 0,
+                            ["master_league_battle"] = "MAIN",   // no league moves in this stand-in: every battle is a main-league one
                         });
                 JsonObject info = StartPath.UserInfoCommon(call.User);
                 if (info != null) body["user_info_common"] = info;

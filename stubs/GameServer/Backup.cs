@@ -59,7 +59,7 @@ namespace GameServer
                 call.User.BackupAccount = account;
                 call.User.BackupAccountTime = Clock.NowMs();
             }
-            return Envelope.Ok(call, new JsonObject { ["customer_id"] = call.User.CustomerId ?? call.User.UserId });
+            return Envelope.Ok(call, new JsonObject { ["customer_id"] = call.User.CustomerId });
         }
 
         /// <summary>The backed-up user a restore request names, or null.</summary>

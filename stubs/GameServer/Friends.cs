@@ -1,7 +1,7 @@
 // Stand-in of the game's server: friends (FriendService, SyncUserFriend), between the users this server knows.
 //   /api/friend/syncfriend {} -> body {request: "id,id" (the waiting requests to and from this user), friend: "id,id"}
 //   /api/friend/search   {customer_id} -> body {user_info_common: UserInfoCommon} of the user with that customer id
-//                        (its UserInfo record's customer_id, else its user id; empty body: no such user)
+//                        (User.CustomerId, else its user id; empty body: no such user)
 //   /api/friend/invite   {friend_id} -> {}: a request from this user waits for friend_id; 601 already friends,
 //                        604 already requested, 2 no such user
 //   /api/friend/response {friend_id ("id,id"), is_accept} -> {}: the waiting requests of those users are answered;
@@ -58,7 +58,7 @@ namespace GameServer
         private static ApiReply Search(ApiCall call)
         {
             string customerId = call.Str("customer_id", string.Empty).Trim();
-            User u = call.State.Users.Values.FirstOrDefault(x => CustomerId(x) == customerId);
+            User u = call.State.Users.Values.FirstOrDefault(x => x.CustomerId == customerId);
             JsonObject info = u == null || u == call.User ? null : StartPath.UserInfoCommon(u);
             JsonObject body = new JsonObject();
             if (info != null)
@@ -67,13 +67,6 @@ namespace GameServer
                 body["user_info_common"] = info;
             }
             return Envelope.Ok(call, body);
-        }
-
-        /// <summary>The number players search a user by: its UserInfo record's customer_id, else its user id.</summary>
-        private static string CustomerId(User u)
-        {
-            JsonObject info = Envelope.ParseObject(u.GetRecord("UserInfo", u.UserId));
-            return (info == null ? null : Envelope.Str(info, "customer_id")) ?? u.UserId;
         }
 
         private static ApiReply Invite(ApiCall call)
@@ -151,7 +144,7 @@ namespace GameServer
                 target.GoodJobVoters.Add(me.UserId);
                 target.NewGoodJobs++;
             }
-            JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.CustomerId ?? target.UserId, ["nickname"] = target.Nickname ?? string.Empty };
+            JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.CustomerId, ["nickname"] = target.Nickname ?? string.Empty };
             info["good_job"] = target.GoodJobVoters.Count;
             info["count_good_job"] = target.NewGoodJobs;
             return Envelope.Ok(call, new JsonObject { ["user_info_common"] = info });

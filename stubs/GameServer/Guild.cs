@@ -14,7 +14,7 @@
 // my_info, guilds, request_count, requested_guilds, requests, history, guild_scout, last_checkin, reward...).
 // A change that concerns the guild's members is also pushed over /ws/guild as a notify message (GuildSocket.cs).
 // Heroes Challenge (HeroesChallengeService; prefix /api/heroes_challenge/): end_battle adds a won battle's score as the
-// player's best in that area of the season and answers {old_score, ...season info}; get_my_season_info answers the
+// player's best in that area of the season and answers {old_score: the best before it in that area, ...season info}; get_my_season_info answers the
 // player's and the guild's ranks and scores; get_list_guild_ranking, get_list_personal_ranking (global or in a
 // guild), get_guild_detail_ranking rank from those scores ({data: [...]}); get_guild_achievement and
 // get_user_achievement list the asked seasons' results. A guild's score is the sum of its members' scores.
@@ -778,7 +778,7 @@ namespace GameServer
         private static ApiReply EndBattle(ApiCall call)
         {
             string season = Season(call), area = call.Str("area_id") ?? string.Empty;
-            long old = UserScore(call.State, season, call.User.UserId);
+            long old = UserScore(call.State, season, call.User.UserId, area);
             long score = call.Long("score", 0);
             if (call.Str("win_type") == "WIN" && score > 0)
             {

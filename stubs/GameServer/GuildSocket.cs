@@ -216,7 +216,7 @@ namespace GameServer
         }
 
         /// <summary>The protobuf wire format: varints (wire type 0) and length-delimited fields (wire type 2).</summary>
-        private sealed class Pb
+        internal sealed class Pb
         {
             private readonly MemoryStream _out = new MemoryStream();
 

@@ -5,6 +5,9 @@
 //                         alpha flag, same pass code and lobby when given, the owner a friend when check_friend)
 //   /api/push/getinfo     {notification_id} -> body {notification_id, opened}: the push the player opened the game
 //                         from is counted for the user (a blank id is refused, 2)
+// GAME_SERVER_NOTICES=<file> (environment, read when the server is made): master rows in the master file's INSERT line
+// form that the server's staff publish after the start (news, admin messages); each is set at run time, so the
+// client's next master sync (sync_masterdata) takes it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +49,15 @@ namespace GameServer
         {
             s.Map("/api/multi/searchroom", SearchRoom, Access.Token);
             s.Map("/api/push/getinfo", PushOnClick, Access.Token, mutates: true);
+            string notices = Environment.GetEnvironmentVariable("GAME_SERVER_NOTICES");
+            if (string.IsNullOrEmpty(notices) || !System.IO.File.Exists(notices)) return;
+            foreach (string line in System.IO.File.ReadAllLines(notices))
+            {
+                string table;
+                List<KeyValuePair<string, string>> rows;
+                if (SqlLine.TryParseInsert(line.Trim(), out table, out rows))
+                    foreach (var row in rows) s.Master.SetRow(table, row.Key, row.Value);
+            }
         }
 
         private static ApiReply SearchRoom(ApiCall call)

@@ -102,6 +102,7 @@ namespace GameServer
             UserData.Map(this);
             ActionLog.Map(this);
             StartPath.Map(this);
+            Collection.Map(this);
             Codes.Map(this);
             Crm.Map(this);
             MyPage.Map(this);
@@ -110,8 +111,10 @@ namespace GameServer
             Shop.Map(this);
             Friends.Map(this);
             Rental.Map(this);
+            RentalSocket.Map(this);
             Quest.Map(this);
             Arena.Map(this);
+            ProtobufSocket.Map(this);
             Guild.Map(this);
         }
 

@@ -29,7 +29,7 @@ namespace GameServer
             JsonObject info = Envelope.ParseObject(user.GetRecord("UserInfo", user.UserId));
             if (info == null && user.Data.ContainsKey("UserInfo")) info = Envelope.ParseObject(user.Data["UserInfo"].Values.FirstOrDefault());
             if (info == null) return null;
-            JsonObject c = new JsonObject { ["id"] = user.UserId, ["customer_id"] = user.CustomerId ?? user.UserId };
+            JsonObject c = new JsonObject { ["id"] = user.UserId, ["customer_id"] = user.CustomerId };
             foreach (string f in InfoFields)
             {
                 JsonNode n;

@@ -33,8 +33,9 @@ namespace GameServer
     {
         /// <summary>24 hex digits, the form the client checks (SyncUserFriend.IsUserIdFormat).</summary>
         public string UserId { get; set; }
-        /// <summary>The 9-digit number players search a user by (UserInfo.customer_id).</summary>
-        public string CustomerId { get; set; }
+        /// <summary>The 9-digit number players search a user by (UserInfo.customer_id); a user without one is found by its id.</summary>
+        public string CustomerId { get { return _customerId ?? UserId; } set { _customerId = value; } }
+        private string _customerId;
         public string UserKey { get; set; }
         public string Nickname { get; set; }
         public long RegisterDate { get; set; }
@@ -126,7 +127,7 @@ namespace GameServer
             {
                 ["id"] = user.UserId,
                 ["nickname"] = user.Nickname ?? string.Empty,
-                ["customer_id"] = user.CustomerId ?? user.UserId,
+                ["customer_id"] = user.CustomerId,
                 ["rank"] = 1,
                 ["register_date"] = user.RegisterDate,
             };

@@ -163,6 +163,16 @@ namespace GameServer
             return m.ToJsonString();
         }
 
+        // A new user's monster box starts at the master setting's default_monster_box (MasterAppSetting.DefaultMonsterBox).
+        private static string StarterBox(MasterStore master, string data)
+        {
+            JsonObject info = JsonNode.Parse(data) as JsonObject;
+            JsonObject setting = JsonNode.Parse(master.Rows("MasterAppSetting").Select(r => r.Value).FirstOrDefault() ?? "null") as JsonObject;
+            if (info == null || info.ContainsKey("monter_box") || setting?["default_monster_box"] == null) return data;
+            info["monter_box"] = setting["default_monster_box"].DeepClone();
+            return info.ToJsonString();
+        }
+
         private static ApiReply DownloadUserData(ApiCall call)
         {
             User user = call.User;
@@ -173,7 +183,7 @@ namespace GameServer
                 foreach (ServerRecord r in call.State.InitialUserData(user))
                 {
                     if (r.Action == "DELETE") continue;
-                    user.SetRecord(r.Type, r.Id, r.Type == "UserMonster" ? StarterSkills(call.Server.Master, r.Data) : r.Data);
+                    user.SetRecord(r.Type, r.Id, r.Type == "UserMonster" ? StarterSkills(call.Server.Master, r.Data) : r.Type == "UserInfo" ? StarterBox(call.Server.Master, r.Data) : r.Data);
                 }
                 call.Server.Log("download_user_data: " + (init ? "initial data again" : "initial data") + " for " + user.UserId + " (" + user.RecordCount + " records)");
             }

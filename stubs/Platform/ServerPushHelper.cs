@@ -1,6 +1,8 @@
 // Stand-in for the device's remote push service (the game's native ServerPushHelper): a plain stand-in. Registering
 // gives a local device token at once (by UnitySendMessage to the token method); the token and whether the game sent
-// it to its server are kept in the device's preferences. No push ever arrives unless a test calls Deliver.
+// it to its server are kept in the device's preferences. No push ever arrives unless a test calls Deliver (or Open, a tapped push).
+// GAME_OPENED_PUSH=<push data JSON> (environment, for a host run): the game was opened from that push; its data goes to
+// the game once, when the game registers for pushes (as the device hands over the push it was started from).
 using System;
 using UnityEngine;
 
@@ -32,7 +34,15 @@ public static class ServerPushHelper
             token = "local-push-" + Guid.NewGuid().ToString("N");
         }
         NativeMessage.Send(gameObjectName, tokenMethod, token);
+        string opened = Environment.GetEnvironmentVariable("GAME_OPENED_PUSH");
+        if (!_openedPushSent && !string.IsNullOrEmpty(opened))
+        {
+            _openedPushSent = true;
+            Open(opened);
+        }
     }
+
+    private static bool _openedPushSent;
 
     public static void SavePushToken(string token)
     {
@@ -54,5 +64,12 @@ public static class ServerPushHelper
     public static void Deliver(string pushMessage)
     {
         NativeMessage.Send(_objectName, _pushMethod, pushMessage);
+    }
+
+    /// <summary>The player taps a push in the device's notification list (tests): its data ({"action_link", "extra_param"})
+    /// goes to the registered object's DidReceiveRemotePush, as the native plug-in sends a tapped push.</summary>
+    public static bool Open(string pushData)
+    {
+        return NativeMessage.Send(_objectName, "DidReceiveRemotePush", pushData);
     }
 }

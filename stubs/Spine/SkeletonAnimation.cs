@@ -1,7 +1,8 @@
 // Stand-in for the Spine runtime (SkeletonAnimation, global namespace as in the older spine-unity; also reached through
 // `using Spine.Unity;`): the component that shows a skeleton from skeletonDataAsset on a MeshRenderer. Reset (or the
-// first use of Skeleton) builds the Skeleton from the asset; AnimationName/loop and the shader name are kept. No
-// animation is played and nothing is drawn.
+// first use of Skeleton) builds the Skeleton from the asset, or a blank one (no bones, no slots) while there is no
+// asset, as the component always has a skeleton to pose; AnimationName/loop and the shader name are kept. Nothing is
+// drawn.
 using Spine;
 using UnityEngine;
 
@@ -17,12 +18,12 @@ public class SkeletonAnimation : MonoBehaviour
 
     private Skeleton _skeleton;
 
-    /// <summary>The posed skeleton; built from skeletonDataAsset on first use; null while there is no asset.</summary>
+    /// <summary>The posed skeleton; built from skeletonDataAsset on first use; blank while there is no asset.</summary>
     public Skeleton skeleton
     {
         get
         {
-            if (_skeleton == null && skeletonDataAsset != null)
+            if (_skeleton == null)
             {
                 Initialize();
             }
@@ -47,18 +48,14 @@ public class SkeletonAnimation : MonoBehaviour
         }
     }
 
-    /// <summary>Builds the skeleton again from the current skeletonDataAsset (none when the asset is null).</summary>
+    /// <summary>Builds the skeleton again from the current skeletonDataAsset (a blank one when the asset is null).</summary>
     public void Reset()
     {
-        _skeleton = null;
-        if (skeletonDataAsset != null)
-        {
-            Initialize();
-        }
+        Initialize();
     }
 
     private void Initialize()
     {
-        _skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
+        _skeleton = new Skeleton(skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : null);
     }
 }

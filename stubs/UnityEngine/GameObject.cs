@@ -158,6 +158,8 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
+            // The engine refuses a destroyed object's children (the game's callers catch it: SceneManager.OnTurnCameraBackground).
+            if (m_Destroyed) throw new UnityException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             List<Component> r = new List<Component>();
             foreach (GameObject g in EngineLoop.Walk(this, includeInactive)) r.AddRange(g.GetComponents(type));
             return r.ToArray();

@@ -73,12 +73,24 @@ namespace UnityEngine
         public double timestamp { get; set; }
     }
 
-    /// <summary>No location device: the user has not enabled location; Start leaves it stopped.</summary>
+    /// <summary>The device's location: off unless set (by a test, or GAME_LOCATION="lat,lng" for the host); Start runs
+    /// it when the user enabled it, and lastData is the position set.</summary>
     public class LocationService
     {
+        public LocationService()
+        {
+            string[] p = (System.Environment.GetEnvironmentVariable("GAME_LOCATION") ?? "").Split(',');
+            float lat, lng;
+            if (p.Length == 2 && float.TryParse(p[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
+                && float.TryParse(p[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lng))
+            {
+                isEnabledByUser = true;
+                lastData = new LocationInfo { latitude = lat, longitude = lng };
+            }
+        }
         public bool isEnabledByUser { get; set; }
         public LocationServiceStatus status { get; private set; } = LocationServiceStatus.Stopped;
-        public LocationInfo lastData { get { return new LocationInfo(); } }
+        public LocationInfo lastData { get; set; }
         public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
         public void Start(float desiredAccuracyInMeters) { Start(); }
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }

@@ -42,7 +42,8 @@ namespace UnityEngine
             return CompareBaseObjects(this, o);
         }
 
-        static bool IsNullOrDestroyed(Object o) { return o is null || o.m_Destroyed; }
+        // A component made with `new` rather than AddComponent has no engine object behind it and compares equal to null.
+        static bool IsNullOrDestroyed(Object o) { return o is null || o.m_Destroyed || (o is Component c && c.m_GameObject is null); }
 
         static bool CompareBaseObjects(Object a, Object b)
         {

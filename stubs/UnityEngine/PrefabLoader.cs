@@ -5,7 +5,10 @@
 // children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component,
 // an array of child paths fills an array or list field of objects or components, a string path ("" = itself, ".." = its parent,
 // "../x" = a sibling) fills a reference field, null keeps a reference field null (no placeholder), a JSON object (or an array of them) fills a serialized class's fields,
-// and "a.b" names field b of the serialized object in field a). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
+// "a.b" names field b of the serialized object in field a, and a UnityEvent field takes persistent listeners as
+// [{"target":"<path>","component":"<Type>","method":"<Name>"}]: the method of that component (or of the GameObject when
+// "component" is left out) on the object at the path ("" itself), called by Invoke with the event's arguments, or with one
+// object argument given as "argument":"<path>","argumentComponent":"<Type>"). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -112,6 +115,23 @@ namespace UnityEngine
             if (value.ValueKind == JsonValueKind.String && (fi.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fi.FieldType)))
             {
                 fi.SetValue(owner, Ref(go, value.GetString(), fi.FieldType));
+                return;
+            }
+            if (value.ValueKind == JsonValueKind.Array && typeof(Events.UnityEventBase).IsAssignableFrom(fi.FieldType))
+            {
+                Events.UnityEventBase ev = (Events.UnityEventBase)(fi.GetValue(owner) ?? Activator.CreateInstance(fi.FieldType, true));
+                foreach (JsonElement l in value.EnumerateArray())
+                {
+                    string comp = Str(l, "component");
+                    Type t = comp == null ? typeof(GameObject) : EngineLoop.ResolveType(comp);
+                    Object target = t == null ? null : Ref(go, Str(l, "target") ?? "", t) as Object;
+                    if (target == null) Debug.LogWarning("Prefab " + go.name + ": no listener target " + Str(l, "target") + " " + comp);
+                    string argPath = Str(l, "argument"), argComp = Str(l, "argumentComponent");
+                    Type at = argComp == null ? typeof(GameObject) : EngineLoop.ResolveType(argComp);
+                    Object arg = argPath == null || at == null ? null : Ref(go, argPath, at) as Object;
+                    ev.AddPersistentListener(target, Str(l, "method"), arg);
+                }
+                fi.SetValue(owner, ev);
                 return;
             }
             if (value.ValueKind == JsonValueKind.Array)

@@ -206,9 +206,14 @@ public class AccountTests
         Footer(0);
         Footer(1);
         lock (St.SyncRoot) Assert.Equal(1, St.FindUser(Info.Id).OpenedPushes["push-42"]);
+
+        // A push the player taps on My Page opens the screen its action link names.
+        Assert.True(ServerPushHelper.Open("{\"action_link\":\"GACHA\",\"extra_param\":\"1302\"}"));
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_GACHA, game.CurrentScreenEnum);
         BackToMyPage();
     }
-    [Fact(Skip = "fails after the tutorial run: the chosen monster does not join the box (10 instead of 11), and the ticket screen stays open")]
+    [Fact]
     public void PresentBox_MonsterSelectTicket_ChosenMonsterJoinsTheBox()
     {
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
@@ -234,6 +239,15 @@ public class AccountTests
         Assert.Equal(owned + 1, monsters.GetListAll().Count);
         Assert.Contains(monsters.GetListAll(), m => m.MonsterId == chosen);
         Assert.Null(CRUDFactory.GetCRUDByModel<AppData.UserGift>().FindById(giftId));
+        Assert.Equal(ContextEnum.SCENE_ANIMATION_NEW_MONSTER, game.CurrentScreenEnum);
+        // The new monster's screen takes a tap once its animation has played (a player tapping again until it goes).
+        for (int i = 0; i < 20 && game.CurrentScreenEnum != ContextEnum.SCENE_PRESENT; i++)
+        {
+            game.Tap("OnClickMonster");
+            game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_PRESENT, 60);
+        }
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_PRESENT, game.CurrentScreenEnum);
         BackToMyPage();
     }
     [Fact]
@@ -263,6 +277,13 @@ public class AccountTests
             Assert.Equal(ContextEnum.DIALOG_NEWS, ((DialogContext)game.TopDialog).CurrentContextEnum);
             DialogNewsViewModel dialog = (DialogNewsViewModel)game.TopDialog;
             Assert.Contains(dialog.listNewsItem, n => n.MasterNews.Id == "9001");
+            // Tapping the item expands it: its text shows in the detail panel; closing the detail folds it again.
+            int at = dialog.listNewsItem.ToList().FindIndex(n => n.MasterNews.Id == "9001");
+            Tap("OnClickItems", at.ToString());
+            Assert.True(dialog.listNewsItem[at].isExpand);
+            Assert.Equal("Thanks", dialog.Details);
+            Tap("OnHideDetail");
+            Assert.False(dialog.listNewsItem[at].isExpand);
             Tap("OnCloseNewsScene");
             Assert.Null(game.TopDialog);
             Assert.True(SF.Get<UserPreferenceService>().GetLong(GameDefine.LAST_READ_NEWS_TIME, 0L) >= news.StartDate);
@@ -271,6 +292,34 @@ public class AccountTests
         finally
         {
             crud.Delete(news.Id);
+        }
+        BackToMyPage();
+    }
+    [Fact]
+    public void AdminMessage_ShownOnMyPageOnce()
+    {
+        Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
+        var crud = CRUDFactory.GetCRUDByModel<AppData.MasterAdminMessage>();
+        var data = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"id\":\"9001\",\"title\":\"Notice\",\"message\":\"The server moves on Sunday.\",\"device_type\":\"ALL\",\"start_date\":1,\"end_date\":0}");
+        AppData.MasterAdminMessage message = new AppData.MasterAdminMessage();
+        message.Deserialize(data);
+        crud.InsertByDrawData(message.Id, data, message);
+        try
+        {
+            Footer(0);
+            Footer(1);
+            DialogAdminMessageViewModel dialog = Assert.IsType<DialogAdminMessageViewModel>(game.TopDialog);
+            Assert.Equal("The server moves on Sunday.", dialog.Message);
+            Tap("OnClickOK");
+            Assert.Null(game.TopDialog);
+            // Once shown, it does not come again.
+            Footer(0);
+            Footer(1);
+            Assert.Null(game.TopDialog);
+        }
+        finally
+        {
+            crud.Delete(message.Id);
         }
         BackToMyPage();
     }

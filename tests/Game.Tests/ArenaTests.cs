@@ -1,9 +1,16 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Xunit;
 
 // Arena rankings from My Page, as the player taps them: the battle button, the arena (no season running, so the game
-// opens the last season's ranking). The rows and the player's totals come from the results the server stand-in holds.
+// opens the last season's ranking), then the hall of fame. The rows and the player's totals come from the results the
+// server stand-in holds.
+// Ranked season: a season running now (the test's own master rows: a running season would change My Page for every
+// other test) with a day-long battle window; the search over /ws/protobuf finds no other player, so the server lets the
+// client play its own bot; the battle runs to its time limit and its result goes to /api/arena/end_battle. Offline arena:
+// the same with an off-season running (stored bot teams of the OFF_SEASON group; /api/arena/end_battle_offline).
 [Collection("Game")]
 public class ArenaTests
 {
@@ -36,12 +43,127 @@ public class ArenaTests
         Assert.Equal(me, ranking.lstUserRanking[1].UserInfo.Id);
         Assert.Equal(45, ranking.lstUserRanking[1].CurrentRankPoint);
 
+        int wins;
+        lock (st.SyncRoot) wins = st.ArenaRecords.Values.Where(r => r.UserId == me).Sum(r => r.Win);
         SF.Get<ArenaService>().GetArenaAchievement();
-        Assert.True(game.RunUntil(g => SF.Get<AchievementService>().FindOne().ArenaTotalWin == 3, 600));
+        Assert.True(game.RunUntil(g => SF.Get<AchievementService>().FindOne().ArenaTotalWin == wins, 600));
+
+        // Hall of fame: the season choice, then the first of each season.
+        game.Tap("OnShowDialogSeasonChoice");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogArenaSelectSeasonRankingViewModel, 600));
+        game.Tap("OnClickShowTop1");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_TOP_1_GACHI, 3000));
+        SceneTop1GachiViewModel top = (SceneTop1GachiViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => top.ListUserTop.Any(r => r.SeasonId == "7"), 600));
+        Assert.Equal(90, top.ListUserTop.Single(r => r.SeasonId == "7").CurrentRankPoint);
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.RunUntilIdle();
 
         game.Tap("OnClickBack");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.RunUntilIdle();
+    }
+
+    [Fact]
+    public void RankedSeasonBattleAgainstTheBotFallback()
+    {
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterArenaSeason>();
+        AppData.MasterArenaSeason season = new AppData.MasterArenaSeason();
+        season.Deserialize(SeasonJson("9"));
+        seasons.Insert(season);
+        try { PlayAgainstTheBot(ContextEnum.SCENE_GACHI_MODE, ContextEnum.SCENE_ARENA_RESULT, game.Server.State.ArenaRecords, "9", null); }
+        finally { seasons.Delete(season.Id); }
+    }
+
+    [Fact]
+    public void OfflineSeasonBattleAgainstAStoredBotTeam()
+    {
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterArenaSeasonOffline>();
+        AppData.MasterArenaSeasonOffline season = new AppData.MasterArenaSeasonOffline();
+        season.Deserialize(SeasonJson("6"));
+        seasons.Insert(season);
+        try { PlayAgainstTheBot(ContextEnum.SCENE_GACHI_MODE_OFFLINE, ContextEnum.SCENE_ARENA_RESULT_OFFLINE, game.Server.State.ArenaOfflineRecords, "6", "9031"); }
+        finally { seasons.Delete(season.Id); }
+    }
+
+    static string SeasonJson(string id)
+    {
+        long now = TimeHelper.CurrentTimeStamp();
+        return "{\"id\":\"" + id + "\",\"title\":\"Season " + id + "\",\"start_date\":" + (now - 86400000L) + ",\"end_date\":" + (now + 86400000L) +
+            ",\"end_season_date\":" + (now + 2 * 86400000L) + ",\"send_reward_date\":" + (now + 2 * 86400000L) + ",\"require_condition_list\":[],\"forbid_condition_list\":[]}";
+    }
+
+    /// <summary>With the test's season running: the arena config (and the offline one, when given) get a day-long battle
+    /// window and 8 s battles; battle button, arena, find match; the server finds no other player and lets the client play
+    /// its bot; the battle runs to its limit; its result is the server's record and the result screen's; back to My Page.</summary>
+    void PlayAgainstTheBot(ContextEnum mode, ContextEnum resultScreen, Dictionary<string, GameServer.ArenaSeasonRecord> records, string seasonId, string offlineConfigId)
+    {
+        GameServer.State st = game.Server.State;
+        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
+        var configs = CRUDFactory.GetCRUDByModel<AppData.MasterConfig>();
+        AppData.MasterConfig old = configs.FindById("3");
+        List<AppData.MasterConfig> open = new List<AppData.MasterConfig>();
+        foreach (string type in offlineConfigId == null ? new[] { "ARENA_CONFIG" } : new[] { "ARENA_CONFIG", "ARENA_OFFLINE_CONFIG" })
+        {
+            AppData.MasterConfig c = new AppData.MasterConfig();
+            c.Deserialize("{\"id\":\"" + (type == "ARENA_CONFIG" ? "3" : offlineConfigId) + "\",\"type\":\"" + type + "\",\"config\":{\"refresh_ranking_interval\":600000," +
+                "\"refresh_cache_interval\":60000,\"arena_item_condition_list\":[],\"arena_item_rate_list\":[],\"bonus_time_list\":[],\"bonus_win_continues_list\":[]," +
+                "\"time_list\":[{\"start_time\":\"00:00\",\"end_time\":\"23:59:59\"}],\"battle_limit_time\":8}}");
+            open.Add(c);
+        }
+        // Only in memory for the row that exists (a master row is written from the stored text); the offline one is new.
+        foreach (AppData.MasterConfig c in open) configs.Update(c);
+        SF.Get<MasterAppSettingService>().Reset();
+        try
+        {
+            game.Tap("OnPanelBattleClick");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
+            game.Tap("OnSelectGachiMode");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == mode, 3000));
+            CloseArenaDialogs();
+            game.Tap("OnSelectAutoJoin");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
+            lock (st.SyncRoot) Assert.Equal("EXIST_MATCH_ENEMY_GACHI " + me, st.PvpLog.Last(l => l.StartsWith("EXIST_MATCH")));
+            Assert.Equal(2, MultiManager._Instance.RoomMembers.Count);
+            Assert.Contains(MultiManager._Instance.RoomMembers, p => p.Id != me);
+
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == resultScreen, 6000));
+            GameServer.ArenaSeasonRecord record;
+            lock (st.SyncRoot) record = records[me + "/" + seasonId];
+            Assert.Equal(1, record.Win + record.Lose + record.Draw);
+            SceneArenaResultViewModel result = (SceneArenaResultViewModel)game.CurrentScreen;
+            Assert.Equal(record.Win == 1 ? "win" : record.Lose == 1 ? "lose" : "draw", result.ResultType);
+
+            game.RunUntilIdle();
+            game.Tap("OnLeave");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == mode, 3000));
+            CloseArenaDialogs();
+            SceneManager.Instance.MainMenuViewModel.FooterButtons[1].SwitchScene();
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+            CloseArenaDialogs();
+        }
+        finally
+        {
+            if (offlineConfigId != null) configs.Delete(offlineConfigId);
+            configs.Update(old);
+            SF.Get<MasterAppSettingService>().Reset();
+        }
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+    }
+
+    /// <summary>Closes the dialogs the arena opens by itself on arrival (help page, season start, first entry).</summary>
+    void CloseArenaDialogs()
+    {
+        game.RunUntilIdle();
+        for (int i = 0; i < 10 && game.TopDialog != null; i++)
+        {
+            game.RunUntilIdle();
+            if (game.TopDialog is DialogWebViewViewModel) game.Tap("ClickBack");
+            else if (game.TopDialog is DialogFirstAccessArenaLeague) game.Tap("OnClickOk");
+            else if (game.TopDialog is DialogGachiStart) game.Tap("OnCloseDialog");
+            else break;
+            game.RunUntilIdle();
+        }
     }
 }

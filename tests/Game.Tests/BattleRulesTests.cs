@@ -32,4 +32,34 @@ public class BattleRulesTests
         BattleLogic.DoSkill(model, second);
         Assert.Equal(470L, (long)attacker.hp);
     }
+
+    // The co-op gauge the tutorial's forced stop rests on: a player's normal skill stop lights the stopped skill's
+    // parts of the team's gauge, and the stop that lights the last parts makes the turn a full co-op one; a stop on
+    // parts already lit clears them. An enemy's stop lights nothing.
+    [Fact]
+    public void SkillStopsFillTheTeamsCoopGauge()
+    {
+        var model = new Battle.Battle();
+        var mine = new Character { code = "M1", team = TeamEnum.TeamA, hp = 500, maxHp = 500 };
+        Team team = TeamExt.TeamOf(model, TeamEnum.TeamA);
+        TeamExt.CoopFill(team, 0, 18, true);
+
+        Turn Stop(Character who, int start, int num)
+        {
+            var skill = new Skill { startPoint = start, numPoint = num };
+            var turn = new Turn { character = who, useSkill = skill, rouletteResult = new Roulette.Result { skill = skill } };
+            turn.info.type = TurnEnum.Skill;
+            turn.info.skillType = Battle.SkillTypeEnum.Normal;
+            turn.info.team = who.team;
+            BattleLogic.DoSkill(model, turn);
+            return turn;
+        }
+
+        Stop(new Character { code = "E1", team = TeamEnum.TeamB, hp = 300, maxHp = 300 }, 18, 6);
+        Assert.False(TeamExt.IsCoopFull(team));
+        Assert.True(Stop(mine, 18, 6).iFullCoop);
+        Assert.True(TeamExt.IsCoopFull(team));
+        Assert.False(Stop(mine, 0, 12).iFullCoop);
+        Assert.False(TeamExt.CoopCheckFill(team, 0, 12));
+    }
 }

@@ -1,11 +1,14 @@
+using System;
 using System.Linq;
+using System.Net.WebSockets;
+using System.Threading;
 using System.Text.Json.Nodes;
 using Host;
 using Xunit;
 
 // Friends from My Page with other users the server stand-in knows (registered on its state; their own calls go
 // through the stand-in's API handlers): search by ID and request, a second request refused with the game's message,
-// accept a request, favourite, info and remove.
+// accept a request, favourite, info and remove; monster rental with a nearby user on the rental socket.
 [Collection("Game")]
 public class FriendTests
 {
@@ -18,7 +21,7 @@ public class FriendTests
     GameServer.User Register(string nickname, string customerId)
     {
         GameServer.State state = game.Server.State;
-        GameServer.User u = new GameServer.User { UserId = System.Guid.NewGuid().ToString("N").Substring(0, 24), Nickname = nickname, RegisterDate = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+        GameServer.User u = new GameServer.User { UserId = System.Guid.NewGuid().ToString("N").Substring(0, 24), CustomerId = customerId, Nickname = nickname, RegisterDate = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
         lock (state.SyncRoot)
         {
             state.Users[u.UserId] = u;
@@ -147,6 +150,134 @@ public class FriendTests
         Assert.Contains(customerId, SocialBinding.Shared.Last().Message);
         game.Tap("ClickBack");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        ShopTests.Home(game);
+    }
+
+    // Bob's client on the rental socket: one RentalPackage a frame.
+    static void Send(ClientWebSocket ws, Rentalprotobuf.RentalPackage.MessageCode type, byte[] msg)
+    {
+        byte[] pack = Rentalprotobuf.RentalPackage.SerializeToBytes(new Rentalprotobuf.RentalPackage { Type = type, Msg = msg, Version = 1 });
+        ws.SendAsync(new ArraySegment<byte>(pack), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+    }
+
+    static Rentalprotobuf.RentalPackage Receive(ClientWebSocket ws)
+    {
+        byte[] buf = new byte[65536];
+        WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(buf), new CancellationTokenSource(10000).Token).Result;
+        return Rentalprotobuf.RentalPackage.Deserialize(buf.Take(r.Count).ToArray());
+    }
+
+    // The lend screen's box: the player taps the monster's icon.
+    void LendFromBox(string monsterId)
+    {
+        ShopTests.Screen(game, "OnClickMonsterForRelase", ContextEnum.SCENE_MONSTER_RENTAL_FOR_RELEASE);
+        while (game.TopDialog != null) ShopTests.Ok(game); // the first-rental location notice
+        MonsterBoxViewModel box = ((MonsterRentalSelectForLease)game.CurrentScreen).mainController;
+        Assert.True(game.RunUntil(g => box.monsterListMain.Any(i => i.UserMonster.Id == monsterId), 600));
+        box.OnClickMonster(box.monsterListMain.First(i => i.UserMonster.Id == monsterId));
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_GPS && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+    }
+
+    [Fact]
+    public void RentalLendsToANearbyUserAndBorrowsFromOne()
+    {
+        GameServer.User bob = Register("Bob", "900000012");
+        bob.Token = Guid.NewGuid().ToString("N");
+        AppData.UserMonster lent = MonsterService.CreateNewUserMonster(CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindById("1001"));
+        MonsterService.SaveNewUserMonsterFromList(new System.Collections.Generic.List<AppData.UserMonster> { lent }, false, false);
+        ShopTests.Footer(game, 2, ContextEnum.SCENE_MONSTER_MENU);
+        ShopTests.Screen(game, "OnRentalClick", ContextEnum.SCENE_MONSTER_RENTAL);
+        if (game.TopDialog is DialogWebViewViewModel) game.Tap("ClickBack"); // the rental help on the first visit
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+
+        // Location off: the game's GPS message, back to the hub, nothing lent.
+        UnityEngine.Input.location.isEnabledByUser = false;
+        LendFromBox(lent.Id);
+        ShopTests.Dialog<DialogGPSErrViewModel>(game);
+        ShopTests.Ok(game);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.Equal(RentalStatusTypeEnum.NONE, lent.RentalStatusType);
+
+        // Location on: the monster waits in a session; Bob, 50 m away, finds it, joins and accepts.
+        UnityEngine.Input.location.isEnabledByUser = true;
+        UnityEngine.Input.location.lastData = new UnityEngine.LocationInfo { latitude = 35.6812f, longitude = 139.7671f };
+        try
+        {
+            LendFromBox(lent.Id);
+            Assert.True(game.RunUntil(g => ((MonsterRentalGPS)g.CurrentScreen).IsWaiting, 600));
+        }
+        finally { UnityEngine.Input.location.isEnabledByUser = false; }
+        using (ClientWebSocket ws = new ClientWebSocket())
+        {
+            ws.ConnectAsync(new Uri(game.Server.Url.Replace("http", "ws") + "/ws/protobuf/rental/connect?token=" + bob.Token + "&user_name=Bob"), CancellationToken.None).Wait();
+            Send(ws, Rentalprotobuf.RentalPackage.MessageCode.SEARCH_RENTAL, Rentalprotobuf.SearchRentalMsg.SerializeToBytes(new Rentalprotobuf.SearchRentalMsg { Lat = 35.6815, Lng = 139.7675 }));
+            Rentalprotobuf.RentalPackage found = Receive(ws);
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.SEARCH_RESULT, found.Type);
+            Rentalprotobuf.RentalSession session = Rentalprotobuf.SearchRentalResultMsg.Deserialize(found.Msg).Sessions.Single();
+            Assert.Equal(lent.Id, RentalHelper.GetUserMonsterHelperByDes(session.UserMonster.CustomData).Id);
+
+            RentalHelperProto.UserInfoCommon me = new RentalHelperProto.UserInfoCommon { Id = bob.UserId, NickName = "Bob", FriendMonster = new RentalHelperProto.UserMonster { Id = bob.UserId + "-61", MonsterId = "61", Level = 1 } };
+            Send(ws, Rentalprotobuf.RentalPackage.MessageCode.JOIN_SESSION, Rentalprotobuf.JoinSessionMsg.SerializeToBytes(new Rentalprotobuf.JoinSessionMsg { SessionId = session.Id, RentUser = new Rentalprotobuf.User { Name = "Bob", CustomData = RentalHelperProto.UserInfoCommon.SerializeToBytes(me) } }));
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.ACCEPT_JOIN, Receive(ws).Type);
+            Send(ws, Rentalprotobuf.RentalPackage.MessageCode.ACCEPT_RENTAL, new byte[0]);
+
+            // The player sees Bob on the confirm screen and agrees: the rental is done on both sides.
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_HOST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+            Assert.Equal("Bob", ((MonsterRentalConfirmHostViewModel)game.CurrentScreen).Host.ClientInfoObj.NickName);
+            game.Tap("OnClickButtonAgree");
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.FINISH_SESSION, Receive(ws).Type);
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_RENTAL, 600));
+            AppData.UserLease lease = CRUDFactory.GetCRUDByModel<AppData.UserLease>().FindById(session.Id);
+            Assert.Equal(bob.UserId, lease.UserRentId);
+            Assert.Equal(lent.Id, lease.UserMonsterId);
+            Assert.Equal(RentalStatusTypeEnum.BE_RENTAL, lent.RentalStatusType);
+            GameServer.RentalRecord record = game.Server.State.Rentals.Single(r => r.SessionId == session.Id);
+            Assert.Equal(bob.UserId, record.GuestUserId);
+            Assert.Equal(record.RentalAt, lease.RentalDate);
+        }
+        game.Tap("OnWaitForNextScene"); // the animation's end
+        ShopTests.Dialog<DialogMonsterRentalSuccessHostViewModel>(game);
+        ShopTests.Ok(game);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.True(game.RunUntil(g => ((MonsterRentalViewModel)g.CurrentScreen).AmoMonsterRental == 1, 300));
+
+        // Borrowing: Bob lends his monster nearby; the player finds it in the search list, joins and agrees.
+        RentalHelperProto.UserMonster his = new RentalHelperProto.UserMonster { Id = bob.UserId + "-61", MonsterId = "61", Level = 1 };
+        using (ClientWebSocket ws = new ClientWebSocket())
+        {
+            ws.ConnectAsync(new Uri(game.Server.Url.Replace("http", "ws") + "/ws/protobuf/rental/connect?token=" + bob.Token + "&user_name=Bob"), CancellationToken.None).Wait();
+            RentalHelperProto.UserInfoCommon bobInfo = new RentalHelperProto.UserInfoCommon { Id = bob.UserId, NickName = "Bob", FriendMonster = his };
+            Send(ws, Rentalprotobuf.RentalPackage.MessageCode.CREATE_SESSION, Rentalprotobuf.CreateSessionMsg.SerializeToBytes(new Rentalprotobuf.CreateSessionMsg
+            {
+                UserMonster = new Rentalprotobuf.UserMonster { CustomData = RentalHelperProto.UserMonster.SerializeToBytes(his) },
+                UserCustomData = RentalHelperProto.UserInfoCommon.SerializeToBytes(bobInfo), MonsterId = "61", Lat = 35.6815, Lng = 139.7675,
+            }));
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.SESSION_INFO, Receive(ws).Type);
+            UnityEngine.Input.location.isEnabledByUser = true;
+            try { ShopTests.Screen(game, "OnClickForRental", ContextEnum.SCENE_MONSTER_SEARCH_RENTAL_LIST_GUEST); }
+            finally { UnityEngine.Input.location.isEnabledByUser = false; }
+            MonsterSearchRentalListGuestViewModel list = (MonsterSearchRentalListGuestViewModel)game.CurrentScreen;
+            Assert.True(game.RunUntil(g => list.listHostInfo.Count == 1, 600));
+            Assert.Equal("Bob", list.listHostInfo[0].UserInfoCommon.NickName);
+            Foundation.Databinding.View.BindingContext row = new UnityEngine.GameObject("row").AddComponent<Foundation.Databinding.View.BindingContext>();
+            row.DataInstance = list.listHostInfo[0];
+            game.Tap("OnClickJoint", row);
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.JOIN_SESSION, Receive(ws).Type);
+            Send(ws, Rentalprotobuf.RentalPackage.MessageCode.ACCEPT_RENTAL, new byte[0]);
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_GUEST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+            game.Tap("OnClickButtonAgree");
+            Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.FINISH_SESSION, Receive(ws).Type);
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_RENTAL, 600));
+        }
+        AppData.UserRental rental = SF.Get<RentalService>().GetUserRetalIsRental();
+        Assert.Equal(his.Id, rental.UserMonsterId);
+        Assert.Equal(bob.UserId, rental.UserLeaseId);
+        Assert.Contains(game.Server.State.Rentals, r => r.SessionId == rental.Id && r.HostUserId == bob.UserId);
+        game.Tap("OnWaitForNextScene");
+        ShopTests.Dialog<DialogMonsterRentalSuccessGuestViewModel>(game);
+        ShopTests.Ok(game);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.True(((MonsterRentalViewModel)game.CurrentScreen).IsRental);
         ShopTests.Home(game);
     }
 }

@@ -7,8 +7,8 @@ using Xunit;
 
 // Draw from the gacha (issue 13): from My Page's footer to the gacha screen, the rare gacha (master row 1301) drawn once
 // with diamonds - the price spent and the new monster in the box, drawn from the gacha's box - and once without
-// enough diamonds (the game's message, nothing changes), then back to My Page. The first-run tutorial before the
-// fixture's My Page ran in order and marked itself finished.
+// enough diamonds (the game's message, nothing changes), then back to My Page; the free gacha (1303) once a slot with
+// no diamonds. The first-run tutorial before the fixture's My Page ran in order and marked itself finished.
 [Collection("Game")]
 public class GachaTests
 {
@@ -39,6 +39,55 @@ public class GachaTests
         game.Tap("OnClickOneGacha");
         Assert.IsType<DialogGachaRareViewModel>(Dialog());
         game.Tap("OnClickYes");
+        UserMonster drawn = DrawnThroughTheLever();
+
+        Assert.Equal(4L, users.FindOne().Diamond);
+        Assert.Equal(monsters + 1, box.Count());
+        Assert.NotNull(box.FindByIdFromDB(drawn.Id));
+        Assert.Contains(drawn.MasterMonster.Id, new[] { "101", "102", "103" });
+
+        Footer(1, ContextEnum.SCENE_MYPAGE);
+        Assert.Null(game.TopDialog);
+    }
+
+    // The free gacha (master row 1303, FREE_GACHA, one draw in each open time slot a day): chosen by its banner row's
+    // button, drawn with no diamonds spent; in the same slot its draw button is then off and a tap on it draws nothing.
+    [Fact]
+    public void FreeGachaDrawsOncePerSlotWithoutDiamonds()
+    {
+        UserInfoService users = SF.Get<UserInfoService>();
+        CRUD<UserMonster> box = CRUDFactory.GetCRUDByModel<UserMonster>();
+        SetDiamonds(users, 3);
+        int monsters = box.Count();
+        ChooseFree();
+        game.Tap("OnClickOneGacha");
+        UserMonster drawn = DrawnThroughTheLever();
+        Assert.Equal(3L, users.FindOne().Diamond);
+        Assert.Equal(monsters + 1, box.Count());
+        Assert.Contains(drawn.MasterMonster.Id, new[] { "101", "102", "103" });
+
+        ChooseFree();
+        Assert.True(((SceneGachaViewModel)game.CurrentScreen).gachaInfoViewModel.IsDeActiveButtonBuy1);
+        game.Tap("OnClickOneGacha");
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_GACHA, game.CurrentScreenEnum);
+        Assert.Equal(monsters + 1, box.Count());
+        Footer(1, ContextEnum.SCENE_MYPAGE);
+        Assert.Null(game.TopDialog);
+    }
+
+    void ChooseFree()
+    {
+        Footer(3, ContextEnum.SCENE_GACHA);
+        SceneGachaViewModel gacha = (SceneGachaViewModel)game.CurrentScreen;
+        gacha.scrollViewGacha.listChoiceGacha.First(c => c.MasterGacha.Id == "1303").GetComponent<UnityEngine.UI.Button>().Press();
+        Assert.True(game.RunUntil(g => gacha.gachaInfoViewModel.MasterGacha.Id == "1303", 600));
+        game.RunUntilIdle();
+    }
+
+    // The animation's lever pulled as a finger would, then the new monster and its detail.
+    UserMonster DrawnThroughTheLever()
+    {
         Shown(ContextEnum.SCENE_ANIMATION_GACHA);
         GachaAniViewModel ani = (GachaAniViewModel)game.CurrentScreen;
         Assert.True(game.RunUntil(g => ani.arrowGo.activeSelf, 3000));
@@ -53,15 +102,7 @@ public class GachaTests
             game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_DETAIL, 60);
         }
         Shown(ContextEnum.SCENE_MONSTER_DETAIL);
-        UserMonster drawn = ((MonsterDetailView)game.CurrentScreen).UserMonster;
-
-        Assert.Equal(4L, users.FindOne().Diamond);
-        Assert.Equal(monsters + 1, box.Count());
-        Assert.NotNull(box.FindByIdFromDB(drawn.Id));
-        Assert.Contains(drawn.MasterMonster.Id, new[] { "101", "102", "103" });
-
-        Footer(1, ContextEnum.SCENE_MYPAGE);
-        Assert.Null(game.TopDialog);
+        return ((MonsterDetailView)game.CurrentScreen).UserMonster;
     }
 
     [Fact]

@@ -48,7 +48,8 @@ public class GuildTests
 
     void OpenGuild(ContextEnum expected)
     {
-        if (game.CurrentScreenEnum != ContextEnum.SCENE_MYPAGE || game.TopDialog != null) BackToMyPage();
+        // From My Page; the guild state the test has just set up stays (a screen or dialog left open is closed first).
+        if (game.CurrentScreenEnum != ContextEnum.SCENE_MYPAGE || game.TopDialog != null) ToMyPage();
         SF.Get<UserPreferenceService>().SetBool(GameDefine.HELP_BOX_GUILD_NON_MEMBER, true);
         game.Tap("OnClickGuildButton");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == expected, 3000));
@@ -69,12 +70,17 @@ public class GuildTests
         while (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); }
     }
 
-    void BackToMyPage()
+    void ToMyPage()
     {
         while (game.TopDialog != null) { SceneManager.Instance.HideDialog(); game.RunUntilIdle(); }
         SceneManager.Instance.SwitchState(ContextEnum.SCENE_MYPAGE);
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE && g.TopDialog == null, 3000));
         game.RunUntilIdle();
+    }
+
+    void BackToMyPage()
+    {
+        ToMyPage();
         // The player ends each job in no guild, as the next job expects.
         Leave();
         SF.Get<GuildService>().DeleteCache();
@@ -149,7 +155,7 @@ public class GuildTests
         CRUDFactory.GetCRUDByModel<AppData.UserInfo>().Update(me);
     }
 
-    [Fact(Skip = "fails after the tutorial run (line 170), under investigation")]
+    [Fact]
     public void ManageMembersRolesInfoHistory()
     {
         // The player masters a guild with Bob in it and Carol asking to join.
@@ -319,7 +325,7 @@ public class GuildTests
         BackToMyPage();
     }
 
-    [Fact(Skip = "fails after the tutorial run (line 329), under investigation")]
+    [Fact]
     public void GuildChatReachesTheOtherMember()
     {
         GuildRec g = OtherGuild("Eve", "Larks");

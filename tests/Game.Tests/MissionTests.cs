@@ -49,10 +49,10 @@ public class MissionTests
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
-    // Status page and titles: the first-play title is set on both sides; removing the tail title on the titles screen
-    // is stored when leaving it and the status page shows the head title alone. Google Play's achievements screen needs
-    // a sign-in: the game's message.
-    [Fact(Skip = "fails after the tutorial run: the head title shows empty instead of Rookie")]
+    // Status page and titles: after the first run the player holds the first title but wears none; on the titles screen
+    // the locked title cannot be taken, the held one is put in front and behind, which is stored when leaving the screen
+    // and shown on the status page. Google Play's achievements screen needs a sign-in: the game's message.
+    [Fact]
     public void TitleChangeIsStoredAndShownOnStatusPage()
     {
         Footer(0);
@@ -68,23 +68,28 @@ public class MissionTests
         game.Tap("OnChangeTitle");
         game.RunUntilIdle();
         SceneRankNameViewModel titles = (SceneRankNameViewModel)game.CurrentScreen;
-        Assert.Equal("Rookie", titles.AfterText);
+        Assert.Null(titles.HeadShougou);
+        game.Tap("headList/Title 0:Call");
+        Assert.Null(titles.HeadShougou);
+        game.Tap("headList/Title 1:Call");
         titles.OnClickAfterShow();
-        titles.TailShougou.GetComponent<Foundation.Databinding.Components.ButtonBinder>().Call();
+        game.Tap("tailList/Title 1:Call");
         game.RunUntilIdle();
-        Assert.Equal(string.Empty, titles.AfterText);
+        Assert.Equal("Brave", titles.BeforeText);
+        Assert.Equal("Rookie", titles.AfterText);
 
         Footer(0);
-        Assert.Equal(string.Empty, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().TailTitle);
+        AppData.UserInfo info = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
+        Assert.Equal(("1", "1"), (info.HeadTitle, info.TailTitle));
         game.Tap("btnAchievement:SwitchNow");
         game.RunUntilIdle();
-        Assert.Equal("Brave", ((SceneAchievementViewModel)game.CurrentScreen).RankTitle.Trim());
+        Assert.Equal("Brave    Rookie", ((SceneAchievementViewModel)game.CurrentScreen).RankTitle);
 
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
     // Tester tool from the status page: the cheat menu's AddMonster opens the input dialog, whose ids add monsters
-    // (an id with no master row is skipped).
+    // (an id with no master row is skipped); AddMonsterWithConfig adds them with the level and count given.
     [Fact]
     public void CheatMenuAddsMonstersFromStatusPage()
     {
@@ -106,11 +111,35 @@ public class MissionTests
         Assert.Equal(before + 1, monsters.GetListAll().Count(m => m.MonsterId == "101"));
         Assert.DoesNotContain(monsters.GetListAll(), m => m.MonsterId == "999");
 
+        // AddMonsterWithConfig: an unknown id gives the game's message; a known one adds the count at the level given.
+        game.Tap("CheatButton");
+        game.RunUntilIdle();
+        game.Tap("ItemClick", "AddMonsterWithConfig");
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.DIALOG_ADD_MONSTER_FOR_CHEAT_TEAM, game.TopDialog.CurrentContextEnum);
+        game.Tap("set_MasterMonsterId", "999");
+        game.Tap("AddMonster");
+        game.RunUntilIdle();
+        Assert.Equal("Input ERR Monster", ((DialogMessageViewModel)game.TopDialog).Title);
+        game.Tap("OnClickOK");
+        game.RunUntilIdle();
+        game.Tap("CheatButton");
+        game.RunUntilIdle();
+        game.Tap("ItemClick", "AddMonsterWithConfig");
+        game.RunUntilIdle();
+        game.Tap("set_MasterMonsterId", "101");
+        game.Tap("set_MonsterLv", "5");
+        game.Tap("set_MonsterNum", "2");
+        game.Tap("AddMonster");
+        game.RunUntilIdle();
+        Assert.Null(game.TopDialog);
+        Assert.Equal(2, monsters.GetListAll().Count(m => m.MonsterId == "101" && m.Level == 5));
+
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
     // Partner-app campaigns from the menu: joining an open campaign is kept by the server stand-in; a campaign whose
-    // places are taken (another player joined it) gives the game's "full" message and no join.
+    // places are taken (another player joined it) gives the game's "full" message and no join; the same on the attracting tab.
     [Fact]
     public void CrmCampaignJoinAndFullCampaign()
     {
@@ -150,6 +179,28 @@ public class MissionTests
         game.Tap("OnClickOK");
         game.RunUntilIdle();
         Assert.False(me.CrmEvents.ContainsKey("2"));
+
+        // The attracting tab: an open campaign is joined from there; a full one only shows the game's status text.
+        Footer(0);
+        game.Tap("btnCRM:SwitchNow");
+        game.RunUntilIdle();
+        game.Tap("attractList/Event 0:Call");
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_CRM_ATTRACING, game.CurrentScreenEnum);
+        game.Tap("OnClickJoin");
+        game.RunUntilIdle();
+        game.Tap("OnClickOK");
+        game.RunUntilIdle();
+        Assert.Equal("Attracting", me.CrmEvents["3"].Source);
+        game.Tap("OnClickBack");
+        game.RunUntilIdle();
+        game.Tap("attractList/Event 1:Call");
+        game.RunUntilIdle();
+        game.Tap("OnClickJoin");
+        game.RunUntilIdle();
+        Assert.Null(game.TopDialog);
+        Assert.Equal(string.Format(GameDefine.CRM_STATUS_IS_FULL, 1), ((SceneCRMAttracingViewModel)game.CurrentScreen).ContentStatus);
+        Assert.False(me.CrmEvents.ContainsKey("4"));
 
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);

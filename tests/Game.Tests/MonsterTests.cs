@@ -334,4 +334,266 @@ public class MonsterTests
         if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
         Home();
     }
+    [Fact]
+    public void Fuse()
+    {
+        // Master 1006 (max level 1) fuses into 1007 with monster pattern 4001: one monster 1003 and 300 gold.
+        UserMonster m = Give("1006");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Footer(2);
+        TapAndWait("BtnEvolution:SwitchWithRef");
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        TapAndWait("OnFusionClick");
+        if (!monsters.GetListAll().Any(x => x.MonsterId == "1003"))
+        {
+            // The harmless mistake: no material monster shows the game's message and nothing changes.
+            ClickIcon(m);
+            TapAndWait("OnFusionClick");
+            Assert.IsType<DialogMessageViewModel>(game.TopDialog);
+            TapAndWait("OnClickOK");
+            Assert.Equal("1006", monsters.FindByIdFromDB(m.Id).MonsterId);
+            TapAndWait("OnClickBack");
+            TapAndWait("OnFusionClick");
+            Give("1003");
+        }
+        if ((long)users.FindOne().Gold < 300) GiveGold(1000);
+        long gold = (long)users.FindOne().Gold;
+        int materials = monsters.GetListAll().Count(x => x.MonsterId == "1003");
+        ClickIcon(m);
+        TapAndWait("OnFusionClick");
+        Assert.IsType<DialogEvolutionConfirmViewModel>(game.TopDialog);
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(ContextEnum.SCENE_ANIMATION_FUSION, game.CurrentScreenEnum);
+        Assert.Equal("1007", monsters.FindByIdFromDB(m.Id).MonsterId);
+        Assert.Equal(materials - 1, monsters.GetListAll().Count(x => x.MonsterId == "1003"));
+        Assert.Equal(gold - 300, (long)users.FindOne().Gold);
+        // The animation (blank skeleton art) runs to its end and shows its tap prompt; the tap opens the new monster.
+        Assert.True(game.RunUntil(g => ((FusionAniViewModel)g.CurrentScreen).clickTag.activeSelf, 3000));
+        TapAndWait("OnSwitchScene");
+        Assert.Equal("1007", ((MonsterDetailView)game.CurrentScreen).UserMonster.MonsterId);
+        TapAndWait("OnClickBack");
+        Home();
+    }
+
+    [Fact]
+    public void Transform()
+    {
+        // Master 1009 has no evolution or fusion but a transform evolution into 1010 (pattern 3001: one of material 2,
+        // 500 gold); a transformed monster keeps the new master's max level.
+        UserMonster m = Give("1009");
+        MaterialService materials = SF.Get<MaterialService>();
+        materials.InsertMaterial("2", 1);
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Footer(2);
+        TapAndWait("BtnEvolution:SwitchWithRef");
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        if ((long)users.FindOne().Gold < 500)
+        {
+            // The harmless mistake: too little gold shows the game's dialog and nothing changes.
+            ClickIcon(m);
+            TapAndWait("OnEvolutionClick");
+            Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
+            TapAndWait("OnCancelClick");
+            Assert.Equal("1009", monsters.FindByIdFromDB(m.Id).MonsterId);
+            TapAndWait("OnClickBack");
+            GiveGold(1000);
+        }
+        long gold = (long)users.FindOne().Gold;
+        int mats = materials.GetUserMaterialCount("2");
+        ClickIcon(m);
+        Assert.False(((SceneEvolutionActionViewModel)game.CurrentScreen).isNormalStatus);
+        TapAndWait("OnEvolutionClick");
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(ContextEnum.SCENE_ANIMATION_EVOLUTION, game.CurrentScreenEnum);
+        UserMonster after = monsters.FindByIdFromDB(m.Id);
+        Assert.Equal("1010", after.MonsterId);
+        Assert.Equal(30, after.Level);
+        Assert.Equal(mats - 1, materials.GetUserMaterialCount("2"));
+        Assert.Equal(gold - 500, (long)users.FindOne().Gold);
+        Home();
+    }
+
+    [Fact]
+    public void Rebirth()
+    {
+        // Master 1011 (max level 1, one active skill) is reborn by rebirth 5001: pattern 3001 (one of material 2, 500 gold).
+        UserMonster m = Give("1011");
+        MaterialService materials = SF.Get<MaterialService>();
+        materials.InsertMaterial("2", 1);
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Footer(2);
+        TapAndWait("BtnRebirth:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_REBIRTH, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        if ((long)users.FindOne().Gold < 500)
+        {
+            // The harmless mistake: too little gold shows the game's dialog and nothing changes.
+            ClickIcon(m);
+            TapAndWait("OnForgetRebirthSkill");
+            Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
+            TapAndWait("OnCancelClick");
+            Assert.Equal(0, monsters.FindByIdFromDB(m.Id).RebirthTime);
+            TapAndWait("TopHeader:BackClick");
+            GiveGold(1000);
+        }
+        long gold = (long)users.FindOne().Gold;
+        int hp = monsters.FindByIdFromDB(m.Id).RebirthHp;
+        ClickIcon(m);
+        Assert.Equal(ContextEnum.SCENE_REBIRTH_INFO, game.CurrentScreenEnum);
+        // Rebirth without learning its skill: the skill rebirth dialog lists the skills the monster keeps.
+        TapAndWait("OnForgetRebirthSkill");
+        Assert.NotEmpty(((DialogSkillRebirthViewModel)game.TopDialog).CurrentQuests);
+        TapAndWait("OnOkClick");
+        Assert.Equal(ContextEnum.SCENE_REBIRTH_CONFIRM, game.CurrentScreenEnum);
+        TapAndWait("OnRebirthConfirm");
+        Assert.Equal(ContextEnum.SCENE_ANIMATION_REBIRTH, game.CurrentScreenEnum);
+        UserMonster after = monsters.FindByIdFromDB(m.Id);
+        Assert.Equal(1, after.RebirthTime);
+        Assert.Equal(Math.Min(hp + 1, RebirthService.LIMIT_REBIRTH_VALUE), after.RebirthHp);
+        Assert.Equal(gold - 500, (long)users.FindOne().Gold);
+        Assert.True(game.RunUntil(g => ((RebirthAniViewModel)g.CurrentScreen).clickTag.activeSelf, 3000));
+        TapAndWait("OnSwitchScene");
+        TapAndWait("OnRebirthConfirm");
+        Assert.Equal(ContextEnum.SCENE_REBIRTH, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        Home();
+    }
+    [Fact]
+    public void RuneShopEngrave()
+    {
+        // Master item exchange 7001 sells rune 6001 for 400 gold; the rune goes on a monster picked in the box.
+        UserMonster m = Give("1002");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        Footer(4);
+        Assert.Equal(ContextEnum.SCENE_SHOP, game.CurrentScreenEnum);
+        TapAndWait("OnClickRuneShop");
+        Assert.Equal(ContextEnum.SCENE_RUNE_SHOP, game.CurrentScreenEnum);
+        SceneRuneShopViewModel shop = (SceneRuneShopViewModel)game.CurrentScreen;
+        // The list item's binding context, as the item's button passes it.
+        void ClickRune()
+        {
+            Foundation.Databinding.View.BindingContext item = new GameObject("RuneItem").AddComponent<Foundation.Databinding.View.BindingContext>();
+            item.DataInstance = shop.listMonsterItem.First(r => r.CurItemExchange.Id == "7001");
+            shop.OnClickMonsterItem(item);
+            game.RunUntilIdle();
+        }
+
+        if ((long)users.FindOne().Gold < 400)
+        {
+            // The harmless mistake: too little gold shows the game's dialog and nothing changes.
+            ClickRune();
+            Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
+            TapAndWait("OnCancelClick");
+            Assert.True(string.IsNullOrEmpty(monsters.FindByIdFromDB(m.Id).ItemId));
+            GiveGold(1000);
+        }
+        long gold = (long)users.FindOne().Gold;
+        ClickRune();
+        Assert.IsType<DialogMonsterItemBattleEngravedViewModel>(game.TopDialog);
+        TapAndWait("OnClickOK");
+        Assert.Equal(ContextEnum.SCENE_MONSTER_ITEM_SELECT_MONSTER, game.CurrentScreenEnum);
+        ClickIcon(m);
+        Assert.IsType<DialogMonsterItemResultsViewModel>(game.TopDialog);
+        TapAndWait("OnClickYes");
+        Assert.Equal(ContextEnum.SCENE_MONSTER_DETAIL, game.CurrentScreenEnum);
+        Assert.Equal("6001", monsters.FindByIdFromDB(m.Id).ItemId);
+        Assert.Equal(gold - 400, (long)users.FindOne().Gold);
+        Home();
+    }
+    [Fact]
+    public void SkillJewelLearnAndSell()
+    {
+        // Master jewel 8001 teaches skill 1002 and sells for 150 gold; master 1012 has skills 1001, 1003, 1004, 1005.
+        UserMonster m = Give("1012");
+        UserSkillJewelService jewelService = SF.Get<UserSkillJewelService>();
+        System.Collections.Generic.List<UserSkillJewel> jewels = Enumerable.Range(0, 3)
+            .Select(i => UserSkillJewelService.CreateNewUserSkillJewel(jewelService.FindMasterJewel("8001"))).ToList();
+        UserSkillJewelService.SaveNewUserSkillJewelFromList(jewels);
+        CRUD<UserSkillJewel> userJewels = CRUDFactory.GetCRUDByModel<UserSkillJewel>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        // The shared jewel box's icon of a jewel, as the box's icon passes it.
+        void ClickJewel(UserSkillJewel j)
+        {
+            SkillBoxViewModel box = UnityEngine.Object.FindObjectOfType<SkillBoxViewModel>();
+            box.OnClickSkillBox(box.skillJewelListMain.First(i => i.UserSkillJewel.Id == j.Id));
+            game.RunUntilIdle();
+        }
+
+        Footer(2);
+        TapAndWait("BtnSkillJewelBox:SwitchWithRef");
+        Assert.Equal(ContextEnum.SCENE_SKILL_JEWEL_BOX_HOLDER, game.CurrentScreenEnum);
+        ClickJewel(jewels[0]);
+        Assert.Equal(ContextEnum.SCENE_SKILL_JEWEL_DETAIL, game.CurrentScreenEnum);
+
+        // The harmless mistake: a locked jewel cannot be learned; the game's message, nothing changes.
+        TapAndWait("OnClickLockSkill");
+        TapAndWait("OnClickLearnSkill");
+        Assert.Equal(GameDefine.MESSAGE_SKILL_IS_LOCK, ((DialogMessageViewModel)game.TopDialog).Title);
+        TapAndWait("OnClickOK");
+        Assert.NotNull(userJewels.FindByIdFromDB(jewels[0].Id));
+        TapAndWait("OnClickLockSkill");
+
+        // Learn: the monster, then its second slot; the jewel's skill takes it and the jewel is used.
+        TapAndWait("OnClickLearnSkill");
+        Assert.Equal(ContextEnum.SCENE_MONSTER_HOLDER_LEARN_SKILL, game.CurrentScreenEnum);
+        ClickIcon(m);
+        SceneLearnSkillViewModel learn = (SceneLearnSkillViewModel)game.CurrentScreen;
+        learn.OnSKillClick(learn.FourSkillList[1]);
+        game.RunUntilIdle();
+        TapAndWait("OnConfirmRemoveSkill");
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(ContextEnum.SCENE_REBIRTH_CONFIRM, game.CurrentScreenEnum);
+        Assert.Equal(new[] { "1001", "1002", "1004", "1005" }, monsters.FindByIdFromDB(m.Id).ActiveSkillList.Select(k => k.Id));
+        Assert.Null(userJewels.FindByIdFromDB(jewels[0].Id));
+        TapAndWait("OnRebirthConfirm");
+
+        // Sell the other two: 150 gold each.
+        long gold = (long)users.FindOne().Gold;
+        Footer(2);
+        TapAndWait("BtnSellSkillJewel:SwitchWithRef");
+        ClickJewel(jewels[1]);
+        ClickJewel(jewels[2]);
+        TapAndWait("SellConfirm");
+        TapAndWait("OnClickYesBtn");
+        Assert.Equal(gold + 300, (long)users.FindOne().Gold);
+        Assert.Null(userJewels.FindByIdFromDB(jewels[1].Id));
+        Assert.Null(userJewels.FindByIdFromDB(jewels[2].Id));
+        Home();
+    }
+    [Fact]
+    public void CollectionBookReward()
+    {
+        // Master series 9001 holds families 1002 and 1003; once both are collected its reward 900901 (300 gold) is received
+        // on the series' screen, once.
+        Give("1002");
+        Give("1003");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CollectionRewardService collections = SF.Get<CollectionRewardService>();
+        Assert.Equal(0, collections.GetUserCollectionReward("9001").ReceivedNormalCompleteTime);
+        long gold = (long)users.FindOne().Gold;
+        TapAndWait("OnClickCollectionReward");
+        Assert.Equal(ContextEnum.SCENE_SERIES_LIST, game.CurrentScreenEnum);
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        // The list's item for the series, as the list fills and taps it.
+        SceneSeriesList list = (SceneSeriesList)game.CurrentScreen;
+        CollectionItemControl item = list.GetComponentInChildren<CollectionItemControl>(true);
+        item.UpdateData(list.ListCollectionItem.First(c => c != null && c.Id == "9001"));
+        item.OnThisItemClick();
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_COLLECTION_SCREEN_DETAIL, game.CurrentScreenEnum);
+        // The reward popup, the completion animations and the reward dialog, each closed by its OK once it has played.
+        for (int i = 0; i < 20 && game.TopDialog != null; i++)
+        {
+            TapAndWait("OnClickOK");
+        }
+        Assert.Null(game.TopDialog);
+        Assert.True(collections.GetUserCollectionReward("9001").ReceivedNormalCompleteTime > 0);
+        Assert.Equal(gold + 300, (long)users.FindOne().Gold);
+        Home();
+    }
 }

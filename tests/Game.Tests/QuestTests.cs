@@ -5,7 +5,8 @@ using Xunit;
 // Quest jobs from My Page, as the player taps them: the battle button, single play, normal quests; the area list shows
 // the master's normal area and its stage. The stage is chosen as its list button does (OnThisStageClick with the
 // row's stage): with too little stamina the game's low-stamina dialog opens and nothing changes; with enough, the
-// helper selection opens (its stand-in helpers come from the tutorial gacha's box, which holds all five attributes).
+// helper selection opens (its stand-in helpers come from the tutorial gacha's box, which holds all five attributes), and
+// its helper row leads through the team check into the battle, which spends the stage's stamina.
 [Collection("Game")]
 public class QuestTests
 {
@@ -18,6 +19,7 @@ public class QuestTests
         CRUD<AppData.UserInfo> crud = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
         AppData.UserInfo me = crud.FindOne();
         typeof(AppData.UserInfo).GetProperty("Stamina").SetValue(me, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)value);
+        typeof(AppData.UserInfo).GetProperty("StaminaUpdateDate").SetValue(me, TimeHelper.CurrentTimeStamp()); // else the time since the last update refills it
         crud.Update(me);
     }
 
@@ -60,6 +62,19 @@ public class QuestTests
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
         game.RunUntilIdle();
         Assert.NotEmpty(((SceneHelperSelectionViewModel)game.CurrentScreen).HelperList);
+
+        // The helper row (its view made by the list's onAddItem listener), the team check, and the battle with the
+        // stage's waves; the stage's stamina is spent at the battle's first check point.
+        game.Tap("OnHelperItemClick", "@HelperListControl[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnConfirmSelectTeam");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
+        Assert.Equal(stage.MasterStage.WaveList.Count, battle.ListWave.Count);
+        Assert.True(game.RunUntil(g => CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Stamina == 10 - stage.StaminaCost, 3000));
+        game.RunUntilIdle();
+        game.Tap("BackToMyPage");
         Back();
     }
 

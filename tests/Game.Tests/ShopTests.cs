@@ -138,7 +138,7 @@ public class ShopTests
         // The monthly pass row is the test's own: on sale, it would open its buy dialog on each arrival at My Page.
         var passes = CRUDFactory.GetCRUDByModel<AppData.MasterPassBonus>();
         AppData.MasterPassBonus pass = new AppData.MasterPassBonus();
-        pass.Deserialize("{\"id\":\"1\",\"title\":\"Monthly Pass\",\"description\":\"Daily rewards for 30 days\",\"start_date\":1700000000000,\"end_date\":1900000000000,\"effect_day\":30,\"diamond_package_adr_id\":\"3\",\"other_reward_list\":[],\"monster_for_choice_list\":[],\"receive_monster_single_list\":[],\"receive_monster_double_list\":[]}");
+        pass.Deserialize("{\"id\":\"1\",\"title\":\"Monthly Pass\",\"description\":\"Daily rewards for 30 days\",\"start_date\":1700000000000,\"end_date\":1900000000000,\"effect_day\":30,\"diamond_package_adr_id\":\"3\",\"diamond_package_adr_double_id\":\"3\",\"other_reward_list\":[],\"monster_for_choice_list\":[{\"id\":\"1001\",\"content\":\"\",\"priority\":1}],\"receive_monster_single_list\":[],\"receive_monster_double_list\":[]}");
         passes.Insert(pass);
         try { SpecialShop(); }
         finally { passes.Delete(pass.Id); }
@@ -166,6 +166,17 @@ public class ShopTests
         Assert.Equal(diamonds, User().Diamond);
         Assert.Equal(0, offer.UserSpecialShop.BuyTimes);
 
+        // The growth pack, shown from its master rows, goes through billing too: unpaid, the game's message, no pack.
+        ItemSpecialShopController growth = shop.SpecialItem.First(i => i.UserSpecialShop != null && i.UserSpecialShop.MasterSpecialShop.GoodsType == GoodsTypeEnum.GROWTH_PACK);
+        Assert.Equal("Growth Pack", growth.UserSpecialShop.MasterSpecialShop.MasterGrowthPack.Title);
+        row.DataInstance = growth;
+        game.Tap("OnBuySpecialItem", row);
+        Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+        Assert.Equal(growth.UserSpecialShop.DiamondPackage.PackageCode, IAPBinding.PurchaseRequests.Last());
+        Ok(game);
+        Assert.Null(SF.Get<GrowthPackService>().FindUserGrowthPack(growth.UserSpecialShop.Id));
+        Assert.Equal(0, growth.UserSpecialShop.BuyTimes);
+
         // The monthly pass, shown from its master row, is bought through billing as well: unpaid, the game's message.
         Assert.True(shop.IsShowPassBonus);
         game.Tap("OnClickBuyPassBonus");
@@ -174,6 +185,31 @@ public class ShopTests
         Ok(game);
         Assert.Null(SF.Get<PassBonusService>().GetUserPassBonus());
         Assert.Equal(diamonds, User().Diamond);
+
+        // My Page offers the pass (or its pass button opens the offer); the single pass needs a monster: none chosen shows the game's
+        // message; with one chosen the purchase goes to billing, which answers unpaid: the game's message, no pass.
+        Footer(game, 1, ContextEnum.SCENE_MYPAGE);
+        if (!(game.TopDialog is DialogBuyPassBonusViewModel)) game.Tap("OnCheckShowPassBonus"); // unless My Page offers it itself
+        Dialog<DialogBuyPassBonusViewModel>(game);
+        Screen(game, "OnButtonSingleClick", ContextEnum.SCENE_SELECT_MONSTER_MON_PASS);
+        SceneSelectMonsterMonPassViewModel select = (SceneSelectMonsterMonPassViewModel)game.CurrentScreen;
+        game.Tap("OnClickConfirm");
+        Assert.Equal(GameDefine.PASS_BONUS_NULL_MONSTER_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Foundation.Databinding.View.BindingContext choice = new UnityEngine.GameObject("choice").AddComponent<Foundation.Databinding.View.BindingContext>();
+        choice.DataInstance = select.ListRewardMonster.Single();
+        game.Tap("OnSelectMonster", choice);
+        game.Tap("OnClickConfirm");
+        Dialog<DialogConfirmBuyPassBonusViewModel>(game);
+        game.Tap("OnBuyClick");
+        Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+        Assert.Equal(select.PassBonusPackage.DiamondPackage.PackageCode, IAPBinding.PurchaseRequests.Last());
+        Ok(game);
+        Assert.Null(SF.Get<PassBonusService>().BoughtPassBonus()); // the choice is kept for the purchase; nothing bought
+        Screen(game, "OnClickButtonBack", ContextEnum.SCENE_SPECIAL_SHOP);
+        Dialog<DialogBuyPassBonusViewModel>(game); // the shop, opened from the pass screen, offers the pass again
+        game.Tap("OnCloseDialog");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         Home(game);
     }
 }

@@ -1,11 +1,14 @@
 using System;
+using System.Linq;
 using Host;
 using UnityEngine;
 
 // The player's taps through the first-run tutorial battle (stage 99999): the OK button of each tutorial dialog and
 // message box, and otherwise the stop button of the player's roulette (PlayerRoulette's btnStopHandler, a TouchHandler:
-// pressed and released as a finger would). The enemies' turns, damage and waves run by the battle's own rules, until
-// the game leaves the battle screen.
+// pressed and released as a finger would). Where the tutorial points at the wheel (its hint under the player's roulette:
+// the co-op parts still to fill, "stop here"), the player waits until the wheel's pointer is on a skill whose part of
+// the team's co-op gauge is still empty, then stops it. The enemies' turns, damage and waves run by the battle's own
+// rules, until the game leaves the battle screen.
 public static class TutorialBattle
 {
     const string StopButton = "PlayerRoulette(Clone)/btnStopHandler";
@@ -22,12 +25,21 @@ public static class TutorialBattle
             // The message box sits in the scene's dialog root, outside the screen a typed tap reaches; its Instance
             // is cleared by the box before, after its callback opened the next one, so the shown box is looked up.
             TutorialMessageBox box = UnityEngine.Object.FindObjectOfType<TutorialMessageBox>();
+            Battle.CoopControl coop = UnityEngine.Object.FindObjectOfType<Battle.CoopControl>();
             if (game.TopDialog != null)
                 game.Tap("OnOKClick");
+            else if (coop != null && coop.onStop != null && coop.goBtn.activeInHierarchy)
+            {
+                // The co-op summon: each of the team's roulettes in turn, stopped by the co-op stop button.
+                game.Tap(coop.gameObject.name + ":OnStopDown");
+                game.Tap(coop.gameObject.name + ":OnStop");
+                game.Tap(coop.gameObject.name + ":OnStopUp");
+            }
             else if (box != null && box.gameObject.activeInHierarchy)
                 box.OnClickOk();
             else
             {
+                WaitForWheel(game);
                 game.Tap(StopButton + ":OnPointerDown", "null");
                 game.Tap(StopButton + ":OnPointerUp", "null");
             }
@@ -35,5 +47,26 @@ public static class TutorialBattle
         }
         if (game.CurrentScreenEnum == ContextEnum.SCENE_BATTLE)
             throw new InvalidOperationException("the tutorial battle did not end");
+    }
+
+    /// <summary>While the tutorial shows its hint on the wheel, runs frames (at most two turns of the wheel) until the
+    /// player's spinning roulette points at a skill whose co-op gauge part is still empty.</summary>
+    internal static void WaitForWheel(GameHost game)
+    {
+        Battle.BattleControl battle = Ref.Battle();
+        if (battle == null || battle.model == null || battle.model.curTurn == null || battle.model.curTurn.character == null) return;
+        Battle.Character character = battle.model.curTurn.character;
+        if (character.team != battle.Mine.team) return;
+        Transform hints = battle.battleUI.playerRoulette.itemCanvas;
+        if (!hints.GetComponentsInChildren<TutorialText>().Any(t => t.gameObject.activeInHierarchy)) return;
+        Battle.CharacterControl control = Battle.TeamExt.CharacterByCode(battle.teams, character.code);
+        if (control == null || control.roulette == null) return;
+        Roulette wheel = control.roulette;
+        bool[] filled = Battle.TeamExt.TeamOf(battle.model, character.team).coopFilled;
+        game.RunUntil(g =>
+        {
+            Battle.RouletteSkill skill = wheel.SkillOfPoint(wheel.StopIdx());
+            return skill != null && !filled[skill.skill.startPoint];
+        }, 60);
     }
 }

@@ -67,7 +67,8 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Materials.Length == 0) return null;
+                // A renderer of a prefab view comes without its art: its material is a blank placeholder.
+                if (m_Materials.Length == 0) sharedMaterial = Material.Placeholder(name);
                 return Instance(0);
             }
             set
