@@ -374,6 +374,12 @@ namespace Host
             if (a == null || (a is string n && n == "null")) return !t.IsValueType || under != null;
             if (under != null) t = under;
             if (t.IsInstanceOfType(a) && !(a is string && t == typeof(object))) { v = a; return true; }
+            if (typeof(Foundation.Databinding.View.BindingContext).IsAssignableFrom(t) && !(a is string))
+            {
+                // A list row's view passes its own binding context, the one that holds the row's item.
+                v = UnityEngine.Object.FindObjectsOfType(t).Cast<Foundation.Databinding.View.BindingContext>().FirstOrDefault(b => Equals(b.DataInstance, a));
+                return v != null;
+            }
             string s = a as string;
             try
             {

@@ -339,7 +339,7 @@ public class AttachPrefab : NcAttachPrefab {
 
 	public void SetCharacterImage(TextureData t) {
 		td = t;
-		this.texture = t.MainTex;
+		this.texture = t != null ? t.MainTex : null;
 	}
 
 	[ContextMenu("EnableImmediately")]

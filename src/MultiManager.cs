@@ -2079,6 +2079,7 @@ public class MultiManager : Singleton<MultiManager> {
             // user's values. Range(int, int) excludes the top, so it returns Rank-10 to Rank+9.
             botData.Rank = UnityEngine.Random.Range(Me.Rank - 10, Me.Rank + 10);
             botData.GoodJobNum = UnityEngine.Random.Range(Me.GoodJob - 10, Me.GoodJob + 10);
+            botData.SelectMonster = new List<int> { 0, 1, 2 };
             botPlayer.CustomData = PlayerData.SerializeToBytes(botData);
             Player player = new Player {
                 Id = "BOT",

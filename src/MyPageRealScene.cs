@@ -46,6 +46,7 @@ public class MyPageRealScene : BaseRealScene {
         // The coroutine body runs up to its yield at once, so receipts are examined during Awake.
         StartCoroutine(CheckResumePurchase());
         MultiGuildService._Instance.CheckGuildAndConnect(true);
+        SF.Get<InfoWSResultService>().Run();
         UILoading.Show(true);
     }
 

@@ -504,6 +504,12 @@ namespace Battle
 		public static void Chain(Battle model, Turn turn)
 		{
 			float factor = Math.Max(1, GaugeCalculate(turn)) / 100f + 1f;
+			// The summoned monster (DefineMonster) attacks with its own skill effects, as CallSummon shows it.
+			turn.SummonMonster = DefineMonster(model, turn);
+			var summon = turn.SummonMonster == null ? null : new Character { Level = turn.SummonMonster.Level, Atk = turn.SummonMonster.Attack, team = turn.info.team };
+			foreach (var skillEffect in summon == null ? new List<MasterSkillEffect>() : turn.SummonMonster.ListMasterSkillEffect.Where(s => s.IsAtkEffect).ToList())
+				foreach (var target in DefineTarget(model, turn, skillEffect.ScopeType, skillEffect.AttributeType, summon))
+					turn.effects.Add(DamageEnemy(model, new EffectResult { curCharacter = summon, target = target, skillEffect = skillEffect, ResultType = ResultTypeEnum.SKILL }, factor, false));
 			foreach (var skillResult in turn.skills)
 			{
 				if (skillResult.skill == null || skillResult.attacker == null || skillResult.skill.IsMiss)

@@ -30,6 +30,7 @@ namespace Battle
 			battleModels.IsGachi = battleViewModel.isGachi;
             battleModels.isPvpArenaRule = battleViewModel.isPvpArenaRule;
             battleModels.HeroChallengeSeasonId = battleViewModel.HeroChallengeSeasonId;
+            battleModels.IsScoreBattle = battleViewModel.isScoreBattle;
             
             if (battleModels.IsGachi)
             {

@@ -184,7 +184,7 @@ namespace Battle
 			}
 			isMenuOn = true;
 			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_MENU_BATTLE,
-				DialogContext.CreateCallBacks(new BaseContext.Callback(o => { MenuOff(); }), new BaseContext.Callback(o => { MenuOff(); })));
+				DialogContext.CreateCallBacks(new BaseContext.Callback(o => { MenuOff(); Battle.OnLeaveBattle(); }), new BaseContext.Callback(o => { MenuOff(); })));
 		}
 
 		public void MenuOff()

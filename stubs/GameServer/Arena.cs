@@ -17,6 +17,11 @@
 //   /api/arena/get_arena_point_history(_offline) {season_id, distance} -> {user_info_common, best_point, list_history:
 //                                     the caller's last `distance` battles, newest first}
 //   /api/arena/get_playoff_history    {season_id} -> as above, the play-off battles (none are played here)
+//   /api/pvp/inserthistorypvp         {monster_1..3: {card_session_id, sum_power, monster_id, monster_power,
+//                                     user_monster}} -> {}: the caller's 1v1 team kept in the PvP history
+//   /api/pvp/gethistorypvp            {monster_1..3 as above} -> {history_data: [{user_monster}]}: the monsters of the
+//                                     kept team of another player whose summed power is nearest the sent one's (the
+//                                     newest on a tie), none when no other player has one
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,8 +60,22 @@ namespace GameServer
         public List<ArenaBattleEntry> History { get; set; } = new List<ArenaBattleEntry>();
     }
 
+    /// <summary>One monster of a 1v1 team kept in the PvP history.</summary>
+    public sealed class PvpHistoryEntry
+    {
+        public string UserId { get; set; }
+        public string CardSessionId { get; set; }
+        public long SumPower { get; set; }
+        public string MonsterId { get; set; }
+        /// <summary>The UserMonster object as sent, JSON.</summary>
+        public string UserMonster { get; set; }
+        public long Time { get; set; }
+    }
+
     public sealed partial class State
     {
+        /// <summary>The 1v1 teams sent to /api/pvp/inserthistorypvp, oldest first.</summary>
+        public List<PvpHistoryEntry> PvpHistory { get; set; } = new List<PvpHistoryEntry>();
         /// <summary>Online arena records ("user/season" keys).</summary>
         public Dictionary<string, ArenaSeasonRecord> ArenaRecords { get; set; } = new Dictionary<string, ArenaSeasonRecord>();
         /// <summary>Offline arena records ("user/season" keys).</summary>
@@ -84,6 +103,52 @@ namespace GameServer
             s.Map("/api/arena/get_arena_point_history", c => History(c, c.State.ArenaRecords, false), Access.Token);
             s.Map("/api/arena/get_arena_point_history_offline", c => History(c, c.State.ArenaOfflineRecords, false), Access.Token);
             s.Map("/api/arena/get_playoff_history", c => History(c, c.State.ArenaRecords, true), Access.Token);
+            s.Map("/api/pvp/inserthistorypvp", InsertPvpHistory, Access.Token, mutates: true);
+            s.Map("/api/pvp/gethistorypvp", GetPvpHistory, Access.Token);
+        }
+
+        /// <summary>The three monsters of the request's team (monster_1..3) as history entries of the caller.</summary>
+        private static List<PvpHistoryEntry> PvpTeam(ApiCall call)
+        {
+            List<PvpHistoryEntry> team = new List<PvpHistoryEntry>();
+            for (int i = 1; i <= 3; i++)
+            {
+                JsonNode n;
+                if (call.Json == null || !call.Json.TryGetPropertyValue("monster_" + i, out n) || !(n is JsonObject o)) continue;
+                team.Add(new PvpHistoryEntry
+                {
+                    UserId = call.User.UserId,
+                    CardSessionId = o["card_session_id"]?.ToString(),
+                    SumPower = o["sum_power"] is JsonValue v && v.TryGetValue(out long p) ? p : 0,
+                    MonsterId = o["monster_id"]?.ToString(),
+                    UserMonster = o["user_monster"]?.ToJsonString(),
+                    Time = Clock.NowMs(),
+                });
+            }
+            return team;
+        }
+
+        private static ApiReply InsertPvpHistory(ApiCall call)
+        {
+            List<PvpHistoryEntry> team = PvpTeam(call);
+            if (team.Count != 3) return Envelope.Error(Envelope.INVALID_DATA, "monster_1, monster_2 and monster_3 are needed");
+            lock (call.State.SyncRoot) call.State.PvpHistory.AddRange(team);
+            return Envelope.Ok(call, new JsonObject());
+        }
+
+        private static ApiReply GetPvpHistory(ApiCall call)
+        {
+            List<PvpHistoryEntry> team = PvpTeam(call);
+            long power = team.Count > 0 ? team[0].SumPower : 0;
+            JsonArray data = new JsonArray();
+            lock (call.State.SyncRoot)
+            {
+                IGrouping<string, PvpHistoryEntry> nearest = call.State.PvpHistory.Where(h => h.UserId != call.User.UserId && h.UserMonster != null)
+                    .GroupBy(h => h.CardSessionId).OrderBy(g => Math.Abs(g.First().SumPower - power)).ThenByDescending(g => g.First().Time).FirstOrDefault();
+                if (nearest != null)
+                    foreach (PvpHistoryEntry h in nearest.Take(3)) data.Add(new JsonObject { ["user_monster"] = JsonNode.Parse(h.UserMonster) });
+            }
+            return Envelope.Ok(call, new JsonObject { ["history_data"] = data });
         }
 
         private static ArenaSeasonRecord Record(Dictionary<string, ArenaSeasonRecord> table, string userId, string seasonId, bool create)

@@ -10,7 +10,8 @@
 //   /api/friend/favorite {friend_id, method ADD|DELETE} -> {}: the friend is (no longer) one of this user's favourites
 //   /api/goodjob/go      {friend_id, action ADD|REMOVE|RESET} -> body {user_info_common}: this user's good-job vote for
 //                        friend_id is given (ADD) or taken back (REMOVE); RESET (friend_id: this user) sets the count of
-//                        votes received since the last reset back to 0. good_job: votes held, count_good_job: new ones
+//                        votes received since the last reset back to 0. good_job: votes held, count_good_job: new ones.
+//                        A vote given is told to friend_id's notification socket (InfoSocket.GoodJob)
 //   /api/goodjob/has_voted {friend_id} -> body {has_voted}: whether this user's vote for friend_id stands
 using System;
 using System.Collections.Generic;
@@ -43,6 +44,7 @@ namespace GameServer
             s.Map("/api/friend/favorite", Favorite, Access.Token, false, true);
             s.Map("/api/goodjob/go", GoodJob, Access.Token, false, true);
             s.Map("/api/goodjob/has_voted", HasVoted, Access.Token);
+            InfoSocket.Map(s);
         }
 
         private static ApiReply SyncFriend(ApiCall call)
@@ -143,6 +145,7 @@ namespace GameServer
             {
                 target.GoodJobVoters.Add(me.UserId);
                 target.NewGoodJobs++;
+                InfoSocket.GoodJob(call.Server, target.UserId);
             }
             JsonObject info = StartPath.UserInfoCommon(target) ?? new JsonObject { ["id"] = target.UserId, ["customer_id"] = target.CustomerId, ["nickname"] = target.Nickname ?? string.Empty };
             info["good_job"] = target.GoodJobVoters.Count;

@@ -11,7 +11,11 @@
 //                                           makes the room the other then finds); else, when the search allows a
 //                                           bot, EXIST_MATCH_ENEMY_GACHI {allow_bot=true} (the client plays its own
 //                                           bot); else nothing (the client searches again). Other searches with no
-//                                           room get an empty SEARCH_ROOM_RESULT.
+//                                           room get an empty SEARCH_ROOM_RESULT; a 1v1 auto-match (PVP_NORMAL) that
+//                                           asks for a bot also gets BOT_INFO_MATCHING {1 name, 2 the user data of the
+//                                           latest other player who searched so, playing its first three monsters}
+//                                           (the team its bot plays), or NO_BOT
+//                                           when none did (the client makes up its bot).
 //   CREATE_ROOM {1 name, 2 passcode, 3 type, 6/7 max a/b, 13 room data, 14 user data, 28 for bot, 30 season, 31/32/38
 //                arena rank/class/league} -> ACCEPT_ROOM {1 user_id, 2 name, 3 RoomDto, 4 [PlayerDto]}: the sender is
 //                                           the room's master and only member
@@ -29,6 +33,7 @@
 //                                           GET_TICK -> the room's BEGIN_TICK to the sender
 //   GAMETALK / PRIVATE_GAMETALK          -> relayed unchanged to the other members
 //   UPDATE_BATTLE_RESULT_GACHI           -> no answer (the result is kept from /api/arena/end_battle, Arena.cs)
+//   CANCEL_MATCHING                      -> no answer; the sender's ranked search is forgotten
 // A member whose connection has closed is dropped from its room when the room is next used.
 using System;
 using System.Collections.Generic;
@@ -86,6 +91,9 @@ namespace GameServer
         public int Type { get; set; }
         public string SeasonId { get; set; }
         public long Time { get; set; }
+        /// <summary>The searcher's name and user data (PlayerData bytes), kept for 1v1 auto-match searches.</summary>
+        public string Name { get; set; }
+        public byte[] Data { get; set; }
     }
 
     public sealed partial class State
@@ -94,6 +102,9 @@ namespace GameServer
         public Dictionary<string, PvpRoom> PvpRooms { get; set; } = new Dictionary<string, PvpRoom>();
         /// <summary>Last ranked search of each user (user id keys).</summary>
         public Dictionary<string, PvpSearch> PvpSearches { get; set; } = new Dictionary<string, PvpSearch>();
+        /// <summary>Name and user data (PlayerData) of each user's last 1v1 auto-match search (user id keys): the
+        /// teams the bots of other players' searches play.</summary>
+        public Dictionary<string, PvpSearch> PvpBotTeams { get; set; } = new Dictionary<string, PvpSearch>();
         /// <summary>Messages the room socket answered, in order ("TYPE user").</summary>
         public List<string> PvpLog { get; set; } = new List<string>();
     }
@@ -106,8 +117,9 @@ namespace GameServer
         private const int ERROR = 0, GAMETALK = 3, PRIVATE_GAMETALK = 4, CREATE_ROOM = 9, JOIN_ROOM = 10, ACCEPT_ROOM = 11,
             QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
             USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, KEEP_CONNECT = 39,
-            BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57;
-        private const int PVP_GACHI = 2, PVP_GACHI_OFFLINE = 3;
+            BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
+            CANCEL_MATCHING = 60, BOT_INFO_MATCHING = 61, NO_BOT = 62;
+        private const int MULTI = 0, PVP_NORMAL = 1, PVP_GACHI = 2, PVP_GACHI_OFFLINE = 3;
         private const uint ROOM_NOT_FOUND = 1, ROOM_FULL = 2, WRONG_PASSCODE = 3, NOT_IN_ROOM = 4;
 
         public static void Map(Server s)
@@ -160,6 +172,7 @@ namespace GameServer
                         }
                         break;
                     case UPDATE_BATTLE_RESULT_GACHI: break;   // the result is kept from /api/arena/end_battle (Arena.cs)
+                    case CANCEL_MATCHING: s.State.PvpSearches.Remove(Me(c)); break;
                     default:
                         s.Log("protobuf socket: message type " + type + " ignored");
                         break;
@@ -184,6 +197,8 @@ namespace GameServer
                 case SEARCH_ROOM_RESULT: return "SEARCH_ROOM_RESULT";
                 case BEGIN_TICK: return "BEGIN_TICK";
                 case EXIST_MATCH_ENEMY_GACHI: return "EXIST_MATCH_ENEMY_GACHI";
+                case BOT_INFO_MATCHING: return "BOT_INFO_MATCHING";
+                case NO_BOT: return "NO_BOT";
                 default: return type.ToString();
             }
         }
@@ -199,6 +214,7 @@ namespace GameServer
                 case GAMETALK: return "GAMETALK";
                 case GET_TICK: return "GET_TICK";
                 case UPDATE_BATTLE_RESULT_GACHI: return "UPDATE_BATTLE_RESULT_GACHI";
+                case CANCEL_MATCHING: return "CANCEL_MATCHING";
                 default: return Name(type);
             }
         }
@@ -303,6 +319,26 @@ namespace GameServer
                 return;
             }
             outs.Add(To(c, SEARCH_ROOM_RESULT, Result(rooms.Take(20))));
+            if (type != PVP_NORMAL || !auto || !string.IsNullOrEmpty(passcode)) return;
+            byte[] mine = Wire.Bytes(m, 13);
+            if (bot)
+            {
+                PvpSearch team = st.PvpBotTeams.Values.Where(x => x.UserId != me).OrderBy(x => x.Time).LastOrDefault();
+                Wire w = new Wire();
+                if (team != null)
+                {
+                    // The bot plays the first three monsters of the team (PlayerData 12 select_monster) unless it names its picks.
+                    Wire picks = new Wire();
+                    if (!Wire.Read(team.Data).ContainsKey(12)) for (ulong i = 0; i < 3; i++) picks.Varint(12, i);
+                    w.Str(1, team.Name);
+                    w.Bytes(2, team.Data.Concat(picks.ToArray()).ToArray());
+                }
+                outs.Add(To(c, team != null ? BOT_INFO_MATCHING : NO_BOT, w.ToArray()));
+                s.Log("protobuf socket: " + me + (team != null ? " gets the bot team of " + team.Name : " gets no bot team"));
+            }
+            if (mine != null && mine.Length > 0)
+                st.PvpBotTeams[me] = new PvpSearch { UserId = me, Type = type, Time = now, Data = mine,
+                    Name = c.User != null && !string.IsNullOrEmpty(c.User.Nickname) ? c.User.Nickname : c.UserName };
         }
 
         private static byte[] Result(IEnumerable<PvpRoom> rooms)
@@ -412,6 +448,7 @@ namespace GameServer
             };
             PvpMember me = Member(c, Wire.Bytes(m, 14), m, 31, 32, 38);
             me.Master = true;
+            if (r.Type == MULTI) me.Slot = 1;   // co-op rooms: slot 1 is the host's, joiners take the next free one
             r.Members.Add(me);
             st.PvpRooms[r.Id] = r;
             st.PvpSearches.Remove(me.UserId);
@@ -430,6 +467,7 @@ namespace GameServer
             if (!string.IsNullOrEmpty(r.Passcode) && Wire.Long(m, 6) == 0 && Wire.Str(m, 2) != r.Passcode) { outs.Add(Error(c, WRONG_PASSCODE, "wrong passcode")); return; }
             Leave(s, c, r, outs);
             PvpMember me = Member(c, Wire.Bytes(m, 5), m, 11, 12, 13);
+            if (r.Type == MULTI) me.Slot = (uint)Enumerable.Range(1, 4).First(n => r.Members.All(x => x.Slot != n));
             r.Members.Add(me);
             st.PvpSearches.Remove(me.UserId);
             c.Items[RoomKey] = r.Id;

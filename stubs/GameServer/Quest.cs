@@ -7,7 +7,8 @@
 //   /api/quest/insertstagehistory {user_info_common, stage_id, attribute_type} -> {} ; keeps that helper under the stage
 //   /api/quest/stagehistory       {num, stage_id} -> {user_venturer: [UserInfoCommon]}: as questhistory, for the stage
 //   /api/quest/clearstage         {user_id, reward: JSON text of a MasterAdminReward} -> {} ; the friend points earned
-//                                 for helping go to that user (QuestRewards; unknown users are refused with 410)
+//                                 for helping go to that user (QuestRewards; unknown users are refused with 410, but a
+//                                 helper the client made itself (id ending "-NPC") is no user: answered {} , nothing kept)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,6 +111,7 @@ namespace GameServer
             JsonObject reward = ObjectOrText(call.Json, "reward");
             User helper = call.State.FindUser(call.Str("user_id"));
             if (reward == null) return Envelope.Error(Envelope.INVALID_DATA, "reward is needed");
+            if (helper == null && call.Str("user_id", string.Empty).EndsWith("-NPC", StringComparison.Ordinal)) return Envelope.Ok(call, new JsonObject());
             if (helper == null) return Envelope.Error(Envelope.USER_NOT_EXISTED, "unknown user");
             lock (call.State.SyncRoot)
             {

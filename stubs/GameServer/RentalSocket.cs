@@ -1,6 +1,6 @@
 // Stand-in of the game's server: the rental websocket /ws/protobuf/rental/connect (MultiRentalService,
 // Rentalprotobuf). Each frame is a RentalPackage {1: type, 2: message bytes, 3: version} in the protobuf wire format,
-// read and written here. The monster and profile travel as opaque CustomData bytes, passed on as they came.
+// read and written with GuildSocket.Pb. The monster and profile travel as opaque CustomData bytes, passed on as they came.
 //   PING                                   -> nothing (the client's heartbeat only keeps the connection)
 //   CREATE_SESSION {1 user_monster, 2 user_custom_data, 3 accept_ttl, 4 monster_id, 5 rent_users, 6 lat, 7 lng}
 //                                          -> SESSION_INFO {1 id, 2 leasing_user {1 name, 2 custom_data}, 3 user_monster}:
@@ -22,7 +22,6 @@
 // A session whose host connection closed is dropped.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -78,9 +77,9 @@ namespace GameServer
 
         private static async Task OnMessage(Server s, WsConnection c, byte[] data)
         {
-            Dictionary<int, List<object>> pack = Read(data);
-            int type = (int)Long(pack, 1);
-            Dictionary<int, List<object>> msg = Read(Bytes(pack, 2) ?? new byte[0]);
+            Dictionary<int, List<object>> pack = Pb.Read(data);
+            int type = (int)Pb.Long(pack, 1);
+            Dictionary<int, List<object>> msg = Pb.Read(Pb.Bytes(pack, 2) ?? new byte[0]);
             switch (type)
             {
                 case PING:
@@ -131,9 +130,9 @@ namespace GameServer
                 Id = Guid.NewGuid().ToString("N"),
                 Host = c,
                 HostName = c.UserName ?? (c.User != null ? c.User.Nickname : string.Empty),
-                Monster = Bytes(msg, 1) ?? new byte[0],
-                HostData = Bytes(msg, 2) ?? new byte[0],
-                MonsterId = Str(msg, 4),
+                Monster = Pb.Bytes(msg, 1) ?? new byte[0],
+                HostData = Pb.Bytes(msg, 2) ?? new byte[0],
+                MonsterId = Pb.Str(msg, 4),
                 RentUsers = All(msg, 5).Select(b => Encoding.UTF8.GetString((byte[])b)).ToList(),
                 HasPosition = msg.ContainsKey(6) && msg.ContainsKey(7),
             };
@@ -145,7 +144,7 @@ namespace GameServer
             lock (Sessions) Sessions.Add(session);
             s.Log("rental session " + session.Id + " opened by " + UserId(c) + " for monster " + session.MonsterId);
             await c.Send(Package(SESSION_INFO, SessionBytes(session))).ConfigureAwait(false);
-            long ttl = Long(msg, 3);
+            long ttl = Pb.Long(msg, 3);
             if (ttl > 0)
             {
                 _ = Task.Delay(TimeSpan.FromSeconds(ttl)).ContinueWith(async t =>
@@ -178,7 +177,7 @@ namespace GameServer
         private static async Task Join(WsConnection c, Dictionary<int, List<object>> msg)
         {
             DropClosed();
-            string id = Str(msg, 1);
+            string id = Pb.Str(msg, 1);
             Session session;
             lock (Sessions) session = Sessions.FirstOrDefault(x => x.Id == id && UserId(x.Host) != UserId(c));
             if (session == null)
@@ -195,7 +194,7 @@ namespace GameServer
                 await c.Send(Error(FULL_ROOM, "Room is full")).ConfigureAwait(false);
                 return;
             }
-            session.GuestUser = Bytes(msg, 2) ?? new byte[0];
+            session.GuestUser = Pb.Bytes(msg, 2) ?? new byte[0];
             Pb toHost = new Pb();
             toHost.Str(1, session.Id);
             toHost.Bytes(2, session.GuestUser);
@@ -329,75 +328,15 @@ namespace GameServer
             return p.ToArray();
         }
 
-        private static long Long(Dictionary<int, List<object>> m, int field)
-        {
-            List<object> v;
-            return m.TryGetValue(field, out v) && v[0] is ulong u ? (long)u : 0;
-        }
-
-        private static byte[] Bytes(Dictionary<int, List<object>> m, int field)
-        {
-            List<object> v;
-            return m.TryGetValue(field, out v) ? v[0] as byte[] : null;
-        }
-
-        private static string Str(Dictionary<int, List<object>> m, int field)
-        {
-            byte[] b = Bytes(m, field);
-            return b == null ? null : Encoding.UTF8.GetString(b);
-        }
-
         private static double Double(Dictionary<int, List<object>> m, int field)
         {
-            return BitConverter.Int64BitsToDouble(Long(m, field));
+            return BitConverter.Int64BitsToDouble(Pb.Long(m, field));
         }
 
         private static IEnumerable<object> All(Dictionary<int, List<object>> m, int field)
         {
             List<object> v;
             return m.TryGetValue(field, out v) ? v : Enumerable.Empty<object>();
-        }
-
-        /// <summary>Field number -> values (ulong for varints and fixed, byte[] for length-delimited).</summary>
-        private static Dictionary<int, List<object>> Read(byte[] data)
-        {
-            Dictionary<int, List<object>> r = new Dictionary<int, List<object>>();
-            int i = 0;
-            while (i < data.Length)
-            {
-                ulong key = Varint(data, ref i);
-                int field = (int)(key >> 3), wire = (int)(key & 7);
-                object value;
-                switch (wire)
-                {
-                    case 0: value = Varint(data, ref i); break;
-                    case 1: value = BitConverter.ToUInt64(data, i); i += 8; break;
-                    case 2:
-                        int len = (int)Varint(data, ref i);
-                        byte[] b = new byte[len];
-                        Array.Copy(data, i, b, 0, len);
-                        i += len;
-                        value = b;
-                        break;
-                    case 5: value = (ulong)BitConverter.ToUInt32(data, i); i += 4; break;
-                    default: throw new InvalidDataException("wire type " + wire);
-                }
-                List<object> list;
-                if (!r.TryGetValue(field, out list)) r[field] = list = new List<object>();
-                list.Add(value);
-            }
-            return r;
-        }
-
-        private static ulong Varint(byte[] data, ref int i)
-        {
-            ulong v = 0;
-            for (int shift = 0; ; shift += 7)
-            {
-                byte b = data[i++];
-                v |= (ulong)(b & 0x7F) << shift;
-                if ((b & 0x80) == 0) return v;
-            }
         }
     }
 }

@@ -15,7 +15,7 @@ namespace GameServer
 {
     internal static class StartPath
     {
-        private static readonly string[] InfoFields = { "nickname", "rank", "last_play_date", "head_title", "tail_title", "last_play_quest", "arena_class", "season_id" };
+        private static readonly string[] InfoFields = { "nickname", "rank", "last_play_date", "head_title", "tail_title", "last_play_quest", "arena_class", "season_id", "can_view_collection" };
 
         public static void Map(Server s)
         {
@@ -38,6 +38,8 @@ namespace GameServer
             if (!c.ContainsKey("nickname")) c["nickname"] = user.Nickname ?? string.Empty;
             JsonObject leader = Envelope.ParseObject(user.GetRecord("UserMonster", Envelope.Str(info, "monster_leader_id") ?? string.Empty));
             if (leader != null) c["leader_obj"] = leader;
+            c["good_job"] = user.GoodJobVoters.Count;
+            c["count_good_job"] = user.NewGoodJobs;
             return c;
         }
 

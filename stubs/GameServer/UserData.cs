@@ -163,13 +163,15 @@ namespace GameServer
             return m.ToJsonString();
         }
 
-        // A new user's monster box starts at the master setting's default_monster_box (MasterAppSetting.DefaultMonsterBox).
+        // A new user's monster and skill boxes start at the master setting's default_monster_box and default_skill_box
+        // (MasterAppSetting.DefaultMonsterBox, DefaultSkillBox).
         private static string StarterBox(MasterStore master, string data)
         {
             JsonObject info = JsonNode.Parse(data) as JsonObject;
             JsonObject setting = JsonNode.Parse(master.Rows("MasterAppSetting").Select(r => r.Value).FirstOrDefault() ?? "null") as JsonObject;
             if (info == null || info.ContainsKey("monter_box") || setting?["default_monster_box"] == null) return data;
             info["monter_box"] = setting["default_monster_box"].DeepClone();
+            if (setting["default_skill_box"] != null) info["skill_box"] = setting["default_skill_box"].DeepClone();
             return info.ToJsonString();
         }
 

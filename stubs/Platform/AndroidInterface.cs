@@ -40,7 +40,8 @@ public class AndroidInterface
     // ---- device state (settable) ----
     /// <summary>Android API level of the device.</summary>
     public int ApiLevel = 30;
-    public string AppVersion = "1.0.0";
+    /// <summary>The installed app's version: the newest one this build's code names (VersionControl).</summary>
+    public string AppVersion = "3.2.0";
     public int VersionCode = 1;
     public string UserAgent = "Mozilla/5.0 (Linux; Android 11; StandIn) AppleWebKit/537.36 (KHTML, like Gecko) Mobile";
     /// <summary>A Google account is registered on the device.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the device's game service sign-in (Google Play Games, wrapped by the game's GooglePlayGamesManager):
 // a plain stand-in. Init and Login succeed at once when the device has an account (AndroidInterface.HasAccount);
-// achievement unlocks are recorded; the achievements screen is only counted.
+// achievement unlocks are recorded (and logged); the achievements screen is counted and logged.
 using System;
 using System.Collections.Generic;
 
@@ -86,6 +86,7 @@ public class GooglePlayGamesManager
         if (!UnlockedAchievements.Contains(achievementId))
         {
             UnlockedAchievements.Add(achievementId);
+            UnityEngine.Debug.Log("[GooglePlay] achievement unlocked: " + achievementId);
         }
     }
 
@@ -97,6 +98,7 @@ public class GooglePlayGamesManager
             return false;
         }
         AchievementsUIShown++;
+        UnityEngine.Debug.Log("[GooglePlay] achievements screen shown (" + UnlockedAchievements.Count + " unlocked)");
         return true;
     }
 }

@@ -63,6 +63,7 @@ namespace UnityEngine
                 RunInvokes();
                 Coroutines.Run(Coroutines.PhaseUpdate);
                 CallAll("LateUpdate");
+                RunStarts(); // Start of scripts made during this frame runs before its end (Unity's delayed start calls)
                 ProcessDestroys();
                 Coroutines.Run(Coroutines.PhaseEndOfFrame);
                 ProcessDestroys();
@@ -135,7 +136,10 @@ namespace UnityEngine
                 tasks = s_PendingNetwork.ToArray();
             }
             if (tasks.Length == 0 || NetworkWaitMilliseconds <= 0) return;
-            try { Task.WaitAll(tasks, NetworkWaitMilliseconds); } catch (Exception) { }
+            bool done = true;
+            try { done = Task.WaitAll(tasks, NetworkWaitMilliseconds); } catch (Exception) { }
+            // Work still running after a full wait is long-lived (a repeating worker's loop): frames no longer wait for it.
+            if (!done) lock (s_PendingNetwork) s_PendingNetwork.RemoveAll(t => !t.IsCompleted);
         }
 
         // ------------------------------------------------------------------ errors

@@ -34,11 +34,12 @@ namespace UnityEngine
             {
                 if (count >= MaxCount) return;
                 Type t = f.FieldType;
-                if (!(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))) continue;
+                if (!(t == typeof(GameObject) || t == typeof(Material) || typeof(Component).IsAssignableFrom(t))) continue;
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
                 if (f.IsDefined(typeof(HideInInspector), false) || (c.m_KeepNull != null && c.m_KeepNull.Contains(f.Name))) continue;
                 Object cur = f.GetValue(c) as Object;
                 if (cur) continue;
+                if (t == typeof(Material)) { f.SetValue(c, new Material(Shader.Find(string.Empty))); continue; } // a null Material field gets a blank one (with a blank shader: every material has one)
                 Transform named = c.m_GameObject.m_Transform.m_Children.Find(x => x.m_GameObject.name == f.Name);
                 if (named != null)
                 {

@@ -5,12 +5,14 @@ using Host;
 using Xunit;
 
 // Arena rankings from My Page, as the player taps them: the battle button, the arena (no season running, so the game
-// opens the last season's ranking), then the hall of fame. The rows and the player's totals come from the results the
+// opens the last season's ranking), the player's own record, then the hall of fame. The rows and the player's totals come from the results the
 // server stand-in holds.
 // Ranked season: a season running now (the test's own master rows: a running season would change My Page for every
 // other test) with a day-long battle window; the search over /ws/protobuf finds no other player, so the server lets the
 // client play its own bot; the battle runs to its time limit and its result goes to /api/arena/end_battle. Offline arena:
 // the same with an off-season running (stored bot teams of the OFF_SEASON group; /api/arena/end_battle_offline).
+// Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row).
+// Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history.
 [Collection("Game")]
 public class ArenaTests
 {
@@ -42,6 +44,14 @@ public class ArenaTests
         Assert.Equal(new[] { 1, 2 }, ranking.lstUserRanking.Select(r => r.ArenaRank));
         Assert.Equal(me, ranking.lstUserRanking[1].UserInfo.Id);
         Assert.Equal(45, ranking.lstUserRanking[1].CurrentRankPoint);
+        // The player's own record of the recent seasons (the achievement dialog).
+        game.Tap("ShowCurUserAchievement");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogArenaAchievementViewModel d && d.IsReadyShow, 600));
+        Arena.ArenaAchievement mine = ((DialogArenaAchievementViewModel)game.TopDialog).CurrentArenaAchievement;
+        Assert.Equal(new[] { "45Pt", "3", "1", "75%" }, new[] { mine.ArenaPoint, mine.TotalWin, mine.TotalLose, mine.WinPercent });
+        game.RunUntilIdle();
+        game.Tap("OnClickClose");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
 
         int wins;
         lock (st.SyncRoot) wins = st.ArenaRecords.Values.Where(r => r.UserId == me).Sum(r => r.Win);
@@ -85,6 +95,110 @@ public class ArenaTests
         seasons.Insert(season);
         try { PlayAgainstTheBot(ContextEnum.SCENE_GACHI_MODE_OFFLINE, ContextEnum.SCENE_ARENA_RESULT_OFFLINE, game.Server.State.ArenaOfflineRecords, "6", "9031"); }
         finally { seasons.Delete(season.Id); }
+    }
+
+    /// <summary>Arena training opens for a player whose account was made with app 3.2.0 (the server's copy of the user
+    /// says so, sent by the server data sync My Page makes when it opens) while a training config is in the master (the
+    /// test's own row): the battle button opens the arena's opening story, skipping it opens training tutorial A with its
+    /// info popup; after it the team scroll ends with the generated training team. The footer's home button goes back
+    /// (and takes the account's version back).</summary>
+    [Fact]
+    public void TrainingTutorialOpensFromTheBattleButton()
+    {
+        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
+        var configs = CRUDFactory.GetCRUDByModel<AppData.MasterConfig>();
+        AppData.MasterConfig training = new AppData.MasterConfig();
+        training.Deserialize("{\"id\":\"32\",\"type\":\"TRAINING_ARENA_CONFIG\",\"config\":{\"random_matching_condition\":3,\"complete_training_condition\":5}}");
+        configs.Update(training);
+        SF.Get<MasterAppSettingService>().Reset();
+        try
+        {
+            SetAppVersion(me, "3.2.0");
+            foreach (int footer in new[] { 0, 1 })
+            {
+                SceneManager.Instance.MainMenuViewModel.FooterButtons[footer].SwitchScene();
+                Assert.True(game.RunUntil(g => g.CurrentScreenEnum == (footer == 0 ? ContextEnum.SCENE_HOME_MENU : ContextEnum.SCENE_MYPAGE), 3000));
+                game.RunUntilIdle();
+            }
+            Assert.True(game.RunUntil(g => VersionControl.UserVersion == "3.2.0", 3000));
+            Assert.Equal(TrainingArenaStageEnum.TRAINING_TUTORIAL_A, SF.Get<TrainingArenaService>().GetTrainingStage());
+            game.RunUntilIdle();
+
+            game.Tap("OnPanelBattleClick");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ARENA_OPEN, 3000));
+            game.RunUntilIdle();
+            game.Tap("OnSkipBtnClick");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GACHI_TRANING_TUTORIAL_A, 3000));
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogArenaTrainingInfoViewModel, 600));
+            game.RunUntilIdle();
+            game.Tap("OnOkClick");
+            Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+            var tutorial = (SceneGachiTraningTutorialAViewModel)game.CurrentScreen;
+            Assert.True(tutorial.IsShowTutorial);
+            var scroll = (LoopScrollViewGachiTraining)tutorial.scrControl;
+            Assert.Equal(SF.Get<TeamService>().GetAllTeam().Count + 1, scroll.listUserTeam.Count);
+            Assert.Same(scroll.VirtualTeam, scroll.listUserTeam.Last());
+            Assert.Equal(3, scroll.VirtualTeam.UserMonsterList.Count(m => m != null));
+        }
+        finally
+        {
+            configs.Delete(training.Id);
+            SF.Get<MasterAppSettingService>().Reset();
+            SetAppVersion(me, null);
+        }
+        SceneManager.Instance.MainMenuViewModel.FooterButtons[1].SwitchScene();
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        Assert.True(game.RunUntil(g => VersionControl.UserVersion == "1.0.0", 3000));
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.RunUntilIdle();
+    }
+
+    /// <summary>Casual 1v1 from the battle button (casual rule): no other player searches, so the server answers the bot
+    /// request with NO_BOT and after the wait the client plays its own made-up bot; the team goes to the server's PvP
+    /// history as the battle starts. The battle is left by its menu's give-up (tip, tap: My Page).</summary>
+    [Fact]
+    public void CasualMatchAgainstTheBotFallback()
+    {
+        GameServer.State st = game.Server.State;
+        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
+        int before;
+        lock (st.SyncRoot) before = st.PvpHistory.Count(h => h.UserId == me);
+        game.Tap("OnPanelBattleClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
+        game.Tap("OnSelectEvrarioMode");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleEvraRioRuleConfirmViewModel, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnSelectEvrarioMode");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.Tap("OnSelectAutoJoin");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
+        lock (st.SyncRoot) Assert.Contains("NO_BOT " + me, st.PvpLog);
+        Assert.True(game.RunUntil(g => { lock (st.SyncRoot) return st.PvpHistory.Count(h => h.UserId == me) == before + 3; }, 600));
+        game.RunUntilIdle();
+        game.Tap("ClickBack");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel, 600));
+        game.RunUntilIdle();
+        game.Tap("OnGiveUp");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogTipsBattleViewModel, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnTapScreen");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.RunUntilIdle();
+    }
+
+    /// <summary>The server's copy of the user's UserInfo gets the app version it was registered with (null: none, the
+    /// game's 1.0.0), sent as a server record by the next server data sync.</summary>
+    void SetAppVersion(string me, string version)
+    {
+        GameServer.State st = game.Server.State;
+        lock (st.SyncRoot)
+        {
+            var info = System.Text.Json.Nodes.JsonNode.Parse(st.FindUser(me).GetRecord("UserInfo", me)).AsObject();
+            info.Remove("app_version");
+            if (version != null) info["app_version"] = version;
+            st.AddServerRecord(me, "UserInfo", me, info.ToJsonString());
+        }
     }
 
     static string SeasonJson(string id)

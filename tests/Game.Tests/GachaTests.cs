@@ -8,7 +8,8 @@ using Xunit;
 // Draw from the gacha (issue 13): from My Page's footer to the gacha screen, the rare gacha (master row 1301) drawn once
 // with diamonds - the price spent and the new monster in the box, drawn from the gacha's box - and once without
 // enough diamonds (the game's message, nothing changes), then back to My Page; the free gacha (1303) once a slot with
-// no diamonds. The first-run tutorial before the fixture's My Page ran in order and marked itself finished.
+// no diamonds; the skill, multi-skill, discount, friend-point, step-up and ticket gachas with presents the server made
+// (diamonds, friend points, a ticket). The first-run tutorial before the fixture's My Page ran in order and marked itself finished.
 [Collection("Game")]
 public class GachaTests
 {
@@ -23,8 +24,7 @@ public class GachaTests
         CRUD<UserMonster> box = CRUDFactory.GetCRUDByModel<UserMonster>();
         SetDiamonds(users, 4);
         int monsters = box.Count();
-        Footer(3, ContextEnum.SCENE_GACHA);
-        Assert.Equal("1301", ((SceneGachaViewModel)game.CurrentScreen).gachaInfoViewModel.MasterGacha.Id);
+        Choose("1301");
 
         // Not enough diamonds (price 5): the game's message; nothing spent, nothing drawn.
         game.Tap("OnClickOneGacha");
@@ -59,14 +59,14 @@ public class GachaTests
         CRUD<UserMonster> box = CRUDFactory.GetCRUDByModel<UserMonster>();
         SetDiamonds(users, 3);
         int monsters = box.Count();
-        ChooseFree();
+        Choose("1303");
         game.Tap("OnClickOneGacha");
         UserMonster drawn = DrawnThroughTheLever();
         Assert.Equal(3L, users.FindOne().Diamond);
         Assert.Equal(monsters + 1, box.Count());
         Assert.Contains(drawn.MasterMonster.Id, new[] { "101", "102", "103" });
 
-        ChooseFree();
+        Choose("1303");
         Assert.True(((SceneGachaViewModel)game.CurrentScreen).gachaInfoViewModel.IsDeActiveButtonBuy1);
         game.Tap("OnClickOneGacha");
         game.RunUntilIdle();
@@ -74,15 +74,6 @@ public class GachaTests
         Assert.Equal(monsters + 1, box.Count());
         Footer(1, ContextEnum.SCENE_MYPAGE);
         Assert.Null(game.TopDialog);
-    }
-
-    void ChooseFree()
-    {
-        Footer(3, ContextEnum.SCENE_GACHA);
-        SceneGachaViewModel gacha = (SceneGachaViewModel)game.CurrentScreen;
-        gacha.scrollViewGacha.listChoiceGacha.First(c => c.MasterGacha.Id == "1303").GetComponent<UnityEngine.UI.Button>().Press();
-        Assert.True(game.RunUntil(g => gacha.gachaInfoViewModel.MasterGacha.Id == "1303", 600));
-        game.RunUntilIdle();
     }
 
     // The animation's lever pulled as a finger would, then the new monster and its detail.
@@ -113,7 +104,7 @@ public class GachaTests
         int monsters = box.Count();
         long points = users.FindOne().FriendPoint;
         Assert.True(points < 200);
-        bool full = users.isMonsterBoxFull(0);
+        bool full = users.isMonsterBoxFull(0), skillsFull = users.isSkillBoxFull(0);
         Footer(3, ContextEnum.SCENE_GACHA);
         SceneGachaViewModel gacha = (SceneGachaViewModel)game.CurrentScreen;
         ChoiceGachaModel friend = gacha.scrollViewGacha.listChoiceGacha.First(c => c.MasterGacha.Id == "1302");
@@ -121,11 +112,11 @@ public class GachaTests
         Assert.True(game.RunUntil(g => gacha.gachaInfoViewModel.MasterGacha.Id == "1302", 600));
         game.RunUntilIdle();
 
-        // A full box is checked first, then the friend points (price 200): the game's message, nothing drawn.
+        // A full monster or skill box is checked first, then the friend points (price 200): the game's message, nothing drawn.
         game.Tap("OnClickOneGacha");
-        if (full)
+        if (full || skillsFull)
         {
-            Assert.IsType<DialogFullMonsterBoxViewModel>(Dialog());
+            Assert.IsType(full ? typeof(DialogFullMonsterBoxViewModel) : typeof(DialogFullSkillBoxViewModel), Dialog());
             game.Tap("OnCloseDialog");
         }
         else
@@ -137,6 +128,188 @@ public class GachaTests
         Assert.Equal(points, users.FindOne().FriendPoint);
         Assert.Equal(monsters, box.Count());
 
+        Footer(1, ContextEnum.SCENE_MYPAGE);
+        Assert.Null(game.TopDialog);
+    }
+
+    // The skill gacha (1304, RARE_SKILL_GACHA, 3 diamonds; box 1304 holds jewel 8001): the jewel enters the skill box.
+    [Fact]
+    public void SkillGachaSpendsDiamondsAndBoxesTheJewel()
+    {
+        ReceiveGift("\"present_type\":\"DIAMOND\",\"diamond\":3");
+        long diamonds = Users.FindOne().Diamond;
+        int jewels = Jewels.Count();
+        Choose("1304");
+        game.Tap("OnClickOneGacha");
+        Assert.IsType<DialogGachaRareViewModel>(Dialog());
+        game.Tap("OnClickYes");
+        Assert.Equal("8001", Result().listSkillJewel.Single().userSkillJewel.SkillJewelId);
+        Assert.Equal(diamonds - 3, Users.FindOne().Diamond);
+        Assert.Equal(jewels + 1, Jewels.Count());
+        BackToMyPage();
+    }
+
+    // The multi-skill gacha: its banner (MULTI_SKILL_CONFIG) opens the list of MULTI_SKILL_GACHA rows; a row (1306, 2
+    // diamonds) draws from its skill box.
+    [Fact]
+    public void MultiSkillGachaRowDrawsAJewel()
+    {
+        ReceiveGift("\"present_type\":\"DIAMOND\",\"diamond\":2");
+        long diamonds = Users.FindOne().Diamond;
+        int jewels = Jewels.Count();
+        Choose("0");
+        Assert.True(((SceneGachaViewModel)game.CurrentScreen).IsShowMultiSkillGacha);
+        game.Tap("MultiGachaSkillViewModel/list/Item 0/btnOne:Press");
+        Assert.Equal("1306", Assert.IsType<DialogGachaRareViewModel>(Dialog()).MasterGacha.Id);
+        game.Tap("OnClickYes");
+        Assert.Single(Result().listSkillJewel);
+        Assert.Equal(diamonds - 2, Users.FindOne().Diamond);
+        Assert.Equal(jewels + 1, Jewels.Count());
+        BackToMyPage();
+    }
+
+    // The discount gacha (1305, price 5, FIRST_TIME_ONLY discount 1): the first single draw costs 1, then the full price.
+    [Fact]
+    public void DiscountGachaChargesTheDiscountOnceThenTheFullPrice()
+    {
+        ReceiveGift("\"present_type\":\"DIAMOND\",\"diamond\":6");
+        long diamonds = Users.FindOne().Diamond;
+        int monsters = Box.Count();
+        Choose("1305");
+        game.Tap("OnClickOneGacha");
+        Assert.Equal(1, Assert.IsType<DialogGachaRareViewModel>(Dialog()).Price);
+        game.Tap("OnClickYes");
+        DrawnThroughTheLever();
+        Assert.Equal(diamonds - 1, Users.FindOne().Diamond);
+        Assert.Equal(monsters + 1, Box.Count());
+
+        Choose("1305");
+        game.Tap("OnClickOneGacha");
+        Assert.Equal(5, ((DialogGachaRareViewModel)Dialog()).Price);
+        game.Tap("OnClickCancel");
+        BackToMyPage();
+    }
+
+    // The friend gacha drawn with friend points received as a present (200 a draw, TurnFriendGacha).
+    [Fact]
+    public void FriendGachaSpendsFriendPoints()
+    {
+        bool full = Users.isSkillBoxFull(0);
+        if (!full) ReceiveGift("\"present_type\":\"FRIEND_POINT\",\"friend_point\":200");
+        long points = Users.FindOne().FriendPoint;
+        int monsters = Box.Count();
+        Choose("1302");
+        game.Tap("OnClickOneGacha");
+        if (full)
+        {
+            // The friend gacha can draw jewels too: a full skill box (after the skill draws) shows the game's message.
+            Assert.IsType<DialogFullSkillBoxViewModel>(Dialog());
+            game.Tap("OnCloseDialog");
+            game.RunUntilIdle();
+            Assert.Equal(monsters, Box.Count());
+            BackToMyPage();
+            return;
+        }
+        Assert.IsType<DialogGachaFriendViewModel>(Dialog());
+        game.Tap("OnClickYes");
+        Assert.Contains(Result().listMonster.Single().userMonster.MasterMonster.Id, new[] { "61", "65", "69" });
+        Assert.Equal(points - 200, (long)Users.FindOne().FriendPoint);
+        Assert.Equal(monsters + 1, Box.Count());
+        BackToMyPage();
+    }
+
+    // The step-up gacha (1307): step 1 (gacha 1308, 2 diamonds, one draw) is drawn and the user's step moves to 2.
+    [Fact]
+    public void StepUpGachaDrawsTheStepAndMovesOn()
+    {
+        UserGachaStepUp step = CRUDFactory.GetCRUDByModel<UserGachaStepUp>().FindById("1307");
+        Assert.Equal(1, step.CurrentStep);
+        ReceiveGift("\"present_type\":\"DIAMOND\",\"diamond\":2");
+        long diamonds = Users.FindOne().Diamond;
+        int monsters = Box.Count();
+        Choose("1307");
+        game.Tap("gachaStepUpInfoGO:OnClickPlayGachaStepUp");
+        Assert.Equal("1308", Assert.IsType<DialogConfirmGachaStepUpViewModel>(Dialog()).MasterGachaStep.Id);
+        game.Tap("OnClickOK");
+        DrawnThroughTheLever();
+        Assert.Equal(diamonds - 2, Users.FindOne().Diamond);
+        Assert.Equal(monsters + 1, Box.Count());
+        Assert.Equal(2, CRUDFactory.GetCRUDByModel<UserGachaStepUp>().FindById("1307").CurrentStep);
+        BackToMyPage();
+    }
+
+    // The ticket gacha: a gacha ticket (1310) received from the present box draws its gacha's batch (2) for free.
+    [Fact]
+    public void GachaTicketFromThePresentBoxDrawsItsGacha()
+    {
+        long diamonds = Users.FindOne().Diamond;
+        int monsters = Box.Count();
+        ReceiveGift("\"present_type\":\"GACHA_TICKET\",\"gacha_ticket_id\":\"1310\"", false);
+        Assert.Equal(2, Result().listMonster.Count);
+        Assert.Equal(monsters + 2, Box.Count());
+        Assert.Equal(diamonds, Users.FindOne().Diamond);
+        BackToMyPage();
+    }
+
+    static UserInfoService Users { get { return SF.Get<UserInfoService>(); } }
+    static CRUD<UserMonster> Box { get { return CRUDFactory.GetCRUDByModel<UserMonster>(); } }
+    static CRUD<UserSkillJewel> Jewels { get { return CRUDFactory.GetCRUDByModel<UserSkillJewel>(); } }
+
+    // A present the server made for the user (a UserGift server record), taken by the game's server data sync (what
+    // its 15-second SyncDataInterval runs) and received in the present box from My Page.
+    void ReceiveGift(string fields, bool message = true)
+    {
+        string id = Guid.NewGuid().ToString();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        game.Server.State.AddServerRecord(Users.FindOne().Id, "UserGift", id, "{\"id\":\"" + id + "\",\"version\":0,\"last_update\":" + now
+            + ",\"source_type\":\"ADMIN_SEND_GIFT\",\"receive_date\":" + now + ",\"title\":\"From the staff\",\"trace_info\":{}," + fields + "}");
+        bool synced = false;
+        SceneManager.Instance.StartCoroutine(ServerDataService.Sync(() => synced = true, (retry, e) => synced = true, (a, b, c, d) => { }));
+        Assert.True(game.RunUntil(g => synced, 600));
+        Assert.NotNull(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
+        game.Tap("ButtonGiftBox:SwitchNow");
+        Shown(ContextEnum.SCENE_PRESENT);
+        int at = ((PresentViewModel)game.CurrentScreen).giftList.ToList().FindIndex(g => g.UserGift.Id == id);
+        game.Tap("giftList/GiftItem " + at + "/btnReceive:Call");
+        if (message)
+        {
+            Dialog();
+            game.Tap("OnClickOK");
+            game.RunUntilIdle();
+        }
+        Assert.Null(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
+    }
+
+    void Choose(string gachaId)
+    {
+        Footer(3, ContextEnum.SCENE_GACHA);
+        SceneGachaViewModel gacha = (SceneGachaViewModel)game.CurrentScreen;
+        Func<GameHost, bool> chosen = g => !gacha.isClickChangeGacha && (gachaId == "0" ? gacha.IsShowMultiSkillGacha
+            : Shows(gacha.gachaInfoViewModel.MasterGacha, gachaId) || Shows(gacha.GachaStepUpInfoViewModel.MasterGacha, gachaId));
+        // The screen may still be bringing back its last banner; the row at the gacha's place is tapped until it shows.
+        for (int i = 0; i < 3 && !(chosen(game) && game.RunUntil(g => false, 120) == false && chosen(game)); i++)
+        {
+            Assert.True(game.RunUntil(g => gacha.scrollViewGacha.listChoiceGacha.Any(c => c != null && c.MasterGacha.Id == gachaId), 600));
+            game.Tap("gachaChoiceObject[" + gacha.listMasterGacha.FindIndex(m => m.Id == gachaId) + "]:Press");
+            game.RunUntil(chosen, 600);
+        }
+        Assert.True(chosen(game));
+        game.RunUntilIdle();
+    }
+
+    static bool Shows(MasterGacha shown, string gachaId) { return shown != null && shown.Id == gachaId; }
+
+    // The animation skipped as the screen's skip button does, then the result list.
+    GachaResultViewModel Result()
+    {
+        Shown(ContextEnum.SCENE_ANIMATION_GACHA);
+        game.Tap("SkipAnimationGacha");
+        Shown(ContextEnum.SCENE_GACHA_RESULT);
+        return (GachaResultViewModel)game.CurrentScreen;
+    }
+
+    void BackToMyPage()
+    {
         Footer(1, ContextEnum.SCENE_MYPAGE);
         Assert.Null(game.TopDialog);
     }

@@ -7,7 +7,8 @@ using Host;
 using Xunit;
 
 // Guild jobs from My Page, as the player taps them, against the server stand-in's guild state: find, join, leave,
-// create (the name check shows the game's message) and disband; check-in; guild chat reaching another member's socket.
+// create (the name check shows the game's message) and disband; check-in and the guild's missions; guild chat reaching
+// another member's socket.
 [Collection("Game")]
 public class GuildTests
 {
@@ -300,8 +301,120 @@ public class GuildTests
         BackToMyPage();
     }
 
+    /// <summary>A Heroes Challenge season now (the test's own master rows: season 4 with area and stage 9401, its config),
+    /// for the length of the job; the player is a member of Eve's guild Larks, with the given season scores.</summary>
+    GuildRec InSeason(System.Collections.Generic.Dictionary<string, long> scores, Action job)
+    {
+        GuildRec larks = OtherGuild("Eve", "Larks");
+        Leave();
+        lock (St.SyncRoot)
+        {
+            larks.Members.Add(new GuildMemberRec { UserId = Me, JoinedAt = Clock.NowMs() });
+            St.HeroesScores["4"] = scores.ToDictionary(x => x.Key == "Eve" ? larks.Master.UserId : Me, x => new System.Collections.Generic.Dictionary<string, long> { ["9401"] = x.Value });
+        }
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterHeroesChallenge>();
+        var areas = CRUDFactory.GetCRUDByModel<AppData.MasterArea>();
+        var stages = CRUDFactory.GetCRUDByModel<AppData.MasterStage>();
+        var configs = CRUDFactory.GetCRUDByModel<AppData.MasterConfig>();
+        AppData.MasterHeroesChallenge season = new AppData.MasterHeroesChallenge();
+        season.Deserialize("{\"id\":\"4\",\"title\":\"Heroes 4\",\"description\":\"\",\"start_date\":1797000000000,\"end_date\":1893456000000,\"send_reward_date\":1893556000000,\"end_season_date\":1893656000000,\"score_reward_id\":\"\",\"guild_ranking_reward_id\":\"\",\"personal_ranking_reward_id\":\"\",\"area_data_list\":[{\"id\":\"9401\"}]}");
+        AppData.MasterArea area = new AppData.MasterArea();
+        area.Deserialize("{\"id\":\"9401\",\"title\":\"Heroes Gate\",\"area_type\":\"HEROES_CHALLENGE\",\"attribute_type\":\"FIRE\",\"is_single\":true,\"is_multi\":true,\"priority\":1,\"start_date\":1797000000000,\"end_date\":1893456000000,\"monster_list\":[],\"date_list\":[{\"start_date\":\"2026/12/12 0:00:00\",\"end_date\":\"2030/01/01 0:00:00\"}],\"area_condition_list\":[],\"stage_list\":[{\"id\":\"9401\"}],\"monster_recommend_list\":[]}");
+        AppData.MasterStage stage = new AppData.MasterStage();
+        stage.Deserialize("{\"id\":\"9401\",\"stage_no\":\"1\",\"title\":\"Heroes Gate 1\",\"difficult_type\":\"NONE\",\"stamina_cost\":0,\"user_exp\":10,\"gold\":100,\"is_continue\":false,\"wave_list\":[{\"id\":\"99991\",\"rate\":100,\"rate2\":100,\"index\":0,\"receive_exp\":10}],\"bonus_reward_list\":[],\"multi_reward_list\":[],\"perfect_reward_list\":[],\"rental_reward_list\":[],\"special_reward_list\":[],\"monster_reward_list\":[],\"killer_reward_list\":[],\"item_2_type_list\":[],\"item_type_list\":[]}");
+        AppData.MasterConfig config = new AppData.MasterConfig();
+        config.Deserialize("{\"id\":\"13401\",\"type\":\"HEROES_CHALLENGE_CONFIG\",\"config\":{\"limit_play_battle\":3,\"limit_get_record_ranking\":200,\"record_ranking_per_get\":10,\"refresh_challenge_ranking_interval\":600000}}");
+        seasons.Insert(season);
+        areas.Insert(area);
+        stages.Insert(stage);
+        configs.Insert(config);
+        SF.Get<MasterAppSettingService>().Reset();
+        SF.Get<AreaService>().UpdateUserArea(AreaTypeEnum.HEROES_CHALLENGE); // as the game does after a master update (SyncViewModel)
+        try
+        {
+            job();
+        }
+        finally
+        {
+            seasons.Delete(season.Id);
+            areas.Delete(area.Id);
+            stages.Delete(stage.Id);
+            configs.Delete(config.Id);
+            CRUDFactory.GetCRUDByModel<AppData.UserArea>().Delete(area.Id); // as a master delete does (MasterDataService)
+            SF.Get<MasterAppSettingService>().Reset();
+        }
+        BackToMyPage();
+        return larks;
+    }
+
+    /// <summary>In season, the guild top's banner opens the score battle screen with the season's info, the guild
+    /// ranking lists Larks with its members' scores, and the guild's detail opens its achievements.</summary>
     [Fact]
-    public void CheckInOncePerDay()
+    public void HeroesChallengeSeasonRankingAchievement()
+    {
+        InSeason(new System.Collections.Generic.Dictionary<string, long> { ["Eve"] = 500, ["me"] = 200 }, () =>
+        {
+            OpenGuild(ContextEnum.SCENE_GUILD_TOP);
+            Step("OnClickBanner");
+            Assert.Equal(ContextEnum.SCENE_GUILD_SCORE_BATTLE, game.CurrentScreenEnum);
+            GuildScoreBattleViewModel battle = (GuildScoreBattleViewModel)game.CurrentScreen;
+            Assert.True(battle.IsHaveBattle);
+            Assert.Equal(string.Format(GameDefine.LIMIT_BATTLE, 0, 3), battle.LimitBattle);
+
+            Step("OnClickGuildRanking");
+            Assert.Equal(ContextEnum.SCENE_HEROES_CHALLENGE_RANKING, game.CurrentScreenEnum);
+            AppData.GuildRanking row = game.CurrentScreen.GetComponentInChildren<GuildRankingTabModule>().lstGuildRanking.GetObjects().Cast<AppData.GuildRanking>().First();
+            Assert.Equal("Larks", row.GuildInfo.GuildName);
+            Assert.Equal(700, row.CurrentScore);
+
+            Step("GuildTab:OnClickMyGuildDetail");
+            DialogHeroesChallengeGuildAchievementViewModel achievement = Assert.IsType<DialogHeroesChallengeGuildAchievementViewModel>(game.TopDialog);
+            Assert.True(achievement.IsMySelf);
+            Assert.Equal("700Pt", achievement.GuildScore);
+            Step("OnClickClose");
+        });
+    }
+
+    /// <summary>A single score battle of the season under AUTO, to its end: the won battle's score reaches the server
+    /// as the player's best in the area, and the result screen shows it; its button leads back to the score battle.</summary>
+    [Fact]
+    public void HeroesChallengeScoreBattleToItsEnd()
+    {
+        long score = -1;
+        InSeason(new System.Collections.Generic.Dictionary<string, long>(), () =>
+        {
+            OpenGuild(ContextEnum.SCENE_GUILD_TOP);
+            Step("OnClickBanner");
+            Step("OnClickSingle");
+            Assert.IsType<DialogHeroesChallengeStageViewModel>(game.TopDialog);
+            Step("OnClickStage", "@listBindingContext[0]");
+            if (game.TopDialog is DialogTutorialAViewModel) Step("OnOKClick"); // the helper list's first-visit lesson
+            Step("OnHelperItemClick", "@HelperListControl[0]");
+            Step("OnClickOK");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+            BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
+            Step("battleUI/autoToggle:ChangeStatus");
+            Assert.True(game.RunUntil(g => battle.IsEndAnim, 12000));
+            game.RunUntilIdle();
+            // The won battle's tip (shown at once, or by the player's tap on the screen); a tap on it leads to the score result.
+            if (!(game.TopDialog is DialogTipsBattleViewModel)) Step("OnScreenTab");
+            Assert.IsType<DialogTipsBattleViewModel>(game.TopDialog);
+            Step("OnTapScreen");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GUILD_SCORE_BATTLE_RESULT && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+            CloseHelp();
+            GuildScoreBattleResult result = (GuildScoreBattleResult)game.CurrentScreen;
+            lock (St.SyncRoot) score = St.HeroesScores["4"][Me]["9401"];
+            Assert.True(score > 0);
+            // The screen's first row is the battle's final summary with its total.
+            Assert.True(result.LoopScrollGSB.listData[0].isFinal);
+            Assert.Equal(score, (long)result.LoopScrollGSB.listData[0].HeroChallengeFinalResult.TotalScore);
+            Step("OnClickGoToGuildScoreBattle");
+            Assert.Equal(ContextEnum.SCENE_GUILD_SCORE_BATTLE, game.CurrentScreenEnum);
+        });
+    }
+
+    [Fact]
+    public void CheckInOncePerDayAndGuildMission()
     {
         GuildRec g = OtherGuild("Dan", "Owls");
         Leave();
@@ -316,12 +429,21 @@ public class GuildTests
         Assert.Contains(GameDefine.GUILD_CHECKED_IN_MESSAGE, game.State());
         Assert.Equal(1, g.Member(Me).TotalCheckin);
         Step("OnClickOK");
-        // The check-in rewards list, then the guild page of the missions.
+        // The check-in rewards list, then the guild page of the missions: the guild's daily mission (master 9101, done
+        // by today's login) is listed there and its reward (300 gold) received.
         Step("OnClickCheckInReward");
         Assert.IsType<DialogGuildCheckInRewardViewModel>(game.TopDialog);
         Step("OnClickOK");
         Step("OnClickGuildMission");
         Assert.Equal(ContextEnum.SCENE_MISSION, game.CurrentScreenEnum);
+        MissionViewModel missions = (MissionViewModel)game.CurrentScreen;
+        Assert.Equal(MissionViewModel.MissionPageStatus.PageGuild, missions.CurPageStatus);
+        Assert.Equal("1", missions.NumMissionPageGuild);
+        long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
+        Step("missionList/MissionItem 0/btnReceive:Call");
+        Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission("9101").StatusType);
+        Assert.Equal(gold + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
+        Assert.Equal("0", missions.NumMissionPageGuild);
         BackToMyPage();
     }
 

@@ -7,8 +7,8 @@ using Xunit;
 
 // The monster jobs (issue 12), played from My Page as the player taps: the footer's monster button, the monster menu's
 // entries, the box's icons, the screens' own buttons; each test ends back on My Page.
-// The footer and the shared monster box are not under the shown screen, so their taps go to the game's own objects
-// (FooterButton.SwitchScene, MonsterBoxViewModel.OnClickMonster with the icon the box shows).
+// The footer and the shared monster box are beside the shown screen: their taps name them (ModuleMainMenu's footer
+// buttons, the box's icon as "@monsterListMain[i]").
 [Collection("Game")]
 public class MonsterTests
 {
@@ -18,8 +18,7 @@ public class MonsterTests
 
     void Footer(int index)
     {
-        UnityEngine.Object.FindObjectsOfType<FooterButton>().First(b => b.IndexButton == index).SwitchScene();
-        game.RunUntilIdle();
+        TapAndWait("ModuleMainMenu/FooterButton" + index + ":SwitchScene");
     }
 
     void TapAndWait(string method, params object[] args)
@@ -32,8 +31,7 @@ public class MonsterTests
 
     void ClickIcon(UserMonster m)
     {
-        Box.OnClickMonster(Box.monsterListMain.First(i => i.UserMonster.Id == m.Id));
-        game.RunUntilIdle();
+        TapAndWait("SceneMonsterBox(Clone):OnClickMonster", "@monsterListMain[" + Box.monsterListMain.ToList().FindIndex(i => i.UserMonster.Id == m.Id) + "]");
     }
 
     void Home()
@@ -65,10 +63,9 @@ public class MonsterTests
         Assert.Equal(!before, monsters.FindByIdFromDB(m.Id).IsFavourite);
 
         // Sort by level: the box's sort changes and the list is ordered by it.
-        Box.OnSortClick();
-        game.RunUntilIdle();
-        DialogSortMonsterViewModel sort = (DialogSortMonsterViewModel)game.TopDialog;
-        sort.OnThisItemClick(sort.transform.Find("SortTypes/Level").gameObject);
+        TapAndWait("SceneMonsterBox(Clone):OnSortClick");
+        Assert.IsType<DialogSortMonsterViewModel>(game.TopDialog);
+        TapAndWait("SortTypes/Level:Press");
         TapAndWait("OnConfirmSort");
         Assert.Null(game.TopDialog);
         Assert.Equal(MonsterService.UserMonsterSortEnum.LV, Box.preSortType);
@@ -76,23 +73,51 @@ public class MonsterTests
         Home();
     }
 
-    // Test setup through the game's own services: new monsters as MonsterService creates them (as TutorialService gives
-    // its monster), and gold as a present received through GiftboxService (what the present box does). Masters 1001-1003
-    // are rows of the master seed.
-    static UserMonster Give(string masterId)
+    // Monsters, gold, materials and jewels reach the player as presents: the server stand-in holds them for the player
+    // (UserGift records, as an operator's gifts), My Page's sync_server_data brings them, and the player receives each one
+    // in the present box ("monster:ID", "gold:N", "material:ID:N", "jewel:ID:N"). Ends on My Page.
+    void Present(params string[] gifts)
     {
-        UserMonster m = MonsterService.CreateNewUserMonster(CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(masterId));
-        MonsterService.SaveNewUserMonsterFromList(new System.Collections.Generic.List<UserMonster> { m }, false, false);
-        return m;
+        string me = CRUDFactory.GetCRUDByModel<UserInfo>().FindOne().Id;
+        System.Collections.Generic.List<string> ids = new System.Collections.Generic.List<string>();
+        foreach (string spec in gifts)
+        {
+            string[] p = spec.Split(':');
+            string id = "monster-test-gift-" + Guid.NewGuid().ToString("N");
+            System.Collections.Generic.Dictionary<string, object> g = new System.Collections.Generic.Dictionary<string, object>
+            {
+                ["id"] = id, ["source_type"] = "ADMIN_SEND_GIFT", ["receive_date"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                ["title"] = "Gift", ["description"] = "", ["present_type"] = p[0].ToUpperInvariant(),
+            };
+            if (p[0] == "gold") g["gold"] = int.Parse(p[1]);
+            else g[p[0] + "_obj"] = new System.Collections.Generic.Dictionary<string, object> { ["object_id"] = p[1], ["num"] = p.Length > 2 ? int.Parse(p[2]) : 1 };
+            game.Server.State.AddServerRecord(me, "UserGift", id, System.Text.Json.JsonSerializer.Serialize(g));
+            ids.Add(id);
+        }
+        Footer(2);
+        Footer(1);
+        Assert.True(game.RunUntil(x => ids.All(id => CRUDFactory.GetCRUDByModel<UserGift>().FindById(id) != null), 3000));
+        TapAndWait("ButtonGiftBox:SwitchNow");
+        foreach (string id in ids)
+        {
+            string item = game.CurrentScreen.GetComponentsInChildren<Foundation.Databinding.View.BindingContext>()
+                .First(c => c.DataInstance is GiftItemModel gm && gm.UserGift.Id == id).name;
+            TapAndWait("giftList/" + item + "/btnReceive:Call");
+            while (game.TopDialog != null) TapAndWait("OnClickOK");
+            Assert.Null(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
+        }
+        Home();
     }
 
-    static void GiveGold(int gold)
+    UserMonster Give(string masterId)
     {
-        GiftboxService gifts = SF.Get<GiftboxService>();
-        UserGift g = new UserGift { PresentType = RewardTypeEnum.GOLD, Gold = gold };
-        gifts.SendGift(g);
-        Assert.Equal(BusinessResult.SUCCESS, gifts.ReceiveGift(g.Id).result);
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        System.Collections.Generic.HashSet<string> had = new System.Collections.Generic.HashSet<string>(monsters.GetListAll().Select(x => x.Id));
+        Present("monster:" + masterId);
+        return monsters.GetListAll().Single(x => !had.Contains(x.Id));
     }
+
+    void GiveGold(int gold) { Present("gold:" + gold); }
 
     [Fact]
     public void StrengthenWithMaterials()
@@ -154,30 +179,22 @@ public class MonsterTests
         Assert.Equal(ContextEnum.SCENE_EDIT_TEAM_MONSTER, game.CurrentScreenEnum);
         TapAndWait("OnClickEdit");
         Assert.Equal(ContextEnum.SCENE_EDIT_TEAM_SELECT_MONSTER, game.CurrentScreenEnum);
-        MonsterBoxEditTeamSelectController edit = (MonsterBoxEditTeamSelectController)game.CurrentScreen;
-        MonsterEditSelectMonsterInTeam Slot(int i) { return edit.GetComponentsInChildren<MonsterEditSelectMonsterInTeam>(true).First(x => x.name == "Slot" + i); }
 
         // A slot, then a box monster: the monster takes the slot.
-        edit.OnClickMonsterInTeam(Slot(0));
-        game.RunUntilIdle();
+        TapAndWait("Slot0:Press");
         ClickIcon(fresh);
         Assert.Equal(new[] { fresh.Id, before[1], before[2] }, teams.FindById("1").UserMonsterIdList);
 
         // Two slots: their monsters trade places.
-        edit.OnClickMonsterInTeam(Slot(1));
-        game.RunUntilIdle();
-        edit.OnClickMonsterInTeam(Slot(2));
-        game.RunUntilIdle();
+        TapAndWait("Slot1:Press");
+        TapAndWait("Slot2:Press");
         Assert.Equal(new[] { fresh.Id, before[2], before[1] }, teams.FindById("1").UserMonsterIdList);
 
         // Back as it was: a box monster, then a slot; and the two slots again.
         ClickIcon(CRUDFactory.GetCRUDByModel<UserMonster>().FindById(before[0]));
-        edit.OnClickMonsterInTeam(Slot(0));
-        game.RunUntilIdle();
-        edit.OnClickMonsterInTeam(Slot(1));
-        game.RunUntilIdle();
-        edit.OnClickMonsterInTeam(Slot(2));
-        game.RunUntilIdle();
+        TapAndWait("Slot0:Press");
+        TapAndWait("Slot1:Press");
+        TapAndWait("Slot2:Press");
         Assert.Equal(before, teams.FindById("1").UserMonsterIdList);
         Home();
         Assert.Equal("1", CRUDFactory.GetCRUDByModel<UserInfo>().FindOne().CurrentTeamId);
@@ -215,22 +232,20 @@ public class MonsterTests
     [Fact]
     public void MaterialExchange()
     {
-        // Test setup: materials added through MaterialService (as rewards give them); master material 1 trades 5 for one of material 2.
+        // Master material 1 trades 5 for one of material 2.
         MaterialService materials = SF.Get<MaterialService>();
-        Assert.Equal(BusinessResult.SUCCESS, materials.InsertMaterial("1", 3).result);
+        Present("material:1:3");
         int have = materials.GetUserMaterialCount("1"), got = materials.GetUserMaterialCount("2");
         Footer(2);
         TapAndWait("BtnMaterial:SwitchWithRef");
         Assert.Equal(ContextEnum.SCENE_MATERIAL, game.CurrentScreenEnum);
         if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
         MaterialBoxController box = (MaterialBoxController)game.CurrentScreen;
-        // The list item's binding context, as the item's button passes it.
+        // The list item's button (it passes its binding context).
         void ClickMaterial()
         {
-            Foundation.Databinding.View.BindingContext item = new GameObject("MaterialItem").AddComponent<Foundation.Databinding.View.BindingContext>();
-            item.DataInstance = box.MaterialList.First(m => m.Id == "1");
-            box.OnMaterialClick(item);
-            game.RunUntilIdle();
+            TapAndWait("MaterialList/" + box.GetComponentsInChildren<Foundation.Databinding.View.BindingContext>()
+                .First(c => c.DataInstance is UserMaterialDetails d && d.Id == "1").name + ":Call");
         }
 
         if (have < 5)
@@ -240,8 +255,12 @@ public class MonsterTests
             Assert.IsType<DialogNGMaterialViewModel>(game.TopDialog);
             TapAndWait("OnClickBtnOk");
             Assert.Equal(have, materials.GetUserMaterialCount("1"));
-            materials.InsertMaterial("1", 5 - have);
+            Present("material:1:" + (5 - have));
             have = 5;
+            Footer(2);
+            TapAndWait("BtnMaterial:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+            box = (MaterialBoxController)game.CurrentScreen;
         }
         ClickMaterial();
         Assert.IsType<DialogMaterialConfirmViewModel>(game.TopDialog);
@@ -259,7 +278,7 @@ public class MonsterTests
         // Master 1004 (max level 1) evolves into 1005 with material pattern 3001: one of material 2 and 500 gold.
         UserMonster m = Give("1004");
         MaterialService materials = SF.Get<MaterialService>();
-        materials.InsertMaterial("2", 1);
+        Present("material:2:1");
         CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
         CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
         int mats = materials.GetUserMaterialCount("2");
@@ -277,8 +296,10 @@ public class MonsterTests
             Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
             TapAndWait("OnCancelClick");
             Assert.Equal("1004", monsters.FindByIdFromDB(m.Id).MonsterId);
-            TapAndWait("OnClickBack");
             GiveGold(1000);
+            Footer(2);
+            TapAndWait("BtnEvolution:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
         }
         long gold = (long)users.FindOne().Gold;
         ClickIcon(m);
@@ -300,6 +321,7 @@ public class MonsterTests
     {
         // Master 1008's family awakes by RARE_GACHA (max level 1, up to 3 awakes): one over-limit level and 500 gold.
         UserMonster m = Give("1008");
+        GiveGold(1000);
         CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
         CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
         Footer(2);
@@ -319,7 +341,6 @@ public class MonsterTests
         m = monsters.FindByIdFromDB(m.Id);
         m.OverLimitLevel = 1;
         SF.Get<MonsterService>().Update(m, false);
-        if ((long)users.FindOne().Gold < 500) GiveGold(1000);
         long gold = (long)users.FindOne().Gold;
         TapAndWait("OnClickOk");
         Assert.IsType<DialogAwakeRareConfirmViewModel>(game.TopDialog);
@@ -353,11 +374,20 @@ public class MonsterTests
             Assert.IsType<DialogMessageViewModel>(game.TopDialog);
             TapAndWait("OnClickOK");
             Assert.Equal("1006", monsters.FindByIdFromDB(m.Id).MonsterId);
-            TapAndWait("OnClickBack");
+            Present("monster:1003", "gold:1000");
+            Footer(2);
+            TapAndWait("BtnEvolution:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
             TapAndWait("OnFusionClick");
-            Give("1003");
         }
-        if ((long)users.FindOne().Gold < 300) GiveGold(1000);
+        else if ((long)users.FindOne().Gold < 300)
+        {
+            GiveGold(1000);
+            Footer(2);
+            TapAndWait("BtnEvolution:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+            TapAndWait("OnFusionClick");
+        }
         long gold = (long)users.FindOne().Gold;
         int materials = monsters.GetListAll().Count(x => x.MonsterId == "1003");
         ClickIcon(m);
@@ -383,7 +413,7 @@ public class MonsterTests
         // 500 gold); a transformed monster keeps the new master's max level.
         UserMonster m = Give("1009");
         MaterialService materials = SF.Get<MaterialService>();
-        materials.InsertMaterial("2", 1);
+        Present("material:2:1");
         CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
         CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
         Footer(2);
@@ -397,8 +427,10 @@ public class MonsterTests
             Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
             TapAndWait("OnCancelClick");
             Assert.Equal("1009", monsters.FindByIdFromDB(m.Id).MonsterId);
-            TapAndWait("OnClickBack");
             GiveGold(1000);
+            Footer(2);
+            TapAndWait("BtnEvolution:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
         }
         long gold = (long)users.FindOne().Gold;
         int mats = materials.GetUserMaterialCount("2");
@@ -421,7 +453,7 @@ public class MonsterTests
         // Master 1011 (max level 1, one active skill) is reborn by rebirth 5001: pattern 3001 (one of material 2, 500 gold).
         UserMonster m = Give("1011");
         MaterialService materials = SF.Get<MaterialService>();
-        materials.InsertMaterial("2", 1);
+        Present("material:2:1");
         CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
         CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
         Footer(2);
@@ -436,8 +468,10 @@ public class MonsterTests
             Assert.IsType<DialogNotEnoughGoldViewModel>(game.TopDialog);
             TapAndWait("OnCancelClick");
             Assert.Equal(0, monsters.FindByIdFromDB(m.Id).RebirthTime);
-            TapAndWait("TopHeader:BackClick");
             GiveGold(1000);
+            Footer(2);
+            TapAndWait("BtnRebirth:SwitchWithRef");
+            if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
         }
         long gold = (long)users.FindOne().Gold;
         int hp = monsters.FindByIdFromDB(m.Id).RebirthHp;
@@ -473,13 +507,11 @@ public class MonsterTests
         TapAndWait("OnClickRuneShop");
         Assert.Equal(ContextEnum.SCENE_RUNE_SHOP, game.CurrentScreenEnum);
         SceneRuneShopViewModel shop = (SceneRuneShopViewModel)game.CurrentScreen;
-        // The list item's binding context, as the item's button passes it.
+        // The list item's button (it passes its binding context).
         void ClickRune()
         {
-            Foundation.Databinding.View.BindingContext item = new GameObject("RuneItem").AddComponent<Foundation.Databinding.View.BindingContext>();
-            item.DataInstance = shop.listMonsterItem.First(r => r.CurItemExchange.Id == "7001");
-            shop.OnClickMonsterItem(item);
-            game.RunUntilIdle();
+            TapAndWait("listMonsterItem/" + shop.GetComponentsInChildren<Foundation.Databinding.View.BindingContext>()
+                .First(c => c.DataInstance is RuneItemExchangeController r && r.CurItemExchange.Id == "7001").name + ":Call");
         }
 
         if ((long)users.FindOne().Gold < 400)
@@ -490,6 +522,9 @@ public class MonsterTests
             TapAndWait("OnCancelClick");
             Assert.True(string.IsNullOrEmpty(monsters.FindByIdFromDB(m.Id).ItemId));
             GiveGold(1000);
+            Footer(4);
+            TapAndWait("OnClickRuneShop");
+            shop = (SceneRuneShopViewModel)game.CurrentScreen;
         }
         long gold = (long)users.FindOne().Gold;
         ClickRune();
@@ -509,19 +544,18 @@ public class MonsterTests
     {
         // Master jewel 8001 teaches skill 1002 and sells for 150 gold; master 1012 has skills 1001, 1003, 1004, 1005.
         UserMonster m = Give("1012");
-        UserSkillJewelService jewelService = SF.Get<UserSkillJewelService>();
-        System.Collections.Generic.List<UserSkillJewel> jewels = Enumerable.Range(0, 3)
-            .Select(i => UserSkillJewelService.CreateNewUserSkillJewel(jewelService.FindMasterJewel("8001"))).ToList();
-        UserSkillJewelService.SaveNewUserSkillJewelFromList(jewels);
         CRUD<UserSkillJewel> userJewels = CRUDFactory.GetCRUDByModel<UserSkillJewel>();
+        System.Collections.Generic.HashSet<string> had = new System.Collections.Generic.HashSet<string>(userJewels.GetListAll().Select(j => j.Id));
+        Present("jewel:8001:3");
+        System.Collections.Generic.List<UserSkillJewel> jewels = userJewels.GetListAll().Where(j => !had.Contains(j.Id)).ToList();
+        Assert.Equal(3, jewels.Count);
         CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
         CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
         // The shared jewel box's icon of a jewel, as the box's icon passes it.
         void ClickJewel(UserSkillJewel j)
         {
             SkillBoxViewModel box = UnityEngine.Object.FindObjectOfType<SkillBoxViewModel>();
-            box.OnClickSkillBox(box.skillJewelListMain.First(i => i.UserSkillJewel.Id == j.Id));
-            game.RunUntilIdle();
+            TapAndWait("SceneSkillJewelBox(Clone):OnClickSkillBox", "@skillJewelListMain[" + box.skillJewelListMain.ToList().FindIndex(i => i.UserSkillJewel.Id == j.Id) + "]");
         }
 
         Footer(2);
@@ -542,9 +576,8 @@ public class MonsterTests
         TapAndWait("OnClickLearnSkill");
         Assert.Equal(ContextEnum.SCENE_MONSTER_HOLDER_LEARN_SKILL, game.CurrentScreenEnum);
         ClickIcon(m);
-        SceneLearnSkillViewModel learn = (SceneLearnSkillViewModel)game.CurrentScreen;
-        learn.OnSKillClick(learn.FourSkillList[1]);
-        game.RunUntilIdle();
+        Assert.IsType<SceneLearnSkillViewModel>(game.CurrentScreen);
+        TapAndWait("OnSKillClick", "@FourSkillList[1]");
         TapAndWait("OnConfirmRemoveSkill");
         TapAndWait("OnClickYesBtn");
         Assert.Equal(ContextEnum.SCENE_REBIRTH_CONFIRM, game.CurrentScreenEnum);
@@ -579,12 +612,10 @@ public class MonsterTests
         TapAndWait("OnClickCollectionReward");
         Assert.Equal(ContextEnum.SCENE_SERIES_LIST, game.CurrentScreenEnum);
         if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
-        // The list's item for the series, as the list fills and taps it.
+        // The list's item showing the series (the list names its items by row number).
         SceneSeriesList list = (SceneSeriesList)game.CurrentScreen;
-        CollectionItemControl item = list.GetComponentInChildren<CollectionItemControl>(true);
-        item.UpdateData(list.ListCollectionItem.First(c => c != null && c.Id == "9001"));
-        item.OnThisItemClick();
-        game.RunUntilIdle();
+        int row = list.ListCollectionItem.ToList().FindIndex(c => c != null && c.Id == "9001");
+        TapAndWait("List/" + row.ToString("000000") + "[0]:OnThisItemClick");
         Assert.Equal(ContextEnum.SCENE_COLLECTION_SCREEN_DETAIL, game.CurrentScreenEnum);
         // The reward popup, the completion animations and the reward dialog, each closed by its OK once it has played.
         for (int i = 0; i < 20 && game.TopDialog != null; i++)
@@ -594,6 +625,80 @@ public class MonsterTests
         Assert.Null(game.TopDialog);
         Assert.True(collections.GetUserCollectionReward("9001").ReceivedNormalCompleteTime > 0);
         Assert.Equal(gold + 300, (long)users.FindOne().Gold);
+        Home();
+    }
+
+    [Fact]
+    public void CollectionBookOfAFriend()
+    {
+        // Dora, a friend the server stand-in knows, as her own client uploaded her: a UserInfo that lets others view her
+        // collection book (can_view_collection), and her book: series 9001 with family 1002 collected, 1003 not.
+        GameServer.State state = game.Server.State;
+        GameServer.User me = state.FindUser(CRUDFactory.GetCRUDByModel<UserInfo>().FindOne().Id);
+        GameServer.User dora = new GameServer.User { UserId = Guid.NewGuid().ToString("N").Substring(0, 24), CustomerId = "900000012", Nickname = "Dora", RegisterDate = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+        lock (state.SyncRoot)
+        {
+            state.Users[dora.UserId] = dora;
+            foreach (GameServer.ServerRecord r in GameServer.State.DefaultInitialUserData(dora))
+            {
+                System.Text.Json.Nodes.JsonObject data = System.Text.Json.Nodes.JsonNode.Parse(r.Data).AsObject();
+                if (r.Type == "UserInfo") data["can_view_collection"] = true;
+                dora.SetRecord(r.Type, r.Id, data.ToJsonString());
+            }
+            // The records as her client's upload writes them (every key of UserCollectionReward/UserCollectionFamily.Serialize).
+            dora.SetRecord("UserCollectionReward", "9001", "{\"version\":1,\"id\":\"9001\",\"series_collected_result\":\"NONE\",\"anim_collected_result\":\"NONE\",\"series_complete_time\":0,\"received_normal_complete_time\":0,\"progress\":1,\"list_new_monster\":[],\"list_limit_monster\":[],\"list_badge_new_already_show\":[],\"list_badge_limit_already_show\":[],\"last_default_monster\":[],\"list_monster_limit_anim\":[],\"list_family_limit_anim_already_show\":[],\"is_show_reward_already\":false,\"list_family_complete_time\":[]}");
+            foreach (string family in new[] { "1002", "1003" })
+            {
+                bool had = family == "1002";
+                dora.SetRecord("UserCollectionFamily", family, "{\"version\":1,\"id\":\"" + family + "\",\"list_monster_collected\":[" + (had ? "\"1002\"" : "") + "],\"list_monster_limit_collected\":[],\"normal_collected_result\":\"" + (had ? "NORMAL_COMPLETE" : "NONE") + "\",\"limit_collected_result\":\"NONE\",\"list_over_limit_monster_ui\":[]}");
+            }
+            me.Friends.Add(dora.UserId);
+            dora.Friends.Add(me.UserId);
+        }
+        // The friend sync of the next login and its friends' user info (SyncViewModel.UpdateUserInfoCommon).
+        Loom.Current.StartCoroutine(SyncUserFriend.SyncFriend());
+        Assert.True(game.RunUntil(g => CRUDFactory.GetCRUDByModel<UserFriend>().FindById(dora.UserId) != null, 600));
+        Loom.Current.StartCoroutine(UserInfoService.GetUserInfoCommon(() => { }, (a, e) => { }, SF.Get<UserInfoCommonService>().GetAllUserId(SF.Get<UserFriendService>().GetListFriendId())));
+        Assert.True(game.RunUntil(g => CRUDFactory.GetCRUDByModel<UserFriend>().FindById(dora.UserId).UserCommon != null, 600));
+
+        // Friends, the friend list, Dora's row, her info's collection button: her series list, then series 9001.
+        Footer(5);
+        TapAndWait("BtnFriendList:SwitchNow");
+        FriendListController friends = (FriendListController)game.CurrentScreen;
+        TapAndWait("OnFriendItemClick", "@FriendListControl[" + friends.FriendListControl.FindIndex(c => c.CurFriendInfo != null && c.CurFriendInfo.Id == dora.UserId) + "]");
+        Assert.Equal(ContextEnum.SCENE_FRIEND_INFO, game.CurrentScreenEnum);
+        TapAndWait("OnClickCollectionReward");
+        if (game.TopDialog is DialogWebViewViewModel) TapAndWait("ClickBack");
+        SceneSeriesList list = (SceneSeriesList)game.CurrentScreen;
+        Assert.Equal(dora.UserId, list.ViewUserId);
+        Assert.True(game.RunUntil(g => list.ListCollectionItem.Any(c => c != null && c.Id == "9001"), 600));
+        Assert.Equal(1, list.ListCollectionItem.Single(c => c != null && c.Id == "9001").Progress);
+        TapAndWait("List/" + list.ListCollectionItem.ToList().FindIndex(c => c != null && c.Id == "9001").ToString("000000") + "[0]:OnThisItemClick");
+        SceneCollectionScreenDetail detail = (SceneCollectionScreenDetail)game.CurrentScreen;
+        Assert.False(detail.IsMyself);
+        Assert.True(game.RunUntil(g => detail.ProgressCollection == string.Format(GameDefine.PROGRESS_FORMAT, 1, 2), 600));
+        // Her slots: family 1002 shown collected (no shadow), 1003 as a shadow, the rest empty.
+        Assert.Equal(new[] { "True False", "True True", "False False" }, detail.listItemCollection.Take(3).Select(i => i.IsHaveData + " " + (i.IsHaveData && i.IsShowShadow)));
+        Home();
+    }
+
+    [Fact]
+    public void MonsterBookSortedByRarity()
+    {
+        // The monster menu's book: every master monster shown in the collection, sorted by the sort dialog's Rarity entry:
+        // the discovered ones first, by rarity, then the undiscovered ones.
+        Footer(2);
+        TapAndWait("BtnMonsterCollection:SwitchNow");
+        SceneMonsterCollectionViewModel book = (SceneMonsterCollectionViewModel)game.CurrentScreen;
+        Assert.Equal(CRUDFactory.GetCRUDByModel<MasterMonster>().GetListAll().Count(m => !m.NotShowInCollection), book.ListCollection.Count);
+        TapAndWait("OnSortClick");
+        TapAndWait("SortTypes/Rarity:Press");
+        TapAndWait("OnConfirmSort");
+        Assert.Equal("Rarity", book.SortText);
+        System.Collections.Generic.List<MonsterCollectionIconController> shown = book.ListCollection.ToList();
+        int known = shown.Count(i => i.SortPriority == 1);
+        Assert.True(known > 0 && shown.Skip(known).All(i => i.SortPriority == 0));
+        Assert.Equal(shown.Take(known).Select(i => i.userMonster.Rarity).OrderByDescending(r => r), shown.Take(known).Select(i => i.userMonster.Rarity));
         Home();
     }
 }

@@ -14,7 +14,7 @@ public class QuestTests
 
     public QuestTests(GameFixture fixture) { game = fixture.Game; }
 
-    static void SetStamina(int value)
+    internal static void SetStamina(int value)
     {
         CRUD<AppData.UserInfo> crud = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
         AppData.UserInfo me = crud.FindOne();
@@ -31,15 +31,41 @@ public class QuestTests
         game.RunUntilIdle();
     }
 
-    [Fact]
-    public void NormalQuestStageNeedsStamina()
+    // The helper row (its view made by the list's onAddItem listener), the team check, and the battle.
+    BattleViewModel HelperTeamBattle()
+    {
+        game.Tap("OnHelperItemClick", "@HelperListControl[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnConfirmSelectTeam");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        return (BattleViewModel)game.CurrentScreen;
+    }
+
+    // My Page's battle button, single play, then the quest list that the button `click` opens.
+    internal static void OpenQuests(GameHost game, string click, ContextEnum screen)
     {
         game.Tap("OnClickEnterBattle");
         game.RunUntilIdle();
         game.Tap("EnterBattleControl:OnSingleClick", "false");
-        game.Tap("EnterBattleControl:OnNormalClick");
-        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.Tap("EnterBattleControl:" + click);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == screen && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
         game.RunUntilIdle();
+    }
+
+    // The battle's own way back, which also clears the battle's objects.
+    void LeaveBattle()
+    {
+        game.RunUntilIdle();
+        game.Tap("BackToMyPage");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        Back();
+    }
+
+    [Fact]
+    public void NormalQuestStageNeedsStamina()
+    {
+        OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
         SceneAreaNormalViewModel area = (SceneAreaNormalViewModel)game.CurrentScreen;
         Assert.Contains(area.CurrentQuests, q => q.UserArea.Id == "1");
         Assert.Equal("1", area.CurSelectArea.Id);
@@ -63,19 +89,11 @@ public class QuestTests
         game.RunUntilIdle();
         Assert.NotEmpty(((SceneHelperSelectionViewModel)game.CurrentScreen).HelperList);
 
-        // The helper row (its view made by the list's onAddItem listener), the team check, and the battle with the
-        // stage's waves; the stage's stamina is spent at the battle's first check point.
-        game.Tap("OnHelperItemClick", "@HelperListControl[0]");
-        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
-        game.RunUntilIdle();
-        game.Tap("OnConfirmSelectTeam");
-        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
-        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
+        // The battle has the stage's waves; the stage's stamina is spent at the battle's first check point.
+        BattleViewModel battle = HelperTeamBattle();
         Assert.Equal(stage.MasterStage.WaveList.Count, battle.ListWave.Count);
         Assert.True(game.RunUntil(g => CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Stamina == 10 - stage.StaminaCost, 3000));
-        game.RunUntilIdle();
-        game.Tap("BackToMyPage");
-        Back();
+        LeaveBattle();
     }
 
     // Material areas play a limited number of times a day (master area 3: three, daily reset): the fourth entry is
@@ -88,12 +106,7 @@ public class QuestTests
         for (int i = 0; i < 3; i++) played.IncreasePlayTime();
         crud.Update(played);
 
-        game.Tap("OnClickEnterBattle");
-        game.RunUntilIdle();
-        game.Tap("EnterBattleControl:OnSingleClick", "false");
-        game.Tap("EnterBattleControl:OnMaterialClick");
-        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MATERIAL_QUEST_POOL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
-        game.RunUntilIdle();
+        OpenQuests(game, "OnMaterialClick", ContextEnum.SCENE_MATERIAL_QUEST_POOL);
         if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
         SceneMaterialQuestViewModel screen = (SceneMaterialQuestViewModel)game.CurrentScreen;
         Assert.Contains(screen.CurrentQuests, q => q.UserArea.Id == "3");
@@ -104,6 +117,102 @@ public class QuestTests
         Assert.False(screen.IsShowStage);
         game.Tap("OnClickOK");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        Back();
+    }
+
+    // Event quests: the list holds the running event areas; one whose stages all ask a higher rank is refused with the
+    // game's message, the other's stage goes through the helper and team check into the battle with its waves.
+    [Fact]
+    public void EventStageToBattle()
+    {
+        OpenQuests(game, "OnEventClick", ContextEnum.SCENE_EVENT_QUEST);
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        SceneAreaEventViewModel screen = (SceneAreaEventViewModel)game.CurrentScreen;
+        int limited = screen.CurrentQuests.ToList().FindIndex(q => q.UserArea.Id == "4"), open = screen.CurrentQuests.ToList().FindIndex(q => q.UserArea.Id == "2");
+        game.Tap("OnThisAreaClick", "@CurrentQuests[" + limited + "].UserArea");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.False(screen.IsShowStage);
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+
+        SetStamina(10); // enough for the stage (8): other tests' battles spend stamina too
+        game.Tap("OnThisAreaClick", "@CurrentQuests[" + open + "].UserArea");
+        game.RunUntilIdle();
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        if (game.TopDialog is DialogTutorialAViewModel) { game.Tap("OnOKClick"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        BattleViewModel battle = HelperTeamBattle();
+        Assert.Equal("2", battle.userStage.StageId);
+        Assert.Equal(battle.userStage.MasterStage.WaveList.Count, battle.ListWave.Count);
+        LeaveBattle();
+    }
+
+    // Guerrilla quests: the booking screen's current tab lists the event area whose date window is open now (master area 5);
+    // its row opens the event screen on that area with its stages shown.
+    [Fact]
+    public void GuerrillaAreaOpensItsEvent()
+    {
+        OpenQuests(game, "OnBookingEventClick", ContextEnum.SCENE_GUERRILLA_AREA);
+        Assert.Equal(new[] { "5" }, ((SceneGuellaAreaViewModel)game.CurrentScreen).CurrentQuests.Select(a => a.Id));
+        game.Tap("OnTabCurrentQuest");
+        game.Tap("CurrentList/Item 0:Press");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVENT_QUEST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        SceneAreaEventViewModel screen = (SceneAreaEventViewModel)game.CurrentScreen;
+        Assert.Equal("5", screen.CurSelectArea.Id);
+        Assert.True(screen.IsShowStage);
+        Back();
+    }
+
+    // Co-op quests: multi, everyone, event quests; the co-op area's stage opens the host's team check, whose confirm opens the
+    // room: it is made on the room socket with this player as its master. Alone the host cannot start; with a second player
+    // it can; leaving closes it.
+    [Fact]
+    public void CoopRoomIsMadeOnTheSocket()
+    {
+        game.Tap("OnClickEnterBattle");
+        game.RunUntilIdle();
+        game.Tap("EnterBattleControl:OnMultiClick");
+        game.Tap("EnterBattleControl:OnMultiTypeClick", "1");
+        game.Tap("EnterBattleControl:OnEventClick");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MULTI_EVENT && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        int coop = ((SceneAreaEventViewModel)game.CurrentScreen).CurrentQuests.ToList().FindIndex(q => q.UserArea.Id == "6");
+        game.Tap("OnThisAreaClick", "@CurrentQuests[" + coop + "].UserArea");
+        game.RunUntilIdle();
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM_MULTI_HOST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnConfirmSelectTeam");
+        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
+        GameServer.State st = game.Server.State;
+        System.Func<bool> hosting = () => { lock (st.SyncRoot) return st.PvpRooms.Values.Any(r => r.MasterId == me && r.Members.Count == 1); };
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ROOM && hosting(), 3000));
+        game.RunUntilIdle();
+        game.Tap("OnStartClick");
+        game.RunUntilIdle();
+        Assert.Equal(ContextEnum.SCENE_ROOM, game.CurrentScreenEnum);
+
+        // Bob, a second player, joins by the room's id on his own socket, as his client does (JOIN_ROOM with his two
+        // monsters): the room shows both and the host may start. The host leaving closes the room for Bob.
+        string roomId; lock (st.SyncRoot) roomId = st.PvpRooms.Values.Single(r => r.MasterId == me).Id;
+        using System.Net.WebSockets.ClientWebSocket bob = new System.Net.WebSockets.ClientWebSocket();
+        bob.ConnectAsync(new System.Uri(game.Server.Url.Replace("http://", "ws://").TrimEnd('/') + "/ws/protobuf/connect?token=bobtoken&user_name=Bob"), default).Wait();
+        BattleProto.PlayerData team = new BattleProto.PlayerData { ListUserMonster = new System.Collections.Generic.List<BattleProto.UserMonster>() };
+        foreach (string id in new[] { "bob-61", "bob-62" }) team.ListUserMonster.Add(new BattleProto.UserMonster { Id = id, MonsterId = "61", Level = 1, Hp = 500, Atk = 80, Def = 40, Speed = 50 });
+        byte[] join = Gameprotobuf.JoinRoomMsg.SerializeToBytes(new Gameprotobuf.JoinRoomMsg { RoomId = roomId, Passcode = "", CustomData = BattleProto.PlayerData.SerializeToBytes(team) });
+        byte[] package = Gameprotobuf.MessagePackage.SerializeToBytes(new Gameprotobuf.MessagePackage { Type = Gameprotobuf.MessagePackage.MessageCode.JOIN_ROOM, Msg = join });
+        bob.SendAsync(new System.ArraySegment<byte>(package), System.Net.WebSockets.WebSocketMessageType.Binary, true, default).Wait();
+        SceneRoomViewModel room = (SceneRoomViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => room.IsCanStart, 3000));
+        Assert.Equal(new[] { CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Nickname, "Bob" }, MultiManager._Instance.RoomMembers.OrderBy(p => p.Slot).Select(p => p.Name));
+        game.Tap("OnLeaveClick");
+        Assert.True(game.RunUntil(g => !hosting() && g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM_MULTI_HOST, 3000));
+        lock (st.SyncRoot) Assert.False(st.PvpRooms.ContainsKey(roomId));
+        game.RunUntilIdle();
+        for (int i = 0; i < 3; i++) { game.Tap("TopHeader:BackClick"); game.RunUntilIdle(); } // team check, open area, co-op event list
         Back();
     }
 
@@ -126,4 +235,112 @@ public class QuestTests
         Assert.True(game.RunUntil(g => got != null, 600));
         Assert.DoesNotContain(got, u => u.Id == me);
     }
+
+    // Stage 1-1 won with AUTO (its skill-info lesson first: the roulette's info icon, then OK): the win tip, then the
+    // reward screen gives the stage's exp and gold, clears the stage, and its taps lead back to My Page.
+    [Fact]
+    public void WonStageGivesItsRewards()
+    {
+        AppData.UserInfo before = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
+        int exp = before.Exp; long gold = before.Gold;
+        OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
+        game.Tap("OnThisAreaClick", "@CurSelectArea");
+        game.RunUntilIdle();
+        SetStamina(10);
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        BattleViewModel battle = HelperTeamBattle();
+        Assert.True(battle.userFriend.FriendMonster.Level > 0);
+        game.RunFrames(60);
+        TryTap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null);
+        TryTap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
+        game.Tap("battleUI/autoToggle:ChangeStatus");
+        for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
+        Assert.True(battle.IsEndAnim);
+        game.Tap("OnScreenTab");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogTutorialAViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnOKClick");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_QUEST_REWARD && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        game.RunUntilIdle();
+        AppData.UserInfo after = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
+        Assert.True(after.Exp > exp && after.Gold > gold);
+        Assert.Equal(QuestStatusTypeEnum.COMPLETED, SF.Get<StageService>().FindById("1", true).StatusType);
+        Tutorial.QuestReward(game); // its monster panel's taps lead on to the good job
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GOOD_JOB_SINGLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.Tap("OnFinishQuest"); // the game's own way back, which clears the battle's objects
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+
+        // The first stage cleared opens the gacha footer, and My Page offers the 5-day campaign gacha (master row 1311)
+        // on its first day: shown, it is bought only through billing (unpaid: the game's message), then closed.
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogCG5DayConfirmShowViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.Tap("OnClickYes");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogCampaignGacha5DayMonsterViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        long diamonds = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond;
+        int requests = IAPBinding.PurchaseRequests.Count;
+        game.Tap("OnClickBuy");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel m && m.Title == GameDefine.BUY_DIAMOND_CANCELED_TITLE, 600));
+        Assert.Equal("campaign1311", IAPBinding.PurchaseRequests.Skip(requests).Single());
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogCampaignGacha5DayMonsterViewModel, 600));
+        game.Tap("OnClickCancel");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogConfirmCampaignGacha5DayViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.Tap("OnClickYes");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        Assert.Equal(diamonds, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond);
+        Back();
+    }
+
+    // Event stage 7's giants beat the team: the continue dialog. Continuing spends the game's price in diamonds (the login
+    // bonus present's, received as its button does) and the battle goes on; the battle menu's give-up leads back.
+    [Fact]
+    public void LostBattleContinuesForDiamonds()
+    {
+        GiftboxService box = SF.Get<GiftboxService>();
+        box.SendGift("900102", SourceTypeEnum.LOGIN_BONUS);
+        box.ReceiveGift(box.GetListGift().First(g => g.Diamond > 0).Id);
+        long diamonds = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond;
+        Assert.True(diamonds >= Battle.BattleConstant.DIAMOND_CONTINUE);
+        OpenQuests(game, "OnEventClick", ContextEnum.SCENE_EVENT_QUEST);
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        int giants = ((SceneAreaEventViewModel)game.CurrentScreen).CurrentQuests.ToList().FindIndex(q => q.UserArea.Id == "7");
+        game.Tap("OnThisAreaClick", "@CurrentQuests[" + giants + "].UserArea");
+        game.RunUntilIdle();
+        SetStamina(10);
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        if (game.TopDialog is DialogTutorialAViewModel) { game.Tap("OnOKClick"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        HelperTeamBattle();
+        LoseUntilContinueOffered();
+        game.Tap("OnContinueClick");
+        Assert.Equal(diamonds - Battle.BattleConstant.DIAMOND_CONTINUE, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond);
+        Assert.True(game.RunUntil(g => Ref.Battle().model.curTurn.info.type == Battle.TurnEnum.Skill && g.TopDialog == null, 1200));
+
+        game.Tap("ClickBack"); // the battle menu's give-up
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.RunUntilIdle();
+        game.Tap("OnGiveUp");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogTipsBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnTapScreen"); // the battle's own way back (LoserWay)
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        Back();
+    }
+
+    // The player's stops (the roulette's stop button) until the continue dialog shows.
+    void LoseUntilContinueOffered()
+    {
+        for (int i = 0; i < 30 && !(game.TopDialog is DialogContinueBattleViewModel); i++)
+        {
+            game.RunFrames(300);
+            TryTap("PlayerRoulette(Clone)/btnStopHandler:OnPointerDown", (object)null);
+            TryTap("PlayerRoulette(Clone)/btnStopHandler:OnPointerUp", (object)null);
+        }
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogContinueBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.RunUntilIdle();
+    }
+
+    void TryTap(string path, params object[] args) { try { game.Tap(path, args); } catch (System.Exception) { } }
 }

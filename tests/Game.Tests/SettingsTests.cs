@@ -131,7 +131,7 @@ public class SettingsTests
         var stamps = CRUDFactory.GetCRUDByModel<AppData.UserStamp>();
         Assert.Null(stamps.FindById("7"));
         SceneEditStampViewModel editor = (SceneEditStampViewModel)game.CurrentScreen;
-        Assert.Equal(6, editor.listStampIconBoxData.Count);
+        Assert.Equal(stamps.Count(), editor.listStampIconBoxData.Count);
         Assert.Equal("1", editor.listStampIconControl[0].UserStamp.Id);
 
         editor.OnSelectStamp(editor.listStampIconControl[0]);

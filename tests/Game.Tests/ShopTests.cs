@@ -4,7 +4,8 @@ using Xunit;
 
 // The shop jobs from My Page: the shop hub (restore stamina, extend the boxes with diamonds; too few diamonds shows the
 // game's message) and buying diamonds through the billing stand-in (unpaid stops there; paid goes to the server's
-// payload and verify).
+// payload and verify); the special shop, growth pack, monthly pass and one-time packs (bought only through billing); the
+// exchange shops (medals and gold for items; too few medals shows the game's message).
 [Collection("Game")]
 public class ShopTests
 {
@@ -211,5 +212,162 @@ public class ShopTests
         game.Tap("OnCloseDialog");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         Home(game);
+    }
+
+    static void Gift(AppData.UserGift gift)
+    {
+        GiftboxService gifts = SF.Get<GiftboxService>();
+        gifts.SendGift(gift);
+        Assert.Equal(BusinessResult.SUCCESS, gifts.ReceiveGift(gift.Id).result);
+    }
+
+    static Foundation.Databinding.View.BindingContext Row(object data)
+    {
+        Foundation.Databinding.View.BindingContext row = new UnityEngine.GameObject("row").AddComponent<Foundation.Databinding.View.BindingContext>();
+        row.DataInstance = data;
+        return row;
+    }
+
+    // An exchange screen from the shop hub; its help page opens on the first visit.
+    void Exchange(string method, ContextEnum screen)
+    {
+        Footer(game, 4, ContextEnum.SCENE_SHOP);
+        Screen(game, method, screen);
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); }
+        Assert.Null(game.TopDialog);
+    }
+
+    SceneArenaMedalExchangeViewModel ArenaMedals()
+    {
+        Exchange("OnClickExchangeArenaMedal", ContextEnum.SCENE_ARENA_MEDAL_EXCHANGE);
+        SceneArenaMedalExchangeViewModel arena = (SceneArenaMedalExchangeViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => arena.listMonsterItem.Count == 1, 300));
+        return arena;
+    }
+
+    [Fact]
+    public void ExchangeShopsTradeMedalsGoldAndArenaMedals()
+    {
+        CRUD<AppData.UserSkillJewel> jewels = CRUDFactory.GetCRUDByModel<AppData.UserSkillJewel>();
+        MaterialService materials = SF.Get<MaterialService>();
+
+        // Rare medals: too few shows the game's message and nothing changes; a present of 10 buys the material.
+        Exchange("OnClickMedalExchange", ContextEnum.SCENE_MEDAL_EXCHANGE);
+        MedalExchangeViewModel medals = (MedalExchangeViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => medals.listMasterMedalExchange.Count == 1, 300));
+        int material = materials.GetUserMaterialCount("1");
+        Assert.Equal(0, (int)User().RareMedal);
+        medals.listMasterMedalExchange[0].OnClickExchange();
+        Assert.Equal(GameDefine.TITLE_NOT_ENOUGH_MEDAL, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.Equal(material, materials.GetUserMaterialCount("1"));
+        Gift(new AppData.UserGift { PresentType = RewardTypeEnum.RARE_MEDAL, RareMedal = 10 });
+        medals.listMasterMedalExchange[0].OnClickExchange();
+        Dialog<DialogExchangeMedalConfirmView>(game);
+        game.Tap("OnClickYES");
+        Assert.Equal(GameDefine.EXCHANGE_SUCCESS, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.Equal(material + 1, materials.GetUserMaterialCount("1"));
+        Assert.Equal(0, (int)User().RareMedal);
+
+        // Gold buys a quest ticket and a chat stamp.
+        Gift(new AppData.UserGift { PresentType = RewardTypeEnum.GOLD, Gold = 500 });
+        long gold = (long)User().Gold;
+        Exchange("OnClickTicketExchange", ContextEnum.SCENE_EXCHANGE_TICKET);
+        TicketExchangeViewModel tickets = (TicketExchangeViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => tickets.listMasterItemExchange.Count == 1, 300));
+        game.Tap("OnClickExchange", Row(tickets.listMasterItemExchange[0]));
+        Dialog<DialogTicketExchangeViewModel>(game);
+        game.Tap("OnClickYES");
+        Assert.Equal(GameDefine.EXCHANGE_SUCCESS, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.Equal(1, CRUDFactory.GetCRUDByModel<AppData.UserQuestTicket>().FindById("51").Quantity);
+        Assert.Equal(gold - 300, (long)User().Gold);
+
+        Exchange("OnClickStampExchange", ContextEnum.SCENE_STAMP_EXCHANGE);
+        SceneStampExchangeViewModel stamps = (SceneStampExchangeViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => stamps.lstMasterStampExchange.Count == 1, 300));
+        StampItemController stamp = new UnityEngine.GameObject("stamp").AddComponent<StampItemController>();
+        stamp.DataInstance = stamps.lstMasterStampExchange[0];
+        game.Tap("OnClickStampExchange", Row(stamp));
+        Dialog<DialogStampExchangeViewModel>(game);
+        game.Tap("OnClickYES");
+        Assert.Equal(GameDefine.EXCHANGE_SUCCESS, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.True(stamp.CurMasterStamp.IsOwned);
+        Assert.Equal(gold - 500, (long)User().Gold);
+
+        // Arena medals: too few, the game's message; with a present of 5 the next visit buys the jewel.
+        int owned = jewels.Count();
+        SceneArenaMedalExchangeViewModel arena = ArenaMedals();
+        game.Tap("OnClickMonsterItem", Row(arena.listMonsterItem[0]));
+        Assert.Equal(GameDefine.GACHI_NOT_ENOUGH_ARENA_MEDAL_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Gift(new AppData.UserGift { PresentType = RewardTypeEnum.ARENA_MEDAL, ArenaMedal = 5 });
+        arena = ArenaMedals();
+        game.Tap("OnClickMonsterItem", Row(arena.listMonsterItem[0]));
+        Dialog<DialogExchangeJewelViewModel>(game);
+        game.Tap("OnAcceptChange");
+        Assert.Equal(GameDefine.EXCHANGE_JEWEL_SUCCESS, Dialog<DialogMessageViewModel>(game).Title);
+        Ok(game);
+        Assert.Equal(owned + 1, jewels.Count());
+        Assert.Equal(0, (int)User().ArenaMedal);
+        Home(game);
+    }
+
+    // A one-time pack (its master row is the test's own: on sale, it would open on each arrival at My Page after a
+    // draw): a rare gacha draw unlocks it, My Page offers it, its buy goes to billing (unpaid: the game's message, nothing
+    // bought), and closing it, confirmed, puts it away.
+    [Fact]
+    public void OneTimePackUnlockedByADrawIsBoughtOnlyThroughBilling()
+    {
+        var shops = CRUDFactory.GetCRUDByModel<AppData.MasterOneTimeShop>();
+        AppData.MasterOneTimeShop pack = new AppData.MasterOneTimeShop();
+        pack.Deserialize("{\"id\":\"1\",\"title\":\"Starter Pack\",\"device_type\":\"ALL\",\"package_type\":\"DIAMOND\",\"diamond_package_list\":[{\"package_id\":\"5\",\"button_content\":\"Buy\"}],\"gacha_package_list\":[],\"user_filter_list\":[],\"scene_type\":\"GACHA\",\"gacha_list\":[{\"id\":\"1301\"}],\"stage_list\":[],\"attribute_type_list\":[],\"priority\":1}");
+        shops.Insert(pack);
+        PopupShopService popups = SF.Get<PopupShopService>();
+        try
+        {
+            popups.UpdateUserPopup(); // the login sync's step
+            Gift(new AppData.UserGift { PresentType = RewardTypeEnum.DIAMOND, Diamond = 5 });
+            long diamonds = User().Diamond;
+            Footer(game, 3, ContextEnum.SCENE_GACHA);
+            game.Tap("OnClickOneGacha");
+            Dialog<DialogGachaRareViewModel>(game);
+            game.Tap("OnClickYes");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_GACHA && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+            GachaAniViewModel ani = (GachaAniViewModel)game.CurrentScreen;
+            Assert.True(game.RunUntil(g => ani.arrowGo.activeSelf, 3000));
+            UnityEngine.Vector3 p = ani.uiCamera.WorldToScreenPoint(ani.triggerRoot.position);
+            ani.UpdateDrag(new UnityEngine.Vector2(p.x, p.y + 100), new UnityEngine.Vector2(p.x + 100, p.y));
+            ani.EndDrag();
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_NEW_MONSTER, 6000));
+            for (int i = 0; i < 20 && game.CurrentScreenEnum != ContextEnum.SCENE_MONSTER_DETAIL; i++)
+            {
+                if (game.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_NEW_MONSTER) game.Tap("OnClickMonster");
+                game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_DETAIL, 60);
+            }
+            game.RunUntilIdle();
+            Assert.True(popups.GetAvailablePopup().Any(m => m.Id == "1"));
+
+            Footer(game, 1, ContextEnum.SCENE_MYPAGE);
+            DialogOneTimeBuyDiamondViewModel offer = Dialog<DialogOneTimeBuyDiamondViewModel>(game);
+            Assert.Equal("Starter Pack", offer.MasterPackage.Title);
+            int requests = IAPBinding.PurchaseRequests.Count;
+            game.Tap("OnAcceptBuyPackage");
+            Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, Dialog<DialogMessageViewModel>(game).Title);
+            Assert.Equal("onetime1", IAPBinding.PurchaseRequests.Skip(requests).Single());
+            Ok(game);
+            Assert.Equal(0, popups.FindById("1").CompletedDate);
+            Assert.Equal(diamonds - 5, User().Diamond);
+            Dialog<DialogOneTimeBuyDiamondViewModel>(game);
+            game.Tap("OnCloseDialog");
+            Dialog<DialogConfirmViewModel>(game);
+            Ok(game);
+            Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+            Assert.False(popups.FindById("1").IsActive);
+            Home(game);
+        }
+        finally { shops.Delete(pack.Id); }
     }
 }

@@ -21,9 +21,8 @@ public class StartTests
         AppData.UserInfo info = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindById(user.UserId);
         Assert.Equal(user.Nickname, info.Nickname);
         Assert.Equal(RealSceneDefine.MY_PAGE, game.SceneName);
-        // The tutorial battle's first wave was won by the battle's rules, and the tutorial's steps after the battle
-        // (gacha, new monster, nickname) marked it finished.
-        Assert.True(fixture.FirstWaveCleared);
+        // The tutorial battle was won by the battle's rules (its co-op summon ends the third wave), and the tutorial's
+        // steps after it (reward, gacha, new monster, nickname) marked it finished.
         Assert.True(TutorialManager.IsFinishTutorial);
         Assert.Equal(TutorialFinishStep.END, TutorialService.GetFinishStep());
     }

@@ -8,24 +8,23 @@ using UnityEngine;
 // pressed and released as a finger would). Where the tutorial points at the wheel (its hint under the player's roulette:
 // the co-op parts still to fill, "stop here"), the player waits until the wheel's pointer is on a skill whose part of
 // the team's co-op gauge is still empty, then stops it. The enemies' turns, damage and waves run by the battle's own
-// rules, until the game leaves the battle screen.
+// rules; once the battle is won, a tap on the screen goes on, until the game leaves the battle screen.
 public static class TutorialBattle
 {
     const string StopButton = "PlayerRoulette(Clone)/btnStopHandler";
 
-    /// <summary>Plays until the game leaves the battle screen, or until until holds.</summary>
-    public static void Play(GameHost game, Func<GameHost, bool> until = null)
+    /// <summary>Plays until the game leaves the battle screen.</summary>
+    public static void Play(GameHost game)
     {
         if (!game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 6000))
             throw new InvalidOperationException("the tutorial battle screen was not shown");
         game.RunUntilIdle();
         for (int taps = 0; taps < 300 && game.CurrentScreenEnum == ContextEnum.SCENE_BATTLE; taps++)
         {
-            if (until != null && until(game)) return;
             // The message box sits in the scene's dialog root, outside the screen a typed tap reaches; its Instance
             // is cleared by the box before, after its callback opened the next one, so the shown box is looked up.
             TutorialMessageBox box = UnityEngine.Object.FindObjectOfType<TutorialMessageBox>();
-            Battle.CoopControl coop = UnityEngine.Object.FindObjectOfType<Battle.CoopControl>();
+            Battle.CoopControl coop = Ref.Battle() != null ? Ref.Battle().coop : null;
             if (game.TopDialog != null)
                 game.Tap("OnOKClick");
             else if (coop != null && coop.onStop != null && coop.goBtn.activeInHierarchy)
@@ -37,11 +36,18 @@ public static class TutorialBattle
             }
             else if (box != null && box.gameObject.activeInHierarchy)
                 box.OnClickOk();
-            else
+            else if (game.CurrentScreen is BattleViewModel won && won.IsEndAnim)
+                game.Tap("OnScreenTab"); // the battle is won: a tap on the screen goes on to the reward
+            else if (Ref.Battle() != null && Ref.Battle().model.curTurn != null && Ref.Battle().model.curTurn.character != null)
             {
-                WaitForWheel(game);
-                game.Tap(StopButton + ":OnPointerDown", "null");
-                game.Tap(StopButton + ":OnPointerUp", "null");
+                // A turn's wheel is shown (before that, the player waits), with its skills around it.
+                Battle.CharacterControl turnOf = Battle.TeamExt.CharacterByCode(Ref.Battle().teams, Ref.Battle().model.curTurn.character.code);
+                if (turnOf == null || turnOf.roulette == null || game.RunUntil(g => turnOf.roulette.SkillOfPoint(turnOf.roulette.point) != null, 60))
+                {
+                    WaitForWheel(game);
+                    game.Tap(StopButton + ":OnPointerDown", "null");
+                    game.Tap(StopButton + ":OnPointerUp", "null");
+                }
             }
             game.RunUntilIdle();
         }

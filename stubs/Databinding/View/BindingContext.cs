@@ -1,6 +1,7 @@
 // Stand-in for the Foundation.Databinding library (Foundation.Databinding.View.BindingContext): the component that
 // connects a model to the binders on its GameObject and below it. Its model is DataInstance: set explicitly (list
-// items, detail panels) or, when never set, the IObservableModel component on the same GameObject (the view model).
+// items, detail panels) or, when never set, the IObservableModel component on the same GameObject (the view model), or
+// with ModelMember the named member of the model of the context above (a row's button bound to a member of the row).
 // A subscribed binder gets the current value of each bound member at once (read by reflection: property, field or
 // parameterless method, dotted paths allowed). When the model raises OnBindingUpdate, the message's value goes to the
 // binders bound to that member name. Setting DataInstance again refreshes every binder.
@@ -18,6 +19,10 @@ namespace Foundation.Databinding.View
         private bool _dataInstanceSet;
         private IObservableModel _observed;
         private readonly List<BindingBase> _binders = new List<BindingBase>();
+
+        /// <summary>When set, the model is this member of the model of the context above (the library's context
+        /// bound to a parent's property).</summary>
+        public string ModelMember;
 
         /// <summary>The model shown by the binders of this context.</summary>
         public virtual object DataInstance
@@ -240,6 +245,17 @@ namespace Foundation.Databinding.View
         {
             if (gameObject == null)
             {
+                return;
+            }
+            if (!string.IsNullOrEmpty(ModelMember))
+            {
+                // A context bound to a member of the context above it (a row's button showing the row's MasterGacha).
+                BindingContext above = transform.parent != null ? transform.parent.GetComponentInParent<BindingContext>() : null;
+                object member;
+                if (above != null && above.DataInstance != null && TryGetValue(above.DataInstance, ModelMember, out member))
+                {
+                    SetModel(member);
+                }
                 return;
             }
             foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
