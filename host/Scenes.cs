@@ -77,6 +77,11 @@ namespace Host
             GameObject root = SceneCanvas<MyPageRealScene>();
             Child(root, "SceneContext");
             Child(root, "ModuleDialog");
+            // The guild chat: its floating button and its log belong to the scene's one chat module.
+            ModuleFlyChatViewModel chat = Child(root, "FlyController").AddComponent<ModuleFlyChatViewModel>();
+            root.GetComponent<MyPageRealScene>().FlyController = chat;
+            (chat.FlyControl = Child(chat.gameObject, "FlyControl").AddComponent<FlyController>()).mainController = chat;
+            (chat.ChatScroll = Child(chat.gameObject, "ChatScroll").AddComponent<FlyChatScroll>()).mainController = chat;
             Activate(root);
         }
 

@@ -54,6 +54,7 @@ public class ModuleFlyChatViewModel : ModuleContext
         if (MultiGuildService._Instance != null)
         {
             MultiGuildService._Instance.onReceiveMessage = OnReceiveMessage;
+            MultiGuildService._Instance.onReceiveMessageHistory = OnReceiveHistory;
         }
     }
 
@@ -156,6 +157,19 @@ public class ModuleFlyChatViewModel : ModuleContext
         else if (!_isPaused)
         {
             NumMessage++;
+        }
+    }
+
+    /// <summary>
+    /// The room's messages so far (the history sent on joining, then every message received): the log shows them.
+    /// </summary>
+    private void OnReceiveHistory(List<GuildChatRoomMessage> history)
+    {
+        _messages.Clear();
+        _messages.AddRange(history);
+        if (IsActiveChat && ChatScroll != null)
+        {
+            ChatScroll.SetData(_messages);
         }
     }
 

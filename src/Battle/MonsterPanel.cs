@@ -209,12 +209,18 @@ namespace Battle
 		#region Give up
 
 		/// <summary>
-		/// The whole party gives up (the host, or the last member): the battle is lost.
+		/// The whole party gives up (the host, or the last member): the battle is lost. In the arena the
+		/// give-up ends the match (BattleControl.ArenaGiveUp), which goes on to its result.
 		/// </summary>
 		public void AllGiveUp()
 		{
 			if (Battle == null || Battle.model == null)
 			{
+				return;
+			}
+			if (Battle.model.IsGachi)
+			{
+				Battle.ArenaGiveUp();
 				return;
 			}
 			Battle.model.BattleResult.IsGiveUp = true;

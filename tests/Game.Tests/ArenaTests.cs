@@ -11,8 +11,10 @@ using Xunit;
 // other test) with a day-long battle window; the search over /ws/protobuf finds no other player, so the server lets the
 // client play its own bot; the battle runs to its time limit and its result goes to /api/arena/end_battle. Offline arena:
 // the same with an off-season running (stored bot teams of the OFF_SEASON group; /api/arena/end_battle_offline).
-// Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row).
-// Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history.
+// Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row); the
+// generated team meets a training bot; given up, the match ends on the training result.
+// Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history, played to
+// its result.
 [Collection("Game")]
 public class ArenaTests
 {
@@ -100,8 +102,9 @@ public class ArenaTests
     /// <summary>Arena training opens for a player whose account was made with app 3.2.0 (the server's copy of the user
     /// says so, sent by the server data sync My Page makes when it opens) while a training config is in the master (the
     /// test's own row): the battle button opens the arena's opening story, skipping it opens training tutorial A with its
-    /// info popup; after it the team scroll ends with the generated training team. The footer's home button goes back
-    /// (and takes the account's version back).</summary>
+    /// info popup; after it the team scroll ends with the generated training team, which meets a bot of the training
+    /// group (the test's own row); given up, the match ends on the training result, whose way back goes to My Page
+    /// (then home and My Page again take the account's version back).</summary>
     [Fact]
     public void TrainingTutorialOpensFromTheBattleButton()
     {
@@ -111,6 +114,10 @@ public class ArenaTests
         training.Deserialize("{\"id\":\"32\",\"type\":\"TRAINING_ARENA_CONFIG\",\"config\":{\"random_matching_condition\":3,\"complete_training_condition\":5}}");
         configs.Update(training);
         SF.Get<MasterAppSettingService>().Reset();
+        var groups = CRUDFactory.GetCRUDByModel<AppData.MasterGroupBotTeam>();
+        AppData.MasterGroupBotTeam bots = new AppData.MasterGroupBotTeam();
+        bots.Deserialize("{\"id\":\"8303\",\"title\":\"Training bots\",\"bot_type\":\"TRAINING\",\"training_arena_win_condition\":0,\"bot_team_list\":[{\"id\":\"8101\"}]}");
+        groups.Insert(bots);
         try
         {
             SetAppVersion(me, "3.2.0");
@@ -139,23 +146,55 @@ public class ArenaTests
             Assert.Equal(SF.Get<TeamService>().GetAllTeam().Count + 1, scroll.listUserTeam.Count);
             Assert.Same(scroll.VirtualTeam, scroll.listUserTeam.Last());
             Assert.Equal(3, scroll.VirtualTeam.UserMonsterList.Count(m => m != null));
+
+            // The training match with the generated team against a bot of the training group, given up from the battle
+            // menu: a lost play in the achievement and the training result; its way back goes to My Page.
+            var achievement = SF.Get<AchievementService>().FindOne();
+            int plays = achievement.TrainingArenaTotalPlay, wins = achievement.TrainingArenaTotalWin;
+            game.Tap("TeamScroll:MoveTo", scroll.listUserTeam.Count.ToString());
+            game.Tap("OnSelectAutoJoin", "False");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
+            Assert.Equal("8101", SF.Get<TrainingArenaService>().masterBotTeam.Id);
+            game.RunUntilIdle();
+            game.Tap("ClickBack");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel, 600));
+            game.RunUntilIdle();
+            game.Tap("OnGiveUp");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ARENA_TRAINING_RESULT, 3000));
+            achievement = SF.Get<AchievementService>().FindOne();
+            Assert.Equal(plays + 1, achievement.TrainingArenaTotalPlay);
+            var result = (SceneArenaResultViewModel)game.CurrentScreen;
+            Assert.True(game.RunUntil(g => result.ResultType != null, 600));
+            Assert.Equal("giveup", result.ResultType);
+            Assert.Equal(wins, achievement.TrainingArenaTotalWin);
+            game.RunUntilIdle();
+            game.Tap("ReturnMypage");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+            game.RunUntilIdle();
         }
         finally
         {
+            groups.Delete(bots.Id);
             configs.Delete(training.Id);
             SF.Get<MasterAppSettingService>().Reset();
             SetAppVersion(me, null);
         }
-        SceneManager.Instance.MainMenuViewModel.FooterButtons[1].SwitchScene();
-        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        foreach (int footer in new[] { 0, 1 })
+        {
+            SceneManager.Instance.MainMenuViewModel.FooterButtons[footer].SwitchScene();
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == (footer == 0 ? ContextEnum.SCENE_HOME_MENU : ContextEnum.SCENE_MYPAGE), 3000));
+            game.RunUntilIdle();
+        }
         Assert.True(game.RunUntil(g => VersionControl.UserVersion == "1.0.0", 3000));
+        CloseArenaDialogs();
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.RunUntilIdle();
     }
 
     /// <summary>Casual 1v1 from the battle button (casual rule): no other player searches, so the server answers the bot
     /// request with NO_BOT and after the wait the client plays its own made-up bot; the team goes to the server's PvP
-    /// history as the battle starts. The battle is left by its menu's give-up (tip, tap: My Page).</summary>
+    /// history as the battle starts. The battle is played to its end (the roulette's stop button each turn); a win counts
+    /// in the achievement; the result screen's back button goes to My Page.</summary>
     [Fact]
     public void CasualMatchAgainstTheBotFallback()
     {
@@ -174,15 +213,16 @@ public class ArenaTests
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
         lock (st.SyncRoot) Assert.Contains("NO_BOT " + me, st.PvpLog);
         Assert.True(game.RunUntil(g => { lock (st.SyncRoot) return st.PvpHistory.Count(h => h.UserId == me) == before + 3; }, 600));
+        int wins = AppData.UserAchievementWrapper.Instance().TotalWinEvraRioMode;
+        TutorialBattle.Play(game);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_RESULT, 3000));
+        var result = (SceneEvrarioResultViewModel)game.CurrentScreen;
+        Assert.True(game.RunUntil(g => result.textWin.activeSelf || result.textLose.activeSelf, 600));
+        Assert.Equal(wins + (result.textWin.activeSelf ? 1 : 0), AppData.UserAchievementWrapper.Instance().TotalWinEvraRioMode);
         game.RunUntilIdle();
-        game.Tap("ClickBack");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel, 600));
-        game.RunUntilIdle();
-        game.Tap("OnGiveUp");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogTipsBattleViewModel, 3000));
-        game.RunUntilIdle();
-        game.Tap("OnTapScreen");
+        game.Tap("OnClickBack");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        CloseArenaDialogs();
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.RunUntilIdle();
     }
@@ -266,7 +306,8 @@ public class ArenaTests
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
     }
 
-    /// <summary>Closes the dialogs the arena opens by itself on arrival (help page, season start, first entry).</summary>
+    /// <summary>Closes the dialogs the arena opens by itself on arrival (help page, season start, first entry), and My
+    /// Page's campaign offer.</summary>
     void CloseArenaDialogs()
     {
         game.RunUntilIdle();
@@ -276,6 +317,10 @@ public class ArenaTests
             if (game.TopDialog is DialogWebViewViewModel) game.Tap("ClickBack");
             else if (game.TopDialog is DialogFirstAccessArenaLeague) game.Tap("OnClickOk");
             else if (game.TopDialog is DialogGachiStart) game.Tap("OnCloseDialog");
+            // My Page's once-a-day 5-day campaign gacha offer, declined as a player: open, cancel, confirm.
+            else if (game.TopDialog is DialogCG5DayConfirmShowViewModel) game.Tap("OnClickYes");
+            else if (game.TopDialog is DialogCampaignGacha5DayMonsterViewModel) game.Tap("OnClickCancel");
+            else if (game.TopDialog is DialogConfirmCampaignGacha5DayViewModel) game.Tap("OnClickYes");
             else break;
             game.RunUntilIdle();
         }

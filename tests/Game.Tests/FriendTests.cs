@@ -158,7 +158,7 @@ public class FriendTests
     // quest test does; on the good-job screen the player votes for him: the stand-in keeps the vote for Dave and the
     // game shows his new count. Dave's vote for the player comes over the game's notification socket (InfoWSService),
     // which fetches the player's profile with the count. The screen's own way back leads to My Page.
-    [Fact(Skip = "in the whole suite's order the helped battle ends with the battle tip dialog, not the reward (passes alone; issue 16)")]
+    [Fact]
     public void GoodJobVoteGoesToTheHelpersOwner()
     {
         GameServer.State st = game.Server.State;
@@ -201,10 +201,15 @@ public class FriendTests
         TryTap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
         game.Tap("battleUI/autoToggle:ChangeStatus");
         for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
-        game.Tap("OnScreenTab");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogTutorialAViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
         game.RunUntilIdle();
-        game.Tap("OnOKClick");
+        if (game.TopDialog is DialogTipsBattleViewModel) game.Tap("OnTapScreen"); // 1-1 cleared before (QuestTests): the win tip
+        else
+        {
+            game.Tap("OnScreenTab"); // the first clear of 1-1: the tutorial's step
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogTutorialAViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
+            game.RunUntilIdle();
+            game.Tap("OnOKClick");
+        }
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_QUEST_REWARD && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
         game.RunUntilIdle();
         SceneQuestRewardViewModel reward = (SceneQuestRewardViewModel)game.CurrentScreen;

@@ -470,6 +470,7 @@ public class GuildTests
 
             // The player opens the chat and sends a stamp; Eve's socket gets it.
             Step("OnClickGuildChat");
+            Assert.Equal(1, SceneManager.Instance.MyPageRealScene.FlyController.ChatScroll.GetNumberOfCells(null)); // the open log shows Eve's message
             SceneManager.Instance.MyPageRealScene.FlyController.OnEmoClickBattle("3");
             game.RunUntil(x => false, 20);
             Guildprotobuf.MessagePackage got = Receive(ws);
