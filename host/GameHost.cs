@@ -376,8 +376,9 @@ namespace Host
             if (t.IsInstanceOfType(a) && !(a is string && t == typeof(object))) { v = a; return true; }
             if (typeof(Foundation.Databinding.View.BindingContext).IsAssignableFrom(t) && !(a is string))
             {
-                // A list row's view passes its own binding context, the one that holds the row's item.
-                v = UnityEngine.Object.FindObjectsOfType(t).Cast<Foundation.Databinding.View.BindingContext>().FirstOrDefault(b => Equals(b.DataInstance, a));
+                // A list row's view passes its own binding context, the one that holds the row's item (the item itself:
+                // a component made with `new` equals every other such item, as the engine's null does).
+                v = UnityEngine.Object.FindObjectsOfType(t).Cast<Foundation.Databinding.View.BindingContext>().FirstOrDefault(b => a is UnityEngine.Object ? ReferenceEquals(b.DataInstance, a) : Equals(b.DataInstance, a));
                 return v != null;
             }
             string s = a as string;

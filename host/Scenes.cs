@@ -82,6 +82,10 @@ namespace Host
             root.GetComponent<MyPageRealScene>().FlyController = chat;
             (chat.FlyControl = Child(chat.gameObject, "FlyControl").AddComponent<FlyController>()).mainController = chat;
             (chat.ChatScroll = Child(chat.gameObject, "ChatScroll").AddComponent<FlyChatScroll>()).mainController = chat;
+            // Its guild battle banner, hidden (y 85) until the guild's socket tells of a battle a member hosts.
+            GameObject battle = Child(chat.gameObject, "GuildBattleNotify");
+            battle.AddComponent<MultiGuildBattleOrEvrarioNotifyViewModel>();
+            ((RectTransform)battle.transform).anchoredPosition = new Vector2(0f, 85f);
             Activate(root);
         }
 

@@ -165,7 +165,7 @@ public class SceneRoomViewModel : SceneContext
     }
 
     /// <summary>
-    /// Going to the monster detail keeps the room; any other way out leaves it.
+    /// Going to the monster detail or into the started battle keeps the room; any other way out leaves it.
     /// </summary>
     public override void BeforeHide()
     {
@@ -377,6 +377,8 @@ public class SceneRoomViewModel : SceneContext
     {
         MultiManager manager = MultiManager._Instance;
         isStartZooming = false;
+        // The room goes on into the battle (its GAMETALK), which leaves it itself.
+        isInRoom = false;
         RemoveCallbacks();
         SceneManager.Instance.SkipShowSystemDialog = true;
         manager.ClearQuitRoomCache(false);

@@ -551,7 +551,7 @@ namespace GameServer
             if (j.ContainsKey("about") && (code = CheckAbout(call.Str("about"))) != 0) return Fail(code);
             bool markChanged = false;
             if (j.ContainsKey("name")) { g.Name = call.Str("name").Trim(); AddHistory(call, g, "CHANGE_NAME"); }
-            if (j.ContainsKey("icon")) { markChanged = g.Icon != call.Str("icon"); g.Icon = call.Str("icon") ?? string.Empty; g.IconChanged = true; AddHistory(call, g, "CHANGE_MARK"); }
+            if (j.ContainsKey("icon")) { markChanged = g.IconChanged && g.Icon != call.Str("icon"); g.Icon = call.Str("icon") ?? string.Empty; g.IconChanged = true; AddHistory(call, g, "CHANGE_MARK"); }
             if (j.ContainsKey("is_auto_join")) { g.AutoJoin = call.Bool("is_auto_join"); AddHistory(call, g, g.AutoJoin ? "CHANGE_JOIN_OPTION_TO_ON" : "CHANGE_JOIN_OPTION_TO_OFF"); }
             if (j.ContainsKey("about")) { g.About = call.Str("about").Trim(); AddHistory(call, g, "CHANGE_ABOUT"); }
             if (j.ContainsKey("news")) { g.News = call.Str("news") ?? string.Empty; g.LastChangeNews = Clock.NowMs(); AddHistory(call, g, "CHANGE_NEWS"); }

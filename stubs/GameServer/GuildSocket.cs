@@ -10,6 +10,8 @@
 //                                                         2 status_code, 3 data}: the route's HTTP handler answers,
 //                                                         param/data encrypted with the session key as over HTTP
 // Guild.cs pushes GUILD_NOTIFY_MESSAGE {1 user_id, 2 action, 3 target_id, 4 time} to the room on a member change.
+// GUILD_NOTIFY_BATTLE {1 guild_id, 2 repeated host_multi room id}: the co-op rooms the guild's members host, sent to the
+// room when a member makes one (ProtobufSocket) and to a member joining the room while there are any.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +25,7 @@ namespace GameServer
     internal static class GuildSocket
     {
         public const string Path = "/ws/guild/connect";
-        private const int ERROR = 0, PING = 1, JOIN_ROOM = 2, ACCEPT_ROOM = 3, CHAT_ROOM = 4, CHAT_HISTORY = 5, NOTIFY = 6, API_REQUEST = 9, API_RESPONSE = 10;
+        private const int ERROR = 0, PING = 1, JOIN_ROOM = 2, ACCEPT_ROOM = 3, CHAT_ROOM = 4, CHAT_HISTORY = 5, NOTIFY = 6, NOTIFY_BATTLE = 8, API_REQUEST = 9, API_RESPONSE = 10;
         private const string RoomKey = "guild";
 
         public static void Map(Server s)
@@ -115,6 +117,7 @@ namespace GameServer
             a.Str(1, u.UserId);
             await c.Send(Package(ACCEPT_ROOM, a.ToArray())).ConfigureAwait(false);
             await c.Send(Package(CHAT_HISTORY, history)).ConfigureAwait(false);
+            NotifyBattle(s, g.Id, c);
         }
 
         private static async Task Chat(Server s, WsConnection c, Dictionary<int, List<object>> m)
@@ -154,6 +157,25 @@ namespace GameServer
                 object r;
                 if (x.Path == Path && x.Items.TryGetValue(RoomKey, out r) && (string)r == guildId) await x.Send(frame).ConfigureAwait(false);
             }
+        }
+
+        /// <summary>Pushes GUILD_NOTIFY_BATTLE {1 guild_id, 2 host_multi [room ids]}: the open co-op rooms (type 0)
+        /// hosted by the guild's members, to the guild's room, or to one member joining it when there are any; does not wait.</summary>
+        public static void NotifyBattle(Server s, string guildId, WsConnection only = null)
+        {
+            Pb w = new Pb();
+            lock (s.State.SyncRoot)
+            {
+                GuildRec g;
+                if (guildId == null || !s.State.Guilds.TryGetValue(guildId, out g)) return;
+                List<string> hosts = s.State.PvpRooms.Values.Where(r => r.Type == 0 && !r.Started && r.MasterId != null && g.Member(r.MasterId) != null).Select(r => r.Id).ToList();
+                if (only != null && hosts.Count == 0) return;
+                w.Str(1, g.Id);
+                foreach (string id in hosts) w.Str(2, id);
+            }
+            byte[] frame = Package(NOTIFY_BATTLE, w.ToArray());
+            s.Log("guild socket: battle hosts in room " + guildId + " sent");
+            Task.Run(() => only == null ? Room(s, guildId, frame) : only.Send(frame));
         }
 
         /// <summary>Pushes a notify message (GuildNotifyMessage) to the guild's room; does not wait.</summary>

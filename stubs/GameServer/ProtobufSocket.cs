@@ -18,7 +18,8 @@
 //                                           when none did (the client makes up its bot).
 //   CREATE_ROOM {1 name, 2 passcode, 3 type, 6/7 max a/b, 13 room data, 14 user data, 28 for bot, 30 season, 31/32/38
 //                arena rank/class/league} -> ACCEPT_ROOM {1 user_id, 2 name, 3 RoomDto, 4 [PlayerDto]}: the sender is
-//                                           the room's master and only member
+//                                           the room's master and only member; a co-op room is told to the
+//                                           host's guild (GuildSocket.NotifyBattle)
 //   JOIN_ROOM {1 room_id, 2 passcode, 5 data, 6 skip_passcode, ...} -> ACCEPT_ROOM to every member (the joiner's
 //                                           id); ERROR {1 code, 2 text} when the room is gone, started, full or the
 //                                           passcode differs
@@ -358,7 +359,7 @@ namespace GameServer
                 x.Bytes(10, r.CustomData ?? new byte[0]);
                 x.Varint(13, (ulong)r.MaxA);
                 x.Varint(14, (ulong)r.MaxB);
-                x.Varint(19, r.AllowSearch ? 1UL : 0UL);
+                x.Varint(20, r.AllowSearch ? 1UL : 0UL);
                 w.Bytes(1, x.ToArray());
             }
             return w.ToArray();
@@ -455,6 +456,7 @@ namespace GameServer
             c.Items[RoomKey] = r.Id;
             s.Log("protobuf socket: " + me.UserId + " made room " + r.Id + " (type " + r.Type + ", season " + r.SeasonId + ")");
             outs.Add(To(c, ACCEPT_ROOM, Accept(r, me)));
+            if (r.Type == MULTI) foreach (GuildRec g in st.Guilds.Values.Where(g => g.Member(me.UserId) != null)) GuildSocket.NotifyBattle(s, g.Id);
         }
 
         private static void Join(Server s, WsConnection c, Dictionary<int, List<object>> m, List<WsConnection> open, List<Out> outs)

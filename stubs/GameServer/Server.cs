@@ -102,6 +102,7 @@ namespace GameServer
             UserData.Map(this);
             ActionLog.Map(this);
             StartPath.Map(this);
+            WordCheck.Map(this);
             Collection.Map(this);
             Codes.Map(this);
             Crm.Map(this);

@@ -163,7 +163,8 @@ namespace UnityEngine
             return o;
         }
 
-        // An array or List<T> field of GameObjects or components, filled from child paths of the object ("a/b").
+        // An array or List<T> field of GameObjects or components, filled from child paths of the object ("a/b"), of serialized
+        // objects (JSON objects) or of numbers.
         static object ChildRefs(GameObject go, Type fieldType, JsonElement paths)
         {
             Type item = fieldType.IsArray ? fieldType.GetElementType() : fieldType.GetGenericArguments()[0];
@@ -171,6 +172,7 @@ namespace UnityEngine
             foreach (JsonElement p in paths.EnumerateArray())
             {
                 if (p.ValueKind == JsonValueKind.Object) { list.Add(NewSerialized(go, item, p)); continue; }
+                if (p.ValueKind == JsonValueKind.Number) { list.Add(Convert.ChangeType(p.GetDouble(), item, System.Globalization.CultureInfo.InvariantCulture)); continue; }
                 object r = Ref(go, p.GetString(), item);
                 if (r == null) Debug.LogWarning("Prefab " + go.name + ": no child " + p.GetString());
                 list.Add(r);

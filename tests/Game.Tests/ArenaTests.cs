@@ -14,7 +14,7 @@ using Xunit;
 // Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row); the
 // generated team meets a training bot; given up, the match ends on the training result.
 // Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history, played to
-// its result.
+// its result. Private room: found by its passcode in the room list and joined.
 [Collection("Game")]
 public class ArenaTests
 {
@@ -221,6 +221,71 @@ public class ArenaTests
         Assert.Equal(wins + (result.textWin.activeSelf ? 1 : 0), AppData.UserAchievementWrapper.Instance().TotalWinEvraRioMode);
         game.RunUntilIdle();
         game.Tap("OnClickBack");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+        CloseArenaDialogs();
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.RunUntilIdle();
+    }
+
+    /// <summary>Private 1v1 room: another player (a socket of the test) makes a room with a passcode, which the server
+    /// keeps from the request. In the room list's passcode setting, "abc" is refused by the game's own check (its
+    /// message, nothing searched), a wrong passcode finds no room, the right one finds the room; tapping it joins
+    /// (the server holds both players); leaving quits the room and goes back to My Page.</summary>
+    [Fact]
+    public void PrivateRoomFoundAndJoinedByPasscode()
+    {
+        GameServer.State st = game.Server.State;
+        using var bob = new System.Net.WebSockets.ClientWebSocket();
+        bob.ConnectAsync(new Uri("ws://127.0.0.1:" + game.Server.Port + "/ws/protobuf/connect?token=bobtoken&user_name=Bob"), default).Wait();
+        var monster = new BattleProto.UserMonster { Id = "bob-61", MonsterId = "61", Level = 1, Atk = 80, Def = 40, Speed = 50, Hp = 500, AttributeType = "FIRE", ActiveSkillList = new List<CommonObj.ItemNum>() };
+        byte[] team = BattleProto.PlayerData.SerializeToBytes(new BattleProto.PlayerData { ListUserMonster = new List<BattleProto.UserMonster> { monster } });
+        byte[] create = Gameprotobuf.CreateRoomMsg.SerializeToBytes(new Gameprotobuf.CreateRoomMsg { RoomName = "Bob", Passcode = "かきく", RoomType = Gameprotobuf.RoomType.PVP_NORMAL, MaxPlayerA = 1, MaxPlayerB = 1, RoomCustomData = team, UserCustomData = team });
+        bob.SendAsync(Gameprotobuf.MessagePackage.SerializeToBytes(new Gameprotobuf.MessagePackage { Type = Gameprotobuf.MessagePackage.MessageCode.CREATE_ROOM, Msg = create, package_type = Gameprotobuf.MessagePackage.PackageType.ROOM }),
+            System.Net.WebSockets.WebSocketMessageType.Binary, true, default).Wait();
+        Func<GameServer.PvpRoom> room = () => { lock (st.SyncRoot) return st.PvpRooms.Values.FirstOrDefault(r => r.Passcode == "かきく"); };
+        Assert.True(game.RunUntil(g => room() != null, 600));
+        game.Tap("OnPanelBattleClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
+        game.Tap("OnSelectEvrarioMode");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleEvraRioRuleConfirmViewModel, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnSelectEvrarioMode");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.Tap("OnSelectSearch");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM_LIST, 600));
+        var list = (SceneEvrarioRoomListViewModel)game.CurrentScreen;
+        game.RunUntilIdle();
+        game.Tap("OnSelectPasscodeSetting");
+        foreach (string code in new[] { "abc", "あいう", "かきく" })
+        {
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogPvPPasscode, 3000));
+            game.RunUntilIdle();
+            game.Tap("Passcode:set_text", code);
+            game.Tap("OnEndEditPasscode");
+            game.Tap("ApplySetting");
+            if (code == "abc")
+            {
+                Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel, 3000));
+                Assert.Equal(GameDefine.PASSCODE_INVALID_CHARACTER, ((DialogMessageViewModel)game.TopDialog).Title);
+                game.Tap("OnClickOK");
+                game.RunUntilIdle();
+                continue;
+            }
+            Assert.True(game.RunUntil(g => g.TopDialog == null && !list.IsSearching, 3000));
+            if (code == "あいう") { Assert.Empty(list.roomList); game.Tap("OnSelectPasscodeSetting"); }
+        }
+        Assert.True(game.RunUntil(g => list.roomList.Count == 1, 3000));
+        game.RunUntilIdle(); // the list's row view holds the room the tap passes
+        game.Tap("OnThisRoomClick", list.roomList[0]);
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM && ((SceneEvrarioRoom)g.CurrentScreen).IsFull, 3000));
+        lock (st.SyncRoot) Assert.Equal(2, room().Members.Count);
+        game.Tap("OnLeaveClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogConfirmNewTypeViewModel, 600));
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_MODE, 3000));
+        lock (st.SyncRoot) Assert.Single(room().Members);
+        game.RunUntilIdle();
+        game.Tap("OnBack");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
         CloseArenaDialogs();
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));

@@ -314,7 +314,7 @@ public class GachaTests
         Assert.Null(game.TopDialog);
     }
 
-    static void SetDiamonds(UserInfoService users, int diamonds)
+    internal static void SetDiamonds(UserInfoService users, int diamonds)
     {
         UserInfo info = users.FindOne();
         info.SetDiamondFree(diamonds - (info.Diamond - info.DiamondFree));

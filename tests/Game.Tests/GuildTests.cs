@@ -218,6 +218,21 @@ public class GuildTests
         CloseHelp();
         Assert.Equal("Stronger together", mine.About);
 
+        // Mark: the first change is free; a second costs diamonds the player lacks (the game's message, no change).
+        Step("OnClickChangeGuildMark");
+        Step("List/000001[0]:Press");
+        Step("OnClickOK");
+        Step("OnClickOK");
+        Assert.Equal("2", mine.Icon);
+        GachaTests.SetDiamonds(SF.Get<UserInfoService>(), 4);
+        Step("OnClickChangeGuildMark");
+        Step("List/000000[0]:Press");
+        Step("OnClickOK");
+        Step("OnClickOK");
+        Assert.Equal(GameDefine.NOT_ENOUGH_DIAMOND_CHANGE_MARK, ((DialogGuildCreatConfirmViewModel)game.TopDialog).Condition);
+        Step("OnClickCancel");
+        Assert.Equal("2", mine.Icon);
+
         // History lists what happened, newest included.
         SceneManager.Instance.SwitchState(ContextEnum.SCENE_GUILD_MENU);
         game.RunUntilIdle();
