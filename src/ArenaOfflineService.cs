@@ -76,6 +76,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
         _seasonCrud = CRUDFactory.GetCRUDByModel<MasterArenaSeasonOffline>();
         _userInfoCrud = CRUDFactory.GetUserCRUDByModel<UserInfo>();
         _crudUserArenaSeason = CRUDFactory.GetCRUDByModel<UserArenaSeasonOffline>();
+        crud = _crudUserArenaSeason;
         _userInfoCommonCrud = CRUDFactory.GetCRUDByModel<UserInfoCommon>();
         _rewardCrud = CRUDFactory.GetCRUDByModel<MasterGameReward>();
     }

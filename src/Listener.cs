@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Gameprotobuf;
 
 /// <summary>
@@ -35,7 +37,7 @@ public class Listener
         dispatcher = target;
         if (dispatcher != null && !dispatcher.listeners.Contains(this))
         {
-            dispatcher.listeners.Add(this);
+            dispatcher.listeners = new List<Listener>(dispatcher.listeners) { this };
         }
     }
 
@@ -43,7 +45,8 @@ public class Listener
     {
         if (dispatcher != null)
         {
-            dispatcher.listeners.Remove(this);
+            // A new list: a handler may detach while MultiManager runs the listeners (ForEach).
+            dispatcher.listeners = dispatcher.listeners.Where(l => l != this).ToList();
             dispatcher = null;
         }
     }

@@ -9,7 +9,8 @@
 //   /api/system/session_key  -> body.sessionKey
 //   /api/system/addtoken     {token} -> body.success
 //   /api/data/check_restore  {user_id} -> body (restoring: status 600, GameDefine.DATA_IS_RESTORING_STATUS_CODE)
-//   /api/user/change_nickname {nickname} -> body.nickname (blank: 1001 NICKNAME_BLANK)
+//   /api/user/change_nickname {nickname} -> body.nickname (blank: 1001 NICKNAME_BLANK; holding one of the banned words
+//                            of WordCheck: 1004 NICKNAME_NOTGOOD_WORD)
 //   /api/log/retry           GET ?query (the client's error report) -> body
 using System;
 using System.Collections.Generic;
@@ -149,6 +150,7 @@ namespace GameServer
         {
             string nickname = call.Str("nickname");
             if (string.IsNullOrWhiteSpace(nickname)) return Envelope.Error(Envelope.NICKNAME_BLANK, "the nickname is blank");
+            if (WordCheck.HasNotGoodWord(call.State, nickname)) return Envelope.Error(Envelope.NICKNAME_NOTGOOD_WORD, "the nickname holds a banned word");
             call.User.Nickname = nickname;
             return Envelope.Ok(call, new JsonObject { ["nickname"] = nickname });
         }

@@ -106,6 +106,8 @@ namespace GameServer
         public const int USER_NOT_EXISTED = 410;
         /// <summary>Error.NICKNAME_BLANK.</summary>
         public const int NICKNAME_BLANK = 1001;
+        /// <summary>Error.NICKNAME_NOTGOOD_WORD.</summary>
+        public const int NICKNAME_NOTGOOD_WORD = 1004;
 
         /// <summary>Success: body gets the request's api_id (when it had one).</summary>
         public static ApiReply Ok(ApiCall call, JsonObject body, JsonObject top = null)

@@ -16,7 +16,8 @@
 //                                           latest other player who searched so, playing its first three monsters}
 //                                           (the team its bot plays), or NO_BOT
 //                                           when none did (the client makes up its bot).
-//   CREATE_ROOM {1 name, 2 passcode, 3 type, 6/7 max a/b, 13 room data, 14 user data, 28 for bot, 30 season, 31/32/38
+//   CREATE_ROOM {1 name, 2 passcode, 3 type, 4/5 min/max point, 6/7 max a/b, 10 friends only, 13 room data, 14 user
+//                data, 16 attributes, 26 message, 28 for bot, 30 season, 33/34 guild only, 31/32/38
 //                arena rank/class/league} -> ACCEPT_ROOM {1 user_id, 2 name, 3 RoomDto, 4 [PlayerDto]}: the sender is
 //                                           the room's master and only member; a co-op room is told to the
 //                                           host's guild (GuildSocket.NotifyBattle)
@@ -27,7 +28,7 @@
 //                                           master leaving a room not yet started closes it (CLOSE_ROOM {1 room_id})
 //   CHANGE_SLOT {1 user_id, 2 slot, 3 team}, USER_CUSTOM_DATA {1 user_id, 2 data} -> kept and sent to every member
 //   ROOM_CUSTOM_DATA {1 room_id, 2 data} -> kept and sent to the other members
-//   ALLOW_SEARCH {1 allow}               -> the room is (not) found by searches
+//   ALLOW_SEARCH {1 allow}               -> the room is (not) found by searches (a co-op room is from its making)
 //   START_GAME {1 at_least}              -> from the master, with at least that many members: the room starts and
 //                                           every member gets START_GAME
 //   BEGIN_TICK {1 duration}              -> BEGIN_TICK {1 duration, 2 tick_at, 3 server_time} to every member;
@@ -81,6 +82,14 @@ namespace GameServer
         public long TickAt { get; set; }
         public int TickDuration { get; set; }
         public byte[] CustomData { get; set; }
+        /// <summary>A co-op room's conditions (its leader level range, attributes, friends or guild only, message).</summary>
+        public long MinPoint { get; set; }
+        public long MaxPoint { get; set; }
+        public List<string> Attributes { get; set; } = new List<string>();
+        public bool CheckFriend { get; set; }
+        public bool CheckGuild { get; set; }
+        public string GuildId { get; set; }
+        public string Message { get; set; }
         public List<PvpMember> Members { get; set; } = new List<PvpMember>();
         public string MasterId { get { PvpMember m = Members.FirstOrDefault(x => x.Master); return m == null ? null : m.UserId; } }
     }
@@ -355,11 +364,18 @@ namespace GameServer
                 x.Str(5, r.MasterId);
                 x.Varint(6, (ulong)r.Members.Count);
                 x.Varint(7, string.IsNullOrEmpty(r.Passcode) ? 0UL : 1UL);
+                x.Varint(8, r.CheckFriend ? 1UL : 0UL);
                 x.Str(9, r.StageId);
                 x.Bytes(10, r.CustomData ?? new byte[0]);
+                x.Varint(11, (ulong)r.MinPoint);
+                x.Varint(12, (ulong)r.MaxPoint);
                 x.Varint(13, (ulong)r.MaxA);
                 x.Varint(14, (ulong)r.MaxB);
+                foreach (string a in r.Attributes) x.Str(19, a);
                 x.Varint(20, r.AllowSearch ? 1UL : 0UL);
+                x.Str(21, r.Message);
+                x.Varint(23, r.CheckGuild ? 1UL : 0UL);
+                x.Str(24, r.GuildId);
                 w.Bytes(1, x.ToArray());
             }
             return w.ToArray();
@@ -446,7 +462,15 @@ namespace GameServer
                 ForBot = Wire.Long(m, 28) != 0,
                 SeasonId = Wire.Str(m, 30),
                 CreatedAt = Clock.NowMs(),
+                MinPoint = Wire.Long(m, 4),
+                MaxPoint = Wire.Long(m, 5),
+                Attributes = m.ContainsKey(16) ? m[16].Select(a => Encoding.UTF8.GetString((byte[])a)).ToList() : new List<string>(),
+                CheckFriend = Wire.Long(m, 10) != 0,
+                CheckGuild = Wire.Long(m, 33) != 0,
+                GuildId = Wire.Str(m, 34),
+                Message = Wire.Str(m, 26),
             };
+            r.AllowSearch = r.Type == MULTI;   // co-op rooms are found from the start (their client sends no ALLOW_SEARCH)
             PvpMember me = Member(c, Wire.Bytes(m, 14), m, 31, 32, 38);
             me.Master = true;
             if (r.Type == MULTI) me.Slot = 1;   // co-op rooms: slot 1 is the host's, joiners take the next free one

@@ -1,7 +1,10 @@
 // Stand-in of the game's server: monster rental counters (LoginBonusService on a new day, MonsterRentalViewModel).
 //   /api/rental/reset_current_rental {} -> {}: the user's rentals of the day (UserInfo current_rental) start again at 0
 //   /api/rental/get_current_rental   {} -> body {current_rental}: the user's rentals of the day
+//   /api/userrental/release          {session_id, rental_data} -> {}: the rental of that session (RentalRecord) ends;
+//                                    a session the user had no part in is refused (2)
 // The count is the current_rental field of the user's UserInfo record as uploaded by sync_user_data.
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -12,6 +15,7 @@ namespace GameServer
         {
             s.Map("/api/rental/reset_current_rental", ResetCurrentRental, Access.Token, false, true);
             s.Map("/api/rental/get_current_rental", GetCurrentRental, Access.Token);
+            s.Map("/api/userrental/release", Release, Access.Token);
         }
 
         private static ApiReply ResetCurrentRental(ApiCall call)
@@ -23,6 +27,15 @@ namespace GameServer
                 info["current_rental"] = 0;
                 u.SetRecord("UserInfo", u.UserId, info.ToJsonString());
             }
+            return Envelope.Ok(call, new JsonObject());
+        }
+
+        private static ApiReply Release(ApiCall call)
+        {
+            string id = call.Str("session_id");
+            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (x.HostUserId == call.User.UserId || x.GuestUserId == call.User.UserId));
+            if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no rental " + id);
+            r.Released = true;
             return Envelope.Ok(call, new JsonObject());
         }
 

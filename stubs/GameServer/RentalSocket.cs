@@ -39,6 +39,8 @@ namespace GameServer
         public string MonsterId { get; set; }
         public long RentalAt { get; set; }
         public long ReleaseAt { get; set; }
+        /// <summary>Ended early or at its time by one side's release (/api/userrental/release).</summary>
+        public bool Released { get; set; }
     }
 
     public sealed partial class State

@@ -248,7 +248,7 @@ namespace GameServer
             string json;
             lock (_lock)
             {
-                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs, Guilds = Guilds, NextGuildNumber = NextGuildNumber, HeroesScores = HeroesScores }, FileOptions);
+                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs, Guilds = Guilds, NextGuildNumber = NextGuildNumber, HeroesScores = HeroesScores, NotGoodWords = NotGoodWords }, FileOptions);
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
@@ -270,6 +270,7 @@ namespace GameServer
                 Guilds = s.Guilds ?? new Dictionary<string, GuildRec>();
                 NextGuildNumber = s.NextGuildNumber > 0 ? s.NextGuildNumber : NextGuildNumber;
                 HeroesScores = s.HeroesScores ?? HeroesScores;
+                NotGoodWords = s.NotGoodWords ?? NotGoodWords;
             }
         }
 
@@ -281,6 +282,7 @@ namespace GameServer
             public Dictionary<string, GuildRec> Guilds { get; set; }
             public long NextGuildNumber { get; set; }
             public Dictionary<string, Dictionary<string, Dictionary<string, long>>> HeroesScores { get; set; }
+            public List<string> NotGoodWords { get; set; }
         }
     }
 

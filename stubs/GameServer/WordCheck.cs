@@ -1,5 +1,6 @@
 // Stand-in of the game's server: the banned-word check (NotGoodWordService: chat, passcodes). The server keeps its list
-// of banned words (State.NotGoodWords, empty unless a test or run adds some through State.AddNotGoodWords).
+// of banned words (State.NotGoodWords, empty unless a test or run adds some through State.AddNotGoodWords; kept in the
+// state file), which change_nickname checks too.
 //   /api/check/notgoodword  {message_content} -> body.not_good_word: whether the text holds one of the banned words
 //                           (case-insensitive).
 using System;
@@ -29,11 +30,14 @@ namespace GameServer
 
         private static ApiReply Check(ApiCall call)
         {
-            string text = call.Str("message_content") ?? string.Empty;
-            bool bad;
-            lock (call.State.SyncRoot)
-                bad = call.State.NotGoodWords.Any(w => !string.IsNullOrEmpty(w) && text.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
-            return Envelope.Ok(call, new JsonObject { ["not_good_word"] = bad });
+            return Envelope.Ok(call, new JsonObject { ["not_good_word"] = HasNotGoodWord(call.State, call.Str("message_content") ?? string.Empty) });
+        }
+
+        /// <summary>Whether the text holds one of the banned words (also the nickname check of change_nickname).</summary>
+        public static bool HasNotGoodWord(State state, string text)
+        {
+            lock (state.SyncRoot)
+                return state.NotGoodWords.Any(w => !string.IsNullOrEmpty(w) && text.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
         }
     }
 }

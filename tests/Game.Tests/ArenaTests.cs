@@ -202,13 +202,7 @@ public class ArenaTests
         string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
         int before;
         lock (st.SyncRoot) before = st.PvpHistory.Count(h => h.UserId == me);
-        game.Tap("OnPanelBattleClick");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
-        game.Tap("OnSelectEvrarioMode");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleEvraRioRuleConfirmViewModel, 3000));
-        game.RunUntilIdle();
-        game.Tap("OnSelectEvrarioMode");
-        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        OpenPvPMode();
         game.Tap("OnSelectAutoJoin");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
         lock (st.SyncRoot) Assert.Contains("NO_BOT " + me, st.PvpLog);
@@ -244,13 +238,7 @@ public class ArenaTests
             System.Net.WebSockets.WebSocketMessageType.Binary, true, default).Wait();
         Func<GameServer.PvpRoom> room = () => { lock (st.SyncRoot) return st.PvpRooms.Values.FirstOrDefault(r => r.Passcode == "かきく"); };
         Assert.True(game.RunUntil(g => room() != null, 600));
-        game.Tap("OnPanelBattleClick");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
-        game.Tap("OnSelectEvrarioMode");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleEvraRioRuleConfirmViewModel, 3000));
-        game.RunUntilIdle();
-        game.Tap("OnSelectEvrarioMode");
-        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        OpenPvPMode();
         game.Tap("OnSelectSearch");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM_LIST, 600));
         var list = (SceneEvrarioRoomListViewModel)game.CurrentScreen;
@@ -368,6 +356,18 @@ public class ArenaTests
             configs.Update(old);
             SF.Get<MasterAppSettingService>().Reset();
         }
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+    }
+
+    /// <summary>From My Page: the battle dialog's PvP mode, its rule confirmed, to the PvP mode screen.</summary>
+    void OpenPvPMode()
+    {
+        game.Tap("OnPanelBattleClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
+        game.Tap("OnSelectEvrarioMode");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleEvraRioRuleConfirmViewModel, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnSelectEvrarioMode");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
     }
 

@@ -43,6 +43,16 @@ public class SettingsTests
         game.Tap("OnClickOK");
         game.RunUntilIdle();
 
+        // A name holding one of the server's banned words: change_nickname refuses it (1004), the game's message.
+        game.Server.State.AddNotGoodWords("dummkopf");
+        game.Tap("inputFieldNickName:set_text", "Dummkopf99");
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel, 600));
+        Assert.Equal(GameDefine.NICKNAME_NOT_GOOD_WORD, DialogTitle());
+        Assert.Equal(before, user.Nickname);
+        game.Tap("OnClickOK");
+        game.RunUntilIdle();
+
         game.Tap("inputFieldNickName:set_text", "Bobby");
         game.Tap("OnClickOK");
         game.RunUntilIdle();
