@@ -7,8 +7,7 @@ using MiniJSON;
 /// The store of one model: an in-memory cache of its records keyed by id, backed by one table
 /// (id, value JSON) of StorageManager when the table is persistent. The cache is filled from the
 /// table on first use (and again after Reset). Writes go to the cache first and then to the table;
-/// with isAsync the table write runs on a worker thread and the callback comes back on the main
-/// thread.
+/// with isAsync the callback comes back on the main thread.
 /// </summary>
 public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, new()
 {
@@ -407,8 +406,8 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 	#region write
 
 	/// <summary>
-	/// Runs the table write now, or on a worker thread when isAsync; the result is set and the
-	/// callback is called (on the main thread) once it has run.
+	/// Runs the table write now, so a later read of the table (FindOneFromDB) sees it; the result
+	/// is set and the callback is called once it has run (queued on the main thread when isAsync).
 	/// </summary>
 	protected void Store(Func<bool> write, bool isAsync, Action finishCallback, CRUDActionResult result)
 	{
@@ -422,18 +421,15 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 		}
 		if (isAsync)
 		{
-			ThreadUtil.Run(() =>
+			bool ret = write();
+			if (result != null)
 			{
-				bool ret = write();
-				if (result != null)
-				{
-					result.SetResult(ret);
-				}
-				if (finishCallback != null)
-				{
-					Loom.QueueOnMainThread(finishCallback);
-				}
-			});
+				result.SetResult(ret);
+			}
+			if (finishCallback != null)
+			{
+				Loom.QueueOnMainThread(finishCallback);
+			}
 		}
 		else
 		{
@@ -450,8 +446,7 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 	}
 
 	/// <summary>
-	/// Adds or replaces the record under its id. With a callback the table write runs on a worker
-	/// thread.
+	/// Adds or replaces the record under its id. With a callback it is called on the main thread.
 	/// </summary>
 	public virtual T Insert(T t, Action finishCallback = null, CRUDActionResult result = null)
 	{

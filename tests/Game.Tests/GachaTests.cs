@@ -257,15 +257,13 @@ public class GachaTests
 
     // A present the server made for the user (a UserGift server record), taken by the game's server data sync (what
     // its 15-second SyncDataInterval runs) and received in the present box from My Page.
-    void ReceiveGift(string fields, bool message = true)
+    internal void ReceiveGift(string fields, bool message = true)
     {
         string id = Guid.NewGuid().ToString();
         long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         game.Server.State.AddServerRecord(Users.FindOne().Id, "UserGift", id, "{\"id\":\"" + id + "\",\"version\":0,\"last_update\":" + now
             + ",\"source_type\":\"ADMIN_SEND_GIFT\",\"receive_date\":" + now + ",\"title\":\"From the staff\",\"trace_info\":{}," + fields + "}");
-        bool synced = false;
-        SceneManager.Instance.StartCoroutine(ServerDataService.Sync(() => synced = true, (retry, e) => synced = true, (a, b, c, d) => { }));
-        Assert.True(game.RunUntil(g => synced, 600));
+        Sync(game);
         Assert.NotNull(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
         game.Tap("ButtonGiftBox:SwitchNow");
         Shown(ContextEnum.SCENE_PRESENT);
@@ -278,6 +276,14 @@ public class GachaTests
             game.RunUntilIdle();
         }
         Assert.Null(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
+    }
+
+    /// <summary>The game's server data sync (what its 15-second SyncDataInterval runs).</summary>
+    internal static void Sync(GameHost game)
+    {
+        bool synced = false;
+        SceneManager.Instance.StartCoroutine(ServerDataService.Sync(() => synced = true, (retry, e) => synced = true, (a, b, c, d) => { }));
+        Assert.True(game.RunUntil(g => synced, 600));
     }
 
     void Choose(string gachaId)

@@ -12,7 +12,9 @@ public class QuestTests
 {
     readonly GameHost game;
 
-    public QuestTests(GameFixture fixture) { game = fixture.Game; }
+    readonly GachaTests gacha;
+
+    public QuestTests(GameFixture fixture) { game = fixture.Game; gacha = new GachaTests(fixture); }
 
     internal static void SetStamina(int value)
     {
@@ -163,6 +165,60 @@ public class QuestTests
         Assert.Equal("5", screen.CurSelectArea.Id);
         Assert.True(screen.IsShowStage);
         Back();
+    }
+
+    // Ticket quests: with no quest ticket the battle menu's ticket button shows the game's message and nothing is spent; a
+    // ticket (51) received in the present box opens the ticket list with its area (master area 8), whose stage goes through
+    // the helper, the team check and the use-ticket confirm into the battle, which spends the ticket.
+    [Fact]
+    public void TicketStageSpendsItsTicket()
+    {
+        // The ticket button is open once the player's ticket-quest guide (push mission 65) is done: a server record of the
+        // user's missions, taken by the game's server data sync.
+        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
+        game.Server.State.AddServerRecord(me, "UserMission", "65", "{\"id\":\"65\",\"status_type\":\"DONE\",\"is_actived\":true}");
+        GachaTests.Sync(game);
+        Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission("65").StatusType);
+        CRUD<AppData.UserQuestTicket> tickets = CRUDFactory.GetCRUDByModel<AppData.UserQuestTicket>();
+        foreach (AppData.UserQuestTicket held in tickets.GetListAll()) { held.Quantity = 0; tickets.Update(held); }
+        long diamonds = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond;
+        game.Tap("OnClickEnterBattle");
+        game.RunUntilIdle();
+        game.Tap("EnterBattleControl:OnSingleClick", "false");
+        game.Tap("EnterBattleControl:OnTicketClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.Equal(GameDefine.BLOCK_NOT_ENOUGH_TICKET, ((DialogMessageViewModel)game.TopDialog).Title);
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        Assert.Equal(diamonds, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond);
+        Back();
+
+        // The present: a UserGift server record, taken by the server data sync and received in the present box.
+        gacha.ReceiveGift("\"present_type\":\"TICKET\",\"quest_ticket_obj\":{\"object_id\":\"51\",\"num\":1}");
+        Assert.Equal(1, tickets.FindById("51").Quantity);
+        Back();
+
+        OpenQuests(game, "OnTicketClick", ContextEnum.SCENE_TICKET_NEW);
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        SceneTicketNewViewModel screen = (SceneTicketNewViewModel)game.CurrentScreen;
+        int cave = screen.CurrentQuests.ToList().FindIndex(q => q.UserArea.Id == "8");
+        game.Tap("OnThisAreaClick", "@CurrentQuests[" + cave + "].UserArea");
+        game.RunUntilIdle();
+        SetStamina(10);
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnHelperItemClick", "@HelperListControl[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        game.Tap("OnConfirmSelectTeam");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogUseTicketConfirmViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.Tap("OnYesBtnClick");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        Assert.Equal("8", ((BattleViewModel)game.CurrentScreen).userStage.StageId);
+        Assert.True(game.RunUntil(g => tickets.FindById("51").Quantity == 0, 3000));
+        Assert.Equal(diamonds, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond);
+        LeaveBattle();
     }
 
     // Co-op quests: multi, everyone, event quests; the co-op area's stage opens the host's team check, whose confirm opens the
