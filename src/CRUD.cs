@@ -419,26 +419,18 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 			}
 			return;
 		}
-		if (isAsync)
+		bool ret = write();
+		if (result != null)
 		{
-			bool ret = write();
-			if (result != null)
-			{
-				result.SetResult(ret);
-			}
-			if (finishCallback != null)
+			result.SetResult(ret);
+		}
+		if (finishCallback != null)
+		{
+			if (isAsync)
 			{
 				Loom.QueueOnMainThread(finishCallback);
 			}
-		}
-		else
-		{
-			bool ret = write();
-			if (result != null)
-			{
-				result.SetResult(ret);
-			}
-			if (finishCallback != null)
+			else
 			{
 				finishCallback();
 			}
