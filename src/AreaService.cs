@@ -438,10 +438,9 @@ public class AreaService : DomainService<UserArea>, IService {
                     userArea.StartDate = TimeHelper.CurrentTimeStamp();
                 }
             }
-            if (userArea.StatusType != QuestStatusTypeEnum.NEW) {
                 // All() is true for an empty stage list too, so an area with no stages counts as
                 // complete here.
-                if (userArea.UserStageList.All(s => s.StatusType == QuestStatusTypeEnum.COMPLETED)) {
+                if (userArea.StatusType != QuestStatusTypeEnum.NEW && userArea.UserStageList.All(s => s.StatusType == QuestStatusTypeEnum.COMPLETED)) {
                     isCompleteArea = true;
                     userArea.StatusType = QuestStatusTypeEnum.COMPLETED;
                     userArea.CompletedDate = TimeHelper.CurrentTimeStamp();
@@ -478,7 +477,6 @@ public class AreaService : DomainService<UserArea>, IService {
                         }
                     }
                 }
-            }
             List<UserStage> lstStage = stageService.GetListStage(areaId);
             // An area whose stage list is empty is deactivated.
             if (!lstStage.Any()) {

@@ -239,6 +239,11 @@ public class DialogMenuBattleViewModel : DialogTimeScaleContext
         {
             userOptionService.SaveUserOption(uOption);
         }
+        // Closed by its button or the battle's back tap (not ForceHide): the time AfterShow stopped runs again.
+        if (Time.timeScale == 0 && Ref.Battle() != null && Ref.Battle().model.BattleInfo == BattleType.NORMAL && Ref.Battle().model.curTurn.info.type != TurnEnum.EndGame)
+        {
+            Ref.Battle().PauseTimeScale(false);
+        }
     }
 
     public void OnLeftBtnClick(bool isLeft)

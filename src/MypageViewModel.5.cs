@@ -604,10 +604,8 @@ public partial class MypageViewModel : SceneContext
             SearchRoom();
         }
 
-        // First() throws if PrecompletedPushMission is empty, so that sequence must hold at least
-        // one entry; a null entry means no pre-completed mission is pending and the start dialog
-        // is skipped.
-        _preUserMission = missionService.PrecompletedPushMission.Values.First();
+        // Null when no pre-completed mission is pending; the start dialog is then skipped.
+        _preUserMission = missionService.PrecompletedPushMission.Values.FirstOrDefault();
         // With no completed gifts and a pending pre-completed mission, the start dialog is shown
         // and the rest of the method is skipped; its close path rechecks the missions through
         // OnReceiveRewardVer2.

@@ -244,7 +244,7 @@ public class SceneEvrarioRoom : SceneContext
         }
         MultiManager._Instance.BlockJoin(ids);
         isKeepRoom = true;
-        SceneManager.Instance.SwitchState(ContextEnum.SCENE_PVP_SETTING, GetAvailableTypes(members.Count));
+        SceneManager.Instance.ForSwitchState(ContextEnum.SCENE_PVP_SETTING, GetAvailableTypes(members.Count));
     }
 
     public void OnKick(PvPData.PvPRoomMember member)
@@ -464,9 +464,15 @@ public class SceneEvrarioRoom : SceneContext
                 }
             }
         }
+        // In 1 vs 1 the monster selection has nothing to choose: each player plays his first three
+        // monsters, as in the auto-match's 1 vs 1 rooms.
+        if (MultiManager._Instance.GetMaxMemberNum(PlayerTeam.TeamA) == 1 && MultiManager._Instance.GetMaxMemberNum(PlayerTeam.TeamB) == 1)
+        {
+            MultiManager._Instance.UserSelectMonster(MultiManager._Instance.Me.Id, new List<int> { 0, 1, 2 });
+        }
         isKeepRoom = true;
         RemoveCallbacks();
-        SceneManager.Instance.SwitchState(ContextEnum.SCENE_EVRARIO_SELECT_MONSTER, IsHost, true, isPvpArenaRule);
+        SceneManager.Instance.ForSwitchState(ContextEnum.SCENE_EVRARIO_SELECT_MONSTER, IsHost, true, isPvpArenaRule);
     }
 
     private void OnKicked(KickRoomMsg msg)

@@ -146,9 +146,9 @@ namespace AppData
 					return UserGroupChallengeMission.StatusType;
 
 				} else {
-					// With no user record, the group counts as COMPLETED when every mission is NEW
-					// or COMPLETED. This is also true when the mission list is empty.
-					if (ListMasterChallengeMissions.All(s => s.StatusType == MissionStatusTypeEnum.NEW || s.StatusType == MissionStatusTypeEnum.COMPLETED))
+					// With no user record, the group counts as COMPLETED when every mission is COMPLETED
+					// or DONE. This is also true when the mission list is empty.
+					if (ListMasterChallengeMissions.All(s => s.StatusType == MissionStatusTypeEnum.DONE || s.StatusType == MissionStatusTypeEnum.COMPLETED))
 					{
 						return MissionStatusTypeEnum.COMPLETED;
 					}
@@ -185,9 +185,9 @@ namespace AppData
 		
 		public int ProgressChallengeMission
 		{
-			// Counts missions that are NEW or COMPLETED, the same two states that StatusType
+			// Counts missions that are COMPLETED or DONE, the same two states that StatusType
 			// treats as done. For example, 3 of 5 missions in those states gives 3 out of 5.
-			get{ return ListMasterChallengeMissions.Count(s => s.StatusType == MissionStatusTypeEnum.NEW || s.StatusType == MissionStatusTypeEnum.COMPLETED); }
+			get{ return ListMasterChallengeMissions.Count(s => s.StatusType == MissionStatusTypeEnum.DONE || s.StatusType == MissionStatusTypeEnum.COMPLETED); }
 		}
 
 		public MasterGameReward MasterGameReward

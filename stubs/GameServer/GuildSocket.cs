@@ -335,6 +335,13 @@ namespace GameServer
                 byte[] b = Bytes(f, field);
                 return b == null ? null : Encoding.UTF8.GetString(b);
             }
+
+            /// <summary>Every value of a repeated string field.</summary>
+            public static List<string> Strs(Dictionary<int, List<object>> f, int field)
+            {
+                List<object> l;
+                return f.TryGetValue(field, out l) ? l.Select(b => Encoding.UTF8.GetString((byte[])b)).ToList() : new List<string>();
+            }
         }
     }
 }

@@ -28,6 +28,8 @@
 //                                           master leaving a room not yet started closes it (CLOSE_ROOM {1 room_id})
 //   CHANGE_SLOT {1 user_id, 2 slot, 3 team}, USER_CUSTOM_DATA {1 user_id, 2 data} -> kept and sent to every member
 //   ROOM_CUSTOM_DATA {1 room_id, 2 data} -> kept and sent to the other members
+//   UPDATE_SLOTS {1 [TeamInfo {1 user_id, 2 slot, 3 team}]} -> from the master: kept, and sent to every member as
+//                                           SERVER_UPDATE_TEAM (the same list)
 //   ALLOW_SEARCH {1 allow}               -> the room is (not) found by searches (a co-op room is from its making)
 //   START_GAME {1 at_least}              -> from the master, with at least that many members: the room starts and
 //                                           every member gets START_GAME
@@ -36,7 +38,7 @@
 //   GAMETALK / PRIVATE_GAMETALK          -> relayed unchanged to the other members
 //   UPDATE_BATTLE_RESULT_GACHI           -> no answer (the result is kept from /api/arena/end_battle, Arena.cs)
 //   CANCEL_MATCHING                      -> no answer; the sender's ranked search is forgotten
-// A member whose connection has closed is dropped from its room when the room is next used.
+// A member whose connection closes leaves its room as by QUIT_ROOM (the others are told).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -126,7 +128,8 @@ namespace GameServer
         private const string RoomKey = "pvp-room";
         private const int ERROR = 0, GAMETALK = 3, PRIVATE_GAMETALK = 4, CREATE_ROOM = 9, JOIN_ROOM = 10, ACCEPT_ROOM = 11,
             QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
-            USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, KEEP_CONNECT = 39,
+            USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, SERVER_UPDATE_TEAM = 36,
+            UPDATE_SLOTS = 38, KEEP_CONNECT = 39,
             BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
             CANCEL_MATCHING = 60, BOT_INFO_MATCHING = 61, NO_BOT = 62;
         private const int MULTI = 0, PVP_NORMAL = 1, PVP_GACHI = 2, PVP_GACHI_OFFLINE = 3;
@@ -135,6 +138,7 @@ namespace GameServer
         public static void Map(Server s)
         {
             s.Sockets.OnMessage(Path, (c, data, binary) => OnMessage(s, c, data));
+            s.Sockets.OnClose(Path, c => OnClose(s, c));
             // The client pings on a wall-clock timer (time_ping seconds) and drops the socket when no PONG came for
             // connect_time_out seconds of game time; frames run faster than the wall clock here, so it pings each second.
             if (!s.StartupSettings.ContainsKey("time_ping")) s.StartupSettings["time_ping"] = 1;
@@ -168,6 +172,7 @@ namespace GameServer
                     case CHANGE_SLOT: ChangeSlot(s, c, m, open, outs); break;
                     case USER_CUSTOM_DATA: UserData(s, c, m, open, outs); break;
                     case ROOM_CUSTOM_DATA: RoomData(s, c, m, open, outs); break;
+                    case UPDATE_SLOTS: UpdateSlots(s, c, m, Wire.Bytes(pack, 2) ?? new byte[0], open, outs); break;
                     case ALLOW_SEARCH:
                         { PvpRoom r = RoomOf(s.State, c); if (r != null) r.AllowSearch = Wire.Long(m, 1) != 0; }
                         break;
@@ -192,6 +197,18 @@ namespace GameServer
             foreach (Out o in outs) await o.To.Send(o.Frame).ConfigureAwait(false);
         }
 
+        private static async Task OnClose(Server s, WsConnection c)
+        {
+            List<Out> outs = new List<Out>();
+            lock (s.State.SyncRoot)
+            {
+                if (RoomOf(s.State, c) != null) s.Log("protobuf socket: connection of " + Me(c) + " closed in a room");
+                Leave(s, c, null, outs);
+                foreach (Out o in outs) s.State.PvpLog.Add(Name(Wire.Long(Wire.Read(o.Frame), 1)) + " " + (o.To.User != null ? o.To.User.UserId : "?"));
+            }
+            foreach (Out o in outs) await o.To.Send(o.Frame).ConfigureAwait(false);
+        }
+
         private static string Name(long type)
         {
             switch (type)
@@ -205,6 +222,7 @@ namespace GameServer
                 case CLOSE_ROOM: return "CLOSE_ROOM";
                 case USER_CUSTOM_DATA: return "USER_CUSTOM_DATA";
                 case SEARCH_ROOM_RESULT: return "SEARCH_ROOM_RESULT";
+                case SERVER_UPDATE_TEAM: return "SERVER_UPDATE_TEAM";
                 case BEGIN_TICK: return "BEGIN_TICK";
                 case EXIST_MATCH_ENEMY_GACHI: return "EXIST_MATCH_ENEMY_GACHI";
                 case BOT_INFO_MATCHING: return "BOT_INFO_MATCHING";
@@ -223,6 +241,7 @@ namespace GameServer
                 case START_GAME: return "START_GAME";
                 case GAMETALK: return "GAMETALK";
                 case GET_TICK: return "GET_TICK";
+                case UPDATE_SLOTS: return "UPDATE_SLOTS";
                 case UPDATE_BATTLE_RESULT_GACHI: return "UPDATE_BATTLE_RESULT_GACHI";
                 case CANCEL_MATCHING: return "CANCEL_MATCHING";
                 default: return Name(type);
@@ -464,7 +483,7 @@ namespace GameServer
                 CreatedAt = Clock.NowMs(),
                 MinPoint = Wire.Long(m, 4),
                 MaxPoint = Wire.Long(m, 5),
-                Attributes = m.ContainsKey(16) ? m[16].Select(a => Encoding.UTF8.GetString((byte[])a)).ToList() : new List<string>(),
+                Attributes = Wire.Strs(m, 16),
                 CheckFriend = Wire.Long(m, 10) != 0,
                 CheckGuild = Wire.Long(m, 33) != 0,
                 GuildId = Wire.Str(m, 34),
@@ -571,6 +590,22 @@ namespace GameServer
             w.Str(1, r.Id);
             if (r.CustomData != null) w.Bytes(2, r.CustomData);
             foreach (WsConnection x in Others(r, c, open)) outs.Add(To(x, ROOM_CUSTOM_DATA, w.ToArray()));
+        }
+
+        private static void UpdateSlots(Server s, WsConnection c, Dictionary<int, List<object>> m, byte[] teams, List<WsConnection> open, List<Out> outs)
+        {
+            PvpRoom r = RoomOf(s.State, c);
+            if (r == null) { outs.Add(Error(c, NOT_IN_ROOM, "not in a room")); return; }
+            if (!r.Members.First(x => x.ConnectionId == c.Id).Master) return;
+            foreach (byte[] info in m.ContainsKey(1) ? m[1].Cast<byte[]>() : Enumerable.Empty<byte[]>())
+            {
+                Dictionary<int, List<object>> t = Wire.Read(info);
+                PvpMember p = r.Members.FirstOrDefault(x => x.UserId == Wire.Str(t, 1));
+                if (p == null) continue;
+                p.Slot = (uint)Wire.Long(t, 2);
+                p.Team = (int)Wire.Long(t, 3);
+            }
+            foreach (WsConnection x in Members(r, open)) outs.Add(To(x, SERVER_UPDATE_TEAM, teams));
         }
 
         private static void Start(Server s, WsConnection c, Dictionary<int, List<object>> m, List<WsConnection> open, List<Out> outs)

@@ -33,7 +33,8 @@ namespace GameServer
         private static ApiReply Release(ApiCall call)
         {
             string id = call.Str("session_id");
-            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (x.HostUserId == call.User.UserId || x.GuestUserId == call.User.UserId));
+            RentalRecord r;
+            lock (call.State.SyncRoot) r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (x.HostUserId == call.User.UserId || x.GuestUserId == call.User.UserId));
             if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no rental " + id);
             r.Released = true;
             return Envelope.Ok(call, new JsonObject());

@@ -135,7 +135,7 @@ namespace GameServer
                 Monster = Pb.Bytes(msg, 1) ?? new byte[0],
                 HostData = Pb.Bytes(msg, 2) ?? new byte[0],
                 MonsterId = Pb.Str(msg, 4),
-                RentUsers = All(msg, 5).Select(b => Encoding.UTF8.GetString((byte[])b)).ToList(),
+                RentUsers = Pb.Strs(msg, 5),
                 HasPosition = msg.ContainsKey(6) && msg.ContainsKey(7),
             };
             if (session.HasPosition)
@@ -333,12 +333,6 @@ namespace GameServer
         private static double Double(Dictionary<int, List<object>> m, int field)
         {
             return BitConverter.Int64BitsToDouble(Pb.Long(m, field));
-        }
-
-        private static IEnumerable<object> All(Dictionary<int, List<object>> m, int field)
-        {
-            List<object> v;
-            return m.TryGetValue(field, out v) ? v : Enumerable.Empty<object>();
         }
     }
 }

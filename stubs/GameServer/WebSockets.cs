@@ -3,7 +3,8 @@
 // arena), /ws/protobuf/rental (rental), /ws/guild (guild chat and the guild API tunnel), and the InfoWS path
 // /noti5/ws?tok={token}. A connection is accepted (HttpListener AcceptWebSocketAsync), tied to the user of its token,
 // and each binary or text message is handed to the handler set for its path with OnMessage; with no handler the
-// message is only logged. Send/Broadcast write back. The message protocols (protobuf) are left to later jobs.
+// message is only logged; OnOpen/OnClose handlers run when a connection on their path opens and when it has closed.
+// Send/Broadcast write back. The message protocols (protobuf) are left to later jobs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,6 +54,7 @@ namespace GameServer
         private readonly Server _server;
         private readonly Dictionary<string, WsMessageHandler> _handlers = new Dictionary<string, WsMessageHandler>(StringComparer.Ordinal);
         private readonly Dictionary<string, Action<WsConnection>> _onOpen = new Dictionary<string, Action<WsConnection>>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Func<WsConnection, Task>> _onClose = new Dictionary<string, Func<WsConnection, Task>>(StringComparer.Ordinal);
         private readonly List<WsConnection> _connections = new List<WsConnection>();
 
         internal WebSockets(Server server)
@@ -69,6 +71,12 @@ namespace GameServer
         public void OnOpen(string path, Action<WsConnection> handler)
         {
             _onOpen[path] = handler;
+        }
+
+        /// <summary>Sets what runs when a connection on a path has closed (it is no longer in Connections).</summary>
+        public void OnClose(string path, Func<WsConnection, Task> handler)
+        {
+            _onClose[path] = handler;
         }
 
         public List<WsConnection> Connections
@@ -126,6 +134,18 @@ namespace GameServer
                 lock (_connections) _connections.Remove(c);
                 _server.Log("websocket closed " + path);
                 c.Socket.Dispose();
+                Func<WsConnection, Task> close;
+                if (_onClose.TryGetValue(path, out close))
+                {
+                    try
+                    {
+                        await close(c).ConfigureAwait(false);
+                    }
+                    catch (Exception e)
+                    {
+                        _server.Log("websocket close handler of " + path + " failed: " + e.Message);
+                    }
+                }
             }
         }
 

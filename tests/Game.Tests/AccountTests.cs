@@ -26,15 +26,8 @@ public class AccountTests
     {
         SceneManager.Instance.MainMenuViewModel.FooterButtons[index].SwitchScene();
         game.RunUntilIdle();
-        DeclineCampaignOffer();
-    }
-
-    /// <summary>My Page brings the 5-day campaign gacha's offer (once QuestTests has met its first day) whenever its day
-    /// has changed, as NextDay's clock does both ways: the player declines it.</summary>
-    void DeclineCampaignOffer()
-    {
-        if (game.TopDialog is DialogCG5DayConfirmShowViewModel) Tap("OnClickYes");
-        if (game.TopDialog is DialogCampaignGacha5DayMonsterViewModel) { Tap("OnClickCancel"); Tap("OnClickYes"); }
+        // My Page brings the campaign offer whenever its day has changed, as NextDay's clock does both ways.
+        Tutorial.DeclineCampaignOffer(game);
     }
 
     /// <summary>Runs body with the server stand-in's clock (and the client's, which follows it) one day after the last
@@ -131,7 +124,7 @@ public class AccountTests
                 Assert.Equal(1, CRUDFactory.GetCRUDByModel<AppData.UserLoginBonusStamp>().FindById("9001").Day);
                 Assert.Contains(SF.Get<GiftboxService>().GetListGift(), g => g.Gold == 1000);
                 Tap("OnClickOk");
-                DeclineCampaignOffer(); // the new day's campaign offer comes after the card
+                Tutorial.DeclineCampaignOffer(game); // the new day's campaign offer comes after the card
                 Assert.Null(game.TopDialog);
             });
         }

@@ -14,7 +14,8 @@ using Xunit;
 // Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row); the
 // generated team meets a training bot; given up, the match ends on the training result.
 // Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history, played to
-// its result. Private room: found by its passcode in the room list and joined.
+// its result. Private room: found by its passcode in the room list and joined; the master's 1 vs 1 layout takes the
+// client on to the monster selection.
 [Collection("Game")]
 public class ArenaTests
 {
@@ -232,7 +233,7 @@ public class ArenaTests
         using var bob = new System.Net.WebSockets.ClientWebSocket();
         bob.ConnectAsync(new Uri("ws://127.0.0.1:" + game.Server.Port + "/ws/protobuf/connect?token=bobtoken&user_name=Bob"), default).Wait();
         var monster = new BattleProto.UserMonster { Id = "bob-61", MonsterId = "61", Level = 1, Atk = 80, Def = 40, Speed = 50, Hp = 500, AttributeType = "FIRE", ActiveSkillList = new List<CommonObj.ItemNum>() };
-        byte[] team = BattleProto.PlayerData.SerializeToBytes(new BattleProto.PlayerData { ListUserMonster = new List<BattleProto.UserMonster> { monster } });
+        byte[] team = BattleProto.PlayerData.SerializeToBytes(new BattleProto.PlayerData { ListUserMonster = new List<BattleProto.UserMonster> { monster, monster, monster } });
         byte[] create = Gameprotobuf.CreateRoomMsg.SerializeToBytes(new Gameprotobuf.CreateRoomMsg { RoomName = "Bob", Passcode = "かきく", RoomType = Gameprotobuf.RoomType.PVP_NORMAL, MaxPlayerA = 1, MaxPlayerB = 1, RoomCustomData = team, UserCustomData = team });
         bob.SendAsync(Gameprotobuf.MessagePackage.SerializeToBytes(new Gameprotobuf.MessagePackage { Type = Gameprotobuf.MessagePackage.MessageCode.CREATE_ROOM, Msg = create, package_type = Gameprotobuf.MessagePackage.PackageType.ROOM }),
             System.Net.WebSockets.WebSocketMessageType.Binary, true, default).Wait();
@@ -266,9 +267,21 @@ public class ArenaTests
         game.RunUntilIdle(); // the list's row view holds the room the tap passes
         game.Tap("OnThisRoomClick", list.roomList[0]);
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM && ((SceneEvrarioRoom)g.CurrentScreen).IsFull, 3000));
-        lock (st.SyncRoot) Assert.Equal(2, room().Members.Count);
-        game.Tap("OnLeaveClick");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogConfirmNewTypeViewModel, 600));
+        GameServer.PvpMember me;
+        string master;
+        lock (st.SyncRoot) { Assert.Equal(2, room().Members.Count); me = room().Members.Single(p => !p.Master); master = room().MasterId; }
+        // Bob, the master, sends the 1 vs 1 layout: the client goes on to the monster selection with its first three
+        // monsters; Bob never starts, so the client gives up there and leaves.
+        var slots = new Gameprotobuf.UpdateSlots { TeamInfos = new List<Gameprotobuf.TeamInfo> {
+            new Gameprotobuf.TeamInfo { UserId = master, Slot = 1, Team = Gameprotobuf.PlayerTeam.TeamA },
+            new Gameprotobuf.TeamInfo { UserId = me.UserId, Slot = 2, Team = Gameprotobuf.PlayerTeam.TeamB } } };
+        bob.SendAsync(Gameprotobuf.MessagePackage.SerializeToBytes(new Gameprotobuf.MessagePackage { Type = Gameprotobuf.MessagePackage.MessageCode.UPDATE_SLOTS, Msg = Gameprotobuf.UpdateSlots.SerializeToBytes(slots), package_type = Gameprotobuf.MessagePackage.PackageType.ROOM }),
+            System.Net.WebSockets.WebSocketMessageType.Binary, true, default).Wait();
+        Func<List<int>> picks = () => { lock (st.SyncRoot) return BattleProto.PlayerData.Deserialize(me.CustomData).SelectMonster; };
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_SELECT_MONSTER && picks().Count == 3, 3000));
+        Assert.Equal(new List<int> { 0, 1, 2 }, picks());
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMessageViewModel, 3000));
+        Assert.Equal(GameDefine.PVP_ROOM_DISCONNECT_TITLE, ((DialogMessageViewModel)game.TopDialog).Title);
         game.Tap("OnClickOK");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_MODE, 3000));
         lock (st.SyncRoot) Assert.Single(room().Members);
@@ -382,10 +395,7 @@ public class ArenaTests
             if (game.TopDialog is DialogWebViewViewModel) game.Tap("ClickBack");
             else if (game.TopDialog is DialogFirstAccessArenaLeague) game.Tap("OnClickOk");
             else if (game.TopDialog is DialogGachiStart) game.Tap("OnCloseDialog");
-            // My Page's once-a-day 5-day campaign gacha offer, declined as a player: open, cancel, confirm.
-            else if (game.TopDialog is DialogCG5DayConfirmShowViewModel) game.Tap("OnClickYes");
-            else if (game.TopDialog is DialogCampaignGacha5DayMonsterViewModel) game.Tap("OnClickCancel");
-            else if (game.TopDialog is DialogConfirmCampaignGacha5DayViewModel) game.Tap("OnClickYes");
+            else if (game.TopDialog is DialogCG5DayConfirmShowViewModel) Tutorial.DeclineCampaignOffer(game);
             else break;
             game.RunUntilIdle();
         }

@@ -182,7 +182,7 @@ public class FriendTests
         Assert.True(game.RunUntil(g => CRUDFactory.GetCRUDByModel<AppData.UserInfoCommon>().FindById(dave.UserId)?.Leader != null, 600));
 
         QuestTests.OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
-        game.Tap("OnThisAreaClick", "@CurSelectArea");
+        game.Tap("AreaList/000000[0]:OnClickArea"); // area 1's row: completed by QuestTests, so the list chose no area
         game.RunUntilIdle();
         QuestTests.SetStamina(10);
         CRUD<AppData.UserInfo> users = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();

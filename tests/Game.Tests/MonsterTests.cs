@@ -37,9 +37,7 @@ public class MonsterTests
     void Home()
     {
         Footer(1);
-        // My Page offers the 5-day campaign gacha once a day (in the whole suite QuestTests meets it first): the player closes it.
-        if (game.TopDialog is DialogCG5DayConfirmShowViewModel) TapAndWait("OnClickYes");
-        if (game.TopDialog is DialogCampaignGacha5DayMonsterViewModel) { TapAndWait("OnClickCancel"); TapAndWait("OnClickYes"); }
+        Tutorial.DeclineCampaignOffer(game);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
         Assert.Null(game.TopDialog);
     }

@@ -311,6 +311,9 @@ public class QuestTests
         game.RunFrames(60);
         TryTap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null);
         TryTap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
+        game.Tap("ClickBack"); // the battle's menu stops the battle's time; closed by its button, the battle goes on
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        game.Tap("OnCloseDialog");
         game.Tap("battleUI/autoToggle:ChangeStatus");
         for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
         Assert.True(battle.IsEndAnim);
@@ -323,6 +326,7 @@ public class QuestTests
         AppData.UserInfo after = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
         Assert.True(after.Exp > exp && after.Gold > gold);
         Assert.Equal(QuestStatusTypeEnum.COMPLETED, SF.Get<StageService>().FindById("1", true).StatusType);
+        Assert.Equal(QuestStatusTypeEnum.COMPLETED, SF.Get<AreaService>().GetUserArea(SF.Get<StageService>().FindById("1", true).AreaId).StatusType); // its area's only stage
         Tutorial.QuestReward(game); // its monster panel's taps lead on to the good job
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GOOD_JOB_SINGLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
         game.Tap("OnFinishQuest"); // the game's own way back, which clears the battle's objects

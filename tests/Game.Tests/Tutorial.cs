@@ -68,6 +68,14 @@ public static class Tutorial
         Shown(game, ContextEnum.SCENE_MYPAGE, 6000);
     }
 
+    /// <summary>My Page's once-a-day 5-day campaign gacha offer (from QuestTests' first stage clear on), declined as a
+    /// player: open, cancel, confirm.</summary>
+    public static void DeclineCampaignOffer(GameHost game)
+    {
+        if (game.TopDialog is DialogCG5DayConfirmShowViewModel) { game.Tap("OnClickYes"); game.RunUntilIdle(); }
+        if (game.TopDialog is DialogCampaignGacha5DayMonsterViewModel) { game.Tap("OnClickCancel"); game.RunUntilIdle(); game.Tap("OnClickYes"); game.RunUntilIdle(); }
+    }
+
     static void Shown(GameHost game, ContextEnum screen, int frames = 3000)
     {
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == screen && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, frames), "not shown: " + screen + " (" + game.CurrentScreenEnum + ")");

@@ -1,7 +1,9 @@
 // Stand-in for the Foundation.Databinding library (Foundation.Databinding.View.BindingContext): the component that
 // connects a model to the binders on its GameObject and below it. Its model is DataInstance: set explicitly (list
-// items, detail panels) or, when never set, the IObservableModel component on the same GameObject (the view model), or
-// with ModelMember the named member of the model of the context above (a row's button bound to a member of the row).
+// items, detail panels) or, when never set, the component named by ViewModel (the library's context bound to a view
+// model component, such as a list row's controller on the row's root), else the IObservableModel component on the same
+// GameObject (the view model), or with ModelMember the named member of the model of the context above (a row's button
+// bound to a member of the row).
 // A subscribed binder gets the current value of each bound member at once (read by reflection: property, field or
 // parameterless method, dotted paths allowed). When the model raises OnBindingUpdate, the message's value goes to the
 // binders bound to that member name. Setting DataInstance again refreshes every binder.
@@ -23,6 +25,9 @@ namespace Foundation.Databinding.View
         /// <summary>When set, the model is this member of the model of the context above (the library's context
         /// bound to a parent's property).</summary>
         public string ModelMember;
+
+        /// <summary>When set, the model is this component (the library's context bound to a view model component).</summary>
+        public MonoBehaviour ViewModel;
 
         /// <summary>The model shown by the binders of this context.</summary>
         public virtual object DataInstance
@@ -245,6 +250,11 @@ namespace Foundation.Databinding.View
         {
             if (gameObject == null)
             {
+                return;
+            }
+            if (ViewModel != null)
+            {
+                SetModel(ViewModel);
                 return;
             }
             if (!string.IsNullOrEmpty(ModelMember))
