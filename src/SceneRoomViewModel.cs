@@ -206,6 +206,31 @@ public class SceneRoomViewModel : SceneContext
         }
     }
 
+    /// <summary>
+    /// The host of a QR room shows the room as a QR code, in the form the guest's scan is read in
+    /// (MultiManager.GetRoomInfoFromURL).
+    /// </summary>
+    public void OnShowQRCode()
+    {
+        var curRoom = MultiManager._Instance.CurRoomMsg;
+        if (IsHost && curRoom != null && curRoom.Room != null)
+        {
+            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QR_CODE, null, "room_id=" + curRoom.Room.Id + "&point_type=" + roomSetting.PointType
+                + "&from=" + multiType + "&type=" + Battle.BattleType.MULTI + "&stage_id=" + userStage.StageId);
+        }
+    }
+
+    /// <summary>
+    /// The host of a LINE room shares the invite (message, area, stage, passcode).
+    /// </summary>
+    public void OnInviteLine()
+    {
+        if (IsHost && MultiManager._Instance.CurRoomMsg != null)
+        {
+            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_INVITE_MULTI_VIA_LINE, null, roomSetting.Message ?? string.Empty, userArea.AreaName, userStage.Title, roomSetting.PassCode);
+        }
+    }
+
     public void OnLeaveClick()
     {
         RemoveCallbacks();
