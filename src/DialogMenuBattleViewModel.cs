@@ -240,6 +240,15 @@ public class DialogMenuBattleViewModel : DialogTimeScaleContext
             userOptionService.SaveUserOption(uOption);
         }
         // Closed by its button or the battle's back tap (not ForceHide): the time AfterShow stopped runs again.
+        ResumeBattleTime();
+    }
+
+    /// <summary>
+    /// Resumes time only if this menu paused it: time is stopped, the battle is NORMAL and the
+    /// game has not ended.
+    /// </summary>
+    private void ResumeBattleTime()
+    {
         if (Time.timeScale == 0 && Ref.Battle() != null && Ref.Battle().model.BattleInfo == BattleType.NORMAL && Ref.Battle().model.curTurn.info.type != TurnEnum.EndGame)
         {
             Ref.Battle().PauseTimeScale(false);
@@ -345,12 +354,7 @@ public class DialogMenuBattleViewModel : DialogTimeScaleContext
             {
                 return;
             }
-            // Resumes time only if this menu paused it: time is stopped, the battle is NORMAL and
-            // the game has not ended.
-            if (Time.timeScale == 0 && Ref.Battle().model.BattleInfo == BattleType.NORMAL && Ref.Battle().model.curTurn.info.type != TurnEnum.EndGame)
-            {
-                Ref.Battle().PauseTimeScale(false);
-            }
+            ResumeBattleTime();
         }
         catch (Exception)
         {
