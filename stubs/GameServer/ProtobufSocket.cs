@@ -192,7 +192,7 @@ namespace GameServer
                         s.Log("protobuf socket: message type " + type + " ignored");
                         break;
                 }
-                foreach (Out o in outs) s.State.PvpLog.Add(Name(Wire.Long(Wire.Read(o.Frame), 1)) + " " + (o.To.User != null ? o.To.User.UserId : "?"));
+                LogOuts(s.State, outs);
             }
             foreach (Out o in outs) await o.To.Send(o.Frame).ConfigureAwait(false);
         }
@@ -204,9 +204,15 @@ namespace GameServer
             {
                 if (RoomOf(s.State, c) != null) s.Log("protobuf socket: connection of " + Me(c) + " closed in a room");
                 Leave(s, c, null, outs);
-                foreach (Out o in outs) s.State.PvpLog.Add(Name(Wire.Long(Wire.Read(o.Frame), 1)) + " " + (o.To.User != null ? o.To.User.UserId : "?"));
+                LogOuts(s.State, outs);
             }
             foreach (Out o in outs) await o.To.Send(o.Frame).ConfigureAwait(false);
+        }
+
+        /// <summary>Each out-frame's type and addressee into PvpLog (the caller holds the state's lock).</summary>
+        private static void LogOuts(State st, List<Out> outs)
+        {
+            foreach (Out o in outs) st.PvpLog.Add(Name(Wire.Long(Wire.Read(o.Frame), 1)) + " " + (o.To.User != null ? o.To.User.UserId : "?"));
         }
 
         private static string Name(long type)
