@@ -121,7 +121,7 @@ public class ArenaTests
         groups.Insert(bots);
         try
         {
-            SetAppVersion(me, "3.2.0");
+            SetAppVersion(game, me, "3.2.0");
             foreach (int footer in new[] { 0, 1 })
             {
                 SceneManager.Instance.MainMenuViewModel.FooterButtons[footer].SwitchScene();
@@ -178,7 +178,7 @@ public class ArenaTests
             groups.Delete(bots.Id);
             configs.Delete(training.Id);
             SF.Get<MasterAppSettingService>().Reset();
-            SetAppVersion(me, null);
+            SetAppVersion(game, me, null);
         }
         foreach (int footer in new[] { 0, 1 })
         {
@@ -295,7 +295,7 @@ public class ArenaTests
 
     /// <summary>The server's copy of the user's UserInfo gets the app version it was registered with (null: none, the
     /// game's 1.0.0), sent as a server record by the next server data sync.</summary>
-    void SetAppVersion(string me, string version)
+    internal static void SetAppVersion(GameHost game, string me, string version)
     {
         GameServer.State st = game.Server.State;
         lock (st.SyncRoot)

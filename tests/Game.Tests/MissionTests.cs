@@ -212,15 +212,7 @@ public class MissionTests
     // checked for the player (MissionService.UpdateUserMission) and the challenge missions are listed anew.
     void SetVersion(string version)
     {
-        GameServer.State st = game.Server.State;
-        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
-        lock (st.SyncRoot)
-        {
-            var info = System.Text.Json.Nodes.JsonNode.Parse(st.FindUser(me).GetRecord("UserInfo", me)).AsObject();
-            info.Remove("app_version");
-            if (version != null) info["app_version"] = version;
-            st.AddServerRecord(me, "UserInfo", me, info.ToJsonString());
-        }
+        ArenaTests.SetAppVersion(game, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id, version);
         GachaTests.Sync(game);
         Assert.Equal(version ?? "1.0.0", VersionControl.UserVersion);
         SF.Get<MissionService>().UpdateUserMission(true);
