@@ -1,5 +1,6 @@
 // Stand-in for the device's local notification service (the game's native LocalPushHelper): a plain stand-in that
-// records the notifications the game schedules (message, seconds from now, id); nothing is ever shown.
+// records the notifications the game schedules (message, seconds from now, id) and prints each one scheduled and each
+// cancel; nothing is ever shown.
 using System;
 using System.Collections.Generic;
 
@@ -39,13 +40,17 @@ public static class LocalPushHelper
                 FireAtUtc = DateTime.UtcNow.AddSeconds(delaySeconds)
             });
         }
+        UnityEngine.Debug.Log("[LocalPush] scheduled #" + id + " in " + delaySeconds + " s: " + message);
     }
 
     public static void CancelAllPush()
     {
+        int count;
         lock (_scheduled)
         {
+            count = _scheduled.Count;
             _scheduled.Clear();
         }
+        UnityEngine.Debug.Log("[LocalPush] all cancelled (" + count + " scheduled)");
     }
 }

@@ -3,7 +3,10 @@
 // it to its server are kept in the device's preferences. No push ever arrives unless a test calls Deliver (or Open, a tapped push).
 // GAME_OPENED_PUSH=<push data JSON> (environment, for a host run): the game was opened from that push; its data goes to
 // the game once, when the game registers for pushes (as the device hands over the push it was started from).
+// An opened push's data {"action_link", "extra_param", "notification_id"}: its notification id goes to the game's
+// SendPushTypeToServer before the data goes to DidReceiveRemotePush.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class ServerPushHelper
@@ -66,10 +69,17 @@ public static class ServerPushHelper
         NativeMessage.Send(_objectName, _pushMethod, pushMessage);
     }
 
-    /// <summary>The player taps a push in the device's notification list (tests): its data ({"action_link", "extra_param"})
-    /// goes to the registered object's DidReceiveRemotePush, as the native plug-in sends a tapped push.</summary>
+    /// <summary>The player taps a push in the device's notification list (tests): its notification id goes to the
+    /// registered object's SendPushTypeToServer and its data ({"action_link", "extra_param"}) to DidReceiveRemotePush,
+    /// as the native plug-in sends a tapped push.</summary>
     public static bool Open(string pushData)
     {
+        Dictionary<string, object> data = MiniJSON.Json.Deserialize(pushData) as Dictionary<string, object>;
+        object id;
+        if (data != null && data.TryGetValue("notification_id", out id) && id != null)
+        {
+            NativeMessage.Send(_objectName, "SendPushTypeToServer", id.ToString());
+        }
         return NativeMessage.Send(_objectName, "DidReceiveRemotePush", pushData);
     }
 }

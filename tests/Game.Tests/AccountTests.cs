@@ -204,17 +204,12 @@ public class AccountTests
         game.RunUntilIdle();
         Assert.Empty(LocalPushHelper.Scheduled);
 
-        // A push the player opened the game from is reported when My Page shows.
-        SceneManager.Instance.SendPushTypeToServer("push-42");
-        Footer(0);
-        Footer(1);
-        lock (St.SyncRoot) Assert.Equal(1, St.FindUser(Info.Id).OpenedPushes["push-42"]);
-
-        // A push the player taps on My Page opens the screen its action link names.
-        Assert.True(ServerPushHelper.Open("{\"action_link\":\"GACHA\",\"extra_param\":\"1302\"}"));
+        // A push the player taps on My Page opens the screen its action link names; its id is reported when My Page shows.
+        Assert.True(ServerPushHelper.Open("{\"action_link\":\"GACHA\",\"extra_param\":\"1302\",\"notification_id\":\"push-42\"}"));
         game.RunUntilIdle();
         Assert.Equal(ContextEnum.SCENE_GACHA, game.CurrentScreenEnum);
         BackToMyPage();
+        lock (St.SyncRoot) Assert.Equal(1, St.FindUser(Info.Id).OpenedPushes["push-42"]);
     }
     [Fact]
     public void PresentBox_MonsterSelectTicket_ChosenMonsterJoinsTheBox()
