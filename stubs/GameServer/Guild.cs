@@ -3,7 +3,8 @@
 // state file with the users).
 // What one call changes the next shows. Status codes are the ones the client's guild screens branch on:
 //   1001 guild full (approve), 1030 guild full (join), 1004 no such guild, 1006 bad name, 1007 bad about, 1013 same name, 1016 already in a guild,
-//   1020 not a member, 1022 not master/sub-master, 1023 no such request, 1027 members remain (disband),
+//   1010 a name holding a banned word, 1009 an about text holding one (the banned words of WordCheck),
+//   1020 not a member, 1022 not master/sub-master, 1023 no such request, 1027 members remain (disband), 1104 the scouted player turned scouting off,
 //   1026 checked in today, 1031 the master may not leave, 1032 a sub-master may not leave, 1033 not a sub-master.
 // Paths (prefix /api/guild/): get_my_guild, active_guild, recommend, search, get, join, cancel_request, auto_join,
 // join_newbie, over_newbie_rank, check_guild_name, check_guild_about, create, leave, disband, get_member,
@@ -105,7 +106,7 @@ namespace GameServer
     {
         public const int FULL = 1001, NO_GUILD = 1004, NAME_ERR = 1006, ABOUT_ERR = 1007, SAME_NAME = 1013, IN_GUILD = 1016,
             NOT_MEMBER = 1020, NOT_PERMITTED = 1022, NO_REQUEST = 1023, MEMBERS_REMAIN = 1027, MASTER_LEAVE = 1031,
-            SUB_LEAVE = 1032, NOT_SUB = 1033, JOIN_FULL = 1030, CHECKED_IN = 1026;
+            SUB_LEAVE = 1032, NOT_SUB = 1033, JOIN_FULL = 1030, CHECKED_IN = 1026, NG_NAME = 1010, NG_ABOUT = 1009, SCOUT_OFF = 1104;
         /// <summary>GuildConfig defaults (max_guild_member, max_sub_main).</summary>
         public const int MaxMember = 30, MaxSub = 3, MaxName = 12, MaxAbout = 100;
 
@@ -123,7 +124,7 @@ namespace GameServer
             s.Map(p + "join_newbie", JoinNewbie, Access.Token);
             s.Map(p + "over_newbie_rank", call => Envelope.Ok(call, new JsonObject()), Access.Token);
             s.Map(p + "check_guild_name", call => Reply(call, CheckName(call, call.Str("name"), null)), Access.Token);
-            s.Map(p + "check_guild_about", call => Reply(call, CheckAbout(call.Str("about"))), Access.Token);
+            s.Map(p + "check_guild_about", call => Reply(call, CheckAbout(call, call.Str("about"))), Access.Token);
             s.Map(p + "create", Create, Access.Token);
             s.Map(p + "leave", Leave, Access.Token);
             s.Map(p + "disband", Disband, Access.Token);
@@ -138,7 +139,7 @@ namespace GameServer
             s.Map(p + "dissmiss_submaster", DismissSub, Access.Token);
             s.Map(p + "retire_submaster", RetireSub, Access.Token);
             s.Map(p + "check_change_guild_name", call => Reply(call, CheckName(call, call.Str("name"), MyGuild(call))), Access.Token);
-            s.Map(p + "check_change_guild_about", call => Reply(call, CheckAbout(call.Str("about"))), Access.Token);
+            s.Map(p + "check_change_guild_about", call => Reply(call, CheckAbout(call, call.Str("about"))), Access.Token);
             s.Map(p + "check_change_guild_mark", call => Reply(call, MyGuild(call) == null ? NOT_MEMBER : 0), Access.Token);
             s.Map(p + "update_info", UpdateInfo, Access.Token);
             s.Map(p + "history", History, Access.Token);
@@ -256,14 +257,16 @@ namespace GameServer
         {
             name = name == null ? string.Empty : name.Trim();
             if (name.Length == 0 || name.Length > MaxName) return NAME_ERR;
+            if (WordCheck.HasNotGoodWord(call.State, name)) return NG_NAME;
             if (call.State.Guilds.Values.Any(g => g != own && string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase))) return SAME_NAME;
             return 0;
         }
 
-        private static int CheckAbout(string about)
+        private static int CheckAbout(ApiCall call, string about)
         {
             about = about == null ? string.Empty : about.Trim();
-            return about.Length == 0 || about.Length > MaxAbout ? ABOUT_ERR : 0;
+            if (about.Length == 0 || about.Length > MaxAbout) return ABOUT_ERR;
+            return WordCheck.HasNotGoodWord(call.State, about) ? NG_ABOUT : 0;
         }
 
         /// <summary>The caller's guild when the caller is its master (or a sub-master, when allowed), else the error code.</summary>
@@ -399,7 +402,7 @@ namespace GameServer
         {
             if (MyGuild(call) != null) return Fail(IN_GUILD);
             int code = CheckName(call, call.Str("name"), null);
-            if (code == 0) code = CheckAbout(call.Str("about"));
+            if (code == 0) code = CheckAbout(call, call.Str("about"));
             if (code != 0) return Fail(code);
             GuildRec g = NewGuild(call.State, call.Str("name").Trim(), call.Str("about").Trim(), call.Str("icon"), call.Bool("is_auto_join", true));
             GuildMemberRec m = AddMember(call, g, call.User.UserId, "MASTER");
@@ -548,7 +551,7 @@ namespace GameServer
             if (g == null) return Fail(code);
             JsonObject j = call.Json;
             if (j.ContainsKey("name") && (code = CheckName(call, call.Str("name"), g)) != 0) return Fail(code);
-            if (j.ContainsKey("about") && (code = CheckAbout(call.Str("about"))) != 0) return Fail(code);
+            if (j.ContainsKey("about") && (code = CheckAbout(call, call.Str("about"))) != 0) return Fail(code);
             bool markChanged = false;
             if (j.ContainsKey("name")) { g.Name = call.Str("name").Trim(); AddHistory(call, g, "CHANGE_NAME"); }
             if (j.ContainsKey("icon")) { markChanged = g.IconChanged && g.Icon != call.Str("icon"); g.Icon = call.Str("icon") ?? string.Empty; g.IconChanged = true; AddHistory(call, g, "CHANGE_MARK"); }
@@ -587,7 +590,7 @@ namespace GameServer
             string target = call.Str("client_id") ?? string.Empty;
             if (call.State.FindUser(target) == null) return Fail(NOT_MEMBER);
             if (call.State.GuildOf(target) != null) return Fail(IN_GUILD);
-            if (call.State.ScoutOff.Contains(target)) return Fail(NOT_PERMITTED);
+            if (call.State.ScoutOff.Contains(target)) return Fail(SCOUT_OFF);
             g.Scouts[target] = Clock.NowMs();
             AddHistory(call, g, "SCOUT_ADD", target);
             return Envelope.Ok(call, new JsonObject());

@@ -128,6 +128,13 @@ public class GuildTests
         Assert.Contains(GameDefine.GUILD_CREAT_NAME_ERR, game.State());
         Assert.Equal(guilds, St.Guilds.Count);
         Step("OnClickOK");
+        // A name holding one of the server's banned words: the game's "not allowed name" message.
+        St.AddNotGoodWords("darn");
+        game.Tap("InputField:set_text", "DarnClub");
+        Step("OnClickOK");
+        Assert.Contains(GameDefine.GUILD_CREAT_NG_NAME, game.State());
+        lock (St.SyncRoot) St.NotGoodWords.Remove("darn");
+        Step("OnClickOK");
         game.Tap("InputField:set_text", "Phoenix");
         Step("OnClickOK");
         Step("CreateModule:OnClickInputGuildDescription");
@@ -261,8 +268,17 @@ public class GuildTests
         }
         OpenGuild(ContextEnum.SCENE_GUILD_TOP);
 
-        // Scout Frank from his profile's scout dialog, then see and cancel the scout in the guild's list.
+        // Scout Frank from his profile's scout dialog, then see and cancel the scout in the guild's list. While he has
+        // scouting off, the scout is refused with the code the game checks (GUILD_SCOUT_CLIENT_OFF_SETTING).
         AppData.UserInfoCommon target = new AppData.UserInfoCommon { Id = frank.UserId, Nickname = "Frank" };
+        int refused = 0;
+        lock (St.SyncRoot) St.ScoutOff.Add(frank.UserId);
+        SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_CONFIRM_SCOUT, DialogContext.CreateCallBacks(a => { }, a => refused = (int)a[0]), target);
+        game.RunUntilIdle();
+        Step("OnClickConfirmScout");
+        Assert.Equal(BusinessResult.GUILD_SCOUT_CLIENT_OFF_SETTING, refused);
+        Assert.False(mine.Scouts.ContainsKey(frank.UserId));
+        lock (St.SyncRoot) St.ScoutOff.Remove(frank.UserId);
         SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_CONFIRM_SCOUT, DialogContext.CreateCallBacks(a => { }, a => { }), target);
         game.RunUntilIdle();
         Step("OnClickConfirmScout");
