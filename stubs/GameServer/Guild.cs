@@ -5,7 +5,8 @@
 //   1001 guild full (approve), 1030 guild full (join), 1004 no such guild, 1006 bad name, 1007 bad about, 1013 same name, 1016 already in a guild,
 //   1010 a name holding a banned word, 1009 an about text holding one (the banned words of WordCheck),
 //   1020 not a member, 1022 not master/sub-master, 1023 no such request, 1027 members remain (disband), 1104 the scouted player turned scouting off,
-//   1026 checked in today, 1031 the master may not leave, 1032 a sub-master may not leave, 1033 not a sub-master.
+//   1026 checked in today, 1031 the master may not leave, 1032 a sub-master may not leave, 1033 not a sub-master (retire),
+//   1026 the member to dismiss is no sub-master (GuildMemberStatusCode.MemberIsMember).
 // Paths (prefix /api/guild/): get_my_guild, active_guild, recommend, search, get, join, cancel_request, auto_join,
 // join_newbie, over_newbie_rank, check_guild_name, check_guild_about, create, leave, disband, get_member,
 // get_guild_request, get_member_request, approve_request, deny_request, kick_member, change_master,
@@ -106,7 +107,7 @@ namespace GameServer
     {
         public const int FULL = 1001, NO_GUILD = 1004, NAME_ERR = 1006, ABOUT_ERR = 1007, SAME_NAME = 1013, IN_GUILD = 1016,
             NOT_MEMBER = 1020, NOT_PERMITTED = 1022, NO_REQUEST = 1023, MEMBERS_REMAIN = 1027, MASTER_LEAVE = 1031,
-            SUB_LEAVE = 1032, NOT_SUB = 1033, JOIN_FULL = 1030, CHECKED_IN = 1026, NG_NAME = 1010, NG_ABOUT = 1009, SCOUT_OFF = 1104;
+            SUB_LEAVE = 1032, NOT_SUB = 1033, JOIN_FULL = 1030, CHECKED_IN = 1026, NG_NAME = 1010, NG_ABOUT = 1009, SCOUT_OFF = 1104, IS_MEMBER = 1026;
         /// <summary>GuildConfig defaults (max_guild_member, max_sub_main).</summary>
         public const int MaxMember = 30, MaxSub = 3, MaxName = 12, MaxAbout = 100;
 
@@ -527,7 +528,7 @@ namespace GameServer
             if (g == null) return Fail(code);
             GuildMemberRec t = g.Member(call.Str("mem_id") ?? string.Empty);
             if (t == null) return Fail(NOT_MEMBER);
-            if (t.Role != "SUBMASTER") return Fail(NOT_SUB);
+            if (t.Role != "SUBMASTER") return Fail(IS_MEMBER);
             t.Role = "MEMBER";
             AddHistory(call, g, "DISMISS_SUB_MASTER", t.UserId);
             return Envelope.Ok(call, new JsonObject());
