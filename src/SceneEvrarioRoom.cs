@@ -256,12 +256,16 @@ public class SceneEvrarioRoom : SceneContext
         MultiManager._Instance.KickUser(MultiManager._Instance.Me.Id, member.Id);
     }
 
+    /// <summary>
+    /// Shows the room as a QR code, in the form the scan is read in (MultiManager.GetRoomInfoFromURL).
+    /// </summary>
     public void OnShowQRCode()
     {
         var curRoom = MultiManager._Instance.CurRoomMsg;
         if (curRoom != null && curRoom.Room != null)
         {
-            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QR_CODE, null, curRoom.Room.Id);
+            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QR_CODE, null, "room_id=" + curRoom.Room.Id + "&point_type=" + curRoom.Room.PointType
+                + "&type=" + Battle.BattleType.PVP + "&arena=" + isPvpArenaRule);
         }
     }
 
