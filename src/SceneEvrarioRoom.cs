@@ -269,6 +269,33 @@ public class SceneEvrarioRoom : SceneContext
         }
     }
 
+    /// <summary>
+    /// The host sets or clears the room's passcode (DialogPvPPasscode); a passcode search then finds the room.
+    /// </summary>
+    public void OnPasscodeClick()
+    {
+        var curRoom = MultiManager._Instance.CurRoomMsg;
+        if (!IsHost || !isInRoom || curRoom == null || curRoom.Room == null)
+        {
+            return;
+        }
+        var setting = new RoomSetting("EVRARIO_PLAY_TIMES");
+        setting.PassCode = curRoom.Room.Passcode;
+        SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_PVP_PASSCODE, DialogContext.CreateCallBacks(new Callback(OnPasscodeSet)), setting);
+    }
+
+    public void OnPasscodeSet(params object[] args)
+    {
+        var setting = args != null && args.Length > 0 ? args[0] as RoomSetting : null;
+        var curRoom = MultiManager._Instance.CurRoomMsg;
+        if (setting == null || !isInRoom || curRoom == null || curRoom.Room == null)
+        {
+            return;
+        }
+        curRoom.Room.Passcode = setting.PassCode;
+        MultiManager._Instance.ChangePasscode(setting.PassCode);
+    }
+
     public void OnInviteLine()
     {
         var curRoom = MultiManager._Instance.CurRoomMsg;

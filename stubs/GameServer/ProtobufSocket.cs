@@ -31,6 +31,7 @@
 //   UPDATE_SLOTS {1 [TeamInfo {1 user_id, 2 slot, 3 team}]} -> from the master: kept, and sent to every member as
 //                                           SERVER_UPDATE_TEAM (the same list)
 //   ALLOW_SEARCH {1 allow}               -> the room is (not) found by searches (a co-op room is from its making)
+//   CHANGE_PASSCODE {1 passcode}         -> from the master: kept (a passcode search then finds the room)
 //   START_GAME {1 at_least}              -> from the master, with at least that many members: the room starts and
 //                                           every member gets START_GAME
 //   BEGIN_TICK {1 duration}              -> BEGIN_TICK {1 duration, 2 tick_at, 3 server_time} to every member;
@@ -129,7 +130,7 @@ namespace GameServer
         private const int ERROR = 0, GAMETALK = 3, PRIVATE_GAMETALK = 4, CREATE_ROOM = 9, JOIN_ROOM = 10, ACCEPT_ROOM = 11,
             QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
             USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, SERVER_UPDATE_TEAM = 36,
-            UPDATE_SLOTS = 38, KEEP_CONNECT = 39,
+            UPDATE_SLOTS = 38, KEEP_CONNECT = 39, CHANGE_PASSCODE = 40,
             BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
             CANCEL_MATCHING = 60, BOT_INFO_MATCHING = 61, NO_BOT = 62;
         private const int MULTI = 0, PVP_NORMAL = 1, PVP_GACHI = 2, PVP_GACHI_OFFLINE = 3;
@@ -175,6 +176,12 @@ namespace GameServer
                     case UPDATE_SLOTS: UpdateSlots(s, c, m, Wire.Bytes(pack, 2) ?? new byte[0], open, outs); break;
                     case ALLOW_SEARCH:
                         { PvpRoom r = RoomOf(s.State, c); if (r != null) r.AllowSearch = Wire.Long(m, 1) != 0; }
+                        break;
+                    case CHANGE_PASSCODE:
+                        {
+                            PvpRoom r = RoomOf(s.State, c);
+                            if (r != null && r.MasterId == Me(c)) r.Passcode = string.IsNullOrEmpty(Wire.Str(m, 1)) ? null : Wire.Str(m, 1);
+                        }
                         break;
                     case START_GAME: Start(s, c, m, open, outs); break;
                     case BEGIN_TICK: Tick(s, c, (int)Wire.Long(m, 1), true, open, outs); break;
@@ -250,6 +257,7 @@ namespace GameServer
                 case UPDATE_SLOTS: return "UPDATE_SLOTS";
                 case UPDATE_BATTLE_RESULT_GACHI: return "UPDATE_BATTLE_RESULT_GACHI";
                 case CANCEL_MATCHING: return "CANCEL_MATCHING";
+                case CHANGE_PASSCODE: return "CHANGE_PASSCODE";
                 default: return Name(type);
             }
         }
