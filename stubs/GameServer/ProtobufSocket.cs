@@ -10,7 +10,10 @@
 //                                           SearchWindowMs, EXIST_MATCH_ENEMY_GACHI {1 allow_bot=false} (this one
 //                                           makes the room the other then finds); else, when the search allows a
 //                                           bot, EXIST_MATCH_ENEMY_GACHI {allow_bot=true} (the client plays its own
-//                                           bot); else nothing (the client searches again). Other searches with no
+//                                           bot); else nothing (the client searches again). A 1v1 auto-match
+//                                           (PVP_NORMAL) with no room, when another player searched so within
+//                                           SearchWindowMs, gets EXIST_MATCH (this one makes the room the other then
+//                                           finds). Other searches with no
 //                                           room get an empty SEARCH_ROOM_RESULT; a 1v1 auto-match (PVP_NORMAL) that
 //                                           asks for a bot also gets BOT_INFO_MATCHING {1 name, 2 the user data of the
 //                                           latest other player who searched so, playing its first three monsters}
@@ -21,7 +24,8 @@
 //                arena rank/class/league} -> ACCEPT_ROOM {1 user_id, 2 name, 3 RoomDto, 4 [PlayerDto]}: the sender is
 //                                           the room's master and only member; a co-op room is told to the
 //                                           host's guild (GuildSocket.NotifyBattle)
-//   JOIN_ROOM {1 room_id, 2 passcode, 5 data, 6 skip_passcode, ...} -> ACCEPT_ROOM to every member (the joiner's
+//   JOIN_ROOM {1 room_id, 2 passcode, 5 data, 6 skip_passcode, ...}, JOIN_ROOM_MATCHING (the auto-match's join, the same
+//                fields)                 -> ACCEPT_ROOM to every member (the joiner's
 //                                           id); ERROR {1 code, 2 text} when the room is gone, started, full or the
 //                                           passcode differs
 //   QUIT_ROOM                            -> QUIT_ROOM {1 user_id, 2 name, 3 team, 4 members} to the others; the
@@ -113,7 +117,7 @@ namespace GameServer
     {
         /// <summary>Open websocket rooms by id.</summary>
         public Dictionary<string, PvpRoom> PvpRooms { get; set; } = new Dictionary<string, PvpRoom>();
-        /// <summary>Last ranked search of each user (user id keys).</summary>
+        /// <summary>Last ranked or 1v1 auto-match search of each user (user id keys).</summary>
         public Dictionary<string, PvpSearch> PvpSearches { get; set; } = new Dictionary<string, PvpSearch>();
         /// <summary>Name and user data (PlayerData) of each user's last 1v1 auto-match search (user id keys): the
         /// teams the bots of other players' searches play.</summary>
@@ -131,7 +135,7 @@ namespace GameServer
             QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
             USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, SERVER_UPDATE_TEAM = 36,
             UPDATE_SLOTS = 38, KEEP_CONNECT = 39, CHANGE_PASSCODE = 40,
-            BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
+            BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH = 44, JOIN_ROOM_MATCHING = 47, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
             CANCEL_MATCHING = 60, BOT_INFO_MATCHING = 61, NO_BOT = 62;
         private const int MULTI = 0, PVP_NORMAL = 1, PVP_GACHI = 2, PVP_GACHI_OFFLINE = 3;
         private const uint ROOM_NOT_FOUND = 1, ROOM_FULL = 2, WRONG_PASSCODE = 3, NOT_IN_ROOM = 4;
@@ -168,7 +172,8 @@ namespace GameServer
                     case KEEP_CONNECT: break;
                     case SEARCH_ROOM: Search(s, c, m, outs); break;
                     case CREATE_ROOM: Create(s, c, m, outs); break;
-                    case JOIN_ROOM: Join(s, c, m, open, outs); break;
+                    case JOIN_ROOM:
+                    case JOIN_ROOM_MATCHING: Join(s, c, m, open, outs); break;
                     case QUIT_ROOM: Quit(s, c, open, outs); break;
                     case CHANGE_SLOT: ChangeSlot(s, c, m, open, outs); break;
                     case USER_CUSTOM_DATA: UserData(s, c, m, open, outs); break;
@@ -237,6 +242,7 @@ namespace GameServer
                 case SEARCH_ROOM_RESULT: return "SEARCH_ROOM_RESULT";
                 case SERVER_UPDATE_TEAM: return "SERVER_UPDATE_TEAM";
                 case BEGIN_TICK: return "BEGIN_TICK";
+                case EXIST_MATCH: return "EXIST_MATCH";
                 case EXIST_MATCH_ENEMY_GACHI: return "EXIST_MATCH_ENEMY_GACHI";
                 case BOT_INFO_MATCHING: return "BOT_INFO_MATCHING";
                 case NO_BOT: return "NO_BOT";
@@ -251,6 +257,7 @@ namespace GameServer
                 case SEARCH_ROOM: return "SEARCH_ROOM";
                 case CREATE_ROOM: return "CREATE_ROOM";
                 case JOIN_ROOM: return "JOIN_ROOM";
+                case JOIN_ROOM_MATCHING: return "JOIN_ROOM_MATCHING";
                 case START_GAME: return "START_GAME";
                 case GAMETALK: return "GAMETALK";
                 case GET_TICK: return "GET_TICK";
@@ -339,6 +346,9 @@ namespace GameServer
                 rooms = st.PvpRooms.Values.Where(r => r.Type == type && r.Passcode == passcode && !r.Started && r.MasterId != me).ToList();
             else
                 rooms = st.PvpRooms.Values.Where(r => Searchable(r, type, season, me)).OrderBy(r => r.CreatedAt).ToList();
+            bool other = auto && string.IsNullOrEmpty(passcode) && rooms.Count == 0
+                         && st.PvpSearches.Values.Any(x => x.UserId != me && x.Type == type && x.SeasonId == season && now - x.Time <= SearchWindowMs
+                                                           && !st.PvpRooms.Values.Any(r => r.Members.Any(p => p.UserId == x.UserId)));
             if (IsRanked(type) && auto && string.IsNullOrEmpty(passcode))
             {
                 if (rooms.Count > 0)
@@ -347,8 +357,6 @@ namespace GameServer
                     outs.Add(To(c, SEARCH_ROOM_RESULT, Result(rooms.Take(1))));
                     return;
                 }
-                bool other = st.PvpSearches.Values.Any(x => x.UserId != me && x.Type == type && x.SeasonId == season && now - x.Time <= SearchWindowMs
-                                                            && !st.PvpRooms.Values.Any(r => r.Members.Any(p => p.UserId == x.UserId)));
                 if (other || bot)
                 {
                     st.PvpSearches.Remove(me);
@@ -361,8 +369,17 @@ namespace GameServer
                 st.PvpSearches[me] = new PvpSearch { UserId = me, Type = type, SeasonId = season, Time = now };
                 return;
             }
+            if (type == PVP_NORMAL && other)
+            {
+                // Another player searches 1v1 too: this one makes the room (ScenePvPAutojoin.OnExistMacth) the other then finds.
+                st.PvpSearches.Remove(me);
+                outs.Add(To(c, EXIST_MATCH, new byte[0]));
+                s.Log("protobuf socket: " + me + " matched another player (makes the room)");
+                return;
+            }
             outs.Add(To(c, SEARCH_ROOM_RESULT, Result(rooms.Take(20))));
             if (type != PVP_NORMAL || !auto || !string.IsNullOrEmpty(passcode)) return;
+            st.PvpSearches[me] = new PvpSearch { UserId = me, Type = type, Time = now };
             byte[] mine = Wire.Bytes(m, 13);
             if (bot)
             {
