@@ -36,6 +36,9 @@
 //                                           SERVER_UPDATE_TEAM (the same list)
 //   ALLOW_SEARCH {1 allow}               -> the room is (not) found by searches (a co-op room is from its making)
 //   CHANGE_PASSCODE {1 passcode}         -> from the master: kept (a passcode search then finds the room)
+//   CHANGE_MAX_PLAYER {1 max_a, 2 max_b} -> from the master: kept, and sent to every member
+//   KICK {1 user_id, 2 kicked_by}        -> from the master: sent to every member, then the kicked member leaves as
+//                                           by QUIT_ROOM
 //   START_GAME {1 at_least}              -> from the master, with at least that many members: the room starts and
 //                                           every member gets START_GAME
 //   BEGIN_TICK {1 duration}              -> BEGIN_TICK {1 duration, 2 tick_at, 3 server_time} to every member;
@@ -132,8 +135,8 @@ namespace GameServer
         public const long SearchWindowMs = 6000;
         private const string RoomKey = "pvp-room";
         private const int ERROR = 0, GAMETALK = 3, PRIVATE_GAMETALK = 4, CREATE_ROOM = 9, JOIN_ROOM = 10, ACCEPT_ROOM = 11,
-            QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
-            USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, SERVER_UPDATE_TEAM = 36,
+            QUIT_ROOM = 12, PING = 13, PONG = 14, START_GAME = 15, CHANGE_SLOT = 17, KICK = 21, CLOSE_ROOM = 24, ROOM_CUSTOM_DATA = 26,
+            USER_CUSTOM_DATA = 27, SEARCH_ROOM = 28, SEARCH_ROOM_RESULT = 29, ALLOW_SEARCH = 31, CHANGE_MAX_PLAYER = 35, SERVER_UPDATE_TEAM = 36,
             UPDATE_SLOTS = 38, KEEP_CONNECT = 39, CHANGE_PASSCODE = 40,
             BEGIN_TICK = 42, GET_TICK = 43, EXIST_MATCH = 44, JOIN_ROOM_MATCHING = 47, EXIST_MATCH_ENEMY_GACHI = 53, UPDATE_BATTLE_RESULT_GACHI = 57,
             CANCEL_MATCHING = 60, BOT_INFO_MATCHING = 61, NO_BOT = 62;
@@ -182,6 +185,8 @@ namespace GameServer
                     case ALLOW_SEARCH:
                         { PvpRoom r = RoomOf(s.State, c); if (r != null) r.AllowSearch = Wire.Long(m, 1) != 0; }
                         break;
+                    case CHANGE_MAX_PLAYER: MaxPlayers(s, c, m, Wire.Bytes(pack, 2) ?? new byte[0], open, outs); break;
+                    case KICK: Kick(s, c, m, Wire.Bytes(pack, 2) ?? new byte[0], open, outs); break;
                     case CHANGE_PASSCODE:
                         {
                             PvpRoom r = RoomOf(s.State, c);
@@ -237,6 +242,8 @@ namespace GameServer
                 case PONG: return "PONG";
                 case START_GAME: return "START_GAME";
                 case CHANGE_SLOT: return "CHANGE_SLOT";
+                case KICK: return "KICK";
+                case CHANGE_MAX_PLAYER: return "CHANGE_MAX_PLAYER";
                 case CLOSE_ROOM: return "CLOSE_ROOM";
                 case USER_CUSTOM_DATA: return "USER_CUSTOM_DATA";
                 case SEARCH_ROOM_RESULT: return "SEARCH_ROOM_RESULT";
@@ -582,6 +589,25 @@ namespace GameServer
         private static void Quit(Server s, WsConnection c, List<WsConnection> open, List<Out> outs)
         {
             Leave(s, c, null, outs);
+        }
+
+        private static void MaxPlayers(Server s, WsConnection c, Dictionary<int, List<object>> m, byte[] msg, List<WsConnection> open, List<Out> outs)
+        {
+            PvpRoom r = RoomOf(s.State, c);
+            if (r == null || r.MasterId != Me(c)) return;
+            r.MaxA = (int)Wire.Long(m, 1);
+            r.MaxB = (int)Wire.Long(m, 2);
+            foreach (WsConnection x in Members(r, open)) outs.Add(To(x, CHANGE_MAX_PLAYER, msg));
+        }
+
+        private static void Kick(Server s, WsConnection c, Dictionary<int, List<object>> m, byte[] msg, List<WsConnection> open, List<Out> outs)
+        {
+            PvpRoom r = RoomOf(s.State, c);
+            PvpMember kicked = r != null && r.MasterId == Me(c) ? r.Members.FirstOrDefault(x => x.UserId == Wire.Str(m, 1) && !x.Master) : null;
+            if (kicked == null) return;
+            foreach (WsConnection x in Members(r, open)) outs.Add(To(x, KICK, msg));
+            WsConnection k = open.FirstOrDefault(x => x.Id == kicked.ConnectionId);
+            if (k != null) Leave(s, k, null, outs);
         }
 
         private static void ChangeSlot(Server s, WsConnection c, Dictionary<int, List<object>> m, List<WsConnection> open, List<Out> outs)
