@@ -11,7 +11,7 @@ using Foundation.Databinding.Model;
 /// slot by tapping it. While the room is open to search the empty slots spin. Once every slot is
 /// filled the host sends the team layout (UpdateSlot); when the server confirms it every member
 /// goes on to the monster selection. The host may kick a member (who is told so and sent back),
-/// show the room as a QR code or invite through LINE; leaving asks first.
+/// set the room's passcode, show the room as a QR code or invite through LINE; leaving asks first.
 /// Arguments: a PvPRoomAction, then for SELECT_MODE the arena-rule flag, for JOIN_ROOM and
 /// JOIN_ROOM_PRIVATE the room id, the RoomSetting and the arena-rule flag; coming back from the
 /// PvP setting: MultiRole.HOST, a flag and "unblock_join".
