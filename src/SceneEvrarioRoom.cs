@@ -11,7 +11,7 @@ using Foundation.Databinding.Model;
 /// slot by tapping it. While the room is open to search the empty slots spin. Once every slot is
 /// filled the host sends the team layout (UpdateSlot); when the server confirms it every member
 /// goes on to the monster selection. The host may kick a member (who is told so and sent back),
-/// show the room as a QR code or invite through LINE; leaving asks first.
+/// set the room's passcode, show the room as a QR code or invite through LINE; leaving asks first.
 /// Arguments: a PvPRoomAction, then for SELECT_MODE the arena-rule flag, for JOIN_ROOM and
 /// JOIN_ROOM_PRIVATE the room id, the RoomSetting and the arena-rule flag; coming back from the
 /// PvP setting: MultiRole.HOST, a flag and "unblock_join".
@@ -256,13 +256,44 @@ public class SceneEvrarioRoom : SceneContext
         MultiManager._Instance.KickUser(MultiManager._Instance.Me.Id, member.Id);
     }
 
+    /// <summary>
+    /// Shows the room as a QR code, in the form the scan is read in (MultiManager.GetRoomInfoFromURL).
+    /// </summary>
     public void OnShowQRCode()
     {
         var curRoom = MultiManager._Instance.CurRoomMsg;
         if (curRoom != null && curRoom.Room != null)
         {
-            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QR_CODE, null, curRoom.Room.Id);
+            SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_QR_CODE, null, "room_id=" + curRoom.Room.Id + "&point_type=" + curRoom.Room.PointType
+                + "&type=" + Battle.BattleType.PVP + "&arena=" + isPvpArenaRule);
         }
+    }
+
+    /// <summary>
+    /// The host sets or clears the room's passcode (DialogPvPPasscode); a passcode search then finds the room.
+    /// </summary>
+    public void OnPasscodeClick()
+    {
+        var curRoom = MultiManager._Instance.CurRoomMsg;
+        if (!IsHost || !isInRoom || curRoom == null || curRoom.Room == null)
+        {
+            return;
+        }
+        var setting = new RoomSetting("EVRARIO_PLAY_TIMES");
+        setting.PassCode = curRoom.Room.Passcode;
+        SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_PVP_PASSCODE, DialogContext.CreateCallBacks(new Callback(OnPasscodeSet)), setting);
+    }
+
+    public void OnPasscodeSet(params object[] args)
+    {
+        var setting = args != null && args.Length > 0 ? args[0] as RoomSetting : null;
+        var curRoom = MultiManager._Instance.CurRoomMsg;
+        if (setting == null || !isInRoom || curRoom == null || curRoom.Room == null)
+        {
+            return;
+        }
+        curRoom.Room.Passcode = setting.PassCode;
+        MultiManager._Instance.ChangePasscode(setting.PassCode);
     }
 
     public void OnInviteLine()
