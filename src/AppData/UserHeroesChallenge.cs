@@ -116,10 +116,7 @@ namespace AppData {
                 this.GuildRankingRewardId = JsonParser.GetString(data, "guild_ranking_reward_id", string.Empty);
                 this.PersonalRankingRewardId = JsonParser.GetString(data, "personal_ranking_reward_id", string.Empty);
                 this.ResetBattleInfo = new HeroesChallengeResetData (JsonParser.GetDict(data, "data_reset", null));
-                // This reads "hero_challenge_info", while ToDict writes
-                // "heroes_challenge_season_info"; the two keys must match for a round trip to
-                // restore the season info.
-                this.HeroesChallengeInfo = new UserHeroesChallengeSeasonInfo(JsonParser.GetDict(data, "hero_challenge_info", null));
+                this.HeroesChallengeInfo = new UserHeroesChallengeSeasonInfo(JsonParser.GetDict(data, "heroes_challenge_season_info", null));
             }
         }
 
