@@ -146,6 +146,13 @@ public class GachaTests
         Assert.Equal("8001", Result().listSkillJewel.Single().userSkillJewel.SkillJewelId);
         Assert.Equal(diamonds - 3, Users.FindOne().Diamond);
         Assert.Equal(jewels + 1, Jewels.Count());
+
+        // OK on the result: back on the gacha screen, the draw-again offer and the banner are the skill gacha's.
+        game.Tap("OnClickOKGachaResult");
+        Assert.Equal("1304", Assert.IsType<DialogGachaRareViewModel>(Dialog()).MasterGacha.Id);
+        game.Tap("OnClickCancel");
+        game.RunUntilIdle();
+        Assert.Equal("1304", ((SceneGachaViewModel)game.CurrentScreen).gachaInfoViewModel.MasterGacha.Id);
         BackToMyPage();
     }
 
@@ -292,15 +299,11 @@ public class GachaTests
         SceneGachaViewModel gacha = (SceneGachaViewModel)game.CurrentScreen;
         Func<GameHost, bool> chosen = g => !gacha.isClickChangeGacha && (gachaId == "0" ? gacha.IsShowMultiSkillGacha
             : Shows(gacha.gachaInfoViewModel.MasterGacha, gachaId) || Shows(gacha.GachaStepUpInfoViewModel.MasterGacha, gachaId));
-        // The screen may still be bringing back its last banner; the row at the gacha's place is tapped until it shows.
-        for (int i = 0; i < 3 && !(chosen(game) && game.RunUntil(g => false, 120) == false && chosen(game)); i++)
-        {
-            Assert.True(game.RunUntil(g => gacha.scrollViewGacha.listChoiceGacha.Any(c => c != null && c.MasterGacha.Id == gachaId), 600));
-            game.Tap("gachaChoiceObject[" + gacha.listMasterGacha.FindIndex(m => m.Id == gachaId) + "]:Press");
-            game.RunUntil(chosen, 600);
-        }
-        Assert.True(chosen(game));
+        // One tap on the row at the gacha's place chooses it (the first shown needs none).
+        if (!chosen(game)) game.Tap("gachaChoiceObject[" + gacha.listMasterGacha.FindIndex(m => m.Id == gachaId) + "]:Press");
+        Assert.True(game.RunUntil(chosen, 600));
         game.RunUntilIdle();
+        Assert.True(chosen(game));
     }
 
     static bool Shows(MasterGacha shown, string gachaId) { return shown != null && shown.Id == gachaId; }
