@@ -1,21 +1,21 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Helpers for Run handles: AddTo keeps a run in the list of live runs (so it is not lost while pending),
-/// AbortSafe aborts a run or a list of runs, skipping nulls and finished ones.
+/// Helpers for Run handles: AddTo puts a run in the live battle's runs (BattleControl.runs), which the battle aborts
+/// when it ends or is destroyed (StopAllRoulette), so a battle's timers stop with it; AbortSafe aborts a run or a list
+/// of runs, skipping nulls and finished ones.
 /// </summary>
 public static class RunUtils
 {
-    private static readonly List<Run> liveRuns = new List<Run>();
-
     public static Run AddTo(this Run run)
     {
-        if (run != null)
+        Battle.BattleControl battle = Ref.Battle();
+        if (run != null && battle != null)
         {
-            lock (liveRuns)
+            lock (battle.runs)
             {
-                liveRuns.RemoveAll(r => r.isDone || r.abort);
-                liveRuns.Add(run);
+                battle.runs.RemoveAll(r => r.isDone || r.abort);
+                battle.runs.Add(run);
             }
         }
         return run;
