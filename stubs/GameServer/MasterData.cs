@@ -9,8 +9,11 @@
 //                                 statement a line, gzip, AES with the session key as raw IV || cipher bytes
 //                                 (SyncViewModel.DownloadMasterDataDB -> SecurityService.DecryptByte -> GZip).
 //   /api/data/sync_resource       {segment_key} -> body {data:[], data_total, data_size, remain_data, end_of_data,
-//                                 next_segment} (ResourceService.FetchMetaResource). No resource files exist here, so
-//                                 no resource records are sent; next_segment is the resource version.
+//                                 next_segment} (ResourceService.FetchMetaResource). The resource records are the master
+//                                 rows of MasterResource, so none are sent here; next_segment is the resource version.
+//   /resource/<resource_url>      GET, also /resource_resize/ (SettingHelper.DownloadResourceServer) -> the file of the
+//                                 MasterResource row with that resource_url: empty, as no art is kept here (the engine
+//                                 stand-in makes a blank texture of it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +30,19 @@ namespace GameServer
             s.Map("/api/data/sync_masterdata", SyncMasterData, Access.Token, alwaysEncrypt: true);
             s.Map(DB_FILE_PATH, DownloadDb, Access.Token);
             s.Map("/api/data/sync_resource", SyncResource, Access.Token, alwaysEncrypt: true);
+            foreach (var row in s.Master.Rows("MasterResource"))
+            {
+                JsonObject resource = Envelope.ParseObject(row.Value);
+                string url = resource == null ? null : Envelope.Str(resource, "resource_url");
+                if (string.IsNullOrEmpty(url)) continue;
+                s.Map("/resource/" + url, DownloadResource, Access.Open);
+                s.Map("/resource_resize/" + url, DownloadResource, Access.Open);
+            }
+        }
+
+        private static ApiReply DownloadResource(ApiCall call)
+        {
+            return Envelope.Raw(new byte[0], "application/octet-stream", false);
         }
 
         private static JsonObject Record(string table, string action, long id, string valueJson)
