@@ -1,6 +1,7 @@
 // Stand-in of the game's server: the arena paths (ArenaService, ArenaOfflineService), answered from the battle results
-// the clients sent. Each user has one record a season (online and offline apart): points, wins, losses, draws, give-ups,
-// disconnects, best damage, win streak, and the history of its battles. Point rule of this stand-in: a win gives
+// the clients sent. Each user has one record a season (online and offline apart): points, league (MAIN unless the state
+// says another: no battle moves a player between leagues here), wins, losses, draws, give-ups, disconnects, best damage,
+// win streak, and the history of its battles. Point rule of this stand-in: a win gives
 // WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing.
 //   /api/arena/end_battle(_offline)   {room_id, season_id, win_type, winner, user_id_1, max_damage_1, total_damage_1,
 //                                     total_damage_2, over_time, died_user_monsters_1, ...} -> {data: ArenaResult}: the
@@ -45,6 +46,8 @@ namespace GameServer
         public string UserId { get; set; }
         public string SeasonId { get; set; }
         public long Point { get; set; }
+        /// <summary>The league (ArenaLeagueTypeEnum's names: MAIN, MASTER, PLAYOFF), sent as status_league.</summary>
+        public string League { get; set; } = "MAIN";
         public long OldPoint { get; set; }
         public long BestPoint { get; set; }
         public int OldRank { get; set; }
@@ -181,6 +184,7 @@ namespace GameServer
                 ["current_rank"] = RankOf(table, r),
                 ["current_point"] = r.Point,
                 ["current_rank_point"] = r.Point,
+                ["status_league"] = r.League,
                 ["old_rank_point"] = r.OldPoint,
                 ["best_point"] = r.BestPoint,
                 ["win"] = r.Win,
@@ -378,7 +382,7 @@ namespace GameServer
                             ["battle_result"] = h.Result,
                             ["battle_index"] = h.Index,
                             ["league_index"] = 0,
-                            ["master_league_battle"] = "MAIN",   // no league moves in this stand-in: every battle is a main-league one
+                            ["master_league_battle"] = r.League,   // no league moves in this stand-in: every battle is in the record's league
                         });
                 JsonObject info = StartPath.UserInfoCommon(call.User);
                 if (info != null) body["user_info_common"] = info;
