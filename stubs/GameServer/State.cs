@@ -248,7 +248,7 @@ namespace GameServer
             string json;
             lock (_lock)
             {
-                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs, Guilds = Guilds, NextGuildNumber = NextGuildNumber, HeroesScores = HeroesScores, NotGoodWords = NotGoodWords }, FileOptions);
+                json = JsonSerializer.Serialize(new Saved { Users = Users, NextUserNumber = NextUserNumber, OrphanActionLogs = OrphanActionLogs, Guilds = Guilds, NextGuildNumber = NextGuildNumber, HeroesScores = HeroesScores, NotGoodWords = NotGoodWords, ArenaRecords = ArenaRecords }, FileOptions);
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
@@ -271,6 +271,7 @@ namespace GameServer
                 NextGuildNumber = s.NextGuildNumber > 0 ? s.NextGuildNumber : NextGuildNumber;
                 HeroesScores = s.HeroesScores ?? HeroesScores;
                 NotGoodWords = s.NotGoodWords ?? NotGoodWords;
+                ArenaRecords = s.ArenaRecords ?? ArenaRecords;
             }
         }
 
@@ -283,6 +284,7 @@ namespace GameServer
             public long NextGuildNumber { get; set; }
             public Dictionary<string, Dictionary<string, Dictionary<string, long>>> HeroesScores { get; set; }
             public List<string> NotGoodWords { get; set; }
+            public Dictionary<string, ArenaSeasonRecord> ArenaRecords { get; set; }
         }
     }
 
