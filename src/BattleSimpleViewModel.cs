@@ -50,8 +50,6 @@ public class BattleSimpleViewModel : SceneContext
 
         masterSkill = masterSkillService.FindById(masterSkillId);
         CrowControl.SetTrigger("Idle");
-        // Setup also runs from Start, so the battle prefab may be created twice.
-        Setup();
         StartCoroutine(DelayCutIn(isHaveCutIn));
     }
     IEnumerator DelayCutIn(bool isHaveCutIn)
