@@ -13,8 +13,8 @@ namespace UnityEngine
         internal static bool s_Quit;
         static readonly List<string> s_OpenedUrls = new List<string>();
 
-        /// <summary>The writable folder under which persistentDataPath, temporaryCachePath, dataPath and
-        /// streamingAssetsPath lie. Default: a folder in the system temp directory.</summary>
+        /// <summary>The writable folder under which persistentDataPath, temporaryCachePath and dataPath lie. Default: a
+        /// folder in the system temp directory.</summary>
         public static string DataFolder
         {
             get
@@ -42,7 +42,8 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Sub("persistent"); } }
         public static string temporaryCachePath { get { return Sub("cache"); } }
         public static string dataPath { get { return Sub("data"); } }
-        public static string streamingAssetsPath { get { return Sub("streaming"); } }
+        /// <summary>The files shipped with the game: the StreamingAssets folder beside Resources.RootFolder.</summary>
+        public static string streamingAssetsPath { get { return Path.GetFullPath(Path.Combine(Resources.RootFolder, "..", "StreamingAssets")); } }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }

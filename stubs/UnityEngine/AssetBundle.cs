@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.AssetBundle, Caching, Hash128): asset bundles are not rebuilt, so every
-// load gives null and logs so; the download cache keeps nothing.
+// load gives null and logs so, but for a blank placeholder of missing art in the prefab format (its template is the
+// main asset); the download cache keeps nothing.
 using System;
 using System.Linq;
 
@@ -8,6 +9,16 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         AssetBundle() { }
+
+        GameObject m_MainAsset;
+
+        /// <summary>A bundle whose main asset is the prefab these bytes hold; null when they hold none.</summary>
+        internal static AssetBundle FromPrefabFile(byte[] bytes, string name)
+        {
+            if (bytes == null || bytes.Length == 0) return null;
+            try { return new AssetBundle { m_Name = name, m_MainAsset = PrefabLoader.FromJsonText(System.Text.Encoding.UTF8.GetString(bytes), name) }; }
+            catch (Exception) { return null; }
+        }
 
         static AssetBundle Fail(string what)
         {
@@ -27,7 +38,7 @@ namespace UnityEngine
         public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { Fail("CreateFromMemory"); return AssetBundleCreateRequest.Empty(); }
         public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
 
-        public Object mainAsset { get { return null; } }
+        public Object mainAsset { get { return m_MainAsset; } }
         public bool isStreamedSceneAssetBundle { get { return false; } }
         public bool Contains(string name) { return false; }
         public string[] GetAllAssetNames() { return new string[0]; }

@@ -169,13 +169,15 @@ namespace UnityEngine
         public Texture2D textureNonReadable { get { return texture; } }
         public void LoadImageIntoTexture(Texture2D tex) { if (tex != null && m_Done) tex.LoadImage(m_Bytes); }
 
-        /// <summary>Asset bundles are not rebuilt: always null (logged).</summary>
+        /// <summary>Asset bundles are not rebuilt: null (logged), unless the file is a blank placeholder for missing art
+        /// in the prefab format, which is then the bundle's main asset.</summary>
         public AssetBundle assetBundle
         {
             get
             {
-                Debug.LogWarning("WWW.assetBundle: asset bundles are not available in this engine stand-in (" + m_Url + ")");
-                return null;
+                AssetBundle bundle = m_Done && m_Error == null ? AssetBundle.FromPrefabFile(m_Bytes, Path.GetFileName(m_Url)) : null;
+                if (bundle == null) Debug.LogWarning("WWW.assetBundle: asset bundles are not available in this engine stand-in (" + m_Url + ")");
+                return bundle;
             }
         }
 
