@@ -58,6 +58,11 @@ public class MonsterTests
         ClickIcon(m);
         Assert.Equal(ContextEnum.SCENE_MONSTER_DETAIL, game.CurrentScreenEnum);
         Assert.Equal(m.Id, ((MonsterDetailView)game.CurrentScreen).UserMonster.Id);
+        // Where it is got: the material detail dialog names the monster, and closes back to the detail.
+        TapAndWait("OnShowMonsterArea");
+        Assert.Equal(m.MasterMonster.Title, Assert.IsType<DialogMaterialDetails>(game.TopDialog).Name);
+        TapAndWait("OnCloseDialog");
+        Assert.Null(game.TopDialog);
         TapAndWait("OnClickLockMonster");
         TapAndWait("OnClickBack");
         Assert.Equal(ContextEnum.SCENE_MONSTER_BOX_MAIN, game.CurrentScreenEnum);
