@@ -139,7 +139,7 @@ public class ShopTests
         // The monthly pass row is the test's own: on sale, it would open its buy dialog on each arrival at My Page.
         var passes = CRUDFactory.GetCRUDByModel<AppData.MasterPassBonus>();
         AppData.MasterPassBonus pass = new AppData.MasterPassBonus();
-        pass.Deserialize("{\"id\":\"1\",\"title\":\"Monthly Pass\",\"description\":\"Daily rewards for 30 days\",\"start_date\":1700000000000,\"end_date\":1900000000000,\"effect_day\":30,\"diamond_package_adr_id\":\"3\",\"diamond_package_adr_double_id\":\"3\",\"other_reward_list\":[],\"monster_for_choice_list\":[{\"id\":\"1001\",\"content\":\"\",\"priority\":1}],\"receive_monster_single_list\":[],\"receive_monster_double_list\":[]}");
+        pass.Deserialize("{\"id\":\"1\",\"title\":\"Monthly Pass\",\"description\":\"Daily rewards for 30 days\",\"start_date\":1700000000000,\"end_date\":1900000000000,\"effect_day\":30,\"default_reward_id\":\"900102\",\"monster_info_id\":\"101\",\"diamond_package_adr_id\":\"3\",\"diamond_package_adr_double_id\":\"3\",\"other_reward_list\":[],\"monster_for_choice_list\":[{\"id\":\"1001\",\"content\":\"\",\"priority\":1}],\"receive_monster_single_list\":[],\"receive_monster_double_list\":[]}");
         passes.Insert(pass);
         try { SpecialShop(); }
         finally { passes.Delete(pass.Id); }
@@ -180,6 +180,15 @@ public class ShopTests
 
         // The monthly pass, shown from its master row, is bought through billing as well: unpaid, the game's message.
         Assert.True(shop.IsShowPassBonus);
+        // The pass's detail names its monster in the monster's dialog; closing it brings the detail back.
+        game.Tap("OnClickDetailPassBonus");
+        Dialog<DialogPassBonusDetail>(game);
+        game.Tap("OnDetailMonsterClick");
+        Assert.Equal("Monster 101", Dialog<DialogInfoPassBonus>(game).MonsterName);
+        game.Tap("OnCloseDialog");
+        Dialog<DialogPassBonusDetail>(game);
+        game.Tap("OnCloseDialog");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.Tap("OnClickBuyPassBonus");
         Assert.Equal(GameDefine.BUY_DIAMOND_CANCELED_TITLE, Dialog<DialogMessageViewModel>(game).Title);
         Assert.Equal(shop.PassBonusPackage.DiamondPackage.PackageCode, IAPBinding.PurchaseRequests.Last());
