@@ -86,6 +86,11 @@ namespace Host
             GameObject battle = Child(chat.gameObject, "GuildBattleNotify");
             battle.AddComponent<MultiGuildBattleOrEvrarioNotifyViewModel>();
             ((RectTransform)battle.transform).anchoredPosition = new Vector2(0f, 85f);
+            // The black overlay of screen fades (SceneManager.ScreenFaderImg), clear and off until a fade or a battle's
+            // loading tip, which is shown on it, uses it.
+            GameObject fader = Child(root, "ScreenFader");
+            fader.AddComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
+            fader.AddComponent<Canvas>().enabled = false;
             Activate(root);
         }
 

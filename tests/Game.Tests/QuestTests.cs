@@ -40,7 +40,9 @@ public class QuestTests
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_TEAM && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
         game.RunUntilIdle();
         game.Tap("OnConfirmSelectTeam");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<ImproveTipBattleViewModel>()); // the loading tip, on the screen fader
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        Assert.True(game.RunUntil(g => UnityEngine.Object.FindObjectsOfType<ImproveTipBattleViewModel>().Length == 0, 600)); // gone once the battle has loaded
         return (BattleViewModel)game.CurrentScreen;
     }
 
