@@ -9,6 +9,23 @@ using UnityEngine;
 public class ModuleContext : BaseContext
 {
     private ContextEnum _currentContextEnum = ContextEnum.NONE;
+    private bool _wasEnabled;
+
+    /// <summary>
+    /// A module enabled again after its object was switched off (as My Page's quest banner is, by
+    /// HideEnterBattle and ShowEnterBattle) reloads its data through BeforeShow, unless
+    /// ReLoadDataOnEnable is off. The first enable is left to the owning screen, which calls
+    /// BeforeShow with its own.
+    /// </summary>
+    public override void OnEnable()
+    {
+        base.OnEnable();
+        if (_wasEnabled && ReLoadDataOnEnable)
+        {
+            BeforeShow();
+        }
+        _wasEnabled = true;
+    }
 
     /// <summary>
     /// Resolved lazily from the GameObject name, as SceneContext does: a trailing "(Clone)" is cut

@@ -67,6 +67,24 @@ public class QuestTests
     [Fact]
     public void NormalQuestStageNeedsStamina()
     {
+        // The quest entry's banner module, hidden before My Page shows and enabled again with the entry, lists the
+        // quest banners of the master.
+        var banners = CRUDFactory.GetCRUDByModel<AppData.MasterBanner>();
+        var items = CRUDFactory.GetCRUDByModel<AppData.MasterBannerItem>();
+        AppData.MasterBanner banner = new AppData.MasterBanner();
+        banner.Deserialize("{\"id\":\"8001\",\"page_id\":\"42\",\"page_list\":[\"QUEST\"],\"device_type_list\":[\"ALL\"],\"banner_item_list\":[{\"id\":8001}],\"user_filter_list\":[],\"start_date\":1,\"end_date\":0}");
+        AppData.MasterBannerItem item = new AppData.MasterBannerItem();
+        item.Deserialize("{\"id\":\"8001\",\"image_id\":\"0\"}");
+        banners.Insert(banner);
+        items.Insert(item);
+        try
+        {
+            game.Tap("OnClickEnterBattle");
+            game.RunUntilIdle();
+            Assert.Contains(UnityEngine.Object.FindObjectOfType<LoopScrollBannerQuest>().listBanner, b => b.BannerId == "8001" && b.PageId == "42");
+        }
+        finally { banners.Delete(banner.Id); items.Delete(item.Id); }
+
         OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
         SceneAreaNormalViewModel area = (SceneAreaNormalViewModel)game.CurrentScreen;
         Assert.Contains(area.CurrentQuests, q => q.UserArea.Id == "1");
