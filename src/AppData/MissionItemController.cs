@@ -204,11 +204,11 @@ namespace AppData {
 
         /// <summary>
         /// Does nothing while mainController.IsDone is true, so RemainTime, ProgressInfo and the
-        /// detail text keep their old values.
+        /// detail text keep their old values. A mission's detail screen builds its item with no list.
         /// </summary>
         public void CheckTimeProgress(){
 
-            if (!mainController.IsDone) {
+            if (mainController == null || !mainController.IsDone) {
                 if (CurMission.MasterMission.MissionType != MissionTypeEnum.NORMAL_MISSION) {
                     TimeRemain();
                 }else{

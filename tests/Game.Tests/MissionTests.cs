@@ -47,6 +47,16 @@ public class MissionTests
         Assert.Equal(gold + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
         Assert.Single(screen.lstNormalMission);
 
+        // The row's tap opens the mission's detail: its text, progress and reward; back returns to the list.
+        game.Tap("missionList/MissionItem 0:Call");
+        game.RunUntilIdle();
+        SceneMissionDetail detail = (SceneMissionDetail)game.CurrentScreen;
+        Assert.Equal(("Reach Rank 10", "Raise your rank to 10", false), (detail.MissionTitle, detail.Description, detail.IsComplete));
+        Assert.Equal((300, "G"), (detail.ListRewardItem[0].AmmoItem, detail.ListRewardItem[0].Unit));
+        game.Tap("TopHeader:BackClick");
+        game.RunUntilIdle();
+        Assert.Same(screen, game.CurrentScreen);
+
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
