@@ -286,6 +286,15 @@ public class AccountTests
             Assert.Null(game.TopDialog);
             Assert.True(SF.Get<UserPreferenceService>().GetLong(GameDefine.LAST_READ_NEWS_TIME, 0L) >= news.StartDate);
             Assert.False(MyPage.IsShowBadgeNews);
+
+            // A NEWS push opens the news screen on its item; back returns to My Page (which shows the news dialog once a
+            // run of the game when there is news).
+            Assert.True(ServerPushHelper.Open("{\"action_link\":\"NEWS\",\"extra_param\":\"9001\"}"));
+            game.RunUntilIdle();
+            Assert.Equal(("Welcome", "Thanks"), (((SceneNewsNew)game.CurrentScreen).NewsTitle, ((SceneNewsNew)game.CurrentScreen).Details));
+            Tap("TopHeader:BackClick");
+            Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
+            if (game.TopDialog is DialogNewsViewModel) Tap("OnCloseNewsScene");
         }
         finally
         {
