@@ -284,6 +284,15 @@ namespace Battle
 			stamps = SF.Get<StampService>().GetEditedStamp() ?? new List<UserStamp>();
 		}
 
+		/// <summary>
+		/// The stamp button: opens the stamp dialog, whose stamps are shown over the local player's
+		/// monster and sent to the other members (InitStamp), or on its guild tab sent to the guild chat.
+		/// </summary>
+		public void OnStamp()
+		{
+			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_STAMP_MULTI);
+		}
+
 		public UserStamp GetStampAtPosition(int position)
 		{
 			UserStamp stamp = stamps.FirstOrDefault(s => s.StampPosition == position);
