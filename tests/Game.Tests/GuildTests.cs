@@ -296,6 +296,16 @@ public class GuildTests
         game.RunUntilIdle();
         Step("OnClickSettingGuild");
         Assert.Equal(ContextEnum.SCENE_GUILD_SETTING, game.CurrentScreenEnum);
+        // The chat icon: a monster picked is sent as that monster, the leader entry (the first) as the leader ("-1").
+        Step("OnclickSetIcon");
+        SceneGuildEditChatIconViewModel icons = (SceneGuildEditChatIconViewModel)game.CurrentScreen;
+        Step("List/000001[0]/BtnIcon:Press");
+        Step("OnClickOK");
+        Assert.Equal(icons.listMonster[1].Id, mine.Member(Me).ChatIcon);
+        Step("OnclickSetIcon");
+        Step("List/000000[0]/BtnIcon:Press");
+        Step("OnClickOK");
+        Assert.Equal("-1", mine.Member(Me).ChatIcon);
         Step("OnClickChat", "false");
         Assert.False(mine.Member(Me).ShowChatShortcut);
         Step("OnClickScout", "false");
@@ -499,15 +509,16 @@ public class GuildTests
             Receive(ws); // her own message back from the room
             Assert.True(game.RunUntil(x => MultiGuildService._Instance.serverOrder == g.LastServerOrder, 300));
 
-            // The player opens the chat and sends a stamp; Eve's socket gets it.
+            // The player opens the chat and sends a stamp, one of the battle stamp dialog's guild tab; Eve's socket gets it.
             Step("OnClickGuildChat");
             Assert.Equal(1, SceneManager.Instance.MyPageRealScene.FlyController.ChatScroll.GetNumberOfCells(null)); // the open log shows Eve's message
-            SceneManager.Instance.MyPageRealScene.FlyController.OnEmoClickBattle("3");
+            string stamp = SF.Get<GuildService>().GetListGuildStamp(true).First().GuildStampId;
+            SceneManager.Instance.MyPageRealScene.FlyController.OnEmoClickBattle(stamp);
             game.RunUntil(x => false, 20);
             Guildprotobuf.MessagePackage got = Receive(ws);
             while (got.Type != Guildprotobuf.MessagePackage.MessageCode.GUILD_CHAT_ROOM) got = Receive(ws);
             Guildprotobuf.GuildChatRoomMessage chat = Guildprotobuf.GuildChatRoomMessage.Deserialize(got.Message);
-            Assert.Equal(3, chat.Emoticon);
+            Assert.Equal(int.Parse(stamp), chat.Emoticon);
             Assert.Equal(Me, chat.UserId);
             ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None).Wait();
         }
