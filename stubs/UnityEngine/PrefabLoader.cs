@@ -5,7 +5,7 @@
 // children unless they say otherwise; "fields":{"TypeName":{"field":value}} sets plain serialized values of a component,
 // an array of child paths fills an array or list field of objects or components, a string path ("" = itself, ".." = its parent,
 // "../x" = a sibling) fills a reference field, null keeps a reference field null (no placeholder), a JSON object (or an array of them) fills a serialized class's fields,
-// "a.b" names field b of the serialized object in field a, and a UnityEvent field takes persistent listeners as
+// "a.b" names field b of the serialized object in field a, "enabled":false leaves a Behaviour disabled, and a UnityEvent field takes persistent listeners as
 // [{"target":"<path>","component":"<Type>","method":"<Name>"}]: the method of that component (or of the GameObject when
 // "component" is left out) on the object at the path ("" itself), called by Invoke with the event's arguments, or with one
 // object argument given as "argument":"<path>","argumentComponent":"<Type>"). It loads as an inactive template: not in the scene, no Awake, ready for Instantiate.
@@ -95,6 +95,7 @@ namespace UnityEngine
                     foreach (JsonProperty f in comp.Value.EnumerateObject())
                     {
                         // "a.b" reaches field b of the serialized object in field a.
+                        if (f.Name == "enabled" && c is Behaviour b && f.Value.ValueKind == JsonValueKind.False) { b.m_Enabled = false; continue; }
                         object owner = c;
                         string[] parts = f.Name.Split('.');
                         for (int i = 0; i < parts.Length - 1 && owner != null; i++)
