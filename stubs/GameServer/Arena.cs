@@ -17,7 +17,7 @@
 //   /api/arena/get_top1_all_season    {} -> {data: the first-ranked row of each season}
 //   /api/arena/get_arena_point_history(_offline) {season_id, distance} -> {user_info_common, best_point, list_history:
 //                                     the caller's last `distance` battles, newest first}
-//   /api/arena/get_playoff_history    {season_id} -> as above, the play-off battles (none are played here)
+//   /api/arena/get_playoff_history    {season_id} -> as above, the battles played while the record's league was PLAYOFF
 //   /api/pvp/inserthistorypvp         {monster_1..3: {card_session_id, sum_power, monster_id, monster_power,
 //                                     user_monster}} -> {}: the caller's 1v1 team kept in the PvP history
 //   /api/pvp/gethistorypvp            {monster_1..3 as above} -> {history_data: [{user_monster}]}: the monsters of the
@@ -38,6 +38,8 @@ namespace GameServer
         public long Point { get; set; }
         public string Result { get; set; }
         public int Index { get; set; }
+        /// <summary>The record's league when the battle was played (null: the record's league).</summary>
+        public string League { get; set; }
     }
 
     /// <summary>A user's record of one arena season.</summary>
@@ -48,6 +50,10 @@ namespace GameServer
         public long Point { get; set; }
         /// <summary>The league (ArenaLeagueTypeEnum's names: MAIN, MASTER, PLAYOFF), sent as status_league.</summary>
         public string League { get; set; } = "MAIN";
+        /// <summary>The play-off's wins needed and matches (as the state says; 0 by default), sent as total_play_off_win and
+        /// total_play_off_match.</summary>
+        public int TotalPlayOffWin { get; set; }
+        public int TotalPlayOffMatch { get; set; }
         public long OldPoint { get; set; }
         public long BestPoint { get; set; }
         public int OldRank { get; set; }
@@ -185,6 +191,8 @@ namespace GameServer
                 ["current_point"] = r.Point,
                 ["current_rank_point"] = r.Point,
                 ["status_league"] = r.League,
+                ["total_play_off_win"] = r.TotalPlayOffWin,
+                ["total_play_off_match"] = r.TotalPlayOffMatch,
                 ["old_rank_point"] = r.OldPoint,
                 ["best_point"] = r.BestPoint,
                 ["win"] = r.Win,
@@ -250,7 +258,7 @@ namespace GameServer
                     r.MaxDamage = Math.Max(r.MaxDamage, call.Long("max_damage_1"));
                     JsonNode deck;
                     if (call.Json.TryGetPropertyValue("deck_1", out deck) && deck is JsonArray) r.Deck = deck.ToJsonString();
-                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw });
+                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw, League = r.League });
                 }
                 data = Row(call, table, r);
                 data["old_rank"] = oldRank;
@@ -372,8 +380,8 @@ namespace GameServer
             lock (call.State.SyncRoot)
             {
                 ArenaSeasonRecord r = Record(table, call.User.UserId, seasonId, false);
-                if (r != null && !playOff)
-                    foreach (ArenaBattleEntry h in r.History.Take((int)Math.Max(0, distance)))
+                if (r != null)
+                    foreach (ArenaBattleEntry h in r.History.Where(h => !playOff || (h.League ?? r.League) == "PLAYOFF").Take((int)Math.Max(0, distance)))
                         list.Add(new JsonObject
                         {
                             ["room_id"] = h.RoomId,
@@ -382,7 +390,7 @@ namespace GameServer
                             ["battle_result"] = h.Result,
                             ["battle_index"] = h.Index,
                             ["league_index"] = 0,
-                            ["master_league_battle"] = r.League,   // no league moves in this stand-in: every battle is in the record's league
+                            ["master_league_battle"] = h.League ?? r.League,
                         });
                 JsonObject info = StartPath.UserInfoCommon(call.User);
                 if (info != null) body["user_info_common"] = info;
