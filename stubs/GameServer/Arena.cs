@@ -23,6 +23,12 @@
 //   /api/pvp/gethistorypvp            {monster_1..3 as above} -> {history_data: [{user_monster}]}: the monsters of the
 //                                     kept team of another player whose summed power is nearest the sent one's (the
 //                                     newest on a tie), none when no other player has one
+//   /api/gachimode/list_ranking       {gachi_season_id} -> {top_ranking: [UserInfoCommon] of the first ten, my_ranking:
+//                                     {legend_rank, gachi_star}}: the players ranked by the arena battles they played
+//                                     within that MasterGachiSeason's start_date..end_date (points gained, then wins);
+//                                     legend_rank is the caller's place (0 when not ranked), gachi_star its wins there
+//   /api/gachimode/get_reward         {gachi_season_id} -> {gachi_reward: [the MasterGameReward row named by the
+//                                     season's reward_id]} (empty when it names none)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,6 +120,8 @@ namespace GameServer
             s.Map("/api/arena/get_playoff_history", c => History(c, c.State.ArenaRecords, true), Access.Token);
             s.Map("/api/pvp/inserthistorypvp", InsertPvpHistory, Access.Token, mutates: true);
             s.Map("/api/pvp/gethistorypvp", GetPvpHistory, Access.Token);
+            s.Map("/api/gachimode/list_ranking", GachiRanking, Access.Token);
+            s.Map("/api/gachimode/get_reward", GachiReward, Access.Token);
         }
 
         /// <summary>The three monsters of the request's team (monster_1..3) as history entries of the caller.</summary>
@@ -369,6 +377,49 @@ namespace GameServer
                 foreach (string season in call.State.ArenaRecords.Values.Select(r => r.SeasonId).Distinct().OrderBy(s => s, StringComparer.Ordinal))
                     list.Add(Row(call, call.State.ArenaRecords, Ranked(call.State.ArenaRecords, season)[0]));
             return Envelope.Ok(call, new JsonObject { ["data"] = list });
+        }
+
+        /// <summary>The published MasterGachiSeason row of the request's gachi_season_id, or null.</summary>
+        private static JsonObject GachiSeason(ApiCall call)
+        {
+            return Envelope.ParseObject(call.Server.Master.GetRow("MasterGachiSeason", call.Str("gachi_season_id", string.Empty)));
+        }
+
+        private static ApiReply GachiRanking(ApiCall call)
+        {
+            JsonObject season = GachiSeason(call);
+            if (season == null) return Envelope.Error(Envelope.INVALID_DATA, "no such gachi season");
+            long start = Envelope.Long(season, "start_date"), end = Envelope.Long(season, "end_date");
+            JsonArray top = new JsonArray();
+            int myPlace = 0, myWins = 0;
+            lock (call.State.SyncRoot)
+            {
+                var ranked = call.State.ArenaRecords.Values
+                    .Select(r => new { r.UserId, Battles = r.History.Where(h => h.Time >= start && h.Time <= end).ToList() })
+                    .Where(x => x.Battles.Count > 0)
+                    .GroupBy(x => x.UserId)
+                    .Select(g => new { UserId = g.Key, Point = g.Sum(x => x.Battles.Sum(h => h.Point)), Wins = g.Sum(x => x.Battles.Count(h => h.Result == "WIN")) })
+                    .OrderByDescending(x => x.Point).ThenByDescending(x => x.Wins).ThenBy(x => x.UserId, StringComparer.Ordinal).ToList();
+                for (int i = 0; i < ranked.Count; i++)
+                {
+                    if (ranked[i].UserId == call.User.UserId) { myPlace = i + 1; myWins = ranked[i].Wins; }
+                    User u = call.State.FindUser(ranked[i].UserId);
+                    JsonObject info = i < 10 && u != null ? StartPath.UserInfoCommon(u) : null;
+                    if (info != null) top.Add(info);
+                }
+            }
+            // No gachi level is kept here: gachi_rank is left out (the client reads 0).
+            return Envelope.Ok(call, new JsonObject { ["top_ranking"] = top, ["my_ranking"] = new JsonObject { ["legend_rank"] = myPlace, ["gachi_star"] = myWins } });
+        }
+
+        private static ApiReply GachiReward(ApiCall call)
+        {
+            JsonObject season = GachiSeason(call);
+            if (season == null) return Envelope.Error(Envelope.INVALID_DATA, "no such gachi season");
+            JsonArray list = new JsonArray();
+            JsonObject reward = Envelope.ParseObject(call.Server.Master.GetRow("MasterGameReward", Envelope.Str(season, "reward_id", string.Empty)));
+            if (reward != null) list.Add(reward);
+            return Envelope.Ok(call, new JsonObject { ["gachi_reward"] = list });
         }
 
         private static ApiReply History(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, bool playOff)

@@ -359,6 +359,7 @@ public class ArenaTests
             game.Tap("OnLeave");
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == mode, 3000));
             CloseArenaDialogs();
+            if (mode == ContextEnum.SCENE_GACHI_MODE) GachiRankingAndReward();
             SceneManager.Instance.MainMenuViewModel.FooterButtons[1].SwitchScene();
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
             CloseArenaDialogs();
@@ -370,6 +371,39 @@ public class ArenaTests
             SF.Get<MasterAppSettingService>().Reset();
         }
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+    }
+
+    /// <summary>The arena's ranking button while a gachi-mode season runs (the test's own row, on the server and in the
+    /// client's master): the player who fought within the season's dates is ranked (/api/gachimode/list_ranking), and the
+    /// reward tab lists the season's reward (/api/gachimode/get_reward: 5 diamonds, one row).</summary>
+    void GachiRankingAndReward()
+    {
+        long now = TimeHelper.CurrentTimeStamp();
+        string json = "{\"id\":\"1\",\"title\":\"Gachi 1\",\"start_date\":" + (now - 86400000L) + ",\"end_date\":" + (now + 86400000L) +
+            ",\"announcement_date\":" + (now + 2 * 86400000L) + ",\"gachi_time_list\":[],\"reward_id\":\"900102\"}";
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterGachiSeason>();
+        AppData.MasterGachiSeason season = new AppData.MasterGachiSeason();
+        season.Deserialize(json);
+        seasons.Insert(season);
+        game.Server.Master.SetRow("MasterGachiSeason", "1", json);
+        try
+        {
+            game.Tap("ShowListRanking");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogRankingViewModel d && d.ListRanking.Count > 0, 600));
+            var ranking = (DialogRankingViewModel)game.TopDialog;
+            Assert.Contains(ranking.ListRanking, r => r.IsMy && r.MyWhiteName == CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Nickname);
+            game.RunUntilIdle();
+            game.Tap("OnClickReward");
+            Assert.True(game.RunUntil(g => ranking.ListReward.Count == 1, 600));
+            game.Tap("OnCloseClick");
+            Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        }
+        finally
+        {
+            seasons.Delete(season.Id);
+            game.Server.Master.DeleteRow("MasterGachiSeason", "1");
+            GachiService.Reset();
+        }
     }
 
     /// <summary>From My Page: the battle dialog's PvP mode, its rule confirmed, to the PvP mode screen.</summary>
