@@ -17,12 +17,18 @@
 //   /api/arena/get_top1_all_season    {} -> {data: the first-ranked row of each season}
 //   /api/arena/get_arena_point_history(_offline) {season_id, distance} -> {user_info_common, best_point, list_history:
 //                                     the caller's last `distance` battles, newest first}
-//   /api/arena/get_playoff_history    {season_id} -> as above, the play-off battles (none are played here)
+//   /api/arena/get_playoff_history    {season_id} -> as above, the battles played while the record's league was PLAYOFF
 //   /api/pvp/inserthistorypvp         {monster_1..3: {card_session_id, sum_power, monster_id, monster_power,
 //                                     user_monster}} -> {}: the caller's 1v1 team kept in the PvP history
 //   /api/pvp/gethistorypvp            {monster_1..3 as above} -> {history_data: [{user_monster}]}: the monsters of the
 //                                     kept team of another player whose summed power is nearest the sent one's (the
 //                                     newest on a tie), none when no other player has one
+//   /api/gachimode/list_ranking       {gachi_season_id} -> {top_ranking: [UserInfoCommon] of the first ten, my_ranking:
+//                                     {legend_rank, gachi_star}}: the players ranked by the arena battles they played
+//                                     within that MasterGachiSeason's start_date..end_date (points gained, then wins);
+//                                     legend_rank is the caller's place (0 when not ranked), gachi_star its wins there
+//   /api/gachimode/get_reward         {gachi_season_id} -> {gachi_reward: [the MasterGameReward row named by the
+//                                     season's reward_id]} (empty when it names none)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +44,8 @@ namespace GameServer
         public long Point { get; set; }
         public string Result { get; set; }
         public int Index { get; set; }
+        /// <summary>The record's league when the battle was played (null: the record's league).</summary>
+        public string League { get; set; }
     }
 
     /// <summary>A user's record of one arena season.</summary>
@@ -48,6 +56,10 @@ namespace GameServer
         public long Point { get; set; }
         /// <summary>The league (ArenaLeagueTypeEnum's names: MAIN, MASTER, PLAYOFF), sent as status_league.</summary>
         public string League { get; set; } = "MAIN";
+        /// <summary>The play-off's wins needed and matches (as the state says; 0 by default), sent as total_play_off_win and
+        /// total_play_off_match.</summary>
+        public int TotalPlayOffWin { get; set; }
+        public int TotalPlayOffMatch { get; set; }
         public long OldPoint { get; set; }
         public long BestPoint { get; set; }
         public int OldRank { get; set; }
@@ -108,6 +120,8 @@ namespace GameServer
             s.Map("/api/arena/get_playoff_history", c => History(c, c.State.ArenaRecords, true), Access.Token);
             s.Map("/api/pvp/inserthistorypvp", InsertPvpHistory, Access.Token, mutates: true);
             s.Map("/api/pvp/gethistorypvp", GetPvpHistory, Access.Token);
+            s.Map("/api/gachimode/list_ranking", GachiRanking, Access.Token);
+            s.Map("/api/gachimode/get_reward", GachiReward, Access.Token);
         }
 
         /// <summary>The three monsters of the request's team (monster_1..3) as history entries of the caller.</summary>
@@ -185,6 +199,8 @@ namespace GameServer
                 ["current_point"] = r.Point,
                 ["current_rank_point"] = r.Point,
                 ["status_league"] = r.League,
+                ["total_play_off_win"] = r.TotalPlayOffWin,
+                ["total_play_off_match"] = r.TotalPlayOffMatch,
                 ["old_rank_point"] = r.OldPoint,
                 ["best_point"] = r.BestPoint,
                 ["win"] = r.Win,
@@ -250,7 +266,7 @@ namespace GameServer
                     r.MaxDamage = Math.Max(r.MaxDamage, call.Long("max_damage_1"));
                     JsonNode deck;
                     if (call.Json.TryGetPropertyValue("deck_1", out deck) && deck is JsonArray) r.Deck = deck.ToJsonString();
-                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw });
+                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw, League = r.League });
                 }
                 data = Row(call, table, r);
                 data["old_rank"] = oldRank;
@@ -363,6 +379,49 @@ namespace GameServer
             return Envelope.Ok(call, new JsonObject { ["data"] = list });
         }
 
+        /// <summary>The published MasterGachiSeason row of the request's gachi_season_id, or null.</summary>
+        private static JsonObject GachiSeason(ApiCall call)
+        {
+            return Envelope.ParseObject(call.Server.Master.GetRow("MasterGachiSeason", call.Str("gachi_season_id", string.Empty)));
+        }
+
+        private static ApiReply GachiRanking(ApiCall call)
+        {
+            JsonObject season = GachiSeason(call);
+            if (season == null) return Envelope.Error(Envelope.INVALID_DATA, "no such gachi season");
+            long start = Envelope.Long(season, "start_date"), end = Envelope.Long(season, "end_date");
+            JsonArray top = new JsonArray();
+            int myPlace = 0, myWins = 0;
+            lock (call.State.SyncRoot)
+            {
+                var ranked = call.State.ArenaRecords.Values
+                    .Select(r => new { r.UserId, Battles = r.History.Where(h => h.Time >= start && h.Time <= end).ToList() })
+                    .Where(x => x.Battles.Count > 0)
+                    .GroupBy(x => x.UserId)
+                    .Select(g => new { UserId = g.Key, Point = g.Sum(x => x.Battles.Sum(h => h.Point)), Wins = g.Sum(x => x.Battles.Count(h => h.Result == "WIN")) })
+                    .OrderByDescending(x => x.Point).ThenByDescending(x => x.Wins).ThenBy(x => x.UserId, StringComparer.Ordinal).ToList();
+                for (int i = 0; i < ranked.Count; i++)
+                {
+                    if (ranked[i].UserId == call.User.UserId) { myPlace = i + 1; myWins = ranked[i].Wins; }
+                    User u = call.State.FindUser(ranked[i].UserId);
+                    JsonObject info = i < 10 && u != null ? StartPath.UserInfoCommon(u) : null;
+                    if (info != null) top.Add(info);
+                }
+            }
+            // No gachi level is kept here: gachi_rank is left out (the client reads 0).
+            return Envelope.Ok(call, new JsonObject { ["top_ranking"] = top, ["my_ranking"] = new JsonObject { ["legend_rank"] = myPlace, ["gachi_star"] = myWins } });
+        }
+
+        private static ApiReply GachiReward(ApiCall call)
+        {
+            JsonObject season = GachiSeason(call);
+            if (season == null) return Envelope.Error(Envelope.INVALID_DATA, "no such gachi season");
+            JsonArray list = new JsonArray();
+            JsonObject reward = Envelope.ParseObject(call.Server.Master.GetRow("MasterGameReward", Envelope.Str(season, "reward_id", string.Empty)));
+            if (reward != null) list.Add(reward);
+            return Envelope.Ok(call, new JsonObject { ["gachi_reward"] = list });
+        }
+
         private static ApiReply History(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, bool playOff)
         {
             string seasonId = call.Str("season_id", "0");
@@ -372,8 +431,8 @@ namespace GameServer
             lock (call.State.SyncRoot)
             {
                 ArenaSeasonRecord r = Record(table, call.User.UserId, seasonId, false);
-                if (r != null && !playOff)
-                    foreach (ArenaBattleEntry h in r.History.Take((int)Math.Max(0, distance)))
+                if (r != null)
+                    foreach (ArenaBattleEntry h in r.History.Where(h => !playOff || (h.League ?? r.League) == "PLAYOFF").Take((int)Math.Max(0, distance)))
                         list.Add(new JsonObject
                         {
                             ["room_id"] = h.RoomId,
@@ -382,7 +441,7 @@ namespace GameServer
                             ["battle_result"] = h.Result,
                             ["battle_index"] = h.Index,
                             ["league_index"] = 0,
-                            ["master_league_battle"] = r.League,   // no league moves in this stand-in: every battle is in the record's league
+                            ["master_league_battle"] = h.League ?? r.League,
                         });
                 JsonObject info = StartPath.UserInfoCommon(call.User);
                 if (info != null) body["user_info_common"] = info;
