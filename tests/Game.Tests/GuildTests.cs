@@ -471,7 +471,7 @@ public class GuildTests
         Assert.Equal(MissionViewModel.MissionPageStatus.PageGuild, missions.CurPageStatus);
         Assert.Equal("1", missions.NumMissionPageGuild);
         long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
-        Step("missionList/MissionItem 0/btnReceive:Call");
+        Step("missionList/000000[0]/btnReceive:Call");
         Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission("9101").StatusType);
         Assert.Equal(gold + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
         Assert.Equal("0", missions.NumMissionPageGuild);

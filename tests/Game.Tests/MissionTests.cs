@@ -33,7 +33,7 @@ public class MissionTests
         long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
 
         // Rank 10 is not reached: the game's message, nothing received.
-        game.Tap("missionList/MissionItem 1/btnReceive:Call");
+        game.Tap("missionList/000001[0]/btnReceive:Call");
         game.RunUntilIdle();
         Assert.Equal(GameDefine.MISSION_DETAIL_DIALOGTITLE, ((DialogMessageViewModel)game.TopDialog).Title);
         game.Tap("OnClickOK");
@@ -41,14 +41,14 @@ public class MissionTests
         Assert.Equal(MissionStatusTypeEnum.NEW, missions.GetUserMission("9002").StatusType);
         Assert.Equal(gold, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
 
-        game.Tap("missionList/MissionItem 0/btnReceive:Call");
+        game.Tap("missionList/000000[0]/btnReceive:Call");
         game.RunUntilIdle();
         Assert.Equal(MissionStatusTypeEnum.DONE, missions.GetUserMission("9001").StatusType);
         Assert.Equal(gold + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
         Assert.Single(screen.lstNormalMission);
 
         // The row's tap opens the mission's detail: its text, progress and reward; back returns to the list.
-        game.Tap("missionList/MissionItem 0:Call");
+        game.Tap("missionList/000000[0]:Call");
         game.RunUntilIdle();
         SceneMissionDetail detail = (SceneMissionDetail)game.CurrentScreen;
         Assert.Equal(("Reach Rank 10", "Raise your rank to 10", false), (detail.MissionTitle, detail.Description, detail.IsComplete));
