@@ -349,6 +349,12 @@ public class FriendTests
             Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.JOIN_SESSION, Receive(ws).Type);
             Send(ws, Rentalprotobuf.RentalPackage.MessageCode.ACCEPT_RENTAL, new byte[0]);
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_GUEST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+            // The lender's profile, held on the confirm screen, and back to it.
+            game.Tap("OnHoldIconUser");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_GUEST_INFO && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+            Assert.Equal("Bob", ((SceneMonsterRentalGuestInfo)game.CurrentScreen).UserName);
+            game.Tap("TopHeader:BackClick");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_GUEST && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
             game.Tap("OnClickButtonAgree");
             Assert.Equal(Rentalprotobuf.RentalPackage.MessageCode.FINISH_SESSION, Receive(ws).Type);
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ANIMATION_RENTAL, 600));
