@@ -131,7 +131,9 @@ namespace GameServer
                 ["rank"] = 1,
                 ["register_date"] = user.RegisterDate,
             };
-            // The starter team: team "1" with one monster of each of the first three master monsters (61, 65, 69).
+            // The starter team: team "1" with one monster of each of the first three master monsters (61, 65, 69); teams
+            // "2" to "5" start with empty slots (the client's team screens scroll through the teams the user has, and a
+            // borrowed monster may join any team but the first).
             List<ServerRecord> records = new List<ServerRecord>();
             JsonArray team = new JsonArray();
             foreach (string monsterId in new[] { "61", "65", "69" })
@@ -143,6 +145,8 @@ namespace GameServer
                 records.Add(new ServerRecord { Type = "UserMonster", Action = "INSERT", Id = id, Data = m.ToJsonString() });
             }
             records.Add(new ServerRecord { Type = "UserTeam", Action = "INSERT", Id = "1", Data = new JsonObject { ["id"] = "1", ["user_monster_id_list"] = team }.ToJsonString() });
+            for (int t = 2; t <= 5; t++)
+                records.Add(new ServerRecord { Type = "UserTeam", Action = "INSERT", Id = t.ToString(), Data = new JsonObject { ["id"] = t.ToString(), ["user_monster_id_list"] = new JsonArray("", "", "") }.ToJsonString() });
             info["current_team_id"] = "1";
             info["monster_leader_id"] = (string)team[0];
             records.Insert(0, new ServerRecord { Type = "UserInfo", Action = "INSERT", Id = user.UserId, Data = info.ToJsonString() });
