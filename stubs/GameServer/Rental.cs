@@ -2,7 +2,19 @@
 //   /api/rental/reset_current_rental {} -> {}: the user's rentals of the day (UserInfo current_rental) start again at 0
 //   /api/rental/get_current_rental   {} -> body {current_rental}: the user's rentals of the day
 //   /api/userrental/release          {session_id, rental_data} -> {}: the rental of that session (RentalRecord) ends;
-//                                    a session the user had no part in is refused (2)
+//                                    a session the user had no part in is refused (2). When it ends, the lender
+//                                    gets a UserLeaseReward server record {id: session, usermonsterid, user_rent_id,
+//                                    reward_list, rental_point} of what the guest's quests gave (My Page's
+//                                    return-complete dialog)
+//   /api/rental/set_reward           {session_id, reward_list, rental_point} -> {}: the guest's totals of the quests won
+//                                    with the borrowed monster, kept on the running rental; another user's or an ended
+//                                    rental is refused (2)
+//   /api/userrental/gettransaction   {session_id, user_status: BE_RENTAL (lender) | RENTAL (guest)} -> body
+//                                    {rental_session: {resultStatus 200, resultMessage, transactionStatus, ...}}: a
+//                                    running rental of this user on that side is SUCCESS with userMonsterId, rentalTime,
+//                                    leaseTime, userRentalId (guest), userBeRentalId (lender), userInfoCommon (the other
+//                                    player) and userMonster (the lender's monster); a session that never finished, or
+//                                    has ended, is FAIL
 // The count is the current_rental field of the user's UserInfo record as uploaded by sync_user_data.
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -15,7 +27,9 @@ namespace GameServer
         {
             s.Map("/api/rental/reset_current_rental", ResetCurrentRental, Access.Token, false, true);
             s.Map("/api/rental/get_current_rental", GetCurrentRental, Access.Token);
-            s.Map("/api/userrental/release", Release, Access.Token);
+            s.Map("/api/userrental/release", Release, Access.Token, mutates: true);
+            s.Map("/api/rental/set_reward", SetReward, Access.Token);
+            s.Map("/api/userrental/gettransaction", GetTransaction, Access.Token);
         }
 
         private static ApiReply ResetCurrentRental(ApiCall call)
@@ -36,8 +50,57 @@ namespace GameServer
             RentalRecord r;
             lock (call.State.SyncRoot) r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (x.HostUserId == call.User.UserId || x.GuestUserId == call.User.UserId));
             if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no rental " + id);
+            if (!r.Released && call.State.FindUser(r.HostUserId) != null)
+            {
+                JsonObject reward = new JsonObject
+                {
+                    ["id"] = r.SessionId,
+                    ["usermonsterid"] = r.UserMonsterId,
+                    ["user_rent_id"] = r.GuestUserId,
+                    ["reward_list"] = JsonNode.Parse(r.RewardList ?? "[]"),
+                    ["rental_point"] = r.RentalPoint,
+                };
+                call.State.AddServerRecord(r.HostUserId, "UserLeaseReward", r.SessionId, reward.ToJsonString());
+            }
             r.Released = true;
             return Envelope.Ok(call, new JsonObject());
+        }
+
+        private static ApiReply SetReward(ApiCall call)
+        {
+            string id = call.Str("session_id");
+            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && x.GuestUserId == call.User.UserId && !x.Released);
+            if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no running rental " + id + " of this user");
+            r.RewardList = (call.Json["reward_list"] as JsonArray ?? new JsonArray()).ToJsonString();
+            r.RentalPoint = call.Long("rental_point");
+            return Envelope.Ok(call, new JsonObject());
+        }
+
+        private static ApiReply GetTransaction(ApiCall call)
+        {
+            string id = call.Str("session_id");
+            bool lender = call.Str("user_status") == "BE_RENTAL";
+            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (lender ? x.HostUserId : x.GuestUserId) == call.User.UserId);
+            JsonObject session = new JsonObject { ["resultStatus"] = 200 };
+            if (r == null || r.Released)
+            {
+                session["resultMessage"] = (r == null ? "no finished rental " : "rental ended ") + id;
+                session["transactionStatus"] = "FAIL";
+                return Envelope.Ok(call, new JsonObject { ["rental_session"] = session });
+            }
+            session["resultMessage"] = string.Empty;
+            session["transactionStatus"] = "SUCCESS";
+            session["userMonsterId"] = r.UserMonsterId;
+            session["rentalTime"] = r.RentalAt;
+            session["leaseTime"] = r.ReleaseAt;
+            session["userRentalId"] = r.GuestUserId;
+            session["userBeRentalId"] = r.HostUserId;
+            User host = call.State.FindUser(r.HostUserId), other = call.State.FindUser(lender ? r.GuestUserId : r.HostUserId);
+            JsonObject info = other == null ? null : StartPath.UserInfoCommon(other);
+            if (info != null) session["userInfoCommon"] = info;
+            JsonObject monster = host == null ? null : Envelope.ParseObject(host.GetRecord("UserMonster", r.UserMonsterId ?? string.Empty));
+            if (monster != null) session["userMonster"] = monster;
+            return Envelope.Ok(call, new JsonObject { ["rental_session"] = session });
         }
 
         private static ApiReply GetCurrentRental(ApiCall call)

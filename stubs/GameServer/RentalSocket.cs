@@ -37,10 +37,15 @@ namespace GameServer
         public string HostUserId { get; set; }
         public string GuestUserId { get; set; }
         public string MonsterId { get; set; }
+        /// <summary>The host's user monster lent (the id inside the session's monster data).</summary>
+        public string UserMonsterId { get; set; }
         public long RentalAt { get; set; }
         public long ReleaseAt { get; set; }
         /// <summary>Ended early or at its time by one side's release (/api/userrental/release).</summary>
         public bool Released { get; set; }
+        /// <summary>What the guest's quests with the monster gave, as the guest last sent it (/api/rental/set_reward).</summary>
+        public string RewardList { get; set; }
+        public long RentalPoint { get; set; }
     }
 
     public sealed partial class State
@@ -237,6 +242,7 @@ namespace GameServer
                 HostUserId = UserId(session.Host),
                 GuestUserId = UserId(session.Guest),
                 MonsterId = session.MonsterId,
+                UserMonsterId = UserMonsterIdOf(session.Monster),
                 RentalAt = now,
                 ReleaseAt = now + ExpireSeconds(s) * 1000,
             };
@@ -305,6 +311,13 @@ namespace GameServer
             p.Str(1, name ?? string.Empty);
             p.Bytes(2, customData ?? new byte[0]);
             return p.ToArray();
+        }
+
+        /// <summary>The user monster id of a monster message: field 1 of its CustomData (RentalHelperProto.UserMonster).</summary>
+        private static string UserMonsterIdOf(byte[] monster)
+        {
+            byte[] custom = monster == null ? null : Pb.Bytes(Pb.Read(monster), 1);
+            return custom == null ? null : Pb.Str(Pb.Read(custom), 1);
         }
 
         /// <summary>The monster message as it came (its CustomData field inside).</summary>

@@ -9,7 +9,7 @@ using Xunit;
 // Friends from My Page with other users the server stand-in knows (registered on its state; their own calls go
 // through the stand-in's API handlers): search by ID and request, a second request refused with the game's message,
 // accept a request, favourite, info and remove; a good-job vote for a friend's helper after a won stage; monster rental
-// with a nearby user on the rental socket.
+// with a nearby user on the rental socket, the other player's profile and a return by hand.
 [Collection("Game")]
 public class FriendTests
 {
@@ -368,6 +368,13 @@ public class FriendTests
         ShopTests.Ok(game);
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
         Assert.True(((MonsterRentalViewModel)game.CurrentScreen).IsRental);
+
+        // Returned by hand: the rental ends, and Bob, its lender, gets his lease reward record.
+        game.Tap("OnClickForReturn");
+        ShopTests.Dialog<DialogMonsterRentalMonsterReturnViewModel>(game);
+        game.Tap("OnClickYes");
+        Assert.True(game.RunUntil(g => !((MonsterRentalViewModel)g.CurrentScreen).IsRental, 600));
+        lock (game.Server.State.SyncRoot) Assert.Contains(bob.ServerRecords, r => r.Type == "UserLeaseReward" && r.Id == rental.Id);
         ShopTests.Home(game);
     }
 }
