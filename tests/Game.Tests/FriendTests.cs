@@ -9,7 +9,7 @@ using Xunit;
 // Friends from My Page with other users the server stand-in knows (registered on its state; their own calls go
 // through the stand-in's API handlers): search by ID and request, a second request refused with the game's message,
 // accept a request, favourite, info and remove; a good-job vote for a friend's helper after a won stage; monster rental
-// with a nearby user on the rental socket, the other player's profile and a return by hand.
+// with a nearby user on the rental socket, the other player's profile, a return by hand and the lender's return notice.
 [Collection("Game")]
 public class FriendTests
 {
@@ -375,6 +375,15 @@ public class FriendTests
         game.Tap("OnClickYes");
         Assert.True(game.RunUntil(g => !((MonsterRentalViewModel)g.CurrentScreen).IsRental, 600));
         lock (game.Server.State.SyncRoot) Assert.Contains(bob.ServerRecords, r => r.Type == "UserLeaseReward" && r.Id == rental.Id);
+
+        // Bob gives the player's monster back: after the game's sync, My Page shows the player, its lender, the return.
+        string lentSession;
+        lock (game.Server.State.SyncRoot) lentSession = game.Server.State.Rentals.Single(r => r.GuestUserId == bob.UserId && !r.Released).SessionId;
+        Call(bob, "/api/userrental/release", new JsonObject { ["session_id"] = lentSession, ["rental_data"] = "" });
+        GachaTests.Sync(game);
+        ShopTests.Footer(game, 1, ContextEnum.SCENE_MYPAGE);
+        Assert.Equal("Bob", ShopTests.Dialog<DialogMonsterRentalMonsterReturnCompleteViewModel>(game).UserName);
+        ShopTests.Ok(game);
         ShopTests.Home(game);
     }
 }
