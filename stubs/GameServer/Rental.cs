@@ -69,7 +69,8 @@ namespace GameServer
         private static ApiReply SetReward(ApiCall call)
         {
             string id = call.Str("session_id");
-            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && x.GuestUserId == call.User.UserId && !x.Released);
+            RentalRecord r;
+            lock (call.State.SyncRoot) r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && x.GuestUserId == call.User.UserId && !x.Released);
             if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no running rental " + id + " of this user");
             r.RewardList = (call.Json["reward_list"] as JsonArray ?? new JsonArray()).ToJsonString();
             r.RentalPoint = call.Long("rental_point");
@@ -80,7 +81,8 @@ namespace GameServer
         {
             string id = call.Str("session_id");
             bool lender = call.Str("user_status") == "BE_RENTAL";
-            RentalRecord r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (lender ? x.HostUserId : x.GuestUserId) == call.User.UserId);
+            RentalRecord r;
+            lock (call.State.SyncRoot) r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (lender ? x.HostUserId : x.GuestUserId) == call.User.UserId);
             JsonObject session = new JsonObject { ["resultStatus"] = 200 };
             if (r == null || r.Released)
             {
