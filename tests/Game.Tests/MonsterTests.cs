@@ -310,6 +310,9 @@ public class MonsterTests
         long gold = (long)users.FindOne().Gold;
         ClickIcon(m);
         Assert.Equal(ContextEnum.SCENE_EVOLUTION_ACTION, game.CurrentScreenEnum);
+        TapAndWait("MaterialEvolutions/Material 0:OpenMaterialDetail"); // holding the required material shows its detail
+        Assert.Equal("2", Assert.IsType<DialogMaterialDetails>(game.TopDialog).Material.Id);
+        TapAndWait("OnCloseDialog");
         TapAndWait("OnEvolutionClick");
         Assert.IsType<DialogEvolutionConfirmViewModel>(game.TopDialog);
         TapAndWait("OnClickYesBtn");
