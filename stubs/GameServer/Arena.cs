@@ -1,15 +1,26 @@
 // Stand-in of the game's server: the arena paths (ArenaService, ArenaOfflineService), answered from the battle results
 // the clients sent. Each user has one record a season (online and offline apart): points, league (MAIN unless the state
-// says another: no battle moves a player between leagues here), wins, losses, draws, give-ups, disconnects, best damage,
-// win streak, and the history of its battles. Point rule of this stand-in: a win gives
+// says another), wins, losses, draws, give-ups, disconnects, best damage, win streak, the play-off's counts, and the
+// history of its battles. Point rule of this stand-in: a win gives
 // WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing.
+// League rule of this stand-in (after the point rule): a MAIN player whose points reach the record's next play-off point
+// (DefaultNextPlayOffPoint unless the state sets one) goes to PLAYOFF with its play-off counts cleared (just_up_status
+// MAIN_TO_PLAYOFF); in PLAYOFF each battle counts a play-off win, a loss (also a give-up or disconnect) or a draw;
+// reaching the wins needed (total_play_off_win, DefaultPlayOffWin) moves the player to MASTER (PLAYOFF_TO_MASTER), using
+// up the matches (total_play_off_match, DefaultPlayOffMatch) first moves it back to MAIN (PLAYOFF_TO_MAIN) with its next
+// play-off point PlayOffPointStep higher; any other battle is NONE. The records send next_play_off_point, play_off_win,
+// play_off_lose, play_off_draw, total_play_off_win, total_play_off_match, starterThreshold/stepThreshold (the default
+// play-off point and the step), point_show_badge (PointShowBadge: the arena shows the points still needed from there
+// down); end_battle also just_up_status.
 //   /api/arena/end_battle(_offline)   {room_id, season_id, win_type, winner, user_id_1, max_damage_1, total_damage_1,
 //                                     total_damage_2, over_time, died_user_monsters_1, ...} -> {data: ArenaResult}: the
 //                                     caller's (user_id_1) record updated by the result (the same room counts once)
 //   /api/arena/get_arena_achievement  {} -> {total_win, total_lose, total_draw, total_give_up, total_disconnect} of the
 //                                     caller over all seasons
-//   /api/arena/get_achivement(_offline) {user_id, season_list} -> {data: [season record], best_achievement: the record
-//                                     with the highest best point, left out when there is none}
+//   /api/arena/get_achivement(_offline) {user_id, season_list} -> {data: [season record; a fresh record's row, not kept,
+//                                     for a season running now (its master row's start_date..end_season_date) that the
+//                                     user has no record of], best_achievement: the record with the highest best point,
+//                                     left out when there is none}
 //   /api/arena/get_ranking_list(_offline) {season_id, from_rank, to_rank} -> {data: [ranking rows], my_ranking (rank 0
 //                                     when the caller has no result that season), ranking_time}
 //   /api/arena/get_near_ranking       {season_id, distance} -> as above, the rows within distance of the caller's rank
@@ -46,6 +57,8 @@ namespace GameServer
         public int Index { get; set; }
         /// <summary>The record's league when the battle was played (null: the record's league).</summary>
         public string League { get; set; }
+        /// <summary>The league move of the battle (ArenaJustUpEnum's names), sent as just_up_status.</summary>
+        public string JustUp { get; set; }
     }
 
     /// <summary>A user's record of one arena season.</summary>
@@ -56,10 +69,16 @@ namespace GameServer
         public long Point { get; set; }
         /// <summary>The league (ArenaLeagueTypeEnum's names: MAIN, MASTER, PLAYOFF), sent as status_league.</summary>
         public string League { get; set; } = "MAIN";
-        /// <summary>The play-off's wins needed and matches (as the state says; 0 by default), sent as total_play_off_win and
-        /// total_play_off_match.</summary>
-        public int TotalPlayOffWin { get; set; }
-        public int TotalPlayOffMatch { get; set; }
+        /// <summary>The play-off's wins needed and matches (as the state says; the league rule's defaults), sent as
+        /// total_play_off_win and total_play_off_match.</summary>
+        public int TotalPlayOffWin { get; set; } = Arena.DefaultPlayOffWin;
+        public int TotalPlayOffMatch { get; set; } = Arena.DefaultPlayOffMatch;
+        /// <summary>The points that take a MAIN player to the play-off, sent as next_play_off_point.</summary>
+        public long NextPlayOffPoint { get; set; } = Arena.DefaultNextPlayOffPoint;
+        /// <summary>The current (or last) play-off's wins, losses and draws.</summary>
+        public int PlayOffWin { get; set; }
+        public int PlayOffLose { get; set; }
+        public int PlayOffDraw { get; set; }
         public long OldPoint { get; set; }
         public long BestPoint { get; set; }
         public int OldRank { get; set; }
@@ -102,14 +121,19 @@ namespace GameServer
         public const long WinPoint = 30;
         public const long StreakPoint = 5;
         public const long LossPoint = 15;
+        public const long DefaultNextPlayOffPoint = 100;
+        public const long PlayOffPointStep = 100;
+        public const int DefaultPlayOffWin = 2;
+        public const int DefaultPlayOffMatch = 3;
+        public const long PointShowBadge = 100;
 
         public static void Map(Server s)
         {
             s.Map("/api/arena/end_battle", c => EndBattle(c, c.State.ArenaRecords), Access.Token, mutates: true);
             s.Map("/api/arena/end_battle_offline", c => EndBattle(c, c.State.ArenaOfflineRecords), Access.Token, mutates: true);
             s.Map("/api/arena/get_arena_achievement", Totals, Access.Token);
-            s.Map("/api/arena/get_achivement", c => Achievement(c, c.State.ArenaRecords), Access.Token);
-            s.Map("/api/arena/get_achivement_offline", c => Achievement(c, c.State.ArenaOfflineRecords), Access.Token);
+            s.Map("/api/arena/get_achivement", c => Achievement(c, c.State.ArenaRecords, "MasterArenaSeason"), Access.Token);
+            s.Map("/api/arena/get_achivement_offline", c => Achievement(c, c.State.ArenaOfflineRecords, "MasterArenaSeasonOffline"), Access.Token);
             s.Map("/api/arena/get_ranking_list", c => Ranking(c, c.State.ArenaRecords, false), Access.Token);
             s.Map("/api/arena/get_ranking_list_offline", c => Ranking(c, c.State.ArenaOfflineRecords, false), Access.Token);
             s.Map("/api/arena/get_near_ranking", c => Ranking(c, c.State.ArenaRecords, true), Access.Token);
@@ -201,6 +225,13 @@ namespace GameServer
                 ["status_league"] = r.League,
                 ["total_play_off_win"] = r.TotalPlayOffWin,
                 ["total_play_off_match"] = r.TotalPlayOffMatch,
+                ["next_play_off_point"] = r.NextPlayOffPoint,
+                ["play_off_win"] = r.PlayOffWin,
+                ["play_off_lose"] = r.PlayOffLose,
+                ["play_off_draw"] = r.PlayOffDraw,
+                ["starterThreshold"] = DefaultNextPlayOffPoint,
+                ["stepThreshold"] = PlayOffPointStep,
+                ["point_show_badge"] = PointShowBadge,
                 ["old_rank_point"] = r.OldPoint,
                 ["best_point"] = r.BestPoint,
                 ["win"] = r.Win,
@@ -233,8 +264,12 @@ namespace GameServer
                 int oldRank = RankOf(table, r);
                 long oldPoint = r.Point;
                 long battlePoint = 0;
-                string result;
-                if (r.History.Any(h => h.RoomId == roomId && roomId.Length > 0)) result = r.History.First(h => h.RoomId == roomId).Result;
+                string result, justUp = "NONE";
+                if (r.History.Any(h => h.RoomId == roomId && roomId.Length > 0))
+                {
+                    result = r.History.First(h => h.RoomId == roomId).Result;
+                    justUp = r.History.First(h => h.RoomId == roomId).JustUp ?? justUp;
+                }
                 else
                 {
                     if (winner == me)
@@ -266,7 +301,27 @@ namespace GameServer
                     r.MaxDamage = Math.Max(r.MaxDamage, call.Long("max_damage_1"));
                     JsonNode deck;
                     if (call.Json.TryGetPropertyValue("deck_1", out deck) && deck is JsonArray) r.Deck = deck.ToJsonString();
-                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw, League = r.League });
+                    if (r.League == "PLAYOFF")
+                    {
+                        if (result == "WIN") r.PlayOffWin++;
+                        else if (result == "DRAW") r.PlayOffDraw++;
+                        else r.PlayOffLose++;
+                        if (r.PlayOffWin >= r.TotalPlayOffWin) justUp = "PLAYOFF_TO_MASTER";
+                        else if (r.PlayOffWin + r.PlayOffLose + r.PlayOffDraw >= r.TotalPlayOffMatch) justUp = "PLAYOFF_TO_MAIN";
+                    }
+                    else if (r.League == "MAIN" && r.Point >= r.NextPlayOffPoint) justUp = "MAIN_TO_PLAYOFF";
+                    r.History.Insert(0, new ArenaBattleEntry { RoomId = roomId, Time = Clock.NowMs(), Point = battlePoint, Result = result, Index = r.Win + r.Lose + r.Draw, League = r.League, JustUp = justUp });
+                    if (justUp == "MAIN_TO_PLAYOFF")
+                    {
+                        r.League = "PLAYOFF";
+                        r.PlayOffWin = r.PlayOffLose = r.PlayOffDraw = 0;
+                    }
+                    else if (justUp == "PLAYOFF_TO_MASTER") r.League = "MASTER";
+                    else if (justUp == "PLAYOFF_TO_MAIN")
+                    {
+                        r.League = "MAIN";
+                        r.NextPlayOffPoint += PlayOffPointStep;
+                    }
                 }
                 data = Row(call, table, r);
                 data["old_rank"] = oldRank;
@@ -275,6 +330,7 @@ namespace GameServer
                 data["battle_point_origin"] = battlePoint;
                 data["win_type"] = winType;
                 data["winner"] = winner;
+                data["just_up_status"] = justUp;
                 data["over_time"] = call.Bool("over_time");
                 data["total_damage"] = call.Long("total_damage_1");
                 data["total_damage_enemy"] = call.Long("total_damage_2");
@@ -311,14 +367,23 @@ namespace GameServer
                 foreach (JsonNode s in a) if (s != null) yield return s.ToString();
         }
 
-        private static ApiReply Achievement(ApiCall call, Dictionary<string, ArenaSeasonRecord> table)
+        /// <summary>Whether the master season row (of the given table) runs now: start_date..end_season_date.</summary>
+        private static bool Running(ApiCall call, string seasonTable, string seasonId)
+        {
+            JsonObject season = Envelope.ParseObject(call.Server.Master.GetRow(seasonTable, seasonId));
+            long now = Clock.NowMs();
+            return season != null && Envelope.Long(season, "start_date") <= now && now <= Envelope.Long(season, "end_season_date");
+        }
+
+        private static ApiReply Achievement(ApiCall call, Dictionary<string, ArenaSeasonRecord> table, string seasonTable)
         {
             string userId = call.Str("user_id", call.User.UserId);
             JsonArray list = new JsonArray();
             JsonObject best = null;
             lock (call.State.SyncRoot)
             {
-                List<ArenaSeasonRecord> records = Seasons(call).Select(s => Record(table, userId, s, false)).Where(r => r != null).ToList();
+                List<ArenaSeasonRecord> records = Seasons(call).Select(s => Record(table, userId, s, false)
+                    ?? (Running(call, seasonTable, s) ? new ArenaSeasonRecord { UserId = userId, SeasonId = s } : null)).Where(r => r != null).ToList();
                 foreach (ArenaSeasonRecord r in records) list.Add(Row(call, table, r));
                 ArenaSeasonRecord top = table.Values.Where(r => r.UserId == userId).OrderByDescending(r => r.BestPoint).FirstOrDefault();
                 if (top != null) best = Row(call, table, top);
