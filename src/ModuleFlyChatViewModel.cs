@@ -188,6 +188,15 @@ public class ModuleFlyChatViewModel : ModuleContext
         info.IsNotify = message.IsNotify;
         info.NotifyType = message.NotifyType == null ? string.Empty : message.NotifyType.ToString();
         info.IsMine = message.UserId == myId;
+        // The sender's name and chosen chat icon come from the guild's member list.
+        var myGuild = SF.Get<GuildService>().GetMyGuildInData();
+        var member = myGuild == null ? null : myGuild.ListGuildMember.Find(m => m.UserId == message.UserId);
+        if (member != null)
+        {
+            info.UserName = member.NickName;
+            info.ImageId = member.IconChat;
+        }
+        info.TimeSendMessage = TimeHelper.NewTimeGuld((long)message.Time);
         return info;
     }
 

@@ -25,6 +25,11 @@ namespace Guildprotobuf
 		public string NotifyType { get; set; }
 
 		/// <summary>
+		/// When the server took the line (unix milliseconds); 0 on a line the client sends.
+		/// </summary>
+		public ulong Time { get; set; }
+
+		/// <summary>
 		/// Height of the chat row showing this line, worked out once by the chat list; not sent. -1
 		/// until then.
 		/// </summary>
@@ -99,6 +104,9 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
+					case 72:
+						instance.Time = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -151,6 +159,9 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
+					case 72:
+						instance.Time = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -202,6 +213,9 @@ namespace Guildprotobuf
 					case 66:
 						instance.NotifyType = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadString(stream);
 						continue;
+					case 72:
+						instance.Time = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadUInt64(stream);
+						continue;
 					default:
 						var key = global::SilentOrbit.ProtocolBuffers.ProtocolParser.ReadKey((byte)t, stream);
 						if (key.Field == 0)
@@ -240,6 +254,8 @@ namespace Guildprotobuf
 				stream.WriteByte(66);
 				global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteBytes(stream, global::System.Text.Encoding.UTF8.GetBytes(instance.NotifyType));
 			}
+			stream.WriteByte(72);
+			global::SilentOrbit.ProtocolBuffers.ProtocolParser.WriteUInt64(stream, instance.Time);
 			global::SilentOrbit.ProtocolBuffers.ProtocolParser.Stack.Push(ms);
 		}
 

@@ -14,7 +14,9 @@
 // check_change_guild_mark, update_info, history, scout, scout_by_master, scout_by_user, scout_remove, scout_setting,
 // update_member_info, checkin. Replies carry the keys GuildService's OnComplete* methods read (guild_info, members,
 // my_info, guilds, request_count, requested_guilds, requests, history, guild_scout, last_checkin, reward...).
-// A change that concerns the guild's members is also pushed over /ws/guild as a notify message (GuildSocket.cs).
+// A change that concerns the guild's members is also pushed over /ws/guild as a notify message (GuildSocket.cs);
+// update_member_info pushes CHANGE_MEMBER_INFO (the others' games fetch the member list again: a new chat icon shows on
+// the chat rows they draw next), with no history entry.
 // Heroes Challenge (HeroesChallengeService; prefix /api/heroes_challenge/): end_battle adds a won battle's score as the
 // player's best in that area of the season and answers {old_score: the best before it in that area, ...season info}; get_my_season_info answers the
 // player's and the guild's ranks and scores; get_list_guild_ranking, get_list_personal_ranking (global or in a
@@ -50,6 +52,8 @@ namespace GameServer
         public ulong ServerOrder { get; set; }
         public int Emoticon { get; set; }
         public bool IsHide { get; set; }
+        /// <summary>When the stand-in took the message (unix ms).</summary>
+        public long Time { get; set; }
     }
 
     public sealed class GuildRec
@@ -649,6 +653,7 @@ namespace GameServer
             if (j["is_accept_promote"] != null) me.AcceptPromote = call.Bool("is_accept_promote");
             if (j["about"] != null) me.About = call.Str("about");
             if (j["avatar_id"] != null) me.AvatarId = call.Str("avatar_id");
+            GuildSocket.Notify(call.Server, g.Id, call.User.UserId, "CHANGE_MEMBER_INFO", string.Empty);
             return Envelope.Ok(call, new JsonObject { ["my_info"] = MemberInfo(call.State, g, me) });
         }
 

@@ -4,8 +4,10 @@
 //                                                         {1 repeated chat} with the guild's messages after "order";
 //                                                         a user not in that guild gets GUILD_ERROR {1 code, 2 text}
 //   GUILD_PING                                          -> GUILD_PING
-//   GUILD_CHAT_ROOM {1 user_id, 2 content, 3 client_order, 5 emoticon...} -> numbered (4 server_order), kept in the
-//                                                         guild's chat, and sent to every connection in the room
+//   GUILD_CHAT_ROOM {1 user_id, 2 content, 3 client_order, 5 emoticon...} -> numbered (4 server_order), stamped with
+//                                                         the time the stand-in took it (9 time, unix ms), kept in the
+//                                                         guild's chat (the history sends it too), and sent to every
+//                                                         connection in the room
 //   GUILD_API_REQUEST_MESSAGE {1 client_order, 2 api_route, 3 param} -> GUILD_API_RESPONSE_MESSAGE {1 client_order,
 //                                                         2 status_code, 3 data}: the route's HTTP handler answers,
 //                                                         param/data encrypted with the session key as over HTTP
@@ -77,6 +79,7 @@ namespace GameServer
             w.Varint(5, (ulong)m.Emoticon);
             w.Varint(6, m.IsHide ? 1UL : 0UL);
             w.Varint(7, 0);
+            w.Varint(9, (ulong)m.Time);
             return w.ToArray();
         }
 
@@ -137,7 +140,7 @@ namespace GameServer
                 else
                 {
                     rec = new GuildChatRec { UserId = c.User.UserId, Content = Pb.Str(m, 2) ?? string.Empty, ClientOrder = (ulong)Pb.Long(m, 3),
-                        ServerOrder = ++g.LastServerOrder, Emoticon = (int)Pb.Long(m, 5), IsHide = Pb.Long(m, 6) != 0 };
+                        ServerOrder = ++g.LastServerOrder, Emoticon = (int)Pb.Long(m, 5), IsHide = Pb.Long(m, 6) != 0, Time = Clock.NowMs() };
                     g.Chat.Add(rec);
                 }
             }
