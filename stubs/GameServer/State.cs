@@ -131,9 +131,10 @@ namespace GameServer
                 ["rank"] = 1,
                 ["register_date"] = user.RegisterDate,
             };
-            // The starter team: team "1" with one monster of each of the first three master monsters (61, 65, 69); teams
-            // "2" to "5" start with empty slots (the client's team screens scroll through the teams the user has, and a
-            // borrowed monster may join any team but the first).
+            // The starter team: team "1" with one monster of each of the first three master monsters (61, 65, 69), each
+            // with its collection record as owned (state 1, as the client saves a monster it gets); teams "2" to "5"
+            // start with empty slots (the client's team screens scroll through the teams the user has, and a borrowed
+            // monster may join any team but the first).
             List<ServerRecord> records = new List<ServerRecord>();
             JsonArray team = new JsonArray();
             foreach (string monsterId in new[] { "61", "65", "69" })
@@ -143,6 +144,7 @@ namespace GameServer
                 JsonObject m = new JsonObject { ["id"] = id, ["monster_id"] = monsterId, ["level"] = 1, ["received_date"] = user.RegisterDate,
                     ["active_skill_list"] = new JsonArray(), ["unlock_skill_list"] = new JsonArray(), ["action_history_list"] = new JsonArray(), ["unlock_skill_awake_list"] = new JsonArray() };
                 records.Add(new ServerRecord { Type = "UserMonster", Action = "INSERT", Id = id, Data = m.ToJsonString() });
+                records.Add(new ServerRecord { Type = "UserMonsterCollection", Action = "INSERT", Id = monsterId, Data = new JsonObject { ["id"] = monsterId, ["state"] = 1, ["first_time_collected"] = user.RegisterDate }.ToJsonString() });
             }
             records.Add(new ServerRecord { Type = "UserTeam", Action = "INSERT", Id = "1", Data = new JsonObject { ["id"] = "1", ["user_monster_id_list"] = team }.ToJsonString() });
             for (int t = 2; t <= 5; t++)
