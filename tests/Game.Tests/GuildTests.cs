@@ -299,6 +299,7 @@ public class GuildTests
         // The chat icon: a monster picked is sent as that monster, the leader entry (the first) as the leader ("-1").
         Step("OnclickSetIcon");
         SceneGuildEditChatIconViewModel icons = (SceneGuildEditChatIconViewModel)game.CurrentScreen;
+        Assert.Contains(icons.listMonster, m => m.Id == "61"); // a starter, owned from the start
         Step("List/000001[0]/BtnIcon:Press");
         Step("OnClickOK");
         Assert.Equal(icons.listMonster[1].Id, mine.Member(Me).ChatIcon);
@@ -512,6 +513,9 @@ public class GuildTests
             // The player opens the chat and sends a stamp, one of the battle stamp dialog's guild tab; Eve's socket gets it.
             Step("OnClickGuildChat");
             Assert.Equal(1, SceneManager.Instance.MyPageRealScene.FlyController.ChatScroll.GetNumberOfCells(null)); // the open log shows Eve's message
+            ChatContentController row = SceneManager.Instance.MyPageRealScene.FlyController.ChatScroll.GetComponentsInChildren<ChatContentController>().Single(r => r.ChatInfo != null);
+            Assert.Equal("Eve", row.Name.text); // its row shows the sender's name and the time the server took it
+            Assert.Equal(TimeHelper.NewTimeGuld(g.Chat.Last().Time), row.ChatTime.text);
             string stamp = SF.Get<GuildService>().GetListGuildStamp(true).First().GuildStampId;
             SceneManager.Instance.MyPageRealScene.FlyController.OnEmoClickBattle(stamp);
             game.RunUntil(x => false, 20);
