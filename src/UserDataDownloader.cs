@@ -192,6 +192,13 @@ public class UserDataDownloader
 					continue;
 				}
 				storeMethod.MakeGenericMethod(modelType.GetGenericArguments()[0]).Invoke(null, new object[] { crud, id, action, recordData });
+				// A lease the server ended (given back, or its time ran out) whose reward the player has not had
+				// is ended on this side by the rental service: the gift, the return-complete reward record, RELEASE.
+				if (model == UserModelEnum.UserLease && action != ActionTypeEnum.DELETE && !JsonParser.GetBool(recordData, "is_reward", false)
+					&& JsonParser.GetString(recordData, "status_type", string.Empty) == UserRentalStatusEnum.RELEASE.ToString())
+				{
+					SF.Get<RentalService>().SynRelease(recordData, result => { });
+				}
 			}
 			StorageHelper.Commit(true);
 			return true;

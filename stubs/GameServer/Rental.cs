@@ -2,10 +2,14 @@
 //   /api/rental/reset_current_rental {} -> {}: the user's rentals of the day (UserInfo current_rental) start again at 0
 //   /api/rental/get_current_rental   {} -> body {current_rental}: the user's rentals of the day
 //   /api/userrental/release          {session_id, rental_data} -> {}: the rental of that session (RentalRecord) ends;
-//                                    a session the user had no part in is refused (2). When it ends, the lender
-//                                    gets a UserLeaseReward server record {id: session, usermonsterid, user_rent_id,
-//                                    reward_list, rental_point} of what the guest's quests gave (My Page's
-//                                    return-complete dialog)
+//                                    a session the user had no part in is refused (2). When it ends, the lender's
+//                                    lease ends too: her UserLease record (as her copy holds it, else {id: session,
+//                                    user_rent_id, user_monster_id, monster_obj, create_date, rental_date,
+//                                    release_date}) comes to her once, as a server record with status_type RELEASE,
+//                                    is_reward false and the reward_list and rental_point of what the guest's quests
+//                                    gave, and leaves her copy (syn_rental_data gives running leases only); the game
+//                                    ends the lease on its side from it (RentalService.SynRelease: the gift and My
+//                                    Page's return-complete dialog)
 //   /api/rental/set_reward           {session_id, reward_list, rental_point} -> {}: the guest's totals of the quests won
 //                                    with the borrowed monster, kept on the running rental; another user's or an ended
 //                                    rental is refused (2)
@@ -50,17 +54,25 @@ namespace GameServer
             RentalRecord r;
             lock (call.State.SyncRoot) r = call.State.Rentals.FirstOrDefault(x => x.SessionId == id && (x.HostUserId == call.User.UserId || x.GuestUserId == call.User.UserId));
             if (r == null) return Envelope.Error(Envelope.INVALID_DATA, "no rental " + id);
-            if (!r.Released && call.State.FindUser(r.HostUserId) != null)
+            User host = call.State.FindUser(r.HostUserId);
+            if (!r.Released && host != null)
             {
-                JsonObject reward = new JsonObject
+                JsonObject lease = Envelope.ParseObject(host.GetRecord("UserLease", r.SessionId)) ?? new JsonObject
                 {
                     ["id"] = r.SessionId,
-                    ["usermonsterid"] = r.UserMonsterId,
                     ["user_rent_id"] = r.GuestUserId,
-                    ["reward_list"] = JsonNode.Parse(r.RewardList ?? "[]"),
-                    ["rental_point"] = r.RentalPoint,
+                    ["user_monster_id"] = r.UserMonsterId,
+                    ["monster_obj"] = Envelope.ParseObject(host.GetRecord("UserMonster", r.UserMonsterId ?? string.Empty)),
+                    ["create_date"] = r.RentalAt,
+                    ["rental_date"] = r.RentalAt,
+                    ["release_date"] = r.ReleaseAt,
                 };
-                call.State.AddServerRecord(r.HostUserId, "UserLeaseReward", r.SessionId, reward.ToJsonString());
+                lease["status_type"] = "RELEASE";
+                lease["reward_list"] = JsonNode.Parse(r.RewardList ?? "[]");
+                lease["rental_point"] = r.RentalPoint;
+                lease["is_reward"] = false;
+                call.State.AddServerRecord(r.HostUserId, "UserLease", r.SessionId, lease.ToJsonString());
+                lock (call.State.SyncRoot) host.RemoveRecord("UserLease", r.SessionId);
             }
             r.Released = true;
             return Envelope.Ok(call, new JsonObject());

@@ -369,12 +369,12 @@ public class FriendTests
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MONSTER_RENTAL && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
         Assert.True(((MonsterRentalViewModel)game.CurrentScreen).IsRental);
 
-        // Returned by hand: the rental ends, and Bob, its lender, gets his lease reward record.
+        // Returned by hand: the rental ends, and Bob, its lender, gets his lease back ended.
         game.Tap("OnClickForReturn");
         ShopTests.Dialog<DialogMonsterRentalMonsterReturnViewModel>(game);
         game.Tap("OnClickYes");
         Assert.True(game.RunUntil(g => !((MonsterRentalViewModel)g.CurrentScreen).IsRental, 600));
-        lock (game.Server.State.SyncRoot) Assert.Contains(bob.ServerRecords, r => r.Type == "UserLeaseReward" && r.Id == rental.Id);
+        lock (game.Server.State.SyncRoot) Assert.Contains(bob.ServerRecords, r => r.Type == "UserLease" && r.Id == rental.Id && r.Data.Contains("\"RELEASE\""));
 
         // Bob gives the player's monster back: after the game's sync, My Page shows the player, its lender, the return.
         string lentSession;
@@ -384,6 +384,7 @@ public class FriendTests
         ShopTests.Footer(game, 1, ContextEnum.SCENE_MYPAGE);
         Assert.Equal("Bob", ShopTests.Dialog<DialogMonsterRentalMonsterReturnCompleteViewModel>(game).UserName);
         ShopTests.Ok(game);
+        Assert.Equal(RentalStatusTypeEnum.NONE, lent.RentalStatusType); // the lease ended: the monster is the player's again
         ShopTests.Home(game);
     }
 }
