@@ -10,7 +10,9 @@ using UserMonster = AppData.UserMonster;
 /// Training arena matching screen. The opponent is always a bot: the one chosen on the enemy
 /// selection screen, else one of the current training group. Once the socket is open it hosts an
 /// arena room, fills the second slot with the bot and starts the battle, as the ranked arena does
-/// for its bot matches (SceneArenaAutojoin.OnCreatedRoomBots).
+/// for its bot matches (SceneArenaAutojoin.OnCreatedRoomBots). From tutorial A (steps 1 and 2, which the battle button
+/// opens it at) the team goes on to the tutorial's match intro (SceneBattleArenaTraningTutorialA) instead, whose guide
+/// moves the tutorial to step 3.
 /// </summary>
 [BasicView]
 public class SceneArenaTrainingAutojoin : SceneContext
@@ -85,6 +87,11 @@ public class SceneArenaTrainingAutojoin : SceneContext
     public override void AfterShow()
     {
         base.AfterShow();
+        if (trainingArenaService.CurrentStep <= TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_2)
+        {
+            SceneManager.Instance.SwitchState(ContextEnum.SCENE_BATTLE_ARENA_TRANING_TUTORIAL_A, userTeam);
+            return;
+        }
         MultiManager._Instance.Connect(true, true);
         InvokeRepeating("CreateRoom", 2, 2);
     }

@@ -103,9 +103,10 @@ public class ArenaTests
     /// <summary>Arena training opens for a player whose account was made with app 3.2.0 (the server's copy of the user
     /// says so, sent by the server data sync My Page makes when it opens) while a training config is in the master (the
     /// test's own row): the battle button opens the arena's opening story, skipping it opens training tutorial A with its
-    /// info popup; after it the team scroll ends with the generated training team, which meets a bot of the training
-    /// group (the test's own row); given up, the match ends on the training result, whose way back goes to My Page
-    /// (then home and My Page again take the account's version back).</summary>
+    /// info popup; after it the team scroll ends with the generated training team, whose battle is the tutorial's match
+    /// intro; its skip goes to training mode at step 3, where the team meets a bot of the training group (the test's own
+    /// row); given up, the match ends on the training result, whose way back goes to My Page (then home and My Page
+    /// again take the account's version back).</summary>
     [Fact]
     public void TrainingTutorialOpensFromTheBattleButton()
     {
@@ -154,6 +155,17 @@ public class ArenaTests
             int plays = achievement.TrainingArenaTotalPlay, wins = achievement.TrainingArenaTotalWin;
             game.Tap("TeamScroll:MoveTo", scroll.listUserTeam.Count.ToString());
             game.Tap("OnSelectAutoJoin", "False");
+            Assert.True(game.RunUntil(g => g.CurrentScreen is SceneBattleArenaTraningTutorialAViewModel intro && intro.ShowSkip, 3000));
+            game.Tap("onClickSkip");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogArenaTrainingInfoViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
+            Assert.Equal(TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_3, SF.Get<TrainingArenaService>().CurrentStep);
+            game.RunUntilIdle();
+            game.Tap("OnOkClick");
+            Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+            game.Tap("OnSelectAutoJoin", "False");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ARENA_TRANING_CHOSE_ENEMY, 3000));
+            game.RunUntilIdle();
+            game.Tap("OnSelectEnemy", "0");
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE, 3000));
             Assert.Equal("8101", SF.Get<TrainingArenaService>().masterBotTeam.Id);
             game.RunUntilIdle();
