@@ -265,10 +265,11 @@ namespace GameServer
                 long oldPoint = r.Point;
                 long battlePoint = 0;
                 string result, justUp = "NONE";
-                if (r.History.Any(h => h.RoomId == roomId && roomId.Length > 0))
+                ArenaBattleEntry played = roomId.Length > 0 ? r.History.FirstOrDefault(h => h.RoomId == roomId) : null;
+                if (played != null)
                 {
-                    result = r.History.First(h => h.RoomId == roomId).Result;
-                    justUp = r.History.First(h => h.RoomId == roomId).JustUp ?? justUp;
+                    result = played.Result;
+                    justUp = played.JustUp ?? justUp;
                 }
                 else
                 {

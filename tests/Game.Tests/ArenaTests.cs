@@ -371,9 +371,12 @@ public class ArenaTests
             game.Tap("OnLeave");
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == mode, 3000));
             CloseArenaDialogs();
-            // The points still needed for the play-off, from the record the server sent.
-            if (mode == ContextEnum.SCENE_GACHI_MODE) Assert.Equal((record.NextPlayOffPoint - record.Point).ToString(), ((SceneGachiViewModel)game.CurrentScreen).MainPointRemain);
-            if (mode == ContextEnum.SCENE_GACHI_MODE) GachiRankingAndReward();
+            if (mode == ContextEnum.SCENE_GACHI_MODE)
+            {
+                // The points still needed for the play-off, from the record the server sent.
+                Assert.Equal((record.NextPlayOffPoint - record.Point).ToString(), ((SceneGachiViewModel)game.CurrentScreen).MainPointRemain);
+                GachiRankingAndReward();
+            }
             SceneManager.Instance.MainMenuViewModel.FooterButtons[1].SwitchScene();
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
             CloseArenaDialogs();
