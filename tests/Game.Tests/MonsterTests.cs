@@ -694,17 +694,19 @@ public class MonsterTests
     [Fact]
     public void MonsterBookSortedByRarity()
     {
-        // The monster menu's book: every master monster shown in the collection, sorted by the sort dialog's Rarity entry:
-        // the discovered ones first, by rarity, then the undiscovered ones.
+        // The monster menu's book: every master monster shown in the collection, sorted by the sort dialog's Rarity entry
+        // and filtered by its Fire button: the discovered fire ones, by rarity (unfiltered, the undiscovered ones follow).
         Footer(2);
         TapAndWait("BtnMonsterCollection:SwitchNow");
         SceneMonsterCollectionViewModel book = (SceneMonsterCollectionViewModel)game.CurrentScreen;
         Assert.Equal(CRUDFactory.GetCRUDByModel<MasterMonster>().GetListAll().Count(m => !m.NotShowInCollection), book.ListCollection.Count);
         TapAndWait("OnSortClick");
         TapAndWait("SortTypes/Rarity:Press");
+        TapAndWait("Elements/Fire:Press");
         TapAndWait("OnConfirmSort");
         Assert.Equal("Rarity", book.SortText);
         System.Collections.Generic.List<MonsterCollectionIconController> shown = book.ListCollection.ToList();
+        Assert.All(shown, i => Assert.Equal(AttributeTypeEnum.FIRE, i.userMonster.AttributeType)); // one tap on Fire picks it
         int known = shown.Count(i => i.SortPriority == 1);
         Assert.True(known > 0 && shown.Skip(known).All(i => i.SortPriority == 0));
         Assert.Equal(shown.Take(known).Select(i => i.userMonster.Rarity).OrderByDescending(r => r), shown.Take(known).Select(i => i.userMonster.Rarity));

@@ -91,6 +91,12 @@ public class QuestTests
         SceneAreaNormalViewModel area = (SceneAreaNormalViewModel)game.CurrentScreen;
         Assert.Contains(area.CurrentQuests, q => q.UserArea.Id == "1");
         Assert.Equal("1", area.CurSelectArea.Id);
+        // The row's detail button opens the receipt of the area's drop monster (1006), with no evolution result row.
+        game.Tap("AreaList:OnClickDetail");
+        game.RunUntilIdle();
+        Assert.False(Assert.IsType<DialogFusionReceiptViewModel>(game.TopDialog).transform.Find("StatusTab/Content/MonsterEvo").gameObject.activeSelf);
+        game.Tap("OnConfirmBtnClick");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         AppData.UserStage stage = SF.Get<StageService>().GetListStage("1", false).Single();
         Assert.Equal(5, stage.StaminaCost);
 
