@@ -2,7 +2,9 @@
 // the clients sent. Each user has one record a season (online and offline apart): points, league (MAIN unless the state
 // says another), wins, losses, draws, give-ups, disconnects, best damage, win streak, the play-off's counts, and the
 // history of its battles. Point rule of this stand-in: a win gives
-// WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing.
+// WinPoint (+ StreakPoint for each earlier win in a row), a loss takes LossPoint (never below 0), a draw nothing; there
+// is no time bonus. end_battle sends the parts: battle_point (the whole), battle_point_origin (the win's or loss's
+// points), super_win_point (the streak's) and time_point 1 (the time bonus multiplier).
 // League rule of this stand-in (after the point rule): a MAIN player whose points reach the record's next play-off point
 // (DefaultNextPlayOffPoint unless the state sets one) goes to PLAYOFF with its play-off counts cleared (just_up_status
 // MAIN_TO_PLAYOFF); in PLAYOFF each battle counts a play-off win, a loss (also a give-up or disconnect) or a draw;
@@ -263,7 +265,7 @@ namespace GameServer
                 ArenaSeasonRecord r = Record(table, me, seasonId, true);
                 int oldRank = RankOf(table, r);
                 long oldPoint = r.Point;
-                long battlePoint = 0;
+                long battlePoint = 0, streakPoint = 0;
                 string result, justUp = "NONE";
                 ArenaBattleEntry played = roomId.Length > 0 ? r.History.FirstOrDefault(h => h.RoomId == roomId) : null;
                 if (played != null)
@@ -276,7 +278,8 @@ namespace GameServer
                     if (winner == me)
                     {
                         result = "WIN";
-                        battlePoint = WinPoint + StreakPoint * r.Streak;
+                        streakPoint = StreakPoint * r.Streak;
+                        battlePoint = WinPoint + streakPoint;
                         r.Win++;
                         r.Streak++;
                     }
@@ -328,7 +331,9 @@ namespace GameServer
                 data["old_rank"] = oldRank;
                 data["old_point"] = oldPoint;
                 data["battle_point"] = battlePoint;
-                data["battle_point_origin"] = battlePoint;
+                data["battle_point_origin"] = battlePoint - streakPoint;
+                data["super_win_point"] = streakPoint;
+                data["time_point"] = 1;
                 data["win_type"] = winType;
                 data["winner"] = winner;
                 data["just_up_status"] = justUp;

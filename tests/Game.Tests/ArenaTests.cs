@@ -368,6 +368,7 @@ public class ArenaTests
             Assert.Equal(record.Win == 1 ? "win" : record.Lose == 1 ? "lose" : "draw", result.ResultType);
 
             game.RunUntilIdle();
+            Assert.Equal((record.Point - record.OldPoint, 1), ((long)result.BattlePt, result.TimePt)); // counted up from the sent parts
             game.Tap("OnLeave");
             Assert.True(game.RunUntil(g => g.CurrentScreenEnum == mode, 3000));
             CloseArenaDialogs();
