@@ -91,6 +91,8 @@ namespace Host
             GameObject fader = Child(root, "ScreenFader");
             fader.AddComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
             fader.AddComponent<Canvas>().enabled = false;
+            // The server data sync every 15 s, for as long as the scene of the screens it checks (all but a battle) is loaded.
+            Child(root, "SyncDataInterval").AddComponent<SyncDataInterval>();
             Activate(root);
         }
 

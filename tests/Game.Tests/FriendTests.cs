@@ -376,11 +376,12 @@ public class FriendTests
         Assert.True(game.RunUntil(g => !((MonsterRentalViewModel)g.CurrentScreen).IsRental, 600));
         lock (game.Server.State.SyncRoot) Assert.Contains(bob.ServerRecords, r => r.Type == "UserLease" && r.Id == rental.Id && r.Data.Contains("\"RELEASE\""));
 
-        // Bob gives the player's monster back: after the game's sync, My Page shows the player, its lender, the return.
+        // Bob gives the player's monster back: the game's 15-second sync, while she stays on the rental screen, ends her
+        // lease (her lent count drops); My Page shows the player, its lender, the return.
         string lentSession;
         lock (game.Server.State.SyncRoot) lentSession = game.Server.State.Rentals.Single(r => r.GuestUserId == bob.UserId && !r.Released).SessionId;
         Call(bob, "/api/userrental/release", new JsonObject { ["session_id"] = lentSession, ["rental_data"] = "" });
-        GachaTests.Sync(game);
+        Assert.True(game.RunUntil(g => ((MonsterRentalViewModel)g.CurrentScreen).AmoMonsterRental == 0, 600));
         ShopTests.Footer(game, 1, ContextEnum.SCENE_MYPAGE);
         Assert.Equal("Bob", ShopTests.Dialog<DialogMonsterRentalMonsterReturnCompleteViewModel>(game).UserName);
         ShopTests.Ok(game);
