@@ -11,7 +11,7 @@ using Xunit;
 // other test) with a day-long battle window; the search over /ws/protobuf finds no other player, so the server lets the
 // client play its own bot; the battle runs to its time limit and its result goes to /api/arena/end_battle. Offline arena:
 // the same with an off-season running (stored bot teams of the OFF_SEASON group; /api/arena/end_battle_offline).
-// Arena training: opens for an account made with app 3.2.0 while a training config exists (the test's own row); the
+// Arena training: opens for the player (registered with app 3.2.0) while a training config exists (the test's own row); the
 // generated team meets a training bot; given up, the match ends on the training result.
 // Casual 1v1: auto-match with the bot fallback into the battle, the team kept in the server's PvP history, played to
 // its result. Private room: found by its passcode in the room list and joined; the master's 1 vs 1 layout takes the
@@ -100,17 +100,14 @@ public class ArenaTests
         finally { seasons.Delete(season.Id); }
     }
 
-    /// <summary>Arena training opens for a player whose account was made with app 3.2.0 (the server's copy of the user
-    /// says so, sent by the server data sync My Page makes when it opens) while a training config is in the master (the
-    /// test's own row): the battle button opens the arena's opening story, skipping it opens training tutorial A with its
+    /// <summary>Arena training opens for the fixture's player (registered with app 3.2.0 by the tutorial, the arena opened
+    /// by the first guide) while a training config is in the master (the test's own row): the battle button opens the arena's opening story, skipping it opens training tutorial A with its
     /// info popup; after it the team scroll ends with the generated training team, whose battle is the tutorial's match
     /// intro; its skip goes to training mode at step 3, where the team meets a bot of the training group (the test's own
-    /// row); given up, the match ends on the training result, whose way back goes to My Page (then home and My Page
-    /// again take the account's version back).</summary>
+    /// row); given up, the match ends on the training result, whose way back goes to My Page.</summary>
     [Fact]
     public void TrainingTutorialOpensFromTheBattleButton()
     {
-        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
         var configs = CRUDFactory.GetCRUDByModel<AppData.MasterConfig>();
         AppData.MasterConfig training = new AppData.MasterConfig();
         training.Deserialize("{\"id\":\"32\",\"type\":\"TRAINING_ARENA_CONFIG\",\"config\":{\"random_matching_condition\":3,\"complete_training_condition\":5}}");
@@ -122,14 +119,6 @@ public class ArenaTests
         groups.Insert(bots);
         try
         {
-            SetAppVersion(game, me, "3.2.0");
-            foreach (int footer in new[] { 0, 1 })
-            {
-                SceneManager.Instance.MainMenuViewModel.FooterButtons[footer].SwitchScene();
-                Assert.True(game.RunUntil(g => g.CurrentScreenEnum == (footer == 0 ? ContextEnum.SCENE_HOME_MENU : ContextEnum.SCENE_MYPAGE), 3000));
-                game.RunUntilIdle();
-            }
-            Assert.True(game.RunUntil(g => VersionControl.UserVersion == "3.2.0", 3000));
             Assert.Equal(TrainingArenaStageEnum.TRAINING_TUTORIAL_A, SF.Get<TrainingArenaService>().GetTrainingStage());
             game.RunUntilIdle();
 
@@ -190,13 +179,6 @@ public class ArenaTests
             groups.Delete(bots.Id);
             configs.Delete(training.Id);
             SF.Get<MasterAppSettingService>().Reset();
-            SetAppVersion(game, me, null);
-        }
-        foreach (int footer in new[] { 0, 1 })
-        {
-            SceneManager.Instance.MainMenuViewModel.FooterButtons[footer].SwitchScene();
-            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == (footer == 0 ? ContextEnum.SCENE_HOME_MENU : ContextEnum.SCENE_MYPAGE), 3000));
-            game.RunUntilIdle();
         }
         Assert.True(game.RunUntil(g => VersionControl.UserVersion == "1.0.0", 3000));
         CloseArenaDialogs();
@@ -303,20 +285,6 @@ public class ArenaTests
         CloseArenaDialogs();
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.RunUntilIdle();
-    }
-
-    /// <summary>The server's copy of the user's UserInfo gets the app version it was registered with (null: none, the
-    /// game's 1.0.0), sent as a server record by the next server data sync.</summary>
-    internal static void SetAppVersion(GameHost game, string me, string version)
-    {
-        GameServer.State st = game.Server.State;
-        lock (st.SyncRoot)
-        {
-            var info = System.Text.Json.Nodes.JsonNode.Parse(st.FindUser(me).GetRecord("UserInfo", me)).AsObject();
-            info.Remove("app_version");
-            if (version != null) info["app_version"] = version;
-            st.AddServerRecord(me, "UserInfo", me, info.ToJsonString());
-        }
     }
 
     static string SeasonJson(string id)

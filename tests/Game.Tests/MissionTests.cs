@@ -217,21 +217,6 @@ public class MissionTests
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
 
-    // The registration version is the server's copy of the player's UserInfo (null: none, the game's 1.0.0), taken by the
-    // server data sync. What the game's start sync then does for it is done here as well: the missions of the master are
-    // checked for the player (MissionService.UpdateUserMission) and the challenge missions are listed anew.
-    void SetVersion(string version)
-    {
-        ArenaTests.SetAppVersion(game, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id, version);
-        GachaTests.Sync(game);
-        Assert.Equal(version ?? "1.0.0", VersionControl.UserVersion);
-        SF.Get<MissionService>().UpdateUserMission(true);
-        SF.Set<ChallengeMissionService>(new ChallengeMissionService());
-        Footer(0);
-        Footer(1);
-        Tutorial.DeclineCampaignOffer(game);
-    }
-
     // The dialog on top, once the day's campaign-gacha offer that may come first is closed.
     T Shown<T>() where T : DialogContext
     {
@@ -242,8 +227,8 @@ public class MissionTests
         return (T)game.TopDialog;
     }
 
-    // A player registered with 2.2.0 gets guided mission 9301 (its group's user filter) and the challenge missions; having
-    // done the first guide (push mission 118, a server record of the user's missions) opens the guild. The
+    // The player (registered with 3.2.0) has guided mission 9301 (its group's user filter) and the challenge missions; the
+    // first guide (push mission 118, done by the fixture's Grassland 1 clear) opened the guild. The
     // no-guild screen shows the challenge missions once: back on My Page their dialog opens, group 1 at 0/1. The
     // evolution screen opens the guided mission's start dialog (once a run of the game); one evolution then completes
     // both. On My Page the guided mission's reward dialog gives its 300 gold; the challenge dialog stamps mission 1 and
@@ -251,83 +236,72 @@ public class MissionTests
     [Fact]
     public void EvolutionCompletesGuidedAndChallengeMissions()
     {
-        string me = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id;
-        game.Server.State.AddServerRecord(me, "UserMission", "118", "{\"id\":\"118\",\"status_type\":\"DONE\",\"is_actived\":true}");
-        SetVersion("2.2.0");
-        try
-        {
-            MissionService missions = SF.Get<MissionService>();
-            Assert.Equal(MissionStatusTypeEnum.NEW, missions.GetUserMission("9301").StatusType);
-            var monsters = CRUDFactory.GetCRUDByModel<AppData.UserMonster>();
-            var had = monsters.GetListAll().Select(x => x.Id).ToList();
-            gacha.ReceiveGift("\"present_type\":\"MONSTER\",\"monster_obj\":{\"object_id\":\"1004\",\"num\":1}");
-            Footer(1);
-            gacha.ReceiveGift("\"present_type\":\"MATERIAL\",\"material_obj\":{\"object_id\":\"2\",\"num\":1}");
-            Footer(1);
-            gacha.ReceiveGift("\"present_type\":\"GOLD\",\"gold\":500");
-            Footer(1);
-            AppData.UserMonster m = monsters.GetListAll().Single(x => !had.Contains(x.Id));
+        MissionService missions = SF.Get<MissionService>();
+        Assert.Equal(MissionStatusTypeEnum.NEW, missions.GetUserMission("9301").StatusType);
+        var monsters = CRUDFactory.GetCRUDByModel<AppData.UserMonster>();
+        var had = monsters.GetListAll().Select(x => x.Id).ToList();
+        gacha.ReceiveGift("\"present_type\":\"MONSTER\",\"monster_obj\":{\"object_id\":\"1004\",\"num\":1}");
+        Footer(1);
+        gacha.ReceiveGift("\"present_type\":\"MATERIAL\",\"material_obj\":{\"object_id\":\"2\",\"num\":1}");
+        Footer(1);
+        gacha.ReceiveGift("\"present_type\":\"GOLD\",\"gold\":500");
+        Footer(1);
+        AppData.UserMonster m = monsters.GetListAll().Single(x => !had.Contains(x.Id));
 
-            game.Tap("OnClickGuildButton");
-            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_NONE_GUILD, 3000));
-            game.RunUntilIdle();
-            while (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); } // its help page
-            Footer(1);
-            var challenge = Shown<DialogChallengeMissionViewModel>();
-            game.RunFrames(60);
-            Assert.Equal(string.Format(GameDefine.PROGRESS_FORMAT, 0, 1), challenge.listGroupChallengeMissionViewModel[0].Progress);
-            game.Tap("OnClickOK");
-            Assert.True(game.RunUntil(g => g.TopDialog != challenge, 600));
-            game.RunUntilIdle();
-            Tutorial.DeclineCampaignOffer(game);
+        game.Tap("OnClickGuildButton");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_NONE_GUILD, 3000));
+        game.RunUntilIdle();
+        while (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); } // its help page
+        Footer(1);
+        var challenge = Shown<DialogChallengeMissionViewModel>();
+        game.RunFrames(60);
+        Assert.Equal(string.Format(GameDefine.PROGRESS_FORMAT, 0, 1), challenge.listGroupChallengeMissionViewModel[0].Progress);
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog != challenge, 600));
+        game.RunUntilIdle();
+        Tutorial.DeclineCampaignOffer(game);
 
-            long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
-            CommonLogicManager.Instance.ShowNextMissionEvolution = true; // set at each start of the game, cleared by the evolution screen
-            Footer(2);
-            game.Tap("BtnEvolution:SwitchWithRef");
-            Shown<DialogStartMissionViewModel>();
-            Assert.Equal("9301", ((DialogStartMissionViewModel)game.TopDialog).MasterMission.Id);
-            game.Tap("OnOkClick");
-            game.RunUntilIdle();
-            if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); }
-            Assert.Equal(MissionStatusTypeEnum.VIEWED, missions.GetUserMission("9301").StatusType);
-            MonsterBoxViewModel box = UnityEngine.Object.FindObjectOfType<MonsterBoxViewModel>();
-            game.Tap("SceneMonsterBox(Clone):OnClickMonster", "@monsterListMain[" + box.monsterListMain.ToList().FindIndex(i => i.UserMonster.Id == m.Id) + "]");
-            game.RunUntilIdle();
-            game.Tap("OnEvolutionClick");
-            game.RunUntilIdle();
-            game.Tap("OnClickYesBtn");
-            game.RunUntilIdle();
-            Assert.Equal(MissionStatusTypeEnum.COMPLETED, missions.GetUserMission("9301").StatusType);
-            Assert.Equal(MissionStatusTypeEnum.COMPLETED, SF.Get<ChallengeMissionService>().GetUserChallengeMission("1").StatusType);
+        long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
+        CommonLogicManager.Instance.ShowNextMissionEvolution = true; // set at each start of the game, cleared by the evolution screen
+        Footer(2);
+        game.Tap("BtnEvolution:SwitchWithRef");
+        Shown<DialogStartMissionViewModel>();
+        Assert.Equal("9301", ((DialogStartMissionViewModel)game.TopDialog).MasterMission.Id);
+        game.Tap("OnOkClick");
+        game.RunUntilIdle();
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); }
+        Assert.Equal(MissionStatusTypeEnum.VIEWED, missions.GetUserMission("9301").StatusType);
+        MonsterBoxViewModel box = UnityEngine.Object.FindObjectOfType<MonsterBoxViewModel>();
+        game.Tap("SceneMonsterBox(Clone):OnClickMonster", "@monsterListMain[" + box.monsterListMain.ToList().FindIndex(i => i.UserMonster.Id == m.Id) + "]");
+        game.RunUntilIdle();
+        game.Tap("OnEvolutionClick");
+        game.RunUntilIdle();
+        game.Tap("OnClickYesBtn");
+        game.RunUntilIdle();
+        Assert.Equal(MissionStatusTypeEnum.COMPLETED, missions.GetUserMission("9301").StatusType);
+        Assert.Equal(MissionStatusTypeEnum.COMPLETED, SF.Get<ChallengeMissionService>().GetUserChallengeMission("1").StatusType);
 
-            Footer(1);
-            Shown<DialogRewardMissionViewModel>();
-            game.Tap("OnOkClick");
-            Assert.True(game.RunUntil(g => !(g.TopDialog is DialogRewardMissionViewModel), 600));
-            challenge = Shown<DialogChallengeMissionViewModel>();
-            Assert.Equal(MissionStatusTypeEnum.DONE, missions.GetUserMission("9301").StatusType);
-            Assert.Equal(gold - 500 + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
-            game.Tap("OnClickOK");
-            game.RunFrames(10);
-            Assert.Same(challenge, game.TopDialog);
-            Assert.True(game.RunUntil(g => challenge.IsShowAnimationGroupClear, 3000));
-            game.Tap("HideAnhimationGroupClear");
-            game.RunFrames(300);
-            game.Tap("OnClickOK");
-            Assert.True(game.RunUntil(g => g.TopDialog != challenge, 600));
-            game.RunUntilIdle();
-            Tutorial.DeclineCampaignOffer(game);
-            Assert.Null(game.TopDialog);
-            var gifts = CRUDFactory.GetCRUDByModel<AppData.UserGift>().GetListAll();
-            Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.CHALLENGE_MISSION);
-            Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.GROUP_CHALLENGE_MISSION);
-        }
-        finally
-        {
-            game.Server.State.AddServerRecord(me, "UserMission", "118", "{\"id\":\"118\"}", "DELETE");
-            SetVersion(null);
-        }
+        Footer(1);
+        Shown<DialogRewardMissionViewModel>();
+        game.Tap("OnOkClick");
+        Assert.True(game.RunUntil(g => !(g.TopDialog is DialogRewardMissionViewModel), 600));
+        challenge = Shown<DialogChallengeMissionViewModel>();
+        Assert.Equal(MissionStatusTypeEnum.DONE, missions.GetUserMission("9301").StatusType);
+        Assert.Equal(gold - 500 + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
+        game.Tap("OnClickOK");
+        game.RunFrames(10);
+        Assert.Same(challenge, game.TopDialog);
+        Assert.True(game.RunUntil(g => challenge.IsShowAnimationGroupClear, 3000));
+        game.Tap("HideAnhimationGroupClear");
+        game.RunFrames(300);
+        game.Tap("OnClickOK");
+        Assert.True(game.RunUntil(g => g.TopDialog != challenge, 600));
+        game.RunUntilIdle();
+        Tutorial.DeclineCampaignOffer(game);
+        Assert.Null(game.TopDialog);
+        var gifts = CRUDFactory.GetCRUDByModel<AppData.UserGift>().GetListAll();
+        Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.CHALLENGE_MISSION);
+        Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.GROUP_CHALLENGE_MISSION);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
 }

@@ -90,11 +90,10 @@ public class QuestTests
         OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
         SceneAreaNormalViewModel area = (SceneAreaNormalViewModel)game.CurrentScreen;
         Assert.Contains(area.CurrentQuests, q => q.UserArea.Id == "1");
-        Assert.Equal("1", area.CurSelectArea.Id);
         AppData.UserStage stage = SF.Get<StageService>().GetListStage("1", false).Single();
         Assert.Equal(5, stage.StaminaCost);
 
-        game.Tap("OnThisAreaClick", "@CurSelectArea");
+        game.Tap("AreaList/000000[0]:OnClickArea"); // area 1's row: cleared by the first guide, so the list chose no area
         game.RunUntilIdle();
         SetStamina(2);
         game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
@@ -312,15 +311,15 @@ public class QuestTests
         Assert.DoesNotContain(got, u => u.Id == me);
     }
 
-    // Stage 1-1 won with AUTO (its skill-info lesson first: the roulette's info icon, then OK): the win tip, then the
+    // Stage 1-1 won again with AUTO (its skill-info lesson first: the roulette's info icon, then OK): the win tip, then the
     // reward screen gives the stage's exp and gold, clears the stage, and its taps lead back to My Page.
     [Fact]
     public void WonStageGivesItsRewards()
     {
         AppData.UserInfo before = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
-        int exp = before.Exp; long gold = before.Gold;
+        int exp = before.Exp, rank = before.Rank; long gold = before.Gold;
         OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
-        game.Tap("OnThisAreaClick", "@CurSelectArea");
+        game.Tap("AreaList/000000[0]:OnClickArea");
         game.RunUntilIdle();
         SetStamina(10);
         game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
@@ -337,18 +336,20 @@ public class QuestTests
         game.Tap("battleUI/autoToggle:ChangeStatus");
         for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
         Assert.True(battle.IsEndAnim);
-        game.Tap("OnScreenTab");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogTutorialAViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000));
-        game.RunUntilIdle();
-        game.Tap("OnOKClick");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogTipsBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000)); // 1-1 cleared before (the first guide): the win tip
+        game.Tap("OnTapScreen");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_QUEST_REWARD && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
         game.RunUntilIdle();
         AppData.UserInfo after = CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne();
-        Assert.True(after.Exp > exp && after.Gold > gold);
+        Assert.True((after.Rank > rank || after.Exp > exp) && after.Gold > gold, (rank, exp, gold) + " -> " + (after.Rank, after.Exp, after.Gold));
         Assert.Equal(QuestStatusTypeEnum.COMPLETED, SF.Get<StageService>().FindById("1", true).StatusType);
         Assert.Equal(QuestStatusTypeEnum.COMPLETED, SF.Get<AreaService>().GetUserArea(SF.Get<StageService>().FindById("1", true).AreaId).StatusType); // its area's only stage
         Tutorial.QuestReward(game); // its monster panel's taps lead on to the good job
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GOOD_JOB_SINGLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 600));
+        // For a player registered with 3.2.0 the campaign gachas open after a training arena win (GachaCampaignService):
+        // one is counted here as the training result counts it, and taken back at the end.
+        var achievement = SF.Get<AchievementService>().FindOne();
+        achievement.TrainingArenaTotalWin++;
         game.Tap("OnFinishQuest"); // the game's own way back, which clears the battle's objects
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
 
@@ -369,6 +370,7 @@ public class QuestTests
         game.Tap("OnClickYes");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         Assert.Equal(diamonds, CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Diamond);
+        achievement.TrainingArenaTotalWin--;
         Back();
     }
 

@@ -3,7 +3,7 @@ using Host;
 using Xunit;
 
 // The start as the host runs it (GameFixture): the title, registration on the server stand-in, sync, the tutorial,
-// and My Page showing the registered user's data stored on the device.
+// the first guide, and My Page showing the registered user's data stored on the device.
 [Collection("Game")]
 public class StartTests
 {
@@ -25,5 +25,10 @@ public class StartTests
         // steps after it (reward, gacha, new monster, nickname) marked it finished.
         Assert.True(TutorialManager.IsFinishTutorial);
         Assert.Equal(TutorialFinishStep.END, TutorialService.GetFinishStep());
+        // The tutorial stage's first clear registered the player with the app's version and gave the master's diamonds
+        // (less the tutorial gacha's price), kept in the server's copy; the guides of that version are the player's.
+        var copy = System.Text.Json.Nodes.JsonNode.Parse(user.GetRecord("UserInfo", user.UserId));
+        Assert.Equal(("3.2.0", 50 - 5), ((string)copy["app_version"], int.Parse((string)copy["diamond_free"])));
+        Assert.Equal(MissionStatusTypeEnum.NEW, SF.Get<MissionService>().GetUserMission("9301").StatusType);
     }
 }

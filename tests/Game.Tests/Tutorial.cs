@@ -6,7 +6,7 @@ using Xunit;
 
 // The player's taps through the first-run tutorial after its battle: the quest reward, My Page's tutorial popup, the
 // footer's gacha button, the tutorial gacha and its lever, the new monster, the monster's detail, then the download
-// (sync) and the nickname, back on My Page with the tutorial finished.
+// (sync) and the nickname, back on My Page with the tutorial finished; then the first guide (FirstGuide).
 public static class Tutorial
 {
     public static void Play(GameHost game)
@@ -14,6 +14,71 @@ public static class Tutorial
         TutorialBattle.Play(game);
         QuestReward(game);
         MyPage(game);
+        FirstGuide(game);
+    }
+
+    /// <summary>The new player's first guide: the locked guild shows its lock banner; the battle button starts mission 118
+    /// (its start dialog), Grassland 1 is won with AUTO (its first clear); back on My Page the mission's reward, the arena's
+    /// unlock banner, and on the next visit of My Page the guild's.</summary>
+    public static void FirstGuide(GameHost game)
+    {
+        game.Tap("OnClickGuildButton");
+        Assert.Equal(SF.Get<MasterAppSettingService>().GetConfig<AppData.GuildConfig>().LockGuildBannerId, Top<DialogUnlockGachaViewModel>(game).BannerImage);
+        game.Tap("OnOkClick");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.Tap("OnClickEnterBattle");
+        Top<DialogStartMissionViewModel>(game);
+        game.Tap("OnOkClick");
+        game.RunUntilIdle();
+        game.Tap("EnterBattleControl:OnSingleClick", "false");
+        game.Tap("EnterBattleControl:OnNormalClick");
+        Shown(game, ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
+        game.Tap("OnThisAreaClick", "@CurSelectArea");
+        game.RunUntilIdle();
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Shown(game, ContextEnum.SCENE_HELPER_SELECTION);
+        game.Tap("OnHelperItemClick", "@HelperListControl[0]");
+        Shown(game, ContextEnum.SCENE_SELECT_TEAM);
+        game.Tap("OnConfirmSelectTeam");
+        Shown(game, ContextEnum.SCENE_BATTLE, 6000);
+        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
+        game.RunFrames(60);
+        game.Tap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null); // its skill-info lesson
+        game.Tap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
+        game.Tap("battleUI/autoToggle:ChangeStatus");
+        for (int i = 0; i < 40 && !battle.IsEndAnim; i++)
+        {
+            game.RunFrames(300);
+            try { game.Tap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); } catch (Exception) { } // shown at times
+        }
+        game.Tap("OnScreenTab");
+        Top<DialogTutorialAViewModel>(game);
+        game.Tap("OnOKClick");
+        QuestReward(game);
+        Shown(game, ContextEnum.SCENE_GOOD_JOB_SINGLE);
+        game.Tap("OnFinishQuest");
+        Shown(game, ContextEnum.SCENE_MYPAGE);
+        Top<DialogRewardMissionViewModel>(game);
+        game.Tap("OnOkClick");
+        Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_18).StatusType);
+        Assert.Equal(SF.Get<MasterAppSettingService>().GetConfig<AppData.CommonResource>().UnlockGachiId, Top<DialogUnlockGachaViewModel>(game).BannerImage);
+        game.Tap("OnOkClick");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        UnityEngine.Object.FindObjectsOfType<FooterButton>().First(f => f.IndexButton == 0).SwitchScene();
+        Shown(game, ContextEnum.SCENE_HOME_MENU);
+        UnityEngine.Object.FindObjectsOfType<FooterButton>().First(f => f.IndexButton == 1).SwitchScene();
+        Shown(game, ContextEnum.SCENE_MYPAGE);
+        Assert.Equal(SF.Get<MasterAppSettingService>().GetConfig<AppData.GuildConfig>().UnlockGuildBannerId, Top<DialogUnlockGachaViewModel>(game).BannerImage);
+        game.Tap("OnOkClick");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        game.RunUntilIdle();
+    }
+
+    static T Top<T>(GameHost game) where T : DialogContext
+    {
+        Assert.True(game.RunUntil(g => g.TopDialog is T && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000), "top: " + game.TopDialog?.CurrentContextEnum);
+        game.RunUntilIdle();
+        return (T)game.TopDialog;
     }
 
     /// <summary>Taps the reward screen on until the tutorial goes to My Page.</summary>
