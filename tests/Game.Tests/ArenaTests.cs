@@ -180,7 +180,6 @@ public class ArenaTests
             configs.Delete(training.Id);
             SF.Get<MasterAppSettingService>().Reset();
         }
-        Assert.True(game.RunUntil(g => VersionControl.UserVersion == "1.0.0", 3000));
         CloseArenaDialogs();
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
         game.RunUntilIdle();

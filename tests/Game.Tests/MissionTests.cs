@@ -228,9 +228,8 @@ public class MissionTests
     }
 
     // The player (registered with 3.2.0) has guided mission 9301 (its group's user filter) and the challenge missions; the
-    // first guide (push mission 118, done by the fixture's Grassland 1 clear) opened the guild. The
-    // no-guild screen shows the challenge missions once: back on My Page their dialog opens, group 1 at 0/1. The
-    // evolution screen opens the guided mission's start dialog (once a run of the game); one evolution then completes
+    // no-guild screen's first visit lets My Page show the challenge dialog (for this version, its list opens after arena
+    // training or for a mission done). The evolution screen opens the guided mission's start dialog (once a run of the game); one evolution then completes
     // both. On My Page the guided mission's reward dialog gives its 300 gold; the challenge dialog stamps mission 1 and
     // group 1 (closing is refused while the stamps run) and their rewards go to the present box.
     [Fact]
@@ -253,12 +252,6 @@ public class MissionTests
         game.RunUntilIdle();
         while (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); game.RunUntilIdle(); } // its help page
         Footer(1);
-        var challenge = Shown<DialogChallengeMissionViewModel>();
-        game.RunFrames(60);
-        Assert.Equal(string.Format(GameDefine.PROGRESS_FORMAT, 0, 1), challenge.listGroupChallengeMissionViewModel[0].Progress);
-        game.Tap("OnClickOK");
-        Assert.True(game.RunUntil(g => g.TopDialog != challenge, 600));
-        game.RunUntilIdle();
         Tutorial.DeclineCampaignOffer(game);
 
         long gold = (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold;
@@ -285,7 +278,7 @@ public class MissionTests
         Shown<DialogRewardMissionViewModel>();
         game.Tap("OnOkClick");
         Assert.True(game.RunUntil(g => !(g.TopDialog is DialogRewardMissionViewModel), 600));
-        challenge = Shown<DialogChallengeMissionViewModel>();
+        var challenge = Shown<DialogChallengeMissionViewModel>();
         Assert.Equal(MissionStatusTypeEnum.DONE, missions.GetUserMission("9301").StatusType);
         Assert.Equal(gold - 500 + 300, (long)CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Gold);
         game.Tap("OnClickOK");
