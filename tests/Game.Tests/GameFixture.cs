@@ -4,8 +4,8 @@ using Host;
 using Xunit;
 
 // One game for all the job tests, started as the host starts it: START_GAME, the title, terms accepted, registration,
-// sync, the first-run tutorial played by the player's taps (Tutorial.Play: its battle, reward, gacha and nickname),
-// and My Page. Each job test starts from My Page and goes back to it.
+// sync, the first-run tutorial played by the player's taps (Tutorial.Play: its battle, reward, gacha and nickname,
+// the first guide), the guided evolution mission (MissionTests.GuidedEvolution), and My Page. Each job test starts from My Page and goes back to it.
 public sealed class GameFixture : IDisposable
 {
     public GameHost Game { get; private set; }
@@ -20,6 +20,7 @@ public sealed class GameFixture : IDisposable
         Game.Tap("TitleContentHandle:OnConfirmTnc", "true");
         Tutorial.Play(Game);
         Game.RunUntilIdle();
+        new MissionTests(this).GuidedEvolution();
     }
 
     public void Dispose()

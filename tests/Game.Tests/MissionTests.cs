@@ -231,9 +231,16 @@ public class MissionTests
     // no-guild screen's first visit lets My Page show the challenge dialog (for this version, its list opens after arena
     // training or for a mission done). The evolution screen opens the guided mission's start dialog (once a run of the game); one evolution then completes
     // both. On My Page the guided mission's reward dialog gives its 300 gold; the challenge dialog stamps mission 1 and
-    // group 1 (closing is refused while the stamps run) and their rewards go to the present box.
+    // group 1 (closing is refused while the stamps run) and their rewards go to the present box. The fixture plays it
+    // (GuidedEvolution) right after the first guide, as any later evolution of the other tests would complete it.
     [Fact]
     public void EvolutionCompletesGuidedAndChallengeMissions()
+    {
+        Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission("9301").StatusType);
+        Assert.NotEqual(MissionStatusTypeEnum.NEW, SF.Get<ChallengeMissionService>().GetUserChallengeMission("1").StatusType);
+    }
+
+    internal void GuidedEvolution()
     {
         MissionService missions = SF.Get<MissionService>();
         Assert.Equal(MissionStatusTypeEnum.NEW, missions.GetUserMission("9301").StatusType);
