@@ -3,7 +3,8 @@
 // items, detail panels) or, when never set, the component named by ViewModel (the library's context bound to a view
 // model component, such as a list row's controller on the row's root), else the IObservableModel component on the same
 // GameObject (the view model), or with ModelMember the named member of the model of the context above (a row's button
-// bound to a member of the row).
+// bound to a member of the row); such a context follows that member: when the context above reports its change (or
+// refreshes all), it takes the new value as its model and refreshes its binders.
 // A subscribed binder gets the current value of each bound member at once (read by reflection: property, field or
 // parameterless method, dotted paths allowed). When the model raises OnBindingUpdate, the message's value goes to the
 // binders bound to that member name. Setting DataInstance again refreshes every binder.
@@ -21,6 +22,7 @@ namespace Foundation.Databinding.View
         private bool _dataInstanceSet;
         private IObservableModel _observed;
         private readonly List<BindingBase> _binders = new List<BindingBase>();
+        private readonly List<BindingContext> _memberContexts = new List<BindingContext>();
 
         /// <summary>When set, the model is this member of the model of the context above (the library's context
         /// bound to a parent's property).</summary>
@@ -90,6 +92,10 @@ namespace Foundation.Databinding.View
         /// <summary>Gives every subscribed binder the current values of its bound members.</summary>
         public void RefreshAll()
         {
+            foreach (BindingContext child in _memberContexts.ToArray())
+            {
+                child.FollowMember(this);
+            }
             foreach (BindingBase binder in _binders.ToArray())
             {
                 if (binder != null && _binders.Contains(binder))
@@ -262,6 +268,10 @@ namespace Foundation.Databinding.View
                 // A context bound to a member of the context above it (a row's button showing the row's MasterGacha).
                 BindingContext above = transform.parent != null ? transform.parent.GetComponentInParent<BindingContext>() : null;
                 object member;
+                if (above != null && !above._memberContexts.Contains(this))
+                {
+                    above._memberContexts.Add(this);
+                }
                 if (above != null && above.DataInstance != null && TryGetValue(above.DataInstance, ModelMember, out member))
                 {
                     SetModel(member);
@@ -294,6 +304,13 @@ namespace Foundation.Databinding.View
                 return;
             }
             string prefix = name + ".";
+            foreach (BindingContext child in _memberContexts.ToArray())
+            {
+                if (child.ModelMember == name || child.ModelMember.StartsWith(prefix, StringComparison.Ordinal))
+                {
+                    child.FollowMember(this);
+                }
+            }
             foreach (BindingBase binder in _binders.ToArray())
             {
                 if (binder == null || !_binders.Contains(binder))
@@ -330,6 +347,23 @@ namespace Foundation.Databinding.View
                     }
                 }
             }
+        }
+
+        /// <summary>A context bound to a member of the context above takes that member's new value and refreshes.</summary>
+        private void FollowMember(BindingContext above)
+        {
+            object member;
+            if (this == null)
+            {
+                above._memberContexts.Remove(this);
+                return;
+            }
+            if (_dataInstanceSet || above.DataInstance == null || !TryGetValue(above.DataInstance, ModelMember, out member))
+            {
+                return;
+            }
+            SetModel(member);
+            RefreshAll();
         }
 
         private static void Deliver(BindingBase binder, BindingBase.BindingInfo info, object value)
