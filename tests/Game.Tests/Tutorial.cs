@@ -58,7 +58,7 @@ public static class Tutorial
         Shown(game, ContextEnum.SCENE_GOOD_JOB_SINGLE);
         game.Tap("OnFinishQuest");
         Shown(game, ContextEnum.SCENE_MYPAGE);
-        Top<DialogRewardMissionViewModel>(game);
+        Assert.Equal("Clear Grassland 1", Top<DialogRewardMissionViewModel>(game).GetComponentInChildren<AniGetRewardMission>().labelTitle.text);
         game.Tap("OnOkClick");
         Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_18).StatusType);
         Assert.Equal(SF.Get<MasterAppSettingService>().GetConfig<AppData.CommonResource>().UnlockGachiId, Top<DialogUnlockGachaViewModel>(game).BannerImage);
