@@ -195,12 +195,7 @@ public class FriendTests
         game.RunUntilIdle();
         game.Tap("OnConfirmSelectTeam");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
-        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
-        game.RunFrames(60);
-        TryTap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null);
-        TryTap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
-        game.Tap("battleUI/autoToggle:ChangeStatus");
-        for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
+        Tutorial.AutoBattle(game);
         game.RunUntilIdle();
         if (game.TopDialog is DialogTipsBattleViewModel) game.Tap("OnTapScreen"); // 1-1 cleared before (QuestTests): the win tip
         else

@@ -317,7 +317,7 @@ public class QuestTests
         Assert.DoesNotContain(got, u => u.Id == me);
     }
 
-    // Stage 1-1 won again with AUTO (its skill-info lesson first: the roulette's info icon, then OK): the win tip, then the
+    // Stage 1-1 won again with AUTO (Tutorial.AutoBattle, its battle menu opened and closed first): the win tip, then the
     // reward screen gives the stage's exp and gold, clears the stage, and its taps lead back to My Page.
     [Fact]
     public void WonStageGivesItsRewards()
@@ -333,14 +333,10 @@ public class QuestTests
         game.RunUntilIdle();
         BattleViewModel battle = HelperTeamBattle();
         Assert.True(battle.userFriend.FriendMonster.Level > 0);
-        game.RunFrames(60);
-        TryTap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null);
-        TryTap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
         game.Tap("ClickBack"); // the battle's menu stops the battle's time; closed by its button, the battle goes on
         Assert.True(game.RunUntil(g => g.TopDialog is DialogMenuBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
         game.Tap("OnCloseDialog");
-        game.Tap("battleUI/autoToggle:ChangeStatus");
-        for (int i = 0; i < 40 && !battle.IsEndAnim; i++) { game.RunFrames(300); TryTap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); }
+        Tutorial.AutoBattle(game);
         Assert.True(battle.IsEndAnim);
         Assert.True(game.RunUntil(g => g.TopDialog is DialogTipsBattleViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000)); // 1-1 cleared before (the first guide): the win tip
         game.Tap("OnTapScreen");

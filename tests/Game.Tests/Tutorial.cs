@@ -41,16 +41,8 @@ public static class Tutorial
         Shown(game, ContextEnum.SCENE_SELECT_TEAM);
         game.Tap("OnConfirmSelectTeam");
         Shown(game, ContextEnum.SCENE_BATTLE, 6000);
-        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
-        game.RunFrames(60);
-        game.Tap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null); // its skill-info lesson
-        game.Tap("DialogRoot/TutorialMessageBox(Clone):OnClickOk");
-        game.Tap("battleUI/autoToggle:ChangeStatus");
-        for (int i = 0; i < 40 && !battle.IsEndAnim; i++)
-        {
-            game.RunFrames(300);
-            try { game.Tap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); } catch (Exception) { } // shown at times
-        }
+        AutoBattle(game);
+        Assert.True(TutorialService.IsFinish(StageTutorialEnum.SKILL_INFO)); // its skill-info lesson, shown and closed
         game.Tap("OnScreenTab");
         Top<DialogTutorialAViewModel>(game);
         game.Tap("OnOKClick");
@@ -74,11 +66,27 @@ public static class Tutorial
         game.RunUntilIdle();
     }
 
+    /// <summary>The battle shown played on AUTO: its skill-info lesson where it shows (the roulette's info icon, then OK),
+    /// the auto toggle, then the roulette switch dialog closed (shown at times) until the battle's end animation.</summary>
+    public static void AutoBattle(GameHost game)
+    {
+        BattleViewModel battle = (BattleViewModel)game.CurrentScreen;
+        game.RunFrames(60);
+        try { game.Tap("PlayerRoulette(Clone)/rouleteRoot/prefabRoulette(Clone)/infoHandler:OnPointerDown", (object)null); } catch (Exception) { }
+        try { game.Tap("DialogRoot/TutorialMessageBox(Clone):OnClickOk"); } catch (Exception) { }
+        game.Tap("battleUI/autoToggle:ChangeStatus");
+        for (int i = 0; i < 40 && !battle.IsEndAnim; i++)
+        {
+            game.RunFrames(300);
+            try { game.Tap("DialogRoot/DialogSwitchRoulette(Clone):OnClickClose"); } catch (Exception) { }
+        }
+    }
+
     static T Top<T>(GameHost game) where T : DialogContext
     {
-        Assert.True(game.RunUntil(g => g.TopDialog is T && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 3000), "top: " + game.TopDialog?.CurrentContextEnum);
+        T top = ShopTests.Dialog<T>(game);
         game.RunUntilIdle();
-        return (T)game.TopDialog;
+        return top;
     }
 
     /// <summary>Taps the reward screen on until the tutorial goes to My Page.</summary>
