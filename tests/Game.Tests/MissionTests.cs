@@ -106,6 +106,7 @@ public class MissionTests
     {
         var monsters = CRUDFactory.GetCRUDByModel<AppData.UserMonster>();
         int before = monsters.GetListAll().Count(m => m.MonsterId == "101");
+        int beforeLevel5 = monsters.GetListAll().Count(m => m.MonsterId == "101" && m.Level == 5);
         Footer(0);
         game.Tap("btnAchievement:SwitchNow");
         game.RunUntilIdle();
@@ -144,7 +145,7 @@ public class MissionTests
         game.Tap("AddMonster");
         game.RunUntilIdle();
         Assert.Null(game.TopDialog);
-        Assert.Equal(2, monsters.GetListAll().Count(m => m.MonsterId == "101" && m.Level == 5));
+        Assert.Equal(beforeLevel5 + 2, monsters.GetListAll().Count(m => m.MonsterId == "101" && m.Level == 5));
 
         Footer(1);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
