@@ -96,6 +96,21 @@ public class QuestTests
         Assert.False(Assert.IsType<DialogFusionReceiptViewModel>(game.TopDialog).transform.Find("StatusTab/Content/MonsterEvo").gameObject.activeSelf);
         game.Tap("OnConfirmBtnClick");
         Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        // A second area's receipt (Material Cave's, on the same pooled dialog): its drop monster row opens 1003.
+        Back();
+        OpenQuests(game, "OnMaterialClick", ContextEnum.SCENE_MATERIAL_QUEST_POOL);
+        if (game.TopDialog is DialogWebViewViewModel) { game.Tap("ClickBack"); Assert.True(game.RunUntil(g => g.TopDialog == null, 600)); }
+        game.Tap("AreaList:OnClickDetail");
+        game.RunUntilIdle();
+        game.Tap("StatusTab/Content/CurMonster:Press");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogShowImageMonsterViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+        Assert.Equal("1003", ((DialogShowImageMonsterViewModel)game.TopDialog).MonsterId);
+        game.Tap("OnCloseDialog");
+        Assert.True(game.RunUntil(g => g.TopDialog is DialogFusionReceiptViewModel, 600));
+        game.Tap("OnConfirmBtnClick");
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+        Back();
+        OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
         AppData.UserStage stage = SF.Get<StageService>().GetListStage("1", false).Single();
         Assert.Equal(5, stage.StaminaCost);
 
