@@ -103,8 +103,7 @@ public class QuestTests
         game.Tap("AreaList:OnClickDetail");
         game.RunUntilIdle();
         game.Tap("StatusTab/Content/CurMonster:Press");
-        Assert.True(game.RunUntil(g => g.TopDialog is DialogShowImageMonsterViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
-        Assert.Equal("1003", ((DialogShowImageMonsterViewModel)game.TopDialog).MonsterId);
+        Assert.Equal("1003", ShopTests.Dialog<DialogShowImageMonsterViewModel>(game).MonsterId);
         game.Tap("OnCloseDialog");
         Assert.True(game.RunUntil(g => g.TopDialog is DialogFusionReceiptViewModel, 600));
         game.Tap("OnConfirmBtnClick");
