@@ -3,15 +3,15 @@ using UnityEngine;
 public class AngleUtils {
 
 	/// <summary>
-	/// The C# % keeps the dividend's sign, so for a negative difference the result can fall below
-	/// -180. For example, -300 gives (-120 % 360) - 180 = -300, not 60.
+	/// The C# % keeps the dividend's sign, so the difference is wrapped with Mathf.Repeat to stay
+	/// within -180 to 180. For example, -300 gives Repeat(-120, 360) - 180 = 60.
 	/// </summary>
 	public static float Delta(float from, float to)
     {
         to = AngleOf(to);
         from = AngleOf(from);
         float num = to - from;
-        num = (num + 180f) % 360f - 180f;
+        num = Mathf.Repeat(num + 180f, 360f) - 180f;
         return num;
     }
 
