@@ -306,8 +306,8 @@ public class AniGetStartGachi : MonoBehaviour
     public void OnShowContent(int oldStar, int rank, int newRank, int newStar, bool isWin, bool isBonus = false, bool isLevelUpBonus = true)
     {
         // e.g. oldStar 12, newStar 15, rank gained: 15 - 12 - 1 = 2 steps.
-        int extraStar = newStar - oldStar;
-        if (newRank > rank)
+        int extraStar = Mathf.Abs(newStar - oldStar);
+        if (newRank < rank)
         {
             extraStar--;
         }
