@@ -131,7 +131,7 @@ public class AniLoginStamp : MonoBehaviour
 	/// </summary>
 	private void InitReward()
 	{
-		if (!isCheat)
+		if (!isCheat && masterLoginStamp != null)
 		{
 			// A missing service entry is logged and treated as day 0.
 			if (!loginStampService.Days.TryGetValue(masterLoginStamp.Id, out currentDay))
