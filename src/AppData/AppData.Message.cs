@@ -24,9 +24,8 @@ namespace AppData
 
 		public string Serialize()
 		{
-			// This reads the stored text through the MasterMission model by this message's Id, not
-			// through a model of its own.
-			return CRUDFactory.GetCRUDByModel<MasterMission>().GetSerializeFromDB(Id);
+			// This reads the stored text through the MasterAdminMessage model by this message's Id.
+			return CRUDFactory.GetCRUDByModel<MasterAdminMessage>().GetSerializeFromDB(Id);
 		}
 
 		public void Deserialize(string json)
