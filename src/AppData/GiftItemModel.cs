@@ -45,6 +45,7 @@ namespace AppData
                 // Title and Description are computed on read, so these notifications make bound
                 // views read them again.
                 _userGift = value;
+                _description = null;
 
                 // 新規取得フラグ
                 NotifyProperty("IsNew", value);
@@ -291,9 +292,9 @@ namespace AppData
                     return _userGift.MasterSkillJewel.MasterSkill.ImageId;
                 }
 
-                if (_userGift.PresentType == RewardTypeEnum.GACHA_TICKET)
+                if (_userGift.PresentType == RewardTypeEnum.GACHA_TICKET && _userGift.MasterTicketGacha != null)
                 {
-                    // Unlike the other types, this reads MasterTicketGacha with no null check.
+                    // Like the other types, a missing master record falls through to an empty id.
                     return _userGift.MasterTicketGacha.ImageId;
                 }
 
