@@ -649,6 +649,10 @@ namespace AppData
             {
                 res.Add(KeyPvpItemConditionList, RouletteItemCondition.ToList(PvpItemConditionList));
             }
+            if (PvpItemLimiList != null)
+            {
+                res.Add(KeyPvpItemLimitList, CommonObj.ItemTypeNum.ToList(PvpItemLimiList));
+            }
             if(PvpTimeList != null)
             {
                 res.Add(KeyPvpTimeList, PvpTime.ToList(PvpTimeList));
@@ -719,6 +723,10 @@ namespace AppData
             if (ItemConditionList != null)
             {
                 res.Add(KeyItemConditionList, RouletteItemCondition.ToList(ItemConditionList));
+            }
+            if (Item2ConditionList != null)
+            {
+                res.Add(KeyItem2ConditionList, RouletteItemCondition.ToList(Item2ConditionList));
             }
 
             res.Add(KeyBgSoundCoopId, BgSoundCoopId);
