@@ -30,7 +30,10 @@ namespace AppData
 			public static List<BannerItem> ParseList (List<object> list)
 			{
 				List<BannerItem> retList = new List<BannerItem> ();
-				// Throws if list is null or if an element is not a dictionary.
+				// A null list gives an empty list; throws if an element is not a dictionary.
+				if (list == null) {
+					return retList;
+				}
 				foreach (object obj in list) {
 					Dictionary<string, object> dic = (Dictionary<string, object>)obj;
 					BannerItem work = new BannerItem (dic);
@@ -152,8 +155,8 @@ namespace AppData
 				// Absent key gives BattleTypeEnum.ALL.
 				BattleType = JsonParser.GetEnum<BattleTypeEnum> (data, "battle_type", BattleTypeEnum.ALL);
 				DeviceTypeList = JsonParser.GetListString (data, "device_type_list", null);
-				// ParseList is handed null when the key is absent, so this throws for a banner
-				// with no banner_item_list.
+				// ParseList is handed null when the key is absent and gives an empty list for a
+				// banner with no banner_item_list.
 				BannerItemList = BannerItem.ParseList (JsonParser.GetListDict (data, "banner_item_list", null));
 				UserFilterList = CommonObj.Item.ParseList (JsonParser.GetListDict (data, "user_filter_list", null));
 				Priority = JsonParser.GetInt (data, "priority", 0);
