@@ -180,10 +180,14 @@ namespace AppData
                 // the database again.
                 if (_partner == null)
                 {
-                    // The partner is always resolved through the Android partner id. PartnerIOSID
-                    // is not consulted here.
+                    // On iOS devices the partner is resolved through PartnerIOSID when one is set;
+                    // otherwise the Android partner id is used.
+                    var partnerId = Application.platform == RuntimePlatform.IPhonePlayer &&
+                                    !string.IsNullOrEmpty(PartnerIOSID)
+                        ? PartnerIOSID
+                        : PartnerADRID;
                     _partner = CRUDFactory.GetCRUDByModel<MasterCRMPartner>()
-                        .FindById(PartnerADRID);
+                        .FindById(partnerId);
                 }
                 return _partner;
             }
