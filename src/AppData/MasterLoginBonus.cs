@@ -89,6 +89,10 @@ namespace AppData
 			public static List<Reward> ParseList(List<object> list)
 			{
 				List<Reward> ret = new List<Reward>();
+				if (list == null)
+				{
+					return ret;
+				}
 				foreach (object data in list)
 				{
 					// Elements are cast directly, so an element that is not a JSON object throws
