@@ -100,7 +100,7 @@ namespace AppData
 				StartDate = JsonParser.GetLong(data, "start_date", 0);
 				EndDate = JsonParser.GetLong(data, "end_date", 0);
 				Priority = JsonParser.GetInt(data, "priority", 0);
-				RewardObjList = Reward.ParseList( JsonParser.GetListDict(data, "reward_obj_list", null));
+				RewardObjList = Reward.ParseList( JsonParser.GetListDict(data, "reward_obj_list", null) ?? new List<object>());
 				AnimationId = JsonParser.GetString(data, "animation_id", string.Empty);
 				IsNewUser = JsonParser.GetBool(data, "is_new_user", false);
 				IsComeBack = JsonParser.GetBool(data, "is_come_back", false);
