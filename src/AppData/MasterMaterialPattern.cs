@@ -83,6 +83,10 @@ namespace AppData
             public static List<Material> ParseList(List<object> list)
             {
                 List<Material> ret = new List<Material>();
+                if (list == null)
+                {
+                    return ret;
+                }
                 foreach( object data in list )
                 {
                     // An element that is not a JSON object throws InvalidCastException.
