@@ -197,7 +197,7 @@ namespace AppData
 			Price = JsonParser.GetInt (data, "price", 0);
 			RareMedal = JsonParser.GetInt (data, "rare_medal", 0);
 			PassiveSkillId = JsonParser.GetString (data, "passive_skill_id", string.Empty);
-			ActiveSkillList = ActiveSkill.ParseList (JsonParser.GetListDict (data, "active_skill_list", null));
+			ActiveSkillList = ActiveSkill.ParseList (JsonParser.GetListDict (data, "active_skill_list", null) ?? new List<object> ());
 			SpecialSkillId = JsonParser.GetString (data, "special_skill_id", string.Empty);
 			SpecialSkillSpeech = JsonParser.GetString (data, "special_skill_speech", string.Empty);
 			// The nested objects are always constructed, even when their key is absent. So
@@ -372,7 +372,7 @@ namespace AppData
 					if (!string.IsNullOrEmpty (EvolutionObj.MonsterId) && EvolutionObj.MonsterId != "0" && !string.IsNullOrEmpty (EvolutionObj.MaterialPatternId))
 						_masterMaterialPattern = CRUDFactory.GetCRUDByModel<MasterMaterialPattern>().FindById(EvolutionObj.MaterialPatternId.ToString ());
 					else
-						_masterMaterialPattern = CRUDFactory.GetCRUDByModel<MasterMaterialPattern>().FindById(TransformEvolutionObj.MaterialPatternId.ToString ());
+						_masterMaterialPattern = CRUDFactory.GetCRUDByModel<MasterMaterialPattern>().FindById(TransformEvolutionObj.MaterialPatternId ?? string.Empty);
 				}
 				return _masterMaterialPattern;
 			}
@@ -389,7 +389,7 @@ namespace AppData
 					if (!string.IsNullOrEmpty (FusionObj.MonsterId) && FusionObj.MonsterId != "0" && !string.IsNullOrEmpty (FusionObj.MonsterPatternId))
 						_masterMonsterPattern = CRUDFactory.GetCRUDByModel<MasterMonsterPattern>().FindById(FusionObj.MonsterPatternId.ToString ());
 					else
-						_masterMonsterPattern = CRUDFactory.GetCRUDByModel<MasterMonsterPattern>().FindById(TransformFusionObj.MonsterPatternId.ToString ());
+						_masterMonsterPattern = CRUDFactory.GetCRUDByModel<MasterMonsterPattern>().FindById(TransformFusionObj.MonsterPatternId ?? string.Empty);
 				}
 				return _masterMonsterPattern;
 			}
