@@ -16,8 +16,8 @@ namespace AppData {
 		public string Title { get; private set;}
 
 		/// <summary>
-		/// MonsterList is built by iterating the parsed list, so a record without monster_list may
-		/// throw unless GetListDict yields a list.
+		/// MonsterList is built by iterating the parsed list; a record without monster_list
+		/// yields an empty list.
 		/// </summary>
 		public List<Monster> MonsterList { get; private set;}
 
@@ -57,7 +57,7 @@ namespace AppData {
 			if (data != null) {
 				Id = JsonParser.GetString(data, "id", string.Empty);
 				Title = JsonParser.GetString(data, "title", string.Empty);
-				MonsterList = Monster.ParseList(JsonParser.GetListDict(data, "monster_list", null));
+				MonsterList = Monster.ParseList(JsonParser.GetListDict(data, "monster_list", null) ?? new List<object>());
 				Price = JsonParser.GetInt(data, "price", 0);
 			}
 		}
