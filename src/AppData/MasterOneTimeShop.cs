@@ -187,12 +187,13 @@ namespace AppData
             public string ButtonContent { get; private set; }
 
             /// <summary>
-            /// The list must be non-null, and every element must be a Dictionary&lt;string,
+            /// A null list yields an empty list; every element must be a Dictionary&lt;string,
             /// object&gt;, or the cast throws InvalidCastException.
             /// </summary>
             public static List<GachaPackage> ParseList(List<object> list)
             {
                 var dataList = new List<GachaPackage>();
+                if (list == null) return dataList;
                 foreach (var obj in list)
                 {
                     var dictData = (Dictionary<string, object>)obj;
@@ -242,12 +243,13 @@ namespace AppData
             public string ButtonContent { get; private set; }
 
             /// <summary>
-            /// The same rules apply as in GachaPackage.ParseList: a null list or a non-dictionary
-            /// element throws.
+            /// The same rules apply as in GachaPackage.ParseList: a null list yields an empty list
+            /// and a non-dictionary element throws.
             /// </summary>
             public static List<DiamondPackage> ParseList(List<object> list)
             {
                 var dataList = new List<DiamondPackage>();
+                if (list == null) return dataList;
                 foreach (var obj in list)
                 {
                     var dictData = (Dictionary<string, object>)obj;
