@@ -118,9 +118,10 @@ namespace AppData
 				// The key here is "devices", unlike "device_type_list" in MasterSerialCode.
 				DeviceTypeList = JsonParser.GetListString( data, "devices", null );
 				ButtonTitle = JsonParser.GetString( data, "button_title", string.Empty );
-				// ParseList iterates its argument, so a record without "action_link" reaches
-				// foreach with null if GetListDict returns its null default.
-				ActionLink = CommonActionLink.ParseList( JsonParser.GetListDict( data, "action_link", null ) );
+				// ParseList iterates its argument, so a record without "action_link" gets an
+				// empty list instead of passing GetListDict's null default to foreach.
+				var actionLinkList = JsonParser.GetListDict( data, "action_link", null );
+				ActionLink = null != actionLinkList ? CommonActionLink.ParseList( actionLinkList ) : new List<CommonActionLink>();
 			}
 		}
 
