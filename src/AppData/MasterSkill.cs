@@ -60,6 +60,8 @@ namespace AppData
 			public static List<SkillAffect> ParseList(List<object> list)
 			{
 				List<SkillAffect> returnList = new List<SkillAffect>();
+				if (null == list)
+					return returnList;
 				foreach (object obj in list)
 				{
 					Dictionary<string, object> data = (Dictionary<string, object>)obj;
@@ -122,7 +124,7 @@ namespace AppData
 				AttributeType = JsonParser.ParseEnumDefault<AttributeTypeEnum>( JsonParser.GetString( data, "attribute_type", string.Empty ) );
 				Description = JsonParser.GetString( data, "description", string.Empty );
 				// A missing "skill_effect_list" passes the null default into ParseList, which
-				// iterates it.
+				// returns an empty list for it.
 				SkillEffectList = SkillAffect.ParseList( JsonParser.GetListDict( data, "skill_effect_list", null ) );
 				SkillAliasType = JsonParser.ParseEnumDefault<SkillAliasTypeEnum>( JsonParser.GetString( data, "skill_alias_type", string.Empty ) );
 				// Unlike the other enums, a missing "skill_scope" falls back to UNIT explicitly.
