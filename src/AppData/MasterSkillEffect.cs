@@ -14,8 +14,7 @@ namespace AppData
         private List<MasterSkillCondition> _listSkillCondition;
         private MasterStateEffect          _masterAddStateEffect;
         /// <summary>
-        /// Derived from KillerMonsterList on first read; ResetRef does not clear it, so it keeps
-        /// the ids from the list present at that first read.
+        /// Derived from KillerMonsterList on first read and cached until ResetRef.
         /// </summary>
         private List<string> _killerMonsterIds;
 
@@ -253,7 +252,7 @@ namespace AppData
 
         public void ResetRef()
         {
-            // _killerMonsterIds is not cleared here.
+            _killerMonsterIds = null;
             _masterAddStateEffect = null;
             _listSkillCondition = null;
         }
