@@ -35,9 +35,9 @@ namespace AppData {
 		}
 		
 		public string Serialize() {
-			// Reads through the MasterQuestTicket store, not a MasterTicketGacha one, so the
-			// serialized text comes from that store.
-			return CRUDFactory.GetCRUDByModel<MasterQuestTicket>().GetSerializeFromDB(Id);
+			// Reads through the MasterTicketGacha store, so the serialized text comes from
+			// that store.
+			return CRUDFactory.GetCRUDByModel<MasterTicketGacha>().GetSerializeFromDB(Id);
 		}
 		
 		public void Deserialize(Dictionary<string, object> dict) {
