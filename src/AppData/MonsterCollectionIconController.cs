@@ -56,6 +56,8 @@ namespace AppData
         public void InitNewIcon(MasterMonster masterMonster)
         {
             MasterMonster = masterMonster;
+            _sortText = string.Empty;
+            this.NotifyProperty("SortText", SortText);
             // Collection state is looked up before any flags are set, so both branches set
             // IsExistInCollection and IsBlack together.
             bool isExist = monsterCollectionService.IsUserMonsterExistCollection(masterMonster.Id);
@@ -155,8 +157,8 @@ namespace AppData
         {
             get
             {
-                // Built once and cached; RefreshData with another monster keeps the old number
-                // until SortText is set. Example: CollectionNo 7 gives "No.007".
+                // Built once per monster and cached; InitNewIcon clears it when the monster
+                // changes. Example: CollectionNo 7 gives "No.007".
                 if (string.IsNullOrEmpty(_sortText))
                 {
                     _sortText = "No." + string.Format("{0:000}", MasterMonster.CollectionNo);
