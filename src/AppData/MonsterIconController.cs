@@ -74,6 +74,12 @@ namespace AppData
                     if (_userMonster.RentalStatusType == RentalStatusTypeEnum.NONE)
                     {
                         isRental = false;
+                        _isShowRental = false;
+                        IsShowDuration = false;
+                        if (item != null)
+                        {
+                            item.ShowRental = false;
+                        }
                     }
                     else
                     {
