@@ -70,8 +70,8 @@ namespace AppData
                     CountPeople
                 },
                 {
-                    "reward_list",
-                    RewardObj
+                    "reward",
+                    RewardObj?.ToDict()
                 }
             };
         }
