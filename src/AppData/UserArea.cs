@@ -357,7 +357,7 @@ namespace AppData
 				// The campaign end is capped by the area's schedule end, so a campaign never
 				// outlasts the event it is shown on. An area end of 0 leaves the campaign end as
 				// it is.
-				if (!dateTimeInDate.Equals (new KeyValuePair<long,long>())) {
+				if (!dateTimeInDate.Equals (new KeyValuePair<long,long>()) && dateTimeInDate.Value != 0) {
 					if (endDuration == 0 || dateTimeInDate.Value < endDuration) {
 						endDuration = dateTimeInDate.Value;
 					}
@@ -947,7 +947,7 @@ namespace AppData
 						} else {
 							strBeginDate = " ";
 						}
-					} else if (this.MasterArea.AreaType == AreaTypeEnum.GUERRILLA) {
+					} else if (this.MasterArea.AreaType == AreaTypeEnum.GUERRILLA && GuerrillaQuest != null) {
 						// A guerrilla EndTime is a time of day parsed by TimeSpan, so lastEndDate
 						// here is milliseconds since midnight, not a timestamp.
 						lastEndDate = (long)TimeSpan.Parse (GuerrillaQuest.EndTime).TotalMilliseconds;
