@@ -108,9 +108,9 @@ namespace AppData
 		{
 			get
 			{
-				// This throws if UserCommon is null, which happens when Id is empty or no common
-				// info is found.
-				if(this.UserCommon.Leader != null)
+				// UserCommon is null when Id is empty or no common info is found; no copy is built
+				// then.
+				if(this.UserCommon != null && this.UserCommon.Leader != null)
 				{
                     // A fresh copy is built on every access while a leader exists; the id "-1"
                     // marks it as not one of the player's own monsters. The skill list is passed
