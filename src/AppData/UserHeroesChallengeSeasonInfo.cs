@@ -14,7 +14,7 @@ namespace AppData {
 
         /// <summary>
         /// Lists start empty so ToDict works before any parse; UserCommon stays null here, and
-        /// ToDict calls UserCommon.ToDict unguarded.
+        /// ToDict leaves it out then.
         /// </summary>
         public UserHeroesChallengeSeasonInfo() {
 
@@ -133,8 +133,9 @@ namespace AppData {
             obj.Add("personal_global_detail_area_list", RankingDetailArea.ToList(this.PersonalGlobalDetailAreaList));
             obj.Add("personal_guild_detail_area_list", RankingDetailArea.ToList(this.PersonalGuildDetailAreaList));
             obj.Add("guild_detail_area_list", RankingDetailArea.ToList(this.GuildDetailAreaList));
-            // Needs UserCommon to be set, which only a non-null parse guarantees.
-            obj.Add("user_info_common", this.UserCommon.ToDict());
+            // UserCommon is null after the parameterless constructor; it is left out then.
+            if (this.UserCommon != null)
+                obj.Add("user_info_common", this.UserCommon.ToDict());
             return obj;
         }
         // JsonSerializer
