@@ -184,7 +184,7 @@ namespace AppData
                 UserMonster monster= new UserMonster();
                 monster.ParseObject(JsonParser.GetDict(data, "monster_obj", null));
                 MonsterObj = monster;
-                RewardList = Reward.ParseList(JsonParser.GetListDict(data, "reward_list", null));
+                RewardList = Reward.ParseList(JsonParser.GetListDict(data, "reward_list", new List<object>()));
                 RentalPoint = JsonParser.GetInt(data, "rental_point", 0);
 				StatusType =  JsonParser.ParseEnumDefault<UserRentalStatusEnum>(JsonParser.GetString(data, "status_type", string.Empty));
 				RentalDate = JsonParser.GetLong(data, "rental_date", 0);
