@@ -83,10 +83,11 @@ namespace AppData
             set
             {
                 // Every cache derived from the master row is dropped when the species changes.
-                // _masterSkillForShow and the EvolutionOrTransform and FusionOrTransform results
-                // are not dropped here.
+                // _masterSkillForShow is not dropped here.
                 _masterMonster = null;
                 _masterRebirthSkill = null;
+                _monsterEvolutionOrTransform = null;
+                _monsterFusionOrTransform = null;
 
                 _monsterEvoReceive = null;
                 _monsterFusionReceive = null;
@@ -342,6 +343,7 @@ namespace AppData
         {
             get
             {
+                _isMaxOverlimit = null;
                 if (!_isMaxOverlimit.HasValue)
                 {
                     // Reading ATK runs OverLimitCalculate, and that call is what sets
@@ -1074,7 +1076,7 @@ namespace AppData
             // Splits MaxOverlimit across the four stats in proportion to weight times max stat.
             // Example: MaxOverlimit 1000, this stat 100*2 = 200, weighted sum 800. This stat's cap
             // is then 1000*200/800 = 250.
-            return MaxOverlimit * overlimitBase * parameterMaxLevel / sumStatType;
+            return (float)MaxOverlimit * overlimitBase * parameterMaxLevel / sumStatType;
         }
 
         float MaxParameter(long parameterMaxLevel)
@@ -1691,8 +1693,8 @@ namespace AppData
         {
             get
             {
-                // After the first non-null result is cached, this value is not cleared by a
-                // MonsterId change, only by ResetRef.
+                // After the first non-null result is cached, this value is cleared only by a
+                // MonsterId change or by ResetRef.
                 if (this.MasterMonster != null && _monsterEvolutionOrTransform == null)
                 {
                     if (MonsterEvoReceive != null || MonsterTransformEvoReceive != null)
