@@ -199,10 +199,9 @@ namespace AppData
                             var monsterFirstQuantity = monsterReceiveSchedules[i].MonsterFirstQuantity;
                             if (monsterFirstQuantity > 0)
                             {
-                                // In SINGLE mode the count is always 1, not the scheduled
-                                // quantity, and the same dictionary is reused for every matching
-                                // row.
-                                monsterReward.Add(MonsterChoiceOne, 1);
+                                // In SINGLE mode the count is the scheduled quantity, and the
+                                // same dictionary is reused for every matching row.
+                                monsterReward.Add(MonsterChoiceOne, monsterFirstQuantity);
                                 monsterReceiveSchedule.Add(monsterReward);
                             }
                         }
