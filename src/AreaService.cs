@@ -383,13 +383,12 @@ public class AreaService : DomainService<UserArea>, IService {
             areaConvert = areaConvert.Where(d => d.MasterArea != null && filterDifficult.Contains(d.MasterArea.DifficultType));
         }
         if (filterRarity != null && filterRarity.Count > 0) {
-            foreach (var rarity in filterRarity) {
-                if (rarity == EventRarityEnum.FOUR_STAR) {
-                    areaConvert = areaConvert.Where(r => r.MasterArea != null && r.MasterArea.MasterMonster != null && r.MasterArea.MasterMonster.RarityType == RarityTypeEnum.FOUR);
-
-                } else if (rarity == EventRarityEnum.FIVE_STAR) {
-                    areaConvert = areaConvert.Where(r => r.MasterArea != null && r.MasterArea.MasterMonster != null && r.MasterArea.MasterMonster.RarityType == RarityTypeEnum.FIVE);
-                }
+            bool hasFour = filterRarity.Contains(EventRarityEnum.FOUR_STAR);
+            bool hasFive = filterRarity.Contains(EventRarityEnum.FIVE_STAR);
+            if (hasFour || hasFive) {
+                areaConvert = areaConvert.Where(r => r.MasterArea != null && r.MasterArea.MasterMonster != null
+                    && ((hasFour && r.MasterArea.MasterMonster.RarityType == RarityTypeEnum.FOUR)
+                        || (hasFive && r.MasterArea.MasterMonster.RarityType == RarityTypeEnum.FIVE)));
             }
         }
         List<UserArea> result = areaConvert.ToList();
