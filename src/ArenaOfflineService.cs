@@ -1047,11 +1047,14 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
         // Finds the first rank in the requested range that is not cached. If all ranks are cached,
         // beginRank stays at toRank.
         var beginRank = fromRank;
+        var allCached = false;
         if (_rankingSeasonCache.ContainsKey(seasonId)) {
             beginRank = toRank;
+            allCached = true;
             for (var i = fromRank; i <= toRank; i++) {
                 if (!_rankingSeasonCache[seasonId].ContainsKey(i)) {
                     beginRank = i;
+                    allCached = false;
                     break;
                 }
             }
@@ -1059,7 +1062,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
 
         // The server is asked from the first missing rank. The cache alone is used only when every
         // rank from fromRank to toRank is present, with fromRank not equal to toRank.
-        if (beginRank == fromRank || beginRank != toRank) {
+        if (beginRank == fromRank || !allCached) {
             var api = new APIArenaRankingOffline();
             api.OnComplete = delegate(Dictionary<string, object> body) {
                 OnCompleteGetRanking(body, callBack, seasonId, fromRank, toRank);
