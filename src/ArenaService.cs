@@ -367,7 +367,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		// seasons scanned again.
 		if (currentTime >= _expireTimeEndSeason)
 		{
-			var seasons = _seasonCrud.GetListAll().Where(s => s.SendRewardDate > _expireTimeEndSeason).OrderBy(
+			var seasons = _seasonCrud.GetListAll().Where(s => s.SendRewardDate >= _expireTimeEndSeason).OrderBy(
 				s => s.SendRewardDate).ToList();
 			for (var i = 0; i < seasons.Count; i++)
 			{
@@ -385,9 +385,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					// paid out.
 					_lastSeason = seasons[i - 1];
 				}
-				// The loop runs to the end, so this ends holding the latest pending
-				// SendRewardDate.
+				// The loop stops here, so this holds the earliest pending SendRewardDate.
 				_expireTimeEndSeason = seasons[i].SendRewardDate;
+				break;
 			}
 		}
 
@@ -1192,7 +1192,10 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			// Only a season still in progress takes the server's end of season data, so a season
 			// is rewarded only once.
 			if (currentSeason.StatusType != ArenaStatus.PROGRESSING)
+			{
+				StorageHelper.Commit();
 				return;
+			}
 			currentSeason.ParseObjectFromServer(data, true);
 			currentSeason.StatusType = ArenaStatus.RECEIVED_REWARD;
 			currentSeason.RankingRewardId = data.GetString("ranking_reward");
@@ -1260,9 +1263,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		var characters = model.characters.Where(s => s.OwnerId == mine.Id).ToList();
 		var enemy = model.Players.FirstOrDefault(s => s.Id != mine.Id);
 		var enemyCharacters = model.characters.Where(s => enemy != null && s.OwnerId == enemy.Id).ToList();
-		// Assumes each side has at least one character; First throws on an empty team.
+		// Assumes this side has at least one character; First throws on an empty team.
 		var characterHighestDamage = characters.OrderByDescending(s => s.HighestDamage).First();
-		var enemyCharacterHighestDamage = enemyCharacters.OrderByDescending(s => s.HighestDamage).First();
+		var enemyCharacterHighestDamage = enemyCharacters.OrderByDescending(s => s.HighestDamage).FirstOrDefault();
 		// 10 is sent as the turn count unless the battle finished loading and has a result.
 		pbRequest.TotalTurn = 10;
 		if (model != null && model.BattleResult != null && model.isLoadingDone)
@@ -1811,7 +1814,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		lock (string.Format(LockMvpCache, seasonId))
 		{
 			PreviousTimeCacheRanking = data.GetLong("ranking_time");
-			_mvpSeasonCache.Add(seasonId, ret);
+			_mvpSeasonCache[seasonId] = ret;
 		}
 		callBack.Invoke(ret);
 	}
@@ -2127,6 +2130,8 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					}
 					break;
 			}
+
+			crud.Update(userSeason);
 
 			// update point history
 			this.GetPointHistory(userSeason.Id, 1, true, null);
@@ -2514,7 +2519,8 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			{
 				// Master league players get ClassRewardList; everyone else gets
 				// MainClassRewardList.
-				if (GetCurrentUserSeason().IsMasterLeague)
+				var userSeason = GetCurrentUserSeason();
+				if (userSeason != null && userSeason.IsMasterLeague)
 				{
 					return classReward.ClassRewardList;
 				}
