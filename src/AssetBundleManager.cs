@@ -692,7 +692,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 			SkeletonDataAsset temp;
 			if(dictGachaSkeleton.TryGetValue(resourceId,out temp) && temp != null)
 			{
-				callBack(dictGachaSkeleton[resourceId]);
+				ActionUtils.Exec(callBack, dictGachaSkeleton[resourceId]);
 				return;
 			}
 		}
@@ -851,7 +851,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 		// One font is cached for all ids. Once any font has loaded, it is returned whatever
 		// resourceId is asked for.
 		if (Instance.tmpCache != null) {
-			callBack.Invoke (Instance.tmpCache);
+			ActionUtils.Exec (callBack, Instance.tmpCache);
 		} else {
 			StartCoroutine (wLoadTextMeshProFont (resourceId, callBack));
 		}
