@@ -209,7 +209,9 @@ public class AttachPrefab : NcAttachPrefab {
 		// The character texture set by SetCharacterImage is applied last, after all name-based
 		// changes, so it overrides them on the fixed child paths.
 		if (null != texture) {
-			SetTexture();
+			foreach (GameObject go in objInsAll) {
+				SetTexture(go);
+			}
 		}
 		// Callers such as AttachPrefabPreloads hook in here to adjust the freshly created objects.
 		OnCreateGo.Exec(objInsAll);
@@ -565,8 +567,7 @@ public class AttachPrefab : NcAttachPrefab {
 	/// Relies on the fixed hierarchy offset/char existing under the instance; clone_eff and
 	/// char_black_shadow are optional.
 	/// </summary>
-	private void SetTexture() {
-		GameObject instance = GetInstanceObject();
+	private void SetTexture(GameObject instance) {
 
 		//char cha_circle01
 		Transform tran = instance.transform.Find("offset/char");
