@@ -27,7 +27,7 @@ public class AttachPrefabPreloads : BetterBehaviour {
 			// This overwrites any earlier OnCreateGo handler, so each created object is placed at
 			// its parent's origin.
 			AttachPrefabs.ForEach(ap => {
-				ap.OnCreateGo = gos => {
+				if (ap != null) ap.OnCreateGo = gos => {
 					foreach(var imgo in gos) {
 						imgo.transform.localPosition = Vector3.zero;
 					}
