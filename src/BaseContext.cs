@@ -560,7 +560,9 @@ public class BaseContext : CommonBehaviour
     protected IEnumerator FadeOut(Callback callback = null, float transitionTime = -1f)
     {
         yield return StartCoroutine(InternalFade(1f, 0f, callback, transitionTime));
-        RectTransform.anchoredPosition = ShowAnchorPosition();
+        // A Show started during the fade keeps the context at the show position.
+        if (Status == ContextStatus.HIDE_TRANSITION)
+            RectTransform.anchoredPosition = HideAnchorPosition();
     }
     protected IEnumerator FadeZoomIn(Callback callback = null, float transitionTime = 0.3f)
     {
