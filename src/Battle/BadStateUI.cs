@@ -520,7 +520,7 @@ namespace Battle
                                             // darkness and slot 1 for other states. Otherwise slot
                                             // 0 is used for other states, and darkness uses slots
                                             // 0, 1 and 2 by darkness level.
-                                            if (CharCtr.isEnemy && CharAtkCtr.isEnemy)
+                                            if (CharCtr.isEnemy && CharAtkCtr != null && CharAtkCtr.isEnemy)
                                             {
                                                 obj = rouleteState.prefabs[3].gameObject; // bad effect of the Characters2 (level_2)
                                             }
@@ -543,14 +543,14 @@ namespace Battle
                                                 }
                                             }
 
-                                            for (var x = 0; x < obj.transform.childCount; x++)
+                                            for (var x = obj.transform.childCount - 1; x >= 0; x--)
                                             {
                                                 var destryo = obj.transform.GetChild(x).gameObject;
                                                 UnityEngine.Object.DestroyImmediate(destryo);
                                             }
                                         }
 
-                                        if (CharCtr.isEnemy && CharAtkCtr.isEnemy)
+                                        if (CharCtr.isEnemy && CharAtkCtr != null && CharAtkCtr.isEnemy)
                                         {
                                             if (state != StatusTypeEnum.DARKNESS)
                                             {
