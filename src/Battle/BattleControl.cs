@@ -457,6 +457,7 @@ namespace Battle
             else
             {
                 Debug.LogError("sadasdasd");
+                ProcessDone();
             }
         }
 
