@@ -165,7 +165,7 @@ namespace Battle
             var skill = turn.useSkill;
             // 演出時短のためにルーレットアイテム【??????】の場合、演出時間で全画面エフェクトを出す。ダメージやバフなし。
             if (turn.iSkip ||
-                (reaction != null && reaction.DisableCycle >= 0) ||
+                (reaction != null && reaction.DisableCycle > 0) ||
                 turn.character.DisableCycle > 0 ||
                 turn.ItemType == ItemTypeEnum.LITHOGRAPH ||
                 turn.ItemType == ItemTypeEnum.SUDDEN_DEATH ||
