@@ -756,6 +756,7 @@ namespace Battle {
             }
             ThreadUtil.Run(() => {
                 lock (exportLock) {
+                    bool storageBegun = false;
                     try {
                         if (model.IsTutorial || model.IsSimualtion) {
                             return;
@@ -783,6 +784,7 @@ namespace Battle {
                         var user = CRUDFactory.GetCRUDByModel<UserInfo>().FindOne();
                         if (model.IsUpdateStamina) {
                             StorageHelper.Begin(true);
+                            storageBegun = true;
                             StageService stageService = SF.Get<StageService>();
                             if (model.HostPlayer.IsMine && !model.IsPvP) {
                                 var monsterOwnerId = string.Empty;
@@ -820,10 +822,14 @@ namespace Battle {
                             SF.Get<StampService>().CheckExpiredStamp();
 
                             StorageHelper.Commit(true);
+                            storageBegun = false;
                             UserDataSyncService.InvokeIfNeeded();
                         }
-                    } catch (System.Exception) {
-                        Logger.LogMe("Export battle error");
+                    } catch (System.Exception e) {
+                        Logger.LogMe("Export battle error: " + e.Message);
+                        if (storageBegun) {
+                            StorageHelper.Commit(true);
+                        }
                         //ignore
                     }
                 }
