@@ -156,7 +156,7 @@ namespace Battle
                 var updateCameraPosition = Vector3.Lerp(currentCameraPosition, newCameraTransform.position, clamp);
                 // Moves the road animator by the camera's needed delta, since the game camera
                 // rides under it.
-                cameraRoadAnimator.transform.Translate(updateCameraPosition - gameCamera.transform.position);
+                cameraRoadAnimator.transform.Translate(updateCameraPosition - gameCamera.transform.position, Space.World);
                 yield return null;
                 timer += Time.deltaTime;
                 moveTimer += Time.deltaTime;
@@ -168,7 +168,7 @@ namespace Battle
             }
             if (newCameraTransform != null)
             {
-                cameraRoadAnimator.transform.Translate(newCameraTransform.position - gameCamera.transform.position);
+                cameraRoadAnimator.transform.Translate(newCameraTransform.position - gameCamera.transform.position, Space.World);
             }
 
             state = CameraState.Focused;
