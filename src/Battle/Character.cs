@@ -234,8 +234,8 @@ namespace Battle
             {
 				return _passiveEffectList;
             }
-			// Reassigning invalidates the passive-effect list cache and the cached ranks; the
-			// rates are only reset on the next MasterPassiveEffect rebuild.
+			// Reassigning invalidates the passive-effect list cache, the cached ranks and the
+			// cached rates.
 			set
 			{
                 // Reference comparison: mutating the same list in place does not clear any cache.
@@ -243,6 +243,7 @@ namespace Battle
                 {
 					_passiveEffectList = value;
 					_masterPassiveEffects = null;
+					_atkRate = _defRate = _spdRate = null;
 					ClearCacheParameter();
 				}
 			}
