@@ -766,17 +766,17 @@ namespace Battle
 
         void OnActiveRoulette()
         {
-            // IsTurnOn ends up reflecting only the comparison made for the last character in the
-            // list, because every pass writes the same field.
+            // Each control in the list gets IsTurnOn set: true for this control, false for the
+            // others.
             foreach (CharacterControl character in battleControl.teams.Characters(TeamEnum.None, true, false))
             {
                 if (character == this)
                 {
-                    IsTurnOn = true;
+                    character.IsTurnOn = true;
                 }
                 else
                 {
-                    IsTurnOn = false;
+                    character.IsTurnOn = false;
                 }
             }
         }
