@@ -351,10 +351,9 @@ namespace Battle
 					if (battleCtr.battleUI.displayNames.ContainsKey(charCtr.Player.Id))
 					{
 						var names = battleCtr.battleUI.displayNames[charCtr.Player.Id].Split('#');
-						// Expects the display name as "colour#name" and keeps only the first two
-						// characters of the name part; a value without '#' or with a name under
-						// two characters throws here.
-						name = "<#" + names[0] + ">" + names[1].Substring(0, 2);
+						// Expects the display name as "colour#name" and keeps at most the first two
+						// characters of the name part; a value without '#' throws here.
+						name = "<#" + names[0] + ">" + names[1].Substring(0, Math.Min(2, names[1].Length));
 						status2 = string.Format("<#{0}>{1}", names[0], ConstStr.DefaultStatus);
 					}
 					coopRoulette.lbUserOwnerName.text = name;
@@ -559,7 +558,7 @@ namespace Battle
 
 		void ActiveAuto(bool active)
 		{
-			if (curMonster == null)
+			if (curMonster == null || !curMonster.Player.IsMine)
 				return;
 
 			var r = RouletteOf(curMonster);
