@@ -819,6 +819,7 @@ namespace Battle
             // Clears the ready list and locks ReadyNextTurn so a late ready message can't start
             // the controls a second time.
             this.readyNextTurn.Clear();
+            this.waitNextturnRun.AbortSafe();
             this.networkView.Lock(new OnRpcBytes(ReadySpecialSkill));
             if (!charAnti.Player.IsMine && !charControl.Player.IsMine)
             {//対戦のみで発動ボタンが関係ないキャラの場合は表示しない
