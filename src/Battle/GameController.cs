@@ -13,6 +13,7 @@ namespace Battle
         private GameMonster currentTarget;
         private int hideTargetCount = 0;
         private bool disablePicktarget = false;
+        private bool controlsDisabled = false;
         private static readonly Vector3 INIT_ENEMY_1_POSITION = new Vector3(-6, 0, 15);
         private static readonly Vector3 INIT_ENEMY_2_POSITION = new Vector3(0, 0, 7);
         private static readonly Vector3 INIT_ENEMY_3_POSITION = new Vector3(6, 0, 15);
@@ -83,7 +84,8 @@ namespace Battle
 
         public void DisableControls(bool disabled)
         {
-            disablePicktarget = disabled;
+            controlsDisabled = disabled;
+            disablePicktarget = disabled || hideTargetCount > 0;
         }
 
         public GameMonster GetTarget(bool pickTarget = false)
@@ -216,7 +218,7 @@ namespace Battle
                     hideTargetCount--;
                     if (hideTargetCount == 0)
                     {
-                        disablePicktarget = false;
+                        disablePicktarget = controlsDisabled;
                         // The target is kept while hidden and shown again here, unless it died or
                         // was untargeted in the meantime.
                         if (currentTarget != null)
