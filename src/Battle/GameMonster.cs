@@ -930,6 +930,8 @@ namespace Battle
 		{
 			// Does nothing until Start's async load has created the pool, and does nothing when
 			// the pool has no free item.
+			if (damagePool == null)
+				return;
 			DamageEffect damageEffect = damagePool.FindOne ();
 			if (damageEffect != null) {
 				damageEffect.Active (GetAttackEffectTransform ().position, damage, damageScale, true, isCritical, isFever, false);
