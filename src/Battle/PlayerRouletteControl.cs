@@ -506,7 +506,7 @@ namespace Battle
 					charControl.roulette.LockShow = false; // 우측 배틀룰렛 락 해제
 					if ( this.Battle.model.IsShowInfo == true && Ref.Battle().DisableSpecialSkill == false )
 					{
-						charControl.roulette.ShowInfo( false ); // 우측 배틀룰렛 숨김. 보였던거면 다음에 돌아오게
+						charControl.roulette.ShowInfo( true ); // 우측 배틀룰렛 다시 보임. 보였던거면 돌아오게
 					}
                     charControl.roulette.ActiveSpecialSkill( false ); // 우측 배틀룰렛 필살기 가능표시 끔
 				}
