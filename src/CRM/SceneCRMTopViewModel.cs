@@ -125,16 +125,15 @@ public class SceneCRMTopViewModel : SceneContext
 	public	void CheckData (){
 		var crmService = SF.Get<CRMService> ();
 		List<AppData.MasterCRMEvent> list_event = crmService.ListAvailableEvent ();
-		// The list is rebuilt only when the count changes. If a different set of the same size
-		// arrives, the old rows are kept.
-		if (list_event != null && list_event.Count != listCurrentEvent.Count) {
+		// The list is rebuilt each time from the latest service data.
+		if (list_event != null) {
 			listCurrentEvent.Clear ();
 			for (int i = 0; i < list_event.Count; i++) {
 				listCurrentEvent.Add (new CRM.CRMEvent (list_event [i].ImageIdReception, CRMEndTimeFormat (list_event [i].EndDate), list_event [i]));
 			}
 		}
 		List<AppData.MasterCRMEvent> list_end_event = crmService.ListFullEvent ();
-		if (list_end_event != null && list_end_event.Count != listEndEvent.Count) {
+		if (list_end_event != null) {
 			listEndEvent.Clear ();
 			for (int i = 0; i < list_end_event.Count; i++) {
 				// Ended events show a full-reward or full-member label in place of an end time.
@@ -142,7 +141,7 @@ public class SceneCRMTopViewModel : SceneContext
 			}
 		}
 		List<AppData.MasterCRMEvent> list_Attracting_event = crmService.ListAttractingEvent ();
-		if (list_Attracting_event != null && list_Attracting_event.Count != listAppGetUser.Count) {
+		if (list_Attracting_event != null) {
 			listAppGetUser.Clear ();
 			for (int i = 0; i < list_Attracting_event.Count; i++) {
 				listAppGetUser.Add (new CRM.CRMEvent (list_Attracting_event [i].ImageIdAttracing, string.Empty, list_Attracting_event [i]));
