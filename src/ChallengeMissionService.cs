@@ -277,9 +277,8 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
 
     /// <summary>
     /// Runs after each mission completion. When the master group reports COMPLETED, the group is
-    /// queued for animation. If the group has a reward, the gift is sent at once and the user group
-    /// record is set to DONE, so a later CheckSendGiftGroupMission call does nothing for it.
-    /// Without a reward the record is saved as it was read.
+    /// queued for animation and the user group record is set to COMPLETED. The gift is sent later
+    /// by CheckSendGiftGroupMission, once the animation has been shown.
     /// </summary>
     void CheckCompleteGroupMission(string groupMissionId)
     {
@@ -289,12 +288,7 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
             AddPendingGroupMissionsShowAni(groupMissionId);
 
             var groupUserData = GetUserGroupChallengeMission(groupMissionId);
-
-            if (groupMaster.MasterGameReward != null)
-            {
-                SF.Get<GiftboxService>().SendGift(groupMaster.RewardId, SourceTypeEnum.GROUP_CHALLENGE_MISSION, string.Empty, GameDefine.GIFT_CHALLENGE_REWARD, true);
-                groupUserData.StatusType = MissionStatusTypeEnum.DONE;
-            }
+            groupUserData.StatusType = MissionStatusTypeEnum.COMPLETED;
             
             _userGroupChallengeCrud.Update(groupUserData);
 
