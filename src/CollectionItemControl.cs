@@ -147,9 +147,9 @@ public class CollectionItemControl: ModuleContext, IBinding
         OnSpriteLoaded(ItemIcon, sprite);
       });
     OnSpriteLoaded(NoneCollectionFrame2, MainController._cacheLoadResource[collectionConfig.NoneFrameId]);
-    // Only a normal completion is tiered by progress: 0.5 or below gets bronze and above that gets
+    // Only an uncollected series is tiered by progress: 0.5 or below gets bronze and above that gets
     // silver. Anything else gets the gold frame.
-    if(data.SeriesCollectedResult == CollectedTypeEnum.NORMAL_COMPLETE)
+    if(data.SeriesCollectedResult == CollectedTypeEnum.NONE)
     {
       if(_percentProgress <= 0.5f)
       {
@@ -169,8 +169,8 @@ public class CollectionItemControl: ModuleContext, IBinding
     {
       OnSpriteLoaded(CollectionFrame, MainController._cacheLoadResource[collectionConfig.GoldFrameId]);
       OnSpriteLoaded(CollectionBG, MainController._cacheLoadResource[collectionConfig.GoldBgImageId]);
-      // This branch only runs when the result is not NORMAL_COMPLETE, so the check below is always
-      // false and the full-complete progress image is used.
+      // This branch only runs when the result is not NONE, so a normal completion gets its own
+      // progress image and any other result gets the full-complete one.
       if (data.SeriesCollectedResult == CollectedTypeEnum.NORMAL_COMPLETE)
       {
         OnSpriteLoaded(BadgeProgress, MainController._cacheLoadResource[collectionConfig.NormalCompleteProgressImageId]);
