@@ -558,7 +558,8 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         var result = new ReceiveCollectionResult(userCollection);
 
         if (userCollection == null
-            || userCollection.MasterCollectionReward == null)
+            || userCollection.MasterCollectionReward == null
+            || userCollection.SeriesCollectedResult == CollectedTypeEnum.NONE)
         {
             result.result = BusinessResult.FAIL;
             result.errorCode = BusinessResult.ERROR_CODE_DATA_INVALID;
