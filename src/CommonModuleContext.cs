@@ -64,7 +64,13 @@ public class CommonModuleContext : SceneContext
             yield return null;
         }
 
+        if (Status != ContextStatus.SHOW_TRANSITION)
+            yield break;
+
         yield return StartCoroutine(ShowTransition());
+
+        if (Status != ContextStatus.SHOW_TRANSITION)
+            yield break;
 
         Status = ContextStatus.SHOW;
         AfterShow();
