@@ -44,7 +44,7 @@ public class CommonService
         }
 
         // Random process
-        int ret = GetRandom(seed).Next(1, totalRate);
+        int ret = GetRandom(seed).Next(1, totalRate + 1);
         int total = 0;
         {
             foreach (KeyValuePair<T, int> e in elements)
