@@ -136,6 +136,10 @@ public class CoopPowerCircle : BetterBehaviour {
     public void OffFade()
     {
         // Clearing lstMask makes the next OnFade rebuild the mask.
+        foreach (var go in lstMask)
+        {
+            if (go != null) Destroy(go);
+        }
         lstMask.Clear();
         cacheMaterials.Clear();
         goCoopGaugeFade.gameObject.SetActive(false);
