@@ -280,7 +280,7 @@ public class DialogArenaAchievementViewModel : DialogContext
         // shown.
         HightArenaAchievement = new Arena.ArenaAchievement(null, 3);
         // Stays false until GetAchievementCompleteAction finishes. If the guard below fails, it
-        // stays false and nothing else in this class sets it.
+        // is set true at the end of this method.
         _isReadyShow = false;
         if (args != null && args.Length > 0)
         {
@@ -290,11 +290,10 @@ public class DialogArenaAchievementViewModel : DialogContext
 
             UserInfoCommon = arenaRanking.UserInfo;
 
-            // IsMySelf is false when UserInfo is null, but the next line reads
-            // UserInfoCommon.ClassIcon without a check.
+            // IsMySelf is false when UserInfo is null.
             IsMySelf = UserInfoCommon != null && UserInfoCommon.Id == SF.Get<UserInfoService>().FindOne().Id;
 
-            UserIconClass = UserInfoCommon.ClassIcon;
+            UserIconClass = UserInfoCommon != null ? UserInfoCommon.ClassIcon : null;
 
             if (IsMySelf)
             {
@@ -315,7 +314,7 @@ public class DialogArenaAchievementViewModel : DialogContext
                     IsGuildMember = false;
                 }
             }
-            else
+            else if (UserInfoCommon != null)
             {
                 GuildName = UserInfoCommon.GuildName;
                 GuildIconId = UserInfoCommon.GuildIconId;
@@ -348,6 +347,7 @@ public class DialogArenaAchievementViewModel : DialogContext
                 return;
             }
         }
+        _isReadyShow = true;
     }
 
     void NullAllData()
