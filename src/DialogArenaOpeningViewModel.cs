@@ -192,6 +192,11 @@ public class DialogArenaOpeningViewModel : SceneContext
         // Cancels the show-transition tween on this object. The story fade tweens run on
         // CanvasGroup's object and are not cancelled here.
         LeanTween.cancel(gameObject);
+        if (openningStep == OpenningStep.OPENING_STEP_TRANSITION_SHOW && !isTransitionCompleted)
+        {
+            canvasGroup.alpha = 1;
+            isTransitionCompleted = true;
+        }
         // Jumping to Count makes the next fade-out end the story: nextStory then sets the index to
         // Count+1.
         currentStoryIndex = listStory.Count;
