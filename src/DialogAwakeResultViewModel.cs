@@ -267,6 +267,7 @@ public class DialogAwakeResultViewModel : DialogContext
         isHaveSpecialSkill = false;
         isHaveUnlockItem = false;
         isHaveLearnSkill = false;
+        isActionCompleted = false;
 
         IsInProcess = false;
 
@@ -304,8 +305,8 @@ public class DialogAwakeResultViewModel : DialogContext
     {
         base.AfterHide();
         // When skills are pending, the action is completed through the forget-skill path instead,
-        // so it is not completed twice here.
-        if(!isHaveLearnSkill)
+        // and step 4 may already have completed it, so it is not completed twice here.
+        if(!isHaveLearnSkill && !isActionCompleted)
         {
             CommonLogicManager.Instance.CompleteAction();
         }
@@ -339,6 +340,7 @@ public class DialogAwakeResultViewModel : DialogContext
     private bool isHaveSpecialSkill;
     private bool isHaveUnlockItem;
     private bool isHaveLearnSkill;
+    private bool isActionCompleted;
 
     private int curentStep;
     /// <summary>
@@ -408,6 +410,7 @@ public class DialogAwakeResultViewModel : DialogContext
                 else
                 {
                     CommonLogicManager.Instance.CompleteAction();
+                    isActionCompleted = true;
 
                     if(!CommonLogicManager.Instance.CheckHaveActionAwakeResult())
                     {
