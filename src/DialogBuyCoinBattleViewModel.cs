@@ -54,8 +54,8 @@ public class DialogBuyCoinBattleViewModel : DialogTimeScaleContext
     {
         base.BeforeShow();
         // The dialog is held hidden until RefreshData has loaded the packages. If the list is
-        // already filled, RefreshData is skipped and isReadyShow stays false.
-        isReadyShow = false;
+        // already filled, RefreshData is skipped and the dialog is ready at once.
+        isReadyShow = DiamondPackages.Count > 0;
         if (DiamondPackages.Count == 0)
         {
             RefreshData();
@@ -100,6 +100,11 @@ public class DialogBuyCoinBattleViewModel : DialogTimeScaleContext
             // An already-stored receipt object marks this as resumed verification, and the user is
             // then asked to confirm before completion.
             this.StartCoroutine(StartVerify(userReceipt, result.GetType() == typeof(AppData.UserDiamondReceipt)));
+        }
+        else if (_selectedPackage != null)
+        {
+            SceneManager.Instance.HideLoading();
+            isInProgress = false;
         }
     }
 
