@@ -344,6 +344,7 @@ namespace DialogCheat
       CurMonster = null;
       IsAddMonster = true;
       IsEditMasterMonster = true;
+      IsChangeHelper = false;
       skillMocks.Clear();
       if(args != null && args.Length > 0){
         IsAddMonster = false;
@@ -455,8 +456,8 @@ namespace DialogCheat
         // index is 1-based, so a slot count equal to index is still valid; index 0 would throw.
         if(um.ActiveSkillList != null && um.ActiveSkillList.Count >= index){
           CRUD<MasterSkill> skillCurd = CRUDFactory.GetCRUDByModel<MasterSkill>();
-          skillCurd.FindById(id);
-          if(skillCurd != null){
+          MasterSkill masterSkill = skillCurd.FindById(id);
+          if(masterSkill != null){
             um.ActiveSkillList[index -1].Id = id;
           }
         }
