@@ -251,6 +251,10 @@ public class DialogConfirmGachaStepUpViewModel : DialogContext
             // must confirm before the pull is granted.
             StartCoroutine(StartVerify(userDiamonReceipt, result.GetType() == typeof(AppData.UserDiamondReceipt)));
         }
+        else
+        {
+            OnBuyField();
+        }
     }
     /// <summary>
     /// Verifies the receipt and, when it is verified, runs the pull and marks the receipt
