@@ -111,12 +111,12 @@ public class DialogCustomWebViewModel : DialogContext
     {
         base.PassParams(args);
 
-        // When any argument is given, args[1] is read too, so a one-element array throws
-        // IndexOutOfRangeException.
+        // args[0] is the URL; args[1], when given, is the title.
         if (args != null && args.Length > 0)
         {
             webviewUrl = args[0] as string;
-            title.text = args[1] as string;
+            if (args.Length > 1)
+                title.text = args[1] as string;
         }
     }
 
