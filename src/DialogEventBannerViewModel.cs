@@ -58,7 +58,10 @@ public class DialogEventBannerViewModel : DialogContext
 			this.curMonster = (args[1] as AppData.MasterMonster);
 			this._areaName = args[2].ToString();
 		}
-		this.BannerId = this.curMonster.StageBannerId;
+		if (this.curMonster != null)
+		{
+			this.BannerId = this.curMonster.StageBannerId;
+		}
 		// Default panel size. Only UnlockEvent enlarges it, to 615x490, for its longer text.
 		this.MainGroup.sizeDelta = new Vector2(615f, 430f);
 		if (this.BoxType == DialogEventBannerViewModel.DialogEventType.UnlockEvent)
