@@ -127,11 +127,17 @@ public class DialogGuildConfirmViewModel : DialogContext
     public override void PassParams(params object[] args)
     {
         base.PassParams(args);
-        // Flags are cleared on every opening, since the instance can be shown again with fewer
-        // arguments.
+        // Flags and texts are cleared on every opening, since the instance can be shown again with
+        // fewer arguments.
         IsShowBtnOther = false;
         IsShowTextForNewbie = false;
         IsShowArrow = false;
+        Title = string.Empty;
+        Content = string.Empty;
+        BtnRightText = string.Empty;
+        BtnLeftText = string.Empty;
+        BtnOtherText = string.Empty;
+        TextForNewbie = string.Empty;
         if (args != null && args.Length >= 1)
         {
             Title = args[0].ToString();
