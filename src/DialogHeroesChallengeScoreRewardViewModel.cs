@@ -122,10 +122,10 @@ public class DialogHeroesChallengeScoreRewardViewModel : DialogContext
             listRewardPoint.Add(reward.Key.Num);
         }
 
-        // Only the last pair decides the shown point and the next reward; an empty list throws
+        // Only the last pair decides the next reward; an empty list throws
         // ArgumentOutOfRangeException here.
         var lastReward = listReward[listReward.Count - 1];
-        CurrentPoint = lastReward.Key.Num;
+        CurrentPoint = CurArenaPoint;
 
         if (lastReward.Value != null)
         {
