@@ -42,6 +42,8 @@ public class DialogMultiWarningViewModel : DialogContext
         base.PassParams(args);
         Title = args[0].ToString();
         Content = args[1].ToString();
+        CallbackMethod = null;
+        CallbackParams = null;
         if (args.Length > 2)
         {
             CallbackMethod = (BaseContext.Callback)args[2];
