@@ -337,6 +337,12 @@ public class DialogOneTimeBuyDiamondViewModel : DialogContext
             // start verify
             StartCoroutine(StartVerify(userDiamondReceipt, result.GetType() == typeof(UserDiamondReceipt)));
         }
+        else if (isInProgress)
+        {
+            SceneManager.Instance.HideLoading();
+            canClick = true;
+            isInProgress = false;
+        }
 	}
 
 	IEnumerator StartVerify(UserDiamondReceipt userDiamondReceipt, bool isResume)
