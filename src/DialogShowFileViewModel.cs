@@ -75,7 +75,7 @@ public class DialogShowFileViewModel : DialogContext {
                     }
                 }
 
-                var go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                var go = Instantiate(prefab, eTargetP, Quaternion.identity);
                 GameUtil.SetLayer(go, effect.effectTarget.gameObject.layer);
                 if (effect.isUI) {
                     // UI effects get a fixed sorting order of 40 to draw above the battle UI.
