@@ -150,9 +150,8 @@ public class DialogSortFriendViewModel : DialogContext
 		IsFilterAllStatus = mainController.IsFilterAllStatus;
 		SortType = mainController.preSortType;
 		IsFavoriteSort = mainController.isFavoriteSort;
-		// Plain assignment, so this dialog and the controller hold the same list object. Element
-		// clicks change the controller's list even before confirm.
-		listAttType = mainController.attFilterList;
+		// The element list is copied, so element clicks stay local until OnConfirmSort.
+		listAttType = new List<AttributeTypeEnum>(mainController.attFilterList);
 		listStatusType.Clear();
 		classFilterList.Clear();
 
@@ -345,10 +344,10 @@ public class DialogSortFriendViewModel : DialogContext
 		IsFilterAllStatus = isAll;
 		IsShowStatusTab = !isAll;
 
-        // Choosing "all statuses" also resets the class buttons and the class list.
+        // Choosing "all statuses" also resets the status buttons and the status list.
         if (isAll)
         {
-			OnClearClass();
+			OnClearAllStatus();
 		}
 		
 		if (!IsFilterAllStatus)
@@ -477,11 +476,11 @@ public class DialogSortFriendViewModel : DialogContext
     {
 		listObjClass.Clear();
 
-		// Picks up the buttons the binding created from ClassButtonList and resets each one to
-		// unselected.
+		// Picks up the buttons the binding created from ClassButtonList and shows each one
+		// selected only when its class is already in classFilterList.
 		foreach (FilterClassTypeController fclass in listClassHolder.GetComponentsInChildren<FilterClassTypeController>())
 		{
-			fclass.IsActive = true;
+			fclass.IsActive = !classFilterList.Contains(fclass.ClassType);
 			listObjClass.Add(fclass);
 		}
 	}
