@@ -349,10 +349,10 @@ public class DialogSortHelperViewModel : DialogContext
         IsFilterAllStatus = isAll;
         IsShowStatusTab = !isAll;
 
-        // "All statuses" also clears the class selection.
+        // "All statuses" also clears the status selection.
         if (isAll)
         {
-            OnClearClass();
+            OnClearAllStatus();
         }
 
         if (!IsFilterAllStatus)
