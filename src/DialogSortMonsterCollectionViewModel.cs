@@ -167,7 +167,7 @@ public class DialogSortMonsterCollectionViewModel : DialogContext
 
     /// <summary>
     /// Resets the tab flags and the display text, then collects the element and status buttons
-    /// under their holders. listFilter is rebuilt here, but listObjStatus is only appended to.
+    /// under their holders. listFilter and listObjStatus are both rebuilt here.
     /// </summary>
     public override void BeforeLoad()
     {
@@ -188,6 +188,7 @@ public class DialogSortMonsterCollectionViewModel : DialogContext
             listFilter.Add(filter);
         }
 
+        listObjStatus.Clear();
         foreach (FilterStatusController filter in listStatusHolder.GetComponentsInChildren<FilterStatusController>())
         {
             listObjStatus.Add(filter);
@@ -213,8 +214,12 @@ public class DialogSortMonsterCollectionViewModel : DialogContext
         {
             listStatusType.Add(stt);
         }
-        // listAttType is not reloaded here, so any picked elements from an earlier opening of this
-        // dialog stay in it.
+        // listAttType is reloaded from the screen's element filter.
+        listAttType.Clear();
+        foreach (var atype in mainController.attFilterList)
+        {
+            listAttType.Add(atype);
+        }
         foreach(var cls in mainController.classFilterList)
         {
             classFilterList.Add(cls);
@@ -347,8 +352,11 @@ public class DialogSortMonsterCollectionViewModel : DialogContext
             {
                 mainController.attFilterList.Add(atype);
             }
+            if (SortType != mainController.preSortType)
+            {
+                mainController.SortText = SortText;
+            }
             mainController.preSortType = SortType;
-            mainController.SortText = SortText;
 
             mainController.isFavoriteSort = IsFavoriteSort;
 
