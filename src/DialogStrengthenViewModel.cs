@@ -99,8 +99,8 @@ public class DialogStrengthenViewModel : DialogContext
 
 	public override void PassParams(params object[] args)
 	{
-		// UserMonster is dereferenced by the level check below, so a null args[0] throws there
-		// before the null branch further down is reached.
+		// A null args[0] takes the normal layout in the level check below and then reaches
+		// the null branch further down.
 		UserMonster = args[0] as AppData.UserMonster;
 		controller.CurrentMonster = UserMonster;
 		IsInMission2 = false;
@@ -109,7 +109,7 @@ public class DialogStrengthenViewModel : DialogContext
 		ChartInfo.SetActive(userOption.IsShowChart);
 		controller.IsShowEffort = userOption.IsShowChart;
 		controller.Reload();
-		if (UserMonster.Level != UserMonster.MaxLevel)
+		if (UserMonster == null || UserMonster.Level != UserMonster.MaxLevel)
 		{
 			ConfirmText = GameDefine.STRENGTHEN_CONFIRM_NORMAL;
 			IsMaxLevel = false;
