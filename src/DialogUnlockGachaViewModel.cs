@@ -81,6 +81,7 @@ public class DialogUnlockGachaViewModel : DialogContext
             _isLoadAssetCompleted = false;
             image.SetActive (false);
             BannerPrefab = args[0].ToString();
+            _bannerImage = BannerPrefab;
             AssetBundleManager.Instance.LoadPrefab(args[0].ToString(), (GameObject obj) =>
                     {
                     _isLoadAssetCompleted = true;
@@ -103,8 +104,8 @@ public class DialogUnlockGachaViewModel : DialogContext
                 UnityEngine.MonoBehaviour.DestroyImmediate (createObj, true);
             }
             image.SetActive (true);
-            // BannerImage is only set on this path. A prefab banner keeps its previous value, and
-            // that value still drives the effect checks below.
+            // BannerImage is only notified on this path. A prefab banner stores its id without
+            // notifying, and that id drives the effect checks below.
             BannerImage = args[0].ToString();
         }
 
