@@ -194,7 +194,7 @@ public class EventNotifier<TClass> where TClass: class
     {
       var removeIds = new List<long>();
       var map = dict[eventType];
-      foreach (var kv in map)
+      foreach (var kv in new List<KeyValuePair<long, Listener>>(map))
       {
         var listener = kv.Value;
         // Hard cast: a listener registered with a different T than this Notify call throws
@@ -203,8 +203,8 @@ public class EventNotifier<TClass> where TClass: class
 
         if (callback != null)
         {
-          // A callback that adds or deletes listeners of this same event type changes the map
-          // during enumeration and makes the foreach throw.
+          // A callback that adds or deletes listeners of this same event type changes the map,
+          // so the loop runs over a copy taken beforehand.
           callback(data);
         }
 
@@ -226,9 +226,9 @@ public class EventNotifier<TClass> where TClass: class
         }
       }
 
-      // The whole bucket may already have been deleted by a callback; this checks the local
-      // reference only.
-      if (map.Count == 0)
+      // The whole bucket may already have been deleted or replaced by a callback; only the
+      // bucket still registered for this type is removed.
+      if (map.Count == 0 && dict.ContainsKey(eventType) && dict[eventType] == map)
       {
         dict.Remove(eventType);
       }
