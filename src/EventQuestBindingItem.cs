@@ -194,9 +194,9 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 		// not empty.
 		if (BgAreaSprites.Count > 0) {
 			int difficultIndex = 0;
-			if (masterArea.DifficultType == DifficultTypeEnum.EXCELLENT) {
+			if (masterArea != null && masterArea.DifficultType == DifficultTypeEnum.EXCELLENT) {
 				difficultIndex = 2;
-			} else if (masterArea.DifficultType == DifficultTypeEnum.KINGBOSS) {
+			} else if (masterArea != null && masterArea.DifficultType == DifficultTypeEnum.KINGBOSS) {
 				difficultIndex = 1;
 			}
 			BgBorder.sprite = BgAreaSprites [difficultIndex];
@@ -208,7 +208,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 		// EASY, and 0 is the plain sprite. SetNativeSize is applied only to the visible variants.
 		if (BadgeWarningList.Count > 0) {
 			int warningIndex = 0;
-			if (!_isShowBorderDifficult) {
+			if (!_isShowBorderDifficult && masterArea != null) {
 				if (masterArea.BadgeType == BadgeTypeEnum.DANGER) {
 					warningIndex = 1;
 				} else if (masterArea.BadgeType == BadgeTypeEnum.EASY) {
@@ -362,7 +362,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 	public void OnUpdateBlinkStatus(int _index = 0)
 	{ 
 		
-		if (BlinkList != null && _isBlinkTL) {
+		if (BlinkList != null && (_isBlinkTL || BlinkList.Count == 1)) {
 			if (BlinkList.Count > 1) {
 				// blink item top left
 				foreach (GameObject go in BlinkList) {
