@@ -102,6 +102,11 @@ public class EvoMonsterBL : IBusinessLogic
 				};
 				evoMonsterBLResult.UserMonsterNew = userMonster;
 			}
+			else
+			{
+				evoMonsterBLResult.result = BusinessResult.FAIL;
+				evoMonsterBLResult.errorCode = EvoMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_MATERIAL;
+			}
 		}
 		evoMonsterBLResult.UserInfoResult = userInfo;
 		return evoMonsterBLResult;
