@@ -454,8 +454,8 @@ public class EvolutionService : DomainService<AppData.UserMonster>
 
                 for(int i = 0; i < listDel.Count; ++i)
                 {
-                    // A master lookup by user-monster id.
-                    MonsterLog sinkL = new MonsterLog(TypeLogEnum.SINK, masterCrud.FindById(listDel[i]), 1,
+                    // A master lookup by the material's master monster id.
+                    MonsterLog sinkL = new MonsterLog(TypeLogEnum.SINK, masterCrud.FindById(monster.MasterMonsterId), 1,
                         logActionEvo);
                     sinks.Add(sinkL.GetSink());
                 }
