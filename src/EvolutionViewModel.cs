@@ -218,8 +218,8 @@ public class EvolutionViewModel : SceneContext
 
         mainController.limitSelect = 1;
 
-        // These handlers are added again on every rebuild, including each SortDone, so the same
-        // handler may be attached more than once.
+        // These handlers are added again on every rebuild, including each SortDone; Init above
+        // has cleared them, so each handler is attached only once.
         mainController.OnClickAction += OnSelectMonster;
         mainController.OnClickSortAction += SortDone;
         mainController.OnClickDisableMonster += OnSelectMonsterDisable;
@@ -437,12 +437,12 @@ public class EvolutionViewModel : SceneContext
     {
         if (isInNewMission12)
         {
-            // Falls back to the first icon when no locked monster exists, so the list must be
+            // Falls back to the first icon when no locked rarity-5 monster exists, so the list must be
             // non-empty here; an empty list throws.
             MonsterIconController con0 = mainController.monsterListMain[0];
             foreach (MonsterIconController monsterIconController in mainController.monsterListMain)
             {
-                if (monsterIconController.UserMonster.IsLocked)
+                if (monsterIconController.UserMonster.Rarity == 5 && monsterIconController.UserMonster.IsLocked)
                 {
                     con0 = monsterIconController;
                     break;
