@@ -170,6 +170,7 @@ namespace Foundation.Databinding.Components
            }
 
             Children.Clear();
+            Index = 0;
             IsLoaded = false;
         }
 
