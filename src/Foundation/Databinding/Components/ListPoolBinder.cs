@@ -164,15 +164,13 @@ namespace Foundation.Databinding.Components
                         {
                             if (item == SortDatas[i].Key)
                             {
-                                // Takes the position of the last ignored key in SortDatas, not a
-                                // count of ignored keys, so this only matches when ignored keys
-                                // come first.
-                                ignoreCount = i + 1;
+                                // Counts the ignored keys in SortDatas, matching the header offset.
+                                ignoreCount++;
                             }
                         }
                     }
                     // Push the item down by one header height for each segment up to and including
-                    // its own, minus the ignored headers counted before it.
+                    // its own, minus the ignored headers.
                     deltaYFix = ((sortIndex + 1 - ignoreCount) * SegmentHeight);
                 }
                 int countDelta = 0;
@@ -724,11 +722,12 @@ namespace Foundation.Databinding.Components
                 }
 
                 GameObject segItem = this.GetFreeSegment();
-                // A free segment taken here for an ignored key is neither named nor tracked, so it
-                // stays out of both SegmentsInView and SegmentsInFree.
+                // A free segment taken here for an ignored key is parked and put back in
+                // SegmentsInFree.
                 if (IgnoreHeader.Contains(sortData.Key))
                 {
                     segItem.transform.localPosition = TEMPLATE_POSITION;
+                    SegmentsInFree.Enqueue(segItem);
                     return;
                 }
                 segItem.name = GetSegmentName(indexSegment, string.Empty);
@@ -760,6 +759,8 @@ namespace Foundation.Databinding.Components
         private Queue<GameObject> SegmentsInFree = new Queue<GameObject>();
         private List<GameObject> SegmentsInView = new List<GameObject>();
         private List<GameObject> SegmentsInPool = new List<GameObject>();
+        private Coroutine _addAsyncRoutine;
+        private readonly HashSet<int> _rewardCountedIndices = new HashSet<int>();
 
         public void ClearCache()
         {
@@ -933,6 +934,8 @@ namespace Foundation.Databinding.Components
                 this.DataList.OnClear -= this.OnClear;
                 this.DataList.OnObjectRemove -= this.OnRemove;
             }
+            if (this._addAsyncRoutine != null)
+                this.StopCoroutine(this._addAsyncRoutine);
 
             this.DataList = null;
 
@@ -944,7 +947,7 @@ namespace Foundation.Databinding.Components
                 // A snapshot copy. From now on, adds and removes are followed only through the
                 // collection's events.
                 DataObjects = DataList.GetObjects().ToList();
-                this.StartCoroutine(this.AddAsync(DataObjects));
+                this._addAsyncRoutine = this.StartCoroutine(this.AddAsync(DataObjects));
                 // add new callbacks
                 this.DataList.OnObjectAdd += this.OnAdd;
                 this.DataList.OnObjectInsert += this.OnInsert;
@@ -957,7 +960,7 @@ namespace Foundation.Databinding.Components
                 var col = data as IEnumerable;
                 DataObjects = col.Cast<object>().ToList();
 
-                this.StartCoroutine(this.AddAsync(col.Cast<object>()));
+                this._addAsyncRoutine = this.StartCoroutine(this.AddAsync(col.Cast<object>()));
                 this.IsLoaded = true;
             }
         }
@@ -982,6 +985,7 @@ namespace Foundation.Databinding.Components
             this.SegmentsInView.Clear();
             if (SortDatas != null)
                 this.SortDatas.Clear();
+            this._rewardCountedIndices.Clear();
             this.CalculateListSize();
             this.IsLoaded = false;
         }
@@ -1063,8 +1067,8 @@ namespace Foundation.Databinding.Components
                 return;
             }
 
-            // For this mode, segment counts are updated in DoAdd instead, each time an item is
-            // shown.
+            // For this mode, segment counts are updated in DoAdd instead, the first time an item
+            // is shown.
             if (!this.IsRewardGachi)
             {
                 this.CalculateSegmentOnAdd(index);
@@ -1096,7 +1100,7 @@ namespace Foundation.Databinding.Components
 
         private void DoAdd(int index)
         {
-            if (IsRewardGachi)
+            if (IsRewardGachi && _rewardCountedIndices.Add(index))
             {
                 CalculateSegmentOnAdd(index);
             }
@@ -1143,6 +1147,8 @@ namespace Foundation.Databinding.Components
             // The data is inserted before repositioning, so IndexOf gives each view its shifted
             // index.
             this.DataObjects.Insert(location, obj);
+            if (!this.IsRewardGachi)
+                this.CalculateSegmentOnAdd(location);
             this.CalculateListSize();
             this.RePositionFromIndex(location);
             this.DoAdd(location);
