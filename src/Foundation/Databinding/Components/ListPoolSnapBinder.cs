@@ -199,9 +199,8 @@ namespace Foundation.Databinding.Components
             var segmentOffset = 0f;
             if (HasSegment)
             {
-                // rowIndex is compared with the item count, not the row count. The lookup below
-                // uses itemIndex.
-                if(rowIndex >= DataObjects.Count)
+                // itemIndex is compared with the item count before the lookup below uses it.
+                if(itemIndex >= DataObjects.Count)
                 {
                     Debug.Log(itemIndex);
                     return false;
@@ -480,7 +479,7 @@ namespace Foundation.Databinding.Components
         public void RePositionFromIndex(int fromIndex, bool addFinishItem = false)
         {
             int maxIndex = 0;
-            if (IsItemInView(fromIndex) && ObjectsInView.Count > 0)
+            if (ObjectsInView.Count > 0)
             {
                 for (int i = 0; i < ObjectsInView.Count; i++)
                 {
@@ -506,11 +505,12 @@ namespace Foundation.Databinding.Components
                     }
                     else
                     {
-                        // Removing inside a for loop skips the entry that shifts into slot i. That
-                        // entry is handled on a later pass.
+                        // The index steps back so the entry that shifts into slot i is still
+                        // checked.
                         ObjectsInView.RemoveAt(i);
                         FreeObject(obj);
                         HideSortSegmentFromItemIndex(iI);
+                        i--;
                     }
                 }
             }
@@ -1151,6 +1151,7 @@ namespace Foundation.Databinding.Components
         private void OnInsert(int location, object obj)
         {
             DataObjects.Insert(location, obj);
+            CalculateSegmentOnAdd(location);
             CalculateListSize();
             // Existing views move to their shifted indexes before the new item takes the insert
             // location.
@@ -1480,6 +1481,10 @@ namespace Foundation.Databinding.Components
                 targetSnap = lastListPost;
                 isListExpand = false;
                 RectTransform.anchoredPosition = new Vector2(RectTransform.anchoredPosition.x, targetSnap);
+                foreach (var movObj in ObjectsInMove)
+                {
+                    movObj.transform.localPosition = GetLocalPositionItem(int.Parse(movObj.name), movObj.GetComponent<IBinding>().DataInstance);
+                }
                 OnTweenScrollComplete();
                 // The setter is given false, so the start positions are not recorded again.
                 doExpand = false;
