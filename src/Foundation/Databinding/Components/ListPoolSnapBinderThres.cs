@@ -231,7 +231,25 @@ namespace Foundation.Databinding.Components
 
         public bool IsItemInView(int itemIndex)
         {
-            return IsRowInView(itemIndex / ItemNumInOneRow, itemIndex);
+            return IsRowInView((itemIndex + GetPaddingCellsBefore(itemIndex)) / ItemNumInOneRow, itemIndex);
+        }
+
+        private int GetPaddingCellsBefore(int itemIndex)
+        {
+            if (!HasSegment || itemIndex < 0 || itemIndex >= DataObjects.Count)
+                return 0;
+            var isort = DataObjects[itemIndex] as ISort;
+            if (isort == null)
+                return 0;
+            var indexsortdata = SortDatas.FindIndex(o => o.Key == isort.SortKey);
+            int fakeTotal = 0;
+            for (int i = 0; i < indexsortdata; i++)
+            {
+                int remaining = SortDatas[i].Count % ItemNumInOneRow;
+                if (remaining > 0)
+                    fakeTotal += ItemNumInOneRow - remaining;
+            }
+            return fakeTotal;
         }
 
         /// <summary>
@@ -761,7 +779,7 @@ namespace Foundation.Databinding.Components
         public  void RePositionFromIndex(int fromIndex, bool addFinishItem = false)
         {
             int lastIndex = 0;
-            if (IsItemInView(fromIndex)==true && ObjectsInView.Count > 0)
+            if (ObjectsInView.Count > 0)
             {
                 for (int i = 0; i < ObjectsInView.Count; i++)
                 {
@@ -787,11 +805,12 @@ namespace Foundation.Databinding.Components
                     }
                     else
                     {
-                        // The view is removed while the loop index still advances, so the element
-                        // that slides into slot i is skipped on this pass.
+                        // The view is removed and the loop index stepped back, so the element
+                        // that slides into slot i is checked next.
                         ObjectsInView.RemoveAt(i);
                         FreeObject(item);
                         HideSortSegmentFromItemIndex(idx);
+                        i--;
                     }
                 }
             }
@@ -1110,10 +1129,11 @@ namespace Foundation.Databinding.Components
                             currentSortData.Count--;
                     }
                 }
-                else
+                else if (currentSortData != null)
                 {
                     if(currentSortData.Count == 1)
                     {
+                        HideSortSegmentFromItemIndex(index);
                         SortDatas.Remove(currentSortData);
                     }
                     else
@@ -1426,6 +1446,7 @@ namespace Foundation.Databinding.Components
         private void OnInsert(int location, object obj)
         {
             this.DataObjects.Insert(location, obj);
+            CalculateSegmentOnAdd(location);
             CalculateListSize();
 
             RePositionFromIndex(location, false);
@@ -1515,9 +1536,9 @@ namespace Foundation.Databinding.Components
 
         public Vector2 OnGetScrollNormalized(int index)
         {
-            // The target offset assumes one item per row and ignores section headers, so with
-            // several columns it aims further down than the item's real row.
-            int offsetY = -index * ItemHeight;
+            // The target offset is the top of the item's real row, including section headers and
+            // padding cells.
+            int offsetY = (int)(GetLocalPositionItem(index, DataObjects[index]).y + PadingTop + ItemHeight / 2f);
             int offsetX = -index * ItemWidth;
 
 
