@@ -294,7 +294,7 @@ public class GachaBackGroundViewModel : ModuleContext
                 {
                     try
                     {
-                        if (characterOriginal != null && skeletonAsset != null)
+                        if (characterOriginal != null && skeletonAsset != null && curentPriorityGacha == priorityGacha)
                         {
                             LoadSkeletonForCharacter(characterOriginalSkeletonAnimation, skeletonAsset, () =>
                             {
