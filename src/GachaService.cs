@@ -1504,10 +1504,10 @@ public class GachaService : DomainService<MasterGacha>, IService
     public int GetNumOfFriendGacha()
     {
         int maxFriendTurn = 0;
-        // GetAllGachaAvailable can return null, and this loop reads Count directly from what it
-        // returns.
+        // GetAllGachaAvailable can return null, so the loop checks for that before reading
+        // Count.
         List<MasterGacha> lstGacha = GetAllGachaAvailable();
-        for (int i = 0; i < lstGacha.Count; i++)
+        for (int i = 0; lstGacha != null && i < lstGacha.Count; i++)
         {
             if (lstGacha[i].GachaType == GachaTypeEnum.FRIEND_GACHA)
             {
