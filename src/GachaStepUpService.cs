@@ -129,9 +129,8 @@ public class GachaStepUpService : DomainService<UserGachaStepUp>, BriteLix.IServ
     }
 
     /// <summary>
-    /// Pays one step with diamonds, then plays it. The diamond spend is committed in its own
-    /// storage block before the draw runs, so a draw that returns FAIL leaves the diamonds already
-    /// spent.
+    /// Pays one step with diamonds, then plays it. The diamond spend is saved in its own storage
+    /// block only after the draw succeeds, so a draw that returns FAIL leaves the diamonds unspent.
     /// </summary>
     public BuyGachaStepUpResult ProcessPlayGachaByDiamond(UserGachaStepUp userStepUp, MasterGacha gachaTurn)
     {
@@ -174,11 +173,22 @@ public class GachaStepUpService : DomainService<UserGachaStepUp>, BriteLix.IServ
 
         DiamondSendInfo spenDiamondInfo = new DiamondSendInfo();
         userInfo.SpendDiamond(gachaTurn.Price, spenDiamondInfo);
-        userInfoService.UpdateUserInfo(userInfo);
         StorageHelper.Commit();
         // No diamond package or transaction data is passed on this path, so the purchase branch of
         // WriteLogGAS never runs for it.
         result = BuyGachaStepUpSuccess(userStepUp, gachaTurn, spenDiamondInfo, null, string.Empty, string.Empty);
+        if (result.result == BusinessResult.SUCCESS)
+        {
+            StorageHelper.Begin();
+            userInfoService.UpdateUserInfo(userInfo);
+            StorageHelper.Commit();
+        }
+        else
+        {
+            // The spend above changed the cached user info; it is given back so no later save keeps it.
+            userInfo.SetDiamondBought((long)userInfo.DiamondBought + spenDiamondInfo.DiamondBought);
+            userInfo.SetDiamondFree((long)userInfo.DiamondFree + spenDiamondInfo.DiamondFree);
+        }
         //Sync Log = Pack
         UserDataSyncService.SyncForLogic(DataLogicType.PLAY_GACHA_STEPUP);
         return result;
