@@ -191,7 +191,7 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 
 	public static void OnGetBattleResultComplete(Dictionary<string, object> body, Action<GachiResult> callBackFunction)
 	{
-		if (body == null || JsonParser.GetDict(body, "body").ContainsKey("battle_result"))
+		if (body == null || !JsonParser.GetDict(body, "body").ContainsKey("battle_result"))
 		{
 			callBackFunction(null);
 			return;
