@@ -53,6 +53,9 @@ public class GameObjectBlink : MonoBehaviour
     {
         // Stopping by name works because Delayall was started by name.
         StopCoroutine("Delayall");
+        // Blink is started by reference, so every coroutine and tween on this object is stopped too.
+        StopAllCoroutines();
+        LeanTween.cancel(gameObject);
     }
 
     IEnumerator Blink()
