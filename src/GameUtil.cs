@@ -207,7 +207,7 @@ public static class GameUtil
 		}
 		else
 		{
-			SetMaterialTexture(material, td.MainTex, new Vector2(td.Width, td.Height), string.Empty);
+			SetMaterialTexture(material, td.MainTex, new Vector2(td.Width, td.Height), texName);
 		}
 	}
 
