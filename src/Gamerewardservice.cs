@@ -265,6 +265,7 @@ public class Gamerewardservice : DomainService<MasterGameReward>, BriteLix.IServ
         rewardInfo.JewelList.ForEach (s => {
           WriteLogSource (RewardTypeEnum.JEWEL, s.Id, s.Num, lstSource, sourceType);
         });
+        if (rewardInfo.MasterTicketGacha != null)
         rewardInfo.MasterTicketGacha.ForEach (s => {
           WriteLogSource (RewardTypeEnum.GACHA_TICKET, s.Id, 1, lstSource, sourceType);
         });
@@ -366,6 +367,7 @@ public class Gamerewardservice : DomainService<MasterGameReward>, BriteLix.IServ
       // One GUID is shared by every action row written for this grant, so the rows can be grouped
       // as a single event.
       string eventId = GuidService.GetGUID();
+      if (rewardInfo.MasterTicketGacha != null)
       rewardInfo.MasterTicketGacha.ForEach (s => {
        WriteLog(eventId, sourceType, rewardInfo, RewardTypeEnum.GACHA_TICKET, s.Id);
       });
