@@ -56,6 +56,7 @@ public class GaugeFade : MonoBehaviour
         if (coopFilled.Length < m_size)
         {
             Logger.Log("CoopPowerCircle Error");
+            return;
         }
         for (int i = 0; i < m_size; ++i)
         {
