@@ -151,7 +151,7 @@ public class GiftboxService : DomainService<UserGift>
         var gameRewardService = SF.Get<Gamerewardservice>();
 
         // Opens a storage transaction. The early returns inside the switch for MONSTER, MATERIAL,
-        // JEWEL, TICKET, STAMP and GACHA_TICKET failures leave it without a matching Commit, and
+        // JEWEL, TICKET, STAMP and GACHA_TICKET failures commit it before returning, and
         // neither the user info nor the gift is written on those paths.
         StorageHelper.Begin();
 
@@ -225,6 +225,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     if (result.result == BusinessResult.FAIL)
                     {
+                        StorageHelper.Commit();
                         return result;
                     }
 
@@ -236,6 +237,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     if (result.result == BusinessResult.FAIL)
                     {
+                        StorageHelper.Commit();
                         return result;
                     }
 
@@ -247,6 +249,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     if (result.result == BusinessResult.FAIL)
                     {
+                        StorageHelper.Commit();
                         return result;
                     }
 
@@ -258,6 +261,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     if (result.result == BusinessResult.FAIL)
                     {
+                        StorageHelper.Commit();
                         return result;
                     }
 
@@ -281,6 +285,7 @@ public class GiftboxService : DomainService<UserGift>
 
                         if (result.result == BusinessResult.FAIL)
                         {
+                            StorageHelper.Commit();
                             return result;
                         }
                     }
@@ -299,6 +304,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     if (result.result == BusinessResult.FAIL)
                     {
+                        StorageHelper.Commit();
                         return result;
                     }
                     break;
@@ -912,7 +918,7 @@ public class GiftboxService : DomainService<UserGift>
 
                     giftList.Add(newGift);
                 }
-                else if (value.ToString() != "0" && !string.IsNullOrEmpty(value.ToString()))
+                else if (value != null && value.ToString() != "0" && !string.IsNullOrEmpty(value.ToString()))
                 {
                     try
                     {
