@@ -147,10 +147,10 @@ public class GuildInfoItemController : ModuleContext, IBinding
     /// <returns></returns>
     private bool ValidateJoinGuild()
     {
-        // The comparison is strictly greater. With a limit of 3, a count of 3 still passes and
-        // only 4 blocks. Blocking goes through the normal error handler, so the player sees the
+        // A count that has reached the limit blocks. With a limit of 3, a count of 2 still passes
+        // and 3 blocks. Blocking goes through the normal error handler, so the player sees the
         // same message as for the server's max-request code.
-        if (UserRequestCount > RequestSetting)
+        if (UserRequestCount >= RequestSetting)
         {
             ApplyErrorCallBack(GameDefine.GUILD_USER_MAX_REQUEST, string.Empty);
             return false;
