@@ -47,7 +47,8 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
                 if (item.Progress >= item.MasterGuildMission.ConditionTime)
                 {
                     // CompleteMission reloads the row from the DB and only sets the status on it,
-                    // so this incremented Progress is not written here.
+                    // so this incremented Progress is written first.
+                    Update(item);
                     CompleteMission(item.Id);
                 }
                 else
@@ -61,7 +62,7 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
 
     /// <summary>
     /// Unfiltered missions always count. A filtered mission returns false when the stage is not in
-    /// a non-empty StageList, and also when the area type or difficulty matches the ones listed.
+    /// a non-empty StageList, and also when the area type or difficulty does not match the ones listed.
     /// </summary>
     private bool CheckQuestClearN(UserGuildMission mission, string stageId)
     {
@@ -78,7 +79,7 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
             if (MG.AreaType != AreaTypeEnum.NORMAL)
             {
                 var area = SF.Get<StageService>().GetArea(stageId);
-                if (area != null && area.AreaType == MG.AreaType)
+                if (area != null && area.AreaType != MG.AreaType)
                 {
                     return false;
                 }
@@ -88,7 +89,7 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
             {
                 var ms = SF.Get<StageService>().GetMasterStage(stageId);
 
-                if (ms != null && MG.DifficultTypeList.Contains(ms.DifficultType))
+                if (ms != null && !MG.DifficultTypeList.Contains(ms.DifficultType))
                 {
                     return false;
                 }
@@ -103,6 +104,7 @@ public class GuildMissionService : DomainService<UserGuildMission>, BriteLix.ISe
         if (complete != null)
         {
             complete.StatusType = MissionStatusTypeEnum.COMPLETED;
+            Update(complete);
 
         }
     }
