@@ -55,6 +55,7 @@ public class GuildRankingTabModule :BaseContext
     private bool isFirstInitDone;
     private bool isBlockCallAPI;
     private bool isGetMySeasonAgain;
+    private Coroutine initDataCoroutine;
     private int numberGetRank = 10;
     private int maxRecordRank = 200;
 
@@ -582,7 +583,7 @@ public class GuildRankingTabModule :BaseContext
         IsLoadDone = true;
         if (lstGuildRanking.Count < maxRecordRank)
         {
-            StartCoroutine(InitData(lstResult, isTopAdd));
+            initDataCoroutine = StartCoroutine(InitData(lstResult, isTopAdd));
         }
         else
         {
@@ -693,9 +694,14 @@ public class GuildRankingTabModule :BaseContext
 
     public void StopCoroutineInit()
     {
-        // Stopping by name only affects coroutines started through the string overload, so this
-        // call does not stop InitData runs started with StartCoroutine(IEnumerator).
+        // Stopping by name only affects coroutines started through the string overload, so the
+        // InitData run started with StartCoroutine(IEnumerator) is stopped through its handle.
         StopCoroutine(nameof(InitData));
+        if (initDataCoroutine != null)
+        {
+            StopCoroutine(initDataCoroutine);
+            initDataCoroutine = null;
+        }
     }
 
     public void OnClickMyGuildDetail()
