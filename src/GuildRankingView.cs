@@ -86,6 +86,7 @@ public class GuildRankingView : EnhancedScrollerCellView
 		}
 		else if(string.IsNullOrEmpty(imageId))
 		{
+			ImageId = null;
 			iconImage.color = new Color(iconImage.color.r,iconImage.color.g, iconImage.color.b, 0);
 		}
 	}
