@@ -133,8 +133,9 @@ public class GuildScoreBattleViewModel : SceneContext
     public override void PassParams(params object[] args)
     {
         base.PassParams(args);
-        // This += runs on every PassParams call. Unlike the back handler, the help handler is
-        // never cleared first.
+        // This runs on every PassParams call. The help handler is removed first, so repeated
+        // calls keep a single subscription.
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
         // The help page opens automatically until the stored preference is true.
         if (!SF.Get<UserPreferenceService>().GetBool(GameDefine.HELP_BOX_GUILD_SCORE_BATTLE, false))
