@@ -114,6 +114,8 @@ public class GuildScoutItemController : ModuleContext, IBinding
 			});
 		} else if (statusCode == 1023) {
 			CancelApplyGuildSuccess ();
+		} else {
+			SceneManager.Instance.ShowApiError (statusCode);
 		}
 		SceneManager.Instance.HideLoading ();
 	}
