@@ -459,9 +459,12 @@ public class GuildService : DomainService<UserGuild>, IService
             },
             (code, mess) =>
             {
-                // Any failure retries with the same arguments and no limit or delay. This repeats
-                // until the server answers, and callBack fires only after a success.
-                this.ReUpdateGuildInfo(isOpenWS, updateType, callBack);
+                // Any failure shows the error dialog. The refresh is retried with the same
+                // arguments once the player dismisses it, and callBack fires only after a success.
+                this.ShowMessage(() =>
+                {
+                    this.ReUpdateGuildInfo(isOpenWS, updateType, callBack);
+                });
             });
     }
 
