@@ -751,7 +751,7 @@ public class HeaderViewModel : CommonModuleContext
 
     public void OnHandleLink(string param)
     {
-		// Expects "app<scene>" optionally followed by "/<param>". The first 4 characters are
+		// Expects "app<scene>" optionally followed by "/<param>". The "app" prefix is
 		// skipped to reach the scene, and the part after the first "/" is the parameter.
 		if(param.Contains("app") && param.IndexOf("app") == 0)
 		{
@@ -767,7 +767,7 @@ public class HeaderViewModel : CommonModuleContext
 			{
 				sub1 = 0;
 			}
-			string sub3 = _info.Substring(4, _info.Length - (4 + sub1));
+			string sub3 = _info.Substring(3, _info.Length - (3 + sub1));
 			SceneManager.Instance.HideDialog(ContextEnum.DIALOG_NEWS, true);
 			BannerController.OnHandleOpenScene(sub3, sub2);
 		}
