@@ -4,6 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Removes sprite references on destroy so the sprites they point to can be unloaded.
 /// </summary>
+[ExecuteInEditMode]
 public class ImageClearCache : MonoBehaviour
 {
     public Image[] listImg;
