@@ -67,6 +67,10 @@ public class Item : ModuleContext {
             characterMeshRenderer.enabled = false;
             UserGuildMember = userGuildMember;
 
+            if (userGuildMember.UserInfo.FriendMonster.MasterMonster == null) {
+                SetActiveEffect(false);
+                return;
+            }
             animationId = userGuildMember.UserInfo.FriendMonster.MasterMonster.AnimationId;
             // A new skeleton means its shadow slot must be cleared again in UpdateAlpha.
             isCheckShadow = false;
@@ -99,7 +103,8 @@ public class Item : ModuleContext {
                 }
             }, false);
         } else {
-            SetActiveEffect(true);
+            UserGuildMember = userGuildMember;
+            CheckEffect(userGuildMember.UserInfo.FriendMonster);
         }
     }
 
