@@ -32,6 +32,7 @@ public class ItemBannerCRM : MonoBehaviour
 		}
 		if (string.IsNullOrEmpty(text))
 		{
+			this.ImageId = text;
 			this.Image.color = new Color(this.Image.color.r, this.Image.color.g, this.Image.color.b, 0f);
 		}
 	}
