@@ -157,8 +157,8 @@ public class ItemExchangeService : DomainService<MasterItemExchange>, BriteLix.I
 
     /// <summary>
     /// Re-runs ExchangeConfirm for the affordability check, then charges, grants and logs inside
-    /// one storage transaction. The returned result is the grant's result, not the charge's, so a
-    /// failed grant still returns after the price was taken and committed.
+    /// one storage transaction. The returned result is the grant's result, not the charge's; a
+    /// failed grant rolls the charge back and returns early.
     /// </summary>
     public BusinessResult ProcessExchange(string exchangeId, string userMonsterId = "", bool isRuneSlot1 = true)
     {
@@ -211,8 +211,7 @@ public class ItemExchangeService : DomainService<MasterItemExchange>, BriteLix.I
 
             ActionLogType actionLogType = ActionLogType.TICKET_EXCHANGE_ACTION;
             BusinessResult exchangeReward = new BusinessResult();
-            // An exchange type not listed here grants nothing and leaves the default
-            // BusinessResult as the returned value.
+            // An exchange type not listed here grants nothing and is returned as a failure.
             switch (exchangeItem.ExchangeItemType)
             {
                 case ExchangeTypeEnum.TICKET:
@@ -235,6 +234,17 @@ public class ItemExchangeService : DomainService<MasterItemExchange>, BriteLix.I
                     exchangeReward = MaterialExchange(exchangeItem, diamondSend);
                     actionLogType = ActionLogType.MATERIAL_ITEM_EXCHANGE;
                     break;
+                default:
+                    exchangeReward.result = BusinessResult.FAIL;
+                    exchangeReward.errorCode = BusinessResult.ERROR_CODE_DATA_INVALID;
+                    exchangeReward.errorMessage = BusinessResult.ERROR_MESSAGE_DATA_INVALID;
+                    break;
+            }
+            if (exchangeReward.result != BusinessResult.SUCCESS)
+            {
+                StorageHelper.Rollback();
+                _userInfoCrud.Update(_userInfoCrud.FindOneFromDB());
+                return exchangeReward;
             }
             // These extra parameters are attached to the sink event only for rune and ticket
             // exchanges; the arena-medal branch attaches them for runes only.
