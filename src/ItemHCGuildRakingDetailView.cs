@@ -65,6 +65,7 @@ public class ItemHCGuildRakingDetailView : EnhancedScrollerCellView
         }
         else if (string.IsNullOrEmpty(imageId))
         {
+            ImageId = null;
             iconImage.color = new Color(iconImage.color.r, iconImage.color.g, iconImage.color.b, 0);
         }
     }
