@@ -36,7 +36,7 @@ public class LabelTween : TweenBehaviour
 
 				if (Regex.IsMatch(strVal, @"\."))
 				{
-					if (Regex.IsMatch(oldValue.ToString(), @"-?\d+(\.\d+)?"))
+					if (Regex.IsMatch(oldValue.ToString(), @"^-?\d+(\.\d+)?$"))
 					{
 						float oldVal = float.Parse(oldValue.ToString());
 						float newVal = float.Parse(newValue.ToString());
