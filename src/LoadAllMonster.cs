@@ -337,11 +337,13 @@ public class LoadAllMonster : ModuleContext
     }
 
     int positionMonster = 0;
+    int pendingChecks = 0;
 
     public void ReportAllMonsterSize()
     {
         // Only the row counter restarts. The report text keeps what earlier runs added.
         positionMonster = 0;
+        pendingChecks = 0;
         StartCoroutine(ReportAllMonsterSizeAction());
     }
 
@@ -426,6 +428,11 @@ public class LoadAllMonster : ModuleContext
 
                 if (isFinal)
                 {
+                    // Waits until every other monster's check has added its rows.
+                    while (pendingChecks > 1)
+                    {
+                        yield return null;
+                    }
                     // The file name uses year, month and day without padding, so one day's runs
                     // overwrite each other.
                     var fileName = string.Format("Report_Size_{0}_{1}_{2}",DateTime.Now.Year,DateTime.Now.Month,DateTime.Now.Day);
@@ -447,6 +454,7 @@ public class LoadAllMonster : ModuleContext
             }
             yield return null;
         }
+        pendingChecks--;
 
     }
 
@@ -471,10 +479,12 @@ public class LoadAllMonster : ModuleContext
         };
         Action<Action, Error, string> errorCallback = (a, e, err) =>
         {
+            pendingChecks--;
         };
 
         if (data != null)
         {
+            pendingChecks++;
             WWWAssetBundleService.GetSkeletonDataAsset(data, callback, errorCallback);
         }
     }
