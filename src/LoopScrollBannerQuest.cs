@@ -35,8 +35,9 @@ public class ItemBannerQuest : MonoBehaviour
         }
         else
         {
-            // A null banner hides the image but keeps the sprite and ImageId, so the same banner
-            // can reappear without a reload.
+            // A null banner hides the image but keeps the sprite. ImageId is cleared, so the same
+            // banner loads again and becomes visible when it reappears.
+            ImageId = null;
             Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, 0);
         }
     }
