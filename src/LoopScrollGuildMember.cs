@@ -56,6 +56,11 @@ public class ItemGuildMember : ModuleContext
             characterMeshRenderer.enabled = false;
             UserGuildMember = userGuildMember;
             ImageMeshControl.CurrentMonster = userGuildMember.UserInfo.FriendMonster;
+            if (userGuildMember.UserInfo.FriendMonster.MasterMonster == null)
+            {
+                animationId = "";
+                return;
+            }
             animationId = userGuildMember.UserInfo.FriendMonster.MasterMonster.AnimationId;
             // The callback can run after the slot has moved on; it applies whatever asset arrives,
             // and any exception is only logged.
@@ -169,6 +174,10 @@ public class LoopScrollGuildMember : LoopScroll
         {
             for (int i = 0; i < listUserGuildMember.Count; i++)
             {
+                if (listUserGuildMember[i].UserInfo.FriendMonster.MasterMonster == null)
+                {
+                    continue;
+                }
                 var animId = listUserGuildMember[i].UserInfo.FriendMonster.MasterMonster.AnimationId;
                 if(CheckIsShow(animId))
                 {
@@ -189,6 +198,7 @@ public class LoopScrollGuildMember : LoopScroll
             for(int i = 0; i < listItemGuildMember.Count; i++)
             {
                 if(listItemGuildMember[i].UserGuildMember != null && 
+                    listItemGuildMember[i].UserGuildMember.UserInfo.FriendMonster.MasterMonster != null &&
                     listItemGuildMember[i].UserGuildMember.UserInfo.FriendMonster.MasterMonster.AnimationId == id)
                 {
                     isShow = false;
