@@ -454,9 +454,9 @@ public class LoopScrollViewGacha : ModuleContext
                 Logger.Log("Bug check monster sexy Gacha");
             }
 
-            // The drag handler and the side arrows are turned off when exactly one item remains.
-            // With zero items the flag stays true, but UpdateData and the buttons are skipped.
-            IsHaveMoreOneGacha = scrollRect.enabled = listPriority.Count != 1;
+            // The drag handler and the side arrows are turned off when fewer than two items remain.
+            // With zero items UpdateData and the buttons are also skipped.
+            IsHaveMoreOneGacha = scrollRect.enabled = listPriority.Count > 1;
 
             if (listPriority.Count > 0)
             {
@@ -638,7 +638,7 @@ public class LoopScrollViewGacha : ModuleContext
     /// </summary>
     void StartTempAutoMove()
     {
-        if (autoMove)
+        if (autoMove && !IsInvoking("AutoMoveAction"))
         {
             InvokeRepeating("AutoMoveAction", timeAutoMove, timeAutoMove);
         }
