@@ -77,8 +77,8 @@ public class LoopScrollViewGachi : ModuleContext
             dotNumberExisting = listDot.Count;
         }
 
-        // Dots are only ever added, never removed, so after teams are deleted listDot can hold
-        // more dots than maxUserTeam.
+        // Dots are added here for new teams; surplus dots left after teams are deleted are
+        // removed once maxUserTeam is updated below.
         for (int i = 0; i < (teamService.GetAllTeam().Count - dotNumberExisting); i++)
         {
             GameObject dotClone = Instantiate(dotObj, Vector3.zero, transform.rotation);
@@ -87,6 +87,21 @@ public class LoopScrollViewGachi : ModuleContext
         }
 
         maxUserTeam = teamService.GetAllTeam().Count;
+
+        while (listDot.Count > maxUserTeam)
+        {
+            Image surplusDot = listDot[listDot.Count - 1];
+            listDot.RemoveAt(listDot.Count - 1);
+            if (surplusDot != null)
+            {
+                Destroy(surplusDot.gameObject);
+            }
+        }
+
+        if (CurrentTeam > maxUserTeam)
+        {
+            CurrentTeam = maxUserTeam;
+        }
 
         CheckDot();
 
