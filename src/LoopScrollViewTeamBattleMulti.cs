@@ -197,9 +197,11 @@ public class LoopScrollViewTeamBattleMulti : ModuleContext
             teamSelect.CheckTeamCondition();
             isMove = false;
         }
-        catch
+        catch (System.Exception e)
         {
             Logger.Log("Is not init Team Battle Multi");
+            Debug.LogException(e);
+            isMove = false;
         }
     }
 
