@@ -101,13 +101,13 @@ public class MasterDataService
         };
 
 		// A network failure is retried silently once. The GUI appears on the second consecutive
-		// failure, or at once if the scene manager claims the error code.
+		// failure. If the scene manager claims the error code, the fetch ends and it takes over.
 		Action<Error, string> errorCallback = delegate(Error errorAPI, string errorString)
         {
             Logger.Log(string.Format("Error in calling api reason {0}, {1}", errorAPI, errorString));
             if (SceneManager.Instance.HandleErrorCode((int)errorAPI, null, errorString))
 			{
-				guiError = true;
+				retry = false;
 				return;
 			}
 			countRetry++;
@@ -141,7 +141,7 @@ public class MasterDataService
 			}
 			else if (SceneManager.Instance.HandleErrorCode(status, tmp, null))
 			{
-				guiError = true;
+				retry = false;
 			}
 			else
 			{
@@ -671,6 +671,7 @@ public class MasterDataService
 		}
 		catch (Exception e)
 		{
+			StorageHelper.Rollback(false);
 			Logger.Log(e.ToString());
 			GoogleAnalyticHelper.getInstance().LogExceptionMainThread("Init Db exception: "+e.ToString());
 			wait = false;
