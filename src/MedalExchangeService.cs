@@ -116,9 +116,8 @@ public class MedalExchangeService : DomainService<MasterMedalExchange>, BriteLix
                     List<Reward> pendingReward = new List<Reward>();
                     for (int i = 0; i < exchangeData.Quantity; i++)
                     {
-                        // One Reward entry is added per unit, yet each entry also has Num set to
-                        // the full Quantity.
-                        pendingReward.Add(new Reward { RewardType = RewardTypeEnum.MONSTER, MonsterId = exchangeData.MonsterId, Num = exchangeData.Quantity });
+                        // One Reward entry is added per unit, each with Num set to 1.
+                        pendingReward.Add(new Reward { RewardType = RewardTypeEnum.MONSTER, MonsterId = exchangeData.MonsterId, Num = 1 });
                     }
                     rewardResult = rewardService.ReceiveMonster(pendingReward);
                     break;
