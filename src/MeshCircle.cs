@@ -136,6 +136,8 @@ public class MeshCircle : MonoBehaviour
     public void ModifyVertices(List<UIVertex> _vertexList)
     {
         int count = _vertexList.Count;
+        if (count == 0)
+            return;
         switch (GradientType)
         {
             case Type.Vertical:
