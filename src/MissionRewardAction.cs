@@ -58,7 +58,7 @@ public class MissionRewardAction : ActionBase
 
     /// <summary>
     /// Every key is written, zero or not, unlike the login bonus records. Each list goes through
-    /// ConvertAll, so all five lists must be non-null when this runs.
+    /// ConvertAll, and a null list is written as an empty one.
     /// </summary>
     public override Dictionary<string, object> Serialize()
     {
@@ -72,11 +72,11 @@ public class MissionRewardAction : ActionBase
             { "wai_wai_point", EvrarioPoint },
             { "shougo_id", ShougoId },
             { "stamp_id", StampId },
-            { "monster_list", MonsterList.ConvertAll(s => s.ToDict()) },
-            { "jewel_list", JewelList.ConvertAll(s => s.ToDict()) },
-            { "item_list", ItemList.ConvertAll(s => s.ToDict())},
-            { "material_list", MaterialList.ConvertAll(s => s.ToDict()) },
-            { "quest_ticket_list", QuestTicketList.ConvertAll(s => s.ToDict()) },
+            { "monster_list", (MonsterList ?? new List<CommonObj.ItemNum>()).ConvertAll(s => s.ToDict()) },
+            { "jewel_list", (JewelList ?? new List<CommonObj.ItemNum>()).ConvertAll(s => s.ToDict()) },
+            { "item_list", (ItemList ?? new List<CommonObj.ItemNum>()).ConvertAll(s => s.ToDict())},
+            { "material_list", (MaterialList ?? new List<CommonObj.ItemNum>()).ConvertAll(s => s.ToDict()) },
+            { "quest_ticket_list", (QuestTicketList ?? new List<CommonObj.ItemNum>()).ConvertAll(s => s.ToDict()) },
             { "arena_medal", ArenaMedal },
             { "arena_boost_item", ArenaBoostItem },
             { "stamina_add", StaminaAdd },
