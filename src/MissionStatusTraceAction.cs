@@ -22,10 +22,13 @@ public class MissionStatusTraceAction : ActionBase
         {
             MissionId = id;
             StatusType = obj_.StatusType;
-            // The type and condition come from the linked master mission, which must be present on
-            // the user mission.
-            MissionType = obj_.MasterMission.MissionType;
-            ConditionType = obj_.MasterMission.ConditionType;
+            // The type and condition come from the linked master mission; if it is absent they keep
+            // their default values.
+            if(obj_.MasterMission != null)
+            {
+                MissionType = obj_.MasterMission.MissionType;
+                ConditionType = obj_.MasterMission.ConditionType;
+            }
         }
     }
 
