@@ -432,7 +432,8 @@ public class MonsterBoxViewModel : SceneContext
         {
             listRental.Add(rental.UserMonster.Id, rental.UserMonster);
         }
-        else if (listTemp.TryGetValue(rental.UserMonster.Id, out MonsterIconController monsterIconController))
+        else if (rental.StatusType == UserRentalStatusEnum.RELEASE
+            && listTemp.TryGetValue(rental.UserMonster.Id, out MonsterIconController monsterIconController))
         {
             if (monsterListMain.Contains(monsterIconController))
             {
