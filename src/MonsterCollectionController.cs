@@ -75,8 +75,11 @@ public class MonsterCollectionController : ModuleContext, IBinding
 
     private void LoadImage(Image img, string imageId)
     {
+        var requested = CurController;
         TextureManager.Instance.LoadResourceToSprite(imageId, (sprite) =>
         {
+            if (requested != CurController)
+                return;
             img.sprite = sprite;
             // The fade-in starts from the load callback, so it never runs before the sprite is
             // assigned.
