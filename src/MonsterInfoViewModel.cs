@@ -113,12 +113,14 @@ public class MonsterInfoViewModel : ModuleContext
 		SPEED = Monsters[index].RebirthSpeed + Monsters[index].EffortSpeed;
 
         // One empty entry per rarity point, e.g. Rarity 4 gives four star entries; the list is
-        // never cleared, so each BeforeShow appends more.
+        // cleared first, so each BeforeShow rebuilds it.
+        Stars.Clear();
         for (int i = 0; i < Rarity; i++)
         {
             Stars.Add("");
         }
 
+        HighScores.Clear();
         for (var i = 0; i < Monsters.Count; i++)
         {
             var master2 = CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindById(Monsters[i].MonsterId + "");
