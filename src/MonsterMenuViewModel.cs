@@ -203,11 +203,10 @@ public class MonsterMenuViewModel : SceneContext
                 isShowPopup = true;
                 SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_START_MISSION, null, mission.MasterMission);
             }
-            // Runs only while the current mission is not complete. Otherwise the blockers keep the
-            // state left by the prefab or an earlier visit.
-            CheckBlockEditTeam();
-            CheckBlockFusion();
         }
+        // Runs on every visit, so the blockers follow the current mission state.
+        CheckBlockEditTeam();
+        CheckBlockFusion();
     }
 
     /// <summary>
@@ -240,7 +239,7 @@ public class MonsterMenuViewModel : SceneContext
 
     public void CheckBlockEditTeam()
     {
-        // BlockEditTeam is only ever switched on here, never off, so it stays active once shown.
+        // BlockEditTeam is switched on while MISSION_VER2_4 is incomplete and off otherwise.
         IsShowLockEditTeam = false;
         AppData.UserMission missionTemp = missionService.GetUserMission(GameDefine.MISSION_VER2_4);
         if (missionTemp != null && missionTemp.StatusType != MissionStatusTypeEnum.DONE)
@@ -252,6 +251,10 @@ public class MonsterMenuViewModel : SceneContext
             }
             BlockEditTeam.SetActive(true);
             IsShowLockEditTeam = true;
+        }
+        else
+        {
+            BlockEditTeam.SetActive(false);
         }
     }
 
