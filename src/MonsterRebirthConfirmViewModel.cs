@@ -342,17 +342,20 @@ public class MonsterRebirthConfirmViewModel : SceneContext
             {
                 curAnim = SixSelect[SkillIndex - 1];
             }
-            ParticleSystem[] particles = curAnim.gameObject.GetComponentsInChildren<ParticleSystem>(true);
-            // Only the last two particle systems take the element colour; with two or fewer, none
-            // are tinted.
-            if (particles.Length > 2)
+            if (curAnim != null)
             {
-                for (int i = particles.Length - 1; i >= particles.Length - 2; i--)
+                ParticleSystem[] particles = curAnim.gameObject.GetComponentsInChildren<ParticleSystem>(true);
+                // Only the last two particle systems take the element colour; with two or fewer, none
+                // are tinted.
+                if (particles.Length > 2)
                 {
-                    particles[i].startColor = color;
+                    for (int i = particles.Length - 1; i >= particles.Length - 2; i--)
+                    {
+                        particles[i].startColor = color;
+                    }
                 }
+                curAnim.Enabled(0);
             }
-            curAnim.Enabled(0);
         }
 
         SkillRoulette.transform.localPosition = Vector2.zero;
