@@ -110,7 +110,8 @@ public class MonsterRentalViewModel : SceneContext
                 ShowDialogMission();
             }
         }
-		// Handler is added on every PassParams, so repeated entries stack it.
+		// Handler is removed before being added, so repeated entries keep a single one.
+		OnBtnHelpClick -= OnClickHelpButton;
 		OnBtnHelpClick += OnClickHelpButton;
 	}
 
