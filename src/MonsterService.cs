@@ -274,11 +274,11 @@ public class MonsterService : DomainService<UserMonster>, BriteLix.IService {
                 continue;
             }
 
-            if (filterAtt != null && !filterAtt.Contains(monster.AttributeType)) {
+            if (filterAtt != null && filterAtt.Count > 0 && !filterAtt.Contains(monster.AttributeType)) {
                 continue;
             }
 
-            if (filterClass != null && filterClass.Count >= 0 && !filterClass.Contains(monster.MasterMonster.ClassId)) {
+            if (filterClass != null && filterClass.Count > 0 && !filterClass.Contains(monster.MasterMonster.ClassId)) {
                 continue;
             }
 
