@@ -335,6 +335,14 @@ public class MultiGuildService : Singleton<MultiGuildService>
 
 	public void Connect(bool isAsync = false)
 	{
+		if (mMultiWS != null)
+		{
+			mMultiWS.OnOpen -= this.OnMultiOpen;
+			mMultiWS.OnClose -= this.OnMultiClose;
+			mMultiWS.OnError -= this.OnMultiError;
+			mMultiWS.OnMessage -= this.OnMultiMessage;
+			mMultiWS.CloseAsync();
+		}
 		mMultiWS = null;
 		string strURL = SettingHelper.GetMultiGuildWSURL(Me.Nickname);
 		mMultiWS = new WebSocket(strURL);
