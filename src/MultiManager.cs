@@ -1396,7 +1396,10 @@ public class MultiManager : Singleton<MultiManager> {
         OnAcceptBattleResultGachi = null;
         OnEndGachiCallback = null;
         CurRoomMsg = null;
-        // The service is dropped without closing its socket.
+        // The socket is closed before the service is dropped.
+        if (service != null) {
+            service.CloseConnection();
+        }
         service = null;
     }
 
