@@ -302,9 +302,10 @@ public partial class MypageViewModel : SceneContext{
                     // A negative index means no round is left today. The code then falls back to
                     // the first round of the list and marks it as belonging to the next day.
                     indexNextTime = arenaService.CheckNextGachiTime (true);
+                    isAddDay = false;
                     if(indexNextTime < 0) {
-                        // isAddDay is only ever set to true in this file. Once set here, it stays
-                        // true for later calls that find a round still ahead today.
+                        // isAddDay is cleared above on each call, so it is only true when no
+                        // round is left today.
                         isAddDay = true;
                         indexNextTime = 0;
                     }
