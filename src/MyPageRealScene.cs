@@ -236,27 +236,27 @@ public class MyPageRealScene : BaseRealScene {
         var prefab = Resources.Load("PrefabContexts/ModuleHeader") as GameObject;
         var go = Instantiate(prefab) as GameObject;
         go.transform.localPosition = Vector2.zero;
-        // The position is set before parenting, and SetParent keeps world position by default, so
-        // the final local position is not necessarily zero.
-        go.transform.SetParent(HeaderParent.transform);
+        // The position is set before parenting, and SetParent is told not to keep world position, so
+        // the final local position stays zero.
+        go.transform.SetParent(HeaderParent.transform, false);
         go.transform.localScale = Vector3.one;
 
         prefab = Resources.Load("PrefabContexts/ModuleMainMenu") as GameObject;
         go = Instantiate(prefab) as GameObject;
         go.transform.localPosition = Vector2.zero;
-        go.transform.SetParent(FooterParent.transform);
+        go.transform.SetParent(FooterParent.transform, false);
         go.transform.localScale = Vector3.one;
 
         prefab = Resources.Load("PrefabContexts/TopHeader") as GameObject;
         go = Instantiate(prefab) as GameObject;
         go.transform.localPosition = Vector2.zero;
-        go.transform.SetParent(TopHeaderParent.transform);
+        go.transform.SetParent(TopHeaderParent.transform, false);
         go.transform.localScale = Vector3.one;
 
         prefab = Resources.Load("PrefabContexts/ModuleLoading") as GameObject;
         go = Instantiate(prefab) as GameObject;
         go.transform.localPosition = Vector2.zero;
-        go.transform.SetParent(LoadingParent.transform);
+        go.transform.SetParent(LoadingParent.transform, false);
         go.transform.localScale = Vector3.one;
 
         var prefabBG = Resources.Load("Prefabs/BackgroundScene") as GameObject;
