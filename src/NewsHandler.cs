@@ -27,6 +27,7 @@ public class NewsHandler : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
+        NewsDetail.SetActive(false);
         Container.SetActive(true);
         NewsBox.GetComponent<ScrollRect>().content = Container.GetComponent<RectTransform>();
     }
@@ -56,6 +57,7 @@ public class NewsHandler : MonoBehaviour
 
     public void CloseNewsDetail()
     {
+        NewsDetail.SetActive(false);
         Container.SetActive(true);
         NewsBox.GetComponent<ScrollRect>().content = Container.GetComponent<RectTransform>();
     }
