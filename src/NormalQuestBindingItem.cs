@@ -62,6 +62,8 @@ public class NormalQuestBindingItem : MonoBehaviour, IBinding
 
 	public bool isTicket = false;
 
+	private readonly Dictionary<Image, string> loadingImageIds = new Dictionary<Image, string>();
+
 	[Serializable]
 	public class OnClickItem : UnityEvent<AppData.UserArea>
 	{
@@ -316,6 +318,7 @@ public class NormalQuestBindingItem : MonoBehaviour, IBinding
 			// "0" is treated like an empty id and shows the default background.
 			if (string.IsNullOrEmpty(value) || value.Equals("0"))
 			{
+				loadingImageIds.Remove(imageIntroduceBanner);
 				imageIntroduceBanner.sprite = defaultBackground;
 			}
 			else
@@ -704,6 +707,7 @@ public class NormalQuestBindingItem : MonoBehaviour, IBinding
 			if (backgroundImage == null || defaultBackground == null) return;
 			if (string.IsNullOrEmpty(value))
 			{
+				loadingImageIds.Remove(backgroundImage);
 				backgroundImage.sprite = defaultBackground;
 			}
 			else
@@ -721,10 +725,15 @@ public class NormalQuestBindingItem : MonoBehaviour, IBinding
 		color.a = 0;
 		img.color = color;
 
+		loadingImageIds[img] = imageId;
 		TextureManager.Instance.LoadResourceToSprite(imageId,
 			(sprite) =>
 		 {
-			 OnSpriteLoaded(img, sprite);
+			 string currentId;
+			 if (loadingImageIds.TryGetValue(img, out currentId) && currentId == imageId)
+			 {
+				 OnSpriteLoaded(img, sprite);
+			 }
 		 });
 	}
 
