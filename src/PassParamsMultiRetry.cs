@@ -99,7 +99,7 @@ public class PassParamsMultiRetry
     public object[] CovertToPassParams()
     {
         object[] retParam;
-        if (KillerMonster != null && KillerMonster.MasterMonster != null)
+        if (KillerMonster == null || KillerMonster.MasterMonster == null)
         {
             retParam = new object[] {
                 MultiType,
