@@ -73,6 +73,7 @@ public class PersonalRankingTabModule : BaseContext
     /// is cleared, so one scroll cannot start overlapping page loads.
     /// </summary>
     private bool isBlockCallAPI = false;
+    private Coroutine initDataCoroutine;
 
     #endregion Member
     #region Property
@@ -808,7 +809,7 @@ public class PersonalRankingTabModule : BaseContext
         //Load dữ liệu
         if (lstPersonalRanking.Count < maxRecordRank)
         {
-            StartCoroutine(InitData(lstResult, isTopAdd));
+            initDataCoroutine = StartCoroutine(InitData(lstResult, isTopAdd));
         }
         else
         {
@@ -975,9 +976,13 @@ public class PersonalRankingTabModule : BaseContext
     /// Stop coroutine
     /// </summary>
     public void StopCoroutineInit() {
-        // The string overload stops only coroutines started by name, and InitData here is started
-        // through an IEnumerator.
-        StopCoroutine("InitData");
+        // InitData is started through an IEnumerator, so it is stopped through the handle kept
+        // when it was started.
+        if (initDataCoroutine != null)
+        {
+            StopCoroutine(initDataCoroutine);
+            initDataCoroutine = null;
+        }
     }
 
     /// <summary>
