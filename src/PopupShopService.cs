@@ -81,7 +81,7 @@ public class PopupShopService : DomainService<UserOneTimeShop>
 
     private IEnumerable<UserOneTimeShop> GetActivePopup(string groupId)
     {
-        return GetActivePopup().Where(s => s.MasterOneTimeShop.GroupId == groupId);
+        return _cRUD.GetListAll().Where(s => s.IsActive && s.MasterOneTimeShop != null && s.MasterOneTimeShop.GroupId == groupId);
     }
 
     /// <summary>
