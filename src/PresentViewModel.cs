@@ -34,6 +34,7 @@ public class PresentViewModel : SceneContext
     /// </summary>
     public Dictionary<string, GiftItemModel> cacheList = new Dictionary<string, GiftItemModel>();
     private string _currentGift;
+    private Coroutine _addGiftRoutine;
 
     public GameObject BlockReceiveAll;
     public GameObject BlockReceiveAllGachaTicketReward;
@@ -55,13 +56,17 @@ public class PresentViewModel : SceneContext
 
     public void InitGift()
 	{
+        if (_addGiftRoutine != null)
+        {
+            StopCoroutine(_addGiftRoutine);
+        }
         giftList.Clear();
         _isClickGift = false;
         giftBoxService.RemoveInvalidGift();
         List<UserGift> giftListTemp = giftBoxService.GetListGift();
         // Items are added one per frame in a coroutine. The list is therefore still filling for
         // several frames after InitGift returns.
-        StartCoroutine(DelayAddGift(giftListTemp));
+        _addGiftRoutine = StartCoroutine(DelayAddGift(giftListTemp));
     }
 
     private IEnumerator DelayAddGift(List<UserGift> giftListTemp)
