@@ -330,7 +330,7 @@ namespace ProtoTurtle.BitmapDrawing
         /// <summary>
         /// Transforms y coord from bottom left to top left - textures see bottom left as 0,0
         /// </summary>
-        private static int TransformToLeftTop_y(int y, int height) { return height - y; }
+        private static int TransformToLeftTop_y(int y, int height) { return height - 1 - y; }
 
         /// <summary>
         /// Transforms y coord from bottom left to top left - textures see bottom left as 0,0
