@@ -310,6 +310,9 @@ public class QuestRewardMonsterController : ModuleContext
                             this.OnShowDialogSkillDetail();
                         }
                     }
+                    else {
+                        this.OnShowDialogSkillDetail();
+                    }
                     
                 }
                 else {
