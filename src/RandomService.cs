@@ -41,7 +41,7 @@ public class RandomService
         }
 
         // Random process
-        int ret = GetRandom(seed).Next(1, totalRate);
+        int ret = GetRandom(seed).Next(1, totalRate + 1);
         int total = 0;
         {
             foreach (KeyValuePair<T, int> e in elements)
@@ -77,7 +77,7 @@ public class RandomService
 
     public static float RandomRangeFloat(float min, float max, int seed = 0)
     {
-        return (float)(GetRandom(seed).NextDouble() * (max + 1 - min) + min);
+        return (float)(GetRandom(seed).NextDouble() * (max - min) + min);
     }
 
     public static System.Random GetRandom(int seed = 0)
