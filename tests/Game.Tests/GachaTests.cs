@@ -258,6 +258,17 @@ public class GachaTests
         BackToMyPage();
     }
 
+    // A gacha ticket present whose ticket gacha is not in the master (and has no game reward image) shows no image in
+    // the present box; its row is built as the present screen builds it.
+    [Fact]
+    public void GachaTicketPresentWithoutItsTicketRecordHasNoImage()
+    {
+        var gift = new UserGift();
+        gift.Deserialize("{\"id\":\"" + Guid.NewGuid() + "\",\"present_type\":\"GACHA_TICKET\",\"gacha_ticket_id\":\"1399\",\"trace_info\":{}}");
+        Assert.Null(gift.MasterTicketGacha);
+        Assert.Equal(string.Empty, new GiftItemModel(gift).ImageId);
+    }
+
     static UserInfoService Users { get { return SF.Get<UserInfoService>(); } }
     static CRUD<UserMonster> Box { get { return CRUDFactory.GetCRUDByModel<UserMonster>(); } }
     static CRUD<UserSkillJewel> Jewels { get { return CRUDFactory.GetCRUDByModel<UserSkillJewel>(); } }
