@@ -149,9 +149,8 @@ public class DialogSortHelperViewModel : DialogContext
         IsFilterAllStatus = mainController.IsFilterAllStatus;
         SortType = mainController.preSortType;
         IsFavoriteSort = mainController.isFavoriteSort;
-        // Shares the controller's list object, so element clicks reach the controller before
-        // confirm.
-        listAttType = mainController.attFilterList;
+        // The element list is copied, so element clicks stay local until OnConfirmSort.
+        listAttType = new List<AttributeTypeEnum>(mainController.attFilterList);
         listStatusType.Clear();
         classFilterList.Clear();
 
@@ -480,11 +479,11 @@ public class DialogSortHelperViewModel : DialogContext
     {
         listObjClass.Clear();
 
-        // Collects the class buttons the binding created and resets each to unselected, then
-        // refreshes the reset button.
+        // Collects the class buttons the binding created and shows each one selected only when its
+        // class is already in classFilterList, then refreshes the reset button.
         foreach (FilterClassTypeController fclass in listClassHolder.GetComponentsInChildren<FilterClassTypeController>())
         {
-            fclass.IsActive = true;
+            fclass.IsActive = !classFilterList.Contains(fclass.ClassType);
             listObjClass.Add(fclass);
         }
         CheckResetBtnState();
