@@ -198,6 +198,12 @@ public class SceneBuyDiamond : SceneContext
             StartCoroutine(StartVerify(userDiamonReceipt, result.GetType() == typeof(UserDiamondReceipt)));
             _selectedPackage = null;
         }
+        else
+        {
+            SceneManager.Instance.HideLoading();
+            isBuycoinInprogress = false;
+            isInProgress = false;
+        }
     }
 
     private IEnumerator StartVerify(UserDiamondReceipt userDiamonReceipt, bool isResume)
