@@ -234,6 +234,11 @@ public class DialogGachaSpecialShopViewModel : DialogContext {
             isInProgress = false;
             StartCoroutine(StartVerify(receiptObj, result.GetType() == typeof(AppData.UserDiamondReceipt)));
         }
+        else if (isInProgress) {
+            SceneManager.Instance.HideLoading();
+            this._isBlockClick = false;
+            isInProgress = false;
+        }
     }
 
     IEnumerator StartVerify(AppData.UserDiamondReceipt userDiamonReceipt, bool isResume) {
