@@ -427,6 +427,12 @@ public class SceneSpecialShopViewModel : SceneContext
             // must confirm a dialog before rewards are granted.
             StartCoroutine(StartVerify(userReceipt, result.GetType() == typeof(UserDiamondReceipt)));
         }
+        else if (this._selectedPackage != null)
+        {
+            SceneManager.Instance.HideLoading();
+            isBuycoinInprogress = false;
+            this.isInProgress = false;
+        }
     }
 
     /// <summary>
