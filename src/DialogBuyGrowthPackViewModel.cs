@@ -188,6 +188,11 @@ public class DialogBuyGrowthPackViewModel : DialogContext
 		{
 			StartCoroutine(StartVerify(userDiamond, result.GetType() == typeof(AppData.UserDiamondReceipt)));
 		} 
+		else if (this.isInProgress)
+		{
+			SceneManager.Instance.HideLoading();
+			this.isInProgress = false;
+		}
 	}
 
 	IEnumerator StartVerify(AppData.UserDiamondReceipt userDiamonReceipt, bool isResume)
