@@ -411,6 +411,9 @@ public class SceneSelectMonsterMonPassViewModel : SceneContext
 			// than fresh store data. In that case the grant waits for the player to close a
 			// dialog.
 			base.StartCoroutine (this.StartVerify (receipt, result.GetType () == typeof(UserDiamondReceipt)));
+		} else if (SceneSelectMonsterMonPassViewModel.isInProgress) {
+			SceneManager.Instance.HideLoading ();
+			SceneSelectMonsterMonPassViewModel.isInProgress = false;
 		}
 	}
 
