@@ -382,6 +382,12 @@ public class DialogCampaignGacha5DayMonsterViewModel : DialogContext {
         {
             StartCoroutine(StartVerify(userDiamonReceipt, result.GetType() == typeof(UserDiamondReceipt)));
         }
+        else if (isInProgress)
+        {
+            SceneManager.Instance.HideLoading();
+            _isBlockClick = false;
+            isInProgress = false;
+        }
     }
 
     IEnumerator StartVerify(UserDiamondReceipt userDiamonReceipt, bool isResume)
