@@ -150,7 +150,7 @@ public class DialogSortMonsterViewModel : DialogContext
     }
 
     /// <summary>
-    /// Collects the element and status buttons. listObjStatus is appended to and never cleared
+    /// Collects the element and status buttons. listFilter and listObjStatus are both rebuilt
     /// here.
     /// </summary>
     public override void BeforeLoad()
@@ -172,6 +172,7 @@ public class DialogSortMonsterViewModel : DialogContext
             listFilter.Add(filter);
         }
 
+        listObjStatus.Clear();
         foreach (FilterStatusController filter in listStatusHolder.GetComponentsInChildren<FilterStatusController>())
         {
             listObjStatus.Add(filter);
@@ -179,7 +180,7 @@ public class DialogSortMonsterViewModel : DialogContext
     }
     
     /// <summary>
-    /// Copies the box screen's state item by item. listAttType keeps whatever it held before.
+    /// Copies the box screen's state item by item, listAttType included.
     /// </summary>
     public override void PassParams(params object[] args)
     {
@@ -195,6 +196,11 @@ public class DialogSortMonsterViewModel : DialogContext
         foreach (StatusTypeEnum stt in mainController.StatusFilterList)
         {
             listStatusType.Add(stt);
+        }
+        listAttType.Clear();
+        foreach (var atype in mainController.attFilterList)
+        {
+            listAttType.Add(atype);
         }
         foreach(var cls in mainController.classFilterList)
         {
@@ -318,8 +324,11 @@ public class DialogSortMonsterViewModel : DialogContext
             {
                 mainController.attFilterList.Add(atype);
             }
+            if (SortType != mainController.preSortType)
+            {
+                mainController.SortText = SortText;
+            }
             mainController.preSortType = SortType;
-            mainController.SortText = SortText;
 
             mainController.isFavoriteSort = IsFavoriteSort;
 
