@@ -75,7 +75,7 @@ public class DialogSortSkillViewModel : DialogContext
     }
 
     /// <summary>
-    /// Loads sort text, sort type and favourites from the skill box. listAttType is not reloaded.
+    /// Loads sort text, sort type, favourites and the element filter from the skill box.
     /// </summary>
     public override void PassParams(params object[] args)
     {
@@ -84,6 +84,8 @@ public class DialogSortSkillViewModel : DialogContext
         SortText = mainController.SortText;
         SortType = mainController.preSortType;
         this.IsFavoriteSort = mainController.isFavoriteSort;
+        listAttType.Clear();
+        listAttType.AddRange(mainController.attFilterList);
         this.IsAllOrElement();
 
     }
