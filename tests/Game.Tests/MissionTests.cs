@@ -281,6 +281,9 @@ public class MissionTests
         game.RunUntilIdle();
         Assert.Equal(MissionStatusTypeEnum.COMPLETED, missions.GetUserMission("9301").StatusType);
         Assert.Equal(MissionStatusTypeEnum.COMPLETED, SF.Get<ChallengeMissionService>().GetUserChallengeMission("1").StatusType);
+        // Group 1 is complete too; its reward waits for the group's stamp in the challenge dialog.
+        Assert.Equal(MissionStatusTypeEnum.COMPLETED, SF.Get<ChallengeMissionService>().GetUserGroupChallengeMission("1").StatusType);
+        Assert.DoesNotContain(CRUDFactory.GetCRUDByModel<AppData.UserGift>().GetListAll(), x => x.SourceType == SourceTypeEnum.GROUP_CHALLENGE_MISSION);
 
         Footer(1);
         Shown<DialogRewardMissionViewModel>();
@@ -303,6 +306,7 @@ public class MissionTests
         var gifts = CRUDFactory.GetCRUDByModel<AppData.UserGift>().GetListAll();
         Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.CHALLENGE_MISSION);
         Assert.Contains(gifts, x => x.SourceType == SourceTypeEnum.GROUP_CHALLENGE_MISSION);
+        Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<ChallengeMissionService>().GetUserGroupChallengeMission("1").StatusType);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
 }
