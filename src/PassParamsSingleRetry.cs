@@ -157,17 +157,17 @@ public class PassParamsSingleRetry
     {
         object[] args;
 
-        // A killer monster with master data leaves it out of the args; otherwise the fourth
-        // argument is the killer monster, which may be null.
+        // A killer monster with master data is passed as the fifth argument; otherwise it is left
+        // out of the args.
         if (this.KillerMonster != null && this.KillerMonster.MasterMonster != null)
         {
             // キラーもんすたーと表示
-            args = new object[] { this.UserInfoCommon, this.UserArea, this.UserStage, this.IsTicketEvent };
+            args = new object[] { this.UserInfoCommon, this.UserArea, this.UserStage, this.IsTicketEvent, this.KillerMonster };
         }
         else
         {
             // キラーもんすたー非表示
-            args = new object[] { this.UserInfoCommon, this.UserArea, this.UserStage, this.IsTicketEvent, this.KillerMonster };
+            args = new object[] { this.UserInfoCommon, this.UserArea, this.UserStage, this.IsTicketEvent };
         }
 
         // Marks the next quest start as a retry; the helper variant below does not set this flag
