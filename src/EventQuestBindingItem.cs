@@ -78,6 +78,8 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 	public Sprite bgBorderYellow;
 	public Sprite bgNameBlue;
 	public Sprite bgNameYellow;
+
+	private readonly Dictionary<Image, string> loadingImageIds = new Dictionary<Image, string>();
 	
 	//	GetEasy Setting
 	public Image BgBorder;
@@ -859,6 +861,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
                 return;
             }
             if (string.IsNullOrEmpty(value)) {
+                loadingImageIds.Remove(backgroundImage);
                 backgroundImage.sprite = defaultBackground;
             }
 			else{            	
@@ -982,6 +985,7 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
             }
 			if(string.IsNullOrEmpty(value))
 			{
+				loadingImageIds.Remove(imageMonsterInit);
 				imageMonsterInit.sprite = blankNoneImage;
 			}
 			else
@@ -997,7 +1001,13 @@ public class EventQuestBindingItem:MonoBehaviour,IBinding
 		Color tempColor = img.color;
 		tempColor.a = 0f;
 		img.color = tempColor;
-		TextureManager.Instance.LoadResourceToSprite (imageId, (Sprite sprite)=>{ OnSpriteLoaded(img, sprite);});
+		loadingImageIds[img] = imageId;
+		TextureManager.Instance.LoadResourceToSprite (imageId, (Sprite sprite)=>{
+			string currentId;
+			if (loadingImageIds.TryGetValue(img, out currentId) && currentId == imageId) {
+				OnSpriteLoaded(img, sprite);
+			}
+		});
 	}
 	
 	public void OnSpriteLoaded(Image img ,Sprite sprite)
