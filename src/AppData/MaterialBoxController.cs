@@ -121,6 +121,7 @@ public class MaterialBoxController : SceneContext
     /// </summary>
     public override void PassParams(params object[] args)
     {
+        this.OnBtnHelpClick -= OnClickHelpButton;
         this.OnBtnHelpClick += OnClickHelpButton;
 
         if (!preferenceService.GetBool(GameDefine.HELP_BOX_MATERIAL))
