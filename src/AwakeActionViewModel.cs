@@ -187,6 +187,7 @@ public class AwakeActionViewModel : SceneContext
         }
         CheckShowOverLimit();
 
+        OnBtnHelpClick -= OnClickHelpButton;
         OnBtnHelpClick += OnClickHelpButton;
         // Exactly one of the two over-limit displays is active, depending on whether the level is
         // 0.
