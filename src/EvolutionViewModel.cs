@@ -116,6 +116,7 @@ public class EvolutionViewModel : SceneContext
             ShowDialogPushMission();
         }
 
+        OnBtnHelpClick -= OnClickHelpButton;
         OnBtnHelpClick += OnClickHelpButton;
         // The help page opens automatically until the preference flag is set; OnClickHelpButton
         // does nothing during mission 12.
