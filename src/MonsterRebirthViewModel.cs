@@ -79,7 +79,9 @@ public class MonsterRebirthViewModel : SceneContext
     public override void PassParams(params object[] args)
     {
         base.PassParams(args);
-        // These handlers are added with += on every PassParams and never removed in this class.
+        // The help handler is removed before being added; the back handler is added with += on
+        // every PassParams and never removed in this class.
+        this.OnBtnHelpClick -= OnClickHelpButton;
         this.OnBtnHelpClick += OnClickHelpButton;
         this.OnBtnBackClick += OnClickBack;
         mainController = (MonsterBoxViewModel)SceneManager.Instance.GetRef(ContextEnum.SCENE_MONSTER_BOX, this, RefContextPositon.BACK);
