@@ -113,7 +113,8 @@ public class SceneArenaPointHistoryOfflineViewModel : SceneContext
             _isReadyShow = true;
 		}
 		CheckAndGetData ();
-		// Added on every PassParams, so repeated calls attach the handler more than once.
+		// Removed before being added on every PassParams, so repeated calls keep a single handler.
+		OnBtnHelpClick -= OnClickHelpBtn;
 		OnBtnHelpClick += OnClickHelpBtn;
 		// Help opens automatically until the preference flag is set.
 		if (!preferenceService.GetBool (GameDefine.HELP_BOX_ARENA_POINT_HISTORY, false)) {
