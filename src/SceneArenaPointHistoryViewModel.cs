@@ -165,6 +165,7 @@ public class SceneArenaPointHistoryViewModel : SceneContext
 
         // This runs after IsMasterLeague is set from the season, so the title matches the league.
         CheckAndGetData();
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
         if (IsMasterLeague)
         {
