@@ -318,8 +318,9 @@ public class SceneArenaRankingOfflineViewModel : SceneContext
             UserLastSeason = arenaOfflineService.FindById(userLastSeasonStatus.Id);
         }
 
-        // Added on every PassParams call, so entering the scene more than once adds the handler
-        // more than once.
+        // Removed before being added on every PassParams call, so entering the scene more than
+        // once keeps a single handler.
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
         if (UserLastSeason != null && UserLastSeason.IsMasterLeague)
         {
