@@ -259,6 +259,7 @@ public class SceneArenaRankingViewModel : SceneContext
             UserLastSeason = arenaService.FindById(lastRecentSeason.Id);
         }
 
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
         // The help page opens by itself until its preference flag is set. Which flag and page
         // apply depends on whether the most recent season is a master league.
