@@ -231,8 +231,9 @@ public class SceneEvolutionActionViewModel : SceneContext
         // Mission state has to be known before the panels are set up, because CheckScrollStatus
         // and the switch handlers return early while the mission is active.
         CheckInMission12();
-        // This handler is added on every PassParams call, so showing the screen again adds it
-        // again.
+        // This handler is removed before being added on every PassParams call, so showing the
+        // screen again keeps a single one.
+        this.OnBtnHelpClick -= OnClickHelpEvolFusion;
         this.OnBtnHelpClick += OnClickHelpEvolFusion;
         FusionMonster = null;
         EvoMonster = null;
