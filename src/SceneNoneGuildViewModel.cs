@@ -160,6 +160,7 @@ public class SceneNoneGuildViewModel : SceneContext
         else
         {
             IsShowHelpBtn = true;
+            OnBtnHelpClick -= OnClickHelpNoneGuild;
             OnBtnHelpClick += OnClickHelpNoneGuild;
             // The help page opens on its own while the non-member help preference is false.
             if (!preferenceService.GetBool(GameDefine.HELP_BOX_GUILD_NON_MEMBER))
@@ -308,8 +309,9 @@ public class SceneNoneGuildViewModel : SceneContext
         else
         {
             IsShowHelpBtn = true;
-            // Each call adds another help handler, so repeated reloads can open the help page more
-            // than once per click.
+            // The help handler is removed before being added, so repeated reloads keep a single
+            // one.
+            OnBtnHelpClick -= OnClickHelpNoneGuild;
             OnBtnHelpClick += OnClickHelpNoneGuild;
             if (!preferenceService.GetBool(GameDefine.HELP_BOX_GUILD_NON_MEMBER))
             {
