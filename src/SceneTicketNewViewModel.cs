@@ -459,6 +459,7 @@ public class SceneTicketNewViewModel : SceneContext
 			}
         }
 
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
 
         // Opens help automatically until the HELP_BOX_TICKET_QUEST preference is set.
