@@ -49,6 +49,7 @@ public class TicketExchangeViewModel : SceneContext {
         RegisterListener<UserInfo>(OnChangeUserInfo);
         UserInfo = SF.Get<UserInfoService>().FindOne();
 
+        OnBtnHelpClick -= OnClickHelpBtn;
         OnBtnHelpClick += OnClickHelpBtn;
 
         // The help page opens by itself until the preference flag is set; the flag is read here
