@@ -269,6 +269,17 @@ public class GachaTests
         Assert.Equal(string.Empty, new GiftItemModel(gift).ImageId);
     }
 
+    // The weighted pick the tutorial gacha draws its box and monster with (RandomService.ProcessRandom, the rates'
+    // sum as the total): the last element is drawn at its rate too - of two monsters of rate 1, both come in 200 draws.
+    [Fact]
+    public void WeightedPickDrawsTheLastElementToo()
+    {
+        var rates = new System.Collections.Generic.Dictionary<string, int> { { "101", 1 }, { "102", 1 } };
+        var drawn = Enumerable.Range(0, 200).Select(_ => RandomService.ProcessRandom<string>(rates, rates.Values.Sum())).ToList();
+        Assert.Contains("101", drawn);
+        Assert.Contains("102", drawn);
+    }
+
     static UserInfoService Users { get { return SF.Get<UserInfoService>(); } }
     static CRUD<UserMonster> Box { get { return CRUDFactory.GetCRUDByModel<UserMonster>(); } }
     static CRUD<UserSkillJewel> Jewels { get { return CRUDFactory.GetCRUDByModel<UserSkillJewel>(); } }
