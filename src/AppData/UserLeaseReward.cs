@@ -83,7 +83,7 @@ namespace AppData
                 // A missing or unknown status string falls back to the enum default instead of
                 // failing the parse.
                 RentalStatus = JsonParser.ParseEnumDefault<RentalStatusTypeEnum> (JsonParser.GetString (data, "rentalstatus", string.Empty));
-                RewardList = UserLease.Reward.ParseList(JsonParser.GetListDict(data, "reward_list", null));
+                RewardList = UserLease.Reward.ParseList(JsonParser.GetListDict(data, "reward_list", new List<object>()));
                 RentalPoint = JsonParser.GetInt(data, "rental_point", 0);
             }
         }
