@@ -1622,9 +1622,11 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			RemoveCacheRanking(seasonId);
 		}
 		var start = fromRank;
+		var allCached = false;
 		if (_rankingSeasonCache.ContainsKey(seasonId))
 		{
 			start = toRank;
+			allCached = true;
 			// Finds the first rank in the range that is not cached. If the whole range is cached,
 			// start stays at toRank.
 			for (var i = fromRank; i <= toRank; i++)
@@ -1632,13 +1634,14 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 				if (!_rankingSeasonCache[seasonId].ContainsKey(i))
 				{
 					start = i;
+					allCached = false;
 					break;
 				}
 			}
 		}
 		// Calls the server only from the first missing rank to toRank. The cache answers only when
 		// every rank from fromRank to toRank is present.
-		if (start == fromRank || start != toRank)
+		if (start == fromRank || !allCached)
 		{
 			var request = new APIArenaRanking()
 			{
