@@ -138,8 +138,8 @@ namespace Battle
 
         void Start()
         {
-            // damagePool stays null until the prefab finishes loading; DamageEffect dereferences
-            // it directly, so it must not be called before then.
+            // damagePool stays null until the prefab finishes loading; DamageEffect does nothing
+            // before then.
             Utils.LoadAsync("Battle/DamageEffect2", delegate (GameObject prefab)
             {
                 // Pool of damage number popups parented under goDamageEffect with an initial size
@@ -487,6 +487,8 @@ namespace Battle
 
         public void DamageEffect(long damage, DamageScale damageScale, bool isCritical)
         {
+            if (damagePool == null)
+                return;
             // FindOne may return null, and in that case no damage number is shown for this hit.
             var damageEffect = damagePool.FindOne();
             if (damageEffect != null)
