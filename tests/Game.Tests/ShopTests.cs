@@ -145,6 +145,23 @@ public class ShopTests
         finally { passes.Delete(pass.Id); }
     }
 
+    // A single-choice monthly pass credits the day's scheduled monster quantity, as PassBonusService.CheckGetReward
+    // sends it to the gift box.
+    [Fact]
+    public void SinglePassCreditsTheScheduledMonsterQuantity()
+    {
+        var passes = CRUDFactory.GetCRUDByModel<AppData.MasterPassBonus>();
+        AppData.MasterPassBonus master = new AppData.MasterPassBonus();
+        master.Deserialize("{\"id\":\"2\",\"pass_bonus_type\":\"TYPE_TWO\",\"effect_day\":30,\"other_reward_list\":[],\"monster_for_choice_list\":[],\"receive_monster_single_list\":[{\"day\":1,\"monster_reward_first\":\"MONSTER_ONE\",\"monster_first_quantity\":3}],\"receive_monster_double_list\":[]}");
+        passes.Insert(master);
+        try
+        {
+            var pass = new AppData.UserPassBonus { MasterPassBonusId = master.Id, PackageChoiceType = MonpassPackageChoice.SINGLE, MonsterChoiceOne = "101" };
+            Assert.Equal(3, pass.ListMonsterReward(1).Single()["101"]);
+        }
+        finally { passes.Delete(master.Id); }
+    }
+
     void SpecialShop()
     {
         long diamonds = User().Diamond;
