@@ -403,41 +403,37 @@ namespace Foundation.Databinding.Components
         public void RePositionFromIndex(int fromIndex, bool addFinishItem = false)
         {
             var maxItemIndex = 0;
-            // Only repositions when the changed index is on screen. Items below an off-screen
-            // change keep their old names and places until Update recycles them.
-            if (this.IsItemInView(fromIndex))
+            // Views are renamed and placed again wherever the change is, on screen or above it.
+            if (ObjectsInView.Count > 0)
             {
-                if (ObjectsInView.Count > 0)
+                for (int i = 0; i < ObjectsInView.Count; i++)
                 {
-                    for (int i = 0; i < ObjectsInView.Count; i++)
+                    var item = ObjectsInView[i];
+                    var itemIdx = int.Parse(item.name);
+                    if (this.IsItemInView(itemIdx))
                     {
-                        var item = ObjectsInView[i];
-                        var itemIdx = int.Parse(item.name);
-                        if (this.IsItemInView(itemIdx))
+                        if (itemIdx >= fromIndex)
                         {
-                            if (itemIdx >= fromIndex)
-                            {
-                                // The item's true index is read from its bound data, because names
-                                // are stale after an insert or removal.
-                                var idx = DataObjects.IndexOf(item.GetComponent<IBinding>().DataInstance);
-                                item.name = GetItemName(idx);
-                                item.transform.localPosition = GetLocalPositionItem(idx, item.GetComponent<IBinding>().DataInstance);
-                                ShowSortSegmentFromItemIndex(idx);
-                                maxItemIndex = Math.Max(maxItemIndex, idx);
-                            }
-                            else
-                            {
-                                ShowSortSegmentFromItemIndex(itemIdx);
-                            }
+                            // The item's true index is read from its bound data, because names
+                            // are stale after an insert or removal.
+                            var idx = DataObjects.IndexOf(item.GetComponent<IBinding>().DataInstance);
+                            item.name = GetItemName(idx);
+                            item.transform.localPosition = GetLocalPositionItem(idx, item.GetComponent<IBinding>().DataInstance);
+                            ShowSortSegmentFromItemIndex(idx);
+                            maxItemIndex = Math.Max(maxItemIndex, idx);
                         }
                         else
                         {
-                            // Step i back so the element moved into slot i is not skipped.
-                            ObjectsInView.RemoveAt(i);
-                            i--;
-                            this.FreeObject(item);
-                            HideSortSegmentFromItemIndex(itemIdx);
+                            ShowSortSegmentFromItemIndex(itemIdx);
                         }
+                    }
+                    else
+                    {
+                        // Step i back so the element moved into slot i is not skipped.
+                        ObjectsInView.RemoveAt(i);
+                        i--;
+                        this.FreeObject(item);
+                        HideSortSegmentFromItemIndex(itemIdx);
                     }
                 }
             }
