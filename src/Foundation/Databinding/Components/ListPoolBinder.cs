@@ -235,7 +235,25 @@ namespace Foundation.Databinding.Components
             // has been destroyed.
             if (this == null)
                 return false;
-            return this.IsRowInView(itemIndex / this.ItemNumInOneRow, itemIndex);
+            return this.IsRowInView((itemIndex + GetPaddingCellsBefore(itemIndex)) / this.ItemNumInOneRow, itemIndex);
+        }
+
+        private int GetPaddingCellsBefore(int itemIndex)
+        {
+            if (!HasSegment || itemIndex < 0 || itemIndex >= DataObjects.Count)
+                return 0;
+            var isort = DataObjects[itemIndex] as ISort;
+            if (isort == null)
+                return 0;
+            var indexsortdata = SortDatas.FindIndex(o => o.Key == isort.SortKey);
+            int countDelta = 0;
+            for (int i = 0; i < indexsortdata; i++)
+            {
+                int deltaItem = SortDatas[i].Count % ItemNumInOneRow;
+                if (deltaItem > 0)
+                    countDelta += ItemNumInOneRow - deltaItem;
+            }
+            return countDelta;
         }
 
         public bool IsRowInView(int rowIndex, int itemIndex)
@@ -997,8 +1015,7 @@ namespace Foundation.Databinding.Components
             {
                 ISort currentSort = DataObjects[idx] as ISort;
                 var sortdata = this.SortDatas.Where(o => o.Key.Equals(currentSort.SortKey)).FirstOrDefault();
-                // Only when a later item exists is the header freed as the segment empties. A
-                // segment ending in the last item keeps its header object.
+                // The header is freed as the segment empties, whether or not a later item exists.
                 if (DataObjects.Count > idx + 1)
                 {
                     if (sortdata != null)
@@ -1021,6 +1038,7 @@ namespace Foundation.Databinding.Components
                     {
                         if (sortdata.Count == 1)
                         {
+                            this.HideSortSegmentFromItemIndex(idx);
                             this.SortDatas.Remove(sortdata);
                         }
                         else
