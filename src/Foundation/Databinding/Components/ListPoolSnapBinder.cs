@@ -191,7 +191,25 @@ namespace Foundation.Databinding.Components
         /// </summary>
         public bool IsItemInView(int itemIndex)
         {
-            return IsRowInView(itemIndex / ItemNumInOneRow, itemIndex);
+            return IsRowInView((itemIndex + GetPaddingCellsBefore(itemIndex)) / ItemNumInOneRow, itemIndex);
+        }
+
+        private int GetPaddingCellsBefore(int itemIndex)
+        {
+            if (!HasSegment || itemIndex < 0 || itemIndex >= DataObjects.Count)
+                return 0;
+            var dataAdd = DataObjects[itemIndex] as ISort;
+            if (dataAdd == null)
+                return 0;
+            var index = SortDatas.FindIndex(o => o.Key == dataAdd.SortKey);
+            var numberOfSegment = 0;
+            for (int i = 0; i < index; i++)
+            {
+                var x2 = SortDatas[i].Count % ItemNumInOneRow;
+                if (x2 > 0)
+                    numberOfSegment += (ItemNumInOneRow - x2);
+            }
+            return numberOfSegment;
         }
 
         public bool IsRowInView(int rowIndex, int itemIndex)
@@ -811,7 +829,7 @@ namespace Foundation.Databinding.Components
                 ISort currentSort = DataObjects[itemIndex] as ISort;
 
                 var sortData = SortDatas.Where(o => o.Key.Equals(currentSort.SortKey)).FirstOrDefault();
-                // Removing the last item skips hiding the header.
+                // The header is hidden when its section empties, also when the last item goes.
                 if (DataObjects.Count > itemIndex + 1)
                 {
                     if (sortData != null)
@@ -827,10 +845,11 @@ namespace Foundation.Databinding.Components
                         }
                     }
                 }
-                else
+                else if (sortData != null)
                 {
                     if (sortData.Count == 1)
                     {
+                        HideSortSegmentFromItemIndex(itemIndex);
                         SortDatas.Remove(sortData);
                     }
                     else
