@@ -37,6 +37,7 @@ namespace Foundation.Databinding.Components
         List<GameObject> SegmentsInView = new List<GameObject>();
         List<GameObject> SegmentsInPool = new List<GameObject>();
         List<GameObject> ObjectsInMove = new List<GameObject>();
+        private Coroutine _addAsyncRoutine;
         public GameObject LoadingMask;
         public bool OneTime = false;
         protected IObservableCollection DataList;
@@ -746,6 +747,8 @@ namespace Foundation.Databinding.Components
                 DataList.OnObjectRemove -= OnRemove;
             }
 
+            if (_addAsyncRoutine != null)
+                StopCoroutine(_addAsyncRoutine);
             DataList = null;
 
             // The old views are freed while DataList is already null, before the new data list is
@@ -759,7 +762,7 @@ namespace Foundation.Databinding.Components
                 // remove handlers, not by reference.
                 DataObjects = DataList.GetObjects().ToList();
 
-                StartCoroutine(AddAsync(DataObjects));
+                _addAsyncRoutine = StartCoroutine(AddAsync(DataObjects));
 
                 DataList.OnObjectAdd += OnAdd;
                 DataList.OnObjectInsert += OnInsert;
@@ -772,7 +775,7 @@ namespace Foundation.Databinding.Components
                 var ienu = data as IEnumerable;
                 DataObjects = ienu.Cast<object>().ToList();
                 // A plain enumerable is enumerated twice, and it gets no change events.
-                StartCoroutine(AddAsync(ienu.Cast<object>()));
+                _addAsyncRoutine = StartCoroutine(AddAsync(ienu.Cast<object>()));
                 IsLoaded = true;
             }
         }
