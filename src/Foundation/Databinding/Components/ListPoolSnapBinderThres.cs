@@ -1017,6 +1017,8 @@ namespace Foundation.Databinding.Components
                 this.DataList.OnObjectRemove -= new System.Action<object>(this.OnRemove);
             }
 
+            if (this._addAsyncRoutine != null)
+                StopCoroutine(this._addAsyncRoutine);
             this.DataList = null;
 
             OnClear();
@@ -1028,7 +1030,7 @@ namespace Foundation.Databinding.Components
                 // changes.
                 this.DataObjects = this.DataList.GetObjects().ToList();
 
-                StartCoroutine(this.AddAsync(DataObjects));
+                this._addAsyncRoutine = StartCoroutine(this.AddAsync(DataObjects));
 
                 this.DataList.OnObjectAdd += new System.Action<object>(this.OnAdd);
                 this.DataList.OnObjectInsert += new System.Action<int, object>(this.OnInsert);
@@ -1046,7 +1048,7 @@ namespace Foundation.Databinding.Components
 
                 // A plain enumerable is copied once and gets no change handlers, so later changes
                 // to it are not shown.
-                StartCoroutine(this.AddAsync(newData.Cast<object>()));
+                this._addAsyncRoutine = StartCoroutine(this.AddAsync(newData.Cast<object>()));
                 IsLoaded = true;
             }
         }
@@ -1607,6 +1609,7 @@ namespace Foundation.Databinding.Components
         public float OffsetHeight;
 
         private List<GameObject> ObjectsInMove = new List<GameObject>();
+        private Coroutine _addAsyncRoutine;
 
         public UnityEngine.RectTransform ParentRectTransform;
         public ScrollRectThreshold ScrollRectThreshold;
