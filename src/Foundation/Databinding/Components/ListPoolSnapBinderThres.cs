@@ -1674,9 +1674,12 @@ namespace Foundation.Databinding.Components
             {
                 targetSnap = lastListPost;
                 isListExpand = false;
-                // Jumps straight back with no tween. The moved items keep their expanded positions
-                // until they are placed again.
+                // Jumps straight back with no tween, and the moved items go back to their rows.
                 RectTransform.anchoredPosition = new Vector2(RectTransform.anchoredPosition.x, targetSnap);
+                foreach (var item in ObjectsInMove)
+                {
+                    item.transform.localPosition = GetLocalPositionItem(int.Parse(item.name), item.GetComponent<IBinding>().DataInstance);
+                }
 
                 OnTweenScrollComplete();
                 doExpand = false;
