@@ -159,7 +159,7 @@ public class DialogRecommendMonsterViewModel : DialogContext
 		// Collects every monster id that appears in a priority list of a currently available
 		// non-bonus gacha, without duplicates, so each recommended monster can be flagged as
 		// obtainable from gacha.
-		List<MasterGacha> gachaNotBonus = gachaService.GetAllGachaAvailable(false, false);
+		List<MasterGacha> gachaNotBonus = gachaService.GetAllGachaAvailable(false, false) ?? new List<MasterGacha>();
 		List<String> listMonsterTemp = new List<string>();
 
 		foreach (MasterGacha gacha in gachaNotBonus)
