@@ -170,9 +170,8 @@ public class GuildScoutItemController : ModuleContext, IBinding
 	}
 
 	bool ValidateJoinGuild(){
-		// This check blocks only when the count is strictly greater than the limit, so a count
-		// equal to the limit still passes.
-		if (UserRequestCount > RequestSetting) {
+		// A count that has reached the limit blocks, so a count equal to the limit does not pass.
+		if (UserRequestCount >= RequestSetting) {
 			ApplyErrorCallBack (GameDefine.GUILD_USER_MAX_REQUEST, string.Empty);
 			return false;
 		}
