@@ -57,6 +57,7 @@ public class PersonalRankingView : EnhancedScrollerCellView
 	{
 		if (string.IsNullOrEmpty(imageId))
 		{
+			ImageId = null;
 			iconImage.color = new Color(iconImage.color.r, iconImage.color.g, iconImage.color.b, 0);
 			return;
 		}
