@@ -314,6 +314,7 @@ public class SceneSeriesList : SceneContext
 		{
 			this._isReadyShow = true;
 		}
+		base.OnBtnHelpClick -= new Action(this.OnClickHelpBtn);
 		base.OnBtnHelpClick += new Action(this.OnClickHelpBtn);
 		// The help page opens on its own until the preference key is set to true.
 		if (!SF.Get<UserPreferenceService>().GetBool(GameDefine.HELP_LIST_SERIES_VALUE_KEY, false))
