@@ -62,4 +62,20 @@ public class BattleRulesTests
         Assert.False(Stop(mine, 0, 12).iFullCoop);
         Assert.False(TeamExt.CoopCheckFill(team, 0, 12));
     }
+
+    // The tutorial's battle events (TutorialEvent) the way the tutorial listens to them: a once-listener whose callback
+    // listens again for the same event; every listener of the event is called once and the new one waits for the next.
+    [Fact]
+    public void TutorialEventListenerMayListenAgainWhileNotified()
+    {
+        var events = new TutorialEvent();
+        int first = 0, second = 0, again = 0;
+        events.ListenOnce("ON_START_TURN", () => { first++; events.ListenOnce("ON_START_TURN", () => again++); });
+        events.ListenOnce("ON_START_TURN", () => second++);
+        Assert.True(events.Notify("ON_START_TURN"));
+        Assert.Equal((1, 1, 0), (first, second, again));
+        Assert.True(events.Notify("ON_START_TURN"));
+        Assert.Equal((1, 1, 1), (first, second, again));
+        Assert.False(events.HasEvent("ON_START_TURN"));
+    }
 }
