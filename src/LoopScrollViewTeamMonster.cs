@@ -108,6 +108,10 @@ public class LoopScrollViewTeamMonster : ModuleContext
     void GetDataTeam()
     {
         listUserTeam = SF.Get<TeamService>().GetAllTeam();
+        if (CurrentTeam > listUserTeam.Count)
+        {
+            CurrentTeam = listUserTeam.Count;
+        }
 
         InitDot();
         UpdateDataTeam();
@@ -121,7 +125,7 @@ public class LoopScrollViewTeamMonster : ModuleContext
             dotCount = listDot.Count;
         }
 
-        // Dots are only ever added, never removed, so a shrinking team list keeps its extra dots.
+        // Dots are added for new teams; surplus dots are removed when the team list shrinks.
         if (listUserTeam.Count == dotCount) return;
 
         for (var i = 0; i < listUserTeam.Count - dotCount; i++)
@@ -129,6 +133,16 @@ public class LoopScrollViewTeamMonster : ModuleContext
             GameObject dot = Instantiate(dotObj, Vector3.zero, transform.rotation);
             dot.transform.SetParent(rootDot, false);
             listDot.Add(dot.GetComponent<Image>());
+        }
+
+        while (listDot.Count > listUserTeam.Count)
+        {
+            Image surplusDot = listDot[listDot.Count - 1];
+            listDot.RemoveAt(listDot.Count - 1);
+            if (surplusDot != null)
+            {
+                Destroy(surplusDot.gameObject);
+            }
         }
     }
 
