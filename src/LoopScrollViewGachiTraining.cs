@@ -102,6 +102,22 @@ public class LoopScrollViewGachiTraining : LoopScrollViewGachi {
 			dotClone.transform.SetParent(rootDot, false);
 			listDot.Add(dotClone.GetComponent<Image>());
 		}
+
+		while (listDot.Count > maxUserTeam)
+		{
+			Image surplusDot = listDot[listDot.Count - 1];
+			listDot.RemoveAt(listDot.Count - 1);
+			if (surplusDot != null)
+			{
+				Destroy(surplusDot.gameObject);
+			}
+		}
+
+		if (CurrentTeam > maxUserTeam)
+		{
+			CurrentTeam = maxUserTeam;
+		}
+
 		CheckDot();
 		UpdateDataTeam();
 	}
