@@ -43,8 +43,8 @@ public class ItemGuildMember : ModuleContext
         }
 
         // Reloads only when the slot was empty or the animation differs, so reassigning a member
-        // with the same monster keeps the loaded skeleton and data. A member whose MasterMonster
-        // is null is ignored here unless the slot was empty.
+        // with the same monster keeps the loaded skeleton and only rebinds the data. A member
+        // whose MasterMonster is null is ignored here unless the slot was empty.
         if (UserGuildMember == null || (
             userGuildMember != null &&
             userGuildMember.UserInfo.FriendMonster.MasterMonster != null &&
@@ -89,6 +89,11 @@ public class ItemGuildMember : ModuleContext
                     Logger.LogMe(ex.Message);
                 }
             }, false);
+        }
+        else if (userGuildMember.UserInfo.FriendMonster.MasterMonster != null)
+        {
+            UserGuildMember = userGuildMember;
+            ImageMeshControl.CurrentMonster = userGuildMember.UserInfo.FriendMonster;
         }
     }
 }
