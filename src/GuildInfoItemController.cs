@@ -489,6 +489,10 @@ public class GuildInfoItemController : ModuleContext, IBinding
             // xử lý khi huy dơn đăng ký nhưng chưa dăng ký xong
             CancelApplyGuildSuccess();
         }
+        else
+        {
+            SceneManager.Instance.ShowApiError(statusCode);
+        }
 
         SceneManager.Instance.HideLoading();
     }
