@@ -549,6 +549,19 @@ public class MonsterTests
         Home();
     }
     [Fact]
+    public void RuneExchangeForAMonsterNoLongerOwnedKeepsTheGold()
+    {
+        // Master item exchange 7001 sells rune 6001 for 400 gold; a monster gone from the box gets no rune, and no gold is taken.
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        GiveGold(1000);
+        long gold = (long)users.FindOne().Gold;
+        BusinessResult result = SF.Get<ItemExchangeService>().ProcessExchange("7001", "monster-no-longer-owned", true);
+        Assert.Equal(BusinessResult.FAIL, result.result);
+        Assert.Equal(gold, (long)users.FindOne().Gold);
+        Assert.Equal(gold, (long)users.FindOneFromDB().Gold);
+        Assert.False(StorageHelper.IsInTransaction(true));
+    }
+    [Fact]
     public void SkillJewelLearnAndSell()
     {
         // Master jewel 8001 teaches skill 1002 and sells for 150 gold; master 1012 has skills 1001, 1003, 1004, 1005.
