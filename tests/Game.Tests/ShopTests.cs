@@ -341,6 +341,26 @@ public class ShopTests
         Home(game);
     }
 
+    // A rare-medal offer of two monsters (its master row is the test's own) gives two monsters for one medal.
+    [Fact]
+    public void MedalExchangeForTwoMonstersGivesTwo()
+    {
+        var offers = CRUDFactory.GetCRUDByModel<AppData.MasterMedalExchange>();
+        var row = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize("{\"id\":\"9901\",\"title\":\"Two monsters\",\"medal_value\":1,\"exchange_type\":\"MONSTER\",\"monster_id\":\"1002\",\"quantity\":2,\"ordering\":99}");
+        AppData.MasterMedalExchange offer = new AppData.MasterMedalExchange();
+        offer.Deserialize(row);
+        offers.InsertByDrawData(offer.Id, row, offer); // the master sync's store: the row's JSON in the table
+        try
+        {
+            CRUD<AppData.UserMonster> monsters = CRUDFactory.GetCRUDByModel<AppData.UserMonster>();
+            Gift(new AppData.UserGift { PresentType = RewardTypeEnum.RARE_MEDAL, RareMedal = 1 });
+            int owned = monsters.Count();
+            Assert.Equal(BusinessResult.SUCCESS, SF.Get<MedalExchangeService>().ProcessExchange(offer.Id).result);
+            Assert.Equal(owned + 2, monsters.Count());
+        }
+        finally { offers.Delete(offer.Id); }
+    }
+
     // A one-time pack (its master row is the test's own: on sale, it would open on each arrival at My Page after a
     // draw): a rare gacha draw unlocks it, My Page offers it, its buy goes to billing (unpaid: the game's message, nothing
     // bought), and closing it, confirmed, puts it away.
