@@ -88,6 +88,19 @@ public class LoopScrollViewGachi : ModuleContext
 
         maxUserTeam = teamService.GetAllTeam().Count;
 
+        RemoveSurplusDots();
+
+        CheckDot();
+
+        UpdateDataTeam();
+    }
+
+    /// <summary>
+    /// Removes the dots past maxUserTeam, left after teams are deleted, and keeps CurrentTeam
+    /// within maxUserTeam.
+    /// </summary>
+    protected void RemoveSurplusDots()
+    {
         while (listDot.Count > maxUserTeam)
         {
             Image surplusDot = listDot[listDot.Count - 1];
@@ -102,10 +115,6 @@ public class LoopScrollViewGachi : ModuleContext
         {
             CurrentTeam = maxUserTeam;
         }
-
-        CheckDot();
-
-        UpdateDataTeam();
     }
 
     private TeamBattle temp;

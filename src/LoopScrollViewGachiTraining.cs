@@ -103,21 +103,7 @@ public class LoopScrollViewGachiTraining : LoopScrollViewGachi {
 			listDot.Add(dotClone.GetComponent<Image>());
 		}
 
-		while (listDot.Count > maxUserTeam)
-		{
-			Image surplusDot = listDot[listDot.Count - 1];
-			listDot.RemoveAt(listDot.Count - 1);
-			if (surplusDot != null)
-			{
-				Destroy(surplusDot.gameObject);
-			}
-		}
-
-		if (CurrentTeam > maxUserTeam)
-		{
-			CurrentTeam = maxUserTeam;
-		}
-
+		RemoveSurplusDots();
 		CheckDot();
 		UpdateDataTeam();
 	}
