@@ -177,6 +177,10 @@ public class RebirthService : DomainService<MasterRebirth>
 		// The confirm step is rebuilt from storage, which drops any monster data the caller passed
 		// in. Only OldMonster.Id, NewSkillId and Position are reused.
 		result = this.GetRebirthConfirm(result.OldMonster.Id, result.NewSkillId, result.Position);
+		if (result.result == BusinessResult.FAIL)
+		{
+			return result;
+		}
 		
 		StorageHelper.Begin(true);
 		
