@@ -27,8 +27,11 @@ public class ReferSingleton<T> : MonoBehaviour where T : MonoBehaviour {
 
     public virtual void OnDestroy()
     {
-        // Any instance being destroyed clears the reference, even one that was never stored.
-        instance = null;
+        // Only the stored instance clears the reference when destroyed.
+        if(instance == this)
+        {
+            instance = null;
+        }
     }
 
 }
