@@ -340,8 +340,8 @@ public class RentalService : DomainService<UserMonster>, IService
             SessionRental sessionRental = new SessionRental();
             sessionRental.ParseObjectFromGet(bodyDict);
             SessionRental.Rental rentalObj = sessionRental.RentalObj;
-            // Only these four session statuses produce a result. For any other status, or an empty
-            // body, the callback is never invoked.
+            // Only these four session statuses are processed. Any other status, or an empty
+            // body, gives a failure result.
             if (rentalObj.SessionStatus == RentalSessionStatus.INIT) {
                 this.ProcessInitStatus(rentalObj, callBackFunct);
             } else if (rentalObj.SessionStatus == RentalSessionStatus.WAITING_ACCEPT) {
@@ -350,7 +350,15 @@ public class RentalService : DomainService<UserMonster>, IService
                 ProcessAcceptStatus(isOwner,rentalObj, callBackFunct);
             } else if (rentalObj.SessionStatus == RentalSessionStatus.CANCEL) {
                 this.ProcessCancelStatus(isOwner,rentalObj, callBackFunct);
+            } else {
+                RentalServiceResult result = new RentalServiceResult();
+                result.result = BusinessResult.FAIL;
+                callBackFunct(result);
             }
+        } else {
+            RentalServiceResult result = new RentalServiceResult();
+            result.result = BusinessResult.FAIL;
+            callBackFunct(result);
         }
     }
 
@@ -636,7 +644,11 @@ public class RentalService : DomainService<UserMonster>, IService
                 // Gifts are sent and the reward record is stored only when the reward service
                 // accepts this lease id. Otherwise nothing is changed.
                 if (SF.Get<UserLeaseRewardService>().ValidateRewardRental(userLeaseObj.Id)) {
-                    SF.Get<RentalService>().SendGift(userLeaseObj);
+                    RentalServiceResult giftResult = SF.Get<RentalService>().SendGift(userLeaseObj);
+                    if (giftResult.result == BusinessResult.FAIL) {
+                        callBackFunct(giftResult);
+                        return;
+                    }
 
                     UserLeaseReward obj = new UserLeaseReward();
                     obj.Id = userLeaseObj.Id;
