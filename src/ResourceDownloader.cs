@@ -201,9 +201,9 @@ public class ResourceDownloader : MonoBehaviour
         {
             flag = false;
             strError = exception.Message;
-            // The component is passed as null here, yet Callback calls comp.OnError when r is
-            // false, so this branch hands a null target to the main thread.
-            this.Callback(flag, null, itemId, strError);
+            // The component is passed here too, since Callback calls comp.OnError when r is
+            // false.
+            this.Callback(flag, comp, itemId, strError);
         }
         bytes = null;
     }
