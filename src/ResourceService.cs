@@ -566,6 +566,7 @@ public class ResourceService
             {
                 GameObject.Destroy(obj);
                 retry = false;
+                _isFetchingResource = false;
                 if (stepType != DownloadStepType.NONE)
                 {
                     SF.Get<UserPreferenceService>().DownloadStep = stepType;
