@@ -68,6 +68,12 @@ public class ResourceStreamingService
 
                         onErrorGUI(resume, err, errorStr);
                     }
+                    else
+                    {
+                        Loom.QueueOnMainThread(()=>{
+                            Loom.Current.StartCoroutine(ShowErrorWhenFree(resume, onErrorGUI, err, errorStr));
+                        });
+                    }
                 }
                 isFetchingResource = false;
             }
@@ -130,4 +136,14 @@ public class ResourceStreamingService
         }
     }
     private static bool _retry = false;
+
+    private static IEnumerator ShowErrorWhenFree(Action resume, Action<Action, Error, string> onErrorGUI, Error err, string errorStr)
+    {
+        while (_guiError)
+        {
+            yield return null;
+        }
+        _guiError = true;
+        onErrorGUI(resume, err, errorStr);
+    }
 }
