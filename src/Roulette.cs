@@ -722,9 +722,9 @@ public class Roulette : MonoBehaviour
             }
         }
 
-        // When update is false, result is null and this check throws if the point is in listMero.
+        // When update is false, result is null and only the mero effects play.
         // Mero points turn the landed skill into a skip.
-        if (listMero.Contains(point) && !result.isSkip)
+        if (listMero.Contains(point) && (result == null || !result.isSkip))
         {
             if (update)
             {
@@ -732,7 +732,7 @@ public class Roulette : MonoBehaviour
                 result.isSkip = true;
             }
 
-            if (SoundManager._Instance != null && !result.skill.masterSkill.IsMiss)
+            if (SoundManager._Instance != null && !rouSkill.skill.masterSkill.IsMiss)
             {
                 SoundManager._Instance.PlaySFX(SoundTypeEnum.ROULETTE_STOP);
             }
@@ -1141,21 +1141,21 @@ public class Roulette : MonoBehaviour
 
     public void ClearDarkness()
     {
-        // DestroyImmediate removes the child from the list at once, so counting i up skips every
-        // other child.
-        for (var i = 0; i < newDarkness.transform.childCount; ++i)
+        // DestroyImmediate removes the child from the list at once, so children are taken from
+        // the last index down.
+        for (var i = newDarkness.transform.childCount - 1; i >= 0; --i)
         {
             var prefab = newDarkness.transform.GetChild(i).gameObject;
             DestroyImmediate(prefab);
         }
 
-        for (var i = 0; i < newDarkness50.transform.childCount; ++i)
+        for (var i = newDarkness50.transform.childCount - 1; i >= 0; --i)
         {
             var prefab = newDarkness50.transform.GetChild(i).gameObject;
             DestroyImmediate(prefab);
         }
 
-        for (var i = 0; i < newDarkness150.transform.childCount; ++i)
+        for (var i = newDarkness150.transform.childCount - 1; i >= 0; --i)
         {
             var prefab = newDarkness150.transform.GetChild(i).gameObject;
             DestroyImmediate(prefab);
