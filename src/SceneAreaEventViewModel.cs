@@ -435,9 +435,9 @@ public class SceneAreaEventViewModel : SceneContext
         yield return null;
         countAddedItem++;
         // Load counts as done only after one frame per buffered item, capped at 10 by ResetScene.
-        // With zero quests numOfBuffer is 0, so the counter starts at 1, never equals 0, and this
-        // coroutine keeps restarting every frame while isLoadDone stays false.
-        if (countAddedItem == numOfBuffer)
+        // With zero quests numOfBuffer is 0, so the first frame already reaches it and the load is
+        // marked done.
+        if (countAddedItem >= numOfBuffer)
         {
             isLoadDone = true;
         }
