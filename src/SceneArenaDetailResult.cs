@@ -142,8 +142,8 @@ public class SceneArenaDetailResult : SceneContext
 	public override void PassParams(params object[] args)
 	{
 		// Totals are reset before accumulation because the view model can be reused across
-		// results. HighestDamage is not reset here, so it keeps the larger value from an earlier
-		// result.
+		// results. HighestDamage is reset as well, so it reflects only the current result.
+		HighestDamage = 0;
 		TotalDamage = 0;
 		TotalRoullet = 0;
 		TotalMiss = 0;
