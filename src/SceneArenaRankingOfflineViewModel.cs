@@ -784,7 +784,7 @@ public class SceneArenaRankingOfflineViewModel : SceneContext
     private void CallBackUpdateMyRank(List<AppData.ArenaRanking> result, bool isTopAdd)
     {
         CurUserArena = arenaOfflineService.GetMyRank(SeasonGetData);
-        int userRank = CurUserArena.ArenaRank;
+        int userRank = CurUserArena != null ? CurUserArena.ArenaRank : 0;
         // A rank of 0 or less means the player is unranked, so the view falls back to the top of
         // the list.
         if (userRank <= 0)
