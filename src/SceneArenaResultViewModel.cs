@@ -385,9 +385,8 @@ public class SceneArenaResultViewModel : SceneContext
 		#endregion
 		#region step5 setvalue part 1 :: battle, time bonus
 		// The count-up starts from BattlePointOrigin, which OnReceiveResult set. It adds the
-		// time-bonus extra and the win-streak points, but not the lose bonus, even though
-		// loseBonus is part of the base that countBonusTime multiplies.
-		StartCoroutine(ShowCountUpBattlePt(0.4f, countBonusTime + arenaResult.WinContinuesPoint, TimeAnim));
+		// time-bonus extra, the win-streak points and the lose bonus.
+		StartCoroutine(ShowCountUpBattlePt(0.4f, countBonusTime + arenaResult.WinContinuesPoint + loseBonus, TimeAnim));
         yield return new WaitForSeconds(WAIT_TIME);
 		#endregion
 
