@@ -99,6 +99,7 @@ public class SceneEditStampViewModel : SceneContext
 
     bool isShow = false;
     long timeCurrent = 0;
+    private Coroutine loadStampBoxCoroutine = null;
     /// <summary>
     /// Reports ready only after LoadUserStampBox has finished populating, or found nothing to load.
     /// </summary>
@@ -206,7 +207,9 @@ public class SceneEditStampViewModel : SceneContext
         {
             ResetData();
             List<UserStamp> listUserStampSort = SF.Get<StampService>().SortFilterStamp(filterStampType, sortStampType);
-            StartCoroutine(LoadUserStampBox(listUserStampSort));
+            if (loadStampBoxCoroutine != null)
+                StopCoroutine(loadStampBoxCoroutine);
+            loadStampBoxCoroutine = StartCoroutine(LoadUserStampBox(listUserStampSort));
             StartCoroutine(LoadMonsterIsUsing());
             // The main menu is told to reread preferences, since the new-stamp flag may have
             // changed.
@@ -337,7 +340,9 @@ public class SceneEditStampViewModel : SceneContext
             filterStampType = filterStampTypex;
             sortStampType = sortStampTypex;
             List<UserStamp> listUserStampSort = SF.Get<StampService>().SortFilterStamp(filterStampType, sortStampType);
-            StartCoroutine(LoadUserStampBox(listUserStampSort));
+            if (loadStampBoxCoroutine != null)
+                StopCoroutine(loadStampBoxCoroutine);
+            loadStampBoxCoroutine = StartCoroutine(LoadUserStampBox(listUserStampSort));
             CheckIsSortOrFilter();
         }
     }
