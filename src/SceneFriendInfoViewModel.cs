@@ -238,9 +238,7 @@ public class SceneFriendInfoViewModel :SceneContext
 		// null.
 		userFriend = args[0] as UserFriend;
 		if (userFriend != null) {
-			if (userFriend.FriendMonster.IsMaxLevel) {
-				IsShowLevelMax = true;
-			}
+			IsShowLevelMax = userFriend.FriendMonster != null && userFriend.FriendMonster.IsMaxLevel;
 			ResetScene();
 		}
 		else {
