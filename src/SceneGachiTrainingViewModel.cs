@@ -633,10 +633,9 @@ public class SceneGachiTrainingViewModel : SceneGachiViewModel {
             var stateReward = 0;
 
             if (currentUser != null) {
-                TotalPt = currentUser.ArenaPoint;
+                TotalPt = userAchievementWrapper.TrainingArenaTotalWin;
             }
-            // Compares against TotalPt, which may be replaced by the user's arena point first when
-            // currentUser is set.
+            // Compares against TotalPt, which holds the user's total training wins.
             if (TotalPt >= item.Num) {
                 stateReward = 1; //trang thái đã nhận quà
             } else if (!isShowNextReward){
