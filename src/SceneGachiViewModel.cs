@@ -1261,8 +1261,8 @@ public class SceneGachiViewModel : SceneContext {
     protected virtual IEnumerator CreateListArenaPointReward() {
         SceneManager.Instance.ShowLoading(true, false);
         AppData.MasterArenaSeason masterSeason = getMasterArenaSeason();
-        string rewardId = masterSeason.PointRewardId;
-        lstReward = arenaService.GetListRewardArenaPoint(rewardId);
+        string rewardId = masterSeason != null ? masterSeason.PointRewardId : null;
+        lstReward = masterSeason != null ? arenaService.GetListRewardArenaPoint(rewardId) : new List<ItemNum>();
         setUserArenaSeason();
         IsShowPointRemain = false;
         currentIndexPlayOff = 0;
