@@ -239,7 +239,7 @@ public class SceneGuildMembersManageViewModel : SceneContext
                 }
                 // IsSub is refreshed only when the player's own member row is found. If it is
                 // missing, the previous value stays.
-                IsSub = myself.Role == GuildMemberRoleEnum.MASTER;
+                IsSub = myself.Role == GuildMemberRoleEnum.SUBMASTER;
             }
 
             for (int i = 0; i < listGMC.Count; i++)
