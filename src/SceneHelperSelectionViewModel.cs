@@ -583,6 +583,7 @@ public class SceneHelperSelectionViewModel : SceneContext
                 }
                 // This early return skips the blink-sort check and CheckSort below, so those keep
                 // the values ResetSort gave them.
+                SceneManager.Instance.HideLoading();
                 isInitDone = true;
                 return;
             }
