@@ -1307,7 +1307,7 @@ public class SceneManager : Singleton<SceneManager> {
 
     public void ForceDestroySceneContext(ContextEnum context) {
         GameObject objForForceDestroy;
-        if (_dictCacheScene[context] != null) {
+        if (_dictCacheScene.ContainsKey(context) && _dictCacheScene[context] != null) {
             objForForceDestroy = _dictCacheScene[context];
             _dictCacheScene.Remove(context);
         } else {
