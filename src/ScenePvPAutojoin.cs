@@ -104,6 +104,7 @@ public class ScenePvPAutojoin : SceneContext
 
     void StartSearch()
     {
+        CancelInvoke("Search");
         requireBot = true;
         MultiManager._Instance.Connect(true, true);
         MultiManager._Instance.OnSearchRoomCallback = OnSearchRoomResult;
@@ -324,10 +325,15 @@ public class ScenePvPAutojoin : SceneContext
     void CheckGuest()
     {
         // A destroyed or hidden screen must not quit a room it no longer owns.
-        if (this != null && Status == ContextStatus.SHOW)
+        if (this != null && Status == ContextStatus.SHOW && MultiManager._Instance.RoomMembers.Count < 2)
         {
             MultiManager._Instance.QuitRoom();
             StartSearch();
+        }
+        else if (this != null && Status == ContextStatus.SHOW)
+        {
+            // A guest is still in the room; checked again so the host searches again if it leaves.
+            Invoke("CheckGuest", 4);
         }
     }
 
