@@ -745,7 +745,7 @@ public class SceneQuestRewardViewModel : SceneContext
 		} else {
 			// The perfect monster is shown as new only if it differs from the bonus monster, which
 			// has already been shown.
-			if (showNewMonsterPerfect && result.BonusReward.MonsterId != result.PerfectReward.MonsterId && !TutorialService.IsTutorial () && result.IsReceivePerfectReward) {
+			if (showNewMonsterPerfect && (result.BonusReward == null || result.BonusReward.MonsterId != result.PerfectReward.MonsterId) && !TutorialService.IsTutorial () && result.IsReceivePerfectReward) {
 				monsterForShowDrop = monsterService.NewMonsterToShowDetail (result.PerfectReward.MonsterId);
 				SceneManager.Instance.SwitchStateWithRef (ContextEnum.SCENE_ANIMATION_NEW_MONSTER, GameDefine.INDEX_FOR_QUEST_RESULT, monsterForShowDrop);
 				_isSwitchToGetNew = true;
@@ -1167,6 +1167,7 @@ public class SceneQuestRewardViewModel : SceneContext
 				isStage = true;
 				rewardUI.InitData (result.FirstClearReward, userStage.FirstClearRewardType);
 			} else if (result.FirstClearAreaReward != null) {
+				isStage = false;
 				rewardUI.InitData (result.FirstClearAreaReward, FirstClearRewardType.FIRST_CLEAR);
 			}
 			ShowAnim = true;
