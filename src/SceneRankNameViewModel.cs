@@ -187,7 +187,8 @@ public class SceneRankNameViewModel : SceneContext {
     /// </summary>
     private IEnumerator DelayInit() {
         //最初は全ての称号が生成されていない為
-        while (this.listControllerHead[this.ShougouCount - 1].MasterShougou == null) {
+        while (this.listControllerHead.Count < this.listShougo.Count || this.listControllerTail.Count < this.listShougo.Count
+            || this.listControllerHead.Exists(c => c.MasterShougou == null) || this.listControllerTail.Exists(c => c.MasterShougou == null)) {
             yield return null;
         }
 
