@@ -176,9 +176,9 @@ public class SceneRewardArenaViewModel : SceneContext {
             yield return new WaitForEndOfFrame();
         }
         SceneManager.Instance.HeaderViewModel.BlockScreen = false;
-        // Loading is only hidden here for the rank tab. On the other paths UnlockScreen hides it
-        // once the arena point scroll is done.
-        if (preIndexScreen == 0) {
+        // Loading is hidden here for the rank and class tabs. On the arena point tab UnlockScreen
+        // hides it once the arena point scroll is done.
+        if (preIndexScreen != (int)RewardArenaTab.ArenaPoint) {
             SceneManager.Instance.HideLoading();
         }
         if (_currentTypeMode != (int)RewardArenaTab.ArenaPoint) {
