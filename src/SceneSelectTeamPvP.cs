@@ -136,7 +136,7 @@ public class SceneSelectTeamPvP : SceneContext {
         if (args != null && args.Length > 0) {
             curRoomId = args[0].ToString();
             // A single argument leaves roomSetting null. The cast with "as" does not check type.
-            roomSetting = args[1] as RoomSetting;
+            roomSetting = args.Length > 1 ? args[1] as RoomSetting : null;
             CanEditTeam = true;
             if (args.Length > 2) {
                 isPvpArenaRule = (bool)args[2];
@@ -220,12 +220,11 @@ public class SceneSelectTeamPvP : SceneContext {
             CurTeam = teamService.FindById(team.ToString());
             SetTotalIndex(CurTeam);
             // The current team is saved only when the page lands on a valid team different from
-            // the last one saved. The room is sent the monster list of the team that was current
-            // before SetCurrentTeam runs.
+            // the last one saved. The room is sent the monster list of the newly selected team.
             if (this.teamService.IsValidTeam(CurTeam.Id, false).result == BusinessResult.SUCCESS &&
                 this.lastTeam != this.scrControl.CurrentTeam) {
                 this.lastTeam = this.scrControl.CurrentTeam;
-                MultiManager._Instance.UserUpdateTeam(this.teamService.GetCurrentTeam().UserMonsterList);
+                MultiManager._Instance.UserUpdateTeam(CurTeam.UserMonsterList);
                 this.teamService.SetCurrentTeam(this.scrControl.CurrentTeam.ToString());
             }
             
