@@ -356,6 +356,8 @@ public class SceneSelectTeamViewModel : SceneContext
         UserMission userMission0 = missionService.GetUserMission(GameDefine.MISSION_1);
         UserMission userMission1 = missionService.GetUserMission(GameDefine.MISSION_2);
         UserMission userMission2 = missionService.GetUserMission(GameDefine.MISSION_3);
+        isInMission1 = false;
+        isInMission3 = false;
 
         if (userMission0 != null && userMission0.StatusType != MissionStatusTypeEnum.DONE)
         {
