@@ -30,6 +30,7 @@ public class SceneSelectTicketMonster : SceneContext
 
         // Cleared first so reopening the scene with another ticket never keeps earlier entries.
         MonsterDropsList.Clear();
+        giftInfoId = "-1";
         if (args != null && args.Length > 0)
         {
             // args[0] must be a MasterSelectTicket; any other type throws here.
