@@ -116,7 +116,7 @@ public class ScrollviewController : ModuleContext
         {
             InitItemGameObject(0);
             yield return null;
-            InitItemGameObject(1);
+            InitItemGameObject(itemList.Count - 1);
             yield return null;
         }
 
