@@ -56,13 +56,18 @@ public class SerialCodeForOtherAppService : DomainService<MasterSerialCodeForOth
 
         int status = JsonParser.GetInt(body, "status");
 
-        // The callback runs only on status 200; any other status in a delivered response never
-        // reaches the caller.
+        // Status 200 reaches the caller as SUCCESS; any other status in a delivered response
+        // reaches the caller as FAIL.
         if (status == 200)
         {                            
             result.result = BusinessResult.SUCCESS;
             Dictionary<string, object> innerBody = JsonParser.GetDict(body, "body");
             result.code = JsonParser.GetString(innerBody, "code");
+            callBackFunct(result);
+        }
+        else
+        {
+            result.result = BusinessResult.FAIL;
             callBackFunct(result);
         }
     }

@@ -57,8 +57,8 @@ public class SerialCodeService : DomainService<MasterSerialCode>, IService
         SerialCodeResult result = new SerialCodeResult();
         int status = JsonParser.GetInt(body, "status");
 
-        // Unlike the other-app service, every response reaches the callback, with a non-200 status
-        // turned into FAIL plus the status and server message.
+        // As in the other-app service, every response reaches the callback, with a non-200 status
+        // turned into FAIL, here plus the status and server message.
         if (status == 200)
         {
             result.result = BusinessResult.SUCCESS;
