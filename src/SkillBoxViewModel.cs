@@ -475,7 +475,6 @@ public class SkillBoxViewModel : SceneContext
         base.BeforeHide();
         isCustomFilter = false;
         isShow = false;
-        isShow = true;
         if (null != coroutineNewIcon)
         {
             StopCoroutine(coroutineNewIcon);
