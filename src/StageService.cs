@@ -1458,7 +1458,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
                     && !lstCustomerId.Contains(s.CustomerId)).OrderBy(s => rnd.Next()).Take(remain);
             tempList.AddRange(lstHistoryMonster);
             remain = num - tempList.Count;
-            tempList.AddRange(GenerateTempUserHeroChallenge(remain, resitAtt));
+            tempList.AddRange(GenerateTempUserHeroChallenge(remain, resitAtt) ?? new List<UserInfoCommon>());
         }
         // Every entry, server history included, gets a new "-NPC" id and name.
         foreach (var venture in tempList)
