@@ -1539,12 +1539,14 @@ EnemySpecial2();
             TutorialService.CheatTurnOrder(Ref.Battle().model, new string[] { "M2", "M1" });
         });
 
-        // This is a lasting listener, so the alarm lesson can run on any turn where the alarm
+        // This is a lasting listener, so the alarm lesson runs on the first turn where the alarm
         // button is on.
+        bool activedAlarm = false;
         EventNotifier<TutorialEvent>.Inst.Listen("ON_START_TURN", () =>
         {
-            if (Ref.Battle().battleUI.IsEnableAlarmButton)
+            if (!activedAlarm && Ref.Battle().battleUI.IsEnableAlarmButton)
             {
+                activedAlarm = true;
                 this.ActiveAlarmBtn(() =>
                 {
                     this.ShowStamp("1", 2);
