@@ -796,6 +796,7 @@ public class StorageManager
         List<string> result = new List<string>();
         try
         {
+            SqliteDatabase db = SqlDB(false);
             foreach (MasterModelEnum modelEnum in Enum.GetValues(typeof(MasterModelEnum)))
             {
                 if (modelEnum == MasterModelEnum.NONE)
@@ -805,9 +806,17 @@ public class StorageManager
 
                 string table = modelEnum.ToString();
                 string sql = string.Format("SELECT * FROM {0} LIMIT 1;", table);
-                DataTable dt = SqlDB(false).ExecuteQuery(sql);
-                if (dt.Rows.Count == 0)
+                try
                 {
+                    DataTable dt = db.ExecuteQuery(sql);
+                    if (dt.Rows.Count == 0)
+                    {
+                        result.Add(table);
+                    }
+                }
+                catch (Exception tableEx)
+                {
+                    Logger.Log(tableEx.ToString(), "GetEmptyMasterDataModels");
                     result.Add(table);
                 }
             }
