@@ -30,21 +30,21 @@ public class TeamControl : ModuleContext
     {
         if (_userTeam != null)
         {
-            // The list is indexed up to monsterDetail.Length, so it needs at least that many
-            // entries or the lookup throws.
+            // Slots beyond the end of the list are bound to no monster.
             if (_userTeam.UserMonsterList != null && _userTeam.UserMonsterList.Count > 0)
                 for (int i=0; i < monsterDetail.Length; i++)
                 {
-                    if(isArenadame || CheckMonster(monsterDetail[i].UserMonster, _userTeam.UserMonsterList[i]))
+                    AppData.UserMonster listMonster = i < _userTeam.UserMonsterList.Count ? _userTeam.UserMonsterList[i] : null;
+                    if(isArenadame || CheckMonster(monsterDetail[i].UserMonster, listMonster))
                     {
-                        if(isArenadame)
+                        if(isArenadame && listMonster != null)
                         {
-                            AppData.UserMonster monster = _userTeam.UserMonsterList[i];
+                            AppData.UserMonster monster = listMonster;
                             monster.ArenaLimitFactor = _userTeam.LimitDameArena;
                             monsterDetail[i].UserMonster = monster;
                         }
                         else
-                            monsterDetail[i].UserMonster = _userTeam.UserMonsterList[i];
+                            monsterDetail[i].UserMonster = listMonster;
                     }
                     // A slot with no monster clears its over-limit text instead of keeping the old
                     // one.
