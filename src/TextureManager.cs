@@ -132,6 +132,10 @@ public class TextureManager : Singleton<TextureManager> {
 
     public void LoadBackgroundImageToSprite(ContextBackgroundType backgrountType, Action<Sprite> action, bool isCache){
         LoadBackgroundImage (backgrountType, delegate(Texture2D texture) {
+            if (texture == null) {
+                action(null);
+                return;
+            }
             Sprite sprite = SpriteUtil.Create(texture, new Rect(0f, 0f, (float) texture.width, (float) texture.height), Vector2.zero);
             action(sprite);
         }, isCache);
