@@ -241,13 +241,13 @@ public class TextureTipManager : Singleton<TextureTipManager>
     /// <summary>
     /// Scans at most the bottom 300 rows for the first pixel with non-zero alpha and starts the
     /// sprite at that row. Example: width 100, first opaque pixel at index 2530 gives offset 25.
-    /// The image must be at least 300 pixels tall for GetPixels.
+    /// Images shorter than 300 pixels are scanned over their full height.
     /// </summary>
     public Sprite LoadTexture(Texture2D Texture2D)
     {
         if (Texture2D != null)
         {
-            int offset = 300;
+            int offset = Mathf.Min(300, Texture2D.height);
             Color[] pixels = Texture2D.GetPixels(0, 0, Texture2D.width, offset);
             for (int i = 0; i < pixels.Length; ++i)
             {
@@ -257,7 +257,7 @@ public class TextureTipManager : Singleton<TextureTipManager>
                     break;
                 }
             }
-            // If no opaque pixel is found offset stays 300, so up to 300 rows are dropped.
+            // If no opaque pixel is found offset stays at the scanned height, so up to 300 rows are dropped.
             var sp = SpriteUtil.Create(Texture2D, new Rect(0, offset, Texture2D.width, Texture2D.height - offset), new Vector2());
             return sp;
         }
