@@ -125,13 +125,17 @@ public class TicketService : DomainService<UserQuestTicket>
 		}
 		else if (quantity < 0)
 		{
-			// Consumption is charged to only one row, the unexpired row with the earliest expiry.
-			// If no such row exists, the spend still stands but no history row records it.
+			// Consumption is charged to unexpired rows in order of earliest expiry.
+			// If no such row remains, the rest of the spend still stands but no history row records it.
+			int remaining = -quantity;
 			UserTicketHistory ticketExperienceBuy = this.GetNearestExpireTicket(ticketInfo);
-			if (ticketExperienceBuy != null)
+			while (ticketExperienceBuy != null && remaining > 0)
 			{
-				ticketExperienceBuy.DecreaseQuantity += quantity;
+				int take = System.Math.Min(remaining, ticketExperienceBuy.DecreaseQuantity);
+				ticketExperienceBuy.DecreaseQuantity -= take;
+				remaining -= take;
 				this.userTicketHistoryCrud.Update (ticketExperienceBuy, null, null);
+				ticketExperienceBuy = this.GetNearestExpireTicket(ticketInfo);
 			}
 		}
 		
