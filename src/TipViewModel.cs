@@ -49,11 +49,11 @@ public class TipViewModel : ModuleContext
 
 	/// <summary>
 	/// Skips the update when the same tip id is already set, unless isCenter forces a refresh. A
-	/// null masterTip with a tip already set throws on masterTip.Id.
+	/// null masterTip is ignored.
 	/// </summary>
 	public void UpdateData(AppData.MasterTip masterTip, bool isCenter = false)
 	{
-		if (MasterTip != null && MasterTip.Id == masterTip.Id && !isCenter)
+		if (MasterTip != null && masterTip != null && MasterTip.Id == masterTip.Id && !isCenter)
 		{
 			return;
 		}
