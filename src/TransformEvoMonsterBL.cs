@@ -37,7 +37,7 @@ public class TransformEvoMonsterBL : IBusinessLogic
 			s.result = BusinessResult.FAIL;
 			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_NOT_MAX_LEVEL;
 		}
-		else if(mainMonster.MasterMonster.EvolutionObj.MaterialPatternId != materialPattern.Id)
+		else if(mainMonster.MasterMonster.TransformEvolutionObj.MaterialPatternId != materialPattern.Id)
 		{
 			s.result = BusinessResult.FAIL;
 			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_WRONG_PATTERN;
@@ -65,7 +65,7 @@ public class TransformEvoMonsterBL : IBusinessLogic
 				var newMonster = new AppData.UserMonster()
 				{
 					Id = GuidService.GetGUID(),
-					MonsterId = mainMonster.MasterMonster.EvolutionObj.MonsterId,
+					MonsterId = mainMonster.MasterMonster.TransformEvolutionObj.MonsterId,
 					Level = 1
 				};
 				newMonster.Level = newMonster.MasterMonster.MaxLevel;
@@ -109,7 +109,7 @@ public class TransformEvoMonsterBL : IBusinessLogic
 				}
 			}
 
-			crudUserMaterial.DeleteList(evoTransformMaterials);
+			crudUserMaterial.DeleteList(evoTransformMaterials.Where(o => o.Quantity <= 0).ToList());
 			crudUserInfo.Update (result.UserInfoResult);
 		}
 	}
