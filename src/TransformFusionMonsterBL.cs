@@ -48,7 +48,7 @@ public class TransformFusionMonsterBL : IBusinessLogic
 			else
 			{
 				foreach(var itemPattern in fusionPattern.MonsterList){
-					var m = (materialMonsters.Where (o => ((o.Id == itemPattern.Id) && (o.OverLimitLevel >= itemPattern.OverLimit))).FirstOrDefault());
+					var m = (materialMonsters.Where (o => ((o.MonsterId == itemPattern.Id) && (o.OverLimitLevel >= itemPattern.OverLimit))).FirstOrDefault());
 					if(m==null)
 					{
 						s.result = BusinessResult.FAIL;
@@ -69,7 +69,8 @@ public class TransformFusionMonsterBL : IBusinessLogic
 			};
 			newMonster.Level = newMonster.MasterMonster.MaxLevel;
 			s.UserMonsterNew = newMonster;
-			s.GoldCost -= fusionPattern.Price;   
+			s.GoldCost = fusionPattern.Price;   
+			userInfo.Gold -= fusionPattern.Price;
 		}
 		s.UserInfoResult = userInfo;
 		return s;
