@@ -85,6 +85,7 @@ public class TweenColorComponent : MonoBehaviour {
             runAffter.Abort();
         }
 
+        LeanTween.cancel(gameObject);
         UpdateAlphaBlink(1);
     }
 
