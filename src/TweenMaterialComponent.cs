@@ -54,7 +54,7 @@ public class TweenMaterialComponent : MonoBehaviour {
                 materialList.Add(gameObject.GetComponent<TextMeshProUGUI>().fontSharedMaterial);
                 break;
             case ComponentType.SPRITE_RENDERER:
-                materialList.Add(gameObject.GetComponent<SpriteRenderer>().material);
+                materialList.Add(gameObject.GetComponent<SpriteRenderer>().sharedMaterial);
                 break;
             case ComponentType.NONE:
                 return;
