@@ -84,14 +84,13 @@ public class UserFriendService : DomainService<UserFriend>, BriteLix.IService
 
             if (filterAtt != null && filterAtt.Count > 0)
             {
-                // Reads the monster data without a null guard, so a friend with no monster or
-                // master monster data throws here once the sequence is enumerated.
-                lstFriendEnumerble = lstFriendEnumerble.Where(o => filterAtt.Contains(o.FriendMonster.MasterMonster.AttributeType));
+                // A friend with no monster or master monster data cannot match and is left out.
+                lstFriendEnumerble = lstFriendEnumerble.Where(o => o.FriendMonster != null && o.FriendMonster.MasterMonster != null && filterAtt.Contains(o.FriendMonster.MasterMonster.AttributeType));
             }
 
             if (filterClass != null && filterClass.Count > 0)
             {
-                lstFriendEnumerble = lstFriendEnumerble.Where(o => filterClass.Contains(o.FriendMonster.MasterMonster.ClassId));
+                lstFriendEnumerble = lstFriendEnumerble.Where(o => o.FriendMonster != null && o.FriendMonster.MasterMonster != null && filterClass.Contains(o.FriendMonster.MasterMonster.ClassId));
             }
 
             if (passiveEffect != null && passiveEffect.Count > 0)
