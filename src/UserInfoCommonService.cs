@@ -258,7 +258,7 @@ public class UserInfoCommonService : DomainService<AppData.UserInfoCommon>, ISer
 			userInfoCommon = new AppData.UserInfoCommon
             {
                 Nickname = userInfo.Nickname,
-				IconId = userInfo.LeaderMonster.ThumbnailImageId,
+				IconId = userInfo.LeaderMonster != null ? userInfo.LeaderMonster.ThumbnailImageId : null,
 				Rank = userInfo.Rank,
 				LastPlayDate = userInfo.LastPlayDate,
 				CustomerId = userInfo.CustomerId,
@@ -287,7 +287,9 @@ public class UserInfoCommonService : DomainService<AppData.UserInfoCommon>, ISer
 				}
 			}
 		}
-        userInfoCommon.Leader = new AppData.UserInfoCommon.LeaderItem(leader.ToDict());
+        if (leader != null) {
+            userInfoCommon.Leader = new AppData.UserInfoCommon.LeaderItem(leader.ToDict());
+        }
 		return userInfoCommon;
 	}
 }
