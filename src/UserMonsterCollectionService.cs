@@ -208,7 +208,10 @@ public class UserMonsterCollectionService : DomainService<UserMonsterCollection>
             entity = new UserMonsterCollection();
             entity.Id = masterMonsterId;
             entity.State = (byte)state;
-            entity.FirstTimeCollected = TimeHelper.CurrentTimeStamp();           
+            if (state == 1)
+            {
+                entity.FirstTimeCollected = TimeHelper.CurrentTimeStamp();
+            }
             this.fda.Insert(entity);
         }
         else
