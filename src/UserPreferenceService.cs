@@ -51,7 +51,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 			if(!string.IsNullOrEmpty(val)){
 				return bool.Parse(val);
 			}
-		}catch(UnityException exception){
+		}catch(Exception exception){
 		}
 		return defaultValue;
 	}
@@ -80,7 +80,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 			if(!string.IsNullOrEmpty(val)){
 				return int.Parse(val);
 			}
-		}catch(UnityException exception){
+		}catch(Exception exception){
 		}
 		return defaultValue;
 	}
@@ -95,7 +95,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 			if(!string.IsNullOrEmpty(val)){
 				return long.Parse(val);
 			}
-		}catch(UnityException exception){
+		}catch(Exception exception){
 		}
 		return defaultValue;
 	}
@@ -110,7 +110,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 			if(!string.IsNullOrEmpty(val)){
 				return float.Parse(val);
 			}
-		}catch(UnityException exception){
+		}catch(Exception exception){
 		}
 		return defaultValue;
 	}
@@ -129,7 +129,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 				// Enums are stored by name (see SetEnum) and parsed ignoring case.
 				return (T)Enum.Parse(typeof(T), val, true);
 			}
-		}catch(UnityException exception){
+		}catch(Exception exception){
 		}
 		return defaultValue;
 	}
@@ -259,12 +259,12 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
     // SQLiteは排他があるので同時に触るとエラーになる、止まらないように注意
     public void ClearTempHelper() {
         // The static lock keeps concurrent callers apart. The point total is read here, before the
-        // background write, so the action log records the same amount that is credited.
+        // write, so the action log records the same amount that is credited.
         lock (_lock) {
             var userInfoCrud = CRUDFactory.GetCRUDByModel<UserInfo>();
             var userInfo = userInfoCrud.FindOne();
             int numFriendPointRaw = GetNumFriendPoint();
-            ThreadUtil.Run(() => {
+            {
 				// Crediting the points and zeroing both helper counters are done in one
 				// transaction, so the points are never added without the counters being cleared.
 				StorageHelper.Begin(true);
@@ -273,7 +273,7 @@ public class UserPreferenceService :  DomainService<UserPreference>,IService {
 				SetInt("HELPED_TIME", 0);
 				SetInt("NUM_FRIEND_POINT", 0);
 				StorageHelper.Commit(true);
-            });
+            }
 
             //アクションログの記載
             GameRewardAction rewardAction = new GameRewardAction(GuidService.GetGUID(), ActionLogType.HELP_FRIEND_REWARD);
