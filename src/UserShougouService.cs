@@ -87,11 +87,13 @@ public class UserShougouService : DomainService<UserShougou>
 
         List<MasterShougou> masterShougou = masterShougouCrud.GetListAll();
         List<string> lstUserCurrent = fda.GetListIdAll();
-        // No stored titles means a new player. isFirstPlay is only ever set to true, so it stays
-        // true for the life of this service.
+        // No stored titles means a new player. isFirstPlay stays true until the player picks
+        // titles through UpdateShougou.
         if(lstUserCurrent == null || lstUserCurrent.Count == 0)
         {
             isFirstPlay = true;
+            if (lstUserCurrent == null)
+                lstUserCurrent = new List<string>();
         }
         foreach (MasterShougou item in masterShougou)
         {
@@ -297,5 +299,6 @@ public class UserShougouService : DomainService<UserShougou>
         userInfo.HeadTitle = HeadShougou;
         userInfo.TailTitle = TailShougou;
         userInfoCrud.Update(userInfo, null, null);
+        isFirstPlay = false;
     }
 }
