@@ -98,11 +98,11 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
         UserMonster currentMonster = SF.Get<MonsterService>().GetUserMonsterById(userMonsterId, false);
         UserSkillJewel userSkillJewelInfo = crud.FindById(userSkillJewelId);
 
-        // The clone is edited so that OldMonster keeps the pre-change state for the action log. If
-        // MemberClone copies shallowly, the ActiveSkillList items are shared with currentMonster,
-        // so the write below also lands on the old monster. Copy() avoids that by copying each
+        // The clone is edited so that OldMonster keeps the pre-change state for the action log. A
+        // plain MemberClone would share the ActiveSkillList items with currentMonster, so the write
+        // below would also land on the old monster. Copy() avoids that by copying each
         // item.
-        UserMonster userMonster = (UserMonster)currentMonster.MemberClone();
+        UserMonster userMonster = Copy(currentMonster);
         // OldSkillId is read before the slot is overwritten; reading it after the assignment would
         // record the new skill as the old one.
         result.OldSkillId = (string)userMonster.ActiveSkillList[position - 1].Id;
@@ -117,9 +117,9 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
         result.SkillSlot = position;
 
         MasterSkill masterSkillRemove = masterSkillCrud.FindById(result.OldSkillId);
-        // masterSkillRemove is not null-checked here, unlike in the validator. An old skill id
-        // with no master row throws at this point.
-        if (masterSkillRemove.IsMiss)
+        // As in the validator, an old skill id with no master row is skipped
+        // at this point.
+        if (masterSkillRemove != null && masterSkillRemove.IsMiss)
         {
             SF.Get<MissionService>().CompleteListMission(MissionConditionTypeEnum.REPLACE_SKILL_MISS);
         }
