@@ -32,9 +32,8 @@ public class VerifyText : MonoBehaviour
         set
         {
             _indexPage = value;
-            // Integer division, so a partial last page is left out of the total: 25 prefabs show
-            // "/2".
-            page.text = string.Format("{0}/{1}", _indexPage, listPrefabs.Count / Item_Amo);
+            // Rounded up, so a partial last page counts in the total: 25 prefabs show "/3".
+            page.text = string.Format("{0}/{1}", _indexPage, (listPrefabs.Count + Item_Amo - 1) / Item_Amo);
         }
     }
 
@@ -90,9 +89,9 @@ public class VerifyText : MonoBehaviour
         status.text = "Loading ...";
         ButtonShowText.SetActive(false);
         indexPage++;
-        // Wraps to page 1 when a full page would run past the end. With 25 prefabs, page 3 (30 >
-        // 25) becomes page 1, so the last 5 prefabs only show as the tail of an earlier page.
-        if (indexPage * Item_Amo > listPrefabs.Count)
+        // Wraps to page 1 once a page would start past the end. With 25 prefabs, page 4 (30 >=
+        // 25) becomes page 1, so the last partial page is still shown.
+        if ((indexPage - 1) * Item_Amo >= listPrefabs.Count)
         {
             indexPage = 1;
         }
