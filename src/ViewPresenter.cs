@@ -5,7 +5,7 @@ public class ViewPresenter : MonoBehaviour
 {
 
 	/// <summary>
-	/// Screen size is read once when the presenter is constructed, so later resolution changes are
+	/// Screen size is read once when the presenter awakes, so later resolution changes are
 	/// not reflected. With a 640 px wide screen u = 1.
 	/// </summary>
 	protected float w;
@@ -14,6 +14,9 @@ public class ViewPresenter : MonoBehaviour
 	protected float u;
 
 	public ViewPresenter () {
+	}
+
+	protected virtual void Awake () {
 		w = Screen.width;
 		h = Screen.height;
 		u = Screen.width / 640f;
