@@ -129,20 +129,20 @@ public class WWWAssetBundleService
     }
 
     /// <summary>
-    /// The bundle is not null-checked here, so a WWW without a valid asset bundle throws before the
-    /// callback runs.
+    /// A WWW without a valid asset bundle hands the callback a null skeleton.
     /// </summary>
     static IEnumerator OnDownloadSkeletonCompleteInternal (string id, WWW www, System.Action<string, SkeletonDataAsset> callback)
     {
         var bundle = www.assetBundle;
-        var skeletonDataAsset = bundle.mainAsset as SkeletonDataAsset;
+        var skeletonDataAsset = bundle != null ? bundle.mainAsset as SkeletonDataAsset : null;
         if (skeletonDataAsset != null) {
             // Preload runs before the bundle is unloaded, while the skeleton's source data is
             // still reachable.
             skeletonDataAsset.Preload ();
         }
 
-        bundle.Unload (false);
+        if (bundle != null)
+            bundle.Unload (false);
 
         yield return null;
 
