@@ -49,8 +49,11 @@ public class WWWDownloading
             if (this._www.isDone && string.IsNullOrEmpty(this._www.error))
                 return null;
             
-            // A WWW error string is never passed on; only running past
-            // GameSetting.LocalFileTimeout() since construction produces an error.
+            if (this._www.isDone)
+                return this._www.error;
+
+            // An unfinished request reports an error only once it runs past
+            // GameSetting.LocalFileTimeout() since construction.
             if (Time.time - this._startTime > GameSetting.LocalFileTimeout()) {
                 return "Load Timeout : " + _www.url;
             }
