@@ -124,6 +124,7 @@ public class WWWService
     /// Ids whose retries ran out, waiting for the resume action offered through onErrorGUI.
     /// </summary>
     static List<string> errorList = new List<string> ();
+    static Dictionary<string, System.Action> retryActions = new Dictionary<string, System.Action> ();
     public static IEnumerator FetchLocalResource (string fileName, System.Action<string, WWW> onComplete, System.Action<System.Action, Error, string> onErrorGUI, bool isAssetBundle = true)
     {
         var path = isAssetBundle ? PathHelper.GetLocalAssetBundlePath (fileName) : PathHelper.GetLocalResourcePath (fileName);
@@ -180,14 +181,21 @@ public class WWWService
 
         // Passed to the error UI: downloads each queued id again with a fresh retry count and lets
         // the GUI error show again.
+        System.Action retry = () => {
+            countRetry = 0;
+            isFetchingResource = true;
+            Logger.Log ("resume:" + dlResource.Id);
+            downloader.Download (dlResource.Id, dlResource.ResourceUrl, dlResource.FileName);
+        };
         System.Action resume = () => {
             var halferrorList = new List<string> (errorList);
             errorList.Clear ();
             halferrorList.ForEach (item => {
-                countRetry = 0;
-                isFetchingResource = true;
-                Logger.Log ("resume:" + item);
-                downloader.Download (dlResource.Id, dlResource.ResourceUrl, dlResource.FileName);
+                System.Action retryItem;
+                if (retryActions.TryGetValue (item, out retryItem)) {
+                    retryActions.Remove (item);
+                    retryItem ();
+                }
             });
             _guiError = false;
         };
@@ -200,6 +208,7 @@ public class WWWService
             // resume.
             if (countRetry >= 2) {
                 errorList.Add (itemId);
+                retryActions[itemId] = retry;
                 // _guiError is static, so only one error dialog shows at a time across all
                 // fetches.
                 if (onErrorGUI != null && !_guiError) {
