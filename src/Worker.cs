@@ -60,12 +60,15 @@ public class Worker
             {
                 // One-off work blocks here until Waiting(true) is called, polling every 500 ms; it
                 // only runs once that flag is set.
-                while (!_waiting)
+                while (!_waiting && !_shouldStop)
                 {
                     _state = StateEnum.Wait;
                     Thread.Sleep(500);
                 }
-                _work.Exec();
+                if (!_shouldStop)
+                {
+                    _work.Exec();
+                }
             }
         }
         _state = StateEnum.Done;
