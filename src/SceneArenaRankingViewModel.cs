@@ -743,7 +743,7 @@ public class SceneArenaRankingViewModel : SceneContext
     {
         this.CurUserArena = arenaService.GetMyRank(this.SeasonGetData);
 
-        var myRank = this.CurUserArena.ArenaRank;
+        var myRank = this.CurUserArena != null ? this.CurUserArena.ArenaRank : 0;
         // A rank of 0 or less means the player has no rank, so the first page starts at rank 1 as
         // in TOP mode.
         if (myRank <= 0) //enemy or no data ranking
