@@ -31,4 +31,22 @@ public class StartTests
         Assert.Equal(("3.2.0", 50 - 5), ((string)copy["app_version"], int.Parse((string)copy["diamond_free"])));
         Assert.NotNull(SF.Get<MissionService>().GetUserMission("9301")); // done since by the fixture (MissionTests)
     }
+
+    // The start's resource download (ResourceService.FetchResource): a fetch whose list holds nothing to download ends,
+    // and the next fetch is not kept waiting at its entry by it.
+    [Fact]
+    public void FetchWithNothingToDownloadLetsTheNextFetchEnd()
+    {
+        int ended = 0;
+        System.Collections.IEnumerator Fetch()
+        {
+            yield return Loom.Current.StartCoroutine(ResourceService.FetchResource(new System.Collections.Generic.List<AppData.MasterResource>(), ResourceService.DownloadStepType.NONE));
+            ended++;
+        }
+        Loom.Current.StartCoroutine(Fetch());
+        Assert.True(game.RunUntil(g => ended == 1, 300));
+        Loom.Current.StartCoroutine(Fetch());
+        Assert.True(game.RunUntil(g => ended == 2, 300));
+        game.RunUntilIdle();
+    }
 }
