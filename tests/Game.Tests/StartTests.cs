@@ -49,4 +49,22 @@ public class StartTests
         Assert.True(game.RunUntil(g => ended == 2, 300));
         game.RunUntilIdle();
     }
+
+    // The master sync asks the server again for every empty master table (StorageManager.GetEmptyMasterDataModels): a
+    // table that does not exist yet is asked for too, and the tables after it still are.
+    [Fact]
+    public void MasterSync_MissingTableAndTheEmptyOnesAfterItAreAskedFor()
+    {
+        var empty = StorageManager.GetEmptyMasterDataModels();
+        Assert.True(empty.Count > 1);
+        StorageManager.SqlDB(false).ExecuteNonQuery("DROP TABLE " + empty[0] + ";");
+        try
+        {
+            Assert.Equal(empty, StorageManager.GetEmptyMasterDataModels());
+        }
+        finally
+        {
+            StorageManager.CreateTableIfNotExist(empty[0], false);
+        }
+    }
 }
