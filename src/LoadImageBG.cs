@@ -77,6 +77,10 @@ public class LoadImageBG : MonoBehaviour
 	public void LoadLocalImageToSprite(ContextBackgroundType bgType, Action<Sprite> action)
     {
 		LoadStreamingAssetToTexture(bgType, (texture) => {
+			if (texture == null) {
+				action(null);
+				return;
+			}
 			// Only the first texture for a key is kept; later loads still build a sprite but are
 			// not cached again.
 			if (!dictCache.ContainsKey(bgType.ToString()))
