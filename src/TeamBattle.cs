@@ -40,8 +40,8 @@ public class TeamBattle : ModuleContext
     }
 
     /// <summary>
-    /// Three fixed slots, indexed in step with UserTeam.UserMonsterList; that list must hold at
-    /// least this many entries.
+    /// Three fixed slots, indexed in step with UserTeam.UserMonsterList; slots beyond the end of
+    /// that list are bound to no monster.
     /// </summary>
     [SerializeField]
     public MonsterInfoBattle[] monsterDetail = new MonsterInfoBattle[3];
@@ -211,9 +211,10 @@ public class TeamBattle : ModuleContext
         {
             // A slot is reassigned only when the monster or its stats differ, which avoids
             // rebinding an unchanged slot. A null on either side always counts as different.
-            if (CheckMonster(monsterDetail[i].UserMonster, userTeam.UserMonsterList[i]))
+            AppData.UserMonster listMonster = i < userTeam.UserMonsterList.Count ? userTeam.UserMonsterList[i] : null;
+            if (CheckMonster(monsterDetail[i].UserMonster, listMonster))
             {
-                monsterDetail[i].UserMonster = userTeam.UserMonsterList[i];
+                monsterDetail[i].UserMonster = listMonster;
                 
             }
 
