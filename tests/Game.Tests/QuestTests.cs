@@ -311,6 +311,38 @@ public class QuestTests
         Back();
     }
 
+    // Quest tickets are spent from the history rows that expire soonest, in turn: 3 spent from rows of 2 (expiring today)
+    // and 5 (tomorrow) empty the first and take 1 from the second, and no row goes below zero.
+    [Fact]
+    public void TicketSpendEmptiesTheEarliestRowsInTurn()
+    {
+        CRUD<AppData.UserQuestTicket> tickets = CRUDFactory.GetCRUDByModel<AppData.UserQuestTicket>();
+        CRUD<AppData.UserTicketHistory> history = CRUDFactory.GetCRUDByModel<AppData.UserTicketHistory>();
+        AppData.UserQuestTicket held = tickets.FindById("51") ?? new AppData.UserQuestTicket { Id = "51" };
+        int before = held.Quantity;
+        int today = (int)(TimeHelper.CurrentTimeStamp() / TimeHelper.MILISECOND_IN_DAY);
+        AppData.UserTicketHistory first = new AppData.UserTicketHistory { TicketId = "51", Quantity = 2, DecreaseQuantity = 2, ReceiveDate = today, ExpireDate = today };
+        AppData.UserTicketHistory second = new AppData.UserTicketHistory { TicketId = "51", Quantity = 5, DecreaseQuantity = 5, ReceiveDate = today, ExpireDate = today + 1 };
+        held.Quantity = before + 7;
+        tickets.Update(held);
+        history.Insert(first);
+        history.Insert(second);
+        try
+        {
+            Assert.Equal(BusinessResult.SUCCESS, SF.Get<TicketService>().InsertTicket("51", -3).result);
+            Assert.Equal(before + 4, tickets.FindById("51").Quantity);
+            Assert.Equal((0, 4), (history.FindById(first.Id).DecreaseQuantity, history.FindById(second.Id).DecreaseQuantity));
+        }
+        finally
+        {
+            history.Delete(first.Id);
+            history.Delete(second.Id);
+            held = tickets.FindById("51");
+            held.Quantity = before;
+            tickets.Update(held);
+        }
+    }
+
     [Fact]
     public void HelperHistoryLeavesOutTheAsker()
     {
