@@ -45,7 +45,7 @@ public class WWWGachaBundleService
     private static IEnumerator OnDownloadSkeletonCompleteInternal(string id, WWW www, Action<string, SkeletonDataAsset> callback)
     {
         AssetBundle bundle = www.assetBundle;
-        SkeletonDataAsset obj = bundle.mainAsset as SkeletonDataAsset;
+        SkeletonDataAsset obj = bundle != null ? bundle.mainAsset as SkeletonDataAsset : null;
         if (obj != null)
         {
             // Preloaded before the bundle is unloaded, so the data the skeleton needs is ready
@@ -54,7 +54,8 @@ public class WWWGachaBundleService
         }
 
         // False keeps the loaded skeleton asset alive and frees only the bundle's own data.
-        bundle.Unload(false);
+        if (bundle != null)
+            bundle.Unload(false);
         yield return null;
 
         if (callback != null) callback(id, obj);
