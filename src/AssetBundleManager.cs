@@ -330,7 +330,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 					if (iAsync) {
 						// In async mode LoadSkeleton runs through ThreadUtil, and caching plus
 						// callbacks run in its completion delegate.
-						ThreadUtil.Run (obj.LoadSkeleton, delegate {
+						ThreadUtil.Run (() => { if (obj != null) obj.LoadSkeleton (); }, delegate {
 							// With isCache false the asset goes to the waiters but is not stored,
 							// so the next request downloads it again.
 							if (isCache && !dictCacheSkeleton.ContainsKey (resourceId)) {
@@ -357,7 +357,8 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 						// after the first, and callbacks fire after the second. That gives about
 						// 0.1 s from download to callback.
 						LeanTween.delayedCall (0.05f, () => {
-							obj.LoadSkeleton ();
+							if (obj != null)
+								obj.LoadSkeleton ();
 							if (isCache && !dictCacheSkeleton.ContainsKey (resourceId)) {
 								if (obj != null)
 									dictCacheSkeleton.Add (resourceId, obj);
@@ -730,7 +731,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 				{
 					if (iAsync)
 					{
-						ThreadUtil.Run (obj.LoadSkeleton, delegate {
+						ThreadUtil.Run (() => { if (obj != null) obj.LoadSkeleton (); }, delegate {
 
 							if (!dictGachaSkeleton.ContainsKey(resourceId))
                             {
