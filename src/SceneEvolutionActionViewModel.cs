@@ -685,7 +685,7 @@ public class SceneEvolutionActionViewModel : SceneContext
         else
         {
             BlockBtnFusion.SetActive(false);
-            this.scrollRectManager.enabled = true;
+            this.scrollRectManager.enabled = FusionPanel && EvoPanel;
             ArrowAnimator.enabled = true;
         }
     }
