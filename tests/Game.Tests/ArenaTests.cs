@@ -286,6 +286,49 @@ public class ArenaTests
         game.RunUntilIdle();
     }
 
+    /// <summary>The ranked season (the test's own row, with PlayAgainstTheBot's day-long window) ends while its battle
+    /// runs: leaving the result loads the arena screen anew, which says the arena is over and goes back to My Page.</summary>
+    [Fact]
+    public void SeasonEndedDuringTheBattleArenaSaysSoAndGoesHome()
+    {
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterArenaSeason>();
+        AppData.MasterArenaSeason season = new AppData.MasterArenaSeason();
+        season.Deserialize(SeasonJson("10"));
+        seasons.Insert(season);
+        var configs = CRUDFactory.GetCRUDByModel<AppData.MasterConfig>();
+        AppData.MasterConfig old = configs.FindById("3"), open = new AppData.MasterConfig();
+        open.Deserialize("{\"id\":\"3\",\"type\":\"ARENA_CONFIG\",\"config\":{\"refresh_ranking_interval\":600000,\"refresh_cache_interval\":60000," +
+            "\"arena_item_condition_list\":[],\"arena_item_rate_list\":[],\"bonus_time_list\":[],\"bonus_win_continues_list\":[]," +
+            "\"time_list\":[{\"start_time\":\"00:00\",\"end_time\":\"23:59:59\"}],\"battle_limit_time\":8}}");
+        configs.Update(open);
+        SF.Get<MasterAppSettingService>().Reset();
+        try
+        {
+            game.Tap("OnPanelBattleClick");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogBattleViewModel, 600));
+            game.Tap("OnSelectGachiMode");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GACHI_MODE, 3000));
+            CloseArenaDialogs();
+            game.Tap("OnSelectAutoJoin");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_ARENA_RESULT, 9000));
+            game.RunUntilIdle();
+            seasons.Delete(season.Id);
+            game.Tap("OnLeave");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GACHI_MODE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000), game.State());
+            Assert.Equal(GameDefine.ARENA_IS_FINISH_MSG, ShopTests.Dialog<DialogMessageViewModel>(game).Title);
+            ShopTests.Ok(game);
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_MYPAGE, 3000));
+            CloseArenaDialogs();
+        }
+        finally
+        {
+            seasons.Delete(season.Id);
+            configs.Update(old);
+            SF.Get<MasterAppSettingService>().Reset();
+        }
+        Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+    }
+
     static string SeasonJson(string id)
     {
         long now = TimeHelper.CurrentTimeStamp();
