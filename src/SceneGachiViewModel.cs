@@ -1261,8 +1261,7 @@ public class SceneGachiViewModel : SceneContext {
     protected virtual IEnumerator CreateListArenaPointReward() {
         SceneManager.Instance.ShowLoading(true, false);
         AppData.MasterArenaSeason masterSeason = getMasterArenaSeason();
-        string rewardId = masterSeason != null ? masterSeason.PointRewardId : null;
-        lstReward = masterSeason != null ? arenaService.GetListRewardArenaPoint(rewardId) : new List<ItemNum>();
+        lstReward = masterSeason != null ? arenaService.GetListRewardArenaPoint(masterSeason.PointRewardId) : new List<ItemNum>();
         setUserArenaSeason();
         IsShowPointRemain = false;
         currentIndexPlayOff = 0;

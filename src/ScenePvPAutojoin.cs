@@ -325,15 +325,18 @@ public class ScenePvPAutojoin : SceneContext
     void CheckGuest()
     {
         // A destroyed or hidden screen must not quit a room it no longer owns.
-        if (this != null && Status == ContextStatus.SHOW && MultiManager._Instance.RoomMembers.Count < 2)
+        if (this != null && Status == ContextStatus.SHOW)
         {
-            MultiManager._Instance.QuitRoom();
-            StartSearch();
-        }
-        else if (this != null && Status == ContextStatus.SHOW)
-        {
-            // A guest is still in the room; checked again so the host searches again if it leaves.
-            Invoke("CheckGuest", 4);
+            if (MultiManager._Instance.RoomMembers.Count < 2)
+            {
+                MultiManager._Instance.QuitRoom();
+                StartSearch();
+            }
+            else
+            {
+                // A guest is still in the room; checked again so the host searches again if it leaves.
+                Invoke("CheckGuest", 4);
+            }
         }
     }
 

@@ -92,8 +92,6 @@ public class UserShougouService : DomainService<UserShougou>
         if(lstUserCurrent == null || lstUserCurrent.Count == 0)
         {
             isFirstPlay = true;
-            if (lstUserCurrent == null)
-                lstUserCurrent = new List<string>();
         }
         foreach (MasterShougou item in masterShougou)
         {
