@@ -53,7 +53,7 @@ namespace Battle
             isCameraChanged = false;
             // Groups effects by target code. SortedList plays targets in key order, not in the
             // order the effects arrived, and gives each target exactly one entry.
-            var array = new SortedList<string, List<EffectResult>>();
+            var effectsByTarget = new SortedList<string, List<EffectResult>>();
             foreach (var effect in _group.listEffectResult)
             {
                 if (effect.skillEffect == null)
@@ -63,13 +63,13 @@ namespace Battle
                 if (!effect.passiveEffect.Any(s => s.passiveEffect.EffectType == PassiveEffectTypeEnum.ADD_STATE))
                     continue;
 
-                if (array.ContainsKey(effect.target.code))
+                if (effectsByTarget.ContainsKey(effect.target.code))
                 {
-                    array[effect.target.code].Add(effect);
+                    effectsByTarget[effect.target.code].Add(effect);
                 }
                 else
                 {
-                    array.Add(effect.target.code, new List<EffectResult> { effect });
+                    effectsByTarget.Add(effect.target.code, new List<EffectResult> { effect });
                 }
             }
 
@@ -83,7 +83,7 @@ namespace Battle
             // First pass, for POISONED, BURNED, SLEEP, SLIP and HASTE only. Every target starts at
             // the same time and the pass lasts as long as its slowest target. Example: if targets
             // take 0.6 and 0.4, the pass adds 0.6.
-            foreach (var item in array)
+            foreach (var item in effectsByTarget)
             {
                 var CharCtr = battleUi.battle.teams.CharacterByCode(item.Key);
 
@@ -129,7 +129,7 @@ namespace Battle
             // Second pass, for every other state type. Targets play one after another and each one
             // adds its own time. Example: 0.3 and 0.3 add 0.6, so with the 0.6 above the total is
             // 1.2.
-            foreach (var item in array)
+            foreach (var item in effectsByTarget)
             {
                 var CharCtr = battleUi.battle.teams.CharacterByCode(item.Key);
 
@@ -206,18 +206,18 @@ namespace Battle
                 CharAtkCtr = battleUi.battle.teams.CharacterByCode(character.code);
             }
 
-            var array = new SortedList<string, List<EffectResult>>();
+            var effectsByTarget = new SortedList<string, List<EffectResult>>();
             foreach (var effect in turn.effects)
             {
                 if (effect.skillEffect != null && EffectGroup.IsAddStateActive(effect.skillEffect))
                 {
-                    if (array.ContainsKey(effect.target.code))
+                    if (effectsByTarget.ContainsKey(effect.target.code))
                     {
-                        array[effect.target.code].Add(effect);
+                        effectsByTarget[effect.target.code].Add(effect);
                     }
                     else
                     {
-                        array.Add(effect.target.code, new List<EffectResult> { effect });
+                        effectsByTarget.Add(effect.target.code, new List<EffectResult> { effect });
                     }
                 }
             }
@@ -225,7 +225,7 @@ namespace Battle
 
             CharacterControl CharLast = CharAtkCtr;
             float TurnDamageDelay = 0;
-            foreach (var item in array)
+            foreach (var item in effectsByTarget)
             {
                 var CharCtr = battleUi.battle.teams.CharacterByCode(item.Key);
 
@@ -268,7 +268,7 @@ namespace Battle
             DelayTotal += TurnDamageDelay;
 
 
-            foreach (var item in array)
+            foreach (var item in effectsByTarget)
             {
                 var CharCtr = battleUi.battle.teams.CharacterByCode(item.Key);
 
@@ -515,38 +515,38 @@ namespace Battle
                                     {
                                         if (state == StatusTypeEnum.DARKNESS)
                                         {
-                                            GameObject obj;
+                                            GameObject darknessPrefab;
                                             // When an enemy hits an enemy, slot 3 is used for
                                             // darkness and slot 1 for other states. Otherwise slot
                                             // 0 is used for other states, and darkness uses slots
                                             // 0, 1 and 2 by darkness level.
                                             if (CharCtr.isEnemy && CharAtkCtr != null && CharAtkCtr.isEnemy)
                                             {
-                                                obj = rouleteState.prefabs[3].gameObject; // bad effect of the Characters2 (level_2)
+                                                darknessPrefab = rouleteState.prefabs[3].gameObject; // bad effect of the Characters2 (level_2)
                                             }
                                             else
                                             {
                                                 if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.LEVEL_1)
                                                 {
-                                                    obj = rouleteState.prefabs[0].gameObject; // bad effect of the Roullete (level_1)
+                                                    darknessPrefab = rouleteState.prefabs[0].gameObject; // bad effect of the Roullete (level_1)
                                                 }
                                                 else
                                                 {
                                                     if (state_strong.masterStateEffect.DarknessLevelType == DarknessLevel.LEVEL_2)
                                                     {
-                                                        obj = rouleteState.prefabs[1].gameObject; // bad effect of the Roullete (level_2)
+                                                        darknessPrefab = rouleteState.prefabs[1].gameObject; // bad effect of the Roullete (level_2)
                                                     }
                                                     else
                                                     {
-                                                        obj = rouleteState.prefabs[2].gameObject; // bad effect of the Roullete (level_3)
+                                                        darknessPrefab = rouleteState.prefabs[2].gameObject; // bad effect of the Roullete (level_3)
                                                     }
                                                 }
                                             }
 
-                                            for (var x = obj.transform.childCount - 1; x >= 0; x--)
+                                            for (var x = darknessPrefab.transform.childCount - 1; x >= 0; x--)
                                             {
-                                                var destryo = obj.transform.GetChild(x).gameObject;
-                                                UnityEngine.Object.DestroyImmediate(destryo);
+                                                var child = darknessPrefab.transform.GetChild(x).gameObject;
+                                                UnityEngine.Object.DestroyImmediate(child);
                                             }
                                         }
 
