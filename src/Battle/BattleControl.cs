@@ -1873,12 +1873,12 @@ namespace Battle
             if (isWave2Tutorial)
             {
                 //Check download score
-                if ((int) SF.Get<UserPreferenceService>().DownloadStep < 2)
+                if (SF.Get<UserPreferenceService>().DownloadStep < ResourceService.DownloadStepType.TUTORIAL_STEP_2)
                 {
                     SceneManager.Instance.ShowLoading(true, true);
                     yield return null;
                     GUIAsyncController.IsShowDialogTime = true;
-                    while ((int) SF.Get<UserPreferenceService>().DownloadStep < 2
+                    while (SF.Get<UserPreferenceService>().DownloadStep < ResourceService.DownloadStepType.TUTORIAL_STEP_2
                         && AppData.GameSetting.DownloadThread() > 0)
                     {
                         yield return new WaitForSeconds(1);
@@ -2080,7 +2080,7 @@ namespace Battle
 
         public void OnEnd(TeamEnum win)
         {
-            bool flag = win == Mine.team;
+            bool isWin = win == Mine.team;
             SceneManager.Instance.HideAllDialog();
             if (model.BattleInfo == BattleType.SINGLE)
             {
@@ -2093,7 +2093,7 @@ namespace Battle
                 multi.botHandler.isAllowDisconnect = false;
             }
 
-            if (!flag)
+            if (!isWin)
             {
                 battleUI.monsterPanel.FixLayerBtnStamp(55);
                 // Mission 4, stages without continue, and score battles lose at once with no
