@@ -2198,10 +2198,10 @@ namespace Battle
 				foreach (PassiveEffectResult result in item.listEffectResult)
 				{
 					CharacterControl ctrl = battle.teams.CharacterByCode(result.target.code);
-					float t2 = CheckPassiveEffect(delayTime, result, ctrl);
-					if (delayTemp < t2)
+					float delay = CheckPassiveEffect(delayTime, result, ctrl);
+					if (delayTemp < delay)
 					{
-						delayTemp = t2;
+						delayTemp = delay;
 					}
 				}
 				delayTime += delayTemp;
@@ -2210,17 +2210,17 @@ namespace Battle
 			try
 			{
 				bool isShowAttack = false;
-				foreach (PassiveEffectGroup item2 in list)
+				foreach (PassiveEffectGroup item in list)
 				{
-					if (team != TeamEnum.None && item2.character.team != team)
+					if (team != TeamEnum.None && item.character.team != team)
 					{
 						continue;
 					}
-					foreach (PassiveEffectResult result2 in item2.listEffectResult)
+					foreach (PassiveEffectResult result in item.listEffectResult)
 					{
-						AppData.MasterPassiveEffect masterPassiveEffect = result2.passiveEffect;
+						AppData.MasterPassiveEffect masterPassiveEffect = result.passiveEffect;
 						PassiveEffectTypeEnum passiveEffectType = masterPassiveEffect.EffectType;
-						if (!isShowAttack && passiveEffectType == PassiveEffectTypeEnum.HP_RECOVERY && result2.MonsterItem != null)
+						if (!isShowAttack && passiveEffectType == PassiveEffectTypeEnum.HP_RECOVERY && result.MonsterItem != null)
 						{
 							// The 2.5s HP-item display is scaled by the speed constant and added
 							// once, even with several HP items.
@@ -2669,16 +2669,16 @@ namespace Battle
 							timeEffect = SuddenDeathEffect();
 							// Sudden-death damage lands 0.5s before the 3s effect ends. The total
 							// is 4.5s.
-							float wait2 = timeEffect - 0.5f;
-							foreach (EffectResult effect3 in turn.effects)
+							float damageDelay = timeEffect - 0.5f;
+							foreach (EffectResult effect in turn.effects)
 							{
-								if (effect3.ResultType == ResultTypeEnum.ROULETTE_ITEM && effect3.parameter == ParameterEnum.HP)
+								if (effect.ResultType == ResultTypeEnum.ROULETTE_ITEM && effect.parameter == ParameterEnum.HP)
 								{
-									Character character3 = effect3.target;
-									CharacterControl charCtrl3 = battle.teams.CharacterByCode(character3.code);
-									long num3 = effect3.value;
-									charCtrl3.ChangeHP(num3, wait2);
-									charCtrl3.DamageEffect(-num3, 1f, false, false, wait2);
+									Character target = effect.target;
+									CharacterControl targetCtrl = battle.teams.CharacterByCode(target.code);
+									long hpChange = effect.value;
+									targetCtrl.ChangeHP(hpChange, damageDelay);
+									targetCtrl.DamageEffect(-hpChange, 1f, false, false, damageDelay);
 								}
 							}
 							timeEffect += 1.5f;
