@@ -1528,10 +1528,10 @@ namespace Battle
 				foreach (Character missBadStatus in turn.CharacterMissBadStatusByPassiveSkill)
 				{
 					CharacterControl charCtrBadState = battle.teams.CharacterByCode(missBadStatus.code);
-					float temp = charCtrBadState.ShowMissText(delayTime, true);
-					if (temp > maxTime)
+					float missTime = charCtrBadState.ShowMissText(delayTime, true);
+					if (missTime > maxTime)
 					{
-						maxTime = temp;
+						maxTime = missTime;
 					}
 					if (!showedMiss.ContainsKey(missBadStatus.code))
 					{
@@ -1541,19 +1541,19 @@ namespace Battle
 			}
 			else if (charactControl == null)
 			{
-				foreach (Character missBadStatus2 in turn.CharacterMissBadStatusByPassiveSkill)
+				foreach (Character missBadStatus in turn.CharacterMissBadStatusByPassiveSkill)
 				{
-					CharacterControl charCtrBadState2 = battle.teams.CharacterByCode(missBadStatus2.code);
-					if (!(charCtrBadState2 == null) && !charCtrBadState2.isEnemy)
+					CharacterControl charCtrBadState = battle.teams.CharacterByCode(missBadStatus.code);
+					if (!(charCtrBadState == null) && !charCtrBadState.isEnemy)
 					{
-						float temp2 = charCtrBadState2.ShowMissText(delayTime, true);
-						if (temp2 > maxTime)
+						float missTime = charCtrBadState.ShowMissText(delayTime, true);
+						if (missTime > maxTime)
 						{
-							maxTime = temp2;
+							maxTime = missTime;
 						}
-						if (!showedMiss.ContainsKey(missBadStatus2.code))
+						if (!showedMiss.ContainsKey(missBadStatus.code))
 						{
-							showedMiss.Add(missBadStatus2.code, null);
+							showedMiss.Add(missBadStatus.code, null);
 						}
 					}
 				}
@@ -1562,11 +1562,11 @@ namespace Battle
 			{
 				if (!showedMiss.ContainsKey(badState.code))
 				{
-					CharacterControl charCtrBadState3 = battle.teams.CharacterByCode(badState.code);
-					float temp3 = charCtrBadState3.ShowMissText(delayTime, false);
-					if (temp3 > maxTime)
+					CharacterControl charCtrBadState = battle.teams.CharacterByCode(badState.code);
+					float missTime = charCtrBadState.ShowMissText(delayTime, false);
+					if (missTime > maxTime)
 					{
-						maxTime = temp3;
+						maxTime = missTime;
 					}
 				}
 			}
@@ -1738,10 +1738,10 @@ namespace Battle
 			if (prefabSkillEffect != null)
 			{
 				hasCamera = prefabSkillEffect.HasCamera();
-				string soundId2 = (isFever ? null : skillEffectResult.GetSoundId());
+				string effectSoundId = (isFever ? null : skillEffectResult.GetSoundId());
 				if (!string.IsNullOrEmpty(soundId))
 				{
-					soundId2 = soundId;
+					effectSoundId = soundId;
 				}
 				// A single-target hit on an enemy with no camera of its own, outside fever, gets a
 				// 0.15s camera focus first. That pushes the effect later.
@@ -1754,7 +1754,7 @@ namespace Battle
 				{
 					if (prefabSkillEffect != null)
 					{
-						ReferSingleton<GameController>.Instance.ShowSkillEffect(battle, prefabSkillEffect.gameObject, targetEffect, allTargets.ToArray(), soundId2, isFever, skillEffectResult.effect);
+						ReferSingleton<GameController>.Instance.ShowSkillEffect(battle, prefabSkillEffect.gameObject, targetEffect, allTargets.ToArray(), effectSoundId, isFever, skillEffectResult.effect);
 					}
 					ReferSingleton<GameController>.Instance.HideTarget(effectTime);
 				}));
