@@ -437,10 +437,10 @@ namespace Battle
                             {
                                 foreach (var skillIn in rou.skillsIns)
                                 {
-                                    var rouleteState1 = skillIn.badStates.FirstOrDefault(b => b.stateEnum.Equals(state));
-                                    if (rouleteState1 != null)
+                                    var skillBadState = skillIn.badStates.FirstOrDefault(b => b.stateEnum.Equals(state));
+                                    if (skillBadState != null)
                                     {
-                                        rouleteState1.prefabs[skillIn.skill.numPoint].DestroyObjIns();
+                                        skillBadState.prefabs[skillIn.skill.numPoint].DestroyObjIns();
                                     }
 
                                     if (state == StatusTypeEnum.DARKNESS)
