@@ -2844,7 +2844,7 @@ namespace Battle
                         // The opponent's first character leads the display, except in tutorial
                         // matches where the second one does.
                         int opIdx = CurrentStep == TrainingArenaTutorialStageEnum.COMPLETED ? 0 : 1;
-                        var ch1 = model.Characters(mePlayer.team, true)[0];
+                        var myLeader = model.Characters(mePlayer.team, true)[0];
                         var opLeader = model.Characters(opPlayer.team, true)[opIdx];
 
                         if (CurrentStep != TrainingArenaTutorialStageEnum.COMPLETED)
@@ -3006,7 +3006,7 @@ namespace Battle
                                 anim.topSkeleton.customShaderName = "Spine/Skeleton";
                                 HideShadow(anim.topSkeleton);
                             }, true, null, false);
-                        AssetBundleManager.Instance.LoadSkeleton(ch1.masterMonster.AnimationId,
+                        AssetBundleManager.Instance.LoadSkeleton(myLeader.masterMonster.AnimationId,
                             (dataAsset) =>
                             {
                                 anim.bottomSkeleton.skeletonDataAsset = dataAsset;
