@@ -240,9 +240,9 @@ namespace Battle
 			monsterPre = null;
 
 			//Enemies
-			TeamControl team2 = battleCtr.teams[1];
-			team2.rouleteRoot = battleCtr.battleUI.enemyRoulette.rouleteRoot;
-			team2.characters.Clear();
+			TeamControl enemyTeam = battleCtr.teams[1];
+			enemyTeam.rouleteRoot = battleCtr.battleUI.enemyRoulette.rouleteRoot;
+			enemyTeam.characters.Clear();
 			// Exactly three enemies are read, so enemies must hold at least three after
 			// InitEnemies.
 			for( int i = 0; i < 3; ++i )
@@ -254,7 +254,7 @@ namespace Battle
 				character.name = string.Format("E{0}", i + 1);
 				character.isEnemy = true;
 				character.gameMonster = gmonster;
-				team2.characters.Add(character);
+				enemyTeam.characters.Add(character);
 			}
             
 			foreach(TeamControl tc in battleCtr.teams) {
