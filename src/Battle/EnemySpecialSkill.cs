@@ -976,23 +976,23 @@ namespace Battle
             // same final percent through OnStop.
             networkView.Master(() =>
             {
-                var sum1 = 0;
-                var sum2 = 0;
+                var teamAHits = 0;
+                var teamBHits = 0;
                 for (int i = 0; i < _hits.Count; i++)
                 {
                     var item = _hits[i];
                     if (item.Team == 1)
                     {
-                        sum1 += item.Num;
+                        teamAHits += item.Num;
                     }
                     else
                     {
-                        sum2 += item.Num;
+                        teamBHits += item.Num;
                     }
                 }
                 // Team 0 on a tie, 1 if team 1 has more hits, otherwise 2. In BigFight this is
                 // what ends up in SpecialSkillResult.bigFight.
-                var team = (TeamEnum)(sum1 == sum2 ? 0 : (sum1 > sum2 ? 1 : 2));
+                var team = teamAHits == teamBHits ? TeamEnum.None : (teamAHits > teamBHits ? TeamEnum.TeamA : TeamEnum.TeamB);
                 var end = new SpecialSkillHit() { Percent = (float)curPercent, Team = (int)team };
                 OnStop(end);
                 return SpecialSkillHit.SerializeToBytes(end);
