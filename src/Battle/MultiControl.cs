@@ -71,10 +71,10 @@ namespace Battle
 			// Members are rebuilt from the view model; duplicate ids are skipped so each id is
 			// registered and awaited once.
 			members.Clear();
-			List<PlayerDto> members2 = new List<PlayerDto>();
-			members2.AddRange(battleCtr.mapping.battleViewModel.RoomMembers);
+			List<PlayerDto> roomMembers = new List<PlayerDto>();
+			roomMembers.AddRange(battleCtr.mapping.battleViewModel.RoomMembers);
 			var sb = new StringBuilder("Member\n");
-			foreach (PlayerDto member in members2)
+			foreach (PlayerDto member in roomMembers)
 			{
 				Player player = new Player {Dto = member};
 				if (members.ContainsKey(player.Id))
