@@ -136,14 +136,14 @@ namespace Battle
             Utils.ActiveObject(turnOk, false); // PVE 쓰지 않지만 default true 로 되어 있어  무조건 끔
 
 			// 발동버튼 1프레임 파티클 제거
-			NcParticleSystem nPa1 = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge_shine").GetComponent<NcParticleSystem>();
+			NcParticleSystem gaugeShine = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge_shine").GetComponent<NcParticleSystem>();
 			// The components are removed in Awake so these particles never show for one frame on
 			// the activation button.
-			GameObject.Destroy(nPa1);
-			NcParticleSystem nPa2 = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge_light").GetComponent<NcParticleSystem>();
-			GameObject.Destroy(nPa2);
-			NcParticleSystem nPa3 = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge").GetComponent<NcParticleSystem>();
-			GameObject.Destroy(nPa3);
+			GameObject.Destroy(gaugeShine);
+			NcParticleSystem gaugeLight = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge_light").GetComponent<NcParticleSystem>();
+			GameObject.Destroy(gaugeLight);
+			NcParticleSystem gauge = rouleteRoot.Find("RevolutionSpark/RevolutionSparkEfx/offset/gauge").GetComponent<NcParticleSystem>();
+			GameObject.Destroy(gauge);
         }
 
         [ContextMenu( "EffectFullGaugePvP" )]
