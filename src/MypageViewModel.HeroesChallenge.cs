@@ -626,27 +626,27 @@ public partial class MypageViewModel : SceneContext
                                     rawardPointController.RewardQuantity = u.Gold.ToString();
                                     break;
                                 case RewardTypeEnum.JEWEL:
-                                    var obj1 = u.MasterSkillJewel;
-                                    if (obj1 != null)
+                                    var skillJewel = u.MasterSkillJewel;
+                                    if (skillJewel != null)
                                     {
                                         rawardPointController.IsSkillJewel = true;
-                                        rawardPointController.MasterData = obj1.MasterSkill;
+                                        rawardPointController.MasterData = skillJewel.MasterSkill;
                                         rawardPointController.RewardQuantity = u.JewelObj.Num.ToString();
                                     }
                                     break;
                                 case RewardTypeEnum.MATERIAL:
-                                    var obj2 = u.MasterMaterial;
-                                    if (obj2 != null)
+                                    var material = u.MasterMaterial;
+                                    if (material != null)
                                     {
-                                        rawardPointController.IconReward = obj2.IconId;
+                                        rawardPointController.IconReward = material.IconId;
                                         rawardPointController.RewardQuantity = u.MaterialObj.Num.ToString();
                                     }
                                     break;
                                 case RewardTypeEnum.MONSTER:
-                                    var obj3 = u.MasterMonster;
-                                    if (obj3 != null)
+                                    var monster = u.MasterMonster;
+                                    if (monster != null)
                                     {
-                                        rawardPointController.IconReward = obj3.ThumbnailImageId;
+                                        rawardPointController.IconReward = monster.ThumbnailImageId;
                                         rawardPointController.RewardQuantity = u.MonsterObj.Num.ToString();
                                     }
                                     break;
@@ -654,12 +654,12 @@ public partial class MypageViewModel : SceneContext
                                     rawardPointController.RewardQuantity = u.RareMedal.ToString();
                                     break;
                                 case RewardTypeEnum.TICKET:
-                                    var obj4 = u.MasterQuestTicket;
-                                    if (obj4 != null)
+                                    var questTicket = u.MasterQuestTicket;
+                                    if (questTicket != null)
                                     {
-                                        if (!string.IsNullOrEmpty(obj4.ImageId))
+                                        if (!string.IsNullOrEmpty(questTicket.ImageId))
                                         {
-                                            rawardPointController.IconReward = obj4.ImageId;
+                                            rawardPointController.IconReward = questTicket.ImageId;
                                         }
                                         rawardPointController.RewardQuantity = u.QuestTicketObj.Num.ToString();
                                     }
@@ -672,23 +672,23 @@ public partial class MypageViewModel : SceneContext
                                     rawardPointController.RewardQuantity = u.EvraRioPoint.ToString();
                                     break;
                                 case RewardTypeEnum.GACHA_TICKET:
-                                    var obj5 = u.MasterTicketGacha;
-                                    if (obj5 != null)
+                                    var gachaTicket = u.MasterTicketGacha;
+                                    if (gachaTicket != null)
                                     {
-                                        if (!string.IsNullOrEmpty(obj5.ImageId))
+                                        if (!string.IsNullOrEmpty(gachaTicket.ImageId))
                                         {
-                                            rawardPointController.IconReward = obj5.ImageId;
+                                            rawardPointController.IconReward = gachaTicket.ImageId;
                                         }
-                                        rawardPointController.RewardName = obj5.Title;
+                                        rawardPointController.RewardName = gachaTicket.Title;
                                         rawardPointController.RewardQuantity = 1 + GameDefine.REWARD_UNIT_TICKET_RAREMEDAL;
                                     }
                                     break;
                                 case RewardTypeEnum.MONSTER_TICKET:
-                                    var obj6 = u.MasterSelectTicket;
-                                    if (obj6 != null)
+                                    var selectTicket = u.MasterSelectTicket;
+                                    if (selectTicket != null)
                                     {
-                                        rawardPointController.IconReward = obj6.ImageId;
-                                        rawardPointController.RewardName = obj6.Title;
+                                        rawardPointController.IconReward = selectTicket.ImageId;
+                                        rawardPointController.RewardName = selectTicket.Title;
                                     }
                                     rawardPointController.RewardQuantity = 1 + GameDefine.REWARD_SELECT_TICKET_RAREMEDAL;
                                     break;
