@@ -801,7 +801,7 @@ namespace Battle
         /// <summary>
         /// Show text miss
         /// </summary>
-        public float ShowMissText(float delayTime = 0, bool text2 = false)
+        public float ShowMissText(float delayTime = 0, bool isResistText = false)
         {
             Run.After(delayTime, () =>
             {
@@ -811,10 +811,10 @@ namespace Battle
                 }
             }).AddTo();
 
-            return isEnemy ? gameMonster.ShowMissText(delayTime) : monsterPanelItem.ShowMissText(delayTime, text2);
+            return isEnemy ? gameMonster.ShowMissText(delayTime) : monsterPanelItem.ShowMissText(delayTime, isResistText);
         }
 
-        public float ShowBadStatusType2(float delayTime = 0, bool text2 = false, StatusTypeEnum badState = StatusTypeEnum.NONE)
+        public float ShowBadStatusType2(float delayTime = 0, bool isResistText = false, StatusTypeEnum badState = StatusTypeEnum.NONE)
         {
             return isEnemy ? gameMonster.ShowBadStatusType2(delayTime, badState) : monsterPanelItem.ShowBadStatusType2(delayTime, badState);
         }

@@ -784,7 +784,7 @@ namespace Battle
         /// interfere with each other. The returned 1.5 seconds matches the copy's lifetime, but it
         /// does not include delayTime.
         /// </summary>
-        public float ShowMissText(float delayTime = 0, bool text2 = false)
+        public float ShowMissText(float delayTime = 0, bool isResistText = false)
         {
             RunUtils.AddTo(
                       Run.After(delayTime, () =>
@@ -794,10 +794,10 @@ namespace Battle
               effectShowMissT.SetParent(missText.transform.parent);
               effectShowMissT.localPosition = missText.transform.localPosition;
               effectShowMissT.localScale = missText.transform.localScale;
-              if (text2)
+              if (isResistText)
               {
                   var textShowMiss = effectShowMiss.GetComponent<TextMeshProUGUI>();
-                  // text2 reuses the miss popup for a resistance message at a larger font size.
+                  // isResistText reuses the miss popup for a resistance message at a larger font size.
                   textShowMiss.text = "耐性効果！";
                   textShowMiss.fontSize = 70;
               }
