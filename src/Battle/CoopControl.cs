@@ -714,7 +714,7 @@ namespace Battle
 			time *= 0.5f;
 			// A rank-change animation is triggered only when this rank differs from the last one
 			// animated and the gauge has entered, passed or dropped back into it.
-			var flag = preGaugeAnim != coop ?
+			var playRankAnim = preGaugeAnim != coop ?
 				((gauge > coop.gaugeMin && percent < 1 && preGaugeForAnim < gauge) ||
 				(preGaugeForAnim < coop.gaugeMin && gauge >= coop.gaugeMax) ||
 				(preGaugeForAnim > gauge && percent < 1 && gauge < coop.gaugeMax && gauge > coop.gaugeMin)) :
@@ -722,7 +722,7 @@ namespace Battle
 
 			RunUtils.AddTo(Run.After(delay, () =>
 			{
-				if (flag)
+				if (playRankAnim)
 				{
 					if ((coop == damages[0] && !playDoubleGause2) || TutorialService.IsTutorial())
 					{
