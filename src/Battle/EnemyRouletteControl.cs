@@ -20,8 +20,8 @@ namespace Battle
 
 		void Awake()
 		{
-			var obj = Utils.AddChild("Battle/Prefabs/ItemsControl", itemCanvas);
-			itemControl = obj.GetComponent<RouletteItemCtrs>();
+			var itemsControl = Utils.AddChild("Battle/Prefabs/ItemsControl", itemCanvas);
+			itemControl = itemsControl.GetComponent<RouletteItemCtrs>();
 		}
 
 		public void Show(bool iShow = true)
