@@ -196,7 +196,7 @@ namespace Battle
 
             // A fresh GUID is used when BattleInfo is 0 or when there is no current multiplayer
             // room. Otherwise the room id is reused.
-            result.RoomId = (int)model.BattleInfo == 0 || MultiManager._Instance == null || MultiManager._Instance.CurRoomMsg==null
+            result.RoomId = model.BattleInfo == BattleType.SINGLE || MultiManager._Instance == null || MultiManager._Instance.CurRoomMsg==null
                 ? GuidService.GetGUID ()
                 : MultiManager._Instance.CurRoomMsg.Room.Id;
 			if (model.BattleInfo != BattleType.PVP)
@@ -293,7 +293,7 @@ namespace Battle
 
                 // Before tutorial step 7 the normal PvP background music from the app setting
                 // overrides whatever was chosen above.
-                if ((int)trainingArenaService.CurrentStep < 7)
+                if (trainingArenaService.CurrentStep < TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_5)
                 {
                     res.BackgroundSoundId = StagePvP().BackgroundSoundId;
                 }
