@@ -14,7 +14,7 @@ namespace Battle
   				CommonObj.Reward reward = new CommonObj.Reward
   				{
   					RewardType = RewardTypeEnum.GOLD,
-  					Num = (int)model.FeverGold
+  					Num = model.FeverGold
                 };
 
   				model.lstDropReward.Add(reward);
@@ -85,15 +85,15 @@ namespace Battle
   						model.FinalResult.AliveMonsterPoint = alives.Count * config.NoDieBonus;
   						// bonus 3
   						// ROUND((Hp 怪物 1 + Hp 怪物 2 + Hp 怪物 3 + Hp 怪物 4)*hp_bonus/400)
-  						model.FinalResult.HpBonus = (int)PrimitiveHelper.RoundNumber(config.HpBonus * alives.Sum(s => 100.0f * s.hp / s.maxHp) / 4);
+  						model.FinalResult.HpBonus = PrimitiveHelper.RoundNumber(config.HpBonus * alives.Sum(s => 100.0f * s.hp / s.maxHp) / 4);
 
   						if (model.stage != null)
   						{
   							// HeroChallengeFigureScore is a stage percentage: 150 turns a bonus of
   							// 750 into 1125.
-  							model.FinalResult.CrushingTurnBonus = (int)PrimitiveHelper.RoundNumber(model.FinalResult.CrushingTurnBonus * model.stage.HeroChallengeFigureScore / 100.0);
-  							model.FinalResult.AliveMonsterPoint = (int)PrimitiveHelper.RoundNumber(model.FinalResult.AliveMonsterPoint * model.stage.HeroChallengeFigureScore / 100.0);
-  							model.FinalResult.HpBonus = (int)PrimitiveHelper.RoundNumber(model.FinalResult.HpBonus * model.stage.HeroChallengeFigureScore / 100.0);
+  							model.FinalResult.CrushingTurnBonus = PrimitiveHelper.RoundNumber(model.FinalResult.CrushingTurnBonus * model.stage.HeroChallengeFigureScore / 100.0);
+  							model.FinalResult.AliveMonsterPoint = PrimitiveHelper.RoundNumber(model.FinalResult.AliveMonsterPoint * model.stage.HeroChallengeFigureScore / 100.0);
+  							model.FinalResult.HpBonus = PrimitiveHelper.RoundNumber(model.FinalResult.HpBonus * model.stage.HeroChallengeFigureScore / 100.0);
   						}
   					}
 
@@ -106,7 +106,7 @@ namespace Battle
   						model.FinalResult.DifferentMonsterBonus = config.DifferentMonsterBonus;
   						if (model.stage != null)
   						{
-  							model.FinalResult.DifferentMonsterBonus = (int)PrimitiveHelper.RoundNumber(model.FinalResult.DifferentMonsterBonus * model.stage.HeroChallengeFigureScore / 100.0);
+  							model.FinalResult.DifferentMonsterBonus = PrimitiveHelper.RoundNumber(model.FinalResult.DifferentMonsterBonus * model.stage.HeroChallengeFigureScore / 100.0);
   						}
   					}
   					// bonus 5
@@ -116,10 +116,10 @@ namespace Battle
   						// HighestDamageBonus is a divisor here. The check above keeps it from
   						// being zero. Example: a highest hit of 12000 with a divisor of 400 gives
   						// 30.
-  						model.FinalResult.HighestDamageBonus = (int)PrimitiveHelper.RoundNumber(max / (double)config.HighestDamageBonus);
+  						model.FinalResult.HighestDamageBonus = PrimitiveHelper.RoundNumber(max / (double)config.HighestDamageBonus);
   						if (model.stage != null)
   						{
-  							model.FinalResult.HighestDamageBonus = (int)PrimitiveHelper.RoundNumber(model.FinalResult.HighestDamageBonus * model.stage.HeroChallengeFigureScore / 100.0);
+  							model.FinalResult.HighestDamageBonus = PrimitiveHelper.RoundNumber(model.FinalResult.HighestDamageBonus * model.stage.HeroChallengeFigureScore / 100.0);
   						}
   					}
   				}
