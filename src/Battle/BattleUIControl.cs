@@ -2863,7 +2863,7 @@ namespace Battle
 
 		public int GetGoldNumber()
 		{
-			return (int)battle.model.FeverGold + dropGold;
+			return battle.model.FeverGold + dropGold;
 		}
 
 		public void UpdateDropNumber()
