@@ -77,7 +77,7 @@ public partial class MypageViewModel : SceneContext
             UserPreference challengeMissionPreference = SF.Get<UserPreferenceService>().FindKey(GameDefine.IS_SHOW_CHALLENGE_MISSION);
             // The button needs both a stored challenge-mission preference and training step 5 or
             // later; a missing preference keeps it hidden.
-            IsShowButtonChallengeMission = challengeMissionPreference != null && (int)currentStep >= 5;
+            IsShowButtonChallengeMission = challengeMissionPreference != null && currentStep >= TrainingArenaStepEnum.ARENA_STEP_FIVE;
         }
         else
         {
@@ -94,7 +94,7 @@ public partial class MypageViewModel : SceneContext
         {
             // The remaining-wins badge covers steps 5 to 11, while the in-training badge below
             // also includes step 12.
-            IsShowBadgeArenaTrainingRemaining = (int)currentStep >= 5 && (int)currentStep < 12;
+            IsShowBadgeArenaTrainingRemaining = currentStep >= TrainingArenaStepEnum.ARENA_STEP_FIVE && currentStep < TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_C;
             // Default count is wins still needed to finish training, e.g. a condition of 30 with
             // 12 wins gives 18. The loop below replaces it with the distance to the next reward
             // threshold.
@@ -131,7 +131,7 @@ public partial class MypageViewModel : SceneContext
                 // reward has no image.
                 IsShowBadgeArenaTrainingRemaining = hasRewardImage;
             }
-            IsShowBadgeInArenaTraining = (int)currentStep >= 5 && (int)currentStep <= 12;
+            IsShowBadgeInArenaTraining = currentStep >= TrainingArenaStepEnum.ARENA_STEP_FIVE && currentStep <= TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_C;
             checkShowTips();
         }
         // The base BeforeShow runs only after the arena flags are set, and gottenRewardId is
@@ -261,7 +261,7 @@ public partial class MypageViewModel : SceneContext
             {
                 userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_5);
             }
-            if (userMission != null && (int)userMission.StatusType == 0)
+            if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
             {
                 CheckPassBonusBanner();
             }
@@ -503,7 +503,7 @@ public partial class MypageViewModel : SceneContext
             }
             // Status 0 means the first mission is not finished yet. Login bonus pop-ups show only
             // when no gift list or pending mission is waiting.
-            if (firstMission != null && (int)firstMission.StatusType == 0)
+            if (firstMission != null && firstMission.StatusType == MissionStatusTypeEnum.DONE)
             {
                 if (listgift.Count == 0 && _preUserMission == null)
                 {
@@ -514,7 +514,7 @@ public partial class MypageViewModel : SceneContext
                     TrainingArenaTutorialStageEnum currentStep = trainingArenaService.CurrentStep;
                     // Arena-training unlock is shown only for steps 2 to 4, that is before the
                     // player has passed step 5.
-                    if ((int)currentStep <= 4 && (int)currentStep > 1)
+                    if (currentStep <= TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_3_1 && currentStep > TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_1)
                     {
                         Debug.Log(" <color=#FFFF00> IsUnlockArenaTraining </color>= true");
                         IsUnlockArenaTraining = true;
@@ -608,7 +608,7 @@ public partial class MypageViewModel : SceneContext
         CRMService crmService = SF.Get<CRMService>();
         foreach (AppTriggerType triggerType in Enum.GetValues(typeof(AppTriggerType)))
         {
-            if ((int)triggerType != 0 && triggerType != AppTriggerType.CLEAR_TUTORIAL)
+            if (triggerType != AppTriggerType.NONE && triggerType != AppTriggerType.CLEAR_TUTORIAL)
             {
                 for (int i = 0; i < 100; i++)
                 {
@@ -628,7 +628,7 @@ public partial class MypageViewModel : SceneContext
         if (trainingArenaService.isThisVesionUnlockArenaTraining())
         {
             isShowChallengeMission = SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_SHOW_CHALLENGE_MISSION_AFTER_ARENA_TRAINING, false);
-            isArenaTrainingPassed = (int)trainingArenaService.CurrentStep >= 5;
+            isArenaTrainingPassed = trainingArenaService.CurrentStep >= TrainingArenaStepEnum.ARENA_STEP_FIVE;
         }
         else
         {
@@ -705,7 +705,7 @@ public partial class MypageViewModel : SceneContext
         {
             userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_8);
         }
-        if (userMission != null && (int)userMission.StatusType == 0)
+        if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.DONE)
         {
             IsShowReward = areaService.CheckUserMulti();
         }
