@@ -248,7 +248,7 @@ public partial class MypageViewModel : SceneContext
                                                    DialogContext.CreateCallBacks(new BaseContext.Callback(this.SetUnshowDialogStartGachiTraining)), new object[] { });
             return;
         }
-        else if ((int)currentStep <= (int)TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_4 && !SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_NEVER_ENTER_SCENE_GUILD_BEFORE, true))
+        else if (currentStep <= TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_4 && !SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_NEVER_ENTER_SCENE_GUILD_BEFORE, true))
         {
             this.IsUnlockArenaTraining = true;
             this.IsShowArrowGuild = false;
