@@ -155,7 +155,7 @@ public partial class MypageViewModel : SceneContext
             }
             else
             {
-                _durationRental = string.Format(GameDefine.RENTAL_TIME_2, (int)minute);
+                _durationRental = string.Format(GameDefine.RENTAL_TIME_2, minute);
             }
 
             // Notifies with the formatted text, not the raw minute string that was assigned.
