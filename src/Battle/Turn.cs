@@ -194,29 +194,25 @@ namespace Battle
 		public bool isParalysed {
 			get {
                 // Only normal skills check the status; useSkill must be set or this throws.
-                bool result = this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.PARALYSED);
-				return result;
+				return this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.PARALYSED);
 			}
 		}
 
 		public bool isDarkness {
 			get {
-                bool result = this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.DARKNESS);
-				return result;
+				return this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.DARKNESS);
 			}
 		}
 
 		public bool isSealed {
 			get {
-                bool result = this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.SEALED);
-				return result;
+				return this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.SEALED);
 			}
 		}
 
 		public bool isChaotic {
 			get {
-                bool result = this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.CHAOTIC);
-				return result;
+				return this.info.skillType == SkillTypeEnum.Normal && this.useSkill.skillStatus.Contains(StatusTypeEnum.CHAOTIC);
 			}
 		}
 
