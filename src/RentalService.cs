@@ -94,8 +94,7 @@ public class RentalService : DomainService<UserMonster>, IService
             return null;
         }
         // Returns the first locally stored rental in RENTAL status, or null when there is none.
-        UserRental item = userRentalCrud.GetListAll().FirstOrDefault(u => u.StatusType == UserRentalStatusEnum.RENTAL);
-        return item;
+        return userRentalCrud.GetListAll().FirstOrDefault(u => u.StatusType == UserRentalStatusEnum.RENTAL);
     }
     /// <summary>
     /// Lease the specified userMonsterId and callBackFunct.
@@ -820,8 +819,7 @@ public class RentalService : DomainService<UserMonster>, IService
     }
 
     private RentalServiceResult GetRetalServiceResult(){
-        RentalServiceResult result = new RentalServiceResult();
-        return result;
+        return new RentalServiceResult();
     }
 
     /// <summary>
