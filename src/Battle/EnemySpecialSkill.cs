@@ -581,7 +581,7 @@ namespace Battle
                 // curPercent, so every client lands on the same value for the same hit totals.
                 // Example: 4 anti hits and 1 ctr hit at TAP gives 3 * 1.4285715 + 50.5 = 54.79.
                 var percentCal = ((hitAnt - hitCtr) * percentPerHit) + 0.5f + 50f;
-                percent = Mathf.Clamp((float)percentCal, min, max);//50 - 90
+                percent = Mathf.Clamp(percentCal, min, max);//50 - 90
             }
             OnHit(percent);
         }
