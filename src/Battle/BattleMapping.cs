@@ -187,7 +187,7 @@ namespace Battle
 		{
 			var result = new BattleResultAction();
 
-			result.actionType = model.IsScoreBattle ? (ActionLogType)78 : ActionLogType.BATTLE_RESULT_START;
+			result.actionType = model.IsScoreBattle ? ActionLogType.HERO_CHALLENGE_BATTLE_RESULT_START : ActionLogType.BATTLE_RESULT_START;
 			result.HostId = SF.Get<UserInfoService>().FindOne().Id;
 			// Clients are the distinct player ids other than the host. Their count selects the
 			// position layout below.
