@@ -357,8 +357,8 @@ public partial class MypageViewModel : SceneContext
 			// key, so the other one stays hidden.
 			ShowPopupIntro4AfterPushMission13();
 			//kiểm tra đã show Special Shop Gacha Newbie lần đầu hay chưa
-			bool isFirsTime = SF.Get<UserPreferenceService>().GetBool("IsShowDialogGachaSpecialShop", false);
-			if (!isFirsTime)
+			bool isShownDialogGachaSpecialShop = SF.Get<UserPreferenceService>().GetBool("IsShowDialogGachaSpecialShop", false);
+			if (!isShownDialogGachaSpecialShop)
 			{
 				UserSpecialShop = SF.Get<SpecialShopService>().IsHaveNewGachaNewbie();
 				if(UserSpecialShop == null)
