@@ -211,7 +211,7 @@ namespace Battle
 
   		private static Character SortNextTurn(Battle model)
   		{
-  			Character res = null;
+  			Character nextCharacter = null;
 
   			//remove die char
   			List<Character> lstChar = model.Characters(TeamEnum.None);
@@ -235,7 +235,7 @@ namespace Battle
   				}
   			}
 
-  			Dictionary<string, long> dic = new Dictionary<string, long>();
+  			Dictionary<string, long> speedBySlot = new Dictionary<string, long>();
 
   			foreach (var item in lstChar)
   			{
@@ -250,21 +250,21 @@ namespace Battle
   				// Each character takes one entry per speed slot, keyed code + "_1", "_2" or "_3".
   				// The two-character suffix is stripped again below to find the character, so codes
   				// must not already carry one. Add throws if two characters share a code.
-  				dic.Add(item.code + "_1", item.speed);
+  				speedBySlot.Add(item.code + "_1", item.speed);
   				if (item.Spd2 > 0)
   				{
-  					dic.Add(item.code + "_2", item.speed2);
+  					speedBySlot.Add(item.code + "_2", item.speed2);
   				}
   				if (item.Spd3 > 0)
   				{
-  					dic.Add(item.code + "_3", item.speed3);
+  					speedBySlot.Add(item.code + "_3", item.speed3);
   				}
   			}
 
-  			List<KeyValuePair<string, long>> myList = new List<KeyValuePair<string, long>>(dic);
+  			List<KeyValuePair<string, long>> sortedSlots = new List<KeyValuePair<string, long>>(speedBySlot);
   			// Orders from fastest to slowest. Equal speeds fall back to randomSpeed, higher first.
   			// If a code no longer resolves to a character, the tie keeps val of 0.
-  			myList.Sort((firstPair, nextPair) =>
+  			sortedSlots.Sort((firstPair, nextPair) =>
   			{
   			var val = nextPair.Value.CompareTo(firstPair.Value);
   			if (val == 0)
@@ -280,49 +280,49 @@ namespace Battle
   			});
 
   			model.allSortTurn.Clear();
-  			foreach (var item in myList)
+  			foreach (var item in sortedSlots)
   			{
   				model.allSortTurn.Add(item.Key);
   			}
 
   			//reset sortTurn
-  			int x = 0;
+  			int actedCount = 0;
   			for (int i = 0; i < model.allSortTurn.Count; i++)
   			{
   				if (model.sortTurn.Contains(model.allSortTurn[i]))
   				{
-  					x++;
+  					actedCount++;
   				}
   			}
 
   			// Once every slot in allSortTurn has acted this round, the round resets and the
   			// fastest slot goes next.
-  			if (x == model.allSortTurn.Count)
+  			if (actedCount == model.allSortTurn.Count)
   			{
   				model.sortTurn.Clear();
   			}
 
   			//get sortTurn
-  			List<string> list = new List<string>();
+  			List<string> waitingSlots = new List<string>();
   			for (int i = 0; i < model.allSortTurn.Count; i++)
   			{
   				if (!model.sortTurn.Contains(model.allSortTurn[i]))
   				{
-  					list.Add(model.allSortTurn[i]);
+  					waitingSlots.Add(model.allSortTurn[i]);
   				}
   			}
 
   			// Null only when no characters are alive. The caller must then handle a null
   			// character.
-  			string monsterCode = list.FirstOrDefault();
+  			string monsterCode = waitingSlots.FirstOrDefault();
   			if (!string.IsNullOrEmpty(monsterCode))
   			{
   				model.sortTurn.Add(monsterCode);
   				monsterCode = monsterCode.Remove(monsterCode.Length - 2, 2);
-  				res = model.CharacterByCode(monsterCode);
+  				nextCharacter = model.CharacterByCode(monsterCode);
   			}
 
-  			return res;
+  			return nextCharacter;
   		}
 
   		public static void PreDoSkill(Battle model)
