@@ -613,10 +613,10 @@ namespace Battle
 			{
 				if (CanShowDie(charControl) && charControl.isEnemy)
 				{
-					float num = CheckEnemyDie(charControl.character.hp, charControl, delayTime + time);
-					if (maxWaitTime < num)
+					float dieTime = CheckEnemyDie(charControl.character.hp, charControl, delayTime + time);
+					if (maxWaitTime < dieTime)
 					{
-						maxWaitTime = num;
+						maxWaitTime = dieTime;
 					}
 				}
 			}
@@ -647,10 +647,10 @@ namespace Battle
 			{
 				if (die.isEnemy)
 				{
-					float num = CheckEnemyDie(die.character.hp, die, delayTime + time);
-					if (maxWaitTime < num)
+					float dieTime = CheckEnemyDie(die.character.hp, die, delayTime + time);
+					if (maxWaitTime < dieTime)
 					{
-						maxWaitTime = num;
+						maxWaitTime = dieTime;
 					}
 					// Only enemies with enemy master data are recorded in enemyDieList.
 					AppData.MasterEnemy masterEnemy = die.character.masterEnemy;
@@ -1788,7 +1788,7 @@ namespace Battle
 			// gives damage at 2.5.
 			float timeDamage = delayTime + effectTime - skillEffectTime;
 			// The group ends at the slowest target's reveal, with 0.5s as the minimum.
-			float temp = skillEffectTime;
+			float revealTime = skillEffectTime;
 			foreach (EffectResult result in skillEffectResult.listEffectResult)
 			{
 				if (result.IsSkipShowEffect)
@@ -1797,30 +1797,30 @@ namespace Battle
 				}
 				CharacterControl ch = battle.teams.CharacterByCode(result.target.code);
 				float t = CheckActiveEffect(result, ch, timeDamage, isFever);
-				if (temp < t)
+				if (revealTime < t)
 				{
-					temp = t;
+					revealTime = t;
 				}
 				if (!isFever && result.skillEffect.EffectType == EffectTypeEnum.REMOVE_STATE_EFFECT && charactersRemoveStateEffect.Contains(result.target))
 				{
 					charactersRemoveStateEffect.Remove(result.target);
 					RunUtils.AddTo(Run.After(timeDamage, ch.RemoveBadStatusTextEffect));
 					// Removing a bad state needs at least 1.5s for its text.
-					if (temp < 1.5f)
+					if (revealTime < 1.5f)
 					{
-						temp = 1.5f;
+						revealTime = 1.5f;
 					}
 				}
 			}
 			if (!isFever && skillEffectResult.IsCritical())
 			{
-				float tempCritical = ShowCritical(timeDamage, turn, teamCtr);
-				if (temp < tempCritical)
+				float criticalTime = ShowCritical(timeDamage, turn, teamCtr);
+				if (revealTime < criticalTime)
 				{
-					temp = tempCritical;
+					revealTime = criticalTime;
 				}
 			}
-			delayTime = timeDamage + temp;
+			delayTime = timeDamage + revealTime;
 			bool isChangeCameraParent = false;
 			// Passive bad-state reactions come after the damage reveal and can mark the camera as
 			// moved.
@@ -2740,10 +2740,10 @@ namespace Battle
 								// [2,5,4] starts at 5, length 3.
 								for (int z = 1; z < len; z++)
 								{
-									int temp = result.FilledRainBow[z];
-									if (temp > start)
+									int cell = result.FilledRainBow[z];
+									if (cell > start)
 									{
-										start = temp;
+										start = cell;
 									}
 								}
 								soundRainbow.Play();
