@@ -2579,9 +2579,9 @@ namespace Battle
         public Dictionary<string, PlayerDto> PassPlayer()
         {
             // Only connected members with a non-empty id are passed on.
-            var temp = members.Where(m => !string.IsNullOrEmpty(m.Key) && m.Value.IsConnecting);
+            var connectedMembers = members.Where(m => !string.IsNullOrEmpty(m.Key) && m.Value.IsConnecting);
 
-            return temp.ToDictionary(p => p.Key, p => p.Value.Dto);
+            return connectedMembers.ToDictionary(p => p.Key, p => p.Value.Dto);
         }
 
         [ContextMenu("Cheat coop fill")]
