@@ -262,10 +262,10 @@ namespace Battle
             // nothing was removed, because Remove shifts the following entries down into slot i.
             for (int i = 0; i < currentSprite.Count; )
             {
-                var temp = currentSprite[i];
-                if (!list.Contains(temp))
+                var sprite = currentSprite[i];
+                if (!list.Contains(sprite))
                 {
-                    currentSprite.Remove(temp);
+                    currentSprite.Remove(sprite);
                 }
                 else
                 {
