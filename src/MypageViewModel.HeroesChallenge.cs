@@ -298,12 +298,12 @@ public partial class MypageViewModel : SceneContext
             bool isShow = false;
             var sv = SF.Get<HeroesChallengeService>();
             //open badge end season from next night
-            var obj = sv.GetSeasonReward();
-            if (obj != null)
+            var seasonReward = sv.GetSeasonReward();
+            if (seasonReward != null)
             {
                 // A positive last score reward opens the end-season dialog once and cancels the
                 // repeated check; otherwise the reward is marked handled by id.
-                if (obj.LastScoreReward > 0)
+                if (seasonReward.LastScoreReward > 0)
                 {
                     SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_HEROES_CHALLENGE_END_SEASON, DialogContext.CreateCallBacks(OnEndSeasonHeroesChallenge));
                     isShow = true;
@@ -311,7 +311,7 @@ public partial class MypageViewModel : SceneContext
                 }
                 else
                 {
-                    sv.UpdateChallengeSeasonReward(obj.Id);
+                    sv.UpdateChallengeSeasonReward(seasonReward.Id);
                 }
             }
 
@@ -371,10 +371,10 @@ public partial class MypageViewModel : SceneContext
                         Start_Battle.text = string.Empty;
                         TimeSchedule_Start.text = string.Empty;
                         Reward.text = string.Empty;
-                        var userSession = SF.Get<HeroesChallengeService>().GetCurrentUserSeason();
+                        var currentUserSeason = SF.Get<HeroesChallengeService>().GetCurrentUserSeason();
                         // The sending-reward message is shown only while the user's season is
                         // still in progress.
-                        if (userSession !=null && userSession.StatusType == HeroesChallengeStatus.NONE)
+                        if (currentUserSeason !=null && currentUserSeason.StatusType == HeroesChallengeStatus.NONE)
                         {
                             //set message before time
                             StatisticAndReward.text = GameDefine.TITLE_ARENA_MODE_SENDING_REWARD;
@@ -584,10 +584,10 @@ public partial class MypageViewModel : SceneContext
         {
             for (int i = 0; i < list.Count; i++)
             {
-                var temp = SF.Get<Gamerewardservice>().FindById(list[i].Id);
-                if (temp != null)
+                var gameReward = SF.Get<Gamerewardservice>().FindById(list[i].Id);
+                if (gameReward != null)
                 {
-                    var rwds = SF.Get<GiftboxService>().GameRewardToGift(temp, SourceTypeEnum.NONE, string.Empty, string.Empty);
+                    var rwds = SF.Get<GiftboxService>().GameRewardToGift(gameReward, SourceTypeEnum.NONE, string.Empty, string.Empty);
                     if (rwds != null && rwds.Count > 0)
                     {
                         // Rewards already reached are skipped. E.g. TotalPt 120 with thresholds
