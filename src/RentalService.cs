@@ -649,16 +649,16 @@ public class RentalService : DomainService<UserMonster>, IService
                         return;
                     }
 
-                    UserLeaseReward obj = new UserLeaseReward();
-                    obj.Id = userLeaseObj.Id;
-                    obj.UserRentId = userLeaseObj.UserRentId;
-                    obj.UserMonsterID = userLeaseObj.UserMonsterId;
+                    UserLeaseReward leaseReward = new UserLeaseReward();
+                    leaseReward.Id = userLeaseObj.Id;
+                    leaseReward.UserRentId = userLeaseObj.UserRentId;
+                    leaseReward.UserMonsterID = userLeaseObj.UserMonsterId;
                     // This list is immediately replaced by the lease's own reward list, so both
                     // objects share one list.
-                    obj.RewardList = new List<UserLease.Reward>();
-                    obj.RewardList = userLeaseObj.RewardList;
-                    obj.RentalPoint = userLeaseObj.RentalPoint;
-                    SF.Get<UserLeaseRewardService>().UpdateUserLeaseReward(obj);
+                    leaseReward.RewardList = new List<UserLease.Reward>();
+                    leaseReward.RewardList = userLeaseObj.RewardList;
+                    leaseReward.RentalPoint = userLeaseObj.RentalPoint;
+                    SF.Get<UserLeaseRewardService>().UpdateUserLeaseReward(leaseReward);
 
 
                     // After rewarding, the lease is stored as RELEASE with IsReward set to false.
