@@ -614,7 +614,7 @@ namespace Battle
 			if (!DeviceHelper.IsDeviceMemoryOK())
 				CharacterImageManager.Instance.ClearDynamicCache();
 
-			var gou = 0;
+			var nextIndex = 0;
 			if (!ifirst)
 			{
 				var canShowGause = curMonster.character.hp > 0;
@@ -623,16 +623,16 @@ namespace Battle
                 coopRou.focusPrefab.gameObject.SetActiveIfNot(false);
 				// Advances to the next entry in waits; when it runs past the end, curMonster stays
 				// on the last one and the coop attack resolves below.
-				gou = waits.IndexOf(curMonster);
-				gou++;
+				nextIndex = waits.IndexOf(curMonster);
+				nextIndex++;
 
-				if (gou < waits.Count)
-					curMonster = waits[gou];
+				if (nextIndex < waits.Count)
+					curMonster = waits[nextIndex];
 			}
 			else
 				curMonster = waits[0];
 
-			if (gou < waits.Count)
+			if (nextIndex < waits.Count)
 			{
 				Action<CoopRoulette, Player> action = NextRouletteDie;
 				if (curMonster.character.hp > 0)
