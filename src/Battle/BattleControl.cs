@@ -1961,7 +1961,7 @@ namespace Battle
 
         private float ReliefEffect(float delay)
         {
-            float res = 0f;
+            float reliefDelay = 0f;
             List<Character> relCharacters = PassiveEffectGroup.ActiveMonsterRelief(model);
             List<CharacterControl> effectCharacters = new List<CharacterControl>();
             foreach (var character in relCharacters)
@@ -1981,11 +1981,11 @@ namespace Battle
                 }
 
                 // Relief adds 2 seconds to the wave delay only if at least one ally shows it.
-                res = 2f;
+                reliefDelay = 2f;
                 RunUtil.RunAfter(this, delay, () => { battleUI.reliefStart.Play(); });
             }
 
-            return res;
+            return reliefDelay;
         }
 
         private void DoNextFever(Battle _model, Turn _turn)
