@@ -222,9 +222,9 @@ namespace Battle
 		{
 			get
 			{
-				int a = (activeSkills.FirstOrDefault(s => s.skillStatus.Contains(StatusTypeEnum.FREEZED)) != null) ? 1 : 0;
-				var state = StatusList.Select(s => s.masterStateEffect.StatusType).Distinct();
-				return a + state.Count();
+				int frozenCount = (activeSkills.FirstOrDefault(s => s.skillStatus.Contains(StatusTypeEnum.FREEZED)) != null) ? 1 : 0;
+				var statusTypes = StatusList.Select(s => s.masterStateEffect.StatusType).Distinct();
+				return frozenCount + statusTypes.Count();
 			}
 		}
 
