@@ -336,8 +336,8 @@ namespace Battle
                 // The reward is (base * room bonus + win points) * host multiplier, rounded to two
                 // decimals and then ceiled before conversion. For example, (10*1.5+5)*1.2 gives
                 // 24, times EVRARIO_TO_GOLD.
-                var wwg = Math.Round((BattleConstant.BASE_PVP_REWARD * roomBonus + winPoint) * multiHost, 2);
-                rewardGold.Num = (int)Math.Ceiling(wwg) * BattleConstant.EVRARIO_TO_GOLD;
+                var pvpReward = Math.Round((BattleConstant.BASE_PVP_REWARD * roomBonus + winPoint) * multiHost, 2);
+                rewardGold.Num = (int)Math.Ceiling(pvpReward) * BattleConstant.EVRARIO_TO_GOLD;
                 model.lstDropReward.Add(rewardGold);
                 // The PvP log write is forced onto the main thread.
                 ThreadUtil.ForceRunMainThread(() =>
