@@ -258,7 +258,7 @@ namespace Battle
         
         public MasterStage StageGachi()
         {
-            var res = new MasterStage();
+            var stage = new MasterStage();
             var arenaService = SF.Get<ArenaService>();
             var trainingArenaService = SF.Get<TrainingArenaService>();
             var config = SF.Get<MasterAppSettingService>().GetConfig<ArenaConfig>();
@@ -273,8 +273,8 @@ namespace Battle
             // With no config the returned stage has default background, sound and item values.
             if (config != null)
             {
-                res.BackgroundId = config.BackgroundId;
-                res.BackgroundSoundId = config.BattleBgSoundId;
+                stage.BackgroundId = config.BackgroundId;
+                stage.BackgroundSoundId = config.BattleBgSoundId;
                 
                 if (trainingArenaService.CurrentStep == TrainingArenaTutorialStageEnum.COMPLETED)
                 {
@@ -285,8 +285,8 @@ namespace Battle
 		                if (currUser.IsPlayOff && !arenaService.CheckLastDaySeason() || currUser.IsMasterLeague)
 		                {
 			                //BG and BGM for Master League Playoff and Qualification
-			                res.BackgroundId = config.MasterLeagueBgId;
-			                res.BackgroundSoundId = config.MasterLeagueBattleBgmId;
+			                stage.BackgroundId = config.MasterLeagueBgId;
+			                stage.BackgroundSoundId = config.MasterLeagueBattleBgmId;
 		                }
 	                }
                 }
@@ -295,15 +295,15 @@ namespace Battle
                 // overrides whatever was chosen above.
                 if (trainingArenaService.CurrentStep < TrainingArenaTutorialStageEnum.TRAINING_TUTORIAL_A_STEP_5)
                 {
-                    res.BackgroundSoundId = StagePvP().BackgroundSoundId;
+                    stage.BackgroundSoundId = StagePvP().BackgroundSoundId;
                 }
                 
                 // The cast to byte keeps only the low 8 bits of ArenaItemNum.
-                res.ItemNum = (byte)config.ArenaItemNum;
-                res.ItemTypeList = config.ArenaItemTypeList;
+                stage.ItemNum = (byte)config.ArenaItemNum;
+                stage.ItemTypeList = config.ArenaItemTypeList;
             }
 
-            return res;
+            return stage;
         }
 
 		/// <summary>
