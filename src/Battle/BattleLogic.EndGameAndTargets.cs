@@ -433,8 +433,8 @@ namespace Battle
 
   				if (!turn.iSkip && turn.info.type != TurnEnum.NextWave)
   				{
-  					var rs = BattleService.GetRouletteItem(model, turn, -1);
-  					model.TeamOf(turn.info.team).RouletteItems.Remove(rs);
+  					var usedItem = BattleService.GetRouletteItem(model, turn, -1);
+  					model.TeamOf(turn.info.team).RouletteItems.Remove(usedItem);
 
   					model.TeamOf(turn.info.team).RouletteItems.RemoveAll(s => s.IsItem2 && s.EffectCycle == 0);
   				}
