@@ -165,8 +165,8 @@ public partial class MypageViewModel : SceneContext
 
     public void OnClickChallengeMission()
     {
-        var c = SF.Get<ChallengeMissionService>().GetNextInCompleteMission();
-        if (c != null)
+        var nextMission = SF.Get<ChallengeMissionService>().GetNextInCompleteMission();
+        if (nextMission != null)
         {
             // Remembers that the detail was opened so ShowChallengeMissionDetail re-shows it on
             // later visits.
@@ -174,7 +174,7 @@ public partial class MypageViewModel : SceneContext
             {
                 SF.Get<UserPreferenceService>().SetBool(GameDefine.IS_SHOW_CHALLENGE_MISSION_DETAIL, true);
             }
-            DialogChallengeMissionDetailViewModel.ShowChallengMissionDetail(c, false);
+            DialogChallengeMissionDetailViewModel.ShowChallengMissionDetail(nextMission, false);
         }
     }
 
@@ -193,11 +193,11 @@ public partial class MypageViewModel : SceneContext
         // this run.
         if (SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_SHOW_CHALLENGE_MISSION_DETAIL, false) && !CommonLogicManager.Instance.IsShowChallengeMissonDetail)
         {
-            var c = SF.Get<ChallengeMissionService>().GetNextInCompleteMission();
-            if (c != null)
+            var nextMission = SF.Get<ChallengeMissionService>().GetNextInCompleteMission();
+            if (nextMission != null)
             {
                 //Handle for user reboot app again
-                if (!isForceApp && c.IsNotReshowPopup)
+                if (!isForceApp && nextMission.IsNotReshowPopup)
                 {
                     DialogChallengeMissionDetailViewModel.HideChallengeMissionDetail();
                     SF.Get<UserPreferenceService>().SetBool(GameDefine.IS_SHOW_CHALLENGE_MISSION_DETAIL, false);
@@ -207,7 +207,7 @@ public partial class MypageViewModel : SceneContext
                     // Set before showing so repeated calls within the run do not open the dialog
                     // again.
                     CommonLogicManager.Instance.IsShowChallengeMissonDetail = true;
-                    DialogChallengeMissionDetailViewModel.ShowChallengMissionDetail(c, false);
+                    DialogChallengeMissionDetailViewModel.ShowChallengMissionDetail(nextMission, false);
                 }
             }
             else
