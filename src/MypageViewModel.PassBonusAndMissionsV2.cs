@@ -555,11 +555,11 @@ public partial class MypageViewModel : SceneContext
             }
         }
 
-        var missionOnes = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
-        if (missionOnes != null)
+        var userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
+        if (userMission != null)
         {
-            _pushMission13 = missionOnes.MasterMission;
-            if (missionOnes.StatusType != MissionStatusTypeEnum.COMPLETED)
+            _pushMission13 = userMission.MasterMission;
+            if (userMission.StatusType != MissionStatusTypeEnum.COMPLETED)
             {
                 LockBooking(true);
             }
@@ -569,13 +569,13 @@ public partial class MypageViewModel : SceneContext
             }
         }
 
-        missionOnes = missionService.GetUserMission(GameDefine.MISSION_VER2_18);
-        if (missionOnes != null)
+        userMission = missionService.GetUserMission(GameDefine.MISSION_VER2_18);
+        if (userMission != null)
         {
             // isFinalMission is true only when the thirteenth mission's gift was handled in this
             // same pass, so battle unlocks in the same call that grants it.
-            CheckStatusBtnBattle(missionOnes, isFinalMission);
-            if (missionOnes.StatusType == MissionStatusTypeEnum.COMPLETED)
+            CheckStatusBtnBattle(userMission, isFinalMission);
+            if (userMission.StatusType == MissionStatusTypeEnum.COMPLETED)
             {
                 CheckShowListPopupIntroduceGame(false);
 
