@@ -721,9 +721,9 @@ public class RentalService : DomainService<UserMonster>, IService
         int friendPoint = (int)Math.Round(strengthenBLResult.OverExp / 10d);
         // Friend points are capped at 2000, so 25000 left-over exp gives 2500, which is stored as
         // 2000.
-        int tempPoint = friendPoint >= 2000 ? 2000 : friendPoint;
+        int cappedFriendPoint = friendPoint >= 2000 ? 2000 : friendPoint;
 
-        List<UserGift> listUserReward = userGiftService.SendGift(userLeaseObj, tempPoint, false);
+        List<UserGift> listUserReward = userGiftService.SendGift(userLeaseObj, cappedFriendPoint, false);
 
         string userMonsterId = string.Empty;
         string monsterId = string.Empty;
@@ -737,7 +737,7 @@ public class RentalService : DomainService<UserMonster>, IService
         // The reward action records the capped friend points, not the raw amount.
         RentalRewardAction action = new RentalRewardAction(userLeaseObj.Id, userLeaseObj.UserRentId,
                                         userMonsterId, monsterId, monsterName, userLeaseObj.MonsterReturnTime,
-                                        tempPoint, userLeaseObj.RewardList);
+                                        cappedFriendPoint, userLeaseObj.RewardList);
         ActionWriter writer = ActionWriter.InitWithAction(action);
         writer.Write();
 
@@ -749,7 +749,7 @@ public class RentalService : DomainService<UserMonster>, IService
             .Append("monster_id", monsterId)
             .Append("monster_name", monsterName)
             .Append("return_time", userLeaseObj.MonsterReturnTime)
-            .Append("friend_point", tempPoint);
+            .Append("friend_point", cappedFriendPoint);
         // The reward list is added to the event only when it has entries.
         if (userLeaseObj.RewardList != null && userLeaseObj.RewardList.Count > 0) {
             List<object> rewardList = new List<object>();
