@@ -2702,9 +2702,9 @@ namespace Battle
 
         public void LoadSkeletons(List<Character> characters, System.Action callBack = null)
         {
-            var abs = characters.Select(c => c.AssetBundleId).Distinct().ToList();
+            var assetBundleIds = characters.Select(c => c.AssetBundleId).Distinct().ToList();
             string print = "SkeletonAbIDS ";
-            abs.ForEach(i => { print += string.Empty + i + ","; });
+            assetBundleIds.ForEach(i => { print += string.Empty + i + ","; });
             // If skeletons are not all loaded within 30 seconds, the callback runs anyway and is
             // then set to null, so it runs at most once.
             Run timeOut = RunUtils.AddTo(Run.After(30, () =>
@@ -2719,15 +2719,15 @@ namespace Battle
                 callBack = null;
             }));
             // With no bundles to load, the callback runs at once.
-            if (abs.Count == 0)
+            if (assetBundleIds.Count == 0)
             {
                 RunUtils.AbortSafe(timeOut);
                 ActionUtils.Exec(callBack);
                 return;
             }
 
-            var checkLst = new List<string>(abs);
-            abs.ForEach(r =>
+            var checkLst = new List<string>(assetBundleIds);
+            assetBundleIds.ForEach(r =>
             {
                 AssetBundleManager.Instance.LoadSkeleton(r, (s) =>
                 {
