@@ -63,7 +63,7 @@ public partial class HeroesChallengeService
             }
         };
         UserGuild guild = SF.Get<GuildService>().GetMyGuildInData();
-        Dictionary<string, object> body2 = new Dictionary<string, object>
+        Dictionary<string, object> requestBody = new Dictionary<string, object>
         {
             {"season_id", SeasonIdValue(seasonId)},
             {"guild_id", guild != null ? guild.GuildId : string.Empty},
@@ -71,15 +71,15 @@ public partial class HeroesChallengeService
         };
         if (model != null)
         {
-            body2.Add("area_id", model.Area != null ? model.Area.Id : string.Empty);
-            body2.Add("stage_id", model.stage != null ? model.stage.Id : string.Empty);
+            requestBody.Add("area_id", model.Area != null ? model.Area.Id : string.Empty);
+            requestBody.Add("stage_id", model.stage != null ? model.stage.Id : string.Empty);
             if (model.FinalResult != null)
             {
-                body2.Add("final_result", model.FinalResult.ToDict());
-                body2.Add("score", model.FinalResult.TotalScore);
+                requestBody.Add("final_result", model.FinalResult.ToDict());
+                requestBody.Add("score", model.FinalResult.TotalScore);
             }
         }
-        api.Body = body2;
+        api.Body = requestBody;
         api.Request();
     }
 }
