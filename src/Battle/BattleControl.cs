@@ -1141,16 +1141,16 @@ namespace Battle
             }
 
             //Show score wave
-            var wR = model.FinalResult.WaveResults[currentWaveIndex];
-            if (wR != null)
+            var waveResult = model.FinalResult.WaveResults[currentWaveIndex];
+            if (waveResult != null)
             {
                 var dataGsb = new DataGSB();
                 dataGsb.stageName = model.Area.Title;
-                dataGsb.HeroChallengeWaveResult = wR;
+                dataGsb.HeroChallengeWaveResult = waveResult;
                 dataGsb.HeroChallengeFinalResult = model.FinalResult;
                 dataGsb.isFinal = model.waves.Count == 0;
                 dataGsb.isWin = false;
-                dataGsb.wave = wR.WaveId.ToString();
+                dataGsb.wave = waveResult.WaveId.ToString();
                 if (isShow)
                 {
                     instance.DialogBattleScoreDetail.ShowDetail(dataGsb);
