@@ -706,26 +706,26 @@ namespace Battle
   				return null;
   			}
 
-  			Character res = null;
+  			Character selected = null;
   			if (isRandomSelect)
   			{
-  				res = EnemySelectTarget(attribute, character, targets, model);
+  				selected = EnemySelectTarget(attribute, character, targets, model);
   			}
   			else
   			{
   				// Picks the lowest effective endurance: HP × Def divided by the attribute
   				// resistance. Long math keeps the product from overflowing.
   				var ordered = targets.OrderBy(s =>  (long)s.hp * (long)s.Def / DamageFormular.GetResitAttribute(attribute, s.attribute));
-                res = ordered.ElementAt(0);
+                selected = ordered.ElementAt(0);
   			}
 
-  			return res;
+  			return selected;
   		}
 
   		
 		private static Character EnemySelectTarget(AttributeTypeEnum attribute, Character character, List<Character> targets, Battle model)
 		{
-			Character res = null;
+			Character selected = null;
 			List<MasterEnemy.RuleSelectTarget> rules = character.RuleSelectTargets;
 			foreach (var rule in rules)
 			{
@@ -733,7 +733,7 @@ namespace Battle
 				{
 					case RuleType.HIGHEST_DAMAGE:
 						{
-							Dictionary<Character, long> dic = new Dictionary<Character, long>();
+							Dictionary<Character, long> damageByTarget = new Dictionary<Character, long>();
 							var skill = model.curTurn.useSkill;
 							if (skill != null)
 							{
@@ -753,13 +753,13 @@ namespace Battle
 
 									// Damage results are negative values, so they are negated to
 									// rank the targets.
-									long dam = -1L*lstEffectResult.Sum(s => s.value);
-									dic.Add(target,dam);
+									long damage = -1L*lstEffectResult.Sum(s => s.value);
+									damageByTarget.Add(target,damage);
 								}
 
 								// Only returns here when a skill is in use. Otherwise the next
 								// rule is tried.
-								var first = dic.OrderByDescending(s => s.Value).FirstOrDefault();
+								var first = damageByTarget.OrderByDescending(s => s.Value).FirstOrDefault();
 								return first.Key;
 							}
 						}
@@ -784,7 +784,7 @@ namespace Battle
 				}
 			}
 
-			if (res == null)
+			if (selected == null)
 			{
 				System.Random rd = new System.Random(GetRandomSeed(model, BattleSeed.SELECT_TARGET));
 				try
@@ -793,16 +793,16 @@ namespace Battle
 					// Returns an index from 0 to Count - 1, found through an offset range. The
 					// catch falls back to a plain draw.
 					int idx = rd.Next(start, start + targets.Count) - start;
-					res = targets[idx];
+					selected = targets[idx];
 				}
 				catch (Exception)
 				{
 					var idx = rd.Next(0, targets.Count);
-					res = targets[idx];
+					selected = targets[idx];
 				}
 			}
 
-			return res;
+			return selected;
 		}
 	}
 }
