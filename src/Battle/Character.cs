@@ -450,31 +450,31 @@ namespace Battle
 			// Clamping after each step makes the result order-dependent, hence the timestamp sort.
 			// For example +5, +3, -4 under -6..6 gives 5, 6, 2 rather than 4.
 			sortList = sortList.OrderBy<SortChangeParameter, long>((SortChangeParameter p) => p.TimeStamp).ToList();
-			int num = 0;
+			int rank = 0;
 			// The last limit passive in the list wins when several exist.
 			var limitState = PassiveEffectList.LastOrDefault(s => s.passiveEffect.EffectType == PassiveEffectTypeEnum.LIMIT_PARAMETER_RANK);
 			for (int i = 0; i < sortList.Count; i++)
 			{
-				SortChangeParameter val = sortList[i];
-				num += val.Value;
+				SortChangeParameter change = sortList[i];
+				rank += change.Value;
 				if (isCriticalType)
 				{
-					num = Mathf.Clamp(num, -3, 3);
+					rank = Mathf.Clamp(rank, -3, 3);
 				}
 				else
 				{
 					if (limitState != null)
 					{
-						num = Mathf.Clamp(num, limitState.passiveEffect.MinRank, limitState.passiveEffect.MaxRank);
+						rank = Mathf.Clamp(rank, limitState.passiveEffect.MinRank, limitState.passiveEffect.MaxRank);
 					}
 					else
 					{
-						num = Mathf.Clamp(num, -6, 6);
+						rank = Mathf.Clamp(rank, -6, 6);
 					}
 				}
 			}
 
-			return num;
+			return rank;
 		}
 
 		public bool HasSleepStatus()
