@@ -1068,7 +1068,7 @@ namespace Battle
 		void OnSpawnEffect(Vector3 from, GameObject go)
 		{
             soundGaugeUp.Play();
-			GameObject missile = (GameObject)Instantiate(go);
+			GameObject missile = Instantiate(go);
 			HomingMissile hm = missile.GetComponent<HomingMissile>();
 			hm.target = _targetGauge;
 			hm.hasSplit = false;
