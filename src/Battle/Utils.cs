@@ -132,7 +132,7 @@ namespace Battle
                 Run.ShowMsgError("Battle", "Prefab not found: " + path);
                 return null;
             }
-            GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject obj = UnityEngine.Object.Instantiate(prefab);
             if (parent != null)
             {
                 obj.transform.SetParent(parent, false);
@@ -371,7 +371,7 @@ namespace Battle
             {
                 return null;
             }
-            GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject obj = UnityEngine.Object.Instantiate(prefab);
             if (parent != null)
             {
                 obj.transform.SetParent(parent, false);
