@@ -157,14 +157,14 @@ namespace Battle
                 character.ShowThink(!character.Player.IsMine);
             }
 
-            var f = turnUi.TimeUp(true);
+            var delay = turnUi.TimeUp(true);
             // The tutorial adds 1.5 s when the next turn belongs to the other team.
             if (TutorialService.IsTutorial() && turn.info.team != battle.battleUI.lstTurn.info.team)
             {
                 // Add more time because next player is enemy
-                f += 1.5f;
+                delay += 1.5f;
             }
-            Run.After(f, () =>
+            Run.After(delay, () =>
             {
                 if (!character.IsNpc())
                 {
@@ -261,10 +261,10 @@ namespace Battle
 
             if (battle.Mine.Master)
             {
-                var tut = TutorialService.IsTutorial();
+                var isTutorial = TutorialService.IsTutorial();
                 // In the tutorial an enemy acting after the player's turn waits the tutorial delay
                 // before spinning.
-                if (tut && (battle.battleUI.lstTurn.character.team == battle.Mine.team)) //als player turn
+                if (isTutorial && (battle.battleUI.lstTurn.character.team == battle.Mine.team)) //als player turn
                 {
                     Run.After(TutorialService.DelayTurnTime(), () =>
                     {
@@ -276,7 +276,7 @@ namespace Battle
                 {
                     character.roulette.RunAuto(idx, c);
 
-                    if (tut)
+                    if (isTutorial)
                     {
                         TutorialManager.Instance.PauseDownloadThread = true;
                     }
