@@ -1109,15 +1109,15 @@ public partial class MypageViewModel : SceneContext
 
         userShougoService.CheckUnlockShougou();
 
-        var list = new List<string>();
+        var userIds = new List<string>();
         // The request list always holds exactly one id, the current user's. FindOne must return a
         // user here or this throws.
-        list.Add(userInfoService.FindOne().Id);
+        userIds.Add(userInfoService.FindOne().Id);
 
         // The common user info refresh starts before the listeners are registered. Rental, lease
         // and gift changes that arrive during the request are still caught, because the callback
         // only triggers a data sync.
-        userInfoCommonService.GetUserInfoCommonFromServer(list, OnUpdateDone);
+        userInfoCommonService.GetUserInfoCommonFromServer(userIds, OnUpdateDone);
 
         this.RegisterListener<AppData.UserRental>(OnUserRentalChange);
         this.RegisterListener<AppData.UserLease>(OnUserLeaseChange);
@@ -1125,16 +1125,16 @@ public partial class MypageViewModel : SceneContext
         // Touch input on this page stays off for the whole tutorial, so only tutorial-driven
         // actions can advance it. GetComponent returns null without a GraphicRaycaster on the same
         // object, and the next line would then throw.
-        var gr = GetComponent<GraphicRaycaster>();
-        gr.enabled = !TutorialService.IsTutorial();
+        var raycaster = GetComponent<GraphicRaycaster>();
+        raycaster.enabled = !TutorialService.IsTutorial();
     }
 
     public void UpdateUserCommonInfo()
     {
-        var list = new List<string>();
-        list.Add(userInfoService.FindOne().Id);
+        var userIds = new List<string>();
+        userIds.Add(userInfoService.FindOne().Id);
 
-        userInfoCommonService.GetUserInfoCommonFromServer(list, OnUpdateDone);
+        userInfoCommonService.GetUserInfoCommonFromServer(userIds, OnUpdateDone);
     }
 
     /// <summary>
