@@ -262,18 +262,18 @@ namespace Battle
 			if  (_char.priority > 0)
 				return _char.priority;
 
-			Dictionary<string, int> cps = new Dictionary<string, int>();
-			cps.Add("E1", 1);
-			cps.Add("E2", 2);
-			cps.Add("E3", 3);
-			cps.Add("M1", 1);
-			cps.Add("M2", 2);
-			cps.Add("M3", 3);
-			foreach(var pair in cps)
+			Dictionary<string, int> priorityByCode = new Dictionary<string, int>();
+			priorityByCode.Add("E1", 1);
+			priorityByCode.Add("E2", 2);
+			priorityByCode.Add("E3", 3);
+			priorityByCode.Add("M1", 1);
+			priorityByCode.Add("M2", 2);
+			priorityByCode.Add("M3", 3);
+			foreach(var pair in priorityByCode)
 			{
 				if  (_char.code.Contains(pair.Key))
 				{
-					return cps[pair.Key];
+					return priorityByCode[pair.Key];
 				}
 			}
 			// Unmatched codes are logged and fall back to priority 1.
