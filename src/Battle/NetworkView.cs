@@ -314,10 +314,10 @@ namespace Battle
         /// </summary>
         public void KeyOf(OnRpcBytes rpc, Action<int, RpcFunc> key, Action error = null)
         {
-            var ks = rpcs.Where(r => r.Value.rpc == rpc).ToList();
-            if (ks.Count > 0)
+            var matches = rpcs.Where(r => r.Value.rpc == rpc).ToList();
+            if (matches.Count > 0)
             {
-                if (key != null) key(ks[0].Key, ks[0].Value);
+                if (key != null) key(matches[0].Key, matches[0].Value);
             }
             else
             {
