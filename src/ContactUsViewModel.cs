@@ -39,32 +39,32 @@ public class ContactUsViewModel : DialogContext
 	public override void AfterShow()
 	{
 		base.AfterShow();
-		// Scales the 1136-high design layout to the screen: num converts design units to pixels,
-		// num2 is the design width at the screen's aspect. On 640x1136 both factors give num=1,
-		// num2=640.
-		float num = (float)Screen.height / 1136f;
-		float num2 = 1136f / (float)Screen.height * (float)Screen.width;
-		int num3 = (int)((webviewRect.anchoredPosition.x + num2 / 2f) * num);
-		int num4 = (int)(webviewRect.anchoredPosition.y * num * -1f);
-		int num5 = (int)(webviewRect.sizeDelta.x * num);
-		int num6 = (int)(webviewRect.sizeDelta.y * num + (float)Screen.height);
+		// Scales the 1136-high design layout to the screen: scale converts design units to pixels,
+		// designWidth is the design width at the screen's aspect. On 640x1136 both factors give scale=1,
+		// designWidth=640.
+		float scale = (float)Screen.height / 1136f;
+		float designWidth = 1136f / (float)Screen.height * (float)Screen.width;
+		int left = (int)((webviewRect.anchoredPosition.x + designWidth / 2f) * scale);
+		int top = (int)(webviewRect.anchoredPosition.y * scale * -1f);
+		int width = (int)(webviewRect.sizeDelta.x * scale);
+		int height = (int)(webviewRect.sizeDelta.y * scale + (float)Screen.height);
 		// On this resolution the margins come from the rect's real screen corners instead: corner
 		// 0 is bottom-left, 1 top-left, 2 top-right, and y is flipped because screen y grows
 		// upward.
 		if (GameUtil.bIsIphoneX_Resolution)
 		{
-			Vector3[] array = new Vector3[4];
-			webviewRect.GetWorldCorners(array);
-			Vector3 vector = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(array[0]);
-			Vector3 vector2 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(array[1]);
-			Vector3 vector3 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(array[2]);
-			num3 = (int)vector.x;
-			num4 = (int)((float)Screen.height - vector2.y);
-			num5 = (int)(vector3.x - vector2.x);
-			num6 = (int)(vector2.y - vector.y);
+			Vector3[] corners = new Vector3[4];
+			webviewRect.GetWorldCorners(corners);
+			Vector3 bottomLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[0]);
+			Vector3 topLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[1]);
+			Vector3 topRight = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[2]);
+			left = (int)bottomLeft.x;
+			top = (int)((float)Screen.height - topLeft.y);
+			width = (int)(topRight.x - topLeft.x);
+			height = (int)(topLeft.y - bottomLeft.y);
 		}
 		web = new WebViewAndroid();
-		web.SetMargins(num3, num4, num5, num6);
+		web.SetMargins(left, top, width, height);
 		// Load errors are reported by name to the SceneManager object, so that object's name and
 		// its ShowWebViewLoadError method must stay in step with this string.
 		web.SetCallbackError(SceneManager.Instance.gameObject.name, "ShowWebViewLoadError");
@@ -129,14 +129,14 @@ public class ContactUsViewModel : DialogContext
 	private void OpenUrl()
 	{
 		// The customer id is appended only when a user record with a non-empty id exists.
-		string text = string.Format("{0}/web/page?id={1}&{2}", SettingHelper.SERVER_URL, urlId, SettingHelper.WebParam());
+		string url = string.Format("{0}/web/page?id={1}&{2}", SettingHelper.SERVER_URL, urlId, SettingHelper.WebParam());
 		UserInfoService userInfoService = SF.Get<UserInfoService>();
 		AppData.UserInfo userInfo = userInfoService.FindOne();
 		if (userInfo != null && !string.IsNullOrEmpty(userInfo.CustomerId))
 		{
-			text = text + "&customerId=" + userInfo.CustomerId;
+			url = url + "&customerId=" + userInfo.CustomerId;
 		}
-		webviewUrl = text;
+		webviewUrl = url;
 		// The title falls back to the news label when the page id has no master entry.
 		AppData.MasterPage masterPage = pageService.FindById(urlId);
 		if (masterPage != null)
