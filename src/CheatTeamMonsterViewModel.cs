@@ -227,7 +227,7 @@ public class CheatTeamMonsterViewModel : SceneContext
     
     public bool CheckTeam()
     {
-        bool flag = false;
+        bool isTeamFull = false;
         if (MonsterDetailInfor1.UserMonster != null
             && MonsterDetailInfor2.UserMonster != null
             && MonsterDetailInfor3.UserMonster != null
@@ -235,24 +235,24 @@ public class CheatTeamMonsterViewModel : SceneContext
             && MonsterDetailInfor5.UserMonster != null
             && MonsterDetailInfor6.UserMonster != null)
         {
-            flag = true;
+            isTeamFull = true;
         }
 
-        return flag;
+        return isTeamFull;
     }
     
     public bool CheckTeamSingle()
     {
-        bool flag = false;
+        bool isTeamFull = false;
         if (MonsterDetailInfor1.UserMonster != null
             && MonsterDetailInfor2.UserMonster != null
             && MonsterDetailInfor3.UserMonster != null
             && MonsterDetailInfor04.UserMonster != null)
         {
-            flag = true;
+            isTeamFull = true;
         }
 
-        return flag;
+        return isTeamFull;
     }
 
     public void Exit()
