@@ -142,12 +142,11 @@ public class CRMService : DomainService<UserCRMEvent>, IService {
     /// </summary>
     public List<MasterCRMEvent> ListAvailableEvent()
     {
-        var list = CrmEventCrud.GetListAll()
+        return CrmEventCrud.GetListAll()
                 .Where(e => e.IsReception && !e.IsFullMemberReception && e.IsTimeAvailable() && !IsFullReward(e) && IsFilterEvent(e))
                 .OrderByDescending(e => e.Priority)
                 .ThenBy(e => e.StartDate)
                 .ToList();
-        return list;
     }
 
     /// <summary>
@@ -166,12 +165,11 @@ public class CRMService : DomainService<UserCRMEvent>, IService {
     /// the server or fully rewarded for this player. Both lists use the same ordering.
     /// </summary>
     public List<MasterCRMEvent> ListFullEvent () {
-        var list = CrmEventCrud.GetListAll()
+        return CrmEventCrud.GetListAll()
             .Where(e => e.IsReception && e.IsTimeAvailable() && (e.IsFullMemberReception || IsFullReward(e)) && IsFilterEvent(e))
             .OrderByDescending(e => e.Priority)
             .ThenBy(e => e.StartDate)
             .ToList();
-        return list;
     }
 
     /// <summary>
