@@ -219,10 +219,10 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 			}
 			else
 			{
-				object obj = Json.Deserialize(item.Serialize());
-				if (obj != null)
+				object parsed = Json.Deserialize(item.Serialize());
+				if (parsed != null)
 				{
-					result.Add(obj);
+					result.Add(parsed);
 				}
 			}
 		}
