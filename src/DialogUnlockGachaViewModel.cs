@@ -144,7 +144,7 @@ public class DialogUnlockGachaViewModel : DialogContext
 			{
 				controlUI.ShowEffectForUnlockGuild(false);
 				// Clears the stored flag so the guild unlock banner is not shown again.
-				SF.Get<UserPreferenceService>().SetInt(GameDefine.SHOW_UNLOCK_GUILD, (int)0);
+				SF.Get<UserPreferenceService>().SetInt(GameDefine.SHOW_UNLOCK_GUILD, 0);
 			}
         }
     }
