@@ -119,7 +119,7 @@ public class DialogCheatMonsterViewModel : DialogContext
     /// </summary>
     void InitListCheat()
     {
-        var array = ArrayAllCheat();
+        var allCheats = ArrayAllCheat();
 
         DefaultList0.Clear();
         DefaultList1.Clear();
@@ -128,22 +128,22 @@ public class DialogCheatMonsterViewModel : DialogContext
         ListCheat1.Clear();
 
 
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < allCheats.Length; i++)
         {
-            DefaultList0.Add((CheatMonsterTypeEnum)array.GetValue(i));
-            ListCheat0.Add((CheatMonsterTypeEnum)array.GetValue(i));
+            DefaultList0.Add((CheatMonsterTypeEnum)allCheats.GetValue(i));
+            ListCheat0.Add((CheatMonsterTypeEnum)allCheats.GetValue(i));
         }
 
     }
 
     Array ArrayAllCheat()
     {
-        var array = Enum.GetValues(typeof(CheatMonsterTypeEnum));
+        var allCheats = Enum.GetValues(typeof(CheatMonsterTypeEnum));
         CheatEnumComparer comparer = new CheatEnumComparer();
         // Enum.GetValues gives values in numeric order; this sorts them by lowercase name, so
         // AddMonster, AddMonsterWithConfig, Exit.
-        Array.Sort(array, comparer);
-        return array;
+        Array.Sort(allCheats, comparer);
+        return allCheats;
     }
 
     public void OnChangeInputSearch()
@@ -184,21 +184,21 @@ public class DialogCheatMonsterViewModel : DialogContext
 
     void ChangeRecommend(string text)
     {
-        var array = GetRecommends(text);
+        var recommends = GetRecommends(text);
 
         // Only the visible tab's list is filtered; the other keeps its contents.
         switch (Tab)
         {
             case 0:
                 ListCheat0.Clear();
-                foreach (var item in array)
+                foreach (var item in recommends)
                 {
                     ListCheat0.Add(item);
                 }
                 break;
             case 1:
                 ListCheat1.Clear();
-                foreach (var item in array)
+                foreach (var item in recommends)
                 {
                     ListCheat1.Add(item);
                 }
@@ -210,7 +210,7 @@ public class DialogCheatMonsterViewModel : DialogContext
 
     List<CheatMonsterTypeEnum> GetRecommends(string text)
     {
-        var list = new List<CheatMonsterTypeEnum>();
+        var matches = new List<CheatMonsterTypeEnum>();
         var lowText = text.Trim().ToLower();
         // Splitting on single spaces keeps empty pieces when words are separated by two spaces,
         // and an empty piece matches every name.
@@ -219,22 +219,22 @@ public class DialogCheatMonsterViewModel : DialogContext
         //search result
         if (listSearch.Length <= 1)
         {
-            var array = ArrayAllCheat();
-            foreach (CheatMonsterTypeEnum item in array)
+            var allCheats = ArrayAllCheat();
+            foreach (CheatMonsterTypeEnum item in allCheats)
             {
                 var lowItem = item.ToString().ToLower();
                 // Matches both ways, so "addmonsterwithconfigx" still finds AddMonsterWithConfig
                 // and "add" finds both Add entries.
                 if (lowItem.Contains(lowText) || lowText.Contains(lowItem))
                 {
-                    list.Add(item);
+                    matches.Add(item);
                 }
             }
         }
         else
         {
-            var array = ArrayAllCheat();
-            foreach (CheatMonsterTypeEnum item in array)
+            var allCheats = ArrayAllCheat();
+            foreach (CheatMonsterTypeEnum item in allCheats)
             {
                 var lowItem = item.ToString().ToLower();
                 var countTrue = 0;
@@ -249,12 +249,12 @@ public class DialogCheatMonsterViewModel : DialogContext
                 // AddMonsterWithConfig.
                 if (countTrue == listSearch.Length)
                 {
-                    list.Add(item);
+                    matches.Add(item);
                 }
             }
         }
 
-        return list;
+        return matches;
     }
 
     public void ItemClick(CheatMonsterTypeEnum val)
