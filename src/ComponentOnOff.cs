@@ -93,15 +93,15 @@ public class ComponentOnOff : MonoBehaviour
 	}
 	void Components<T>() where T : Behaviour
 	{
-		List<Behaviour> list = new List<Behaviour>();
+		List<Behaviour> behaviours = new List<Behaviour>();
 		// Replaces the whole list with every active object of type T, so components assigned in
 		// the inspector are lost after any of these buttons.
-		T[] array = FindObjectsOfType<T>();
-		foreach (T item in array)
+		T[] found = FindObjectsOfType<T>();
+		foreach (T item in found)
 		{
-			list.Add(item);
+			behaviours.Add(item);
 		}
-		components = list.ToArray();
+		components = behaviours.ToArray();
 	}
 	bool Btn(string text)
 	{
