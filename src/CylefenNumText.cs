@@ -109,13 +109,13 @@ public class CylefenNumText : MonoBehaviour
 					else
 					{
 						//Objがまだ残ってたら消す.
-						var obj = listNum[i].gameObject;
+						var digitObject = listNum[i].gameObject;
 						// Extra images are removed without advancing i; loopLength shrinks
 						// instead, so the next item moves into slot i.
 						listNum.RemoveAt(i);
-						if (obj != null)
+						if (digitObject != null)
 						{
-							GameUtil.DestroyObj(obj);
+							GameUtil.DestroyObj(digitObject);
 						}
 						//ループ再下調整
 						loopLength--;
