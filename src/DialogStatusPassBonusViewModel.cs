@@ -254,9 +254,9 @@ public class DialogStatusPassBonusViewModel : DialogContext
 		if (nextReward != null)
 		{
 			IsShowCurrentReward = true;
-			List<RewardPassBonusIcon> list = new List<RewardPassBonusIcon>();
-			GetRewardItem(nextReward, list, false, true);
-			foreach (RewardPassBonusIcon item in list)
+			List<RewardPassBonusIcon> icons = new List<RewardPassBonusIcon>();
+			GetRewardItem(nextReward, icons, false, true);
+			foreach (RewardPassBonusIcon item in icons)
 			{
 				ListNextReward.Add(item);
 			}
@@ -277,33 +277,33 @@ public class DialogStatusPassBonusViewModel : DialogContext
 		if (preReward != currentIndex)
 		{
 			ListReward.Clear();
-			int num = 0;
-			List<RewardPassBonus> list = new List<RewardPassBonus>();
+			int dayIndex = 0;
+			List<RewardPassBonus> rewards = new List<RewardPassBonus>();
 			List<AppData.MasterGameReward> currentListRewardExceptNext = passBonusService.GetCurrentListRewardExceptNext();
 			for (int i = 0; i < currentListRewardExceptNext.Count; i++)
 			{
 				// Entries before currentIndex are marked as already received.
-				bool flag = i < currentIndex;
+				bool isGotReward = i < currentIndex;
 				// Skips the day number of the current day, whose reward is shown as the next
 				// reward. With currentIndex 2 the labels run 1, 2, 4, 5 and so on.
-				if (num == currentIndex)
+				if (dayIndex == currentIndex)
 				{
-					num++;
+					dayIndex++;
 				}
-				List<RewardPassBonusIcon> list2 = new List<RewardPassBonusIcon>();
-				GetRewardItem(currentListRewardExceptNext[i], list2, flag, false, num + 1);
-				list.Add(new RewardPassBonus((num + 1).ToString(), list2, flag));
-				num++;
+				List<RewardPassBonusIcon> icons = new List<RewardPassBonusIcon>();
+				GetRewardItem(currentListRewardExceptNext[i], icons, isGotReward, false, dayIndex + 1);
+				rewards.Add(new RewardPassBonus((dayIndex + 1).ToString(), icons, isGotReward));
+				dayIndex++;
 			}
 			// Puts upcoming days first, then received days in reverse. With currentIndex 2 and
-			// four entries the order is list[2], list[3], list[1], list[0].
-			for (int j = currentIndex; j < list.Count; j++)
+			// four entries the order is rewards[2], rewards[3], rewards[1], rewards[0].
+			for (int j = currentIndex; j < rewards.Count; j++)
 			{
-				ListReward.Add(list[j]);
+				ListReward.Add(rewards[j]);
 			}
-			for (int num2 = currentIndex - 1; num2 >= 0; num2--)
+			for (int k = currentIndex - 1; k >= 0; k--)
 			{
-				ListReward.Add(list[num2]);
+				ListReward.Add(rewards[k]);
 			}
 			preReward = currentIndex;
 		}
@@ -315,83 +315,83 @@ public class DialogStatusPassBonusViewModel : DialogContext
 	/// only while fewer than two icons are present, and can push the total past two. TYPE_TWO
 	/// monster icons are always appended after that.
 	/// </summary>
-	public void GetRewardItem(AppData.MasterGameReward item, List<RewardPassBonusIcon> reward1, bool isGotReward = false, bool isNextDay = false, int dayindex = 0)
+	public void GetRewardItem(AppData.MasterGameReward item, List<RewardPassBonusIcon> icons, bool isGotReward = false, bool isNextDay = false, int dayindex = 0)
 	{
 		if (item.Diamond > 0)
 		{
-			reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_DIAMOND", item.Diamond, false, null, isGotReward));
+			icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_DIAMOND", item.Diamond, false, null, isGotReward));
 		}
 		for (int i = 0; i < item.MasterMonsterList.Count; i++)
 		{
-			if (reward1.Count < 2)
+			if (icons.Count < 2)
 			{
 				// The master lists and the quantity lists are indexed together, so they must be
 				// the same length and in the same order.
-				reward1.Add(new RewardPassBonusIcon(item.MasterMonsterList[i].ThumbnailImageId, item.MonsterList[i].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(item.MasterMonsterList[i].ThumbnailImageId, item.MonsterList[i].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
 		for (int j = 0; j < item.MasterJewelList.Count; j++)
 		{
-			if (reward1.Count < 2)
+			if (icons.Count < 2)
 			{
-				reward1.Add(new RewardPassBonusIcon(item.MasterJewelList[j].Image, item.JewelList[j].Num, true, item.MasterJewelList[j].MasterSkill, isGotReward));
+				icons.Add(new RewardPassBonusIcon(item.MasterJewelList[j].Image, item.JewelList[j].Num, true, item.MasterJewelList[j].MasterSkill, isGotReward));
 				continue;
 			}
 			break;
 		}
 		for (int k = 0; k < item.MaterialList.Count; k++)
 		{
-			if (reward1.Count < 2)
+			if (icons.Count < 2)
 			{
 				// Material icons always pass false for the received flag, unlike the other icon
 				// types.
-				reward1.Add(new RewardPassBonusIcon(item.MasterMaterialList[k].IconId, item.MaterialList[k].Num, false, null, false));
+				icons.Add(new RewardPassBonusIcon(item.MasterMaterialList[k].IconId, item.MaterialList[k].Num, false, null, false));
 				continue;
 			}
 			break;
 		}
 		for (int l = 0; l < item.MasterQuestTicket.Count; l++)
 		{
-			if (reward1.Count < 2)
+			if (icons.Count < 2)
 			{
-				reward1.Add(new RewardPassBonusIcon(item.MasterQuestTicket[l].ImageId, item.QuestTicketList[l].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(item.MasterQuestTicket[l].ImageId, item.QuestTicketList[l].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
 		for (int m = 0; m < item.MasterItemList.Count; m++)
 		{
-			if (reward1.Count < 2)
+			if (icons.Count < 2)
 			{
-				reward1.Add(new RewardPassBonusIcon(item.MasterItemList[m].IconId, item.ItemList[m].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(item.MasterItemList[m].IconId, item.ItemList[m].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
-		if (reward1.Count < 2)
+		if (icons.Count < 2)
 		{
 			AppData.MasterStamp masterStamp = SF.Get<StampService>().FindById(item.StampId);
 			if (masterStamp != null)
 			{
-				reward1.Add(new RewardPassBonusIcon(masterStamp.IconId, 1, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(masterStamp.IconId, 1, false, null, isGotReward));
 			}
 			if (item.Gold > 0)
 			{
-				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_GOLD", item.Gold, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_GOLD", item.Gold, false, null, isGotReward));
 			}
 			if (item.EvraRioPoint > 0)
 			{
-				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_BATTLE_POINT", item.EvraRioPoint, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_BATTLE_POINT", item.EvraRioPoint, false, null, isGotReward));
 			}
 			if (item.FriendPoint > 0)
 			{
-				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_FRIEND_POINT", item.FriendPoint, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_FRIEND_POINT", item.FriendPoint, false, null, isGotReward));
 			}
 			if (item.RareMedal > 0)
 			{
-				reward1.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_RARE_MEDAL", item.RareMedal, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_RARE_MEDAL", item.RareMedal, false, null, isGotReward));
 			}
 		}
 		if (PassBonusPackage.MasterPassBonus.PassBonusType != MonpassTypeEnum.TYPE_TWO)
@@ -400,59 +400,59 @@ public class DialogStatusPassBonusViewModel : DialogContext
 		}
 		// The next reward passes isNextDay and has no dayindex, so it uses the day after
 		// currentIndex instead.
-		int num = dayindex;
+		int day = dayindex;
 		if (isNextDay)
 		{
-			num = currentIndex + 1;
+			day = currentIndex + 1;
 		}
 		// Only the first entry matching the day is used in either list.
 		if (PassBonusPackage.PackageChoiceType == MonpassPackageChoice.SINGLE)
 		{
 			foreach (CommonObj.MonsterReceiveDay receiveMonsterSingle in PassBonusPackage.MasterPassBonus.ReceiveMonsterSingleList)
 			{
-				if (receiveMonsterSingle.Day == num && receiveMonsterSingle.MonsterFirstQuantity > 0)
+				if (receiveMonsterSingle.Day == day && receiveMonsterSingle.MonsterFirstQuantity > 0)
 				{
 					AppData.MasterMonster masterMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
 					if (masterMonster != null)
 					{
-						reward1.Add(new RewardPassBonusIcon(masterMonster.ThumbnailImageId, receiveMonsterSingle.MonsterFirstQuantity, false, null, isGotReward));
+						icons.Add(new RewardPassBonusIcon(masterMonster.ThumbnailImageId, receiveMonsterSingle.MonsterFirstQuantity, false, null, isGotReward));
 					}
 					break;
 				}
 			}
 			return;
 		}
-		foreach (CommonObj.MonsterReceiveDay item2 in PassBonusPackage.MasterPassBonus.ReceiveMonsterDoubleList)
+		foreach (CommonObj.MonsterReceiveDay receiveMonsterDouble in PassBonusPackage.MasterPassBonus.ReceiveMonsterDoubleList)
 		{
-			if (item2.Day == num)
+			if (receiveMonsterDouble.Day == day)
 			{
-				if (item2.MonsterFirstQuantity > 0)
+				if (receiveMonsterDouble.MonsterFirstQuantity > 0)
 				{
-					string text = PassBonusPackage.MonsterChoiceOne;
+					string firstMonsterId = PassBonusPackage.MonsterChoiceOne;
 					// MonsterFirst selects which chosen monster the first quantity refers to; it
 					// defaults to choice one.
-					if (item2.MonsterFirst == MonsterTypeEnum.MONSTER_TWO)
+					if (receiveMonsterDouble.MonsterFirst == MonsterTypeEnum.MONSTER_TWO)
 					{
-						text = PassBonusPackage.MonsterChoiceTwo;
+						firstMonsterId = PassBonusPackage.MonsterChoiceTwo;
 					}
-					AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(text);
+					AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(firstMonsterId);
 					if (masterMonster2 != null)
 					{
-						reward1.Add(new RewardPassBonusIcon(masterMonster2.ThumbnailImageId, item2.MonsterFirstQuantity, false, null, isGotReward));
+						icons.Add(new RewardPassBonusIcon(masterMonster2.ThumbnailImageId, receiveMonsterDouble.MonsterFirstQuantity, false, null, isGotReward));
 					}
 				}
-				if (item2.MonsterSecondQuantity > 0)
+				if (receiveMonsterDouble.MonsterSecondQuantity > 0)
 				{
-					string text2 = PassBonusPackage.MonsterChoiceTwo;
+					string secondMonsterId = PassBonusPackage.MonsterChoiceTwo;
 					// MonsterSecond defaults to choice two.
-					if (item2.MonsterSecond == MonsterTypeEnum.MONSTER_ONE)
+					if (receiveMonsterDouble.MonsterSecond == MonsterTypeEnum.MONSTER_ONE)
 					{
-						text2 = PassBonusPackage.MonsterChoiceOne;
+						secondMonsterId = PassBonusPackage.MonsterChoiceOne;
 					}
-					AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(text2);
+					AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(secondMonsterId);
 					if (masterMonster3 != null)
 					{
-						reward1.Add(new RewardPassBonusIcon(masterMonster3.ThumbnailImageId, item2.MonsterSecondQuantity, false, null, isGotReward));
+						icons.Add(new RewardPassBonusIcon(masterMonster3.ThumbnailImageId, receiveMonsterDouble.MonsterSecondQuantity, false, null, isGotReward));
 					}
 				}
 				break;
