@@ -70,12 +70,12 @@ public class DialogTutorialAViewModel : DialogContext
             if (masterResource != null && masterResource.ResourceType == ResourceTypeEnum.ASSET_BUNDLE)
             {
                 _isLoadAssetCompleted = false;
-                AssetBundleManager.Instance.LoadPrefab(Path, (GameObject obj) =>
+                AssetBundleManager.Instance.LoadPrefab(Path, (GameObject prefab) =>
                 {
                     _isLoadAssetCompleted = true;
-                    if (obj != null)
+                    if (prefab != null)
                     {
-                        createObj = Instantiate((GameObject)obj);
+                        createObj = Instantiate(prefab);
                         createObj.transform.SetParent(imageContainer.transform);
                         // Zero offsets make the prefab stretch to fill its container's rect.
                         createObj.transform.localScale = new Vector3(1, 1, 1);
@@ -259,11 +259,11 @@ public class DialogTutorialAViewModel : DialogContext
         });
     }
 
-    private void OnPrefabLoaded (GameObject obj) {
+    private void OnPrefabLoaded (GameObject prefab) {
         _isLoadAssetCompleted = true;
-        if (obj != null)
+        if (prefab != null)
         {
-            createObj = Instantiate((GameObject)obj);
+            createObj = Instantiate(prefab);
             createObj.transform.SetParent(imageContainer.transform);
             createObj.transform.localScale = new Vector3(1, 1, 1);
             ((RectTransform)createObj.transform).offsetMin = new Vector2(0, 0);
