@@ -82,7 +82,7 @@ public class DialogUnlockGachaViewModel : DialogContext
             image.SetActive (false);
             BannerPrefab = args[0].ToString();
             _bannerImage = BannerPrefab;
-            AssetBundleManager.Instance.LoadPrefab(args[0].ToString(), (GameObject obj) =>
+            AssetBundleManager.Instance.LoadPrefab(args[0].ToString(), (GameObject prefab) =>
                     {
                     _isLoadAssetCompleted = true;
                     // Replaced inside the callback so only the prefab that finished loading most
@@ -90,8 +90,8 @@ public class DialogUnlockGachaViewModel : DialogContext
                     if(createObj != null) {
                     UnityEngine.MonoBehaviour.DestroyImmediate (createObj, true);
                     }
-                    if(obj != null) {
-                    createObj = UnityEngine.MonoBehaviour.Instantiate((GameObject)obj);
+                    if(prefab != null) {
+                    createObj = UnityEngine.MonoBehaviour.Instantiate(prefab);
                     createObj.transform.SetParent(panel.transform);
                     createObj.transform.localScale = new Vector3(1, 1, 1);
                     }
