@@ -263,16 +263,16 @@ public class DialogMonsterRentalMonsterReturnCompleteViewModel : DialogContext
 				else if (reward.UserGiftLst[i].PresentType == RewardTypeEnum.JEWEL)
 				{
 					string title = string.Format(GameDefine.JEWEL, reward.UserGiftLst[i].MasterSkillJewel.Title, reward.UserGiftLst[i].JewelObj.Num);
-					GameObject obj = null;
+					GameObject rewardRow = null;
 					// Skill jewels use their own prefab, which binds to the master skill instead
 					// of loading an icon by id.
-					obj = Instantiate(RewardItemSkill);
-					obj.SetActive(true);
-					Reward.Add(obj);
+					rewardRow = Instantiate(RewardItemSkill);
+					rewardRow.SetActive(true);
+					Reward.Add(rewardRow);
 					MasterSkillJewel jewel = CRUDFactory.GetCRUDByModel<MasterSkillJewel>().FindById(reward.UserGiftLst[i].JewelObj.Id);
-					obj.GetComponent<Foundation.Databinding.View.BindingContext>().DataInstance = jewel.MasterSkill;
-					obj.GetComponentInChildren<Text>().text = title;
-					obj.transform.SetParent(RewardHolder.transform, false);
+					rewardRow.GetComponent<Foundation.Databinding.View.BindingContext>().DataInstance = jewel.MasterSkill;
+					rewardRow.GetComponentInChildren<Text>().text = title;
+					rewardRow.transform.SetParent(RewardHolder.transform, false);
 				}
 				else if (reward.UserGiftLst[i].PresentType == RewardTypeEnum.MATERIAL)
 				{
@@ -304,23 +304,23 @@ public class DialogMonsterRentalMonsterReturnCompleteViewModel : DialogContext
 	/// </summary>
 	public void InitIemReward(string imgId, string title)
 	{
-		GameObject obj = null;
-		obj = Instantiate(RewardItem);
-		obj.transform.SetParent(RewardHolder.transform, false);
-		obj.SetActive(true);
-		Reward.Add(obj);
-		OnAddReward(obj, imgId, title);
+		GameObject rewardRow = null;
+		rewardRow = Instantiate(RewardItem);
+		rewardRow.transform.SetParent(RewardHolder.transform, false);
+		rewardRow.SetActive(true);
+		Reward.Add(rewardRow);
+		OnAddReward(rewardRow, imgId, title);
 	}
 
 	public void InitSpecialReward(Sprite imgId, string title)
 	{
-		GameObject obj = null;
-		obj = Instantiate(RewardItem);
-		obj.SetActive(true);
-		Reward.Add(obj);
-		obj.GetComponentInChildren<Image>().sprite = imgId;
-		obj.GetComponentInChildren<Text>().text = title;
-		obj.transform.SetParent(RewardHolder.transform, false);
+		GameObject rewardRow = null;
+		rewardRow = Instantiate(RewardItem);
+		rewardRow.SetActive(true);
+		Reward.Add(rewardRow);
+		rewardRow.GetComponentInChildren<Image>().sprite = imgId;
+		rewardRow.GetComponentInChildren<Text>().text = title;
+		rewardRow.transform.SetParent(RewardHolder.transform, false);
 	}
 
 	public void OnAddReward(GameObject currenObj, string imageId, string objectName)
@@ -387,9 +387,9 @@ public class DialogMonsterRentalMonsterReturnCompleteViewModel : DialogContext
 		{
 			for (int i = Reward.Count - 1; i > -1; i--)
 			{
-				GameObject obj = Reward[i].gameObject;
+				GameObject rewardRow = Reward[i].gameObject;
 				Reward.RemoveAt(i);
-				Destroy(obj);
+				Destroy(rewardRow);
 			}
 		}
 	}
