@@ -198,14 +198,14 @@ public class DialogSellingRareConfirmViewModel : DialogContext {
         var strText = string.Empty;
         if (ListSelectedMonster != null)
         {
-            foreach (var obj in ListSelectedMonster)
+            foreach (var monster in ListSelectedMonster)
             {
-                if (obj.Rarity > 3 && obj.Level == 1)
+                if (monster.Rarity > 3 && monster.Level == 1)
                 {
                     isHaveRare = true;
                 }
 
-                if (obj.Level > 1)
+                if (monster.Level > 1)
                 {
                     isHaveStrengthen = true;
                 }
