@@ -104,8 +104,8 @@ public class DialogIntroGameViewModel : DialogContext
                 // Readiness is set on both branches so a failed load cannot leave IsReadyShow
                 // false forever.
                 _isLoadAssetCompleted = true;
-                GameObject obj = Instantiate(go);
-                obj.transform.SetParent(ParentObject.transform, false);
+                GameObject instance = Instantiate(go);
+                instance.transform.SetParent(ParentObject.transform, false);
             }
             else
             {
