@@ -142,21 +142,21 @@ public class DialogCheatAddMonster : DialogContext
         }
         else if (type == TypeCheat.ADD_DIAMOND_BY_INPUT)
         {
-            CRUD<AppData.UserInfo> cRUD = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
+            CRUD<AppData.UserInfo> userInfoCrud = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
             AppData.UserInfo userInfo = SF.Get<UserInfoService>().FindOne();
             // Adds to free diamonds rather than setting them. A negative input lowers the balance,
             // for example 500 with input -200 gives 300.
             userInfo.SetDiamondFree((long)userInfo.DiamondFree + (int.Parse(stringList[0])));
-            cRUD.Update(userInfo);
+            userInfoCrud.Update(userInfo);
         }
         else if (type == TypeCheat.CHEAT_TOTAL_LOGIN)
         {
             if (!string.IsNullOrEmpty(stringList[0]))
             {
-                CRUD<AppData.UserInfo> cRUD = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
+                CRUD<AppData.UserInfo> userInfoCrud = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
                 AppData.UserInfo userInfo = SF.Get<UserInfoService>().FindOne();
                 userInfo.TotalLogin = int.Parse(stringList[0]);
-                cRUD.Update(userInfo);
+                userInfoCrud.Update(userInfo);
 
                 // Clearing these two preference flags lets the special-shop and login appeal
                 // popups show again for the new login total.
@@ -166,10 +166,10 @@ public class DialogCheatAddMonster : DialogContext
         }
         else if (type == TypeCheat.SET_HELPER_POINT)
         {
-            CRUD<AppData.UserInfo> cRUD = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
+            CRUD<AppData.UserInfo> userInfoCrud = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
             AppData.UserInfo userInfo = SF.Get<UserInfoService>().FindOne();
             userInfo.HelperPoint = int.Parse(stringList[0]);
-            cRUD.Update(userInfo);
+            userInfoCrud.Update(userInfo);
         }
         else if (type == TypeCheat.SET_APP_VERSION)
         {
@@ -467,10 +467,10 @@ public class DialogCheatAddMonster : DialogContext
         {
             return false;
         }
-        int num;
+        int parsedPart;
         foreach (var strPart in arrVersion)
         {
-            if (!int.TryParse(strPart, out num))
+            if (!int.TryParse(strPart, out parsedPart))
             {
                 return false;
             }
@@ -561,21 +561,21 @@ public class DialogCheatAddMonster : DialogContext
 
     public void AddUserMulti(int numAdd)
     {
-        CRUD<UserMulti> cRUD = CRUDFactory.GetCRUDByModel<UserMulti>();
+        CRUD<UserMulti> userMultiCrud = CRUDFactory.GetCRUDByModel<UserMulti>();
         AppData.UserInfo userInfo = CRUDFactory.GetCRUDByModel<UserInfo>().FindOne();
         if (numAdd >= 0)
         {
-            int num = cRUD.GetAll().Count;
+            int currentCount = userMultiCrud.GetAll().Count;
             List<UserMulti> lsUser = new List<UserMulti>();
             // numAdd is the target count, not an amount to add. Rows are inserted or deleted until
             // the stored count equals it. A negative value changes nothing.
-            if (numAdd > num)
+            if (numAdd > currentCount)
             {
-                for (int i = 0; i < numAdd - num; i++)
+                for (int i = 0; i < numAdd - currentCount; i++)
                 {
                     // Re-reads the stored ids on every pass, but lsUser is inserted only after the
                     // loop. Ids built earlier in this same call are not in ls.
-                    var ls = cRUD.GetAll().Values.Select(s => s.Id);
+                    var ls = userMultiCrud.GetAll().Values.Select(s => s.Id);
                     string userId = string.Empty;
 
                     if (ls.Count() <= 0)
@@ -599,17 +599,17 @@ public class DialogCheatAddMonster : DialogContext
 
                     lsUser.Add(new UserMulti(userId));
                 }
-                cRUD.InsertList(lsUser);
+                userMultiCrud.InsertList(lsUser);
             }
-            else if (numAdd < num)
+            else if (numAdd < currentCount)
             {
-                Dictionary<string, UserMulti>.ValueCollection ls = cRUD.GetAll().Values;
+                Dictionary<string, UserMulti>.ValueCollection ls = userMultiCrud.GetAll().Values;
                 StorageHelper.Begin();
-                for (int i = 0; i < num - numAdd; i++)
+                for (int i = 0; i < currentCount - numAdd; i++)
                 {
                     // Deletes the last value of the collection once per surplus row, inside one
                     // Begin/Commit pair.
-                    cRUD.Delete(ls.LastOrDefault());
+                    userMultiCrud.Delete(ls.LastOrDefault());
                 }
                 StorageHelper.Commit();
             }
