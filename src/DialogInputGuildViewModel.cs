@@ -47,9 +47,9 @@ public class DialogInputGuildViewModel : DialogContext
     {
         try
         {
-            string text = InputField.text.Trim();
-            text = NativeHelper.FilterEmoji(text);
-            InputField.text = text;
+            string input = InputField.text.Trim();
+            input = NativeHelper.FilterEmoji(input);
+            InputField.text = input;
         }
         catch (Exception ex)
         {
