@@ -181,19 +181,19 @@ public class DialogTicketExchangeViewModel : DialogContext
 		}
 		else if (MasterItemExchange.PriceType == PriceTypeEnum.GOLD)
 		{
-			string text;
+			string priceText;
 			// Prices under 10 skip the "{0:0,0}" format, which would pad a single digit to two: 5
 			// would show as "05". 1500 shows as "1,500".
 			if (MasterItemExchange.Price < 10)
 			{
-				text = MasterItemExchange.Price.ToString();
+				priceText = MasterItemExchange.Price.ToString();
 			}
 			else
 			{
-				text = string.Format("{0:0,0}", MasterItemExchange.Price);
+				priceText = string.Format("{0:0,0}", MasterItemExchange.Price);
 			}
 			Title = GameDefine.TITLE_EXCHANGE_TICKET_GOLD_CONFIRM;
-			Message = string.Format(GameDefine.MESSAGE_EXCHANGE_TICKET_GOLD_CONFIRM, text);
+			Message = string.Format(GameDefine.MESSAGE_EXCHANGE_TICKET_GOLD_CONFIRM, priceText);
 		}
 		else if (MasterItemExchange.PriceType == PriceTypeEnum.HEROES_CHALLENGE_MEDAL)
 		{
