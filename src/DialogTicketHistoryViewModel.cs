@@ -80,8 +80,7 @@ public class DialogTicketHistoryViewModel : DialogContext
 		{
 			lstUserTicketHistory.Add(items[i]);
 			yield return null;
-			int num = i + 1;
-			i = num;
+			i++;
 		}
 	}
 
