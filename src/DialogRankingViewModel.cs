@@ -959,7 +959,7 @@ public class DialogRankingViewModel : DialogContext
     /// yields an empty list.
     /// </summary>
     public List<RewardModelItem> ParseReward(MasterGameReward fullReward, string sortKey) {
-        List<RewardModelItem> list = new List<RewardModelItem>();
+        List<RewardModelItem> rewardItems = new List<RewardModelItem>();
         
         if(fullReward.Gold > 0) {
 			RewardModelItem itemGold = new RewardModelItem();
@@ -967,7 +967,7 @@ public class DialogRankingViewModel : DialogContext
 			itemGold.IconReward = TextureManager.PREFIX + "GIFT_"+ RewardTypeEnum.GOLD;
 			itemGold.RewardName = fullReward.Title;
 			itemGold.RewardNum = fullReward.Gold + GameDefine.GIFT_GOLD;
-            list.Add(itemGold);
+            rewardItems.Add(itemGold);
 		}
         
         if(fullReward.Diamond > 0) {
@@ -976,7 +976,7 @@ public class DialogRankingViewModel : DialogContext
 			itemDiamond.IconReward = TextureManager.PREFIX + "GIFT_"+  RewardTypeEnum.DIAMOND;
 			itemDiamond.RewardName = fullReward.Title;
 			itemDiamond.RewardNum = fullReward.Diamond + GameDefine.INDIVIDUAL;
-            list.Add(itemDiamond);
+            rewardItems.Add(itemDiamond);
 		}
         
         if(fullReward.FriendPoint > 0) {
@@ -985,7 +985,7 @@ public class DialogRankingViewModel : DialogContext
 			itemFriendPoint.IconReward = TextureManager.PREFIX + "GIFT_"+  RewardTypeEnum.FRIEND_POINT;
 			itemFriendPoint.RewardName = fullReward.Title;
 			itemFriendPoint.RewardNum = fullReward.FriendPoint+ GameDefine.GIFT_FRIEND_POINT;
-            list.Add(itemFriendPoint);
+            rewardItems.Add(itemFriendPoint);
 		}
         
         if(fullReward.RareMedal > 0) {
@@ -994,7 +994,7 @@ public class DialogRankingViewModel : DialogContext
 			itemRareMedal.IconReward = TextureManager.PREFIX + "GIFT_"+  RewardTypeEnum.RARE_MEDAL;
 			itemRareMedal.RewardName = fullReward.Title;
 			itemRareMedal.RewardNum = fullReward.RareMedal + GameDefine.SHEET;
-            list.Add(itemRareMedal);
+            rewardItems.Add(itemRareMedal);
 		}
 
         if(fullReward.BattlePoint > 0) {
@@ -1003,7 +1003,7 @@ public class DialogRankingViewModel : DialogContext
 			itemBattlePoint.IconReward = TextureManager.PREFIX + "GIFT_"+  RewardTypeEnum.BATTLE_POINT;
 			itemBattlePoint.RewardName = fullReward.Title;
 			itemBattlePoint.RewardNum = fullReward.BattlePoint + GameDefine.INDIVIDUAL;
-            list.Add(itemBattlePoint);
+            rewardItems.Add(itemBattlePoint);
 		}  
 
         // A title reward is added when ShougoId is neither null nor empty. It uses the group's own
@@ -1014,7 +1014,7 @@ public class DialogRankingViewModel : DialogContext
 			itemShogo.IconReward = fullReward.ImageId;
 			itemShogo.RewardName = fullReward.Title;
 			itemShogo.RewardNum = fullReward.ShougoId;
-            list.Add(itemShogo);
+            rewardItems.Add(itemShogo);
 		}    
         
         // The four item lists are read with .Count, so they must not be null. Each lookup service
@@ -1029,7 +1029,7 @@ public class DialogRankingViewModel : DialogContext
                 itemMonster.IconReward = masterMonster.ThumbnailImageId;
                 itemMonster.RewardName = fullReward.Title;
                 itemMonster.RewardNum = fullReward.MonsterList[i].Num + GameDefine.REWARD_UNIT_MONSTER;
-                list.Add(itemMonster);
+                rewardItems.Add(itemMonster);
             }
 		}
 
@@ -1043,7 +1043,7 @@ public class DialogRankingViewModel : DialogContext
                 itemJewel.IconReward = jewel.Image;
                 itemJewel.RewardName = fullReward.Title;
                 itemJewel.RewardNum = fullReward.JewelList[i].Num + GameDefine.INDIVIDUAL;
-                list.Add(itemJewel);
+                rewardItems.Add(itemJewel);
             }
 		}
         
@@ -1057,7 +1057,7 @@ public class DialogRankingViewModel : DialogContext
                 itemMaterial.IconReward = material.IconId;
                 itemMaterial.RewardName = fullReward.Title;
                 itemMaterial.RewardNum = fullReward.MaterialList[i].Num + GameDefine.INDIVIDUAL;
-                list.Add(itemMaterial);
+                rewardItems.Add(itemMaterial);
             }      
 		}
         
@@ -1072,10 +1072,10 @@ public class DialogRankingViewModel : DialogContext
                 itemTicket.IconReward = ticket.ImageId;
                 itemTicket.RewardName = fullReward.Title;
                 itemTicket.RewardNum = fullReward.QuestTicketList[i].Num + GameDefine.SHEET;
-                list.Add(itemTicket);
+                rewardItems.Add(itemTicket);
             }
 		}
-        return list;
+        return rewardItems;
     }
 
     /// <summary>
