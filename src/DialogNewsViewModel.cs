@@ -184,8 +184,8 @@ public class DialogNewsViewModel : DialogContext {
         if (WebviewPanel != null)
             WebviewPanel.SetActive(false);
 
-        List<MasterNews> list = newsService.GetAllNewsAvailable();
-		if (list.Count == 0)
+        List<MasterNews> availableNews = newsService.GetAllNewsAvailable();
+		if (availableNews.Count == 0)
 		{
 			EmptyText.SetActive(true);
             IsLoadDone = true;
@@ -196,14 +196,14 @@ public class DialogNewsViewModel : DialogContext {
 
         // The list is rebuilt only when the count or any Id differs in order from the cached list.
         // An identical list keeps its existing items and positions.
-        if (list.Count != listAll.Count)
+        if (availableNews.Count != listAll.Count)
         {
             isInitList = true;
         }
         else
         {
-            for (int i = 0; i < list.Count; i++) {
-                if (list[i].Id != listAll[i].Id) {
+            for (int i = 0; i < availableNews.Count; i++) {
+                if (availableNews[i].Id != listAll[i].Id) {
                     isInitList = true;
                     break;
                 }
@@ -243,7 +243,7 @@ public class DialogNewsViewModel : DialogContext {
         if (isInitList) {
             listAll.Clear();
 
-			foreach (MasterNews item in list)
+			foreach (MasterNews item in availableNews)
 			{
                 listAll.Add(item);
 			}
