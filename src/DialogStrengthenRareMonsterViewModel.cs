@@ -48,8 +48,8 @@ public class DialogStrengthenRareMonsterViewModel : DialogContext
 		List<object> list = ((IEnumerable)args[0]).Cast<object>().ToList();
 		foreach (object item in list)
 		{
-			AppData.UserMonster listSelectedMonster = item as AppData.UserMonster;
-			ListSelectedMonster.Add(listSelectedMonster);
+			AppData.UserMonster selectedMonster = item as AppData.UserMonster;
+			ListSelectedMonster.Add(selectedMonster);
 		}
 		if (args.Length > 1)
 		{
