@@ -1001,8 +1001,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
     }
     public UserCollectionFamily GetUserCollectionFamily(String familyId)
     {
-        var userCollectionFamily = _userCollectionFamilyCrud.FindById(familyId);
-        return userCollectionFamily;
+        return _userCollectionFamilyCrud.FindById(familyId);
     }
 
     /// <summary>
