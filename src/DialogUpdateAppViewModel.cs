@@ -121,8 +121,7 @@ public class DialogUpdateAppViewModel : DialogContext
 
 	public override List<ContextEnum> HideModules ()
 	{
-		var modules = base.HideModules ();
-		return modules;
+		return base.HideModules ();
 	}
 
 }
