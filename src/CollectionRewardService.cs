@@ -865,7 +865,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         {
             // On status code 9002 the API error dialog is shown with no retry, and onError still
             // runs afterwards.
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 ShowMessage(null);
             }
@@ -900,7 +900,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 ShowMessage(null);
             }
@@ -1331,7 +1331,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
     private void ShowMessage(System.Action retry = null)
     {
         SceneManager.Instance.HideLoading();
-        SceneManager.Instance.ShowApiError(9002, (object[] args) =>
+        SceneManager.Instance.ShowApiError((int)Error.CONNECTION, (object[] args) =>
         {
             if (retry != null)
             {
