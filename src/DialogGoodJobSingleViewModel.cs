@@ -222,13 +222,13 @@ public class DialogGoodJobSingleViewModel : SceneContext
         {
             SceneManager.Instance.ShowMessageDialog(GameDefine.ALREADY_REQUEST, string.Empty, ShowResult);
         }
-        else if (result.errorCode == 503 || result.errorCode == 426)
+        else if (result.errorCode == (int)Error.MAINTENANCE || result.errorCode == (int)Error.FORCE_UPDATE_APP)
         {
             SceneManager.Instance.SkipShowSystemDialog = false;
         }
         else
         {
-            SceneManager.Instance.ShowApiError(9002, ShowResult);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION, ShowResult);
         }
     }
 
