@@ -771,19 +771,19 @@ public class DialogCheatAddMonster : DialogContext
 
     public void ShowMonsterInFamily(string[] familyId)
     {
-        foreach (string str in familyId)
+        foreach (string id in familyId)
         {
-            string str1 = "FAMILY: " + str;
-            string str2 = "<align=left>";
-            List<AppData.MasterMonster> monsters = SF.Get<CollectionRewardService>().CacheListMonsterInFamily(str);
+            string title = "FAMILY: " + id;
+            string message = "<align=left>";
+            List<AppData.MasterMonster> monsters = SF.Get<CollectionRewardService>().CacheListMonsterInFamily(id);
             // Families with no monsters show no dialog. Each other family gets its own dialog.
             if (monsters.Count > 0)
             {
                 for (int i = 0; i < monsters.Count; i++)
                 {
-                    str2 += "Monster: " + monsters[i].Id + " - Name: " + monsters[i].Title + "</align>\n<align=left>";
+                    message += "Monster: " + monsters[i].Id + " - Name: " + monsters[i].Title + "</align>\n<align=left>";
                 }
-                SceneManager.Instance.ShowMessageDialogBig(str1, str2);
+                SceneManager.Instance.ShowMessageDialogBig(title, message);
             }
         }
     }
