@@ -545,10 +545,10 @@ public class DialogChallengeMissionViewModel : DialogContext
         {
             var service = SF.Get<ChallengeMissionService>();
 
-            var missionMsg23 = service.GetInCompleteMissionTrainingArena();
-            if (missionMsg23 == null)
+            var tipMission = service.GetInCompleteMissionTrainingArena();
+            if (tipMission == null)
             {
-                missionMsg23 = TutorialThisMasterChallengeMission;
+                tipMission = TutorialThisMasterChallengeMission;
             }
 
 
@@ -563,7 +563,7 @@ public class DialogChallengeMissionViewModel : DialogContext
                        
                         // The row index must exist as well, because a group can list more missions
                         // than the prefab has rows.
-                        if (MCMission.Id == missionMsg23.Id && listGroupChallengeMissionViewModel[i].listChallengeMissionViewModel.Count > j)
+                        if (MCMission.Id == tipMission.Id && listGroupChallengeMissionViewModel[i].listChallengeMissionViewModel.Count > j)
                         {
                             var mission = listGroupChallengeMissionViewModel[i].listChallengeMissionViewModel[j];
                            
