@@ -51,44 +51,44 @@ public class DialogQuestEventTypeViewModel : DialogContext {
     public override void AfterShow()
     {
         base.AfterShow();
-        // The layout assumes a reference height of 1136; htRot turns canvas units into pixels,
+        // The layout assumes a reference height of 1136; scale turns canvas units into pixels,
         // e.g. on a 2272-pixel-high screen it is 2.
-        float htRot = 1f;
-        htRot = Screen.height / 1136.0f;
+        float scale = 1f;
+        scale = Screen.height / 1136.0f;
         // This is the canvas width in reference units, e.g. 1136/1920*1080 = 639 for a 1080x1920
         // screen, and the x offset is measured from its centre.
         float realWidth = 1136.0f / Screen.height * Screen.width;
 
-        int posX = (int)((webviewRect.anchoredPosition.x + realWidth / 2) * htRot);
-        int posY = (int)(webviewRect.anchoredPosition.y * htRot * -1);
-        int wid = (int)(webviewRect.sizeDelta.x * htRot);
+        int posX = (int)((webviewRect.anchoredPosition.x + realWidth / 2) * scale);
+        int posY = (int)(webviewRect.anchoredPosition.y * scale * -1);
+        int width = (int)(webviewRect.sizeDelta.x * scale);
         // Screen.height is added to the height here, so the value passed on is not the rect's
         // plain pixel height.
-        int hei = (int)(webviewRect.sizeDelta.y * htRot + Screen.height);
+        int height = (int)(webviewRect.sizeDelta.y * scale + Screen.height);
 
         // On this resolution the margins come from the rect's real screen corners instead of the
         // scale math.
         if (GameUtil.bIsIphoneX_Resolution)
         {
-            Vector3[] arr = new Vector3[4];
-            webviewRect.GetWorldCorners(arr);
+            Vector3[] corners = new Vector3[4];
+            webviewRect.GetWorldCorners(corners);
 
-            Vector3 p1 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(arr[0]);//左下
-            Vector3 p2 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(arr[1]);//左上
-            Vector3 p3 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(arr[2]);//右上
-            posX = (int)(p1.x);
+            Vector3 bottomLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[0]);//左下
+            Vector3 topLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[1]);//左上
+            Vector3 topRight = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[2]);//右上
+            posX = (int)(bottomLeft.x);
             // Screen y grows upward, while the top margin counts down from the top edge, so the
             // top-left corner y is subtracted from the screen height.
-            posY = (int)(Screen.height - p2.y);
-            wid = (int)(p3.x - p2.x);
-            hei = (int)(p2.y - p1.y);
+            posY = (int)(Screen.height - topLeft.y);
+            width = (int)(topRight.x - topLeft.x);
+            height = (int)(topLeft.y - bottomLeft.y);
         }
 
         // Created only in AfterShow, so BeforeHide and OnDestroy depend on AfterShow having run
         // first.
         web = new WebViewAndroid();
         web.SetCallbackError(SceneManager.Instance.gameObject.name, "ShowWebViewLoadError");
-        web.SetMargins(posX, posY, wid, hei);
+        web.SetMargins(posX, posY, width, height);
         web.LoadURL(webviewUrl);
         web.SetVisibility(true);
     }
