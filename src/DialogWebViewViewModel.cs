@@ -158,17 +158,17 @@ public class DialogWebViewViewModel : DialogContext
         // top-right, bottom-right.
         if (GameUtil.bIsIphoneX_Resolution)
         {
-            Vector3[] r = new Vector3[4];
-            webviewRect.GetWorldCorners(r);
-            Vector3 r0 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(r[0]);
-            Vector3 r1 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(r[1]);
-            Vector3 r2 = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(r[2]);
-            x = (int)r0.x;
+            Vector3[] corners = new Vector3[4];
+            webviewRect.GetWorldCorners(corners);
+            Vector3 bottomLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[0]);
+            Vector3 topLeft = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[1]);
+            Vector3 topRight = BaseRealScene.Instance.CameraUI.WorldToScreenPoint(corners[2]);
+            x = (int)bottomLeft.x;
             // Screen points count y up from the bottom, while the margin counts down from the top,
             // so the top-left corner is flipped against Screen.height.
-            y = (int)(Screen.height - r1.y);
-            w = (int)(r2.x - r1.x);
-            h = (int)(r1.y - r0.y);
+            y = (int)(Screen.height - topLeft.y);
+            w = (int)(topRight.x - topLeft.x);
+            h = (int)(topLeft.y - bottomLeft.y);
         }
 
         // A new native view is made on each show. BeforeHide closes it, so show and hide must stay
