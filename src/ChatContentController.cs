@@ -80,7 +80,7 @@ public class ChatContentController : ChatCellView {
     private void DelayShowText() {
         var widthText = TempChatWidth.preferredWidth;
         var heightText = TempChatHeight.preferredHeight;
-        int temp = (int)(heightText / 18f);
+        int extraLines = (int)(heightText / 18f);
         widthText += 70f;
 
         // bg
@@ -90,10 +90,10 @@ public class ChatContentController : ChatCellView {
         } else if(widthText < 90) {
             Bg_chat.minWidth = 90;
         }
-        Bg_chat.minHeight = (temp * 17.25f + 50f) > 87.25f ? (temp * 17.25f + 50f) : 87.25f;
+        Bg_chat.minHeight = (extraLines * 17.25f + 50f) > 87.25f ? (extraLines * 17.25f + 50f) : 87.25f;
 
-        // A single line (temp 0) places the time label higher, at 88 instead of 75.
-        if(temp == 0) {
+        // A single line (extraLines 0) places the time label higher, at 88 instead of 75.
+        if(extraLines == 0) {
             _textTimeChatPos = 88;
         } else {
             _textTimeChatPos = 75f;
