@@ -108,20 +108,20 @@ public class DialogStampExchangeViewModel : DialogContext
                 }
                 else if (MasterStampExchange.PriceType == PriceTypeEnum.GOLD)
                 {
-                    string temp = "";
+                    string priceText = "";
                     // Prices below 10 skip the "0,0" format, which would otherwise pad them to two
                     // digits, for example 5 to "05".
                     if (MasterStampExchange.Price < 10)
                     {
-                        temp = MasterStampExchange.Price.ToString();
+                        priceText = MasterStampExchange.Price.ToString();
                     }
                     else
                     {
-                        temp = string.Format("{0:0,0}", MasterStampExchange.Price);
+                        priceText = string.Format("{0:0,0}", MasterStampExchange.Price);
                     }
 
                     Title = GameDefine.TITLE_EXCHANGE_TICKET_GOLD_CONFIRM;
-                    Message = string.Format(GameDefine.MESSAGE_EXCHANGE_TICKET_GOLD_CONFIRM, temp);
+                    Message = string.Format(GameDefine.MESSAGE_EXCHANGE_TICKET_GOLD_CONFIRM, priceText);
                 }
                 // An EndDate of 0 or less means the offer does not expire, so the time line is
                 // hidden.
