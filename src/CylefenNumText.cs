@@ -97,11 +97,11 @@ public class CylefenNumText : MonoBehaviour
 						}
 						else
 						{
-							int tmp;
+							int digit;
 							// Any other character is skipped, so that image keeps the sprite it
 							// had before.
-							if (int.TryParse(this.text.Substring(i, 1), out tmp))
-								listNum[i].sprite = NumSprite[tmp];
+							if (int.TryParse(this.text.Substring(i, 1), out digit))
+								listNum[i].sprite = NumSprite[digit];
 						}
 						i++;
 					}

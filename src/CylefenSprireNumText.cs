@@ -47,18 +47,18 @@ public class CylefenSprireNumText : MonoBehaviour
 					{
 						// New digits are cloned from listNum[0], so listNum must hold at least one
 						// renderer before a longer text is set.
-						var temp = GameObject.Instantiate
+						var newDigit = GameObject.Instantiate
 							(listNum[0]);
 						if (color != Color.white)
 						{
-							temp.color = color;
+							newDigit.color = color;
 						}
-						listNum.Add(temp);
-						temp.transform.SetParent(transform);
-						Vector3 tempPos = temp.transform.localPosition;
-						temp.transform.localPosition = new Vector3(tempPos.x, tempPos.y, -2);
-						temp.transform.localEulerAngles = new Vector3(0, 0, 0);
-						temp.transform.localScale = new Vector3(100, 100, 100);
+						listNum.Add(newDigit);
+						newDigit.transform.SetParent(transform);
+						Vector3 tempPos = newDigit.transform.localPosition;
+						newDigit.transform.localPosition = new Vector3(tempPos.x, tempPos.y, -2);
+						newDigit.transform.localEulerAngles = new Vector3(0, 0, 0);
+						newDigit.transform.localScale = new Vector3(100, 100, 100);
 					}
 					if (listNum[i].gameObject != null)
 						listNum[i].gameObject.SetActive(true);
@@ -93,12 +93,12 @@ public class CylefenSprireNumText : MonoBehaviour
 					}
 					else
 					{
-						int tempNum;
+						int digit;
 						// A character with no sprite mapping, such as a letter other than D, L or
 						// N, keeps whatever sprite that renderer already had.
-						if (Int32.TryParse(text.Substring(i, 1), out tempNum))
+						if (Int32.TryParse(text.Substring(i, 1), out digit))
 						{
-							listNum[i].sprite = NumSprite[tempNum];
+							listNum[i].sprite = NumSprite[digit];
 						}
 					}
 					i++;
@@ -107,10 +107,10 @@ public class CylefenSprireNumText : MonoBehaviour
 				{
 					// i is not advanced here because RemoveAt shifts the next surplus renderer
 					// into slot i.
-					var temp = listNum[i].gameObject;
+					var digitObject = listNum[i].gameObject;
 					listNum.RemoveAt(i);
-					if (temp != null)
-						GameUtil.DestroyObj(temp, false);
+					if (digitObject != null)
+						GameUtil.DestroyObj(digitObject, false);
 					listSize--;
 				}
 				
