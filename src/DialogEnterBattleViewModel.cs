@@ -918,9 +918,9 @@ public class DialogEnterBattleViewModel : ModuleContext
 	public void CountTicket()
 	{
 		ticketCount = 0;
-		var res = ticketService.GetAllList();
-		foreach (var t in res)
-			ticketCount += t.Quantity;
+		var tickets = ticketService.GetAllList();
+		foreach (var ticket in tickets)
+			ticketCount += ticket.Quantity;
 
 		CurTicket = string.Format(GameDefine.TICKET_COUNT, ticketCount);
 	}
