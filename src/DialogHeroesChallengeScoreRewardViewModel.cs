@@ -210,11 +210,11 @@ public class DialogHeroesChallengeScoreRewardViewModel : DialogContext
         }
         else if (reward.PresentType == RewardTypeEnum.MATERIAL)
         {
-            var m = reward.MasterMaterial;
-            if (m != null)
+            var material = reward.MasterMaterial;
+            if (material != null)
             {
-                item.IconReward = m.IconId;
-                item.RewardName = m.Title;
+                item.IconReward = material.IconId;
+                item.RewardName = material.Title;
                 item.RewardQuantity = reward.MaterialObj.Num + GameDefine.REWARD_UNIT_DIAMOND_JEWEL_MATERIAL;
             }
         }
@@ -253,15 +253,15 @@ public class DialogHeroesChallengeScoreRewardViewModel : DialogContext
         }
         else if (reward.PresentType == RewardTypeEnum.TICKET)
         {
-            var q = reward.MasterQuestTicket;
-            if (q != null)
+            var ticket = reward.MasterQuestTicket;
+            if (ticket != null)
             {
-                if (!string.IsNullOrEmpty(q.ImageId))
+                if (!string.IsNullOrEmpty(ticket.ImageId))
                 {
-                    item.IconReward = q.ImageId;
+                    item.IconReward = ticket.ImageId;
                 }
 
-                item.RewardName = q.Title;
+                item.RewardName = ticket.Title;
                 item.RewardQuantity = reward.QuestTicketObj.Num + GameDefine.REWARD_UNIT_TICKET_RAREMEDAL;
             }
         }
