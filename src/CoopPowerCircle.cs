@@ -113,12 +113,12 @@ public class CoopPowerCircle : BetterBehaviour {
         {
             cacheMaterials.ToList().ForEach(m =>
             {
-                var c = m.Value;
+                var color = m.Value;
                 // Time.time minus its whole part is the fraction of the current second, so alpha
                 // ramps from 0 to the stored value each second. For example, a stored alpha of 0.8
                 // at t = 3.25 gives 0.2.
-                c.a = Mathf.Lerp(0, c.a, Time.time - (int)Time.time);
-                m.Key.SetColor("_TintColor", c);
+                color.a = Mathf.Lerp(0, color.a, Time.time - (int)Time.time);
+                m.Key.SetColor("_TintColor", color);
             });
         }));
     }
