@@ -175,10 +175,10 @@ public class DialogIntroduceLoginRewardViewModel : DialogContext
 
     void UpdateValue(float val)
     {
-        var a = Loginday.color;
-        a.a = val;
-        Loginday.color = a;
-        LogindayTitle.color = a;
+        var color = Loginday.color;
+        color.a = val;
+        Loginday.color = color;
+        LogindayTitle.color = color;
     }
 
     void UpdateTitleColor(float val)
