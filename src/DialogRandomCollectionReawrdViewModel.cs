@@ -258,8 +258,8 @@ public class DialogRandomCollectionReawrdViewModel : DialogContext
             // instead of fading over time.
             LeanTween.value(go, from, to, time).setOnComplete((object newVal) =>
             {
-                float x = Convert.ToSingle(newVal);
-                skeleton.skeleton.A = x;
+                float alpha = Convert.ToSingle(newVal);
+                skeleton.skeleton.A = alpha;
             });
         }
     }
