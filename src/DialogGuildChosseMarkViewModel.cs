@@ -34,7 +34,7 @@ public class DialogGuildChosseMarkViewModel : DialogContext
 
     public string currentGuildMark;
 
-    private List<MasterGuildMark> list;
+    private List<MasterGuildMark> guildMarks;
 
     public string CurrentChooseMark
     {
@@ -69,18 +69,18 @@ public class DialogGuildChosseMarkViewModel : DialogContext
         yield return null;
         // Clearing the choice also stops the blink and disables OK through CheckTweenAlpha.
         CurrentChooseMark = string.Empty;
-        list = GetGuildMark();
-        if (list != null && list.Count > 0)
+        guildMarks = GetGuildMark();
+        if (guildMarks != null && guildMarks.Count > 0)
         {
-            if ( listMark == null || listMark.Count != list.Count)
+            if ( listMark == null || listMark.Count != guildMarks.Count)
             {
                 if ( listMark != null)
                 {
                     listMark.Clear();
                 }
-                for(int i = 0; i < list.Count; i++)
+                for(int i = 0; i < guildMarks.Count; i++)
                 {
-                    listMark.Add(list[i].MarkId);
+                    listMark.Add(guildMarks[i].MarkId);
                     // Only the first 40 adds yield a frame each. The rest are added in the same
                     // frame.
                     if( i < 40)
@@ -103,11 +103,11 @@ public class DialogGuildChosseMarkViewModel : DialogContext
         string strMarkId = CurrentChooseMark;
         if (!string.IsNullOrEmpty(CurrentChooseMark))
         {
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < guildMarks.Count; i++)
             {
-                if (list[i].MarkId == CurrentChooseMark)
+                if (guildMarks[i].MarkId == CurrentChooseMark)
                 {
-                    strMarkId = list[i].Id;
+                    strMarkId = guildMarks[i].Id;
                 }
             }
         }
