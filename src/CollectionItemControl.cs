@@ -275,13 +275,13 @@ public class CollectionItemControl: ModuleContext, IBinding
   {
     if (target != null)
     {
-      var temp = target.color;
+      var originalColor = target.color;
       target.sprite = sprite;
 			
       if (!isHide)
       {
         target.color = Color.white;
-        LeanTween.value(gameObject, new Color(temp.r, temp.g, temp.b, 0f), temp, 0.01f);
+        LeanTween.value(gameObject, new Color(originalColor.r, originalColor.g, originalColor.b, 0f), originalColor, 0.01f);
       }
       else
       {
