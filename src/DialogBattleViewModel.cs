@@ -166,11 +166,11 @@ public class DialogBattleViewModel : DialogContext
         if (arenaService.GetCurrentSeason() != null && arenaService.isNoDataCurrentUserSeason())
         {
             _isReadyShow = false;
-            arenaService.GetCurrentUserSeason(delegate (AppData.UserArenaSeason temp)
+            arenaService.GetCurrentUserSeason(delegate (AppData.UserArenaSeason userSeason)
             {
                 _isReadyShow = true;
                 CheckUserArena();
-            }, delegate (APIBase<Dictionary<string, object>> temp2)
+            }, delegate (APIBase<Dictionary<string, object>> api)
             {
                 _isReadyShow = true;
             });            
