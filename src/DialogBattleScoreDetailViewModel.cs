@@ -51,9 +51,9 @@ public class DialogBattleScoreDetailViewModel : ModuleContext
 		}
 	}
 
-    public void ShowDetail(DataGSB temp = null)
+    public void ShowDetail(DataGSB data = null)
     {
-        wavePoint.UpdateData(temp);
+        wavePoint.UpdateData(data);
         transform.localPosition = Vector3.zero;
         ShowStart();
     }
