@@ -91,10 +91,10 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
         // stored JSON. An empty or missing string gives an empty list.
         if (_lstPendingMissionsShowAni == null)
         {
-            var str = SF.Get<UserPreferenceService>().GetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", string.Empty);
-            if (!string.IsNullOrEmpty(str))
+            var json = SF.Get<UserPreferenceService>().GetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", string.Empty);
+            if (!string.IsNullOrEmpty(json))
             {
-                _lstPendingMissionsShowAni = ((IList)MiniJSON.Json.Deserialize(str)).Cast<string>().ToList();
+                _lstPendingMissionsShowAni = ((IList)MiniJSON.Json.Deserialize(json)).Cast<string>().ToList();
             }
             else
             {
@@ -119,8 +119,8 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
                 if (missions.Contains(missionId))
                 {
                     missions.Remove(missionId);
-                    var str = MiniJSON.Json.Serialize(missions);
-                    SF.Get<UserPreferenceService>().SetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", str);
+                    var json = MiniJSON.Json.Serialize(missions);
+                    SF.Get<UserPreferenceService>().SetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", json);
                 }
                 // Runs even when the id was not in the pending list, so a COMPLETED mission can
                 // still get its reward here.
@@ -143,8 +143,8 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
             {
                 var missions = GetPendingMissionsShowAni();
                 missions.Add(missionId);
-                var str = MiniJSON.Json.Serialize(missions);
-                SF.Get<UserPreferenceService>().SetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", str);
+                var json = MiniJSON.Json.Serialize(missions);
+                SF.Get<UserPreferenceService>().SetString("PENDING_CHALLENGE_MISSION_SHOW_ANI", json);
             }
         });
     }
@@ -153,9 +153,9 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
     {
         if (_lstPendingGroupMissionsShowAni == null)
         {
-            var str = SF.Get<UserPreferenceService>().GetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", string.Empty);
-            if (!string.IsNullOrEmpty(str))
-                _lstPendingGroupMissionsShowAni = ((IList)MiniJSON.Json.Deserialize(str)).Cast<string>().ToList();
+            var json = SF.Get<UserPreferenceService>().GetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", string.Empty);
+            if (!string.IsNullOrEmpty(json))
+                _lstPendingGroupMissionsShowAni = ((IList)MiniJSON.Json.Deserialize(json)).Cast<string>().ToList();
             else
                 _lstPendingGroupMissionsShowAni = new List<string>();
         }
@@ -173,8 +173,8 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
                 if (missions.Contains(missionId))
                 {
                     missions.Remove(missionId);
-                    var str = MiniJSON.Json.Serialize(missions);
-                    SF.Get<UserPreferenceService>().SetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", str);
+                    var json = MiniJSON.Json.Serialize(missions);
+                    SF.Get<UserPreferenceService>().SetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", json);
                 }
                 CheckSendGiftGroupMission(missionId);
                 StorageHelper.Commit(true);
@@ -191,8 +191,8 @@ public class ChallengeMissionService : DomainService<UserChallengeMission>, ISer
             {
                 var missions = GetPendingGroupMissionsShowAni();
                 missions.Add(missionId);
-                var str = MiniJSON.Json.Serialize(missions);
-                SF.Get<UserPreferenceService>().SetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", str);
+                var json = MiniJSON.Json.Serialize(missions);
+                SF.Get<UserPreferenceService>().SetString("PENDING_GROUP_CHALLENGE_MISSION_SHOW_ANI", json);
             }
         });
     }
