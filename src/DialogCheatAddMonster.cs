@@ -791,29 +791,29 @@ public class DialogCheatAddMonster : DialogContext
     public void CheatDataMonsterCollection(string[] lstId, bool isLimit)
     {
         CRUD<UserMonsterCollection> crud = CRUDFactory.GetCRUDByModel<UserMonsterCollection>();
-        foreach (string str in lstId)
+        foreach (string id in lstId)
         {
-            UserMonsterCollection col = crud.FindById(str);
-            if (col != null)
+            UserMonsterCollection collection = crud.FindById(id);
+            if (collection != null)
             {
                 // The limit variant clears only the over-limit fields. The full variant also
                 // resets state, use counts and first-collected time. A sync runs after each id
                 // that is found.
                 if (isLimit)
                 {
-                    col.OverLimitMaxTimes = 0;
-                    col.FirstTimeLimit = 0L;
-                    crud.Update(col);
+                    collection.OverLimitMaxTimes = 0;
+                    collection.FirstTimeLimit = 0L;
+                    crud.Update(collection);
                 }
                 else
                 {
-                    col.State = 0;
-                    col.UsedTimes = 0;
-                    col.HighestOverLimit = 0;
-                    col.OverLimitMaxTimes = 0;
-                    col.FirstTimeCollected = 0L;
-                    col.FirstTimeLimit = 0L;
-                    crud.Update(col);
+                    collection.State = 0;
+                    collection.UsedTimes = 0;
+                    collection.HighestOverLimit = 0;
+                    collection.OverLimitMaxTimes = 0;
+                    collection.FirstTimeCollected = 0L;
+                    collection.FirstTimeLimit = 0L;
+                    crud.Update(collection);
                 }
                 UserDataSyncService.SyncForLogic(DataLogicType.CHEAT_COLLECTION_REWARD);
             }
@@ -828,9 +828,9 @@ public class DialogCheatAddMonster : DialogContext
         CRUD<UserCollectionFamily> crudFamily = CRUDFactory.GetCRUDByModel<UserCollectionFamily>();
         CRUD<UserMonsterCollection> crudMonster = CRUDFactory.GetCRUDByModel<UserMonsterCollection>();
         CollectionRewardService collectionService = SF.Get<CollectionRewardService>();
-        foreach (string str in lstId)
+        foreach (string id in lstId)
         {
-            UserCollectionReward data = crud.FindById(str);
+            UserCollectionReward data = crud.FindById(id);
             if (data != null)
             {
                 // Replaces the stored record with a new default object that keeps only Id and
