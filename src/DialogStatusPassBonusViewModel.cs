@@ -208,15 +208,15 @@ public class DialogStatusPassBonusViewModel : DialogContext
 		else
 		{
 			TitleHeader = GameDefine.PASS_BONUS_HEADER_DOUBLE;
-			AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
-			if (masterMonster2 != null)
+			AppData.MasterMonster firstMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceOne);
+			if (firstMonster != null)
 			{
-				ImageMonster1 = masterMonster2.ThumbnailImageId;
+				ImageMonster1 = firstMonster.ThumbnailImageId;
 			}
-			AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceTwo);
-			if (masterMonster3 != null)
+			AppData.MasterMonster secondMonster = SF.Get<MonsterService>().FindMasterMonsterById(PassBonusPackage.MonsterChoiceTwo);
+			if (secondMonster != null)
 			{
-				ImageMonster2 = masterMonster3.ThumbnailImageId;
+				ImageMonster2 = secondMonster.ThumbnailImageId;
 			}
 			IsShowSecondMonster = true;
 			RemainDay = string.Format(GameDefine.PASS_BONUS_STATUS_DOUBLE, RemainDay);
@@ -435,10 +435,10 @@ public class DialogStatusPassBonusViewModel : DialogContext
 					{
 						firstMonsterId = PassBonusPackage.MonsterChoiceTwo;
 					}
-					AppData.MasterMonster masterMonster2 = SF.Get<MonsterService>().FindMasterMonsterById(firstMonsterId);
-					if (masterMonster2 != null)
+					AppData.MasterMonster firstMonster = SF.Get<MonsterService>().FindMasterMonsterById(firstMonsterId);
+					if (firstMonster != null)
 					{
-						icons.Add(new RewardPassBonusIcon(masterMonster2.ThumbnailImageId, receiveMonsterDouble.MonsterFirstQuantity, false, null, isGotReward));
+						icons.Add(new RewardPassBonusIcon(firstMonster.ThumbnailImageId, receiveMonsterDouble.MonsterFirstQuantity, false, null, isGotReward));
 					}
 				}
 				if (receiveMonsterDouble.MonsterSecondQuantity > 0)
@@ -449,10 +449,10 @@ public class DialogStatusPassBonusViewModel : DialogContext
 					{
 						secondMonsterId = PassBonusPackage.MonsterChoiceOne;
 					}
-					AppData.MasterMonster masterMonster3 = SF.Get<MonsterService>().FindMasterMonsterById(secondMonsterId);
-					if (masterMonster3 != null)
+					AppData.MasterMonster secondMonster = SF.Get<MonsterService>().FindMasterMonsterById(secondMonsterId);
+					if (secondMonster != null)
 					{
-						icons.Add(new RewardPassBonusIcon(masterMonster3.ThumbnailImageId, receiveMonsterDouble.MonsterSecondQuantity, false, null, isGotReward));
+						icons.Add(new RewardPassBonusIcon(secondMonster.ThumbnailImageId, receiveMonsterDouble.MonsterSecondQuantity, false, null, isGotReward));
 					}
 				}
 				break;
