@@ -419,10 +419,10 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 			}
 			return;
 		}
-		bool ret = write();
+		bool written = write();
 		if (result != null)
 		{
-			result.SetResult(ret);
+			result.SetResult(written);
 		}
 		if (finishCallback != null)
 		{
@@ -457,8 +457,8 @@ public class CRUD<T> : BaseCRUD, CRUDMaster<T> where T : class, JsonSerializer, 
 		if (isPersistent)
 		{
 			// Serialized here, so later changes to t do not reach a write still pending.
-			string ser = t.Serialize();
-			Store(() => StorageManager.InsertResource(tableName, id, ser, isUser), isAsync, finishCallback, result);
+			string serialized = t.Serialize();
+			Store(() => StorageManager.InsertResource(tableName, id, serialized, isUser), isAsync, finishCallback, result);
 		}
 		else
 		{
