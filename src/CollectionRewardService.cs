@@ -216,7 +216,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
             var userCollection = GetUserCollectionReward(lstCollections[i].Id);
             // Series with no stored record are created and always saved, even when nothing in them
             // changed.
-            var isAllFalse = false;
+            var isNewRecord = false;
             var key = lstCollections[i].Id;
             if (!_seriesUpdate.ContainsKey(key)){
                 _seriesUpdate.Add(key, false);
@@ -227,7 +227,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
             if(userCollection == null){
                 userCollection = new UserCollectionReward();
                 userCollection.Id = lstCollections[i].Id;
-                isAllFalse = true;
+                isNewRecord = true;
             }
 
             var beforeStatus = userCollection.SeriesCollectedResult;
@@ -241,7 +241,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
                     _seriesUpdate[key] = result;
                 }
             }
-            if (isAllFalse || _seriesUpdate[key]){
+            if (isNewRecord || _seriesUpdate[key]){
                 Update(userCollection);
                 WriteActionLog(userCollection, beforeStatus);
             }
@@ -288,12 +288,12 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         // Families shared by several series are fully rescanned only once per login pass. Later
         // series reuse the cached result and only re-add badges to their own record.
         var userFamily = GetUserCollectionFamily(familyId);
-        var isRanFalse = false;
+        var isNewRecord = false;
         if (userFamily == null)
         {
             userFamily = new UserCollectionFamily();
             userFamily.Id = familyId;
-            isRanFalse = true;
+            isNewRecord = true;
         }
         if (!_familyUpdate.ContainsKey(userFamily.Id)){
             _familyUpdate.Add(userFamily.Id, false);
@@ -342,7 +342,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
             }
         }
             
-        if (isRanFalse || _familyUpdate[userFamily.Id]){
+        if (isNewRecord || _familyUpdate[userFamily.Id]){
             _userCollectionFamilyCrud.Update(userFamily);
         }
         // Marks this family as scanned for the rest of the current pass. _cacheCheckFamily is
@@ -387,12 +387,12 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
 
         #region Family only check in family that monster belong = family_has_monster
         var userFamily = GetUserCollectionFamily(familyId);
-        var isRanFalse = false;
+        var isNewRecord = false;
         if (userFamily == null)
         {
             userFamily = new UserCollectionFamily();
             userFamily.Id = familyId;
-            isRanFalse = true;
+            isNewRecord = true;
         }
         if (!_familyUpdate.ContainsKey(userFamily.Id))
         {
@@ -415,7 +415,7 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         // Counts against the family's stored monster list, unlike the login pass, which uses the
         // same list through the scan.
         userFamily = UpdateStatusFamily(userFamily, userFamily.ListMonsterInFamily.Count);
-        if (isRanFalse || _familyUpdate[userFamily.Id])
+        if (isNewRecord || _familyUpdate[userFamily.Id])
         {
             _userCollectionFamilyCrud.Update(userFamily);
         }
@@ -507,19 +507,19 @@ public class CollectionRewardService : DomainService<UserCollectionReward>, ISer
         {
             return userCollection;
         }
-        var lsfnew = userCollection.ListNewMonster;
+        var lstNew = userCollection.ListNewMonster;
         var lstLimit = userCollection.ListLimitFamily;
         var lstAnim = userCollection.ListMonsterLimitAnim;
-        if (lsfnew.Count < 1 && lstLimit.Count < 1 && lstAnim.Count < 1)
+        if (lstNew.Count < 1 && lstLimit.Count < 1 && lstAnim.Count < 1)
         {
             return userCollection;
         }
 
-        for (int i = 0; i < lsfnew.Count; i++)
+        for (int i = 0; i < lstNew.Count; i++)
         {
-            if (!userCollection.ListBadgeNewAlreadyShow.Contains(lsfnew[i]))
+            if (!userCollection.ListBadgeNewAlreadyShow.Contains(lstNew[i]))
             {
-                userCollection.ListBadgeNewAlreadyShow.Add(lsfnew[i]);
+                userCollection.ListBadgeNewAlreadyShow.Add(lstNew[i]);
             }
         }
         userCollection.ListNewMonster = new List<String>();
