@@ -574,11 +574,11 @@ public class DialogCheatAddMonster : DialogContext
                 for (int i = 0; i < numAdd - currentCount; i++)
                 {
                     // Re-reads the stored ids on every pass, but lsUser is inserted only after the
-                    // loop. Ids built earlier in this same call are not in ls.
-                    var ls = userMultiCrud.GetAll().Values.Select(s => s.Id);
+                    // loop. Ids built earlier in this same call are not in storedIds.
+                    var storedIds = userMultiCrud.GetAll().Values.Select(s => s.Id);
                     string userId = string.Empty;
 
-                    if (ls.Count() <= 0)
+                    if (storedIds.Count() <= 0)
                     {
                         // With no stored multi users, ids are the player's own id plus the index,
                         // for example "X0" and "X1".
@@ -590,9 +590,9 @@ public class DialogCheatAddMonster : DialogContext
                         // With a last id of "U5", i = 0 and 1 give "U50" and "U51". Only the first
                         // collision is checked: one more copy of i is appended, and the result is
                         // not checked again.
-                        userId = ls.Last() + i;
+                        userId = storedIds.Last() + i;
                     }
-                    if (ls.Contains(userId))
+                    if (storedIds.Contains(userId))
                     {
                         userId += i;
                     }
@@ -603,13 +603,13 @@ public class DialogCheatAddMonster : DialogContext
             }
             else if (numAdd < currentCount)
             {
-                Dictionary<string, UserMulti>.ValueCollection ls = userMultiCrud.GetAll().Values;
+                Dictionary<string, UserMulti>.ValueCollection storedUsers = userMultiCrud.GetAll().Values;
                 StorageHelper.Begin();
                 for (int i = 0; i < currentCount - numAdd; i++)
                 {
                     // Deletes the last value of the collection once per surplus row, inside one
                     // Begin/Commit pair.
-                    userMultiCrud.Delete(ls.LastOrDefault());
+                    userMultiCrud.Delete(storedUsers.LastOrDefault());
                 }
                 StorageHelper.Commit();
             }
@@ -731,17 +731,17 @@ public class DialogCheatAddMonster : DialogContext
         UserGuild guild = SF.Get<GuildService>().GetMyGuildInData();
         if (guild != null)
         {
-            bool bolCheck = false;
+            bool joinToday = false;
             if (valueBool == 0)
             {
-                bolCheck = true;
+                joinToday = true;
             }
 
             Dictionary<string, object> parameters = new Dictionary<string, object>
             {
                     {"guild_id",guild.GuildId},
                     {"yesterday_checkin",value},
-                    {"join_today",bolCheck}
+                    {"join_today",joinToday}
             };
 
             APICheatCheckIn _api = new APICheatCheckIn(parameters);
