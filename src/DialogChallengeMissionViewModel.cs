@@ -228,14 +228,14 @@ public class DialogChallengeMissionViewModel : DialogContext
                 if (IsShowTrasitionSlide)
                 {
                     tips2.Enabled();
-                    var sitsObj = tips2.GetInstanceObject();
-                    sitsObj.transform.localPosition = Vector3.zero;
-                    var DialogArenaTraningPopupViewModel = sitsObj.GetComponent<DialogArenaTraningPopupViewModel>();
+                    var tipsObject = tips2.GetInstanceObject();
+                    tipsObject.transform.localPosition = Vector3.zero;
+                    var popup = tipsObject.GetComponent<DialogArenaTraningPopupViewModel>();
 
-                    if (DialogArenaTraningPopupViewModel != null)
+                    if (popup != null)
                     {
-                        DialogArenaTraningPopupViewModel.MonsterImageId = GameDefine.ARENA_TRANING_MONSTER;
-                        DialogArenaTraningPopupViewModel.ShowSkip = true;
+                        popup.MonsterImageId = GameDefine.ARENA_TRANING_MONSTER;
+                        popup.ShowSkip = true;
                     }
                 }
             }
