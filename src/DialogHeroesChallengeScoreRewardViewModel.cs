@@ -235,10 +235,10 @@ public class DialogHeroesChallengeScoreRewardViewModel : DialogContext
         }
         else if (reward.PresentType == RewardTypeEnum.SHOUGO)
         {
-            var sg = reward.MasterShougou;
-            if (sg != null)
+            var shougou = reward.MasterShougou;
+            if (shougou != null)
             {
-                item.RewardName = sg.Name;
+                item.RewardName = shougou.Name;
                 item.RewardQuantity = string.Empty;
             }
         }
@@ -287,11 +287,11 @@ public class DialogHeroesChallengeScoreRewardViewModel : DialogContext
         }
         else if (reward.PresentType == RewardTypeEnum.MONSTER_TICKET)
         {
-            var mtc = reward.MasterSelectTicket;
-            if (mtc != null)
+            var selectTicket = reward.MasterSelectTicket;
+            if (selectTicket != null)
             {
-                item.IconReward = mtc.ImageId;
-                item.RewardName = mtc.Title;
+                item.IconReward = selectTicket.ImageId;
+                item.RewardName = selectTicket.Title;
             }
             // The quantity is always one ticket, set even when the master record is missing.
             item.RewardQuantity = "1" + GameDefine.REWARD_SELECT_TICKET_RAREMEDAL;
