@@ -315,14 +315,14 @@ public class DialogIntroduceAreaRewardViewModel : DialogContext
     public void OnSpriteLoaded(Image Target, Sprite sprite)
     {
         // Target is read here before the null check, so a null Target throws at this line.
-        var c = Target.color;
+        var originalColor = Target.color;
         Target.color = Color.white;
         if (Target != null)
         {
             this.HeightImage = sprite.rect.height;
             Target.sprite = sprite;
             // A very short tween used to wait before reading the laid-out image height.
-            LeanTween.value(gameObject, 0f, c.a, 0.01f).setOnComplete(
+            LeanTween.value(gameObject, 0f, originalColor.a, 0.01f).setOnComplete(
                 (object complete) =>
                 {
                     // Images taller than the limit scroll inside a view capped at maxHeightDialog;
