@@ -160,9 +160,9 @@ public class DialogTurnBattleViewModel : ModuleContext {
 	}
 
 	public void OnSpriteLoaded (Image Target, Sprite sprite) {
-		var temp = Target.color;
+		var originalColor = Target.color;
 		Target.color = Color.white;
 		Target.sprite = sprite;
-		LeanTween.value (gameObject, new Color (temp.r, temp.g, temp.b, 0), temp, 0.01f);
+		LeanTween.value (gameObject, new Color (originalColor.r, originalColor.g, originalColor.b, 0), originalColor, 0.01f);
 	}
 }
