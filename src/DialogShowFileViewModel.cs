@@ -37,8 +37,8 @@ public class DialogShowFileViewModel : DialogContext {
     /// lstString.
     /// </summary>
     public void OnAddItem (GameObject obj) {
-        var comp = obj.GetComponentInChildren<TextMeshProUGUI>();
-        comp.text = lstString[curIndex];
+        var label = obj.GetComponentInChildren<TextMeshProUGUI>();
+        label.text = lstString[curIndex];
         curIndex ++;
     }
     
