@@ -261,8 +261,8 @@ public class DialogSpecialRewardViewModel : DialogContext
         if(!isShowMessage)
         {
             SF.Get<UserPreferenceService>().SetBool(GameDefine.FIST_SR_SHOW_MESSAGE, true);
-            var aID = SF.Get<MasterAppSettingService>().GetConfig<CommonResource>().SpecialRewardId;
-            SceneManager.Instance.ShowDialogWithoutHandle(ContextEnum.DIALOG_FIST_TIME_SPECIAL_REWARD, DialogContext.CreateCallBacks( new BaseContext.Callback(FinishAnimation)), aID);
+            var specialRewardId = SF.Get<MasterAppSettingService>().GetConfig<CommonResource>().SpecialRewardId;
+            SceneManager.Instance.ShowDialogWithoutHandle(ContextEnum.DIALOG_FIST_TIME_SPECIAL_REWARD, DialogContext.CreateCallBacks( new BaseContext.Callback(FinishAnimation)), specialRewardId);
         }
         else
         {
