@@ -277,18 +277,18 @@ public class ChoiceGachaModel : ModuleContext
 			// The current day must be a valid index into ListTimeAvailable. When the time reaches
 			// zero, the state is recomputed and the value is clamped to 1 so the text never reads
 			// zero.
-			long remainSec = TimeHelper.RemainFullMinutesRental (UserGachaCampaign.ListTimeAvailable[UserGachaCampaign.CurrentDay]);
-			if(remainSec == 0)
+			long remainMinutes = TimeHelper.RemainFullMinutesRental (UserGachaCampaign.ListTimeAvailable[UserGachaCampaign.CurrentDay]);
+			if(remainMinutes == 0)
 			{
 				UpdateData ();
-				remainSec = 1;
+				remainMinutes = 1;
 			}
 			// Values above 60 are divided by 60 with integer division: 150 shows as 2 with the
 			// hour unit, and 45 shows as 45 with the minutes unit.
-			if (remainSec > 60) {
-				EndTime = string.Format (GameDefine.STAMP_EDIT_TIME, remainSec / 60,GameDefine.STAMP_HOUR+"!");
+			if (remainMinutes > 60) {
+				EndTime = string.Format (GameDefine.STAMP_EDIT_TIME, remainMinutes / 60,GameDefine.STAMP_HOUR+"!");
 			} else {
-				EndTime = string.Format (GameDefine.STAMP_EDIT_TIME, remainSec,GameDefine.STAMP_MINUTES+"!");
+				EndTime = string.Format (GameDefine.STAMP_EDIT_TIME, remainMinutes,GameDefine.STAMP_MINUTES+"!");
 			}
 		}
 	}
