@@ -44,13 +44,13 @@ public class CommonService
         }
 
         // Random process
-        int ret = GetRandom(seed).Next(1, totalRate + 1);
+        int roll = GetRandom(seed).Next(1, totalRate + 1);
         int total = 0;
         {
             foreach (KeyValuePair<T, int> e in elements)
             {
                 total += e.Value;
-                if (ret <= total)
+                if (roll <= total)
                 {
                     return e.Key;
                 }
