@@ -473,7 +473,7 @@ public class DialogArenaTraningPopupViewModel : DialogContext
         int index = 0;
         for (int i = 0; i < result.Length; i++)
         {
-            var tempChar = result[i];
+            var segment = result[i];
             index++;
             if (index == 2 || index == 4)
             {
@@ -487,7 +487,7 @@ public class DialogArenaTraningPopupViewModel : DialogContext
                 textPro.text = textShow;
             }
             List<string> listChar = new List<string>();
-            SplitString(tempChar, 1, listChar);
+            SplitString(segment, 1, listChar);
 
             string textShowCurrent = string.Empty;
 
@@ -529,7 +529,7 @@ public class DialogArenaTraningPopupViewModel : DialogContext
                 }
             }
 
-            textShow += tempChar;
+            textShow += segment;
             if (index == 2 || index == 4)
             {
                 textShow += "</color>";
