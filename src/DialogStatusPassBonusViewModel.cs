@@ -315,83 +315,83 @@ public class DialogStatusPassBonusViewModel : DialogContext
 	/// only while fewer than two icons are present, and can push the total past two. TYPE_TWO
 	/// monster icons are always appended after that.
 	/// </summary>
-	public void GetRewardItem(AppData.MasterGameReward item, List<RewardPassBonusIcon> icons, bool isGotReward = false, bool isNextDay = false, int dayindex = 0)
+	public void GetRewardItem(AppData.MasterGameReward reward, List<RewardPassBonusIcon> icons, bool isGotReward = false, bool isNextDay = false, int dayindex = 0)
 	{
-		if (item.Diamond > 0)
+		if (reward.Diamond > 0)
 		{
-			icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_DIAMOND", item.Diamond, false, null, isGotReward));
+			icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_DIAMOND", reward.Diamond, false, null, isGotReward));
 		}
-		for (int i = 0; i < item.MasterMonsterList.Count; i++)
+		for (int i = 0; i < reward.MasterMonsterList.Count; i++)
 		{
 			if (icons.Count < 2)
 			{
 				// The master lists and the quantity lists are indexed together, so they must be
 				// the same length and in the same order.
-				icons.Add(new RewardPassBonusIcon(item.MasterMonsterList[i].ThumbnailImageId, item.MonsterList[i].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(reward.MasterMonsterList[i].ThumbnailImageId, reward.MonsterList[i].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
-		for (int j = 0; j < item.MasterJewelList.Count; j++)
+		for (int j = 0; j < reward.MasterJewelList.Count; j++)
 		{
 			if (icons.Count < 2)
 			{
-				icons.Add(new RewardPassBonusIcon(item.MasterJewelList[j].Image, item.JewelList[j].Num, true, item.MasterJewelList[j].MasterSkill, isGotReward));
+				icons.Add(new RewardPassBonusIcon(reward.MasterJewelList[j].Image, reward.JewelList[j].Num, true, reward.MasterJewelList[j].MasterSkill, isGotReward));
 				continue;
 			}
 			break;
 		}
-		for (int k = 0; k < item.MaterialList.Count; k++)
+		for (int k = 0; k < reward.MaterialList.Count; k++)
 		{
 			if (icons.Count < 2)
 			{
 				// Material icons always pass false for the received flag, unlike the other icon
 				// types.
-				icons.Add(new RewardPassBonusIcon(item.MasterMaterialList[k].IconId, item.MaterialList[k].Num, false, null, false));
+				icons.Add(new RewardPassBonusIcon(reward.MasterMaterialList[k].IconId, reward.MaterialList[k].Num, false, null, false));
 				continue;
 			}
 			break;
 		}
-		for (int l = 0; l < item.MasterQuestTicket.Count; l++)
+		for (int l = 0; l < reward.MasterQuestTicket.Count; l++)
 		{
 			if (icons.Count < 2)
 			{
-				icons.Add(new RewardPassBonusIcon(item.MasterQuestTicket[l].ImageId, item.QuestTicketList[l].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(reward.MasterQuestTicket[l].ImageId, reward.QuestTicketList[l].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
-		for (int m = 0; m < item.MasterItemList.Count; m++)
+		for (int m = 0; m < reward.MasterItemList.Count; m++)
 		{
 			if (icons.Count < 2)
 			{
-				icons.Add(new RewardPassBonusIcon(item.MasterItemList[m].IconId, item.ItemList[m].Num, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(reward.MasterItemList[m].IconId, reward.ItemList[m].Num, false, null, isGotReward));
 				continue;
 			}
 			break;
 		}
 		if (icons.Count < 2)
 		{
-			AppData.MasterStamp masterStamp = SF.Get<StampService>().FindById(item.StampId);
+			AppData.MasterStamp masterStamp = SF.Get<StampService>().FindById(reward.StampId);
 			if (masterStamp != null)
 			{
 				icons.Add(new RewardPassBonusIcon(masterStamp.IconId, 1, false, null, isGotReward));
 			}
-			if (item.Gold > 0)
+			if (reward.Gold > 0)
 			{
-				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_GOLD", item.Gold, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_GOLD", reward.Gold, false, null, isGotReward));
 			}
-			if (item.EvraRioPoint > 0)
+			if (reward.EvraRioPoint > 0)
 			{
-				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_BATTLE_POINT", item.EvraRioPoint, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_BATTLE_POINT", reward.EvraRioPoint, false, null, isGotReward));
 			}
-			if (item.FriendPoint > 0)
+			if (reward.FriendPoint > 0)
 			{
-				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_FRIEND_POINT", item.FriendPoint, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_FRIEND_POINT", reward.FriendPoint, false, null, isGotReward));
 			}
-			if (item.RareMedal > 0)
+			if (reward.RareMedal > 0)
 			{
-				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_RARE_MEDAL", item.RareMedal, false, null, isGotReward));
+				icons.Add(new RewardPassBonusIcon(TextureManager.PREFIX + "GIFT_RARE_MEDAL", reward.RareMedal, false, null, isGotReward));
 			}
 		}
 		if (PassBonusPackage.MasterPassBonus.PassBonusType != MonpassTypeEnum.TYPE_TWO)
