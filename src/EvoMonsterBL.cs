@@ -56,7 +56,7 @@ public class EvoMonsterBL : IBusinessLogic
 		}
 		else
 		{
-			bool flag = true;
+			bool hasAllMaterials = true;
 			// Every recipe entry needs one user material with the same Id and a Quantity of at
 			// least Num. An empty recipe list passes.
 			using (List<AppData.MasterMaterialPattern.Material>.Enumerator enumerator = materialPattern.MaterialList.GetEnumerator())
@@ -69,12 +69,12 @@ public class EvoMonsterBL : IBusinessLogic
 					select o).FirstOrDefault<AppData.UserMaterial>();
 					if (userMaterial == null)
 					{
-						flag = false;
+						hasAllMaterials = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (hasAllMaterials)
 			{
 				evoMonsterBLResult.result = BusinessResult.SUCCESS;
 				// This changes the caller's UserInfo in place. For example, 500 gold minus a price
