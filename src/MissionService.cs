@@ -165,7 +165,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
                     list = list.Where(s => s.MasterMission.PageType == pageType).ToList();
                 }
 
-                int num2 = 0;
+                int doneMainCount = 0;
 
                 foreach (UserMission mis in list)
                 {
@@ -181,12 +181,12 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
                             }
                             if (mis.StatusType == MissionStatusTypeEnum.DONE)
                             {
-                                num2++;
+                                doneMainCount++;
                             }
                         }
                     }
                 }
-                MissionService.CacheMissionNum.Add(pageType, list.Count - num2 + missionAvailableList.Count);
+                MissionService.CacheMissionNum.Add(pageType, list.Count - doneMainCount + missionAvailableList.Count);
             }
             return MissionService.CacheMissionNum[pageType];
         }
