@@ -122,20 +122,20 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 		MasterGameReward masterGameReward = new MasterGameReward();
 		masterGameReward.Deserialize(JsonParser.GetDict(data, "reward_obj"));
 		string description = masterGameReward.Description;
-		long @long = JsonParser.GetLong(data, "event_id");
-		int @int = JsonParser.GetInt(data, "legend_rank");
-		int int2 = JsonParser.GetInt(data, "gachi_rank");
-		int int3 = JsonParser.GetInt(data, "gachi_star");
-		string @string = JsonParser.GetString(data, "gachi_season_id");
+		long eventId = JsonParser.GetLong(data, "event_id");
+		int legendRank = JsonParser.GetInt(data, "legend_rank");
+		int gachiRank = JsonParser.GetInt(data, "gachi_rank");
+		int gachiStar = JsonParser.GetInt(data, "gachi_star");
+		string seasonId = JsonParser.GetString(data, "gachi_season_id");
 		// The season result is recorded before the gifts are sent. The received time becomes the
 		// recency key used by GetHistorySeason.
-		userGachiCrud.Update(new UserGachiSeason(@string, int2, int3, @int, TimeHelper.CurrentTimeStamp()));
+		userGachiCrud.Update(new UserGachiSeason(seasonId, gachiRank, gachiStar, legendRank, TimeHelper.CurrentTimeStamp()));
 		GachiReward = masterGameReward;
 		GiftboxService giftboxService = SF.Get<GiftboxService>();
-		List<UserGift> list = giftboxService.GameRewardToGift(masterGameReward, SourceTypeEnum.GACHI_REWARD, @long.ToString(), description);
-		foreach (UserGift item in list)
+		List<UserGift> gifts = giftboxService.GameRewardToGift(masterGameReward, SourceTypeEnum.GACHI_REWARD, eventId.ToString(), description);
+		foreach (UserGift gift in gifts)
 		{
-			giftboxService.SendGift(item);
+			giftboxService.SendGift(gift);
 		}
 		StorageHelper.Commit();
 	}
@@ -147,16 +147,16 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 	/// </summary>
 	public List<UserGachiSeason> GetHistorySeason()
 	{
-		List<UserGachiSeason> list = new List<UserGachiSeason>();
+		List<UserGachiSeason> seasons = new List<UserGachiSeason>();
 		IOrderedEnumerable<UserGachiSeason> source = userGachiCrud.GetListAll().OrderByDescending((UserGachiSeason s) => s.ReceivedRewardDate);
 		UserGachiSeason userGachiSeason = source.OrderBy((UserGachiSeason s) => s.GachiLevel).ThenBy((UserGachiSeason s) => s.LegendRank).ThenByDescending((UserGachiSeason s) => s.GachiStar)
 			.FirstOrDefault();
 		if (userGachiSeason != null)
 		{
-			list.Add(userGachiSeason);
-			list.AddRange(source.Take(2));
+			seasons.Add(userGachiSeason);
+			seasons.AddRange(source.Take(2));
 		}
-		return list;
+		return seasons;
 	}
 
 	/// <summary>
@@ -164,7 +164,7 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 	/// </summary>
 	public static void GetBattleResult(string eventId, string roomId, Action<GachiResult> callBackFunction, Action<Dictionary<string, object>, Action<GachiResult>> onComplete)
 	{
-		APIGetBattleResultGachi obj = new APIGetBattleResultGachi
+		APIGetBattleResultGachi request = new APIGetBattleResultGachi
 		{
 			OnComplete = delegate(Dictionary<string, object> body)
 			{
@@ -175,13 +175,13 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 				onComplete(null, callBackFunction);
 			}
 		};
-		Dictionary<string, object> body2 = new Dictionary<string, object>
+		Dictionary<string, object> requestBody = new Dictionary<string, object>
 		{
 			{ "eventId", eventId },
 			{ "roomId", roomId }
 		};
-		obj.Body = body2;
-		obj.Request();
+		request.Body = requestBody;
+		request.Request();
 	}
 
 	public static void GetBattleResult(string eventId, string roomId, Action<GachiResult> callBackFunction)
@@ -196,7 +196,7 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 			callBackFunction(null);
 			return;
 		}
-		GachiResult obj = new GachiResult
+		GachiResult result = new GachiResult
 		{
 			OldStar = JsonParser.GetInt(body, "old_star"),
 			OldRank = JsonParser.GetInt(body, "old_rank"),
@@ -205,7 +205,7 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 			NewRank = JsonParser.GetInt(body, "new_rank"),
 			NewLegendRank = JsonParser.GetInt(body, "new_legend_rank")
 		};
-		callBackFunction(obj);
+		callBackFunction(result);
 	}
 
 	/// <summary>
@@ -269,14 +269,14 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 					}
 				}
 			};
-			Dictionary<string, object> body2 = new Dictionary<string, object>
+			Dictionary<string, object> requestBody = new Dictionary<string, object>
 			{
 				{
 					"gachi_season_id",
 					currentSeason.Id
 				}
 			};
-			api.Body = body2;
+			api.Body = requestBody;
 			ThreadUtil.ForceRunMainThread(delegate
 			{
 				api.Request();
@@ -351,11 +351,11 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 	{
 		// The list is replaced, not merged, so callers holding the reference see the new contents.
 		_gachiRankingList.Clear();
-		foreach (object item in JsonParser.GetListDict(data, "top_ranking"))
+		foreach (object entry in JsonParser.GetListDict(data, "top_ranking"))
 		{
-			UserInfoCommon obj = new UserInfoCommon();
-			obj.Deserialize((Dictionary<string, object>)item);
-			_gachiRankingList.Add(obj);
+			UserInfoCommon rankUser = new UserInfoCommon();
+			rankUser.Deserialize((Dictionary<string, object>)entry);
+			_gachiRankingList.Add(rankUser);
 		}
 		Dictionary<string, object> dict = JsonParser.GetDict(data, "my_ranking");
 		UpdateGachiInfo(JsonParser.GetInt(dict, "legend_rank"), JsonParser.GetInt(dict, "gachi_star"), JsonParser.GetInt(dict, "gachi_rank"));
@@ -377,14 +377,14 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 		MasterGachiSeason currentSeason = GetCurrentSeason();
 		if (currentSeason != null)
 		{
-			List<MasterAppSetting.PvpTime> list = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
-			if (list.Count == 0)
+			List<MasterAppSetting.PvpTime> windows = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
+			if (windows.Count == 0)
 			{
 				return -1;
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < windows.Count; i++)
 			{
-				if (TimeHelper.InTime(list[i].StartTime, list[i].EndTime))
+				if (TimeHelper.InTime(windows[i].StartTime, windows[i].EndTime))
 				{
 					return i;
 				}
@@ -402,14 +402,14 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 		MasterGachiSeason currentSeason = GetCurrentSeason();
 		if (currentSeason != null)
 		{
-			List<MasterAppSetting.PvpTime> list = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
-			if (list.Count == 0)
+			List<MasterAppSetting.PvpTime> windows = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
+			if (windows.Count == 0)
 			{
 				return -2;
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < windows.Count; i++)
 			{
-				if (TimeHelper.NextTime(list[i].StartTime, list[i].EndTime))
+				if (TimeHelper.NextTime(windows[i].StartTime, windows[i].EndTime))
 				{
 					return i;
 				}
@@ -424,91 +424,91 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 	/// </summary>
 	public List<string> GetListGachiTime()
 	{
-		List<string> list = new List<string>();
+		List<string> lines = new List<string>();
 		MasterGachiSeason currentSeason = GetCurrentSeason();
 		if (currentSeason != null)
 		{
-			List<MasterAppSetting.PvpTime> list2 = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
-			if (list2.Count == 0)
+			List<MasterAppSetting.PvpTime> windows = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
+			if (windows.Count == 0)
 			{
-				list.Add(GameDefine.TIME_OUT_PVP);
-				return list;
+				lines.Add(GameDefine.TIME_OUT_PVP);
+				return lines;
 			}
-			int num = -1;
-			for (int i = 0; i < list2.Count; i++)
+			int startIndex = -1;
+			for (int i = 0; i < windows.Count; i++)
 			{
-				if (TimeHelper.InTime(list2[i].StartTime, list2[i].EndTime))
+				if (TimeHelper.InTime(windows[i].StartTime, windows[i].EndTime))
 				{
-					num = i;
+					startIndex = i;
 					break;
 				}
 			}
-			if (num < 0)
+			if (startIndex < 0)
 			{
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < windows.Count; j++)
 				{
-					if (TimeHelper.NextTime(list2[j].StartTime, list2[j].EndTime))
+					if (TimeHelper.NextTime(windows[j].StartTime, windows[j].EndTime))
 					{
-						num = j;
+						startIndex = j;
 						break;
 					}
 				}
 			}
-			int num2 = num;
-			if (num2 < 0)
+			int windowIndex = startIndex;
+			if (windowIndex < 0)
 			{
-				num2 = 0;
-				num = 0;
+				windowIndex = 0;
+				startIndex = 0;
 			}
-			if (num2 < list2.Count && num2 >= 0)
+			if (windowIndex < windows.Count && windowIndex >= 0)
 			{
 				for (int k = 0; k < 5; k++)
 				{
 					DateTime jPTime = TimeHelper.GetJPTime();
 					// This counts slots left today. Once it is zero or below, the day offset is
-					// (-num3)/count + 1. For example, with 3 windows and a start index of 1, k =
-					// 0..4 gives num3 = 2, 1, 0, -1, -2, which yields day offsets 0, 0, 1, 1, 1
+					// (-slotsLeftToday)/count + 1. For example, with 3 windows and a start index of 1, k =
+					// 0..4 gives slotsLeftToday = 2, 1, 0, -1, -2, which yields day offsets 0, 0, 1, 1, 1
 					// for windows 1, 2, 0, 1, 2.
-					int num3 = list2.Count - num - k;
-					int num4 = 0;
-					if (num3 <= 0)
+					int slotsLeftToday = windows.Count - startIndex - k;
+					int dayOffset = 0;
+					if (slotsLeftToday <= 0)
 					{
-						num4 = num3 * -1 / list2.Count + 1;
+						dayOffset = slotsLeftToday * -1 / windows.Count + 1;
 					}
-					jPTime = jPTime.AddDays(num4);
+					jPTime = jPTime.AddDays(dayOffset);
 					// StartTime must be "hour:minute" text, or int.Parse throws.
-					string[] array = list2[num2].StartTime.Split(':');
-					int hour = int.Parse(array[0]);
-					int minute = int.Parse(array[1]);
+					string[] hourMinute = windows[windowIndex].StartTime.Split(':');
+					int hour = int.Parse(hourMinute[0]);
+					int minute = int.Parse(hourMinute[1]);
 					DateTime value = new DateTime(jPTime.Year, jPTime.Month, jPTime.Day, hour, minute, 0);
 					if (TimeHelper.ConvertDateTimeToMiliseconds(value) < TimeHelper.ParseJpTimeToLocalTime(currentSeason.EndDate))
 					{
-						string item = string.Format(GameDefine.TIME_PVP_NOTIFY, $"{jPTime.Month:00}", $"{jPTime.Day:00}", list2[num2].StartTime, list2[num2].EndTime);
-						list.Add(item);
+						string line = string.Format(GameDefine.TIME_PVP_NOTIFY, $"{jPTime.Month:00}", $"{jPTime.Day:00}", windows[windowIndex].StartTime, windows[windowIndex].EndTime);
+						lines.Add(line);
 					}
-					num2++;
-					if (num2 >= list2.Count)
+					windowIndex++;
+					if (windowIndex >= windows.Count)
 					{
-						num2 = 0;
+						windowIndex = 0;
 					}
 				}
 				// A single line is padded with a blank entry so callers always get at least two
 				// lines.
-				if (list.Count == 1)
+				if (lines.Count == 1)
 				{
-					list.Add(" ");
+					lines.Add(" ");
 				}
 			}
 			else
 			{
-				list.Add(GameDefine.TIME_OUT_PVP);
+				lines.Add(GameDefine.TIME_OUT_PVP);
 			}
 		}
 		else
 		{
-			list.Add(GameDefine.TIME_OUT_PVP);
+			lines.Add(GameDefine.TIME_OUT_PVP);
 		}
-		return list;
+		return lines;
 	}
 
 	/// <summary>
@@ -517,19 +517,19 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 	/// </summary>
 	public string GetGachiString()
 	{
-		string text = string.Empty;
+		string gachiString = string.Empty;
 		MasterGachiSeason currentSeason = GetCurrentSeason();
 		if (currentSeason != null)
 		{
-			List<MasterAppSetting.PvpTime> list = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
-			if (list.Count > 0)
+			List<MasterAppSetting.PvpTime> windows = currentSeason.GachiTimeList.OrderBy((MasterAppSetting.PvpTime o) => o.StartTime).ToList();
+			if (windows.Count > 0)
 			{
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < windows.Count; i++)
 				{
-					text = text + list[i].StartTime + list[i].EndTime;
+					gachiString = gachiString + windows[i].StartTime + windows[i].EndTime;
 				}
 			}
 		}
-		return text;
+		return gachiString;
 	}
 }
