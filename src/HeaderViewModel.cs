@@ -756,20 +756,20 @@ public class HeaderViewModel : CommonModuleContext
 		if(param.Contains("app") && param.IndexOf("app") == 0)
 		{
 			string _info = param;
-			string sub2 = string.Empty;
+			string linkParam = string.Empty;
 			int sub1 = _info.IndexOf("/");
 			if (sub1 > 0)
 			{
-				sub2 = _info.Substring(sub1 + 1, _info.Length - (sub1 + 1));
+				linkParam = _info.Substring(sub1 + 1, _info.Length - (sub1 + 1));
 				sub1 = _info.Length - sub1;
 			}
 			else
 			{
 				sub1 = 0;
 			}
-			string sub3 = _info.Substring(3, _info.Length - (3 + sub1));
+			string sceneName = _info.Substring(3, _info.Length - (3 + sub1));
 			SceneManager.Instance.HideDialog(ContextEnum.DIALOG_NEWS, true);
-			BannerController.OnHandleOpenScene(sub3, sub2);
+			BannerController.OnHandleOpenScene(sceneName, linkParam);
 		}
 	}
 
