@@ -24,14 +24,14 @@ using UnityEngine;
 			}
 			if (this.skillsIns.Count < this.charater.activeSkills.Count)
 			{
-				int num = this.charater.activeSkills.Count - this.skillsIns.Count;
-				for (int i = 0; i < num; i++)
+				int missingCount = this.charater.activeSkills.Count - this.skillsIns.Count;
+				for (int i = 0; i < missingCount; i++)
 				{
-					RouletteSkill rouletteSkill2 = Object.Instantiate<RouletteSkill>(this.skillPrefabs, base.transform.position, Quaternion.identity);
-					rouletteSkill2.transform.SetParent(this.root.transform, false);
-					rouletteSkill2.transform.localPosition = Vector3.zero;
-					this.skillsIns.Add(rouletteSkill2);
-					rouletteSkill2.gameObject.SetActive(false);
+					RouletteSkill addedSkill = Object.Instantiate<RouletteSkill>(this.skillPrefabs, base.transform.position, Quaternion.identity);
+					addedSkill.transform.SetParent(this.root.transform, false);
+					addedSkill.transform.localPosition = Vector3.zero;
+					this.skillsIns.Add(addedSkill);
+					addedSkill.gameObject.SetActive(false);
 				}
 			}
 			// Start points must be worked out before SetUpSimple draws each skill.
@@ -82,12 +82,12 @@ using UnityEngine;
 		/// </summary>
 		public void SortSetting(List<Skill> skills)
 		{
-			int num = 0;
+			int nextStartPoint = 0;
 			for (int i = 0; i < skills.Count; i++)
 			{
 				Skill skill = skills[i];
-				skill.startPoint = num;
-				num += skill.numPoint;
+				skill.startPoint = nextStartPoint;
+				nextStartPoint += skill.numPoint;
 			}
 		}
 
