@@ -17,22 +17,22 @@ public class ItemBannerCRM : MonoBehaviour
 	public void UpdateData(MasterBannerItem MasterBannerItem)
 	{
 		this.banner = MasterBannerItem;
-		string text = (MasterBannerItem == null) ? string.Empty : MasterBannerItem.ImageId;
-		if (!string.IsNullOrEmpty(text))
+		string imageId = (MasterBannerItem == null) ? string.Empty : MasterBannerItem.ImageId;
+		if (!string.IsNullOrEmpty(imageId))
 		{
 			// Once the same id and its sprite are already shown, the method returns without
 			// changing the visible image.
-			if (this.ImageId != text || this.Image.sprite == null)
+			if (this.ImageId != imageId || this.Image.sprite == null)
 			{
-				this.ImageId = text;
+				this.ImageId = imageId;
 				this.Image.color = new Color(this.Image.color.r, this.Image.color.g, this.Image.color.b, 0f);
 				TextureTipManager.Instance.LoadResourceToSprite(this.ImageId, new Action<Sprite>(this.LoadImage), false);
 				return;
 			}
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(imageId))
 		{
-			this.ImageId = text;
+			this.ImageId = imageId;
 			this.Image.color = new Color(this.Image.color.r, this.Image.color.g, this.Image.color.b, 0f);
 		}
 	}
