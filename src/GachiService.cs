@@ -94,8 +94,8 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 			onComplete(new List<MasterGameReward>());
 			return;
 		}
-		Dictionary<string, object> dictionary = Json.Deserialize(SF.Get<UserPreferenceService>().GetString("GACHI_REWARD", string.Empty)) as Dictionary<string, object>;
-		if (dictionary == null || JsonParser.GetString(dictionary, "gachi_season_id") != currentSeason.Id)
+		Dictionary<string, object> storedReward = Json.Deserialize(SF.Get<UserPreferenceService>().GetString("GACHI_REWARD", string.Empty)) as Dictionary<string, object>;
+		if (storedReward == null || JsonParser.GetString(storedReward, "gachi_season_id") != currentSeason.Id)
 		{
 			_gachiRewardList.Clear();
 			RefreshGachiReward(onComplete);
@@ -105,7 +105,7 @@ public class GachiService : DomainService<MasterGachiSeason>, BriteLix.IService
 		// Reset.
 		if (!_gachiRewardList.Any())
 		{
-			_gachiRewardList = JsonParser.GetListDict(dictionary, "gachi_reward").ConvertAll((object s) => new MasterGameReward((Dictionary<string, object>)s));
+			_gachiRewardList = JsonParser.GetListDict(storedReward, "gachi_reward").ConvertAll((object s) => new MasterGameReward((Dictionary<string, object>)s));
 		}
 		onComplete(_gachiRewardList);
 	}
