@@ -129,23 +129,23 @@ public class MasterDataService
             content = SecurityService.DecryptStringFromBase64(content);
             Logger.Log("Decrypt API: " + content);
 
-			Dictionary<string, object> tmp = MiniJSON.Json.Deserialize(content) as Dictionary<string, object>;
-			int status = JsonParser.GetInt(tmp, "status", 0);
+			Dictionary<string, object> response = MiniJSON.Json.Deserialize(content) as Dictionary<string, object>;
+			int status = JsonParser.GetInt(response, "status", 0);
 			// A 2xx status, or a response with no status (read as 0), counts as success. Only then
 			// is the response kept for parsing.
 			if (status / 100 == 2 || status == 0)
 			{
-				Dictionary<string, object> dict = JsonParser.GetDict(tmp, "body", null);
+				Dictionary<string, object> dict = JsonParser.GetDict(response, "body", null);
 				SceneManager.Instance.HandleResponse(dict);
-                dictToParse = tmp;
+                dictToParse = response;
 			}
-			else if (SceneManager.Instance.HandleErrorCode(status, tmp, null))
+			else if (SceneManager.Instance.HandleErrorCode(status, response, null))
 			{
 				retry = false;
 			}
 			else
 			{
-				SceneManager.Instance.IsUnHandleError(status, tmp);
+				SceneManager.Instance.IsUnHandleError(status, response);
 			}
 		};
 
