@@ -341,8 +341,8 @@ public class MultiGuildBattleOrEvrarioNotifyViewModel : ModuleContext
 		GameObject cache;
 		if (SceneManager.Instance.GetCache(ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_HOST, out cache))
 		{
-			MonsterRentalConfirmHostViewModel component = cache.GetComponent<MonsterRentalConfirmHostViewModel>();
-			if (component.isConnect())
+			MonsterRentalConfirmHostViewModel hostView = cache.GetComponent<MonsterRentalConfirmHostViewModel>();
+			if (hostView.isConnect())
 			{
 				if (!IsHiding)
 				{
@@ -353,8 +353,8 @@ public class MultiGuildBattleOrEvrarioNotifyViewModel : ModuleContext
 		}
 		if (SceneManager.Instance.GetCache(ContextEnum.SCENE_MONSTER_RENTAL_CONFIRM_GUEST, out cache))
 		{
-			MonsterRentalConfirmGuestViewModel component2 = cache.GetComponent<MonsterRentalConfirmGuestViewModel>();
-			if (component2.isConnect())
+			MonsterRentalConfirmGuestViewModel guestView = cache.GetComponent<MonsterRentalConfirmGuestViewModel>();
+			if (guestView.isConnect())
 			{
 				if (!IsHiding)
 				{
@@ -383,14 +383,14 @@ public class MultiGuildBattleOrEvrarioNotifyViewModel : ModuleContext
 		MultiGuildService._Instance.onReceiveGuildNotifyBattleMessage = OnReceiveGuildNotifyBattleMessage;
 		flyChat = GetComponentInParent<ModuleFlyChatViewModel>();
 		isShowPopUpChoseRule = false;
-		GameObject gameObject = GameUtil.FindChildName(this.gameObject, "NotifyMessage");
-		if (gameObject != null)
+		GameObject notifyMessage = GameUtil.FindChildName(this.gameObject, "NotifyMessage");
+		if (notifyMessage != null)
 		{
-			RectTransform component = gameObject.GetComponent<RectTransform>();
-			if (component != null)
+			RectTransform notifyRect = notifyMessage.GetComponent<RectTransform>();
+			if (notifyRect != null)
 			{
 				// The inner text starts at y 40 inside the banner.
-				component.anchoredPosition = new Vector2(component.anchoredPosition.x, 40f);
+				notifyRect.anchoredPosition = new Vector2(notifyRect.anchoredPosition.x, 40f);
 			}
 		}
 	}
@@ -467,13 +467,13 @@ public class MultiGuildBattleOrEvrarioNotifyViewModel : ModuleContext
 			}
 			return;
 		}
-		int typeOfNotify = GetTypeOfNotify(currentNotify);
-		int typeOfNotify2 = GetTypeOfNotify(lastNotify);
-		if (typeOfNotify == typeOfNotify2)
+		int currentType = GetTypeOfNotify(currentNotify);
+		int lastType = GetTypeOfNotify(lastNotify);
+		if (currentType == lastType)
 		{
 			currentNotify = lastNotify;
 			lastNotify = null;
-			if (typeOfNotify == 0)
+			if (currentType == 0)
 			{
 				if (!IsHiding)
 				{
@@ -496,17 +496,17 @@ public class MultiGuildBattleOrEvrarioNotifyViewModel : ModuleContext
 		{
 			currentNotify = lastNotify;
 			lastNotify = null;
-			if (typeOfNotify2 == 3)
+			if (lastType == 3)
 			{
 				NotifyMessage = GameDefine.HEROES_CHALLENGE_ROOM_PARAM;
 				LeanTween.value(this.gameObject, RectTransform.anchoredPosition.y, -35f, 0.2f).setOnUpdate(UpdateAnchoredPosition);
 			}
-			else if (typeOfNotify2 == 2)
+			else if (lastType == 2)
 			{
 				NotifyMessage = GameDefine.EVRARIO_ROOM_PARAM;
 				LeanTween.value(this.gameObject, RectTransform.anchoredPosition.y, -35f, 0.2f).setOnUpdate(UpdateAnchoredPosition);
 			}
-			else if (typeOfNotify2 == 1)
+			else if (lastType == 1)
 			{
 				NotifyMessage = GameDefine.MULTI_ROOM_PARAM;
 				LeanTween.value(this.gameObject, RectTransform.anchoredPosition.y, -35f, 0.2f).setOnUpdate(UpdateAnchoredPosition);
