@@ -69,7 +69,7 @@ public class MasterAppSettingService : DomainService<MasterAppSetting>
         }
         catch (Exception ex)
         {
-            Logger.Log((object)ex.ToString());
+            Logger.Log(ex.ToString());
             return string.Empty;
         }
     }
@@ -188,7 +188,7 @@ public class MasterAppSettingService : DomainService<MasterAppSetting>
             ret = cnf.DefaultFontId;
         }
 
-        Logger.Log((object)("GetDefaultFont " + ret));
+        Logger.Log("GetDefaultFont " + ret);
 
         return ret;
     }
