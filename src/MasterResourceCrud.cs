@@ -17,7 +17,7 @@
              // file gone; an id not in the cache skips the file and only removes the record.
              StorageManager.DeleteDataFromDisk(Path.Combine(PathHelper.FilePath , mRes.FileName));
          }
-         base.Delete((string)idl, finishCallback, result);
+         base.Delete(idl, finishCallback, result);
      }
 
      public override   void Delete(MasterResource t, System.Action finishCallback = null, CRUDActionResult result = null)
