@@ -237,7 +237,7 @@ public class FooterButton : MonoBehaviour
                 else if (IndexButton == 2)
                 {
                     var mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_1);
-                    if (mission != null && (int)mission.StatusType != 0)
+                    if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
                     {
                         CurBtn.enabled = true;
 
@@ -255,7 +255,7 @@ public class FooterButton : MonoBehaviour
                 else
                 {
                     var mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-                    if (mission != null && (int)mission.StatusType != 0)
+                    if (mission != null && mission.StatusType != MissionStatusTypeEnum.DONE)
                     {
                         CurBtn.enabled = true;
                         mission_name = mission.MasterMission.PopupStartTitle;
