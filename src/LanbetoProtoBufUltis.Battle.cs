@@ -1026,7 +1026,7 @@ public static partial class LanbetoProtoBufUltis
     /// </summary>
     static void FillBattleResult(Battle.BattleResultAction result, BattleProto.BattleResultAction proto, Battle.Battle battle)
     {
-        result.actionType = battle.IsScoreBattle ? (ActionLogType)78 : ActionLogType.BATTLE_RESULT_START;
+        result.actionType = battle.IsScoreBattle ? ActionLogType.HERO_CHALLENGE_BATTLE_RESULT_START : ActionLogType.BATTLE_RESULT_START;
         result.StageId = proto.StageId;
         result.AreaType = (AreaTypeEnum)proto.AreaType;
         result.IsDaily = proto.IsDaily;
