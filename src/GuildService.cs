@@ -536,7 +536,7 @@ public class GuildService : DomainService<UserGuild>, IService
         api.OnErrorGUI = (apiRef, reason) =>
         {
             // Status 9002 shows the generic API error dialog. onError is still called afterwards.
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -635,7 +635,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -788,7 +788,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -843,7 +843,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -922,7 +922,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -970,7 +970,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1024,7 +1024,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1070,7 +1070,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1118,7 +1118,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1165,7 +1165,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1213,7 +1213,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1490,7 +1490,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1530,7 +1530,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1610,7 +1610,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1722,7 +1722,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1763,7 +1763,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1804,7 +1804,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1840,7 +1840,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
@@ -1875,7 +1875,7 @@ public class GuildService : DomainService<UserGuild>, IService
         };
         api.OnErrorGUI = (apiRef, reason) =>
         {
-            if (apiRef.StatusCode == 9002)
+            if (apiRef.StatusCode == (int)Error.CONNECTION)
             {
                 this.ShowMessage();
             }
