@@ -557,7 +557,7 @@ public class GuildRankingTabModule :BaseContext
     {
         // Only these two codes offer a retry that repeats the same load; any other failure just
         // hides loading, and isBlockCallAPI stays set.
-        if (code == 408 || code == 9002)
+        if (code == (int)Error.TIME_OUT || code == (int)Error.CONNECTION)
         {
             challengeService.ShowMessage(() => { GetMySeasonInfo(isTopAdd); });
         }
