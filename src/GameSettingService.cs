@@ -63,7 +63,7 @@ public class GameSettingService
 
             // Status 0 and any 2xx status count as success. So does 426, which still carries a
             // usable body plus the new-version info read below.
-            if ((status / 100 == 2) || (status == 0) || (status == 426))
+            if ((status / 100 == 2) || (status == 0) || (status == (int)Error.FORCE_UPDATE_APP))
             {
                 var body = JsonParser.GetDict(contentDict, "body");
 
@@ -74,7 +74,7 @@ public class GameSettingService
 
                     GameSetting.ParseObject(body);
 
-                    if (status == 426)
+                    if (status == (int)Error.FORCE_UPDATE_APP)
                     {
 						// special case, read from parameter
 						var newVerion = new NewVersionInfo();
