@@ -314,7 +314,7 @@ public class GoodjobMemberController : ModuleContext
     {
         // Status 503 and 426 are skipped here, so no error dialog with a go-back action is shown
         // for them.
-        if (api.StatusCode != 503 && api.StatusCode != 426)
+        if (api.StatusCode != (int)Error.MAINTENANCE && api.StatusCode != (int)Error.FORCE_UPDATE_APP)
         {
             SceneManager.Instance.ShowApiError(api.StatusCode, Goback);
         }
