@@ -327,7 +327,7 @@ public class GuildMemberViewModel : ModuleContext
         switch (status)
         {
             // 当該ギルドメンバーは退会しています．
-            case 1020:
+            case (int)ResultCode.NOT_FOUND_MY_GUILD_DATA:
                 SceneManager.Instance.ShowMessageDialog(" ", GameDefine.GUILD_MEMBER_NOT_EXISTS_MESSAGE, OnClickMoveToNoneGuild, null);
                 break;
             // 当該ギルドメンバーはチェックイン済です．
