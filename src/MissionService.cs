@@ -498,8 +498,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public List<string> CompletedPushMissions()
     {
-        List<string> listCompleteMissionIds = _userMissionCrud.GetListAll().Where(s => s.MasterMission.MissionType == MissionTypeEnum.PUSH_MISSION && s.IsCompleted).Select(s => s.Id).ToList();
-        return listCompleteMissionIds;
+        return _userMissionCrud.GetListAll().Where(s => s.MasterMission.MissionType == MissionTypeEnum.PUSH_MISSION && s.IsCompleted).Select(s => s.Id).ToList();
     }
 
     public List<MasterMission> GetCompletedPushMission()
@@ -2907,8 +2906,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendSpecialShopAction(string specialId)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2922,8 +2920,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendGachaAction(string gachaId, int gachaNum)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2938,8 +2935,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendCampaignGachaAction(string campaignId)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2953,8 +2949,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendOneTimeGachaAction(string oneTimeId)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2968,8 +2963,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendPassBonusAction(string passBonusId)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2983,8 +2977,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendStageClearAction(string stageId)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -2998,8 +2991,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendEvrarioAction(ResultTypeEnum resultType, PvPType pvPType)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
@@ -3015,8 +3007,7 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
 
     public void SendArenaAction(ArenaResult result)
     {
-        bool isJoinedGuild = SF.Get<GuildService>().IsInGuild();
-        if (isJoinedGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             //Add file update
             UserGuildAction userAction = new UserGuildAction();
