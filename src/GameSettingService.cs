@@ -68,8 +68,7 @@ public class GameSettingService
                 var body = JsonParser.GetDict(contentDict, "body");
 
                 // Handle response that involve sysNoti
-                bool success = SceneManager.Instance.HandleResponse(body, api_id);
-                if (success)
+                if (SceneManager.Instance.HandleResponse(body, api_id))
                 {
 
                     GameSetting.ParseObject(body);
