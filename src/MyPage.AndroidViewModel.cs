@@ -684,8 +684,7 @@ public partial class MypageViewModel : SceneContext{
         IsShowNotifyGuild = false;
         IsShowNotifyGuildNormal = false;
 
-        bool isInGuild = SF.Get<GuildService>().IsInGuild();
-        if (isInGuild)
+        if (SF.Get<GuildService>().IsInGuild())
         {
             var userGuildMemberData = SF.Get<GuildService>().GetMyMemberInfo();
             if (userGuildMemberData != null)
