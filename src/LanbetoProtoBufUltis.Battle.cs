@@ -166,8 +166,7 @@ public static partial class LanbetoProtoBufUltis
         {
             return ConvertBattle(proto);
         }
-        bool empty = (proto.Teams == null || proto.Teams.Count == 0) && (proto.Characters == null || proto.Characters.Count == 0) && proto.CurTurn == null;
-        if (empty)
+        if ((proto.Teams == null || proto.Teams.Count == 0) && (proto.Characters == null || proto.Characters.Count == 0) && proto.CurTurn == null)
         {
             return src;
         }
