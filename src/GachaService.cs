@@ -754,8 +754,7 @@ public class GachaService : DomainService<MasterGacha>, IService
             {
                 // Checks the six-rarity tier for skills. Purchased draws never send the guild
                 // notice.
-                bool isHave5StarSkill = newUserSkillJewelLst.Any(s => s.MasterSkillJewel.RarityType == RarityTypeEnum.SIX);
-                if (isHave5StarSkill)
+                if (newUserSkillJewelLst.Any(s => s.MasterSkillJewel.RarityType == RarityTypeEnum.SIX))
                 {
                     SF.Get<GuildService>().NotifyGetRareSkill();
                 }
@@ -763,8 +762,7 @@ public class GachaService : DomainService<MasterGacha>, IService
         }
         else if (masterGacha.GachaType == GachaTypeEnum.RARE_MONSTER_GACHA && masterGacha.Id != "99999" && !isFromPurchase)
         {
-            bool isHave5StarMonster = newUserMonsterLst.Any(s => s.MasterMonster.RarityType == RarityTypeEnum.FIVE);
-            if (isHave5StarMonster)
+            if (newUserMonsterLst.Any(s => s.MasterMonster.RarityType == RarityTypeEnum.FIVE))
             {
                 SF.Get<GuildService>().NotifyGetRareMonster();
             }
