@@ -2098,8 +2098,7 @@ public class GuildService : DomainService<UserGuild>, IService
             bool isMeMaster = myMemberInfo.Role == GuildMemberRoleEnum.MASTER || myMemberInfo.Role == GuildMemberRoleEnum.SUBMASTER;
             // A scout is possible only for managers, toward users who accept scouts, are not
             // managers themselves, are not already members, and have no pending scout.
-            bool canSend = isMeMaster && user.EnableScout && !user.IsGuildManager && !this.CheckIsInMyGuild(user.Id) && !this.CheckSendScout(user.Id);
-            return canSend;
+            return isMeMaster && user.EnableScout && !user.IsGuildManager && !this.CheckIsInMyGuild(user.Id) && !this.CheckSendScout(user.Id);
         }
 
         return false;
@@ -2110,8 +2109,7 @@ public class GuildService : DomainService<UserGuild>, IService
         if (this.IsInGuild())
         {
             var myMemberInfo = this.GetMyMemberInfo();
-            bool isMeMaster = myMemberInfo.Role == GuildMemberRoleEnum.MASTER || myMemberInfo.Role == GuildMemberRoleEnum.SUBMASTER;
-            return isMeMaster;
+            return myMemberInfo.Role == GuildMemberRoleEnum.MASTER || myMemberInfo.Role == GuildMemberRoleEnum.SUBMASTER;
         }
 
         return false;
