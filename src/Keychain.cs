@@ -13,8 +13,7 @@ public class Keychain
         // A missing file reads as an empty string.
         if (File.Exists(filePath))
         {
-            var value = File.ReadAllText(filePath);
-            return value;
+            return File.ReadAllText(filePath);
         }
         return string.Empty;
     }
