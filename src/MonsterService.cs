@@ -570,8 +570,7 @@ public class MonsterService : DomainService<UserMonster>, BriteLix.IService {
 
     private static T GetRandomEnum<T>(){
         Array A = Enum.GetValues(typeof(T));
-        T randomEnum = (T)A.GetValue(RandomService.RandomRange(0, A.Length - 1));
-        return randomEnum;
+        return (T)A.GetValue(RandomService.RandomRange(0, A.Length - 1));
     }
 
     public static List<CommonObj.ItemNum> GetListSkill(string monsterId){
