@@ -1623,8 +1623,7 @@ public class MultiManager : Singleton<MultiManager> {
     }
 
     public static UserMonster GetBattleProto(AppData.UserMonster userMonster) {
-        UserMonster pUserMonster = LanbetoProtoBufUltis.ConvertUserMonster(userMonster);
-        return pUserMonster;
+        return LanbetoProtoBufUltis.ConvertUserMonster(userMonster);
     }
 
 	public static List<AppData.UserMonster> GetUserMonsterList(Gameprotobuf.PlayerDto player) {
@@ -1661,8 +1660,7 @@ public class MultiManager : Singleton<MultiManager> {
 
     public static AppData.UserMonster GetUserMonsterPvP(ShownRoom room) {
         PlayerData playerData = PlayerData.Deserialize(room.CustomData);
-        AppData.UserMonster userMonster = LanbetoProtoBufUltis.ConvertUserMonster(playerData.ListUserMonster[0]);
-        return userMonster;
+        return LanbetoProtoBufUltis.ConvertUserMonster(playerData.ListUserMonster[0]);
     }
 
     void OnDestroy() {
