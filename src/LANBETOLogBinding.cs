@@ -46,8 +46,7 @@ public class LANBETOLogBinding
     var context = getApplicationContext();
 
 	UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.ApplicationInfo");
-    string n = jc.CallStatic<string>("getShortVersion",context);
-    return n;
+    return jc.CallStatic<string>("getShortVersion",context);
     }
 
 
@@ -56,8 +55,7 @@ public class LANBETOLogBinding
 		
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.ApplicationInfo");
-		string n = jc.CallStatic<string>("getLongVersion",context);
-		return n;
+		return jc.CallStatic<string>("getLongVersion",context);
 
     }
 
@@ -66,8 +64,7 @@ public class LANBETOLogBinding
 		var context = getApplicationContext();
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.ApplicationInfo");
-		string n = jc.CallStatic<string>("getBundleId",context);
-		return n;
+		return jc.CallStatic<string>("getBundleId",context);
     }
 
     public static string ApplicationName()
@@ -75,8 +72,7 @@ public class LANBETOLogBinding
 		var context = getApplicationContext();
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.ApplicationInfo");
-		string n = jc.CallStatic<string>("getApplicationName",context);
-		return n;
+		return jc.CallStatic<string>("getApplicationName",context);
     }
 
     /// <summary>
@@ -95,8 +91,7 @@ public class LANBETOLogBinding
 
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getDeviceModel");
-		return n;
+		return jc.CallStatic<string>("getDeviceModel");
     }
 
 
@@ -106,15 +101,13 @@ public class LANBETOLogBinding
 
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getOSName");
-		return n;
+		return jc.CallStatic<string>("getOSName");
     }
     public static string OsVersion()
     {
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getOSVersion");
-		return n;
+		return jc.CallStatic<string>("getOSVersion");
 
     }
     public static string Carrier()
@@ -122,16 +115,14 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getCarrier", context);
-		return n;
+		return jc.CallStatic<string>("getCarrier", context);
     }
     public static string DeviceResolution()
     {
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getDeviceResolution", context);
-		return n;
+		return jc.CallStatic<string>("getDeviceResolution", context);
     }
 
     public static string Dpi()
@@ -139,8 +130,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getDensity", context);
-		return n;
+		return jc.CallStatic<string>("getDensity", context);
 
     }
 
@@ -148,16 +138,14 @@ public class LANBETOLogBinding
     {
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getLocale");
-		return n;
+		return jc.CallStatic<string>("getLocale");
 
     }
     public static string CpuArch()
     {
 
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getCpuArch");
-		return n;
+		return jc.CallStatic<string>("getCpuArch");
     }
 
 
@@ -169,8 +157,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		int n = jc.CallStatic<int>("getConnectionType",  context);
-		return n;
+		return jc.CallStatic<int>("getConnectionType",  context);
     }
 
 
@@ -182,8 +169,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		long n = jc.CallStatic<long>("getTotalMemory", context);
-		return n;
+		return jc.CallStatic<long>("getTotalMemory", context);
     }
 
     /// <summary>
@@ -193,8 +179,7 @@ public class LANBETOLogBinding
     {
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		long n = jc.CallStatic<long>("getFreeMemory", context);
-		return n;
+		return jc.CallStatic<long>("getFreeMemory", context);
     }
     /// <summary>
     /// G
@@ -204,8 +189,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		long n = jc.CallStatic<long>("getTotalStorage", context);
-		return n;
+		return jc.CallStatic<long>("getTotalStorage", context);
     }
     /// <summary>
     /// G
@@ -215,8 +199,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		long n = jc.CallStatic<long>("getFreeStorage", context);
-		return n;
+		return jc.CallStatic<long>("getFreeStorage", context);
     }
     /// <summary>
     /// 0-100
@@ -225,15 +208,13 @@ public class LANBETOLogBinding
     {
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		int n = jc.CallStatic<int>("getBatteryLevel",  context);
-		return n;
+		return jc.CallStatic<int>("getBatteryLevel",  context);
     }
 
     public static string OpenGLESversion()
     {
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getOpenGLversion");
-		return n;
+		return jc.CallStatic<string>("getOpenGLversion");
     }
 
     /// <summary>
@@ -262,8 +243,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getDeviceId", context);
-		return n;
+		return jc.CallStatic<string>("getDeviceId", context);
     }
 
     /// <summary>
@@ -282,8 +262,7 @@ public class LANBETOLogBinding
 
 		var context = getApplicationContext();
 		UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-		string n = jc.CallStatic<string>("getIdentifierForAds", context);
-		return n;
+		return jc.CallStatic<string>("getIdentifierForAds", context);
     }
     /// <summary>
     /// UA
@@ -292,8 +271,7 @@ public class LANBETOLogBinding
     {
         var context = getApplicationContext();
         UnityEngine.AndroidJavaClass jc = new UnityEngine.AndroidJavaClass("android.gntlog.com.mainlib.info.DeviceInfo");
-        string n = jc.CallStatic<string>("getUserAgent", context);
-        return n;
+        return jc.CallStatic<string>("getUserAgent", context);
     
     }
 
