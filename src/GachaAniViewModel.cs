@@ -143,8 +143,8 @@ public class GachaAniViewModel : SceneContext
                 listMonster.Add(userMonsterNew);
             }
 
-            var temp7 = new List<object>(listMonster.ConvertAll(x => (object)x));
-            listCombine.AddRange(temp7);
+            var monsterObjects = new List<object>(listMonster.ConvertAll(x => (object)x));
+            listCombine.AddRange(monsterObjects);
         }
         else
         {
@@ -158,13 +158,13 @@ public class GachaAniViewModel : SceneContext
                 listMaterial = args[6] as List<AppData.UserMaterial>;
                 gachaType = (AniGachaType)args[4];
 
-                var temp1 = new List<object>(listMonster.ConvertAll(x => (object)x));
-                var temp2 = new List<object>(listSkill.ConvertAll(x => (object)x));
-                var temp3 = new List<object>(listMaterial.ConvertAll(x => (object)x));
+                var monsterObjects = new List<object>(listMonster.ConvertAll(x => (object)x));
+                var skillObjects = new List<object>(listSkill.ConvertAll(x => (object)x));
+                var materialObjects = new List<object>(listMaterial.ConvertAll(x => (object)x));
 
-                listCombine.AddRange(temp1);
-                listCombine.AddRange(temp2);
-                listCombine.AddRange(temp3);
+                listCombine.AddRange(monsterObjects);
+                listCombine.AddRange(skillObjects);
+                listCombine.AddRange(materialObjects);
 
                 masterGacha = (AppData.MasterGacha)args[5];
 
