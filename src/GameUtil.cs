@@ -137,8 +137,8 @@ public static class GameUtil
 		{
 			render.sortingOrder = sortingOrder;
 		}
-		var allChilds2 = obj.GetComponentsInChildren<ParticleSystem>(true);
-		foreach (ParticleSystem particle in allChilds2)
+		var particles = obj.GetComponentsInChildren<ParticleSystem>(true);
+		foreach (ParticleSystem particle in particles)
 		{
 			particle.GetComponent<Renderer>().sortingOrder = sortingOrder;
 		}
