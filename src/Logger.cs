@@ -185,17 +185,17 @@ public static class Logger
     {
         // A null log throws a NullReferenceException here.
         string msg = log.ToString();
-    	string t1 = string.Empty;
-        string t2 = string.Empty;
+    	string tag1Text = string.Empty;
+        string tag2Text = string.Empty;
         if (!string.IsNullOrEmpty (tag1)) {
-            t1 = string.Format("[#{0}] ", tag1);
+            tag1Text = string.Format("[#{0}] ", tag1);
         }
 
         if (!string.IsNullOrEmpty(tag2)) {
-            t2 = string.Format("[#{0}] ", tag2);
+            tag2Text = string.Format("[#{0}] ", tag2);
         }
             
-        msg = string.Format ("[{0}] {1}{2}{3}\n" , DateTime.Now.ToString(), t1,t2,log);
+        msg = string.Format ("[{0}] {1}{2}{3}\n" , DateTime.Now.ToString(), tag1Text,tag2Text,log);
 
         return msg;
     }
@@ -221,17 +221,17 @@ public static class Logger
         }
 
         string msg = log != null ? log.ToString() : string.Empty;
-        string t1 = string.Empty;
-        string t2 = string.Empty;
+        string tag1Text = string.Empty;
+        string tag2Text = string.Empty;
         if (!string.IsNullOrEmpty (tag1)) {
-            t1 = string.Format("[#{0}] ", tag1);
+            tag1Text = string.Format("[#{0}] ", tag1);
         }
 
         if (!string.IsNullOrEmpty(tag2)) {
-            t2 = string.Format("[#{0}] ", tag2);
+            tag2Text = string.Format("[#{0}] ", tag2);
         }
 
-        msg = string.Format ("[{0}] {1}{2}{3}{4}\n" , startStr, t1, t2, log, key);
+        msg = string.Format ("[{0}] {1}{2}{3}{4}\n" , startStr, tag1Text, tag2Text, log, key);
 
         return msg;
     }
