@@ -123,8 +123,8 @@ public class MonsterInfoViewModel : ModuleContext
         HighScores.Clear();
         for (var i = 0; i < Monsters.Count; i++)
         {
-            var master2 = CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindById(Monsters[i].MonsterId + "");
-            HighScores.Add(master2);
+            var masterMonster = CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindById(Monsters[i].MonsterId + "");
+            HighScores.Add(masterMonster);
         }
 
     }
