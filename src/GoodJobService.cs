@@ -41,9 +41,9 @@ public static class GoodJobService {
         api.OnComplete = ((Dictionary<string, object> body) =>
         {
             var crud = CRUDFactory.GetCRUDByModel<UserInfoCommon>();
-            var obj = crud.FindById(userInfo.Id);
-            obj.CountGoodJob = 0;
-            crud.Update(obj);
+            var userInfoCommon = crud.FindById(userInfo.Id);
+            userInfoCommon.CountGoodJob = 0;
+            crud.Update(userInfoCommon);
         });
         api.OnErrorGUI = ((APIBase<Dictionary<string, object>> apiRef, string reason) =>
         {
