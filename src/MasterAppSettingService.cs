@@ -159,13 +159,13 @@ public class MasterAppSettingService : DomainService<MasterAppSetting>
             
             if (!_configDict.ContainsKey(key) )
             {
-                var obj = new T();
+                var config = new T();
                 var data = CRUDFactory.GetCRUDByModel<MasterConfig>().GetListAll().FirstOrDefault(s => s.ConfigType == configType);
                 if (data != null)
                 {
-                    obj.SetConfig(data);
-                    obj.Deserialize();
-                    _configDict.Add(key, obj);
+                    config.SetConfig(data);
+                    config.Deserialize();
+                    _configDict.Add(key, config);
                 }
 
             }
