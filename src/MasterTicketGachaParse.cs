@@ -30,8 +30,8 @@ public class MasterTicketGachaParse{
 		{
 			// A direct cast, so any list element that is not a JSON object throws here.
 			var dataDict = (Dictionary<string, object>)item;
-			var obj = new MasterTicketGachaParse(dataDict);
-			lib.Add(obj);
+			var parsed = new MasterTicketGachaParse(dataDict);
+			lib.Add(parsed);
 		}
 		return lib;
 	}
