@@ -1887,9 +1887,9 @@ public class MultiManager : Singleton<MultiManager> {
         }
         // If more than 2, random it
         UnityEngine.Random.seed = mostLevelMembers.Count;
-        int index1 = UnityEngine.Random.Range(0, mostLevelMembers.Count - 1);
-        if (index1 < mostLevelMembers.Count && mostLevelMembers.Count > 0) {
-            return mostLevelMembers[index1].Id;
+        int pickedIndex = UnityEngine.Random.Range(0, mostLevelMembers.Count - 1);
+        if (pickedIndex < mostLevelMembers.Count && mostLevelMembers.Count > 0) {
+            return mostLevelMembers[pickedIndex].Id;
         }
         return null;
     }
