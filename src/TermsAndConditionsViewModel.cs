@@ -30,7 +30,7 @@ public class TermsAndConditionsViewModel : ModuleContext
 	/// Starts true, so the error message stays hidden unless something clears this flag before
 	/// AfterShow runs.
 	/// </summary>
-	private bool isPageoaded = true;
+	private bool isPageLoaded = true;
 
 	public override void BeforeLoad()
 	{
@@ -43,7 +43,7 @@ public class TermsAndConditionsViewModel : ModuleContext
 	{
 		AgreeBtn.SetActive(true);
 		DisagreeBtn.SetActive(true);
-		isPageoaded = true;
+		isPageLoaded = true;
 	}
 
 	public override void AfterShow()
@@ -52,30 +52,30 @@ public class TermsAndConditionsViewModel : ModuleContext
 		// Same margin maths as the contact view, scaling the 1136-high design layout to screen
 		// pixels.
 		webviewUrl = string.Format("{0}/web/page?id={1}&ss={2}", SettingHelper.SERVER_URL, GameDefine.TERM_AND_CONDITION, string.Empty);
-		float num = (float)Screen.height / 1136f;
-		float num2 = 1136f / (float)Screen.height * (float)Screen.width;
-		int num3 = (int)((webviewRect.anchoredPosition.x + num2 / 2f) * num);
-		int num4 = (int)(webviewRect.anchoredPosition.y * num * -1f);
-		int num5 = (int)(webviewRect.sizeDelta.x * num);
-		int num6 = (int)(webviewRect.sizeDelta.y * num + (float)Screen.height);
+		float factor = (float)Screen.height / 1136f;
+		float screenWidth = 1136f / (float)Screen.height * (float)Screen.width;
+		int left = (int)((webviewRect.anchoredPosition.x + screenWidth / 2f) * factor);
+		int top = (int)(webviewRect.anchoredPosition.y * factor * -1f);
+		int width = (int)(webviewRect.sizeDelta.x * factor);
+		int height = (int)(webviewRect.sizeDelta.y * factor + (float)Screen.height);
 		if (GameUtil.bIsIphoneX_Resolution)
 		{
-			Vector3[] array = new Vector3[4];
-			webviewRect.GetWorldCorners(array);
-			Vector3 vector = camUI.WorldToScreenPoint(array[0]);
-			Vector3 vector2 = camUI.WorldToScreenPoint(array[1]);
-			Vector3 vector3 = camUI.WorldToScreenPoint(array[2]);
-			num3 = (int)vector.x;
-			num4 = (int)((float)Screen.height - vector2.y);
-			num5 = (int)(vector3.x - vector2.x);
-			num6 = (int)(vector2.y - vector.y);
+			Vector3[] corners = new Vector3[4];
+			webviewRect.GetWorldCorners(corners);
+			Vector3 bottomLeft = camUI.WorldToScreenPoint(corners[0]);
+			Vector3 topLeft = camUI.WorldToScreenPoint(corners[1]);
+			Vector3 topRight = camUI.WorldToScreenPoint(corners[2]);
+			left = (int)bottomLeft.x;
+			top = (int)((float)Screen.height - topLeft.y);
+			width = (int)(topRight.x - topLeft.x);
+			height = (int)(topLeft.y - bottomLeft.y);
 		}
 		web = new WebViewAndroid();
-		web.SetMargins(num3, num4, num5, num6);
+		web.SetMargins(left, top, width, height);
 		web.SetCallbackError(SceneManager.Instance.gameObject.name, "ShowWebViewLoadError");
 		web.LoadURL(webviewUrl);
 		web.SetVisibility(true);
-		if (isPageoaded)
+		if (isPageLoaded)
 		{
 			ErrorMsg.SetActive(false);
 		}
