@@ -75,12 +75,12 @@ public class TitleContentHandle : MonoBehaviour
         string customerId = SF.Get<UserInfoService>().GetCustomerId();
         if (!string.IsNullOrEmpty(customerId))
         {
-            string text = "ID:" + customerId;
+            string idText = "ID:" + customerId;
             if (SF.Get<UserAccountService>().IsUserAlpha())
             {
                 userAlpha.SetActive(true);
             }
-            UserIdLabel.text = text;
+            UserIdLabel.text = idText;
         }
         else
         {
@@ -362,10 +362,10 @@ public class TitleContentHandle : MonoBehaviour
             {
                 SceneManager.Instance.HideLoading();
                 SceneManager.Instance.HideDialog(ContextEnum.DIALOG_INPUT_USER_ID);
-                string text = string.Format(GameDefine.RESTORE_CONFIRM_DOWNLOAD_MESSAGE, customerId, nickName, rank);
+                string message = string.Format(GameDefine.RESTORE_CONFIRM_DOWNLOAD_MESSAGE, customerId, nickName, rank);
                 // The confirm dialog gets token then customerId; OnStartBackup reads them back in
                 // that order as args[0] and args[1].
-                SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_RESTORE_CONFIRM, DialogContext.CreateCallBacks(OnCancelSaveBackupFile, OnStartBackup), GameDefine.RESTORE_CONFIRM_DOWNLOAD_TITLE, text, token, customerId);
+                SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_RESTORE_CONFIRM, DialogContext.CreateCallBacks(OnCancelSaveBackupFile, OnStartBackup), GameDefine.RESTORE_CONFIRM_DOWNLOAD_TITLE, message, token, customerId);
             }, delegate (int errorCode, string error)
             {
                 SceneManager.Instance.HideLoading();
@@ -503,14 +503,14 @@ public class TitleContentHandle : MonoBehaviour
                 string userCode = SF.Get<UserAccountService>().GetUserCode();
                 if (!string.IsNullOrEmpty(userCode))
                 {
-                    CRUD<AppData.DataSync> cRUDByModel = CRUDFactory.GetCRUDByModel<AppData.DataSync>();
-                    int num = cRUDByModel.Count();
-                    string text = "NONE";
-                    if (num > 0)
+                    CRUD<AppData.DataSync> dataSyncCrud = CRUDFactory.GetCRUDByModel<AppData.DataSync>();
+                    int syncCount = dataSyncCrud.Count();
+                    string syncLabel = "NONE";
+                    if (syncCount > 0)
                     {
-                        text = "DATA";
+                        syncLabel = "DATA";
                     }
-                    GoogleAnalyticHelper.getInstance().LogEvent("SYNC_COUNT", "TITLE_SCENE", text, num);
+                    GoogleAnalyticHelper.getInstance().LogEvent("SYNC_COUNT", "TITLE_SCENE", syncLabel, syncCount);
                 }
             }
             catch (System.Exception ex)
@@ -558,8 +558,8 @@ public class TitleContentHandle : MonoBehaviour
 
     public void OnConfirmTnc(params object[] args)
     {
-        bool flag = (bool)args[0];
-        if (flag)
+        bool isAccepted = (bool)args[0];
+        if (isAccepted)
         {
             AniGameTitle.IsTermAccepted = true;
             OnSwitchSynch();
