@@ -130,7 +130,7 @@ public class UITeamView : ModuleContext
     /// <summary>
     /// Rarity of the last shown creature; -1 forces the star list to be renotified after a show.
     /// </summary>
-    private int _lastNumStart = -1;
+    private int _lastStarCount = -1;
 	private float lastTouchSpeed = 1;
 	private float lastMoveDir = 1;
 
@@ -251,7 +251,7 @@ public class UITeamView : ModuleContext
         isLoadedMonster = false;
         isShow = true;
         _lastIndex = -1;
-        _lastNumStart = -1;
+        _lastStarCount = -1;
         AppData.UserTeam userCurrentT = teamService.GetCurrentTeam();
         List<AppData.MasterMonster> masterMonsters = new List<AppData.MasterMonster>();
         for (int i = 0; i < userCurrentT.UserMonsterList.Count; i++)
@@ -1037,11 +1037,11 @@ public class UITeamView : ModuleContext
 
         if (listMonster[monsterIndex] != null)
         {
-            int numStart = (int)listMonster[monsterIndex].MasterMonster.RarityType;
+            int starCount = (int)listMonster[monsterIndex].MasterMonster.RarityType;
             // Stars are renotified only when the rarity changes.
-            if (_lastNumStart == numStart)
+            if (_lastStarCount == starCount)
                 return;
-            _lastNumStart = numStart;
+            _lastStarCount = starCount;
             NotifyProperty("GetStars", GetStars);
         }
     }
@@ -1105,8 +1105,8 @@ public class UITeamView : ModuleContext
 			listStart.Clear();
 			// Adds one entry per rarity level, so the bound list length equals the star count.
 			if (listMonster.Count > 0 && listMonster[monsterIndex] != null) {
-                int num = (int)listMonster[monsterIndex].MasterMonster.RarityType;
-				for (int i = 0; i < num; i++) {
+                int starCount = (int)listMonster[monsterIndex].MasterMonster.RarityType;
+				for (int i = 0; i < starCount; i++) {
 					listStart.Add(1);
 				}
 			}
