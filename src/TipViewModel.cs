@@ -23,8 +23,7 @@ public class TipViewModel : ModuleContext
 			_masterTip = value;
 			// A monster is shown only when the image id is not valid and a MasterMonster exists; a
 			// valid image id always wins over the monster.
-			bool flag = ResourceHelper.IsValideId(_masterTip.ImageId) || _masterTip.MasterMonster == null;
-			IsHaveMonster = !flag;
+			IsHaveMonster = !(ResourceHelper.IsValideId(_masterTip.ImageId) || _masterTip.MasterMonster == null);
 			string imageResourceId = _masterTip.ImageResourceId;
 			if (!string.IsNullOrEmpty(imageResourceId) && clearCacheTip != null)
 			{
