@@ -453,9 +453,9 @@ public class Tutorial2 : Singleton<Tutorial2> {
 
         suggestSkillIndex.Clear();
                 
-        var list = charControl.character.activeSkills;
-        for (int i=0; i < list.Count; i++) {
-            var skill = list[i];
+        var activeSkills = charControl.character.activeSkills;
+        for (int i=0; i < activeSkills.Count; i++) {
+            var skill = activeSkills[i];
             // startPoint must be a valid index into coopFilled.
             bool allow = !filled[skill.startPoint];
             if (allow) {

@@ -42,8 +42,8 @@ public class UserInfoCommonService : DomainService<AppData.UserInfoCommon>, ISer
         AppData.UserInfoCommon userInfo = null;
         if (userInfoLst != null)
         {
-            var list = userInfoLst.Where(user => user.CustomerId == customerId);
-            userInfo = list.FirstOrDefault();
+            var matches = userInfoLst.Where(user => user.CustomerId == customerId);
+            userInfo = matches.FirstOrDefault();
         }
 
         return userInfo;

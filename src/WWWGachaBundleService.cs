@@ -45,12 +45,12 @@ public class WWWGachaBundleService
     private static IEnumerator OnDownloadSkeletonCompleteInternal(string id, WWW www, Action<string, SkeletonDataAsset> callback)
     {
         AssetBundle bundle = www.assetBundle;
-        SkeletonDataAsset obj = bundle != null ? bundle.mainAsset as SkeletonDataAsset : null;
-        if (obj != null)
+        SkeletonDataAsset skeletonData = bundle != null ? bundle.mainAsset as SkeletonDataAsset : null;
+        if (skeletonData != null)
         {
             // Preloaded before the bundle is unloaded, so the data the skeleton needs is ready
             // before the bundle goes away.
-            obj.Preload();
+            skeletonData.Preload();
         }
 
         // False keeps the loaded skeleton asset alive and frees only the bundle's own data.
@@ -58,7 +58,7 @@ public class WWWGachaBundleService
             bundle.Unload(false);
         yield return null;
 
-        if (callback != null) callback(id, obj);
+        if (callback != null) callback(id, skeletonData);
 
         // The WWW is removed only after the callback, so it lives while the callback runs.
         WWWService.RemoveCompletedWWW(www);
