@@ -164,7 +164,7 @@ public class UpdateStaminaBL
         }
 
         #region write action log
-        RestoreStaminaAction action = new RestoreStaminaAction((int)userInfo.Stamina, (int)GameDefine.RESTORE_STAMINA_COST, diamondSendInfo);
+        RestoreStaminaAction action = new RestoreStaminaAction((int)userInfo.Stamina, GameDefine.RESTORE_STAMINA_COST, diamondSendInfo);
 
         ActionWriter actionWriter = ActionWriter.InitWithAction(action);
         actionWriter.SetUserInfo(userInfo);

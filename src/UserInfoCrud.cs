@@ -22,6 +22,6 @@
      public override void Delete(string idl, System.Action finishCallback = null, CRUDActionResult result = null)
      {
          // Passes true, matching Insert and Update here.
-         Delete((string)idl, true, finishCallback, result);
+         Delete(idl, true, finishCallback, result);
      }
  }

@@ -105,8 +105,8 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
         UserMonster userMonster = Copy(currentMonster);
         // OldSkillId is read before the slot is overwritten; reading it after the assignment would
         // record the new skill as the old one.
-        result.OldSkillId = (string)userMonster.ActiveSkillList[position - 1].Id;
-        result.NewSkillId = (string)userSkillJewelInfo.MasterSkillJewel.SkillId;
+        result.OldSkillId = userMonster.ActiveSkillList[position - 1].Id;
+        result.NewSkillId = userSkillJewelInfo.MasterSkillJewel.SkillId;
         userMonster.ActiveSkillList[position - 1].Id = userSkillJewelInfo.MasterSkillJewel.MasterSkill.Id;
         //Refresh lai cac Active Skill
         userMonster.RefreshActiveSkills();
