@@ -42,7 +42,7 @@ public class UserSkillJewelCollectionService : DomainService<UserSkillJewelColle
             return false;
         // Only a row whose State is 1 counts as owned, so a saved row with state 0 still reads as
         // not collected.
-        return lst.Where(obj => obj.Id == masterSkillJewelId && obj.State == 1).FirstOrDefault() != null;
+        return lst.Where(obj => obj.Id == masterSkillJewelId && obj.State == (int)UserSkillJewelCollection.StateType.POSSESSION).FirstOrDefault() != null;
     }
 
     //スキルジュエル持っているかの保存
@@ -51,24 +51,24 @@ public class UserSkillJewelCollectionService : DomainService<UserSkillJewelColle
         var userSkillJewelNewLst = new List<UserSkillJewelNew>();
         // Caches the isNew verdict per jewel id, so duplicates in the incoming list get the same
         // flag and the table is queried once per id.
-        var exitCollectionDict = new Dictionary<string, bool>();//全部同じのやつある場合は、一回処理しかしない
+        var isNewByJewelId = new Dictionary<string, bool>();//全部同じのやつある場合は、一回処理しかしない
         if (userSkillJewelLst != null && userSkillJewelLst.Count > 0)
         {
-            foreach (var item in userSkillJewelLst)
+            foreach (var userSkillJewel in userSkillJewelLst)
             {
                 var userSkillJewelNew = new UserSkillJewelNew();
-                userSkillJewelNew.userSkillJewel = item;
-                if (exitCollectionDict.ContainsKey(item.SkillJewelId))
+                userSkillJewelNew.userSkillJewel = userSkillJewel;
+                if (isNewByJewelId.ContainsKey(userSkillJewel.SkillJewelId))
                 {
-                    userSkillJewelNew.isNew = exitCollectionDict[item.SkillJewelId];
+                    userSkillJewelNew.isNew = isNewByJewelId[userSkillJewel.SkillJewelId];
                 }
                 else
                 {
                     //コレクションあるかを確認
-                    var isExist = IsUserSkillJewelExistCollection(item.SkillJewelId);
+                    var isExist = IsUserSkillJewelExistCollection(userSkillJewel.SkillJewelId);
                     // The value stored is "is new", the inverse of the lookup, and the save loop
                     // below relies on that meaning.
-                    exitCollectionDict.Add(item.SkillJewelId, !isExist);
+                    isNewByJewelId.Add(userSkillJewel.SkillJewelId, !isExist);
                     userSkillJewelNew.isNew = !isExist;
                 }
                 userSkillJewelNewLst.Add(userSkillJewelNew);
@@ -77,14 +77,14 @@ public class UserSkillJewelCollectionService : DomainService<UserSkillJewelColle
 
         //SAVE
 
-        if (exitCollectionDict != null && exitCollectionDict.Count > 0)
+        if (isNewByJewelId != null && isNewByJewelId.Count > 0)
         {
-            foreach (var item in exitCollectionDict)
+            foreach (var pair in isNewByJewelId)
             {
                 // Only first-time finds are written, each id once, so existing rows are left
                 // untouched.
-                if (item.Value)
-                    Save(item.Key, (int)UserSkillJewelCollection.StateType.POSSESSION);
+                if (pair.Value)
+                    Save(pair.Key, (int)UserSkillJewelCollection.StateType.POSSESSION);
             }
         }
 
