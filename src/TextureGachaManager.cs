@@ -160,20 +160,20 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
     {
         if (!dictCache.ContainsKey(id) && !spriteCache.ContainsKey(id)) return;
 
-        Texture2D t;
+        Texture2D texture;
 
-        if (dictCache.TryGetValue(id, out t))
+        if (dictCache.TryGetValue(id, out texture))
         {
-            Object.DestroyImmediate(t, true);
-            t = null;
+            Object.DestroyImmediate(texture, true);
+            texture = null;
             dictCache.Remove(id);
         }
-        Sprite t2;
+        Sprite sprite;
 
-        if (spriteCache.TryGetValue(id, out t2))
+        if (spriteCache.TryGetValue(id, out sprite))
         {
-            Object.DestroyImmediate(t2, true);
-            t2 = null;
+            Object.DestroyImmediate(sprite, true);
+            sprite = null;
             spriteCache.Remove(id);
         }
     }

@@ -142,7 +142,7 @@ public class TextureManager : Singleton<TextureManager> {
     }
 
     private IEnumerator LoadTextureAndCreateSprite(string resourceId, Action<Sprite> action, Vector2 pivot, Vector4 border = new Vector4 ()){
-        Action<Texture2D> action1 = delegate(Texture2D texture) {
+        Action<Texture2D> onTextureLoaded = delegate(Texture2D texture) {
             if (null != texture) {
                 Sprite sprite = null;
                 if (!spriteCache.ContainsKey (resourceId)) {
@@ -169,7 +169,7 @@ public class TextureManager : Singleton<TextureManager> {
                 dictLoading.Remove (resourceId);
             }
         };
-        yield return StartCoroutine (LoadTextureInternal (resourceId, action1));
+        yield return StartCoroutine (LoadTextureInternal (resourceId, onTextureLoaded));
     }
 
     private IEnumerator LoadTextureInternal(string resourceId, Action<Texture2D> action, bool isCache = true){

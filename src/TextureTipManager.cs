@@ -47,23 +47,23 @@ public class TextureTipManager : Singleton<TextureTipManager>
             Texture2D cacheTexture;
             if (dictCache.TryGetValue(resourceId, out cacheTexture) && cacheTexture != null)
             {
-                var sp1 = cacheSprite;
+                var sprite = cacheSprite;
                 if (isTrim)
                 {
                     // Trim mode cuts off fully transparent rows at the bottom of the image; see
                     // LoadTexture(Texture2D).
-                    sp1 = LoadTexture(cacheTexture);
+                    sprite = LoadTexture(cacheTexture);
                 }
                 else
                 {
-                    sp1 = SpriteUtil.Create(cacheTexture, new Rect(0, 0, cacheTexture.width, cacheTexture.height), Vector2.zero);
+                    sprite = SpriteUtil.Create(cacheTexture, new Rect(0, 0, cacheTexture.width, cacheTexture.height), Vector2.zero);
                 }
                 
-				action(sp1);
+				action(sprite);
 
                 if (!spriteCache.ContainsKey(resourceId))
                 {
-                    spriteCache.Add(resourceId, sp1);
+                    spriteCache.Add(resourceId, sprite);
                 }
                 return;
             }
@@ -89,27 +89,27 @@ public class TextureTipManager : Singleton<TextureTipManager>
 
     IEnumerator LoadTextureAndCreateSprite(string resourceId, Action<Sprite> action, bool isTrim)
     {
-        Action<Texture2D> action1 = delegate (Texture2D texture)
+        Action<Texture2D> onTextureLoaded = delegate (Texture2D texture)
         {
             if (texture != null)
             {
-                Sprite sp1;
+                Sprite sprite;
                 if (isTrim)
                 {
-                    sp1 = LoadTexture(texture);
+                    sprite = LoadTexture(texture);
                 }
                 else
                 {
-                    sp1 = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+                    sprite = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 }
                 
 				if (!spriteCache.ContainsKey(resourceId))
 				{
-					spriteCache.Add(resourceId, sp1);
+					spriteCache.Add(resourceId, sprite);
 				}
                 // Invoke every queued callback before removing the entry; a request arriving
                 // meanwhile still joins this one.
-                dictLoading[resourceId](sp1);
+                dictLoading[resourceId](sprite);
                 dictLoading.Remove(resourceId);
             }
 			else
@@ -118,7 +118,7 @@ public class TextureTipManager : Singleton<TextureTipManager>
 				dictLoading.Remove(resourceId);         
             }
         };
-        yield return StartCoroutine(LoadTexture(resourceId, action1));
+        yield return StartCoroutine(LoadTexture(resourceId, onTextureLoaded));
     }
 
 
