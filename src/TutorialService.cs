@@ -155,10 +155,10 @@ public static class TutorialService
             }
         }
 
-        var slillEffects = setting.SkillEffectList;
-        if (slillEffects != null)
+        var skillEffects = setting.SkillEffectList;
+        if (skillEffects != null)
         {
-            foreach (var skillAni in slillEffects)
+            foreach (var skillAni in skillEffects)
             {
                 result.Add(skillAni.AnimationId);
             }
@@ -221,11 +221,11 @@ public static class TutorialService
         //Image of monster result
         result.Add(GameDefine.BACKGROUND[ContextBackgroundType.IMG_MONSTER_DETAILS]);
 
-        var dic = CRUDFactory.GetCRUDByModel<MasterGacha>().GetAll();
-        foreach (var pair in dic)
+        var gachas = CRUDFactory.GetCRUDByModel<MasterGacha>().GetAll();
+        foreach (var pair in gachas)
         {
-            AppData.MasterGacha item = pair.Value;
-            result.Add(item.ImageId);
+            AppData.MasterGacha masterGacha = pair.Value;
+            result.Add(masterGacha.ImageId);
         }
 
         var masterAppSetting = CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne();
@@ -297,16 +297,16 @@ public static class TutorialService
 
     public static List<string> GetTipsResource()
     {
-        var dic = new List<string>();
+        var imageIds = new List<string>();
         var listTipMaster = CRUDFactory.GetCRUDByModel<MasterTip>().GetListAll()
             .Where(o => o.TipType == TipTypeEnum.DOWNLOAD_PAGE).ToList();
 
         foreach (var t in listTipMaster)
         {
-            dic.Add(t.ImageId);
+            imageIds.Add(t.ImageId);
         }
 
-        return dic;
+        return imageIds;
     }
 
     /// <summary>
@@ -462,12 +462,12 @@ public static class TutorialService
     {
         ////Update progress mission
         var cMonster = CRUDFactory.GetCRUDByModel<MasterMonster>();
-        List<UserMonster> listTest = new List<UserMonster>();
-        var mTest1 = cMonster.FindById("216");
-        if (mTest1 != null)
-            listTest.Add(MonsterService.CreateNewUserMonster(mTest1));
+        List<UserMonster> newMonsters = new List<UserMonster>();
+        var masterMonster = cMonster.FindById("216");
+        if (masterMonster != null)
+            newMonsters.Add(MonsterService.CreateNewUserMonster(masterMonster));
 
-        MonsterService.SaveNewUserMonsterFromList(listTest, false, false);
+        MonsterService.SaveNewUserMonsterFromList(newMonsters, false, false);
         var team1 = SF.Get<TeamService>().FindById("1");
         var listMonster = SF.Get<MonsterService>().GetList(MonsterService.UserMonsterSortEnum.ATTRIBUTE);
 
@@ -495,10 +495,10 @@ public static class TutorialService
         var mainMenu = MainMenuViewModel.PublicInstance;
         if (mainMenu != null)
         {
-            var grap = mainMenu.GetComponent<GraphicRaycaster>();
-            if (grap != null)
+            var raycaster = mainMenu.GetComponent<GraphicRaycaster>();
+            if (raycaster != null)
             {
-                grap.enabled = enable;
+                raycaster.enabled = enable;
             }
         }
     }
@@ -685,8 +685,8 @@ public static class TutorialService
             if (fill)
             {
                 var roulette = charControl.roulette;
-                var s = roulette.SkillOfPoint(i);
-                return roulette.skillsIns.IndexOf(s);
+                var skill = roulette.SkillOfPoint(i);
+                return roulette.skillsIns.IndexOf(skill);
             }
         }
 
@@ -984,8 +984,8 @@ public static class TutorialService
         {
             for (int i = 0; i < battle.model.Area.StageList.Count; i++)
             {
-                var tmp = battle.model.Area.StageList[i];
-                if (battle.model.stage.Id == tmp.Id)
+                var areaStage = battle.model.Area.StageList[i];
+                if (battle.model.stage.Id == areaStage.Id)
                 {
                     indexStage = i;
                     break;
@@ -1003,8 +1003,8 @@ public static class TutorialService
         {
             for (int i = 0; i < model.Area.StageList.Count; i++)
             {
-                var tmp = model.Area.StageList[i];
-                if (model.stage.Id == tmp.Id)
+                var areaStage = model.Area.StageList[i];
+                if (model.stage.Id == areaStage.Id)
                 {
                     indexStage = i;
                     break;
@@ -1046,8 +1046,8 @@ public static class TutorialService
         var indexStage = 0;
         for (int i = 0; i < area.StageList.Count; i++)
         {
-            var tmp = area.StageList[i];
-            if (stage.Id == tmp.Id)
+            var areaStage = area.StageList[i];
+            if (stage.Id == areaStage.Id)
             {
                 indexStage = i;
                 break;
@@ -1064,10 +1064,10 @@ public static class TutorialService
     {
         if (battleViewModel.userArea != null && battleViewModel.userArea.MasterArea != null)
         {
-            long n = 0;
-            if (long.TryParse(battleViewModel.userArea.MasterArea.Id, out n) && n > 0)
+            long areaId = 0;
+            if (long.TryParse(battleViewModel.userArea.MasterArea.Id, out areaId) && areaId > 0)
             {
-                return n;
+                return areaId;
             }
         }
 
@@ -1076,10 +1076,10 @@ public static class TutorialService
 
     public static long GetAreaId(MasterArea area)
     {
-        long n = 0;
-        if (long.TryParse(area.Id, out n) && n > 0)
+        long areaId = 0;
+        if (long.TryParse(area.Id, out areaId) && areaId > 0)
         {
-            return n;
+            return areaId;
         }
 
         return 0;
@@ -1201,10 +1201,10 @@ public static class TutorialService
     {
         var result = new bool[24];
         var amplify = 6;
-        var findex = index * amplify;
+        var firstIndex = index * amplify;
         for (int i = 0; i < amplify; i++)
         {
-            result[findex + i] = true;
+            result[firstIndex + i] = true;
         }
 
         for (int i = 0; i < result.Length; i++)
@@ -1251,8 +1251,8 @@ public static class TutorialService
             b.enabled = false;
         }
 
-        var foucus = GameObject.FindObjectsOfType<TutorialFocus>();
-        foreach (var f in foucus)
+        var focuses = GameObject.FindObjectsOfType<TutorialFocus>();
+        foreach (var f in focuses)
         {
             if (f.name == focusName)
             {
@@ -1459,12 +1459,12 @@ public static class TutorialService
     {
         var list = new List<MasterSkill>();
         var monster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(monsterId);
-        var roulettePoint = monster.MasterMonsterFamily.RoulettePointList;
+        var roulettePoints = monster.MasterMonsterFamily.RoulettePointList;
         var crudSkill = CRUDFactory.GetCRUDByModel<MasterSkill>();
 
-        foreach (var rp in roulettePoint)
+        foreach (var roulettePoint in roulettePoints)
         {
-            var skill = crudSkill.FindById(rp.SkillId);
+            var skill = crudSkill.FindById(roulettePoint.SkillId);
             if (skill != null)
             {
                 list.Add(skill);
@@ -1483,11 +1483,11 @@ public static class TutorialService
     {
         var list = new List<MasterSkill>();
         var crudSkill = CRUDFactory.GetCRUDByModel<MasterSkill>();
-        var rp = CRUDFactory.GetCRUDByModel<MasterEnemy>().FindById(enemyId).RoulettePointList;
+        var roulettePoints = CRUDFactory.GetCRUDByModel<MasterEnemy>().FindById(enemyId).RoulettePointList;
 
-        foreach (var item in rp)
+        foreach (var roulettePoint in roulettePoints)
         {
-            var skill = crudSkill.FindById(item.SkillId);
+            var skill = crudSkill.FindById(roulettePoint.SkillId);
             if (skill != null)
             {
                 list.Add(skill);
@@ -1712,16 +1712,16 @@ public static class TutorialService
     private static List<MasterMonster> MonsterFromGacha()
     {
         var monsterList = new List<MasterMonster>();
-        var crudGacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
-        foreach (var gachaBox in crudGacha.GachaBoxList)
+        var gacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
+        foreach (var gachaBox in gacha.GachaBoxList)
         {
             var masterBox = CRUDFactory.GetCRUDByModel<MasterGachaBox>().FindById(gachaBox.Id);
             if (masterBox != null)
             {
-                var lists = masterBox.MonsterList;
-                if (lists != null)
+                var gachaMonsters = masterBox.MonsterList;
+                if (gachaMonsters != null)
                 {
-                    foreach (var gachaMonster in lists)
+                    foreach (var gachaMonster in gachaMonsters)
                     {
                         var crudMonster = CRUDFactory.GetCRUDByModel<MasterMonster>();
                         var mMonster = crudMonster.FindById(gachaMonster.Id);
@@ -1733,9 +1733,9 @@ public static class TutorialService
             }
         }
 
-        if (crudGacha.MasterGachaBackground != null)
+        if (gacha.MasterGachaBackground != null)
         {
-            foreach (var priorityGachaBackground in crudGacha.MasterGachaBackground.PriorityList)
+            foreach (var priorityGachaBackground in gacha.MasterGachaBackground.PriorityList)
             {
                 if (priorityGachaBackground.LoopType == GameDefine.GACHA_RECOMMEND)
                 {
@@ -1944,8 +1944,8 @@ public static class TutorialService
     private static List<MasterGachaBox> GetListGachaBox()
     {
         var result = new List<MasterGachaBox>();
-        var crudGacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
-        foreach (var gachaBox in crudGacha.GachaBoxList)
+        var gacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
+        foreach (var gachaBox in gacha.GachaBoxList)
         {
             var masterBox = CRUDFactory.GetCRUDByModel<MasterGachaBox>().FindById(gachaBox.Id);
             if (masterBox != null)
@@ -1960,10 +1960,10 @@ public static class TutorialService
     private static List<MasterGachaBackground> GetListGachaBackground()
     {
         var result = new List<MasterGachaBackground>();
-        var crudGacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
-        if (crudGacha.MasterGachaBackground != null)
+        var gacha = CRUDFactory.GetCRUDByModel<MasterGacha>().FindById("99999");
+        if (gacha.MasterGachaBackground != null)
         {
-            result.Add(crudGacha.MasterGachaBackground);
+            result.Add(gacha.MasterGachaBackground);
         }
 
         return result;
