@@ -5,7 +5,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Draw from the gacha (issue 13): from My Page's footer to the gacha screen, the rare gacha (master row 1301) drawn once
+// Draw from the gacha: from My Page's footer to the gacha screen, the rare gacha (master row 1301) drawn once
 // with diamonds - the price spent and the new monster in the box, drawn from the gacha's box - and once without
 // enough diamonds (the game's message, nothing changes), then back to My Page; the free gacha (1303) once a slot with
 // no diamonds; the skill, multi-skill, discount, friend-point, step-up and ticket gachas with presents the server made

@@ -3,7 +3,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Missions (issue 17): the mission list opened from the menu, a daily-login mission completed by playing today, and
+// Missions: the mission list opened from the menu, a daily-login mission completed by playing today, and
 // its reward received from the list's button.
 [Collection("Game")]
 public class MissionTests

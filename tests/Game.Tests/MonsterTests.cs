@@ -5,7 +5,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// The monster jobs (issue 12), played from My Page as the player taps: the footer's monster button, the monster menu's
+// The monster jobs, played from My Page as the player taps: the footer's monster button, the monster menu's
 // entries, the box's icons, the screens' own buttons; each test ends back on My Page.
 // The footer and the shared monster box are beside the shown screen: their taps name them (ModuleMainMenu's footer
 // buttons, the box's icon as "@monsterListMain[i]").

@@ -3,7 +3,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// The menu's profile and settings jobs: change nickname (issue 17) and the option screens (sound, notifications,
+// The menu's profile and settings jobs: change nickname and the option screens (sound, notifications,
 // frame rate), reached from the footer's menu button as the player taps them.
 [Collection("Game")]
 public class SettingsTests
