@@ -235,7 +235,7 @@ public class ArenaTests
         OpenPvPMode();
         game.Tap("OnSelectSearch");
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM_LIST, 600));
-        var list = (SceneEvrarioRoomListViewModel)game.CurrentScreen;
+        var roomListScreen = (SceneEvrarioRoomListViewModel)game.CurrentScreen;
         game.RunUntilIdle();
         game.Tap("OnSelectPasscodeSetting");
         foreach (string code in new[] { "abc", "あいう", "かきく" })
@@ -253,12 +253,12 @@ public class ArenaTests
                 game.RunUntilIdle();
                 continue;
             }
-            Assert.True(game.RunUntil(g => g.TopDialog == null && !list.IsSearching, 3000));
-            if (code == "あいう") { Assert.Empty(list.roomList); game.Tap("OnSelectPasscodeSetting"); }
+            Assert.True(game.RunUntil(g => g.TopDialog == null && !roomListScreen.IsSearching, 3000));
+            if (code == "あいう") { Assert.Empty(roomListScreen.roomList); game.Tap("OnSelectPasscodeSetting"); }
         }
-        Assert.True(game.RunUntil(g => list.roomList.Count == 1, 3000));
+        Assert.True(game.RunUntil(g => roomListScreen.roomList.Count == 1, 3000));
         game.RunUntilIdle(); // the list's row view holds the room the tap passes
-        game.Tap("OnThisRoomClick", list.roomList[0]);
+        game.Tap("OnThisRoomClick", roomListScreen.roomList[0]);
         Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_EVRARIO_ROOM && ((SceneEvrarioRoom)g.CurrentScreen).IsFull, 3000));
         GameServer.PvpMember me;
         string master;

@@ -106,9 +106,9 @@ public class MonsterTests
         TapAndWait("ButtonGiftBox:SwitchNow");
         foreach (string id in ids)
         {
-            string item = game.CurrentScreen.GetComponentsInChildren<Foundation.Databinding.View.BindingContext>()
+            string rowName = game.CurrentScreen.GetComponentsInChildren<Foundation.Databinding.View.BindingContext>()
                 .First(c => c.DataInstance is GiftItemModel gm && gm.UserGift.Id == id).name;
-            TapAndWait("giftList/" + item + "/btnReceive:Call");
+            TapAndWait("giftList/" + rowName + "/btnReceive:Call");
             while (game.TopDialog != null) TapAndWait("OnClickOK");
             Assert.Null(CRUDFactory.GetCRUDByModel<UserGift>().FindById(id));
         }
