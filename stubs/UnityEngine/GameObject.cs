@@ -258,8 +258,7 @@ namespace UnityEngine
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
-            GameObject g = new GameObject(type.ToString());
-            return g;
+            return new GameObject(type.ToString());
         }
     }
 
