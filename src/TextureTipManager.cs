@@ -258,8 +258,7 @@ public class TextureTipManager : Singleton<TextureTipManager>
                 }
             }
             // If no opaque pixel is found offset stays at the scanned height, so up to 300 rows are dropped.
-            var sp = SpriteUtil.Create(Texture2D, new Rect(0, offset, Texture2D.width, Texture2D.height - offset), new Vector2());
-            return sp;
+            return SpriteUtil.Create(Texture2D, new Rect(0, offset, Texture2D.width, Texture2D.height - offset), new Vector2());
         }
         return null;
     }

@@ -179,14 +179,12 @@ public class TicketService : DomainService<UserQuestTicket>
 	{
 		// Lists only tickets the player holds and that have a master row, sorted by master
 		// Priority.
-		IEnumerable<UserQuestTicket> result = (this.fda.GetListAll().Where(s => s.Quantity > 0 && s.MasterQuestTicket != null)).OrderBy(s => s.MasterQuestTicket.Priority);
-		return result;
+		return (this.fda.GetListAll().Where(s => s.Quantity > 0 && s.MasterQuestTicket != null)).OrderBy(s => s.MasterQuestTicket.Priority);
 	}
 	
 	public List<UserQuestTicket> GetAllListNoCondition()
 	{
-		var result = this.fda.GetListAll();
-		return result;
+		return this.fda.GetListAll();
 	}
 
 	public List<UserTicketHistory> GetListTicketHistoryById(string ticketId)

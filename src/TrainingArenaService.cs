@@ -290,8 +290,7 @@ public class TrainingArenaService : BriteLix.IService
         {
             var rand = new System.Random();
 
-            var randomList = botTeam.MasterBotTeamList.OrderBy(s => rand.Next()).Take(numTeam).ToList();
-            return randomList;
+            return botTeam.MasterBotTeamList.OrderBy(s => rand.Next()).Take(numTeam).ToList();
         }
 
         return null;

@@ -240,13 +240,11 @@ public class TutorialDefine {
 	/// </summary>
 	public static string GetImagePath(string fileName)
 	{
-		string imgPath = string.Format(IMAGE_PATH_FORMAT, fileName);
-		return imgPath;
+		return string.Format(IMAGE_PATH_FORMAT, fileName);
 	}
 	public static string GetImagePathPNG(string fileName)
 	{
-		string imgPath = string.Format(IMAGE_PATH_FORMAT_PNG, fileName);
-		return imgPath;
+		return string.Format(IMAGE_PATH_FORMAT_PNG, fileName);
 	}
 
 	#endregion ===chatroullete_tip================

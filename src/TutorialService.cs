@@ -91,8 +91,7 @@ public static class TutorialService
     public static string RandomNickname()
     {
         var index = UnityEngine.Random.Range(0, TutorialDefine.TUTORIAL_NICKNAMES.Length);
-        var nickname = TutorialDefine.TUTORIAL_NICKNAMES[index];
-        return nickname;
+        return TutorialDefine.TUTORIAL_NICKNAMES[index];
     }
 
     public static bool IsTutorial()

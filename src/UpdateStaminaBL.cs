@@ -230,8 +230,7 @@ public class UpdateStaminaBL
         }
         AppData.UserInfo userInfoRef = userInfoCrud.FindOne();
         long valueTime = ((userInfoRef.StaminaMax - userInfoRef.Stamina) * UpdateStaminaBL.STAMINA_RECHARGE_MILISECONDS) / 1000;
-        long time = valueTime - (TimeHelper.CurrentTimeStamp() / 1000 - userInfoRef.StaminaUpdateDate / 1000);
-        return time;
+        return valueTime - (TimeHelper.CurrentTimeStamp() / 1000 - userInfoRef.StaminaUpdateDate / 1000);
     }
     public long TimeToPushFullStamina()
     {
@@ -247,7 +246,6 @@ public class UpdateStaminaBL
             return 0;
         }
         long valueTime = ((userInfoRef.StaminaMax - userInfoRef.Stamina) * UpdateStaminaBL.STAMINA_RECHARGE_MILISECONDS) / 1000;
-        long time = valueTime - (TimeHelper.CurrentTimeStamp() / 1000 - userInfoRef.StaminaUpdateDate / 1000);
-        return time;
+        return valueTime - (TimeHelper.CurrentTimeStamp() / 1000 - userInfoRef.StaminaUpdateDate / 1000);
     }
 }

@@ -77,8 +77,7 @@ public class UserInfoCommonService : DomainService<AppData.UserInfoCommon>, ISer
     public List<AppData.UserInfoCommon> GetListUserInfoCommonRankingServer(Dictionary<string, object> data)
 	{
 		Dictionary<string, object> body = JsonParser.GetDict(data, "body");
-        List<AppData.UserInfoCommon> userInfoCommonList = AppData.UserInfoCommon.ParseList(JsonParser.GetListDict(body, "user_info_common_list"));
-        return userInfoCommonList;
+        return AppData.UserInfoCommon.ParseList(JsonParser.GetListDict(body, "user_info_common_list"));
 	}
 
     public List<AppData.UserInfoCommon> UpdateUserInfoCommonServer(Dictionary<string, object> body)

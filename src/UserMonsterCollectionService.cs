@@ -122,8 +122,7 @@ public class UserMonsterCollectionService : DomainService<UserMonsterCollection>
         else if(sortType == MonsterService.UserMonsterSortEnum.COLLECTION_NO)
         {
             masterList = masterList.OrderBy(o => o.MasterMonster.CollectionNo);
-            List<MonsterCollectionIconController> sortCollection = masterList.ToList(); 
-            return sortCollection;
+            return masterList.ToList();
         }
         else
         {

@@ -46,8 +46,7 @@ public class UserMonsterService : DomainService<AppData.UserMonster>
 
     public List<AppData.MasterMonsterClass> GetMonsterClassList()
     {
-        List<AppData.MasterMonsterClass> monsterClassList = this.monsterClassCrud.GetListAll();
-        return monsterClassList;
+        return this.monsterClassCrud.GetListAll();
     }
 
     /// <summary>

@@ -262,8 +262,7 @@ public class UserRentalService : DomainService<UserRental>
 
 		public string Serialize ()
 		{
-			string s = MiniJSON.Json.Serialize (ToDict ());
-			return s;
+			return MiniJSON.Json.Serialize (ToDict ());
 		}
 
 		public Dictionary<string, object> ToDict ()

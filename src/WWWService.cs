@@ -24,8 +24,7 @@ public class WWWService
             var resourcePath = PathHelper.GetResourcePath (dlResource);
             resourcePath = PathHelper.WWWPath (resourcePath);
 
-            var www = new WWW (resourcePath);
-            return www;
+            return new WWW (resourcePath);
         } else {
             return FetchResourceWithoutWaitInternal (dlResource);
         }
@@ -38,8 +37,7 @@ public class WWWService
 
             // The bundle cache is keyed by URL and dlResource.Version, so a changed asset needs a
             // new Version to be fetched again.
-            var www = WWW.LoadFromCacheOrDownload (resourcePath, dlResource.Version);
-            return www;
+            return WWW.LoadFromCacheOrDownload (resourcePath, dlResource.Version);
         } else {
             return FetchResourceWithoutWaitInternal (dlResource);
         }
