@@ -24,34 +24,34 @@ public class TransformEvoMonsterBL : IBusinessLogic
 
 	public TransformEvoMonsterBLResult ProcessLogic (AppData.UserInfo userInfo, AppData.UserMonster mainMonster, List<AppData.UserMaterial> evoMaterials, AppData.MasterMaterialPattern materialPattern)
 	{
-		var s = new TransformEvoMonsterBLResult();
-		s.UserMonsterOld = mainMonster;
-		s.UserMaterials = evoMaterials;
-		s.MaterialPattern = materialPattern;
+		var result = new TransformEvoMonsterBLResult();
+		result.UserMonsterOld = mainMonster;
+		result.UserMaterials = evoMaterials;
+		result.MaterialPattern = materialPattern;
 		// Conditions to evolution transform
 		if(mainMonster.MasterMonster.TransformEvolutionObj == null || string.IsNullOrEmpty(mainMonster.MasterMonster.TransformEvolutionObj.MaterialPatternId)){
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_CAN_NOT_EVO_TRANSFORM;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_CAN_NOT_EVO_TRANSFORM;
 		}else if(mainMonster.Level < mainMonster.MasterMonster.MaxLevel)
 		{
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_NOT_MAX_LEVEL;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_NOT_MAX_LEVEL;
 		}
 		else if(mainMonster.MasterMonster.TransformEvolutionObj.MaterialPatternId != materialPattern.Id)
 		{
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_WRONG_PATTERN;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_MONSTER_WRONG_PATTERN;
 		}
 		else if((long)userInfo.Gold < materialPattern.Price)
 		{
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_GOLD;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_GOLD;
 		}else{
 			var isEnouthMaterial = true;
 			foreach(var itemPattern in materialPattern.MaterialList)
 			{
-				var m = (evoMaterials.Where (o => ((o.Id == itemPattern.Id) && (o.Quantity>=itemPattern.Num))).FirstOrDefault());
-				if(m==null)
+				var material = (evoMaterials.Where (o => ((o.Id == itemPattern.Id) && (o.Quantity>=itemPattern.Num))).FirstOrDefault());
+				if(material==null)
 				{
 					isEnouthMaterial = false;
 					break;
@@ -59,9 +59,9 @@ public class TransformEvoMonsterBL : IBusinessLogic
 			}
 			if(isEnouthMaterial)
 			{
-				s.result = BusinessResult.SUCCESS;
+				result.result = BusinessResult.SUCCESS;
 				userInfo.Gold = (ObscuredLong)((long)userInfo.Gold - materialPattern.Price);
-				s.GoldCost = materialPattern.Price;
+				result.GoldCost = materialPattern.Price;
 				var newMonster = new AppData.UserMonster()
 				{
 					Id = GuidService.GetGUID(),
@@ -69,16 +69,16 @@ public class TransformEvoMonsterBL : IBusinessLogic
 					Level = 1
 				};
 				newMonster.Level = newMonster.MasterMonster.MaxLevel;
-				s.UserMonsterNew = newMonster;
+				result.UserMonsterNew = newMonster;
 			}
 			else
 			{
-				s.result = BusinessResult.FAIL;
-				s.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_MATERIAL;
+				result.result = BusinessResult.FAIL;
+				result.errorCode = TransformEvoMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_MATERIAL;
 			}
 		}
-		s.UserInfoResult = userInfo;
-		return s;
+		result.UserInfoResult = userInfo;
+		return result;
 	}
 
 	private void Persist(TransformEvoMonsterBLResult result)
@@ -89,17 +89,17 @@ public class TransformEvoMonsterBL : IBusinessLogic
 			crudUserMonster.Insert(result.UserMonsterNew);
 			foreach(var itemPattern in result.MaterialPattern.MaterialList)
 			{
-				var m = (result.UserMaterials.Where(o => (o.Id == itemPattern.Id))).FirstOrDefault();
-				if(m!=null)
+				var material = (result.UserMaterials.Where(o => (o.Id == itemPattern.Id))).FirstOrDefault();
+				if(material!=null)
 				{
-					if(m.Quantity > itemPattern.Num)
+					if(material.Quantity > itemPattern.Num)
 					{
-						m.Quantity -= itemPattern.Num;
-						crudUserMaterial.Update(m);
+						material.Quantity -= itemPattern.Num;
+						crudUserMaterial.Update(material);
 					}
 					else
 					{
-						crudUserMaterial.Delete(m);
+						crudUserMaterial.Delete(material);
 					}
 
 				}

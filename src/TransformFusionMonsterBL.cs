@@ -23,42 +23,42 @@ public class TransformFusionMonsterBL : IBusinessLogic
 		
 	public TransformFusionMonsterBLResult ProcessLogic (AppData.UserInfo userInfo, AppData.UserMonster mainMonster, List<AppData.UserMonster> materialMonsters,AppData.MasterMonsterPattern fusionPattern)
 	{
-		var s = new TransformFusionMonsterBLResult();
-		s.UserMonsterOld = mainMonster;
-		s.UserMonsterMaterials = materialMonsters;
-		s.FusionMonsterPattern = fusionPattern;
+		var result = new TransformFusionMonsterBLResult();
+		result.UserMonsterOld = mainMonster;
+		result.UserMonsterMaterials = materialMonsters;
+		result.FusionMonsterPattern = fusionPattern;
 		// Conditions to fusion transform
 		if(mainMonster.MasterMonster.TransformFusionObj == null || mainMonster.MasterMonster.TransformFusionObj.MonsterPatternId != fusionPattern.Id){
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_CAN_NOT_FUSION_OR_PATTERN_WRONG;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_CAN_NOT_FUSION_OR_PATTERN_WRONG;
 		}else if(mainMonster.Level != mainMonster.MasterMonster.MaxLevel){
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MONSTER_NOT_MAX_LEVEL;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MONSTER_NOT_MAX_LEVEL;
 		}else if((long)userInfo.Gold < fusionPattern.Price){
-			s.result = BusinessResult.FAIL;
-			s.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_GOLD;
+			result.result = BusinessResult.FAIL;
+			result.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_NOT_ENOUGHT_GOLD;
 		}else{
 			// Check material monster is in team or not
 			int countInTeam = materialMonsters.Where (o => (o.IsInTeam == true)).Count();
 			if(countInTeam > 0)
 			{
-				s.result = BusinessResult.FAIL;
-				s.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MATERIAL_MONSTER_IS_IN_TEAM;
+				result.result = BusinessResult.FAIL;
+				result.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MATERIAL_MONSTER_IS_IN_TEAM;
 			}
 			else
 			{
 				foreach(var itemPattern in fusionPattern.MonsterList){
-					var m = (materialMonsters.Where (o => ((o.MonsterId == itemPattern.Id) && (o.OverLimitLevel >= itemPattern.OverLimit))).FirstOrDefault());
-					if(m==null)
+					var material = (materialMonsters.Where (o => ((o.MonsterId == itemPattern.Id) && (o.OverLimitLevel >= itemPattern.OverLimit))).FirstOrDefault());
+					if(material==null)
 					{
-						s.result = BusinessResult.FAIL;
-						s.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MONSTER_MATERIAL_WRONG;
+						result.result = BusinessResult.FAIL;
+						result.errorCode = TransformFusionMonsterBLResult.ERROR_CODE_MONSTER_MATERIAL_WRONG;
 						break;
 					}
 				}
 			}
 		}
-		if(s.result == BusinessResult.SUCCESS){
+		if(result.result == BusinessResult.SUCCESS){
 			
 			//Generate the new monster
 			var newMonster = new AppData.UserMonster()
@@ -68,12 +68,12 @@ public class TransformFusionMonsterBL : IBusinessLogic
 				Level = 1
 			};
 			newMonster.Level = newMonster.MasterMonster.MaxLevel;
-			s.UserMonsterNew = newMonster;
-			s.GoldCost = fusionPattern.Price;   
+			result.UserMonsterNew = newMonster;
+			result.GoldCost = fusionPattern.Price;   
 			userInfo.Gold -= fusionPattern.Price;
 		}
-		s.UserInfoResult = userInfo;
-		return s;
+		result.UserInfoResult = userInfo;
+		return result;
 	}
 		
 	private void Persist(TransformFusionMonsterBLResult result)
