@@ -248,14 +248,14 @@ public class TutorialAction : ActionBase {
 
     // Serrialize
     public override Dictionary<string, object> Serialize() {
-        Dictionary<string, object> dic = new Dictionary<string, object>();
-        dic.Add("vendor_id", VendorIdHelper.GetVendorId());
-        dic.Add("tutorial_point", _tutorialPoint.ToString());
+        Dictionary<string, object> payload = new Dictionary<string, object>();
+        payload.Add("vendor_id", VendorIdHelper.GetVendorId());
+        payload.Add("tutorial_point", _tutorialPoint.ToString());
         // is_finished is true only for TUTORIAL_MY_PAGE. Every later point, including mission and
         // training points, reports false.
         bool isCompleted = _tutorialPoint.Equals(TutorialLogPoint.TUTORIAL_MY_PAGE);
-        dic.Add("is_finished", isCompleted);
-        return dic;
+        payload.Add("is_finished", isCompleted);
+        return payload;
 	}
 
     // Write

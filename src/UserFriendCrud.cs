@@ -43,16 +43,16 @@
                  // With a callback the storage delete runs off the main thread and the callback is
                  // queued back onto the main thread; without one the delete blocks the caller.
                  ThreadUtil.Run(()=>{  
-                     bool r = StorageManager.DeleteResource(tableName, id, isUser);
+                     bool deleted = StorageManager.DeleteResource(tableName, id, isUser);
                              if(result != null)
-                                 result.SetResult(r);
+                                 result.SetResult(deleted);
                              Loom.QueueOnMainThread(() => finishCallback());
                  });
              }else
              {
-                 bool r = StorageManager.DeleteResource(tableName, id, isUser);
+                 bool deleted = StorageManager.DeleteResource(tableName, id, isUser);
                              if(result != null)
-                                 result.SetResult(r);
+                                 result.SetResult(deleted);
              }
          }
      }

@@ -195,8 +195,8 @@ public class UserLeaseService : DomainService<UserLease>
 		try {
 			userAchievementWrapper = achivementService.FindOne ();
             var userInfo = userInfoCrud.FindOne();
-            Dictionary<int, string> dic = new Dictionary<int, string>();
-            dic.Add(GADefine.CustomDimemsions.USER_RANK, GADefine.Format.Rank(userInfo.Rank));
+            Dictionary<int, string> dimensions = new Dictionary<int, string>();
+            dimensions.Add(GADefine.CustomDimemsions.USER_RANK, GADefine.Format.Rank(userInfo.Rank));
 			userMonsterService.UpdateRentalStatus (userMonster.GetId (), RentalStatusTypeEnum.BE_RENTAL);
 
 			//tạo userLease;

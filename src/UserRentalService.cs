@@ -197,8 +197,8 @@ public class UserRentalService : DomainService<UserRental>
 		try {
 			userAchievementWrapper = achivementService.FindOne ();
 			var userInfo = userInfoCrud.FindOne ();
-            Dictionary<int, string> dic = new Dictionary<int, string>();
-            dic.Add(GADefine.CustomDimemsions.USER_RANK, GADefine.Format.Rank(userInfo.Rank));
+            Dictionary<int, string> dimensions = new Dictionary<int, string>();
+            dimensions.Add(GADefine.CustomDimemsions.USER_RANK, GADefine.Format.Rank(userInfo.Rank));
             //tạo userRental;
             CreateUserRental (userMonster, sessionId, rentalTime, leaseTime, userLeaseId);
 
