@@ -237,10 +237,10 @@ public class UITeamView : ModuleContext
         }
 
         // Each awakening panel holds at most one effect, always at child 0.
-        Transform o = AwakesPanel[idx].transform.childCount > 0 ? AwakesPanel[idx].transform.GetChild(0) : null;
-        if (o != null)
+        Transform awakeEffect = AwakesPanel[idx].transform.childCount > 0 ? AwakesPanel[idx].transform.GetChild(0) : null;
+        if (awakeEffect != null)
         {
-            Destroy(o.gameObject);
+            Destroy(awakeEffect.gameObject);
         }
     }
     public override void BeforeShow()
@@ -252,14 +252,14 @@ public class UITeamView : ModuleContext
         isShow = true;
         _lastIndex = -1;
         _lastStarCount = -1;
-        AppData.UserTeam userCurrentT = teamService.GetCurrentTeam();
+        AppData.UserTeam currentTeam = teamService.GetCurrentTeam();
         List<AppData.MasterMonster> masterMonsters = new List<AppData.MasterMonster>();
-        for (int i = 0; i < userCurrentT.UserMonsterList.Count; i++)
+        for (int i = 0; i < currentTeam.UserMonsterList.Count; i++)
         {
-            AppData.UserMonster userM = userCurrentT.UserMonsterList[i];
-            if (userM != null && !string.IsNullOrEmpty(userM.Id))
+            AppData.UserMonster teamMonster = currentTeam.UserMonsterList[i];
+            if (teamMonster != null && !string.IsNullOrEmpty(teamMonster.Id))
             {   
-                masterMonsters.Add(userM.MasterMonster);
+                masterMonsters.Add(teamMonster.MasterMonster);
             }
         }
         StartCoroutine(OnInitContent());
@@ -399,8 +399,8 @@ public class UITeamView : ModuleContext
 
             LeanTween.value(go, from, to, time).setOnUpdate((float newVal) =>
             {
-                float newA = Convert.ToSingle(newVal);
-                skeleton.skeleton.A = newA;
+                float alpha = Convert.ToSingle(newVal);
+                skeleton.skeleton.A = alpha;
             });
         }
     }
@@ -531,8 +531,8 @@ public class UITeamView : ModuleContext
     {
         for (int i = 0; i < listMonster.Count; i++)
         {
-            var monsterU = listMonster[i];
-            if (monsterU != null)
+            var userMonster = listMonster[i];
+            if (userMonster != null)
             {
                  // Shadow scale is the marker's scale multiplied by its x position and the fixed
                  // factor.
@@ -555,8 +555,8 @@ public class UITeamView : ModuleContext
         // Nearer panels give a ratio closer to 1 and a tint closer to endCol; with
         // standardDistance 4 and a panel at distance 8 the ratio is 0.5, halfway between startCol
         // and endCol.
-        float curDiscance = Mathf.Abs(Vector3.Distance(cameraPosition.position, go.transform.position));
-        float f = standardDistance / curDiscance;
+        float distance = Mathf.Abs(Vector3.Distance(cameraPosition.position, go.transform.position));
+        float ratio = standardDistance / distance;
 
         MeshRenderer meshRenderer = go.GetComponent<MeshRenderer>();
         SkeletonAnimation skeleton = go.GetComponent<SkeletonAnimation>();
@@ -564,8 +564,8 @@ public class UITeamView : ModuleContext
         {
             // The ratio is capped at 1, so a panel closer than the nearest measured distance gets
             // endCol exactly.
-            f = f > 1 ? 1 : f;
-            Color col = Color.Lerp(startCol, endCol, f);
+            ratio = ratio > 1 ? 1 : ratio;
+            Color col = Color.Lerp(startCol, endCol, ratio);
             // Only RGB are set for normal creatures, so the alpha fade from AlphaMonsterAt is left
             // as is.
             if (!isClone)
@@ -587,9 +587,9 @@ public class UITeamView : ModuleContext
         float min = float.MaxValue;
         for (int i = 0; i < MonsterPanel.Count; i++)
         {
-            float curDiscance = Mathf.Abs(Vector3.Distance(cameraPosition.transform.position, MonsterPanel[i].transform.position));
-            if (curDiscance < min)
-                min = curDiscance;
+            float distance = Mathf.Abs(Vector3.Distance(cameraPosition.transform.position, MonsterPanel[i].transform.position));
+            if (distance < min)
+                min = distance;
         }
         return min;
     }
@@ -1081,10 +1081,10 @@ public class UITeamView : ModuleContext
             }
             if (currentMission != null && currentMission.StatusType == MissionStatusTypeEnum.DONE)
             {
-                var md = (MypageViewModel)SceneManager.Instance.GetRef(ContextEnum.SCENE_MYPAGE);
-                if (md != null)
+                var myPage = (MypageViewModel)SceneManager.Instance.GetRef(ContextEnum.SCENE_MYPAGE);
+                if (myPage != null)
                 {
-                    if (md.MissionId == GameDefine.MISSION_VER2_10 || md.MissionId == GameDefine.MISSION_VER2_12 || md.MissionId == GameDefine.MISSION_VER2_13)
+                    if (myPage.MissionId == GameDefine.MISSION_VER2_10 || myPage.MissionId == GameDefine.MISSION_VER2_12 || myPage.MissionId == GameDefine.MISSION_VER2_13)
                     {
                         return;
                     }
