@@ -29,26 +29,26 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
             return;
         }
 
-        Sprite s;
+        Sprite sprite;
 
-        if(spriteCache.TryGetValue(resourceId, out s))
+        if(spriteCache.TryGetValue(resourceId, out sprite))
         {
-            action(s);
+            action(sprite);
         }
         else
         {
-            Texture2D t;
+            Texture2D texture;
 
-            if (dictCache.TryGetValue(resourceId, out t))
+            if (dictCache.TryGetValue(resourceId, out texture))
             {
                 // The sprite covers the whole texture with its pivot at the bottom-left corner.
-                s = SpriteUtil.Create(t, new Rect(0, 0, t.width, t.height), Vector2.zero);
+                sprite = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 
-                action(s);
+                action(sprite);
 
                 // The callback runs before the sprite is cached, so a callback that asks for the
                 // same id again builds a second sprite.
-                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, s);
+                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, sprite);
             }
             else
             {
@@ -59,17 +59,17 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
 
     private IEnumerator LoadTextureAndCreateSprite(string resourceId, System.Action<Sprite> action)
     {
-        System.Action<Texture2D> cb = delegate(Texture2D texture)
+        System.Action<Texture2D> onTextureLoaded = delegate(Texture2D texture)
         {
             if (texture != null)
             {
-                var s = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+                var sprite = SpriteUtil.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 
                 // A sprite already stored under this id wins; the new one is still passed on but
                 // not cached.
-                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, s);
+                if (!spriteCache.ContainsKey(resourceId)) spriteCache.Add(resourceId, sprite);
 
-                action(s);
+                action(sprite);
             }
             else
             {
@@ -77,7 +77,7 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
             }
         };
 
-        yield return (StartCoroutine(LoadTexture(resourceId, cb)));
+        yield return (StartCoroutine(LoadTexture(resourceId, onTextureLoaded)));
     }
 
     /// <summary>
@@ -121,25 +121,25 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
     {
         foreach (var kvp in dictCache)
         {
-            var t = kvp.Value;
+            var texture = kvp.Value;
 
-            if (t != null)
+            if (texture != null)
             {
                 // DestroyImmediate with true also destroys assets, so every sprite and image still
                 // showing these textures loses them.
-                Object.DestroyImmediate(t, true);
-                t = null;
+                Object.DestroyImmediate(texture, true);
+                texture = null;
             }
         }
 
         foreach (var kvp in spriteCache)
         {
-            var t = kvp.Value;
+            var sprite = kvp.Value;
 
-            if (t != null)
+            if (sprite != null)
             {
-                Object.DestroyImmediate(t, true);
-                t = null;
+                Object.DestroyImmediate(sprite, true);
+                sprite = null;
             }
         }
 

@@ -143,15 +143,15 @@ public class TextureTipManager : Singleton<TextureTipManager>
             action(textture2D);
         };
 
-        MasterResource r = null;
+        MasterResource resource = null;
         if (crud != null)
         {
-            r = crud.FindById(resourceId);
+            resource = crud.FindById(resourceId);
         }
 
-        if (r != null)
+        if (resource != null)
         {
-            GetTexture2D(r, OnComplete, onErrorGUI);
+            GetTexture2D(resource, OnComplete, onErrorGUI);
             yield break;
         }
         else

@@ -167,10 +167,10 @@ public class TicketService : DomainService<UserQuestTicket>
 	public MasterQuestTicket FindMasterTicket(string ticketId)
 	{
 		CRUD<MasterQuestTicket> CRUDMasterTicket = CRUDFactory.GetCRUDByModel<MasterQuestTicket>();
-		MasterQuestTicket ticNew = CRUDMasterTicket.FindById(ticketId);
-		if (ticNew != null)
+		MasterQuestTicket masterTicket = CRUDMasterTicket.FindById(ticketId);
+		if (masterTicket != null)
 		{
-			return ticNew;
+			return masterTicket;
 		}
 		return null;
 	}
