@@ -114,18 +114,18 @@ public class UserGiftService : DomainService<UserGift>
         }
         else if (reward.RewardType == RewardTypeEnum.MONSTER)
         {
-            ObjNum monsternum = new ObjNum();
-            monsternum.Id = reward.MonsterId;
-            monsternum.Num = reward.Num;
-            usrGift.MonsterObj = monsternum;
+            ObjNum monsterNum = new ObjNum();
+            monsterNum.Id = reward.MonsterId;
+            monsterNum.Num = reward.Num;
+            usrGift.MonsterObj = monsterNum;
             usrGift.PresentType = RewardTypeEnum.MONSTER;
         }
         else if (reward.RewardType == RewardTypeEnum.TICKET)
         {
-            ObjNum quest_ticket = new ObjNum();
-            quest_ticket.Id = reward.TicketId;
-            quest_ticket.Num = reward.Num;
-            usrGift.QuestTicketObj = quest_ticket;
+            ObjNum ticketNum = new ObjNum();
+            ticketNum.Id = reward.TicketId;
+            ticketNum.Num = reward.Num;
+            usrGift.QuestTicketObj = ticketNum;
             usrGift.PresentType = RewardTypeEnum.TICKET;
         }
 

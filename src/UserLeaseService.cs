@@ -151,27 +151,27 @@ public class UserLeaseService : DomainService<UserLease>
 
 	public UserLease CreateTempUserLeaseFromSyn (Dictionary<string, object> data)
 	{
-		var ul = new UserLease ();
-		ul.ParseObject (data);
-		return ul;
+		var userLease = new UserLease ();
+		userLease.ParseObject (data);
+		return userLease;
 	}
 
-	public UserLease UpdateData (UserLease obj, UserRentalStatusEnum type)
+	public UserLease UpdateData (UserLease lease, UserRentalStatusEnum type)
 	{
 		// Expects the record to exist already; only rewards, points and status are copied from
-		// obj, other fields keep their stored values.
-		UserLease userLeaseTemp = fda.FindById (obj.Id);
+		// lease, other fields keep their stored values.
+		UserLease stored = fda.FindById (lease.Id);
 
-		userLeaseTemp.RewardList = obj.RewardList;
-		userLeaseTemp.RentalPoint = obj.RentalPoint;
-		userLeaseTemp.StatusType = type;
+		stored.RewardList = lease.RewardList;
+		stored.RentalPoint = lease.RentalPoint;
+		stored.StatusType = type;
 		// The return time is stamped only on release, and set to the moment of this call.
 		if (type == UserRentalStatusEnum.RELEASE) {
-			userLeaseTemp.MonsterReturnTime = TimeHelper.CurrentTimeStamp ();
+			stored.MonsterReturnTime = TimeHelper.CurrentTimeStamp ();
 		}
 
-		fda.Update (userLeaseTemp);
-		return userLeaseTemp;
+		fda.Update (stored);
+		return stored;
 	}
 
     public void UpdateReward(string userLeaseID)

@@ -87,9 +87,9 @@ public class UserRentalService : DomainService<UserRental>
 
 	public static UserRental CreateTempUserLeaseFromSyn (Dictionary<string, object> data)
 	{
-		var ul = new UserRental ();
-		ul.ParseObject (data);
-		return ul;
+		var userRental = new UserRental ();
+		userRental.ParseObject (data);
+		return userRental;
 	}
 
 	/// <summary>
@@ -222,9 +222,9 @@ public class UserRentalService : DomainService<UserRental>
 		List<UserRental> lstData = fda.GetListAll ();
 		if (lstData != null && lstData.Count > 0) {
 			for (int i = 0; i < lstData.Count; i++) {
-				UserMonster um = SF.Get<UserMonsterService> ().FindById (lstData [i].UserMonsterId);
-				if (um != null) {
-					SF.Get<UserMonsterService> ().DeleteUserMonster (um.Id);
+				UserMonster userMonster = SF.Get<UserMonsterService> ().FindById (lstData [i].UserMonsterId);
+				if (userMonster != null) {
+					SF.Get<UserMonsterService> ().DeleteUserMonster (userMonster.Id);
 				}
 				fda.Delete (lstData [i].Id);
 			}
