@@ -84,11 +84,11 @@ using System.Collections.Generic;
                 {
                     // Converts the normalised rect to pixels. For example, x = 0.5 and width =
                     // 0.25 on a 512 atlas give x = 256 and width = 128.
-                    var rectTmp = new Rect(rectArray[i].x * _outPutAtlas.width,
+                    var pixelRect = new Rect(rectArray[i].x * _outPutAtlas.width,
                         rectArray[i].y * _outPutAtlas.height,
                         (rectArray[i].width * _outPutAtlas.width),
                         (rectArray[i].height * _outPutAtlas.height));
-                    spriteList.Add(SpriteUtil.Create(_outPutAtlas, rectTmp, Vector2.zero));
+                    spriteList.Add(SpriteUtil.Create(_outPutAtlas, pixelRect, Vector2.zero));
                 }
                 _callback.Invoke(spriteList);
             }

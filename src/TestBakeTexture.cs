@@ -35,9 +35,9 @@ public class TestBakeTexture : MonoBehaviour
         var width = Mathf.FloorToInt(spriteRenderer.sprite.texture.width);
         var height = Mathf.FloorToInt(spriteRenderer.sprite.texture.height);
 
-        Color[] pix = spriteRenderer.sprite.texture.GetPixels(0, 0, width, height);
+        Color[] pixels = spriteRenderer.sprite.texture.GetPixels(0, 0, width, height);
         Texture2D destTex = new Texture2D(width, height);
-        destTex.SetPixels(pix);
+        destTex.SetPixels(pixels);
         destTex.Apply();
 
         SpriteRenderer sprite = targetDraw.GetComponent<SpriteRenderer>();
@@ -95,9 +95,9 @@ public class TestBakeTexture : MonoBehaviour
         bigAtlas = image;
     }
 
-    Texture2D TrimColor(Texture2D text, Color colorToTrim)
+    Texture2D TrimColor(Texture2D texture, Color colorToTrim)
     {
-        Texture2D outputTex = new Texture2D(text.width, text.height);
+        Texture2D outputTex = new Texture2D(texture.width, texture.height);
         outputTex.filterMode = FilterMode.Point;
 
         outputTex.wrapMode = TextureWrapMode.Clamp;
@@ -106,7 +106,7 @@ public class TestBakeTexture : MonoBehaviour
         {
             for (int x = 0; x < outputTex.width; x++)
             {
-                Color32 c = text.GetPixel(x, y);
+                Color32 c = texture.GetPixel(x, y);
                 Color32 toTrim = colorToTrim;
 
                 // Exact match on 8-bit channels; matching pixels become red, the rest are copied
@@ -117,7 +117,7 @@ public class TestBakeTexture : MonoBehaviour
                 }
                 else
                 {
-                    outputTex.SetPixel(x, y, text.GetPixel(x, y));
+                    outputTex.SetPixel(x, y, texture.GetPixel(x, y));
                 }
             }
         }

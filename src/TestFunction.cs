@@ -37,9 +37,9 @@ public class TestFunction : MonoBehaviour
     public void OnChangeFontSize()
     {
         txt.fontSize = 50;
-        var sd = Color.red;
+        var red = Color.red;
         // A gradient built from a single color gives all four corners the same red.
-        txt.colorGradient = new VertexGradient(sd);
+        txt.colorGradient = new VertexGradient(red);
     }
     public void OnApplyText()
     {

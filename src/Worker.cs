@@ -105,21 +105,21 @@ public class Worker
 
     public static Worker Do(Action work, Action complete, int delay, bool isRepeat, int repeatTime)
     {
-        var w = new Worker();
-        w._work = work;
-        w._complete = complete;
-        w._isRepeat = isRepeat;
-        w._delay = delay;
-        w._repeatTime = repeatTime;
+        var worker = new Worker();
+        worker._work = work;
+        worker._complete = complete;
+        worker._isRepeat = isRepeat;
+        worker._delay = delay;
+        worker._repeatTime = repeatTime;
 
-        w._state = StateEnum.Ready;
+        worker._state = StateEnum.Ready;
         // RunWork runs off the main thread; registering with the helper is posted to the main
         // thread because the helper is a scene MonoBehaviour.
-        ThreadUtil.ForceRun(w.RunWork, w.RunDone);
+        ThreadUtil.ForceRun(worker.RunWork, worker.RunDone);
         ThreadUtil.ForceRunMainThread(() =>
         {
-            MonoBehaviourSingleton<WorkerHelper>.Instance.Add(w);
+            MonoBehaviourSingleton<WorkerHelper>.Instance.Add(worker);
         });
-        return w;
+        return worker;
     }
 }
