@@ -57,9 +57,9 @@ public class UserLeaseRewardService : DomainService<AppData.UserLeaseReward>, IS
        
         // The level-up is simulated on a copy whose unlocked skills are cleared, so the real
         // monster is left untouched.
-        var userMonsterTmp = (AppData.UserMonster)userMonster.MemberClone(); 
-        userMonsterTmp.UnlockSkillList = new List<string>();
-        var strengthenResult = strengthenBL.MonsterLevelUp(userMonsterTmp, userLease.RentalPoint, false);
+        var userMonsterCopy = (AppData.UserMonster)userMonster.MemberClone(); 
+        userMonsterCopy.UnlockSkillList = new List<string>();
+        var strengthenResult = strengthenBL.MonsterLevelUp(userMonsterCopy, userLease.RentalPoint, false);
        
         // Experience the monster can absorb is returned to the caller. The overflow becomes gift
         // experience at one tenth of its value, capped at 2000. For example, an overflow of 25000
