@@ -163,7 +163,7 @@ namespace GameServer
             Dictionary<int, List<object>> pack = Wire.Read(data);
             int type = (int)Wire.Long(pack, 1);
             Dictionary<int, List<object>> m = Wire.Read(Wire.Bytes(pack, 2) ?? new byte[0]);
-            if (type != PING) s.Log("protobuf socket: " + In(type) + " from " + Me(c));
+            if (type != PING) s.Log("protobuf socket: " + IncomingName(type) + " from " + UserIdOf(c));
             List<Out> outs = new List<Out>();
             List<WsConnection> open = s.Sockets.Connections.Where(x => x.Path == Path && x.IsOpen).ToList();
             lock (s.State.SyncRoot)
@@ -190,7 +190,7 @@ namespace GameServer
                     case CHANGE_PASSCODE:
                         {
                             PvpRoom r = RoomOf(s.State, c);
-                            if (r != null && r.MasterId == Me(c)) r.Passcode = string.IsNullOrEmpty(Wire.Str(m, 1)) ? null : Wire.Str(m, 1);
+                            if (r != null && r.MasterId == UserIdOf(c)) r.Passcode = string.IsNullOrEmpty(Wire.Str(m, 1)) ? null : Wire.Str(m, 1);
                         }
                         break;
                     case START_GAME: Start(s, c, m, open, outs); break;
@@ -204,7 +204,7 @@ namespace GameServer
                         }
                         break;
                     case UPDATE_BATTLE_RESULT_GACHI: break;   // the result is kept from /api/arena/end_battle (Arena.cs)
-                    case CANCEL_MATCHING: s.State.PvpSearches.Remove(Me(c)); break;
+                    case CANCEL_MATCHING: s.State.PvpSearches.Remove(UserIdOf(c)); break;
                     default:
                         s.Log("protobuf socket: message type " + type + " ignored");
                         break;
@@ -219,7 +219,7 @@ namespace GameServer
             List<Out> outs = new List<Out>();
             lock (s.State.SyncRoot)
             {
-                if (RoomOf(s.State, c) != null) s.Log("protobuf socket: connection of " + Me(c) + " closed in a room");
+                if (RoomOf(s.State, c) != null) s.Log("protobuf socket: connection of " + UserIdOf(c) + " closed in a room");
                 Leave(s, c, null, outs);
                 LogOuts(s.State, outs);
             }
@@ -257,7 +257,7 @@ namespace GameServer
             }
         }
 
-        private static string In(int type)
+        private static string IncomingName(int type)
         {
             switch (type)
             {
@@ -293,7 +293,7 @@ namespace GameServer
             return To(c, ERROR, w.ToArray());
         }
 
-        private static string Me(WsConnection c)
+        private static string UserIdOf(WsConnection c)
         {
             return c.User != null ? c.User.UserId : c.Id;
         }
@@ -341,7 +341,7 @@ namespace GameServer
         private static void Search(Server s, WsConnection c, Dictionary<int, List<object>> m, List<Out> outs)
         {
             State st = s.State;
-            string me = Me(c);
+            string me = UserIdOf(c);
             int type = (int)Wire.Long(m, 5);
             string passcode = Wire.Str(m, 6);
             bool auto = Wire.Long(m, 7) != 0;
@@ -490,7 +490,7 @@ namespace GameServer
         {
             return new PvpMember
             {
-                UserId = Me(c),
+                UserId = UserIdOf(c),
                 Name = c.User != null && !string.IsNullOrEmpty(c.User.Nickname) ? c.User.Nickname : c.UserName,
                 ConnectionId = c.Id,
                 CustomData = data,
@@ -594,7 +594,7 @@ namespace GameServer
         private static void MaxPlayers(Server s, WsConnection c, Dictionary<int, List<object>> m, byte[] msg, List<WsConnection> open, List<Out> outs)
         {
             PvpRoom r = RoomOf(s.State, c);
-            if (r == null || r.MasterId != Me(c)) return;
+            if (r == null || r.MasterId != UserIdOf(c)) return;
             r.MaxA = (int)Wire.Long(m, 1);
             r.MaxB = (int)Wire.Long(m, 2);
             foreach (WsConnection x in Members(r, open)) outs.Add(To(x, CHANGE_MAX_PLAYER, msg));
@@ -603,7 +603,7 @@ namespace GameServer
         private static void Kick(Server s, WsConnection c, Dictionary<int, List<object>> m, byte[] msg, List<WsConnection> open, List<Out> outs)
         {
             PvpRoom r = RoomOf(s.State, c);
-            PvpMember kicked = r != null && r.MasterId == Me(c) ? r.Members.FirstOrDefault(x => x.UserId == Wire.Str(m, 1) && !x.Master) : null;
+            PvpMember kicked = r != null && r.MasterId == UserIdOf(c) ? r.Members.FirstOrDefault(x => x.UserId == Wire.Str(m, 1) && !x.Master) : null;
             if (kicked == null) return;
             foreach (WsConnection x in Members(r, open)) outs.Add(To(x, KICK, msg));
             WsConnection k = open.FirstOrDefault(x => x.Id == kicked.ConnectionId);

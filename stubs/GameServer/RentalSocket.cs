@@ -175,7 +175,7 @@ namespace GameServer
             List<Session> found;
             lock (Sessions)
                 found = Sessions.Where(x => x.Guest == null && UserId(x.Host) != me && !x.RentUsers.Contains(me)
-                    && hasPosition && x.HasPosition && Km(lat, lng, x.Lat, x.Lng) <= NEARBY_KM).ToList();
+                    && hasPosition && x.HasPosition && DistanceKm(lat, lng, x.Lat, x.Lng) <= NEARBY_KM).ToList();
             Pb result = new Pb();
             foreach (Session x in found) result.Bytes(1, SessionBytes(x));
             await c.Send(Package(SEARCH_RESULT, result.ToArray())).ConfigureAwait(false);
@@ -288,7 +288,7 @@ namespace GameServer
         }
 
         /// <summary>Great-circle distance in km.</summary>
-        private static double Km(double lat1, double lng1, double lat2, double lng2)
+        private static double DistanceKm(double lat1, double lng1, double lat2, double lng2)
         {
             double r = Math.PI / 180;
             double dLat = (lat2 - lat1) * r, dLng = (lng2 - lng1) * r;
