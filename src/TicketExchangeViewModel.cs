@@ -68,10 +68,10 @@ public class TicketExchangeViewModel : SceneContext {
     IEnumerator InitData()
     {
         listMasterItemExchange.Clear();
-        var list = itemExchangeService.GetListItem(ExchangeTypeEnum.TICKET);
-        for (int i = 0; i < list.Count; i++) {
-            var item = new TicketItemViewModel(list[i]);
-            listMasterItemExchange.Add(item);
+        var ticketExchanges = itemExchangeService.GetListItem(ExchangeTypeEnum.TICKET);
+        for (int i = 0; i < ticketExchanges.Count; i++) {
+            var itemViewModel = new TicketItemViewModel(ticketExchanges[i]);
+            listMasterItemExchange.Add(itemViewModel);
             yield return null;
         }
     }

@@ -205,23 +205,23 @@ public class TrainingArenaService : BriteLix.IService
 
         if (winTime > 0)
         {
-            var list = WinRewardList();
-            int count = list.Count;
+            var rewards = WinRewardList();
+            int count = rewards.Count;
 
             for (int i = 0; i < count; i++)
             {
-                var item = list[i];
-                if (item.Num == winTime)
+                var reward = rewards[i];
+                if (reward.Num == winTime)
                 {
-                    ItemNum nextItem = null;
+                    ItemNum nextReward = null;
                     var nextIdx = i + 1;
 
                     if (nextIdx < count)
                     {
-                        nextItem = list[nextIdx];
+                        nextReward = rewards[nextIdx];
                     }
 
-                    return new KeyValuePair<ItemNum, ItemNum>(item, nextItem);
+                    return new KeyValuePair<ItemNum, ItemNum>(reward, nextReward);
                 }
             }
         }

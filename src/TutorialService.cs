@@ -1111,8 +1111,8 @@ public static class TutorialService
 
     public static void ResetTurnNum(BattleControl battle, TeamEnum team)
     {
-        var list = TeamExt.Characters(battle.teams, team, true, false);
-        foreach (var c in list)
+        var characters = TeamExt.Characters(battle.teams, team, true, false);
+        foreach (var c in characters)
         {
             if (c.character != null)
             {
@@ -1179,8 +1179,8 @@ public static class TutorialService
     /// </summary>
     public static void SetTurn(BattleControl battle, string charCode, int turn)
     {
-        var list = TeamExt.Characters(battle.teams, TeamEnum.None, true, false);
-        foreach (var c in list)
+        var characters = TeamExt.Characters(battle.teams, TeamEnum.None, true, false);
+        foreach (var c in characters)
         {
             if (c.character != null && c.character.code.StartsWith(charCode))
             {
@@ -1456,7 +1456,7 @@ public static class TutorialService
     /// </summary>
     private static List<MasterSkill> MasterSkillFromMonster(string monsterId)
     {
-        var list = new List<MasterSkill>();
+        var skills = new List<MasterSkill>();
         var monster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(monsterId);
         var roulettePoints = monster.MasterMonsterFamily.RoulettePointList;
         var crudSkill = CRUDFactory.GetCRUDByModel<MasterSkill>();
@@ -1466,21 +1466,21 @@ public static class TutorialService
             var skill = crudSkill.FindById(roulettePoint.SkillId);
             if (skill != null)
             {
-                list.Add(skill);
+                skills.Add(skill);
             }
         }
 
         if (monster.GetSpecialSkill(0) != null)
         {
-            list.Add(monster.GetSpecialSkill(0));
+            skills.Add(monster.GetSpecialSkill(0));
         }
 
-        return list;
+        return skills;
     }
 
     private static List<MasterSkill> MasterSkillFromEnemy(string enemyId)
     {
-        var list = new List<MasterSkill>();
+        var skills = new List<MasterSkill>();
         var crudSkill = CRUDFactory.GetCRUDByModel<MasterSkill>();
         var roulettePoints = CRUDFactory.GetCRUDByModel<MasterEnemy>().FindById(enemyId).RoulettePointList;
 
@@ -1489,30 +1489,30 @@ public static class TutorialService
             var skill = crudSkill.FindById(roulettePoint.SkillId);
             if (skill != null)
             {
-                list.Add(skill);
+                skills.Add(skill);
             }
         }
 
 
-        return list;
+        return skills;
     }
 
     private static List<MasterSkill> MasterSkillFromMonsterAndEnemy()
     {
-        var list = new List<MasterSkill>();
+        var skills = new List<MasterSkill>();
         var monsterList = GetListMonster();
         foreach (var m in monsterList)
         {
-            list.AddRange(MasterSkillFromMonster(m.Id));
+            skills.AddRange(MasterSkillFromMonster(m.Id));
         }
 
         var enemyList = GetAllEnemy();
         foreach (var e in enemyList)
         {
-            list.AddRange(MasterSkillFromEnemy(e.Id));
+            skills.AddRange(MasterSkillFromEnemy(e.Id));
         }
 
-        return list;
+        return skills;
     }
 
     /// <summary>
@@ -1682,9 +1682,9 @@ public static class TutorialService
     /// </summary>
     public static void DeleteAllOtherMasterSkill()
     {
-        var list = MasterSkillFromMonsterAndEnemy();
+        var keptSkills = MasterSkillFromMonsterAndEnemy();
         var except = new Dictionary<string, MasterSkill>();
-        foreach (var skill in list)
+        foreach (var skill in keptSkills)
         {
             if (!except.ContainsKey(skill.Id))
             {
