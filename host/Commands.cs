@@ -41,8 +41,8 @@ namespace Host
                     if (words.Count < 2) { _game.Output("usage: tap [PATH:]METHOD [ARG...]"); return true; }
                     try
                     {
-                        object r = _game.Tap(words[1], words.GetRange(2, words.Count - 2).ToArray());
-                        if (r != null) _game.Output("=> " + r);
+                        object returned = _game.Tap(words[1], words.GetRange(2, words.Count - 2).ToArray());
+                        if (returned != null) _game.Output("=> " + returned);
                     }
                     catch (Exception e)
                     {

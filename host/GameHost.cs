@@ -142,11 +142,11 @@ namespace Host
             string scene = Application.loadedLevelName;
             if (scene != _scene) { _scene = scene; Say("scene " + scene); }
             SceneContext screen = CurrentScreen;
-            string s = screen != null ? Describe(screen) : null;
-            if (s != _screen)
+            string description = screen != null ? Describe(screen) : null;
+            if (description != _screen)
             {
-                _screen = s;
-                if (s != null) Say("screen " + s);
+                _screen = description;
+                if (description != null) Say("screen " + description);
             }
             List<DialogContext> open = OpenDialogs;
             foreach (int id in _dialogs.Keys.ToList())
@@ -282,12 +282,12 @@ namespace Host
                 foreach (string part in path.Split('.'))
                 {
                     if (cur == null) break;
-                    int br = part.IndexOf('[');
-                    string name = br >= 0 ? part.Substring(0, br) : part;
+                    int bracket = part.IndexOf('[');
+                    string name = bracket >= 0 ? part.Substring(0, bracket) : part;
                     Type t = cur.GetType();
                     MemberInfo m = (MemberInfo)t.GetProperty(name) ?? t.GetField(name);
                     cur = m is PropertyInfo p ? p.GetValue(cur) : m is FieldInfo f ? f.GetValue(cur) : null;
-                    if (br >= 0 && cur is IEnumerable items) cur = items.Cast<object>().ElementAt(int.Parse(part.Substring(br + 1, part.Length - br - 2)));
+                    if (bracket >= 0 && cur is IEnumerable items) cur = items.Cast<object>().ElementAt(int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2)));
                 }
                 if (cur != null) return cur;
             }
