@@ -212,14 +212,14 @@ public class TicketService : DomainService<UserQuestTicket>
 	public void ClearOldHistory(string ticketId)
 	{
 		List<UserTicketHistory> listHistory =  userTicketHistoryCrud.GetListAll().Where(s => s.TicketId == ticketId).OrderByDescending(m => m.ReceiveDate).ToList();
-		int limd = 100;
+		int historyLimit = 100;
 		if (CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne() != null)
 		{
-			limd = CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne().LimitHistoryTicket;
+			historyLimit = CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne().LimitHistoryTicket;
 		}
-		if (listHistory.Count > limd)
+		if (listHistory.Count > historyLimit)
 		{
-			int deleteCount = listHistory.Count - limd;
+			int deleteCount = listHistory.Count - historyLimit;
 			StorageHelper.Begin(true);
 			for (int i = 0; i < deleteCount; i++)
 			{
@@ -326,13 +326,13 @@ public class TicketService : DomainService<UserQuestTicket>
 	
 	public int CountAllTicket()
 	{
-		int iReturn = 0;
+		int total = 0;
 		IEnumerable<UserQuestTicket> listTicket = GetAllList();
 		foreach (UserQuestTicket t in listTicket)
 		{
-			iReturn += t.Quantity;
+			total += t.Quantity;
 		}
-		return iReturn;
+		return total;
 	}
 
 }
