@@ -160,9 +160,9 @@ public class UserDataDownloader
 		StorageHelper.Begin(true);
 		try
 		{
-			foreach (object obj in data)
+			foreach (object entry in data)
 			{
-				Dictionary<string, object> record = obj as Dictionary<string, object>;
+				Dictionary<string, object> record = entry as Dictionary<string, object>;
 				if (record == null)
 				{
 					continue;
