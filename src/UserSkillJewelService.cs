@@ -527,8 +527,8 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
                 ActionWriter.InitWithAction(skillJewelUsedAction).Write();
                 {
                     GarveTec.SinkBuilder actionLog = new GarveTec.SinkBuilder();
-                    GarveTec.SinkBuilder.SinkEntity ent = new GarveTec.SinkBuilder.SinkEntity(entityId, EntityTypeEnum.SKILL_JEWEL.ToString(), 1, ActionLogType.USED_SKILL_JEWEL.ToString());
-                    actionLog.AppendEntity(ent);
+                    GarveTec.SinkBuilder.SinkEntity sinkEntity = new GarveTec.SinkBuilder.SinkEntity(entityId, EntityTypeEnum.SKILL_JEWEL.ToString(), 1, ActionLogType.USED_SKILL_JEWEL.ToString());
+                    actionLog.AppendEntity(sinkEntity);
 
                     actionLog.Append("skill_id", skillId);
                     actionLog.Append("monster_id", result.NewMonster.MonsterId);
@@ -559,10 +559,10 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
         List<UserSkillJewel> userSkillJewelLst = crud.GetListAll();
         if (userSkillJewelLst != null)
         {
-            // lst is a deferred query. It is enumerated again by Count() and ToList(), each time
+            // soldJewels is a deferred query. It is enumerated again by Count() and ToList(), each time
             // against the list in memory.
-            IEnumerable<UserSkillJewel> lst = userSkillJewelLst.Where(s => lstSkillId.Contains(s.Id));
-            foreach (UserSkillJewel info in lst)
+            IEnumerable<UserSkillJewel> soldJewels = userSkillJewelLst.Where(s => lstSkillId.Contains(s.Id));
+            foreach (UserSkillJewel info in soldJewels)
             {
                 // Prices come from the DB lookup; a jewel whose master row is missing adds
                 // nothing. For example, two jewels priced 100 and 250 gold give TotalSellGold 350.
@@ -574,11 +574,11 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
                 }
             }
 
-            result.TotalSellSkill = lst.Count();
+            result.TotalSellSkill = soldJewels.Count();
             // TotalSkill is the count before the sale, since nothing is deleted yet.
             result.TotalSkill = crud.Count();
             result.ListSellSkill = lstSkillId;
-            result.UserSkillJewelSoldLst = lst.ToList();
+            result.UserSkillJewelSoldLst = soldJewels.ToList();
 
             result.result = BusinessResult.SUCCESS;
         }
@@ -636,8 +636,8 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
             IList<GarveTec.SinkBuilder.SinkEntity> sinkEntities = new List<GarveTec.SinkBuilder.SinkEntity>();
             for (int i = 0; i < result.ListSellSkill.Count; i++)
             {
-                GarveTec.SinkBuilder.SinkEntity ent = new GarveTec.SinkBuilder.SinkEntity(result.ListSellSkill[i], EntityTypeEnum.SKILL_JEWEL.ToString(), 1, ActionLogType.SELL_SKILL_JEWEL.ToString());
-                sinkEntities.Add(ent);
+                GarveTec.SinkBuilder.SinkEntity sinkEntity = new GarveTec.SinkBuilder.SinkEntity(result.ListSellSkill[i], EntityTypeEnum.SKILL_JEWEL.ToString(), 1, ActionLogType.SELL_SKILL_JEWEL.ToString());
+                sinkEntities.Add(sinkEntity);
             }
 
             //gold beforeSource
