@@ -433,9 +433,9 @@ public class Tutorial2 : Singleton<Tutorial2> {
         if (skillArrowPrefab == null){
             skillArrowPrefab = Battle.Utils.LoadPrefab(SKILL_ARROW_PREFAB_PATH);
         }
-        GameObject temp = Battle.Utils.AddChild(skillArrowPrefab, parent);
+        GameObject arrow = Battle.Utils.AddChild(skillArrowPrefab, parent);
         float offset = -45;
-        temp.transform.localEulerAngles = new Vector3(0, 0, offset-index*90);
+        arrow.transform.localEulerAngles = new Vector3(0, 0, offset-index*90);
     }
 
     /// <summary>

@@ -132,13 +132,13 @@ public class TutorialManager : Singleton<TutorialManager> {
 			if (TutorialManager.StartTutorialTime > 0 && TutorialManager.StartTutorialTime < TutorialManager.EndTutorialTime)
 			{
 				// Computed before dispatch so the delegate uses the value from this call.
-				long detalTime = TutorialManager.EndTutorialTime - TutorialManager.StartTutorialTime;
+				long tutorialDuration = TutorialManager.EndTutorialTime - TutorialManager.StartTutorialTime;
 				ThreadUtil.ForceRunMainThread(
 					delegate
 					{
 
 						GoogleAnalyticHelper.getInstance().LogTiming(GADefine.TimingCategory.TIME_TO_COMPLETE_TUTORIAL, 
-							detalTime, 
+							tutorialDuration, 
 							GADefine.Format.DEFAULT_STRING_VALUE, 
 							GADefine.Format.DEFAULT_STRING_VALUE);
 					});
