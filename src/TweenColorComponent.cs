@@ -26,7 +26,7 @@ public class TweenColorComponent : MonoBehaviour {
     private bool needRun=true;
 
     private Run updateRun;
-    private Run runAffter;
+    private Run runAfter;
     // Use this for initialization
     void Start () {
 
@@ -40,7 +40,7 @@ public class TweenColorComponent : MonoBehaviour {
                     // s, fades back to 1 by 0.75 s, then stays opaque for 1.0 s.
                     updateRun = Run.Every(0,1.75f,delegate() {
                         LeanTween.value(gameObject,1.0f,0.0f,0.25f).setOnUpdate(this.UpdateAlphaBlink); 
-                        runAffter =Run.After(0.5f,delegate() {
+                        runAfter =Run.After(0.5f,delegate() {
                             LeanTween.value(gameObject,0.0f,1.0f,0.25f).setOnUpdate(this.UpdateAlphaBlink); 
                         });
                     });
@@ -61,9 +61,9 @@ public class TweenColorComponent : MonoBehaviour {
             updateRun.Abort();
         }
 
-        if (runAffter != null)
+        if (runAfter != null)
         {
-            runAffter.Abort();
+            runAfter.Abort();
         }
     }
 
@@ -80,9 +80,9 @@ public class TweenColorComponent : MonoBehaviour {
             updateRun.Abort();
         }
 
-        if (runAffter != null)
+        if (runAfter != null)
         {
-            runAffter.Abort();
+            runAfter.Abort();
         }
 
         LeanTween.cancel(gameObject);
