@@ -115,9 +115,9 @@ public class TextWarp : MonoBehaviour
             vertices[index + 3] += -offset;
             // The horizontal position becomes an angle along the arc; with radius 90, a glyph 45
             // units right gives 0.5 rad.
-            var a = offset.x / radius;
-            var x = Mathf.Cos(a) * radius;
-            var y = Mathf.Sin(a) * radius;
+            var arcAngle = offset.x / radius;
+            var x = Mathf.Cos(arcAngle) * radius;
+            var y = Mathf.Sin(arcAngle) * radius;
             var angle = -Mathf.Atan(y / x) * Mathf.Rad2Deg;
             // The glyph is placed at (y, x) on the circle and tilted by the atan angle so it lies
             // along the arc.
