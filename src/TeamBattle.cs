@@ -212,7 +212,7 @@ public class TeamBattle : ModuleContext
             // A slot is reassigned only when the monster or its stats differ, which avoids
             // rebinding an unchanged slot. A null on either side always counts as different.
             AppData.UserMonster listMonster = i < userTeam.UserMonsterList.Count ? userTeam.UserMonsterList[i] : null;
-            if (CheckMonster(monsterDetail[i].UserMonster, listMonster))
+            if (IsMonsterChanged(monsterDetail[i].UserMonster, listMonster))
             {
                 monsterDetail[i].UserMonster = listMonster;
                 
@@ -303,7 +303,7 @@ public class TeamBattle : ModuleContext
     /// Returns true when the slot needs updating, meaning either side is null or the id or any of
     /// the four stats differ.
     /// </summary>
-    private bool CheckMonster(AppData.UserMonster monster1, AppData.UserMonster monster2)
+    private bool IsMonsterChanged(AppData.UserMonster monster1, AppData.UserMonster monster2)
     {
         if (monster1 == null || monster2 == null)
         {

@@ -35,7 +35,7 @@ public class TeamControl : ModuleContext
                 for (int i=0; i < monsterDetail.Length; i++)
                 {
                     AppData.UserMonster listMonster = i < _userTeam.UserMonsterList.Count ? _userTeam.UserMonsterList[i] : null;
-                    if(isArenadame || CheckMonster(monsterDetail[i].UserMonster, listMonster))
+                    if(isArenadame || IsMonsterChanged(monsterDetail[i].UserMonster, listMonster))
                     {
                         if(isArenadame && listMonster != null)
                         {
@@ -70,7 +70,7 @@ public class TeamControl : ModuleContext
     /// <summary>
     /// Returns true when either side is null or any of id, item, HP, ATK, DEF or SPEED differs.
     /// </summary>
-    private bool CheckMonster(AppData.UserMonster monster1, AppData.UserMonster monster2)
+    private bool IsMonsterChanged(AppData.UserMonster monster1, AppData.UserMonster monster2)
     {
         if (monster1 == null || monster2 == null)
         {
