@@ -211,10 +211,10 @@ public class TeamBattle : ModuleContext
         {
             // A slot is reassigned only when the monster or its stats differ, which avoids
             // rebinding an unchanged slot. A null on either side always counts as different.
-            AppData.UserMonster listMonster = i < userTeam.UserMonsterList.Count ? userTeam.UserMonsterList[i] : null;
-            if (IsMonsterChanged(monsterDetail[i].UserMonster, listMonster))
+            AppData.UserMonster slotMonster = i < userTeam.UserMonsterList.Count ? userTeam.UserMonsterList[i] : null;
+            if (IsMonsterChanged(monsterDetail[i].UserMonster, slotMonster))
             {
-                monsterDetail[i].UserMonster = listMonster;
+                monsterDetail[i].UserMonster = slotMonster;
                 
             }
 

@@ -26,7 +26,7 @@ public class TeamControl : ModuleContext
     /// In arena mode every slot is rebound with the team's arena limit factor; otherwise only slots
     /// whose monster changed.
     /// </summary>
-    public void UpdateData(AppData.UserTeam _userTeam, bool isArenadame = false)
+    public void UpdateData(AppData.UserTeam _userTeam, bool isArena = false)
     {
         if (_userTeam != null)
         {
@@ -34,17 +34,17 @@ public class TeamControl : ModuleContext
             if (_userTeam.UserMonsterList != null && _userTeam.UserMonsterList.Count > 0)
                 for (int i=0; i < monsterDetail.Length; i++)
                 {
-                    AppData.UserMonster listMonster = i < _userTeam.UserMonsterList.Count ? _userTeam.UserMonsterList[i] : null;
-                    if(isArenadame || IsMonsterChanged(monsterDetail[i].UserMonster, listMonster))
+                    AppData.UserMonster slotMonster = i < _userTeam.UserMonsterList.Count ? _userTeam.UserMonsterList[i] : null;
+                    if(isArena || IsMonsterChanged(monsterDetail[i].UserMonster, slotMonster))
                     {
-                        if(isArenadame && listMonster != null)
+                        if(isArena && slotMonster != null)
                         {
-                            AppData.UserMonster monster = listMonster;
+                            AppData.UserMonster monster = slotMonster;
                             monster.ArenaLimitFactor = _userTeam.LimitDameArena;
                             monsterDetail[i].UserMonster = monster;
                         }
                         else
-                            monsterDetail[i].UserMonster = listMonster;
+                            monsterDetail[i].UserMonster = slotMonster;
                     }
                     // A slot with no monster clears its over-limit text instead of keeping the old
                     // one.
