@@ -243,22 +243,22 @@ public class TextureTipManager : Singleton<TextureTipManager>
     /// sprite at that row. Example: width 100, first opaque pixel at index 2530 gives offset 25.
     /// Images shorter than 300 pixels are scanned over their full height.
     /// </summary>
-    public Sprite LoadTexture(Texture2D Texture2D)
+    public Sprite LoadTexture(Texture2D texture)
     {
-        if (Texture2D != null)
+        if (texture != null)
         {
-            int offset = Mathf.Min(300, Texture2D.height);
-            Color[] pixels = Texture2D.GetPixels(0, 0, Texture2D.width, offset);
+            int offset = Mathf.Min(300, texture.height);
+            Color[] pixels = texture.GetPixels(0, 0, texture.width, offset);
             for (int i = 0; i < pixels.Length; ++i)
             {
                 if (pixels[i].a != 0)
                 {
-                    offset = i / Texture2D.width;
+                    offset = i / texture.width;
                     break;
                 }
             }
             // If no opaque pixel is found offset stays at the scanned height, so up to 300 rows are dropped.
-            return SpriteUtil.Create(Texture2D, new Rect(0, offset, Texture2D.width, Texture2D.height - offset), new Vector2());
+            return SpriteUtil.Create(texture, new Rect(0, offset, texture.width, texture.height - offset), new Vector2());
         }
         return null;
     }
