@@ -91,19 +91,19 @@ public class TextureGachaManager : Singleton<TextureGachaManager>
             action(null);
         };
 
-        System.Action<string, Texture2D> cb = delegate(string str, Texture2D textture2D)
+        System.Action<string, Texture2D> onDownloaded = delegate(string str, Texture2D texture)
         {
             // With isCache false the texture is only handed on, and the caller owns it.
-            if (isCache && !dictCache.ContainsKey(resourceId)) dictCache.Add(resourceId, textture2D);
+            if (isCache && !dictCache.ContainsKey(resourceId)) dictCache.Add(resourceId, texture);
 
-            action(textture2D);
+            action(texture);
         };
 
         var master = crud.FindById(resourceId);
 
         if (master != null)
         {
-            WWWTexture2DService.GetTexture2D(master, cb, errorCallback);
+            WWWTexture2DService.GetTexture2D(master, onDownloaded, errorCallback);
         }
         else
         {

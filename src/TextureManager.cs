@@ -182,15 +182,15 @@ public class TextureManager : Singleton<TextureManager> {
             action(null);
         };
 
-        Action<string, Texture2D> savePic = (string str, Texture2D textture2D) =>
+        Action<string, Texture2D> savePic = (string str, Texture2D texture) =>
         {
             // Only the first texture for an id is cached; later ones are still passed to the
             // action.
             if (isCache && !dictCache.ContainsKey(resourceId))
             {
-                dictCache.Add(resourceId, textture2D);
+                dictCache.Add(resourceId, texture);
             }
-            action(textture2D);
+            action(texture);
         };
 
         MasterResource masterResource = crud.FindById(resourceId);

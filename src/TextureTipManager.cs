@@ -134,13 +134,13 @@ public class TextureTipManager : Singleton<TextureTipManager>
             action(null);
         };
 
-        Action<string, Texture2D> OnComplete = delegate (string str, Texture2D textture2D)
+        Action<string, Texture2D> OnComplete = delegate (string str, Texture2D texture)
         {
             if (isCache && !dictCache.ContainsKey(resourceId))
             {
-                dictCache.Add(resourceId, textture2D);
+                dictCache.Add(resourceId, texture);
             }
-            action(textture2D);
+            action(texture);
         };
 
         MasterResource resource = null;
