@@ -47,13 +47,13 @@ internal class WSRequest : APIRequest
 
         // The _isResponseFinish check stops a late reply from firing a callback after an error or
         // timeout has already been reported.
-        Action<byte[]> onFinish = (datadataResponse) =>
+        Action<byte[]> onFinish = (responseBytes) =>
         {
             if (_isResponseFinish == false)
             {
                 _isResponseFinish = true;
 
-                GuildApiResponseMessage dataResponse = GuildApiResponseMessage.Deserialize(datadataResponse);
+                GuildApiResponseMessage dataResponse = GuildApiResponseMessage.Deserialize(responseBytes);
 
                 // Status 400 or higher is an error. Any status below 400 is treated as success,
                 // and Data is passed on.
