@@ -108,9 +108,9 @@ public class UserScoutItemController : ModuleContext, IBinding
     {
         SceneManager.Instance.ShowLoading(true, true);
         // Uses the same bulk cancel call as "cancel all", with a list of just this user.
-        List<UserInfoCommon> list = new List<UserInfoCommon>();
-        list.Add(CurUserCommon);
-        guildService.CancelScoutUsers(list, OnCancelScoutUserSuccessCallback, OnCancelScoutUserErrorCallback);
+        List<UserInfoCommon> scoutUsers = new List<UserInfoCommon>();
+        scoutUsers.Add(CurUserCommon);
+        guildService.CancelScoutUsers(scoutUsers, OnCancelScoutUserSuccessCallback, OnCancelScoutUserErrorCallback);
     }
 
     void OnCancelScoutUserSuccessCallback()

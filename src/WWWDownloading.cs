@@ -67,7 +67,7 @@ public class WWWDownloading
         Debug.Log("Before yield Id:" + ResourceId);
         yield return _www;
         Debug.Log("After yield Id:" + ResourceId);
-        var asb = _www.assetBundle;
-        Debug.Log(string.Format("After yield Resource timeout Id: {0}, AssetBundle Null? {1}, URL {2}", ResourceId, (asb == null), _www.url));
+        var bundle = _www.assetBundle;
+        Debug.Log(string.Format("After yield Resource timeout Id: {0}, AssetBundle Null? {1}, URL {2}", ResourceId, (bundle == null), _www.url));
     }
 }
