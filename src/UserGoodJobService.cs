@@ -22,11 +22,11 @@ public class UserGoodJobService : DomainService<AppData.UserInfoCommon>
         if (status == 200)
         {
             
-            var result = JsonParser.GetDict(body, "body");
+            var replyBody = JsonParser.GetDict(body, "body");
            
-            if (result != null)
+            if (replyBody != null)
             {
-                var user = JsonParser.GetDict(result, "user_info_common");
+                var user = JsonParser.GetDict(replyBody, "user_info_common");
                 if (user != null)
                 {
 					UpdateFriendUserCommon(friendId, user, callBackFunct);
