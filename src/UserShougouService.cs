@@ -93,71 +93,71 @@ public class UserShougouService : DomainService<UserShougou>
         {
             isFirstPlay = true;
         }
-        foreach (MasterShougou item in masterShougou)
+        foreach (MasterShougou shougou in masterShougou)
         {
             // Titles already stored are skipped, so each threshold is checked and saved at most
             // once.
-            if (!lstUserCurrent.Contains(item.Id))
+            if (!lstUserCurrent.Contains(shougou.Id))
             {
-                switch (item.ShougouType)
+                switch (shougou.ShougouType)
                 {
                     case MasterShougou.ShougouEnum.RANK:
                         // Thresholds are inclusive: with Number 10, a Rank of exactly 10 unlocks
                         // the title.
-                        if (userInfo.Rank >= item.Number)
+                        if (userInfo.Rank >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.GOODJOB_NO:
-                        if (userInfo.GoodJob >= item.Number)
+                        if (userInfo.GoodJob >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.PLAY_NO:
-                        if (userAchievement.TotalPlay >= item.Number)
+                        if (userAchievement.TotalPlay >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     // This type is compared against TotalClearPerfect, not a play count.
                     case MasterShougou.ShougouEnum.PLAY_NO_CONTINUE:
-                        if (userAchievement.TotalClearPerfect >= item.Number)
+                        if (userAchievement.TotalClearPerfect >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.PVP_NO:
-                        if (userAchievement.TotalPVP >= item.Number)
+                        if (userAchievement.TotalPVP >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.PVP_RANK:
-                        if (userInfo.RankPvP >= item.Number)
+                        if (userInfo.RankPvP >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.ROULETTE_NO:
-                        if (userAchievement.TotalRoullete >= item.Number)
+                        if (userAchievement.TotalRoullete >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     case MasterShougou.ShougouEnum.QUEST_CLEAR_NO:
-                        if (userAchievement.TotalClear >= item.Number)
+                        if (userAchievement.TotalClear >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                     // This type is compared against MaxDamage, the best single value, not a
                     // running total.
                     case MasterShougou.ShougouEnum.TOTAL_DAMAGE:
-                        if (userAchievement.MaxDamage >= item.Number)
+                        if (userAchievement.MaxDamage >= shougou.Number)
                         {
-                            Save(item.Id, 1);
+                            Save(shougou.Id, 1);
                         }
                         break;
                      // Types not listed here never unlock through this method.
