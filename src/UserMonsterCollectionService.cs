@@ -49,17 +49,17 @@ public class UserMonsterCollectionService : DomainService<UserMonsterCollection>
         if(passiveEffect != null && passiveEffect.Count > 0)
         {
             List<MonsterCollectionIconController> listCollectionPassive = new  List<MonsterCollectionIconController>();
-            foreach(MonsterCollectionIconController item in masterList.ToList())
+            foreach(MonsterCollectionIconController icon in masterList.ToList())
             {
-                if(item.SortPriority == 1 && item.userMonster.PassiveSkill.ListMasterPassiveEffect.Count > 0)
+                if(icon.SortPriority == 1 && icon.userMonster.PassiveSkill.ListMasterPassiveEffect.Count > 0)
                 {
-                    foreach(MasterPassiveEffect passive in item.userMonster.PassiveSkill.ListMasterPassiveEffect)
+                    foreach(MasterPassiveEffect passive in icon.userMonster.PassiveSkill.ListMasterPassiveEffect)
                     {
                         // Only state-tolerance passives count; a monster is added once even if
                         // several of its effects match.
                         if(passive.EffectType == PassiveEffectTypeEnum.STATE_TOLERANCE && passiveEffect.Contains(passive.StatusType))
                         {
-                            listCollectionPassive.Add(item);
+                            listCollectionPassive.Add(icon);
                             break;
                         }
                     }
@@ -166,9 +166,9 @@ public class UserMonsterCollectionService : DomainService<UserMonsterCollection>
         //mapping MasterMonter 
         IEnumerable<MasterMonster> listMasterMonster = this.masterMonsterCrud.GetListAll().Where(o => o.NotShowInCollection == false).OrderBy(o => o.CollectionNo);
         List<MasterMonster> masterMonsterList = listMasterMonster.ToList();
-        foreach (MasterMonster item in masterMonsterList) 
+        foreach (MasterMonster masterMonster in masterMonsterList) 
         {
-            listCollection.Add(new MonsterCollectionIconController(item));
+            listCollection.Add(new MonsterCollectionIconController(masterMonster));
         }
         
         return listCollection;
