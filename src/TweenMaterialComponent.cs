@@ -78,13 +78,13 @@ public class TweenMaterialComponent : MonoBehaviour {
     {
         if (gameObject.activeSelf && materialList != null && materialList.Count > 0)
         {
-            foreach (var item in TweenListMaterial)
+            foreach (var tween in TweenListMaterial)
             {
                 // Only entries whose material name matches the component's first material are
                 // tweened.
-                if (materialList[0].name == item.Material.name)
+                if (materialList[0].name == tween.Material.name)
                 {
-                    TweenMaterialManager.Instance.SetTweenMaterial(item.Material, item.MaterialProperties);
+                    TweenMaterialManager.Instance.SetTweenMaterial(tween.Material, tween.MaterialProperties);
                 }
             }
         }

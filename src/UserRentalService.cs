@@ -271,8 +271,8 @@ public class UserRentalService : DomainService<UserRental>
 			data.Add ("session_id", SessionId);
 			List<object> listData = new List<object> ();
 			// Throws if RewardList is null.
-			foreach (var item in RewardList) {
-				listData.Add (item.ToDict ());
+			foreach (var reward in RewardList) {
+				listData.Add (reward.ToDict ());
 			}
 			data.Add ("reward_list", listData);
 			data.Add ("rental_point", RentalPoint);

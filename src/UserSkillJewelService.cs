@@ -312,9 +312,9 @@ public class UserSkillJewelService : DomainService<UserSkillJewel>
         UserMonster result = (UserMonster)userMonsterSrc.MemberClone();
         List<ItemNum> lstSkill = new List<ItemNum>();
 
-        foreach (ItemNum item in userMonsterSrc.ActiveSkillList)
+        foreach (ItemNum skill in userMonsterSrc.ActiveSkillList)
         {
-            lstSkill.Add(item.Copy());
+            lstSkill.Add(skill.Copy());
         }
         result.ActiveSkillList = lstSkill;
 
