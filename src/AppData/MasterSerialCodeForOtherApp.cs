@@ -66,9 +66,9 @@ namespace AppData
 				// DeviceType is stored as the enum value itself, not its name, so this dictionary
 				// is not the same shape as the JSON it was read from.
 				Dictionary<string, object> dict = new Dictionary<string, object>() { 
-					{ "device_type", (object)DeviceType },
-					{ "schema", (object)Schema },
-					{ "install_url", (object)InstallUrl },
+					{ "device_type", DeviceType },
+					{ "schema", Schema },
+					{ "install_url", InstallUrl },
 				};
 				return dict;
 			}

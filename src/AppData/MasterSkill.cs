@@ -73,7 +73,7 @@ namespace AppData
 			public Dictionary<string, object> ToDict()
 			{
 				Dictionary<string, object> dict = new Dictionary<string, object>() { 
-					{ "id", (object)Id },
+					{ "id", Id },
 				};
 				return dict;
 			}
