@@ -61,8 +61,7 @@ namespace AppData
         {
             // Serialize returns the JSON stored for this Id in the local data store, not the
             // in-memory field values. Changes made only in memory are therefore not reflected.
-            string json = CRUDFactory.GetCRUDByModel<MasterGachaBackground>().GetSerializeFromDB(Id);
-            return json;
+            return CRUDFactory.GetCRUDByModel<MasterGachaBackground>().GetSerializeFromDB(Id);
         }
 
         /// <summary>

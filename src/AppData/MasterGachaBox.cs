@@ -86,8 +86,7 @@ namespace AppData
         public string Serialize()
         {
             // Reads back the stored JSON for this Id, not the current in-memory values.
-            string json = CRUDFactory.GetCRUDByModel<MasterGachaBox>().GetSerializeFromDB(Id);
-            return json;
+            return CRUDFactory.GetCRUDByModel<MasterGachaBox>().GetSerializeFromDB(Id);
         }
 
         /// <summary>

@@ -86,8 +86,7 @@ namespace AppData
         public string Serialize()
         {
             // Returns the stored JSON for this Id, not the in-memory fields.
-            string json = CRUDFactory.GetCRUDByModel<MasterGachaStepUp>().GetSerializeFromDB(Id);
-            return json;
+            return CRUDFactory.GetCRUDByModel<MasterGachaStepUp>().GetSerializeFromDB(Id);
         }
 
         /// <summary>

@@ -86,8 +86,7 @@ namespace AppData
         public string Serialize()
         {
             // Returns the stored JSON for this Id rather than the current fields.
-            string json = CRUDFactory.GetCRUDByModel<MasterGachiRanking>().GetSerializeFromDB(Id);
-            return json;
+            return CRUDFactory.GetCRUDByModel<MasterGachiRanking>().GetSerializeFromDB(Id);
         }
 
         /// <summary>

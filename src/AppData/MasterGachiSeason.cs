@@ -176,8 +176,7 @@ namespace AppData
         public string Serialize()
         {
             // Returns the stored JSON for this Id, not the in-memory values.
-            string json = CRUDFactory.GetCRUDByModel<MasterGachiSeason>().GetSerializeFromDB(Id);
-            return json;
+            return CRUDFactory.GetCRUDByModel<MasterGachiSeason>().GetSerializeFromDB(Id);
         }
 
         /// <summary>
