@@ -259,10 +259,9 @@ namespace AppData
         private int GetIntField(string fieldName)
         {
             try {
-                var temp = this.GetField(fieldName);
-                if (!string.IsNullOrEmpty(temp)) {
-                    int result = int.Parse(temp);
-                    return result;
+                var fieldText = this.GetField(fieldName);
+                if (!string.IsNullOrEmpty(fieldText)) {
+                    return int.Parse(fieldText);
                 }
             } catch (Exception e) {
                 Logger.Log(e.Message);
@@ -278,10 +277,9 @@ namespace AppData
         private long GetLongField(string fieldName)
         {
             try {
-                var temp = this.GetField(fieldName);
-                if (!string.IsNullOrEmpty(temp)) {
-                    long result = long.Parse(temp);
-                    return result;
+                var fieldText = this.GetField(fieldName);
+                if (!string.IsNullOrEmpty(fieldText)) {
+                    return long.Parse(fieldText);
                 }
 
             } catch (Exception e) {
@@ -298,12 +296,11 @@ namespace AppData
         private List<ObjNum> GetListObjNumField(string fieldName)
         {
             try {
-                var temp = this.GetField(fieldName);
-                if (!string.IsNullOrEmpty(temp)) {
-                    var data = Json.Deserialize(temp) as List<object>;
+                var fieldText = this.GetField(fieldName);
+                if (!string.IsNullOrEmpty(fieldText)) {
+                    var data = Json.Deserialize(fieldText) as List<object>;
                     if (data != null && data.Count > 0) {
-                        List<ObjNum> result = ObjNum.ParseList(data);
-                        return result;
+                        return ObjNum.ParseList(data);
                     }
                 }
 
@@ -320,12 +317,11 @@ namespace AppData
         private List<ItemNum> GetListItemNumField(string fieldName)
         {
             try {
-                var temp = this.GetField(fieldName);
-                if (!string.IsNullOrEmpty(temp)) {
-                    var data = Json.Deserialize(temp) as List<object>;
+                var fieldText = this.GetField(fieldName);
+                if (!string.IsNullOrEmpty(fieldText)) {
+                    var data = Json.Deserialize(fieldText) as List<object>;
                     if (data != null && data.Count > 0) {
-                        List<ItemNum> result = ItemNum.ParseList(data);
-                        return result;
+                        return ItemNum.ParseList(data);
                     }
                 }
             } catch (Exception e) {
@@ -853,8 +849,7 @@ namespace AppData
         {
             get
             {
-                var count = SF.Get<UserMonsterCollectionService>().GetListAll().Where(c => c.OverLimitMaxTimes > 0).Count();
-                return count;
+                return SF.Get<UserMonsterCollectionService>().GetListAll().Where(c => c.OverLimitMaxTimes > 0).Count();
             }
             set
             {
