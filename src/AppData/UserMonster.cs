@@ -348,7 +348,7 @@ namespace AppData
                 {
                     // Reading ATK runs OverLimitCalculate, and that call is what sets
                     // _isMaxOverlimit. Without this read, .Value would throw on an unset nullable.
-                    var temp = ATK;
+                    _ = ATK;
                 }
                 return _isMaxOverlimit.Value;
             }
@@ -941,13 +941,13 @@ namespace AppData
         public List<int> RarityList
         {
             get {
-                List<int> temp = new List<int>();
+                List<int> stars = new List<int>();
                 if (this.MasterMonster != null) {                    
                     for(int i = 0; i < Rarity;i++){
-                        temp.Add(1);
+                        stars.Add(1);
                     }
                 }
-                return temp;
+                return stars;
             }
         }
 
@@ -1099,17 +1099,17 @@ namespace AppData
         {
             get
             {
-                string temp = string.Empty;
+                string overLimitText = string.Empty;
                 // At MAX_OVERLIMIT or above, the overlimit text is blank.
                 if (OverLimitLevel < GameDefine.MAX_OVERLIMIT)
                 {
-                    temp = OverLimitLevel.ToString();
+                    overLimitText = OverLimitLevel.ToString();
                 }
                 else
                 {
-                    temp = string.Empty;
+                    overLimitText = string.Empty;
                 }
-                return temp;
+                return overLimitText;
             }
         }
 
@@ -1118,16 +1118,16 @@ namespace AppData
         {
             get
             {
-                string temp = string.Empty;
+                string overLimitText = string.Empty;
                 if (OverLimitLevel < GameDefine.MAX_OVERLIMIT && OverLimitLevel > 0)
                 {
-                    temp = "+" + OverLimitLevel;
+                    overLimitText = "+" + OverLimitLevel;
                 }
                 else
                 {
-                    temp = string.Empty;
+                    overLimitText = string.Empty;
                 }
-                return temp;
+                return overLimitText;
             }
         }
 
@@ -1617,7 +1617,7 @@ namespace AppData
                             var dm = new DataMaterial(master.Id, master.IconId, item.Num, 0);
                             if (userMaterial != null)
                             {
-                                 dm = new DataMaterial(master.Id, master.IconId, item.Num, (int)userMaterial.Quantity);
+                                 dm = new DataMaterial(master.Id, master.IconId, item.Num, userMaterial.Quantity);
                             }
                             
                             result.Add(dm);
@@ -2024,10 +2024,9 @@ namespace AppData
 
         long PersonalCaculate(float val, MonsterPropertyEnum monsterProperty)
         {
-            var ret = val;
             // The personality multiplier is applied after all the parts are summed, so it also
             // scales the effort, rebirth and overlimit bonuses.
-            return PropertyRound(ret * PersonalityFactor(monsterProperty));
+            return PropertyRound(val * PersonalityFactor(monsterProperty));
         }
 
         float OverLimitCalculate(long currentOverLimitType, long parameterMaxLevel, float currentParam)
