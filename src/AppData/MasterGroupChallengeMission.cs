@@ -208,18 +208,18 @@ namespace AppData
 			get 
 			{
 				// Throws if Title is null.
-				string temp = Title;
-				if (temp.Contains("{0}"))
+				string title = Title;
+				if (title.Contains("{0}"))
 				{
 					try
 					{
 						// Any "{0}" in the title is replaced with the event name. A bad format
 						// string is logged and the raw title is returned instead.
-						temp = string.Format(temp, CommonLogicManager.Instance.Event_Init_Name);
+						title = string.Format(title, CommonLogicManager.Instance.Event_Init_Name);
 					}
 					catch { Logger.Log("Setting Wrong Format!!!"); }
 				}
-				return temp;
+				return title;
 			}
 		}
 
