@@ -103,14 +103,14 @@ namespace AppData
 			/// </summary>
 			public static List<MasterUserFilter.Condition> ParseList(List<object> list)
 			{
-				var temp = new List<MasterUserFilter.Condition>();
+				var conditions = new List<MasterUserFilter.Condition>();
 				foreach (var item in list)
 				{
 					var data = (Dictionary<string, object>)item;
-					var result = new MasterUserFilter.Condition(data);
-					temp.Add(result);
+					var condition = new MasterUserFilter.Condition(data);
+					conditions.Add(condition);
 				}
-				return temp;
+				return conditions;
 			}
 
             public Dictionary<string, object> ToDict()

@@ -238,15 +238,15 @@ namespace AppData
 		}
 
 		public static List<UserGuild> ParseList(List<object> list){
-			var ret = new List<UserGuild> ();
+			var guilds = new List<UserGuild> ();
 			// Every element must be a dictionary; any other element makes the cast throw. A null
 			// list throws as well.
-			foreach (object obj in list) {
-				var val = (Dictionary<string, object>)obj;
-				var temp = new UserGuild (val);
-				ret.Add (temp);
+			foreach (object item in list) {
+				var data = (Dictionary<string, object>)item;
+				var guild = new UserGuild (data);
+				guilds.Add (guild);
 			}
-			return ret;
+			return guilds;
 		}
 
 		public GuildInfoCommon ConvertToGuildInfoCommon(){
