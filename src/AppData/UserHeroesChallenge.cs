@@ -70,25 +70,25 @@ namespace AppData {
         }
         // JsonSerializer
         public Dictionary<string, object> ToDict() {
-            var obj = GetDefaultDict ();
-            obj.Add ("id", this.Id);
-            obj.Add("heroes_challenge_season_id", this.HeroesChallengeSeasonId);
+            var dict = GetDefaultDict ();
+            dict.Add ("id", this.Id);
+            dict.Add("heroes_challenge_season_id", this.HeroesChallengeSeasonId);
             // The enum goes in as is while parsing reads it back as a string, so the cached form
             // must turn into the enum name for ParseEnumDefault to recover it.
-            obj.Add("status_type", this.StatusType);
-            obj.Add("score_reward_list", ItemNum.ToList(this.ScoreRewardList));
-            obj.Add("last_score_reward", this.LastScoreReward);
-            obj.Add("guild_ranking_reward_id", this.GuildRankingRewardId);
-            obj.Add("personal_ranking_reward_id", this.PersonalRankingRewardId);
-            obj.Add("data_reset", this.ResetBattleInfo.ToDict());
+            dict.Add("status_type", this.StatusType);
+            dict.Add("score_reward_list", ItemNum.ToList(this.ScoreRewardList));
+            dict.Add("last_score_reward", this.LastScoreReward);
+            dict.Add("guild_ranking_reward_id", this.GuildRankingRewardId);
+            dict.Add("personal_ranking_reward_id", this.PersonalRankingRewardId);
+            dict.Add("data_reset", this.ResetBattleInfo.ToDict());
             // Season info is written only when the status is something other than nothing and the
             // info exists; a reload then finds no such key.
             if((HeroesChallengeStatus.NONE != this.StatusType) && null != this.HeroesChallengeInfo)
             {
-                obj.Add("heroes_challenge_season_info", this.HeroesChallengeInfo.ToDict());
+                dict.Add("heroes_challenge_season_info", this.HeroesChallengeInfo.ToDict());
             }
 
-            return obj;
+            return dict;
         }
 
         // JsonSerializer
@@ -97,9 +97,9 @@ namespace AppData {
         }
         // JsonSerializer
         public void Deserialize(string json) {
-            Dictionary<string, object> obj = Json.Deserialize (json) as Dictionary<string, object>;
-            if (null != obj) {
-                ParseObject (obj);
+            Dictionary<string, object> dict = Json.Deserialize (json) as Dictionary<string, object>;
+            if (null != dict) {
+                ParseObject (dict);
             }
         }
 

@@ -117,26 +117,26 @@ namespace AppData {
         }
         // JsonSerializer
         public Dictionary<string, object> ToDict() {
-            var obj = GetDefaultDict ();
-            obj.Add ("id", this.Id);
-            obj.Add("season_id", this.SeasonId);
-            obj.Add("guild_id", this.GuildId);
-            obj.Add("guild_name", this.GuildName);
-            obj.Add("old_guild_rank", this.OldGuildRank);
-            obj.Add("cur_guild_rank", this.CurrentGuildRank);
-            obj.Add("top_1_guild_score", this.Top1GuildScore);
-            obj.Add("old_personal_global_rank", this.OldPersonalGlobalRank);
-            obj.Add("cur_personal_global_rank", this.CurrentPersonalGlobalRank);
-            obj.Add("old_personal_guild_rank", this.OldPersonalGuildRank);
-            obj.Add("cur_personal_guild_rank", this.CurrentPersonalGuildRank);
-            obj.Add("old_score", this.OldScore);
-            obj.Add("personal_global_detail_area_list", RankingDetailArea.ToList(this.PersonalGlobalDetailAreaList));
-            obj.Add("personal_guild_detail_area_list", RankingDetailArea.ToList(this.PersonalGuildDetailAreaList));
-            obj.Add("guild_detail_area_list", RankingDetailArea.ToList(this.GuildDetailAreaList));
+            var dict = GetDefaultDict ();
+            dict.Add ("id", this.Id);
+            dict.Add("season_id", this.SeasonId);
+            dict.Add("guild_id", this.GuildId);
+            dict.Add("guild_name", this.GuildName);
+            dict.Add("old_guild_rank", this.OldGuildRank);
+            dict.Add("cur_guild_rank", this.CurrentGuildRank);
+            dict.Add("top_1_guild_score", this.Top1GuildScore);
+            dict.Add("old_personal_global_rank", this.OldPersonalGlobalRank);
+            dict.Add("cur_personal_global_rank", this.CurrentPersonalGlobalRank);
+            dict.Add("old_personal_guild_rank", this.OldPersonalGuildRank);
+            dict.Add("cur_personal_guild_rank", this.CurrentPersonalGuildRank);
+            dict.Add("old_score", this.OldScore);
+            dict.Add("personal_global_detail_area_list", RankingDetailArea.ToList(this.PersonalGlobalDetailAreaList));
+            dict.Add("personal_guild_detail_area_list", RankingDetailArea.ToList(this.PersonalGuildDetailAreaList));
+            dict.Add("guild_detail_area_list", RankingDetailArea.ToList(this.GuildDetailAreaList));
             // UserCommon is null after the parameterless constructor; it is left out then.
             if (this.UserCommon != null)
-                obj.Add("user_info_common", this.UserCommon.ToDict());
-            return obj;
+                dict.Add("user_info_common", this.UserCommon.ToDict());
+            return dict;
         }
         // JsonSerializer
         public void Deserialize(Dictionary<string, object> dict) {
@@ -144,9 +144,9 @@ namespace AppData {
         }
         // JsonSerializer
         public void Deserialize(string json) {
-            Dictionary<string, object> obj = Json.Deserialize (json) as Dictionary<string, object>;
-            if (null != obj) {
-                this.ParseObjectFromServer (obj);
+            Dictionary<string, object> dict = Json.Deserialize (json) as Dictionary<string, object>;
+            if (null != dict) {
+                this.ParseObjectFromServer (dict);
             }
         }
         //JsonもDBに保存しない

@@ -32,11 +32,11 @@ namespace AppData {
         }
         // JsonSerializer
         public Dictionary<string, object> ToDict() {
-            var obj = GetDefaultDict ();
-            obj.Add ("id", this.Id);
-            obj.Add("model_name", this.ModelName);
-            obj.Add("current_id", this.CurrentId);
-            return obj;
+            var dict = GetDefaultDict ();
+            dict.Add ("id", this.Id);
+            dict.Add("model_name", this.ModelName);
+            dict.Add("current_id", this.CurrentId);
+            return dict;
         }
         // JsonSerializer
         public void Deserialize(Dictionary<string, object> dict) {
@@ -44,9 +44,9 @@ namespace AppData {
         }
         // JsonSerializer
         public void Deserialize(string json) {
-            Dictionary<string, object> obj = Json.Deserialize ( json ) as Dictionary<string, object>;
-            if ( null != obj ) {
-                ParseObject ( obj );
+            Dictionary<string, object> dict = Json.Deserialize ( json ) as Dictionary<string, object>;
+            if ( null != dict ) {
+                ParseObject ( dict );
             }
         }
         void ParseObject(Dictionary<string, object> data) {
