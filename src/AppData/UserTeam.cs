@@ -140,8 +140,7 @@ namespace AppData
         {
             get
             {
-                var total = TotalHP + TotalATK + TotalDEF + TotalSpeed;
-                return total;
+                return TotalHP + TotalATK + TotalDEF + TotalSpeed;
             }
         }
 
@@ -231,8 +230,7 @@ namespace AppData
         {
             get
             {
-                var total = TotalHPArena + TotalATKArena + TotalDEFArena + TotalSpeedArena;
-                return total;
+                return TotalHPArena + TotalATKArena + TotalDEFArena + TotalSpeedArena;
             }
         }
 
