@@ -306,8 +306,7 @@ namespace Foundation.Databinding.Components
         {
             var deltaY = y - _startPosition.y;
             deltaY = deltaY / ItemHeight;
-            var result = (int)deltaY;
-            return result;
+            return (int)deltaY;
         }
 
         public string GetItemName(int itemIndex)
@@ -673,8 +672,7 @@ namespace Foundation.Databinding.Components
         {
             var objData = DataObjects[itemIndex];
             ISort sort = objData as ISort;
-            var seg = SortDatas.Where(o => o.Key == sort.SortKey).FirstOrDefault();
-            return seg;
+            return SortDatas.Where(o => o.Key == sort.SortKey).FirstOrDefault();
         }
 
         private void HideSortSegmentFromItemIndex(int itemIndex, bool forceHide = false)
@@ -808,8 +806,7 @@ namespace Foundation.Databinding.Components
             }
             else
             {
-                var segmentObj = SegmentsInFree.Dequeue();
-                return segmentObj;
+                return SegmentsInFree.Dequeue();
             }
 
         }

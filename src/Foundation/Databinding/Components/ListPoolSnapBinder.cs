@@ -261,8 +261,7 @@ namespace Foundation.Databinding.Components
         public int RowIndexFromY(float y)
         {
             // Integer division: a y less than one ItemHeight past the start maps to row 0.
-            int rowIndex = (int)(y - _startPosition.y) / ItemHeight;
-            return rowIndex;
+            return (int)(y - _startPosition.y) / ItemHeight;
         }
 
         float TestEaseOutQuart(float t, float b, float c, float d)
@@ -996,8 +995,7 @@ namespace Foundation.Databinding.Components
             var obj = DataObjects[itemIndex];
             var objAdd = obj as ISort;
 
-            var sortAdd = SortDatas.Where(o => o.Key == objAdd.SortKey).FirstOrDefault();
-            return sortAdd;
+            return SortDatas.Where(o => o.Key == objAdd.SortKey).FirstOrDefault();
         }
 
         private void HideSortSegmentFromItemIndex(int itemIndex, bool forceHide = false)

@@ -310,9 +310,7 @@ namespace Foundation.Databinding.Components
 
             // Integer row index from a y offset relative to the top start position. A negative
             // result means the list is above its start.
-            int index = (int)(y - _startPosition.y) / ItemHeight;
-
-            return index;
+            return (int)(y - _startPosition.y) / ItemHeight;
         }
 
         #endregion
@@ -1286,8 +1284,7 @@ namespace Foundation.Databinding.Components
         {
             var obj = DataObjects[itemIndex];
             var isort = obj as ISort;
-            var sortdata1 = SortDatas.Where(o => o.Key == isort.SortKey).FirstOrDefault();
-            return sortdata1;
+            return SortDatas.Where(o => o.Key == isort.SortKey).FirstOrDefault();
         }
 
         private void HideSortSegmentFromItemIndex(int itemIndex, bool forceHide = false)
