@@ -173,8 +173,8 @@ namespace AppData
 			// Null lists leave their key out, and ParseObject then reads the missing key back
 			// through its list helper.
 			if (MonsterList != null) {
-				data.Add ("monster_list", MonsterList.ConvertAll(emu1 => {
-					return emu1.ToDict();
+				data.Add ("monster_list", MonsterList.ConvertAll(monster => {
+					return monster.ToDict();
 				}));
 			}
 			data.Add ("best_point", BestPoint);
@@ -191,8 +191,8 @@ namespace AppData
 			data.Add ("mvp_win_reward_id", MvpWinRewardId);
 			data.Add ("mvp_damage_reward_id", MvpDamageRewardId);
 			if (PointRewardList != null) {
-				data.Add ("point_reward_list", PointRewardList.ConvertAll(emu1 => {
-					return emu1.ToDict();
+				data.Add ("point_reward_list", PointRewardList.ConvertAll(reward => {
+					return reward.ToDict();
 				}));
 			}
 			data.Add ("last_point_reward", LastPointReward);
