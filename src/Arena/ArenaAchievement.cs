@@ -36,8 +36,8 @@ namespace Arena
                 {
                     // Percentage is truncated, not rounded. For example, 2 wins out of 3 plays
                     // gives 66%.
-                    int numb = (int)((float)UserArenaSeason.TotalWin / (float)UserArenaSeason.TotalPlay * 100);
-                    WinPercent = numb + "%";
+                    int winPercent = (int)((float)UserArenaSeason.TotalWin / (float)UserArenaSeason.TotalPlay * 100);
+                    WinPercent = winPercent + "%";
                 }
                 else
                 {
@@ -100,8 +100,8 @@ namespace Arena
 
                     if (UserArenaSeason.TotalPlay != 0)
                     {
-                        int numb = (int)((float)UserArenaSeason.TotalWin / (float)UserArenaSeason.TotalPlay * 100);
-                        WinPercent = numb + "%";
+                        int winPercent = (int)((float)UserArenaSeason.TotalWin / (float)UserArenaSeason.TotalPlay * 100);
+                        WinPercent = winPercent + "%";
                     }
                     else
                     {
