@@ -83,27 +83,27 @@ namespace HierarchyView
 
 
             var parentList = new List<GameObjectModel>();
-            Transform tranTemp = trans;
-            var trans2 = new List<Transform>();
+            Transform current = trans;
+            var pathToRoot = new List<Transform>();
             // Walks from the selected object up to the root, so the breadcrumb runs from the
             // nearest object to the root.
             while (true)
             {
-                if(tranTemp == null)
+                if(current == null)
                 {
                     break;
                 }
-                trans2.Add(tranTemp);
-                tranTemp = tranTemp.parent;
+                pathToRoot.Add(current);
+                current = current.parent;
             }
-            foreach (var itemTrans in trans2)
+            foreach (var ancestor in pathToRoot)
             {
                 // Ancestors missing from the snapshot, such as objects created later, are left out
                 // of the breadcrumb.
-                var parentTemp = gameObjectModels.FirstOrDefault(g => g.transform == itemTrans);
-                if (parentTemp != null)
+                var parentModel = gameObjectModels.FirstOrDefault(g => g.transform == ancestor);
+                if (parentModel != null)
                 {
-                    parentList.Add(parentTemp);
+                    parentList.Add(parentModel);
                 }
             }
 
