@@ -463,13 +463,13 @@ namespace MultiData
             // title, but MonsterLevel stays empty.
             if (slot == 1 && string.IsNullOrEmpty(IconId))
             {
-                AppData.UserMonster team1 = SF.Get<TeamService>().GetCurrentTeam().UserMonsterList[0];
-                IconId = team1.ThumbnailImageId;
+                AppData.UserMonster firstMonster = SF.Get<TeamService>().GetCurrentTeam().UserMonsterList[0];
+                IconId = firstMonster.ThumbnailImageId;
                 Name = MultiManager._Instance.Me.Nickname;
                 Shougo = MultiManager._Instance.UserShougou.GetHeadTitle() + MultiManager._Instance.UserShougou.GetTailTitle();
-                IsMaxLevel = team1.IsMaxLevel;
-                IsMaxOverLimit = team1.IsMaxLimit;
-                OverLimitText = team1.OverLimitTimeExceptZero;
+                IsMaxLevel = firstMonster.IsMaxLevel;
+                IsMaxOverLimit = firstMonster.IsMaxLimit;
+                OverLimitText = firstMonster.OverLimitTimeExceptZero;
             }
             Position = slot;
             IsBlackIcon = isTempIcon;
