@@ -157,16 +157,16 @@ namespace AppData
                 }
                 else
                 {
-                    string s0 = wordsInput[0];
+                    string line = wordsInput[0];
                     // A single line longer than 20 characters breaks after the 20th; 25 characters
                     // give 20 on the first line and 5 on the next.
-                    if (s0.Length > 20)
+                    if (line.Length > 20)
                     {
-                        str += s0.Substring(0, 20) + "\n" + s0.Substring(20, s0.Length - 20);
+                        str += line.Substring(0, 20) + "\n" + line.Substring(20, line.Length - 20);
                     }
                     else
                     {
-                        str = s0;
+                        str = line;
                     }
                 }
                 title = str;
