@@ -74,13 +74,13 @@ namespace AppData
 		/// </summary>
 		public class Reward
 		{
-			public Reward(Dictionary<string, object> data1)
+			public Reward(Dictionary<string, object> data)
 			{
 				// With a null dictionary, Idx stays 0 and RewardId stays null.
-				if (data1 != null)
+				if (data != null)
 				{
-					Idx = JsonParser.GetInt(data1, "day_idx", 0);
-					RewardId = JsonParser.GetString(data1, "reward_id", string.Empty);
+					Idx = JsonParser.GetInt(data, "day_idx", 0);
+					RewardId = JsonParser.GetString(data, "reward_id", string.Empty);
 				}
 			}
 			public int Idx { get; private set; }
@@ -93,12 +93,12 @@ namespace AppData
 				{
 					return ret;
 				}
-				foreach (object data in list)
+				foreach (object item in list)
 				{
 					// Elements are cast directly, so an element that is not a JSON object throws
 					// InvalidCastException.
-					Dictionary<string, object> data1 = (Dictionary<string, object>)data;
-					var model = new Reward(data1);
+					Dictionary<string, object> data = (Dictionary<string, object>)item;
+					var model = new Reward(data);
 					ret.Add(model);
 				}
 

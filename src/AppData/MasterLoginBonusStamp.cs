@@ -124,12 +124,12 @@ namespace AppData
 		/// </summary>
 		public class Reward
 		{
-			public Reward(Dictionary<string, object> data1)
+			public Reward(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
-					Idx = JsonParser.GetInt(data1, "day_idx", 0);
-					RewardId = JsonParser.GetString(data1, "reward_id", string.Empty);
+					Idx = JsonParser.GetInt(data, "day_idx", 0);
+					RewardId = JsonParser.GetString(data, "reward_id", string.Empty);
 				}
 			}
 			public int Idx { get; private set; }
@@ -138,11 +138,11 @@ namespace AppData
 			public static List<Reward> ParseList(List<object> list)
 			{
 				List<Reward> ret = new List<Reward>();
-				foreach (object data in list)
+				foreach (object item in list)
 				{
 					// A list element that is not a JSON object throws InvalidCastException.
-					Dictionary<string, object> data1 = (Dictionary<string, object>)data;
-					var model = new Reward(data1);
+					Dictionary<string, object> data = (Dictionary<string, object>)item;
+					var model = new Reward(data);
 					ret.Add(model);
 				}
 

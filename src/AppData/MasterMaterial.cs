@@ -82,13 +82,13 @@ namespace AppData
 		/// </summary>
 		public class Exchange
         {
-            public Exchange(Dictionary<string, object> data1)
+            public Exchange(Dictionary<string, object> data)
             {
                 // A null dictionary leaves Id null and Number 0.
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", string.Empty);
-                    Number = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", string.Empty);
+                    Number = JsonParser.GetInt(data, "num", 0);
                 }
             }
             public string Id { get; private set; }
@@ -97,11 +97,11 @@ namespace AppData
             public static List<Exchange> ParseList(List<object> list)
             {
                 List<Exchange> ret = new List<Exchange>();
-                foreach( object data in list )
+                foreach( object item in list )
                 {
                     // List elements must be JSON objects, or the cast throws.
-                    Dictionary<string,object> data1 = (Dictionary<string,object>)data;
-                    var model = new Exchange(data1);
+                    Dictionary<string,object> data = (Dictionary<string,object>)item;
+                    var model = new Exchange(data);
                     ret.Add(model);
                 }
                 

@@ -68,13 +68,13 @@ namespace AppData
 		/// </summary>
 		public class Material
         {
-            public Material(Dictionary<string, object> data1)
+            public Material(Dictionary<string, object> data)
             {
                 // A null dictionary leaves Id null and Num 0.
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", string.Empty);
-                    Num = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", string.Empty);
+                    Num = JsonParser.GetInt(data, "num", 0);
                 }
             }
             public string Id { get; private set; }
@@ -87,11 +87,11 @@ namespace AppData
                 {
                     return ret;
                 }
-                foreach( object data in list )
+                foreach( object item in list )
                 {
                     // An element that is not a JSON object throws InvalidCastException.
-                    Dictionary<string,object> data1 = (Dictionary<string,object>)data;
-                    var model = new Material(data1);
+                    Dictionary<string,object> data = (Dictionary<string,object>)item;
+                    var model = new Material(data);
                     ret.Add(model);
                 }
                 

@@ -190,11 +190,11 @@ namespace AppData {
 			public SleepPoint() {
 			}
 
-			public SleepPoint(Dictionary<string, object> data1) {
-				if (data1 != null) {
-					PointType = JsonParser.ParseEnumDefault<PointTypeEnum>(JsonParser.GetString(data1, "point_type"));
-					PointNumber = JsonParser.GetInt(data1, "point_number");
-					Content = JsonParser.GetString(data1, "content");
+			public SleepPoint(Dictionary<string, object> data) {
+				if (data != null) {
+					PointType = JsonParser.ParseEnumDefault<PointTypeEnum>(JsonParser.GetString(data, "point_type"));
+					PointNumber = JsonParser.GetInt(data, "point_number");
+					Content = JsonParser.GetString(data, "content");
 				}
 			}
 
@@ -203,9 +203,9 @@ namespace AppData {
 			/// </summary>
 			public static List<SleepPoint> ParseList(List<object> list) {
 				var result = new List<SleepPoint>();
-				foreach (var data in list) {
-					var data1 = (Dictionary<string, object>)data;
-					var sleepPoint = new SleepPoint(data1);
+				foreach (var item in list) {
+					var data = (Dictionary<string, object>)item;
+					var sleepPoint = new SleepPoint(data);
 					result.Add(sleepPoint);
 				}
 				return result;

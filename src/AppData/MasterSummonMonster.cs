@@ -147,10 +147,10 @@ namespace AppData {
 			public HpConstraint() {
 			}
 
-			public HpConstraint(Dictionary<string, object> data1) {
-				if (data1 != null) {
-					ConstraintType = JsonParser.ParseEnumDefault<FilterConstraintTypeEnum>(JsonParser.GetString(data1, "constraint_type"));
-					Hp = JsonParser.GetInt(data1, "hp");
+			public HpConstraint(Dictionary<string, object> data) {
+				if (data != null) {
+					ConstraintType = JsonParser.ParseEnumDefault<FilterConstraintTypeEnum>(JsonParser.GetString(data, "constraint_type"));
+					Hp = JsonParser.GetInt(data, "hp");
 				}
 			}
 
@@ -159,9 +159,9 @@ namespace AppData {
 			/// </summary>
 			public static List<HpConstraint> ParseList(List<object> list) {
 				var result = new List<HpConstraint>();
-				foreach (var data in list) {
-					var data1 = (Dictionary<string, object>)data;
-					var constraint = new HpConstraint(data1);
+				foreach (var item in list) {
+					var data = (Dictionary<string, object>)item;
+					var constraint = new HpConstraint(data);
 					result.Add(constraint);
 				}
 				return result;
