@@ -137,21 +137,21 @@ namespace AppData
 			}
 
             public ItemPointHistory() { }
-            public ItemPointHistory(Dictionary<string, object> data1)
+            public ItemPointHistory(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    RoomId = JsonParser.GetString(data1, "room_id");
-                    BattleTime = JsonParser.GetLong(data1, "battle_time");
-                    PointReceived = JsonParser.GetInt(data1, "point_received");
+                    RoomId = JsonParser.GetString(data, "room_id");
+                    BattleTime = JsonParser.GetLong(data, "battle_time");
+                    PointReceived = JsonParser.GetInt(data, "point_received");
                     // Set BattleResult first, because the setter below derives GetBattleResult
                     // from it.
-                    BattleResult = JsonParser.ParseEnumDefault<ResultTypeEnum>(JsonParser.GetString(data1, "battle_result"));
-                    ArenaIndex = JsonParser.GetInt(data1, "battle_index");
-                    LeagueIndex = JsonParser.GetInt(data1, "league_index");
+                    BattleResult = JsonParser.ParseEnumDefault<ResultTypeEnum>(JsonParser.GetString(data, "battle_result"));
+                    ArenaIndex = JsonParser.GetInt(data, "battle_index");
+                    LeagueIndex = JsonParser.GetInt(data, "league_index");
                     // The league status is read from the "master_league_battle" key. ToDict writes
                     // it back under the same key.
-                    BattleLeagueStatus = JsonParser.ParseEnumDefault<ArenaLeagueTypeEnum>(JsonParser.GetString(data1, "master_league_battle"));
+                    BattleLeagueStatus = JsonParser.ParseEnumDefault<ArenaLeagueTypeEnum>(JsonParser.GetString(data, "master_league_battle"));
                 }
                 // Runs even for null data, so a default item gets GetBattleResult GIVE_UP when
                 // ResultTypeEnum's 0 value is not DISCONNECT.

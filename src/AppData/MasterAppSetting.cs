@@ -24,12 +24,12 @@ namespace AppData
         /// </summary>
         public class SenderReward
         {
-            public SenderReward(Dictionary<string, object> data1)
+            public SenderReward(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = data1.GetString(KeyId, string.Empty);
-                    Num = data1.GetInt(KeyNum, 0);
+                    Id = data.GetString(KeyId, string.Empty);
+                    Num = data.GetInt(KeyNum, 0);
                 }
             }
 
@@ -83,13 +83,13 @@ namespace AppData
             public PvpTime()
             {
             }
-            public PvpTime(Dictionary<string, object> data1)
+            public PvpTime(Dictionary<string, object> data)
             {
-                if(data1 != null)
+                if(data != null)
                 {
-                    StartTime = data1.GetString(KeyStartTime, string.Empty);
-                    EndTime = data1.GetString( KeyEndTime, string.Empty);
-                    ImageId = data1.GetString(KeyImageId, string.Empty);
+                    StartTime = data.GetString(KeyStartTime, string.Empty);
+                    EndTime = data.GetString( KeyEndTime, string.Empty);
+                    ImageId = data.GetString(KeyImageId, string.Empty);
                 }
             }            
 
@@ -143,16 +143,16 @@ namespace AppData
         /// </summary>
         public class RouletteItemCondition
         {
-            public RouletteItemCondition(Dictionary<string, object> data1)
+            public RouletteItemCondition(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    ItemType = JsonParser.ParseEnumDefault<ItemTypeEnum>(data1.GetString(KeyItemType, string.Empty));
-                    ConditionType = JsonParser.ParseEnumDefault<RouletteItemConditionType>(data1.GetString(KeyconditionType, string.Empty));
-                    Value = data1.GetInt(KeyValue, 0);
-                    Rate = data1.GetInt(KeyRate, 0);
-                    Priority = data1.GetInt(KeyPriority, 0);
-                    IsPersonal = data1.GetBool(KeyIsPersonal, false);
+                    ItemType = JsonParser.ParseEnumDefault<ItemTypeEnum>(data.GetString(KeyItemType, string.Empty));
+                    ConditionType = JsonParser.ParseEnumDefault<RouletteItemConditionType>(data.GetString(KeyconditionType, string.Empty));
+                    Value = data.GetInt(KeyValue, 0);
+                    Rate = data.GetInt(KeyRate, 0);
+                    Priority = data.GetInt(KeyPriority, 0);
+                    IsPersonal = data.GetBool(KeyIsPersonal, false);
                 }
             }
 
@@ -211,14 +211,14 @@ namespace AppData
         /// </summary>
         public class Animation
         {
-            public Animation(Dictionary<string, object> data1)
+            public Animation(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    CategoryType = JsonParser.ParseEnumDefault<AnimationTypeEnum>(data1.GetString(KeyCategoryType, string.Empty));
-                    AttributeType = JsonParser.ParseEnumDefault<AttributeTypeEnum>(data1.GetString(KeyAttributeType, string.Empty));
-                    AnimationId = data1.GetString(KeyAnimationId, string.Empty);
-                    SoundId = data1.GetString(KeySoundId, string.Empty);
+                    CategoryType = JsonParser.ParseEnumDefault<AnimationTypeEnum>(data.GetString(KeyCategoryType, string.Empty));
+                    AttributeType = JsonParser.ParseEnumDefault<AttributeTypeEnum>(data.GetString(KeyAttributeType, string.Empty));
+                    AnimationId = data.GetString(KeyAnimationId, string.Empty);
+                    SoundId = data.GetString(KeySoundId, string.Empty);
                 }
             }
 

@@ -107,13 +107,13 @@ namespace AppData
 
     public class Scene
     {
-      public Scene(Dictionary<string, object> data1)
+      public Scene(Dictionary<string, object> data)
       {
         // A null dictionary leaves both properties at their defaults instead of throwing.
-        if(data1 != null)
+        if(data != null)
         {
-          SceneType = JsonParser.ParseEnumDefault<SceneLinkType>(JsonParser.GetString(data1, "app_type", string.Empty));
-          ExtraParam = JsonParser.GetString(data1, "extra_param", string.Empty);
+          SceneType = JsonParser.ParseEnumDefault<SceneLinkType>(JsonParser.GetString(data, "app_type", string.Empty));
+          ExtraParam = JsonParser.GetString(data, "extra_param", string.Empty);
         }
       }
       public SceneLinkType SceneType { get; private set; }

@@ -18,11 +18,11 @@ namespace AppData
 		/// </summary>
 		public class BannerItem
 		{
-			public BannerItem(Dictionary<string, object> data1)
+			public BannerItem(Dictionary<string, object> data)
 			{
-				if (data1 != null) {
+				if (data != null) {
 					// A missing id defaults to 1, but a null dictionary leaves Id at 0.
-					Id = JsonParser.GetInt (data1, "id", 1);
+					Id = JsonParser.GetInt (data, "id", 1);
 				}
 			}
 

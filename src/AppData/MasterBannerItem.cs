@@ -20,11 +20,11 @@ namespace AppData
 			/// <summary>
 			/// A null dictionary leaves AppType at the enum default and ExtraParam null.
 			/// </summary>
-			public Scene (Dictionary<string, object> data1)
+			public Scene (Dictionary<string, object> data)
 			{
-				if (data1 != null) {
-					AppType = JsonParser.ParseEnumDefault<AppTypeEnum> (JsonParser.GetString (data1, "app_type", string.Empty));
-					ExtraParam = JsonParser.GetString (data1, "extra_param", string.Empty);
+				if (data != null) {
+					AppType = JsonParser.ParseEnumDefault<AppTypeEnum> (JsonParser.GetString (data, "app_type", string.Empty));
+					ExtraParam = JsonParser.GetString (data, "extra_param", string.Empty);
 				}
 			}
 
@@ -76,11 +76,11 @@ namespace AppData
 			/// <summary>
 			/// A null dictionary leaves both strings null.
 			/// </summary>
-			public App (Dictionary<string, object> data1)
+			public App (Dictionary<string, object> data)
 			{
-				if (data1 != null) {
-					Schema = JsonParser.GetString (data1, "schema", string.Empty);
-					InstalUrl = JsonParser.GetString (data1, "install_url", string.Empty);
+				if (data != null) {
+					Schema = JsonParser.GetString (data, "schema", string.Empty);
+					InstalUrl = JsonParser.GetString (data, "install_url", string.Empty);
 				}
 			}
 

@@ -236,13 +236,13 @@ namespace AppData
         {
 			public RoulettePoint() { }
 
-			public RoulettePoint(Dictionary<string, System.Object> data1)
+			public RoulettePoint(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					SkillId = JsonParser.GetString(data1, "skill_id", string.Empty);
+					SkillId = JsonParser.GetString(data, "skill_id", string.Empty);
 
-					Point = JsonParser.GetInt(data1, "point", 0);
+					Point = JsonParser.GetInt(data, "point", 0);
 
 				}				
 			}
@@ -260,8 +260,8 @@ namespace AppData
 				{
 					// Every element must be a JSON object; any other element throws an
 					// InvalidCastException here.
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					RoulettePoint item = new RoulettePoint(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					RoulettePoint item = new RoulettePoint(data);
 					lstItem.Add(item);
 				}
 				return lstItem;
@@ -310,11 +310,11 @@ namespace AppData
         {
 			public PassiveSkill() { }
 
-			public PassiveSkill(Dictionary<string, System.Object> data1)
+			public PassiveSkill(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					Id = JsonParser.GetString(data1, "id", string.Empty);
+					Id = JsonParser.GetString(data, "id", string.Empty);
 
 				}				
 			}
@@ -328,8 +328,8 @@ namespace AppData
 				List<PassiveSkill> lstItem = new List<PassiveSkill>();
 				foreach (object objInList in list)
 				{
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					PassiveSkill item = new PassiveSkill(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					PassiveSkill item = new PassiveSkill(data);
 					lstItem.Add(item);
 				}
 				return lstItem;
@@ -372,15 +372,15 @@ namespace AppData
         {
 			public RuleSelectTarget() { }
 
-			public RuleSelectTarget(Dictionary<string, System.Object> data1)
+			public RuleSelectTarget(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
 					// An unrecognised or missing rule_type falls back to whatever ParseEnumDefault
 					// picks for RuleType.
-					RuleType = JsonParser.ParseEnumDefault<RuleType>(JsonParser.GetString(data1, "rule_type", String.Empty));
+					RuleType = JsonParser.ParseEnumDefault<RuleType>(JsonParser.GetString(data, "rule_type", String.Empty));
 
-					StatusList = JsonParser.GetListString(data1, "status_list",null);
+					StatusList = JsonParser.GetListString(data, "status_list",null);
 
 				}				
 			}
@@ -396,8 +396,8 @@ namespace AppData
 				List<RuleSelectTarget> lstItem = new List<RuleSelectTarget>();
 				foreach (object objInList in list)
 				{
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					RuleSelectTarget item = new RuleSelectTarget(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					RuleSelectTarget item = new RuleSelectTarget(data);
 					lstItem.Add(item);
 				}
 				return lstItem;
@@ -433,15 +433,15 @@ namespace AppData
         {
 			public SkillScenario() { }
 
-			public SkillScenario(Dictionary<string, System.Object> data1)
+			public SkillScenario(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					SkillSlots = JsonParser.GetString(data1, "skill_slots", string.Empty);
+					SkillSlots = JsonParser.GetString(data, "skill_slots", string.Empty);
 
-					ConditionList = JsonParser.GetListString(data1, "condition_list",null);
+					ConditionList = JsonParser.GetListString(data, "condition_list",null);
 
-					IsOneTime = JsonParser.GetBool(data1, "is_one_time", false);
+					IsOneTime = JsonParser.GetBool(data, "is_one_time", false);
 
 				}				
 			}
@@ -459,8 +459,8 @@ namespace AppData
 				List<SkillScenario> lstItem = new List<SkillScenario>();
 				foreach (object objInList in list)
 				{
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					SkillScenario item = new SkillScenario(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					SkillScenario item = new SkillScenario(data);
 					lstItem.Add(item);
 				}
 				return lstItem;

@@ -361,13 +361,13 @@ namespace AppData
         /// </summary>
         public class ItemBox
         {
-			public ItemBox(Dictionary<string, System.Object> data1)
+			public ItemBox(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					Id = JsonParser.GetString(data1, "id", string.Empty);
+					Id = JsonParser.GetString(data, "id", string.Empty);
 
-					Rate = JsonParser.GetInt(data1, "rate", 0);
+					Rate = JsonParser.GetInt(data, "rate", 0);
 
 				}				
 			}
@@ -385,8 +385,8 @@ namespace AppData
 				{
 					// A non-object element throws an InvalidCastException. A null element instead
 					// gives an entry with null Id and zero Rate.
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					ItemBox item = new ItemBox(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					ItemBox item = new ItemBox(data);
 					lstItem.Add(item);
 				}
 				return lstItem;
@@ -416,13 +416,13 @@ namespace AppData
 
         public class ExtraBox
         {
-			public ExtraBox(Dictionary<string, System.Object> data1)
+			public ExtraBox(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					Id = JsonParser.GetString(data1, "id", string.Empty);
+					Id = JsonParser.GetString(data, "id", string.Empty);
 
-					Rate = JsonParser.GetInt(data1, "rate", 0);
+					Rate = JsonParser.GetInt(data, "rate", 0);
 
 				}				
 			}
@@ -438,8 +438,8 @@ namespace AppData
 				List<ExtraBox> lstItem = new List<ExtraBox>();
 				foreach (object objInList in list)
 				{
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					ExtraBox item = new ExtraBox(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					ExtraBox item = new ExtraBox(data);
 					lstItem.Add(item);
 				}
 				return lstItem;
@@ -469,13 +469,13 @@ namespace AppData
 
         public class GachaBox
         {
-			public GachaBox(Dictionary<string, System.Object> data1)
+			public GachaBox(Dictionary<string, System.Object> data)
 			{
-                if (data1 != null)
+                if (data != null)
                 {
-					Id = JsonParser.GetString(data1, "id", string.Empty);
+					Id = JsonParser.GetString(data, "id", string.Empty);
 
-					Rate = JsonParser.GetInt(data1, "rate", 0);
+					Rate = JsonParser.GetInt(data, "rate", 0);
 
 				}				
 			}
@@ -491,8 +491,8 @@ namespace AppData
 				List<GachaBox> lstItem = new List<GachaBox>();
 				foreach (object objInList in list)
 				{
-					Dictionary<String, System.Object> data1 = (Dictionary<String, System.Object>)objInList;
-					GachaBox item = new GachaBox(data1);
+					Dictionary<String, System.Object> data = (Dictionary<String, System.Object>)objInList;
+					GachaBox item = new GachaBox(data);
 					lstItem.Add(item);
 				}
 				return lstItem;

@@ -124,22 +124,22 @@ namespace AppData
             /// <summary>
             /// app【ガチャ背景】を初期化する
             /// </summary>
-            public PriorityGachaBackground(Dictionary<string, object> data1)
+            public PriorityGachaBackground(Dictionary<string, object> data)
             {
                 // A null dictionary leaves every string null and every flag false, instead of the
                 // "" defaults used for a missing key.
-                if (data1 != null)
+                if (data != null)
                 {
-                    LoopType = JsonParser.GetString(data1, "loop_type", "");
-                    BannerId = JsonParser.GetString(data1, "banner_id", "");
-                    Comment = JsonParser.GetString(data1, "comment", "");
-                    MonsterId = JsonParser.GetString(data1, "monster_id", "");
-                    OriginalMonsterId = JsonParser.GetString(data1, "original_monster_id", "");
-                    URL = JsonParser.GetString(data1, "url", "");
-                    IsShowDetail = JsonParser.GetBool(data1, "is_show_detail");
-                    PageId = JsonParser.GetString(data1, "page_id", "");
-                    IsShowMonsterInfo = JsonParser.GetBool(data1, "is_show_monster_info");
-                    IsShowButtonSpecialShop = JsonParser.GetBool(data1, "is_show_button_special_shop");
+                    LoopType = JsonParser.GetString(data, "loop_type", "");
+                    BannerId = JsonParser.GetString(data, "banner_id", "");
+                    Comment = JsonParser.GetString(data, "comment", "");
+                    MonsterId = JsonParser.GetString(data, "monster_id", "");
+                    OriginalMonsterId = JsonParser.GetString(data, "original_monster_id", "");
+                    URL = JsonParser.GetString(data, "url", "");
+                    IsShowDetail = JsonParser.GetBool(data, "is_show_detail");
+                    PageId = JsonParser.GetString(data, "page_id", "");
+                    IsShowMonsterInfo = JsonParser.GetBool(data, "is_show_monster_info");
+                    IsShowButtonSpecialShop = JsonParser.GetBool(data, "is_show_button_special_shop");
                    
                 }
             }

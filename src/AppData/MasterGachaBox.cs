@@ -148,12 +148,12 @@ namespace AppData
             /// <summary>
             /// app【ガチャ BOX】を初期化する
             /// </summary>
-            public Material(Dictionary<string, object> data1)
+            public Material(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", "");
-                    Num = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", "");
+                    Num = JsonParser.GetInt(data, "num", 0);
                 }
             }
 
@@ -229,12 +229,12 @@ namespace AppData
             /// <summary>
             /// app【ガチャ BOX】を初期化する
             /// </summary>
-            public Monster(Dictionary<string, object> data1)
+            public Monster(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", "");
-                    Num = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", "");
+                    Num = JsonParser.GetInt(data, "num", 0);
                 }
             }
 
@@ -308,12 +308,12 @@ namespace AppData
             /// <summary>
             /// app【ガチャ BOX】を初期化する
             /// </summary>
-            public SkillJewel(Dictionary<string, object> data1)
+            public SkillJewel(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", "");
-                    Num = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", "");
+                    Num = JsonParser.GetInt(data, "num", 0);
                 }
             }
 

@@ -120,11 +120,11 @@ namespace AppData
         [Serializable]
         public class Mission
         {
-            public Mission(Dictionary<string, object> data1)
+            public Mission(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id");
+                    Id = JsonParser.GetString(data, "id");
                 }
             }
 

@@ -579,11 +579,11 @@ namespace AppData
         public class Mission
         {
             public string Id { get; private set; }
-            public Mission(Dictionary<string, object> data1)
+            public Mission(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", string.Empty);
+                    Id = JsonParser.GetString(data, "id", string.Empty);
                 }
             }
             public static List<Mission> ParseList(List<object> list)
@@ -619,12 +619,12 @@ namespace AppData
         {
             public SocialTypeEnum MessageType { get; private set; }
             public string MessageContent { get; private set; }
-            public Message(Dictionary<string, object> data1)
+            public Message(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    MessageType = JsonParser.ParseEnumDefault<SocialTypeEnum>(JsonParser.GetString(data1, "message_content_type", string.Empty));
-                    MessageContent = JsonParser.GetString(data1, "message_content", string.Empty);
+                    MessageType = JsonParser.ParseEnumDefault<SocialTypeEnum>(JsonParser.GetString(data, "message_content_type", string.Empty));
+                    MessageContent = JsonParser.GetString(data, "message_content", string.Empty);
                 }
             }
             public static List<Message> ParseList(List<object> list)
@@ -663,12 +663,12 @@ namespace AppData
         {
             public DeviceTypeEnum DeviceType { get; private set; }
             public string Url { get; private set; }
-            public RedirectUrl(Dictionary<string, object> data1)
+            public RedirectUrl(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    DeviceType = JsonParser.ParseEnumDefault<DeviceTypeEnum>(JsonParser.GetString(data1, "device_type", string.Empty));
-                    Url = JsonParser.GetString(data1, "url", string.Empty);
+                    DeviceType = JsonParser.ParseEnumDefault<DeviceTypeEnum>(JsonParser.GetString(data, "device_type", string.Empty));
+                    Url = JsonParser.GetString(data, "url", string.Empty);
                 }
             }
             public static List<RedirectUrl> ParseList(List<object> list)

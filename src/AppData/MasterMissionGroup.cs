@@ -7,11 +7,11 @@ namespace AppData
     {
         public class UserGroup // グループに属するユーザー
         {
-            public UserGroup(Dictionary<string, object> data1)
+            public UserGroup(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", string.Empty);
+                    Id = JsonParser.GetString(data, "id", string.Empty);
                 }
             }
             public string Id { get; internal set; }

@@ -679,13 +679,13 @@ namespace AppData
 
 			}
 
-			public ActiveSkill(Dictionary<string, object> data1)
+			public ActiveSkill(Dictionary<string, object> data)
 			{
 				// A null dictionary leaves Level at 0 and SkillId null.
-				if (data1 != null)
+				if (data != null)
 				{
-					Level = JsonParser.GetInt(data1, "level", 0);
-					SkillId = JsonParser.GetString(data1, "skill_id", string.Empty);
+					Level = JsonParser.GetInt(data, "level", 0);
+					SkillId = JsonParser.GetString(data, "skill_id", string.Empty);
 				}
 			}
 
@@ -736,14 +736,14 @@ namespace AppData
 
 			}
 				
-			public Evolution(Dictionary<string, object> data1)
+			public Evolution(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
 					// With no dictionary, MonsterId and MaterialPatternId stay null rather than
 					// empty. The pattern lookup handles null through IsNullOrEmpty.
-					MonsterId = JsonParser.GetString(data1, "monster_id", string.Empty);
-					MaterialPatternId = JsonParser.GetString(data1, "material_pattern_id", string.Empty);
+					MonsterId = JsonParser.GetString(data, "monster_id", string.Empty);
+					MaterialPatternId = JsonParser.GetString(data, "material_pattern_id", string.Empty);
 				}
 			}
 				
@@ -792,14 +792,14 @@ namespace AppData
 
 			}
 
-			public Fusion(Dictionary<string, object> data1)
+			public Fusion(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
 					// With no dictionary, both ids stay null, and the fusion pattern lookup then
 					// falls back to the transform fusion data.
-					MonsterId = JsonParser.GetString(data1, "monster_id", string.Empty);
-					MonsterPatternId = JsonParser.GetString(data1, "monster_pattern_id", string.Empty);
+					MonsterId = JsonParser.GetString(data, "monster_id", string.Empty);
+					MonsterPatternId = JsonParser.GetString(data, "monster_pattern_id", string.Empty);
 				}
 			}
 
@@ -847,12 +847,12 @@ namespace AppData
 
 			}
 
-			public TransformEvolution(Dictionary<string, object> data1)
+			public TransformEvolution(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
-					MonsterId = JsonParser.GetString(data1, "monster_id", string.Empty);
-					MaterialPatternId = JsonParser.GetString(data1, "material_pattern_id", string.Empty);
+					MonsterId = JsonParser.GetString(data, "monster_id", string.Empty);
+					MaterialPatternId = JsonParser.GetString(data, "material_pattern_id", string.Empty);
 				}
 			}
 
@@ -900,12 +900,12 @@ namespace AppData
 
 			}
 
-			public TransformFusion(Dictionary<string, object> data1)
+			public TransformFusion(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
-					MonsterId = JsonParser.GetString(data1, "monster_id", string.Empty);
-					MonsterPatternId = JsonParser.GetString(data1, "monster_pattern_id", string.Empty);
+					MonsterId = JsonParser.GetString(data, "monster_id", string.Empty);
+					MonsterPatternId = JsonParser.GetString(data, "monster_pattern_id", string.Empty);
 				}
 			}
 
@@ -953,16 +953,16 @@ namespace AppData
 
 			}
 
-			public NewMonster(Dictionary<string,object> data1)
+			public NewMonster(Dictionary<string,object> data)
 			{
-                if (data1 != null)
+                if (data != null)
 				{
-					NewMonsterId = JsonParser.GetString(data1, "new_monster_id", string.Empty);
-					X = JsonParser.GetInt(data1, "x", 0);
-					Y = JsonParser.GetInt(data1, "y", 0);
+					NewMonsterId = JsonParser.GetString(data, "new_monster_id", string.Empty);
+					X = JsonParser.GetInt(data, "x", 0);
+					Y = JsonParser.GetInt(data, "y", 0);
 					// Defaults to 1 when the key is missing. If the whole dictionary is null,
 					// Scale stays 0 instead.
-					Scale = JsonParser.GetDouble(data1, "scale", 1d);
+					Scale = JsonParser.GetDouble(data, "scale", 1d);
 				}
 			}
 

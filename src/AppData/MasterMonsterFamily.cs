@@ -104,12 +104,12 @@ namespace AppData {
         /// </summary>
         public class RoulettePoint
         {
-            public RoulettePoint(Dictionary<string, object> data1)
+            public RoulettePoint(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    SkillId = JsonParser.GetString(data1, "skill_id", string.Empty);
-                    Point = JsonParser.GetInt(data1, "point", 0);
+                    SkillId = JsonParser.GetString(data, "skill_id", string.Empty);
+                    Point = JsonParser.GetInt(data, "point", 0);
                 }
             }
             public string SkillId { get; private set; }
@@ -122,8 +122,8 @@ namespace AppData {
                 {
                     // Every element must be a JSON object; any other element type makes this cast
                     // throw.
-                    var data1 = (Dictionary<string, object>)pattern;
-                    var detail = new RoulettePoint(data1);
+                    var data = (Dictionary<string, object>)pattern;
+                    var detail = new RoulettePoint(data);
                     deckList.Add(detail);
                 }
                 return deckList;

@@ -185,11 +185,11 @@ namespace AppData {
             public PassiveEffect()
             {
             }
-            public PassiveEffect(Dictionary<string, object> data1)
+            public PassiveEffect(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetInt(data1, "id", 0);
+                    Id = JsonParser.GetInt(data, "id", 0);
                 }
             }
             public int Id { get; private set; }
@@ -199,8 +199,8 @@ namespace AppData {
                 foreach (var pattern in list)
                 {
                     // Any list element that is not a JSON object makes this cast throw.
-                    var data1 = (Dictionary<string, object>)pattern;
-                    var detail = new PassiveEffect(data1);
+                    var data = (Dictionary<string, object>)pattern;
+                    var detail = new PassiveEffect(data);
                     deckList.Add(detail);
                 }
                 return deckList;

@@ -73,13 +73,13 @@ namespace AppData {
         /// </summary>
         public class Monster
         {
-            public Monster(Dictionary<string, object> data1)
+            public Monster(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString(data1, "id", string.Empty);
-                    OverLimit = JsonParser.GetInt(data1, "overlimit", 0);
-                    Num = JsonParser.GetInt(data1, "num", 0);
+                    Id = JsonParser.GetString(data, "id", string.Empty);
+                    OverLimit = JsonParser.GetInt(data, "overlimit", 0);
+                    Num = JsonParser.GetInt(data, "num", 0);
                 }
             }
             public string Id { get; private set; }
@@ -92,8 +92,8 @@ namespace AppData {
                 foreach (var pattern in list)
                 {
                     // Each element must be a JSON object or this cast throws.
-                    var data1 = (Dictionary<string, object>)pattern;
-                    var detail = new Monster(data1);
+                    var data = (Dictionary<string, object>)pattern;
+                    var detail = new Monster(data);
                     deckList.Add(detail);
                 }
                 return deckList;

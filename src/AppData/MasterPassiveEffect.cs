@@ -117,12 +117,12 @@ namespace AppData
             {
             }
 
-            public Condition(Dictionary<string, object> data1)
+            public Condition(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
                     // A missing id becomes 0.
-                    Id = JsonParser.GetInt(data1, "id", 0);
+                    Id = JsonParser.GetInt(data, "id", 0);
                 }
             }
 

@@ -22,11 +22,11 @@ namespace AppData
         {
             public PassiveEffect() { }
 
-            public PassiveEffect(Dictionary<string, object> data1)
+            public PassiveEffect(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString((IDictionary<string, object>)data1, "id");
+                    Id = JsonParser.GetString((IDictionary<string, object>)data, "id");
                 }
             }
 

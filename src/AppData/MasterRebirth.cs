@@ -21,11 +21,11 @@ namespace AppData
         /// </summary>
         public class Rebirth
         {
-            public Rebirth(Dictionary<string, object> data1)
+            public Rebirth(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString((IDictionary<string, object>)data1, "id");
+                    Id = JsonParser.GetString((IDictionary<string, object>)data, "id");
                 }
             }
 

@@ -61,11 +61,11 @@ namespace AppData
             {
             }
 
-            public Dependency(Dictionary<string, object> data1)
+            public Dependency(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    Id = JsonParser.GetString((IDictionary<string, object>)data1, "resource_id");
+                    Id = JsonParser.GetString((IDictionary<string, object>)data, "resource_id");
                 }
             }
 
@@ -117,14 +117,14 @@ namespace AppData
         /// </summary>
         public class ImageInfo
         {
-            public ImageInfo(Dictionary<string, object> data1)
+            public ImageInfo(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    u0 = JsonParser.GetFloat(data1, "u0", 0f);
-                    v0 = JsonParser.GetFloat(data1, "v0", 0f);
-                    u1 = JsonParser.GetFloat(data1, "u1", 0f);
-                    v1 = JsonParser.GetFloat(data1, "v1", 0f);
+                    u0 = JsonParser.GetFloat(data, "u0", 0f);
+                    v0 = JsonParser.GetFloat(data, "v0", 0f);
+                    u1 = JsonParser.GetFloat(data, "u1", 0f);
+                    v1 = JsonParser.GetFloat(data, "v1", 0f);
                 }
             }
 

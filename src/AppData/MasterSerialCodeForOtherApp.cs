@@ -34,13 +34,13 @@ namespace AppData
 		/// </summary>
 		public class CommonActionLink
 		{
-			public CommonActionLink(Dictionary<string, object> data1)
+			public CommonActionLink(Dictionary<string, object> data)
 			{
-				if (null != data1)
+				if (null != data)
 				{
-					DeviceType = JsonParser.ParseEnumDefault<DeviceTypeEnum>(JsonParser.GetString(data1, "device_type", string.Empty));
-					Schema = JsonParser.GetString(data1, "schema", string.Empty);
-					InstallUrl = JsonParser.GetString(data1, "install_url", string.Empty);
+					DeviceType = JsonParser.ParseEnumDefault<DeviceTypeEnum>(JsonParser.GetString(data, "device_type", string.Empty));
+					Schema = JsonParser.GetString(data, "schema", string.Empty);
+					InstallUrl = JsonParser.GetString(data, "install_url", string.Empty);
 				}
 			}
 			public DeviceTypeEnum DeviceType { get; private set; }

@@ -49,11 +49,11 @@ namespace AppData
 			public SkillAffect()
 			{
 			}
-			public SkillAffect(Dictionary<string, object> data1)
+			public SkillAffect(Dictionary<string, object> data)
 			{
-				if (null != data1)
+				if (null != data)
 				{
-					Id = JsonParser.GetInt(data1, "id", 0);
+					Id = JsonParser.GetInt(data, "id", 0);
 				}
 			}
 			public int Id { get; set; }

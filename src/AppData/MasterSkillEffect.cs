@@ -266,12 +266,12 @@ namespace AppData
             {
             }
 
-            public Condition(Dictionary<string, object> data1)
+            public Condition(Dictionary<string, object> data)
             {
-                if (data1 == null)
+                if (data == null)
                     return;
                 
-                Id = JsonParser.GetString(data1, "id");
+                Id = JsonParser.GetString(data, "id");
             }
 
             #endregion
@@ -324,13 +324,13 @@ namespace AppData
             {
             }
 
-            public EffectCycleNumber(Dictionary<string, object> data1)
+            public EffectCycleNumber(Dictionary<string, object> data)
             {
-                if (data1 == null)
+                if (data == null)
                     return;
                 
-                From = JsonParser.GetInt(data1, "from");
-                To = JsonParser.GetInt(data1, "to");
+                From = JsonParser.GetInt(data, "from");
+                To = JsonParser.GetInt(data, "to");
             }
 
             #endregion

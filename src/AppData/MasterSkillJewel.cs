@@ -169,12 +169,12 @@ namespace AppData
         {
             #region Constructors
 
-            public ConditionAcceptClass(Dictionary<string, object> data1)
+            public ConditionAcceptClass(Dictionary<string, object> data)
             {
-                if (data1 == null)
+                if (data == null)
                     return;
                 
-                Id = JsonParser.GetInt(data1, "id");
+                Id = JsonParser.GetInt(data, "id");
             }
 
             #endregion
@@ -222,12 +222,12 @@ namespace AppData
         {
             #region Constructors
 
-            public ConditionAcceptMonster(Dictionary<string, object> data1)
+            public ConditionAcceptMonster(Dictionary<string, object> data)
             {
-                if (data1 == null)
+                if (data == null)
                     return;
                 
-                Id = JsonParser.GetInt(data1, "id");
+                Id = JsonParser.GetInt(data, "id");
             }
 
             #endregion

@@ -580,20 +580,20 @@ namespace AppData
 			/// <summary>
 			/// コンストラクタ
 			/// </summary>
-			/// <param name='data1'>
+			/// <param name='data'>
 			/// JSONパースして生成したデータ(Dictionary)
 			/// </param>
-			public Wave(Dictionary<string, object> data1)
+			public Wave(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
-					Id = JsonParser.GetString(data1, "id", string.Empty);
-					AnimationId = JsonParser.GetString(data1, "animation_id", string.Empty);
-					ReceiveExp = JsonParser.GetInt(data1, "receive_exp", 0);
-					Rate = JsonParser.GetInt(data1, "rate", 0);
+					Id = JsonParser.GetString(data, "id", string.Empty);
+					AnimationId = JsonParser.GetString(data, "animation_id", string.Empty);
+					ReceiveExp = JsonParser.GetInt(data, "receive_exp", 0);
+					Rate = JsonParser.GetInt(data, "rate", 0);
 					// Rate2 defaults to 100 when the key is absent, while Rate defaults to 0.
-					Rate2 = JsonParser.GetInt(data1, "rate2", 100);
-					Index = JsonParser.GetInt(data1, "index", 0);
+					Rate2 = JsonParser.GetInt(data, "rate2", 100);
+					Index = JsonParser.GetInt(data, "index", 0);
 				}
 			}
 
@@ -701,17 +701,17 @@ namespace AppData
 			/// <summary>
 			/// コンストラクタ
 			/// </summary>
-			/// <param name='data1'>
+			/// <param name='data'>
 			/// JSONパースして生成したデータ(Dictionary)
 			/// </param>
-			public MonsterValue(Dictionary<string, object> data1)
+			public MonsterValue(Dictionary<string, object> data)
 			{
-				if (data1 != null)
+				if (data != null)
 				{
-					Hp = JsonParser.GetInt(data1, "hp", 0);
-					Atk = JsonParser.GetInt(data1, "atk", 0);
-					Def = JsonParser.GetInt(data1, "def", 0);
-					Spd = JsonParser.GetInt(data1, "spd", 0);
+					Hp = JsonParser.GetInt(data, "hp", 0);
+					Atk = JsonParser.GetInt(data, "atk", 0);
+					Def = JsonParser.GetInt(data, "def", 0);
+					Spd = JsonParser.GetInt(data, "spd", 0);
 				}
 			}
 
@@ -788,17 +788,17 @@ namespace AppData
 			/// <summary>
 			/// コンストラクタ
 			/// </summary>
-			/// <param name='data1'>
+			/// <param name='data'>
 			/// JSONパースして生成したデータ(Dictionary)
 			/// </param>
-			public RangeValue(Dictionary<string, object> data1)
+			public RangeValue(Dictionary<string, object> data)
 			{
 				// A missing dictionary gives a range of 0 to 0. From is not checked to be at most
 				// To.
-				if (data1 != null)
+				if (data != null)
 				{
-					From = JsonParser.GetInt(data1, "from", 0);
-					To = JsonParser.GetInt(data1, "to", 0);
+					From = JsonParser.GetInt(data, "from", 0);
+					To = JsonParser.GetInt(data, "to", 0);
 				}
 			}
 

@@ -87,11 +87,11 @@ namespace AppData
 
 		public class Condition
 		{
-			public Condition(Dictionary<string, object> data1)
+			public Condition(Dictionary<string, object> data)
 			{
-				if(data1 != null)
+				if(data != null)
                 {
-                    Id = data1.GetString("id");
+                    Id = data.GetString("id");
                 }
 			}
 

@@ -116,22 +116,22 @@ namespace AppData
 
         public class Reward
         {
-            public Reward(Dictionary<string, object> data1)
+            public Reward(Dictionary<string, object> data)
             {
-                if(data1 != null)
+                if(data != null)
                 {
                     // An unknown or missing type falls back to the enum's default value.
-                    RewardType = JsonParser.ParseEnumDefault<RewardTypeEnum>(data1.GetString("reward_type"));
+                    RewardType = JsonParser.ParseEnumDefault<RewardTypeEnum>(data.GetString("reward_type"));
 
-                    Num = data1.GetInt("num", 0);
+                    Num = data.GetInt("num", 0);
 
-                    MonsterId = data1.GetString("monster_id");
+                    MonsterId = data.GetString("monster_id");
 
-                    JewelId = data1.GetString("jewel_id");
+                    JewelId = data.GetString("jewel_id");
 
-                    MaterialId = data1.GetString("material_id");
+                    MaterialId = data.GetString("material_id");
 
-                    TicketId = data1.GetString("ticket_id");
+                    TicketId = data.GetString("ticket_id");
                 }
                 
             }

@@ -32,16 +32,16 @@ namespace AppData
             /// A null dictionary leaves every field at its type default, so the string ids stay
             /// null rather than empty.
             /// </summary>
-            public Reward(Dictionary<string, object> data1)
+            public Reward(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    RewardType = JsonParser.ParseEnumDefault<RewardTypeEnum>(JsonParser.GetString(data1, "reward_type", string.Empty));
-                    Num = JsonParser.GetInt(data1, "num", 0);
-                    MonsterId = JsonParser.GetString(data1, "monster_id", string.Empty);
-                    JewelId = JsonParser.GetString(data1, "jewel_id", string.Empty);
-                    MaterialId = JsonParser.GetString(data1, "material_id", string.Empty);
-                    TicketId = JsonParser.GetString(data1, "ticket_id", string.Empty);
+                    RewardType = JsonParser.ParseEnumDefault<RewardTypeEnum>(JsonParser.GetString(data, "reward_type", string.Empty));
+                    Num = JsonParser.GetInt(data, "num", 0);
+                    MonsterId = JsonParser.GetString(data, "monster_id", string.Empty);
+                    JewelId = JsonParser.GetString(data, "jewel_id", string.Empty);
+                    MaterialId = JsonParser.GetString(data, "material_id", string.Empty);
+                    TicketId = JsonParser.GetString(data, "ticket_id", string.Empty);
                 }
             }
 

@@ -44,12 +44,12 @@ namespace AppData
                 RentalRewardType = rentalRewardType;
             }
 
-            public RentalReward(Dictionary<string, object> data1)
+            public RentalReward(Dictionary<string, object> data)
             {
-                if (data1 != null)
+                if (data != null)
                 {
-                    RentalRewardType = JsonParser.ParseEnumDefault<RentalRewardTypeEnum>(JsonParser.GetString(data1, "rental_reward_type", string.Empty));
-                    Reward = new CommonObj.Reward(data1);
+                    RentalRewardType = JsonParser.ParseEnumDefault<RentalRewardTypeEnum>(JsonParser.GetString(data, "rental_reward_type", string.Empty));
+                    Reward = new CommonObj.Reward(data);
                 }
             }
 
