@@ -1266,8 +1266,8 @@ namespace Foundation.Databinding.Components
 
                     if (preSort.SortKey.Equals(isort.SortKey) == false)
                     {
-                        var sortdata1 = SortDatas.Where(o => o.Key == isort.SortKey).FirstOrDefault();
-                        ShowSortingSegment(sortdata1, obj, itemIndex);
+                        var sortData = SortDatas.Where(o => o.Key == isort.SortKey).FirstOrDefault();
+                        ShowSortingSegment(sortData, obj, itemIndex);
                     }
                 }
             }
