@@ -410,14 +410,14 @@ namespace DialogCheat
       if(IsAddMonster){
         MasterMonster mmonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(MasterMonsterId);
         if(mmonster != null){
-          int i =1;
+          int count =1;
           // A missing or non-numeric count creates one monster; zero or negative creates none but
           // still calls back with null.
-          if(!int.TryParse(MonsterNum, out i)){
-            i = 1;
+          if(!int.TryParse(MonsterNum, out count)){
+            count = 1;
           }
           UserMonster um = null;
-          for(int monNum =0; monNum<i;monNum++){
+          for(int monNum =0; monNum<count;monNum++){
             um = MonsterService.CreateNewUserMonster(mmonster);
             UpdateMonster(um);   
           }
@@ -486,36 +486,36 @@ namespace DialogCheat
         // other three links below.
         if(mstMonster.EvolutionObj != null && !string.IsNullOrEmpty(mstMonster.EvolutionObj.MonsterId)
         && !mstMonster.EvolutionObj.MonsterId.Equals("0")){
-          MasterMonster tmp = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.EvolutionObj.MonsterId);
+          MasterMonster target = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.EvolutionObj.MonsterId);
           // The lookup result is added even if it is null, and the loop below then throws on
-          // tmp.Value.
-          transformMonsters.Add(EVOLUTION, tmp);
+          // form.Value.
+          transformMonsters.Add(EVOLUTION, target);
         }
         if(mstMonster.FusionObj != null && !string.IsNullOrEmpty(mstMonster.FusionObj.MonsterId)
         && !mstMonster.FusionObj.MonsterId.Equals("0")){
-          MasterMonster tmp = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.FusionObj.MonsterId);
-          transformMonsters.Add(FUSION, tmp);
+          MasterMonster target = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.FusionObj.MonsterId);
+          transformMonsters.Add(FUSION, target);
         }
         if(mstMonster.TransformEvolutionObj != null && !string.IsNullOrEmpty(mstMonster.TransformEvolutionObj.MonsterId)
         && !mstMonster.TransformEvolutionObj.MonsterId.Equals("0")){
-          MasterMonster tmp = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.TransformEvolutionObj.MonsterId);
-          transformMonsters.Add(TRAN_EVOLUTION, tmp);
+          MasterMonster target = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.TransformEvolutionObj.MonsterId);
+          transformMonsters.Add(TRAN_EVOLUTION, target);
         }
         if(mstMonster.TransformFusionObj != null && !string.IsNullOrEmpty(mstMonster.TransformFusionObj.MonsterId)
         && !mstMonster.TransformFusionObj.MonsterId.Equals("0")){
-          MasterMonster tmp = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.TransformFusionObj.MonsterId);
-          transformMonsters.Add(TRAN_FUSION, tmp);
+          MasterMonster target = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(mstMonster.TransformFusionObj.MonsterId);
+          transformMonsters.Add(TRAN_FUSION, target);
         }
         skillInfos.Clear();
-        foreach(KeyValuePair<string, MasterMonster> tmp in transformMonsters){
-          foreach(MasterMonster.ActiveSkill skill in tmp.Value.ActiveSkillList){
+        foreach(KeyValuePair<string, MasterMonster> form in transformMonsters){
+          foreach(MasterMonster.ActiveSkill skill in form.Value.ActiveSkillList){
             MasterSkill mSkill = CRUDFactory.GetCRUDByModel<MasterSkill>().FindById(skill.SkillId);
             if(mSkill != null){
               // Info line shows the skill id, the source form key (M, E, F, T_E or T_F), the learn
               // level and the rarity as a number.
               string skillInfo = string.Format("ID: {0} - {1}({2}) - {3}* " +
               "\n - {4} - {5} -{6}", 
-              mSkill.Id, tmp.Key, skill.Level, (int)mSkill.RarityType,
+              mSkill.Id, form.Key, skill.Level, (int)mSkill.RarityType,
               mSkill.AttributeType, mSkill.SkillAliasType, mSkill.SkillScope)
               ;
               
@@ -584,39 +584,39 @@ namespace DialogCheat
     /// Fields that do not parse are left unchanged instead of being zeroed.
     /// </summary>
     public void UpdateMonster(UserMonster usermonster, bool iSave = true){
-        int i =0;
-        int j =0;
-        int k =0;
-        long o =0;
-        long l =0;
-        long m =0;
-        long n =0;
-        long p =0;
-        if(int.TryParse(MonsterLv, out i)){
+        int level =0;
+        int rebirth =0;
+        int overLimit =0;
+        long effortHp =0;
+        long effortAtk =0;
+        long exp =0;
+        long effortDef =0;
+        long effortSpeed =0;
+        if(int.TryParse(MonsterLv, out level)){
           // Casting to ushort wraps silently, so level 70000 is stored as 4464.
-          usermonster.Level = (ushort)i;
+          usermonster.Level = (ushort)level;
         }
-        if(int.TryParse(MonsterOverLimit, out k)){
-          usermonster.OverLimitLevel = (ushort)k;
+        if(int.TryParse(MonsterOverLimit, out overLimit)){
+          usermonster.OverLimitLevel = (ushort)overLimit;
         }
-        if(int.TryParse(MonsterRebirth, out j)){
-          usermonster.RebirthTime = (ushort)j; 
+        if(int.TryParse(MonsterRebirth, out rebirth)){
+          usermonster.RebirthTime = (ushort)rebirth; 
         }
-        if(long.TryParse(MonsterEffAtk, out l)){
+        if(long.TryParse(MonsterEffAtk, out effortAtk)){
           // Values parsed as long are cast to int, so numbers beyond the int range wrap.
-          usermonster.EffortAtk = (int)l;
+          usermonster.EffortAtk = (int)effortAtk;
         }
-        if(long.TryParse(MonsterExp, out m)){
-          usermonster.Exp = (int)m;
+        if(long.TryParse(MonsterExp, out exp)){
+          usermonster.Exp = (int)exp;
         }
-        if(long.TryParse(MonsterEffDef, out n)){
-          usermonster.EffortDef = (int)n;
+        if(long.TryParse(MonsterEffDef, out effortDef)){
+          usermonster.EffortDef = (int)effortDef;
         }
-        if(long.TryParse(MonsterEffHp, out o)){
-          usermonster.EffortHp = (int)o;
+        if(long.TryParse(MonsterEffHp, out effortHp)){
+          usermonster.EffortHp = (int)effortHp;
         }
-        if(long.TryParse(MonsterEffSpd, out p)){
-          usermonster.EffortSpeed = (int)p;
+        if(long.TryParse(MonsterEffSpd, out effortSpeed)){
+          usermonster.EffortSpeed = (int)effortSpeed;
         }
 
         // The item is changed only when the id exists in the master item table.
