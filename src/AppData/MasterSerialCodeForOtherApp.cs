@@ -101,9 +101,9 @@ namespace AppData
 		
 				public void Deserialize( string json )
 		{
-			var o = Json.Deserialize( json ) as Dictionary<string, object>;
-			if ( null != o )
-				ParseObject( o );
+			var dict = Json.Deserialize( json ) as Dictionary<string, object>;
+			if ( null != dict )
+				ParseObject( dict );
 		}
 
 		private void ParseObject( Dictionary<string, object> data )
