@@ -28,8 +28,8 @@ namespace AppData
                 if (isOptimize)
                 {
                     // This throws if the store has no record for Id.
-                    var m = CRUDFactory.GetCRUDByModel<MasterResource>().FindByIdFromDB(Id);
-                    return m.ResourceUrl;
+                    var record = CRUDFactory.GetCRUDByModel<MasterResource>().FindByIdFromDB(Id);
+                    return record.ResourceUrl;
                 }
 
                 return resourceUrl;
