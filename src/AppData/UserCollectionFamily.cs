@@ -130,9 +130,9 @@ namespace AppData
 						if(lastDefaultMonster[i].Id.Equals(Id)) {
 							// A stored entry whose Content no longer resolves to a master monster
 							// is skipped, and the search falls through to the rules below.
-							var m = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(lastDefaultMonster[i].Content);
-							if(m != null)
-								return m;
+							var monster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(lastDefaultMonster[i].Content);
+							if(monster != null)
+								return monster;
 						}
 					}
 				}
