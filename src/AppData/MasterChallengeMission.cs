@@ -269,23 +269,23 @@ namespace AppData
 		/// </summary>
 		public string TitleChallengeMission {
 			get {
-				var tempString = this.Title;
+				var title = this.Title;
 
 				// Only these four condition types substitute the event monster name into "{0}".
 				// Other types return the title unchanged, even if it contains "{0}".
 				if (this.ConditionType == ChallengeMissionConditionTypeEnum.EQUIP_RUNE_INIT_MONSTER || this.ConditionType == ChallengeMissionConditionTypeEnum.INIT_MONSTER_TOTAL_EFFORT || this.ConditionType == ChallengeMissionConditionTypeEnum.MAX_LEVEL_INIT_MONSTER_AFTER_REBIRTH || this.ConditionType == ChallengeMissionConditionTypeEnum.REBIRTH_INIT_MONSTER) {
-					if (tempString.Contains ("{0}")) {
+					if (title.Contains ("{0}")) {
 						// A malformed format string, for example one containing "{1}" or an
 						// unbalanced brace, makes string.Format throw. The error is logged, and
 						// the raw title is returned instead of an exception.
 						try {
-							tempString = string.Format (tempString, CommonLogicManager.Instance.Event_Init_Name);
+							title = string.Format (title, CommonLogicManager.Instance.Event_Init_Name);
 						} catch {
 							Logger.Log ("Setting Wrong Format!!!", string.Empty, string.Empty);
 						}
 					}
 				}
-				return tempString;
+				return title;
 			}
 		}
 
@@ -294,20 +294,20 @@ namespace AppData
 		/// </summary>
 		public string ContentChallengeMission {
 			get {
-				var tempString = this.MissionContent;
+				var content = this.MissionContent;
 
 				// The same substitution rules as TitleChallengeMission apply, here to the mission
 				// content.
 				if (this.ConditionType == ChallengeMissionConditionTypeEnum.EQUIP_RUNE_INIT_MONSTER || this.ConditionType == ChallengeMissionConditionTypeEnum.INIT_MONSTER_TOTAL_EFFORT || this.ConditionType == ChallengeMissionConditionTypeEnum.MAX_LEVEL_INIT_MONSTER_AFTER_REBIRTH || this.ConditionType == ChallengeMissionConditionTypeEnum.REBIRTH_INIT_MONSTER) {
-					if (tempString.Contains ("{0}")) {
+					if (content.Contains ("{0}")) {
 						try {
-							tempString = string.Format (tempString, CommonLogicManager.Instance.Event_Init_Name);
+							content = string.Format (content, CommonLogicManager.Instance.Event_Init_Name);
 						} catch {
 							Logger.Log ("Setting Wrong Format!!!", string.Empty, string.Empty);
 						}
 					}
 				}
-				return tempString;
+				return content;
 			}
 		}
 		/// <summary>
