@@ -266,13 +266,13 @@ namespace AppData
 		{
 			get
 			{
-				string str = string.Empty;
+				string stars = string.Empty;
 				for (int i = 0; i < (int)RarityType; i++)
 				{
-					str += "<sprite=12>";
+					stars += "<sprite=12>";
 				}
 
-				return str;
+				return stars;
 			}
 		}
 
@@ -281,16 +281,16 @@ namespace AppData
 			get
 			{
 
-				string str = string.Empty;
+				string label = string.Empty;
 				for (int i = 0; i < (int)RarityType; i++)
 				{
-					str += "<sprite=12>";
+					label += "<sprite=12>";
 				}
 
 				// Appends the class title after a single space, so this getter also triggers the
 				// lazy MonsterClass lookup.
-				str = str + " " + MonsterClass.Title;
-				return str;
+				label = label + " " + MonsterClass.Title;
+				return label;
 			}
 		}
 
