@@ -1212,8 +1212,7 @@ namespace AppData
         {
             get
             {
-                var val = CurrentParamCalculate(this.MasterMonster.GetAtkMax(Awake), this.MasterMonster.AtkMin);
-                return (long)val;
+                return (long)CurrentParamCalculate(this.MasterMonster.GetAtkMax(Awake), this.MasterMonster.AtkMin);
             }
         }
 
@@ -1221,8 +1220,7 @@ namespace AppData
         {
             get
             {
-                var val = CurrentParamCalculate(this.MasterMonster.GetDefMax(Awake), this.MasterMonster.DefMin);
-                return (long)val;
+                return (long)CurrentParamCalculate(this.MasterMonster.GetDefMax(Awake), this.MasterMonster.DefMin);
             }
         }
 
@@ -1230,8 +1228,7 @@ namespace AppData
         {
             get
             {
-                var val = CurrentParamCalculate(this.MasterMonster.GetSpeedMax(Awake), this.MasterMonster.SpeedMin);
-                return (long)val;
+                return (long)CurrentParamCalculate(this.MasterMonster.GetSpeedMax(Awake), this.MasterMonster.SpeedMin);
             }
         }
         public long ExpLeftForNextLevel
