@@ -64,9 +64,9 @@ namespace DialogCheat
       SceneManager.Instance.ShowDialogWithoutHandle(ContextEnum.DIALOG_MONSTER_ACTIVE_SKILL, null, CurMonster, int.Parse(LearnSkillAtAwake.text));
     }
     public void UpdateAwakeMonster(){
-      UserMonster tmpMonster = CRUDFactory.GetCRUDByModel<UserMonster>().FindById(CurMonster.Id);
-      tmpMonster.Awake = int.Parse(LearnSkillAtAwake.text);
-      CRUDFactory.GetCRUDByModel<UserMonster>().Update(tmpMonster);
+      UserMonster userMonster = CRUDFactory.GetCRUDByModel<UserMonster>().FindById(CurMonster.Id);
+      userMonster.Awake = int.Parse(LearnSkillAtAwake.text);
+      CRUDFactory.GetCRUDByModel<UserMonster>().Update(userMonster);
     }
     private string _textShowInfo;
     public string TextShowInfo{
