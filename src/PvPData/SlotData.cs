@@ -357,17 +357,17 @@ namespace PvPData
         /// </summary>
         public int GetSelectedNum()
         {
-            var num = 0;
+            var selectedCount = 0;
 
             for (var i = 0; i < SelectedMonster.Count; i++)
             {
                 if (SelectedMonster[i])
                 {
-                    num++;
+                    selectedCount++;
                 }
             }
 
-            return num;
+            return selectedCount;
         }
     }
 
