@@ -147,10 +147,10 @@ namespace Foundation.Databinding.Components
                 {
                     // A section of 7 items in 3 columns leaves 7 % 3 = 1, so 2 empty cells are
                     // added. A full last row adds nothing.
-                    var x2 = SortDatas[i].Count % numberInOneRow;
-                    if (x2 > 0)
+                    var itemsInLastRow = SortDatas[i].Count % numberInOneRow;
+                    if (itemsInLastRow > 0)
                     {
-                        numberOfSegment += (numberInOneRow - x2);
+                        numberOfSegment += (numberInOneRow - itemsInLastRow);
                     }
                 }
 				y = (itemIndex + numberOfSegment) / numberInOneRow;
@@ -206,9 +206,9 @@ namespace Foundation.Databinding.Components
             var numberOfSegment = 0;
             for (int i = 0; i < index; i++)
             {
-                var x2 = SortDatas[i].Count % ItemNumInOneRow;
-                if (x2 > 0)
-                    numberOfSegment += (ItemNumInOneRow - x2);
+                var itemsInLastRow = SortDatas[i].Count % ItemNumInOneRow;
+                if (itemsInLastRow > 0)
+                    numberOfSegment += (ItemNumInOneRow - itemsInLastRow);
             }
             return numberOfSegment;
         }
