@@ -408,32 +408,32 @@ namespace DialogCheat
 
     public void AddMonster(){
       if(IsAddMonster){
-        MasterMonster mmonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(MasterMonsterId);
-        if(mmonster != null){
+        MasterMonster masterMonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(MasterMonsterId);
+        if(masterMonster != null){
           int count =1;
           // A missing or non-numeric count creates one monster; zero or negative creates none but
           // still calls back with null.
           if(!int.TryParse(MonsterNum, out count)){
             count = 1;
           }
-          UserMonster um = null;
+          UserMonster userMonster = null;
           for(int monNum =0; monNum<count;monNum++){
-            um = MonsterService.CreateNewUserMonster(mmonster);
-            UpdateMonster(um);   
+            userMonster = MonsterService.CreateNewUserMonster(masterMonster);
+            UpdateMonster(userMonster);   
           }
          
           // Only the last created monster is passed back when several are made.
-          DialogCallBack(0, um);   
+          DialogCallBack(0, userMonster);   
           return;
         }
       } else if(IsChangeHelper) {
-        MasterMonster tmpmmonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(MasterMonsterId);
-        if(tmpmmonster != null){
-          UserMonster userMonsterurMonster = MonsterService.CreateNewUserMonster(tmpmmonster);
+        MasterMonster masterMonster = CRUDFactory.GetCRUDByModel<MasterMonster>().FindById(MasterMonsterId);
+        if(masterMonster != null){
+          UserMonster helperMonster = MonsterService.CreateNewUserMonster(masterMonster);
           // The helper gets id "-1" and is not saved, so it exists only in the callback result.
-          userMonsterurMonster.Id = "-1";
-          UpdateMonster(userMonsterurMonster, false);
-          DialogCallBack(0, userMonsterurMonster);
+          helperMonster.Id = "-1";
+          UpdateMonster(helperMonster, false);
+          DialogCallBack(0, helperMonster);
           return;
         }
       }else{
