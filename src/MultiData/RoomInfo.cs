@@ -46,8 +46,8 @@ namespace MultiData
 				_isShowOverLimit = true;
 			}
 
-			PlayerData p = PlayerData.Deserialize(room.CustomData);
-			this.Shougo = p.Shougou;
+			PlayerData hostData = PlayerData.Deserialize(room.CustomData);
+			this.Shougo = hostData.Shougou;
 
 			StageService stageService = SF.Get<StageService>();
 			this.MasterStage = stageService.GetMasterStage(this.StageId);
@@ -113,7 +113,7 @@ namespace MultiData
 
 			// The support bonus applies only to hosts with fewer than 100 multiplayer plays and
 			// never in score battles.
-			if(p.UserMultiCount < 100 && !isScoreBattle)
+			if(hostData.UserMultiCount < 100 && !isScoreBattle)
 			{
 				this.SupportBonus = true;
 				this.Bagde += "SupportBonus";
