@@ -56,12 +56,11 @@ namespace Foundation.Databinding.Components
             // The Target check skips updates once the Image has been destroyed while the tween is
             // still running.
             LeanTween.value(gameObject, 0, 1, GameDefine.TRANSITION_TIME).setOnUpdate(
-                  (float newVal) =>
+                  (float alpha) =>
                   {
-                      float a = Convert.ToSingle(newVal);
                       if (Target != null)
                       {
-                          Target.color = new Color(Target.color.r, Target.color.g, Target.color.b, a);
+                          Target.color = new Color(Target.color.r, Target.color.g, Target.color.b, alpha);
                       }
                   });
         }
