@@ -97,151 +97,151 @@ namespace GADefine
         /// </summary>
         public static string Mission(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
                 // long.Parse accepts leading and trailing whitespace and a sign, so " 7" gives the
                 // same code as "7".
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
-            return string.Format(MISSION_FORMAT, v);
+            return string.Format(MISSION_FORMAT, id);
         }
 
         public static string Gacha(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
-            return string.Format(GACHA_FORMAT, v);
+            return string.Format(GACHA_FORMAT, id);
         }
 
         public static string Stage(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
-            return string.Format(STAGE_FORMAT, v);
+            return string.Format(STAGE_FORMAT, id);
         }
 
         public static string Area(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(AREA_FORMAT, v);
+            return string.Format(AREA_FORMAT, id);
         }
 
         public static string Item(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(ITEM_FORMAT, v);
+            return string.Format(ITEM_FORMAT, id);
         }
 
         public static string Material(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(MATERIAL_FORMAT, v);
+            return string.Format(MATERIAL_FORMAT, id);
         }
 
         public static string Monster(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(MONSTER_FORMAT, v);
+            return string.Format(MONSTER_FORMAT, id);
         }
 
         public static string Jewel(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(SKILL_JEWEL_FORMAT, v);
+            return string.Format(SKILL_JEWEL_FORMAT, id);
         }
 
         public static string Skill(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(SKILL_FORMAT, v);
+            return string.Format(SKILL_FORMAT, id);
         }
 
         public static string QuestTicket(string value)
         {
-            long v = 0;
+            long id = 0;
             try
             {
-                v = long.Parse(value);
+                id = long.Parse(value);
             }
             catch (Exception e)
             {
                 Logger.LogMe(e.Message);
             }
 
-            return string.Format(QUEST_TICKET_FORMAT, v);
+            return string.Format(QUEST_TICKET_FORMAT, id);
         }
 
         /// <summary>
