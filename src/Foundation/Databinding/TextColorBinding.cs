@@ -48,18 +48,18 @@ namespace Foundation.Databinding
             {
                 // A null value counts as false, so the targets take InverseTargetsColor. A
                 // non-null value that is not a bool throws on the cast.
-                var b = arg != null && (bool) arg;
+                var isOn = arg != null && (bool) arg;
                 if (WaitFrame)
                 {
                     // With WaitFrame set, the colour is applied one frame later rather than in
                     // this call.
-                    StartCoroutine(UpdateAsync(b));
+                    StartCoroutine(UpdateAsync(isOn));
                 }
                 else
                 {
                     foreach (var target in Targets.ToArray())
                     {
-                        if (b)
+                        if (isOn)
                         {
                             target.color = TargetColor;
                         }
@@ -71,13 +71,13 @@ namespace Foundation.Databinding
                 }
             }
 
-            private IEnumerator UpdateAsync(bool b)
+            private IEnumerator UpdateAsync(bool isOn)
             {
                 // Yielding a plain value makes Unity resume the coroutine on the next frame.
                 yield return 1;
                 foreach (var target in Targets.ToArray())
                 {
-                    if (b)
+                    if (isOn)
                     {
                         target.color = TargetColor;
                     }
