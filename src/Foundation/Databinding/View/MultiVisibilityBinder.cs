@@ -34,11 +34,11 @@ namespace Foundation.Databinding.View
         {
             // Only a boxed true shows the targets; null hides them, and a non-null value that is
             // not a bool throws InvalidCastException.
-            bool b = arg != null && (bool)arg;
+            bool isVisible = arg != null && (bool)arg;
 
             if (WaitFrame)
             {
-                StartCoroutine(UpdateAsync(Targets, b));
+                StartCoroutine(UpdateAsync(Targets, isVisible));
             }
             else
             {
@@ -46,13 +46,13 @@ namespace Foundation.Databinding.View
                 {
                     if (target)
                     {
-                        target.SetActive(b);
+                        target.SetActive(isVisible);
                     }
                 }
             }
         }
 
-        IEnumerator UpdateAsync(GameObject[] Targets, bool b)
+        IEnumerator UpdateAsync(GameObject[] Targets, bool isVisible)
         {
             // Yielding a non-null value delays the change by one frame.
             yield return 1;
@@ -61,7 +61,7 @@ namespace Foundation.Databinding.View
             {
                 if (target)
                 {
-                    target.SetActive(b);
+                    target.SetActive(isVisible);
                 }
             }
         }
