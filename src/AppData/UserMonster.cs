@@ -1530,11 +1530,11 @@ namespace AppData
                     if (masterMaterialPattern != null)
                     {
                         result = new List<DataMaterial>();
-                        var mmm = CRUDFactory.GetCRUDByModel<MasterMaterial>();
+                        var crudMM = CRUDFactory.GetCRUDByModel<MasterMaterial>();
                         var crudUM = CRUDFactory.GetCRUDByModel<UserMaterial>();
                         foreach (var item in masterMaterialPattern.MaterialList)
                         {
-                            MasterMaterial master = mmm.FindById(item.Id);
+                            MasterMaterial master = crudMM.FindById(item.Id);
                             // FirstOrDefault on a dictionary returns a default pair whose Value is
                             // null when nothing matches, so the quantity becomes 0.
                             var userMaterial = crudUM.GetAll().Where(o=>o.Value.Id == item.Id).FirstOrDefault().Value;
@@ -1605,11 +1605,11 @@ namespace AppData
                     MasterMaterialPattern masterMaterialPattern = CRUDFactory.GetCRUDByModel<MasterMaterialPattern>().FindById(this.MasterMonster.MasterRebirth.MaterialId);
                     if (masterMaterialPattern != null)
                     {
-                        var mmm = CRUDFactory.GetCRUDByModel<MasterMaterial>();
+                        var crudMM = CRUDFactory.GetCRUDByModel<MasterMaterial>();
                         var crudUM = CRUDFactory.GetCRUDByModel<UserMaterial>();
                         foreach (var item in masterMaterialPattern.MaterialList)
                         {
-                            MasterMaterial master = mmm.FindById(item.Id);
+                            MasterMaterial master = crudMM.FindById(item.Id);
                             var userMaterial = crudUM.GetAll().Where(o=>o.Value.Id == item.Id).FirstOrDefault().Value;
                             var dm = new DataMaterial(master.Id, master.IconId, item.Num, 0);
                             if (userMaterial != null)
