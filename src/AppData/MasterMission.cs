@@ -138,8 +138,7 @@ namespace AppData
         {
             // Input that is not a JSON object, such as an array or invalid text, is ignored and
             // the object stays unparsed.
-            object dic = MiniJSON.Json.Deserialize(json);
-            Dictionary<string, object> dict = dic as Dictionary<string, object>;
+            Dictionary<string, object> dict = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
             if (dict != null)
                 ParseObject(dict);
         }
