@@ -190,11 +190,11 @@ public class SceneEvrarioRoomListViewModel : SceneContext
         long power = 0;
         for (int i = 0; i < monsters.Count; i++)
         {
-            AppData.UserMonster m = LanbetoProtoBufUltis.ConvertUserMonster(monsters[i]);
-            power += m.ATK;
-            power += m.HP;
-            power += m.DEF;
-            power += m.SPEED;
+            AppData.UserMonster monster = LanbetoProtoBufUltis.ConvertUserMonster(monsters[i]);
+            power += monster.ATK;
+            power += monster.HP;
+            power += monster.DEF;
+            power += monster.SPEED;
         }
         return power;
     }
