@@ -618,11 +618,11 @@ namespace AppData
 				List<Wave> l = new List<Wave>();
 				// A null list throws on enumeration. An element that is not a JSON object throws
 				// InvalidCastException, so one bad wave fails the whole stage parse.
-				foreach (object d in list)
+				foreach (object item in list)
 				{
-					Dictionary<string, object> dd = (Dictionary<string, object>)d;
-					Wave w = new Wave(dd);
-					l.Add(w);
+					Dictionary<string, object> data = (Dictionary<string, object>)item;
+					Wave wave = new Wave(data);
+					l.Add(wave);
 				}
 				return l;
 			}
@@ -650,9 +650,9 @@ namespace AppData
 			public static List<object> ToList(List<Wave> list)
 			{
 				List<object> l = new List<object>();
-				foreach (Wave w in list)
+				foreach (Wave wave in list)
 				{
-					l.Add(w.ToDict());
+					l.Add(wave.ToDict());
 				}
 				return l;
 			}
@@ -727,12 +727,12 @@ namespace AppData
 			public static List<MonsterValue> ParseList(List<object> list)
 			{
 				List<MonsterValue> l = new List<MonsterValue>();
-				foreach (object d in list)
+				foreach (object item in list)
 				{
 					// Like Wave.ParseList, this throws on a null list or on a non-object element.
-					Dictionary<string, object> dd = (Dictionary<string, object>)d;
-					MonsterValue w = new MonsterValue(dd);
-					l.Add(w);
+					Dictionary<string, object> data = (Dictionary<string, object>)item;
+					MonsterValue monsterValue = new MonsterValue(data);
+					l.Add(monsterValue);
 				}
 				return l;
 			}
@@ -756,9 +756,9 @@ namespace AppData
 			public static List<object> ToList(List<MonsterValue> list)
 			{
 				List<object> l = new List<object>();
-				foreach (MonsterValue w in list)
+				foreach (MonsterValue monsterValue in list)
 				{
-					l.Add(w.ToDict());
+					l.Add(monsterValue.ToDict());
 				}
 				return l;
 			}
@@ -814,12 +814,12 @@ namespace AppData
 			public static List<RangeValue> ParseList(List<object> list)
 			{
 				List<RangeValue> l = new List<RangeValue>();
-				foreach (object d in list)
+				foreach (object item in list)
 				{
 					// Throws on a null list or on an element that is not a JSON object.
-					Dictionary<string, object> dd = (Dictionary<string, object>)d;
-					RangeValue w = new RangeValue(dd);
-					l.Add(w);
+					Dictionary<string, object> data = (Dictionary<string, object>)item;
+					RangeValue range = new RangeValue(data);
+					l.Add(range);
 				}
 				return l;
 			}
@@ -841,9 +841,9 @@ namespace AppData
 			public static List<object> ToList(List<RangeValue> list)
 			{
 				List<object> l = new List<object>();
-				foreach (RangeValue w in list)
+				foreach (RangeValue range in list)
 				{
-					l.Add(w.ToDict());
+					l.Add(range.ToDict());
 				}
 				return l;
 			}
