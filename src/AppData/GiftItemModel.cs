@@ -172,13 +172,13 @@ namespace AppData
                 }
                 else if (_userGift.PresentType == RewardTypeEnum.GACHA_TICKET)
                 {
-                    MasterTicketGacha gt = _userGift.MasterTicketGacha;
-                    if (gt != null) title = gt.Title;
+                    MasterTicketGacha gachaTicket = _userGift.MasterTicketGacha;
+                    if (gachaTicket != null) title = gachaTicket.Title;
                 }
                 else if (_userGift.PresentType == RewardTypeEnum.MONSTER_TICKET)
                 {
-                    MasterSelectTicket gt = _userGift.MasterSelectTicket;
-                    if (gt != null) title = gt.Title;
+                    MasterSelectTicket selectTicket = _userGift.MasterSelectTicket;
+                    if (selectTicket != null) title = selectTicket.Title;
                 }
 
                 return title;
