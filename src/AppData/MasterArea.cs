@@ -416,9 +416,9 @@ namespace AppData
           // and StageIds.
           foreach(var stage in this.StageList)
           {
-            MasterStage s = CRUDFactory.GetCRUDByModel<MasterStage>().FindById(stage.Id);
-            if(s != null)
-              this._masterStages.Add(s);
+            MasterStage masterStage = CRUDFactory.GetCRUDByModel<MasterStage>().FindById(stage.Id);
+            if(masterStage != null)
+              this._masterStages.Add(masterStage);
           }
         }
 
