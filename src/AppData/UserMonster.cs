@@ -1579,8 +1579,8 @@ namespace AppData
                             // Counts owned copies of the required species that are deletable and
                             // have at least the required overlimit level. These are the ones
                             // usable as fusion fodder.
-                            var sk = crudUM.GetListAll().Where(m => m.MonsterId == item.Id && m.IsDeleteAble && m.OverLimitLevel >= item.OverLimit).Count();
-                            DataMonsterMaterial dm = new DataMonsterMaterial(master.Id, master.ThumbnailImageId, item.OverLimit, item.Num, sk);
+                            var usableCount = crudUM.GetListAll().Where(m => m.MonsterId == item.Id && m.IsDeleteAble && m.OverLimitLevel >= item.OverLimit).Count();
+                            DataMonsterMaterial dm = new DataMonsterMaterial(master.Id, master.ThumbnailImageId, item.OverLimit, item.Num, usableCount);
                             result.Add(dm);
                         }
                     }
@@ -2139,10 +2139,10 @@ namespace AppData
 
         public float ExclusiveFactor(AttributeTypeEnum beAttackedType)
         {
-            var mma = MasterMonster;
+            var masterMonster = MasterMonster;
             // The three elements form a cycle where each one deals 2x to one and 0.5x to the
             // other. Light and dark deal 2x to each other. Every other pairing is 1x.
-            if (mma.AttributeType == AttributeTypeEnum.FIRE)
+            if (masterMonster.AttributeType == AttributeTypeEnum.FIRE)
             {
                 if (beAttackedType == AttributeTypeEnum.WATER)
                 {
@@ -2153,7 +2153,7 @@ namespace AppData
                     return 2f;
                 }
             }
-            else if (mma.AttributeType == AttributeTypeEnum.WATER)
+            else if (masterMonster.AttributeType == AttributeTypeEnum.WATER)
             {
                 if (beAttackedType == AttributeTypeEnum.FIRE)
                 {
@@ -2164,7 +2164,7 @@ namespace AppData
                     return 0.5f;
                 }
             }
-            else if (mma.AttributeType == AttributeTypeEnum.TREE)
+            else if (masterMonster.AttributeType == AttributeTypeEnum.TREE)
             {
                 if (beAttackedType == AttributeTypeEnum.FIRE)
                 {
@@ -2175,14 +2175,14 @@ namespace AppData
                     return 2f;
                 }
             }
-            else if (mma.AttributeType == AttributeTypeEnum.LIGHT)
+            else if (masterMonster.AttributeType == AttributeTypeEnum.LIGHT)
             {
                 if (beAttackedType == AttributeTypeEnum.DARK)
                 {
                     return 2f;
                 }
             }
-            else if (mma.AttributeType == AttributeTypeEnum.DARK)
+            else if (masterMonster.AttributeType == AttributeTypeEnum.DARK)
             {
                 if (beAttackedType == AttributeTypeEnum.LIGHT)
                 {
