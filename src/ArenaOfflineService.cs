@@ -436,8 +436,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
     }
 
     public MasterArenaSeasonOffline GetCurrentSeason() {
-        var season = _seasonCrud.GetListAll().FirstOrDefault(s => TimeHelper.InDate(s.StartDate, s.EndSeasonDate));
-        return season;
+        return _seasonCrud.GetListAll().FirstOrDefault(s => TimeHelper.InDate(s.StartDate, s.EndSeasonDate));
     }
 
     /// <summary>
@@ -661,47 +660,47 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
     /// </summary>
     public bool isUserRequireValid(UserMonster item, MasterArenaCondition masterArenaCondition) {
         if (item != null && masterArenaCondition != null) {
-            bool flag = masterArenaCondition.AttributeTypeList.Count == 0;
+            bool attributeOk = masterArenaCondition.AttributeTypeList.Count == 0;
             foreach (AttributeTypeEnum attributeTypeEnum in masterArenaCondition.AttributeTypeList) {
                 if (attributeTypeEnum == item.MasterMonster.AttributeType) {
-                    flag = true;
+                    attributeOk = true;
                     break;
                 }
             }
 
-            bool flag2 = masterArenaCondition.MonsterIds.Count == 0;
+            bool monsterIdOk = masterArenaCondition.MonsterIds.Count == 0;
             foreach (string id in masterArenaCondition.MonsterIds) {
                 if (id == item.MonsterId) {
-                    flag2 = true;
+                    monsterIdOk = true;
                     break;
                 }
             }
 
-            bool flag3 = masterArenaCondition.RarityList.Count == 0;
+            bool rarityOk = masterArenaCondition.RarityList.Count == 0;
             foreach (RarityTypeEnum rarityTypeEnum in masterArenaCondition.RarityList) {
                 if (rarityTypeEnum == item.MasterMonster.RarityType) {
-                    flag3 = true;
+                    rarityOk = true;
                     break;
                 }
             }
 
-            bool flag4 = masterArenaCondition.ClassIds.Count == 0;
+            bool classOk = masterArenaCondition.ClassIds.Count == 0;
             foreach (string classId in masterArenaCondition.ClassIds) {
                 if (classId == item.MasterMonsterClass.Id) {
-                    flag4 = true;
+                    classOk = true;
                     break;
                 }
             }
 
-            bool flag5 = masterArenaCondition.FamilySourceTypeEnum.Count == 0;
+            bool familyOk = masterArenaCondition.FamilySourceTypeEnum.Count == 0;
             foreach (FamilySourceTypeEnum familySourceTypeEnum in masterArenaCondition.FamilySourceTypeEnum) {
                 if (item.MasterMonster.MasterMonsterFamily.SourceTypeDetail == familySourceTypeEnum) {
-                    flag5 = true;
+                    familyOk = true;
                     break;
                 }
             }
 
-            return flag && flag2 && flag3 && flag4 && flag5;
+            return attributeOk && monsterIdOk && rarityOk && classOk && familyOk;
         }
 
         return false;
@@ -729,16 +728,16 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
             }
 
             if (masterArenaSeason.ListMasterArenaConditionRequird != null) {
-                foreach (MasterArenaCondition masterArenaCondition2 in masterArenaSeason
+                foreach (MasterArenaCondition requiredCondition in masterArenaSeason
                     .ListMasterArenaConditionRequird) {
-                    int num = 0;
-                    foreach (UserMonster userMonster2 in userMonsterList) {
-                        if (this.isUserRequireValid(userMonster2, masterArenaCondition2)) {
-                            num++;
+                    int count = 0;
+                    foreach (UserMonster userMonster in userMonsterList) {
+                        if (this.isUserRequireValid(userMonster, requiredCondition)) {
+                            count++;
                         }
                     }
 
-                    if (num < masterArenaCondition2.MonsterRequireCondition) {
+                    if (count < requiredCondition.MonsterRequireCondition) {
                         return false;
                     }
                 }

@@ -568,8 +568,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 	/// <returns></returns>
 	public MasterArenaSeason GetFirstSeason()
 	{
-		var result = _seasonCrud.GetListAll().FirstOrDefault();
-		return result;
+		return _seasonCrud.GetListAll().FirstOrDefault();
 	}
 
 	/// <summary>
@@ -2624,42 +2623,42 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		{
 			// An empty list in the condition places no limit on that field; the monster must pass
 			// all five checks.
-			bool anyOk1 = masterArenaCondition.AttributeTypeList.Count == 0;
+			bool attributeOk = masterArenaCondition.AttributeTypeList.Count == 0;
 			foreach (var attribute in masterArenaCondition.AttributeTypeList)
 			{
-				if (attribute == item.MasterMonster.AttributeType) { anyOk1 = true; break; }
+				if (attribute == item.MasterMonster.AttributeType) { attributeOk = true; break; }
 			}
 
-			bool anyOk2 = masterArenaCondition.MonsterIds.Count == 0;
+			bool monsterIdOk = masterArenaCondition.MonsterIds.Count == 0;
 			foreach (var monsterId in masterArenaCondition.MonsterIds)
 			{
-				if (monsterId == item.MonsterId) { anyOk2 = true; break; }
+				if (monsterId == item.MonsterId) { monsterIdOk = true; break; }
 			}
 
-			bool anyOk3 = masterArenaCondition.RarityList.Count == 0;
+			bool rarityOk = masterArenaCondition.RarityList.Count == 0;
 			foreach (var rarity in masterArenaCondition.RarityList)
 			{
-				if (rarity == item.MasterMonster.RarityType) { anyOk3 = true; break; }
+				if (rarity == item.MasterMonster.RarityType) { rarityOk = true; break; }
 			}
 
-			bool anyOk4 = masterArenaCondition.ClassIds.Count == 0;
+			bool classOk = masterArenaCondition.ClassIds.Count == 0;
 			foreach (var classId in masterArenaCondition.ClassIds)
 			{
-				if (classId == item.MasterMonsterClass.Id) { anyOk4 = true; break; }
+				if (classId == item.MasterMonsterClass.Id) { classOk = true; break; }
 			}
 
 
-			bool anyOk5 = masterArenaCondition.FamilySourceTypeEnum.Count == 0;
+			bool familyOk = masterArenaCondition.FamilySourceTypeEnum.Count == 0;
 			foreach (var family in masterArenaCondition.FamilySourceTypeEnum)
 			{
 				if (item.MasterMonster.MasterMonsterFamily.SourceTypeDetail == family)
 				{
-					anyOk5 = true; ;
+					familyOk = true;
 					break;
 				}
 			}
 
-			return anyOk1 && anyOk2 && anyOk3 && anyOk4 && anyOk5;
+			return attributeOk && monsterIdOk && rarityOk && classOk && familyOk;
 		}
 		return false;
 	}
