@@ -10,9 +10,9 @@ public class AngleUtils {
     {
         to = AngleOf(to);
         from = AngleOf(from);
-        float num = to - from;
-        num = Mathf.Repeat(num + 180f, 360f) - 180f;
-        return num;
+        float delta = to - from;
+        delta = Mathf.Repeat(delta + 180f, 360f) - 180f;
+        return delta;
     }
 
     public static float AngleOf(float angle)

@@ -199,7 +199,7 @@ public class AreaService : DomainService<UserArea>, IService {
             // Drops the last three characters of StartTime for display, e.g. "21:30:00" becomes
             // "21:30". This assumes StartTime always carries a ":ss" suffix.
             TimeGuerrilaUI = nQuest.Key.StartTime.Substring(0, nQuest.Key.StartTime.Length - 3);
-            minute = (long)nQuest.Value;
+            minute = nQuest.Value;
         }
         // No quest starts within the hour today, so look at early quests on the next day.
         if (minute == 0) {

@@ -64,11 +64,11 @@ public class ArenaResultAnim : MonoBehaviour
                 soundCountup.Play(true);
             }
 
-            RunUtil.RunLerp(this, countTime, num =>
+            RunUtil.RunLerp(this, countTime, progress =>
             {
                 // The cast to int truncates, and totals above int.MaxValue overflow.
-                dmgUserLeft.text = ((int)(_dmgMine * num)).ToString();
-                dmgUserRight.text = ((int)(_dmgOpponent * num)).ToString();
+                dmgUserLeft.text = ((int)(_dmgMine * progress)).ToString();
+                dmgUserRight.text = ((int)(_dmgOpponent * progress)).ToString();
             });
             yield return new WaitForSeconds(countTime);
 
