@@ -10,7 +10,7 @@ using UnityEngine;
 public class ActionLogSyncService
 {
 	private const int MAX_ACTION = 10;
-	private static GameObject obj = null;
+	private static GameObject hostObject = null;
 	private static AsyncComponent co;
 	private const long TTL = 604800L;
 	private const long lastTime = 0L;
@@ -35,11 +35,11 @@ public class ActionLogSyncService
 		_retry = 0;
 		// The host object is made once and kept across scene loads so its coroutines are not
 		// stopped.
-		if (obj == null)
+		if (hostObject == null)
 		{
-			obj = new GameObject("~ActionLogSyncService");
-			MonoBehaviour.DontDestroyOnLoad(obj);
-			co = obj.AddComponent<AsyncComponent>();
+			hostObject = new GameObject("~ActionLogSyncService");
+			MonoBehaviour.DontDestroyOnLoad(hostObject);
+			co = hostObject.AddComponent<AsyncComponent>();
 			co.mainAction = () =>
 			{
 				co.StartCoroutine(Sync(() =>

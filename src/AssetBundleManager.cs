@@ -137,7 +137,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 	IEnumerator wLoadPrefab (string resourceId, Action<GameObject> callBack = null,MonoBehaviour behaviour = null) {
 		float startTime = Time.realtimeSinceStartup;
 		CRUD<MasterResource> crud = CRUDFactory.GetCRUDByModel<MasterResource> ();
-		GameObject obj = null;
+		GameObject loadedPrefab = null;
 		bool isDone = false;
 
 		if (!dictCachePrefab.ContainsKey (resourceId)) {
@@ -153,7 +153,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 			Action <string, GameObject>  onComplete = delegate (string str, GameObject o) {
 				if (o != null) {
 					GameUtil.FixMaterialShader (o);
-					obj = o;
+					loadedPrefab = o;
 					
 					// Overwriting rather than Add keeps this safe when another load for the same
 					// id finished first.
@@ -168,7 +168,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 				isDone = true;
 			};
 			Action<Action, Error, string> onErrorGetResGui = delegate(Action a, Error e, string err) {
-				// The error path leaves obj null, so the player sees this message and then the
+				// The error path leaves loadedPrefab null, so the player sees this message and then the
 				// null-object message below.
 				isDone = true;
 				ShowMsgError (string.Format ("Error load resource {0} -- Err {1} -- {2}", resourceId, err, Battle.TeamExt.Detail (Ref.Battle ())));
@@ -190,10 +190,10 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 			//wait chỗ load cũ object bị destroy 
 			// => cache lại object => thì complete
 			if (dictCachePrefab [resourceId] != null) {
-				obj = dictCachePrefab [resourceId];
+				loadedPrefab = dictCachePrefab [resourceId];
 				isDone = true;
 			} else {
-				//obj became destroy jump to here reload obj
+				//loadedPrefab became destroy jump to here reload loadedPrefab
 				if (resourceId.Equals ("0")) {
 					ActionUtils.Exec (callBack, null);
 					yield break;
@@ -202,7 +202,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 				Action <string , GameObject>  onComplete = delegate (string str, GameObject o) {
 					if (o != null) {
 						GameUtil.FixMaterialShader (o);
-						obj = o;
+						loadedPrefab = o;
 						
 						if (!dictCachePrefab.ContainsKey (resourceId)) {
 							dictCachePrefab.Add (resourceId, o);
@@ -233,11 +233,11 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 		while (!isDone)
 			yield return null;
 
-		if (obj == null) {
+		if (loadedPrefab == null) {
 			ShowMsgError (string.Format ("wLoadPrefab Null Obj : Resource Id => {0} -- {1}",resourceId,Battle.TeamExt.Detail(Ref.Battle()))); 
 		}
 		// The callback runs exactly once per coroutine, and gets null on failure.
-		ActionUtils.Exec (callBack, obj);
+		ActionUtils.Exec (callBack, loadedPrefab);
 	}
 	#endregion
 
@@ -325,21 +325,21 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 					}
 					isDone = true;
 				};
-				Action<string ,SkeletonDataAsset> skeletonComplete = delegate(string str, SkeletonDataAsset obj) { 
+				Action<string ,SkeletonDataAsset> skeletonComplete = delegate(string str, SkeletonDataAsset skeletonData) { 
 					float time = Time.time;
 					if (iAsync) {
 						// In async mode LoadSkeleton runs through ThreadUtil, and caching plus
 						// callbacks run in its completion delegate.
-						ThreadUtil.Run (() => { if (obj != null) obj.LoadSkeleton (); }, delegate {
+						ThreadUtil.Run (() => { if (skeletonData != null) skeletonData.LoadSkeleton (); }, delegate {
 							// With isCache false the asset goes to the waiters but is not stored,
 							// so the next request downloads it again.
 							if (isCache && !dictCacheSkeleton.ContainsKey (resourceId)) {
-								if (obj != null)
-									dictCacheSkeleton.Add (resourceId, obj);
+								if (skeletonData != null)
+									dictCacheSkeleton.Add (resourceId, skeletonData);
 							}
 
 							if (dictSkeletonLoading.ContainsKey (resourceId)) {
-								ActionUtils.Exec (dictSkeletonLoading [resourceId], obj);
+								ActionUtils.Exec (dictSkeletonLoading [resourceId], skeletonData);
 
 								dictSkeletonLoading.Remove (resourceId);
 							}
@@ -348,7 +348,7 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 					} else {
 						Action afterLoad = delegate() {
 							if (dictSkeletonLoading.ContainsKey (resourceId)) {
-								ActionUtils.Exec (dictSkeletonLoading [resourceId], obj);
+								ActionUtils.Exec (dictSkeletonLoading [resourceId], skeletonData);
 								dictSkeletonLoading.Remove (resourceId);
 							}
 							isDone = true;
@@ -357,11 +357,11 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 						// after the first, and callbacks fire after the second. That gives about
 						// 0.1 s from download to callback.
 						LeanTween.delayedCall (0.05f, () => {
-							if (obj != null)
-								obj.LoadSkeleton ();
+							if (skeletonData != null)
+								skeletonData.LoadSkeleton ();
 							if (isCache && !dictCacheSkeleton.ContainsKey (resourceId)) {
-								if (obj != null)
-									dictCacheSkeleton.Add (resourceId, obj);
+								if (skeletonData != null)
+									dictCacheSkeleton.Add (resourceId, skeletonData);
 							}
 							// The entry is cached before callbacks fire, so a waiter that asks for
 							// the same id again gets a synchronous cache hit.
@@ -553,10 +553,10 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 	public void DestroyImmediateCachePrefab () {
 		
 		foreach (KeyValuePair<string, GameObject> item in dictCachePrefab) {
-			GameObject obj = item.Value;
-			if (obj != null) {
-                DestroyImmediate (obj,true);
-				obj = null;
+			GameObject prefab = item.Value;
+			if (prefab != null) {
+                DestroyImmediate (prefab,true);
+				prefab = null;
 			}
 		}
 
@@ -727,19 +727,19 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 						dictSkeletonGachaLoading.Remove(resourceId);
                     }
 				};
-			Action<string, SkeletonDataAsset> skeletonComplete = delegate(string str, SkeletonDataAsset obj)
+			Action<string, SkeletonDataAsset> skeletonComplete = delegate(string str, SkeletonDataAsset skeletonData)
 				{
 					if (iAsync)
 					{
-						ThreadUtil.Run (() => { if (obj != null) obj.LoadSkeleton (); }, delegate {
+						ThreadUtil.Run (() => { if (skeletonData != null) skeletonData.LoadSkeleton (); }, delegate {
 
 							if (!dictGachaSkeleton.ContainsKey(resourceId))
                             {
-								dictGachaSkeleton.Add(resourceId, obj);
+								dictGachaSkeleton.Add(resourceId, skeletonData);
                             }
                             if (dictSkeletonGachaLoading.ContainsKey(resourceId))
                             {
-								dictSkeletonGachaLoading[resourceId](obj);
+								dictSkeletonGachaLoading[resourceId](skeletonData);
 								dictSkeletonGachaLoading.Remove(resourceId);
                             }
 						});
@@ -750,11 +750,11 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 						// pending callbacks are keyed by resourceId.
 						if (!dictGachaSkeleton.ContainsKey(str))
 						{
-							dictGachaSkeleton.Add (str, obj);
+							dictGachaSkeleton.Add (str, skeletonData);
 						}
                         if (dictSkeletonGachaLoading.ContainsKey(resourceId))
 						{
-							dictSkeletonGachaLoading[resourceId](obj);
+							dictSkeletonGachaLoading[resourceId](skeletonData);
 							dictSkeletonGachaLoading.Remove(resourceId);
                         }
 					}
