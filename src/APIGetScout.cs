@@ -45,10 +45,10 @@ public class APIGetScout : APIBase<List<Dictionary<string, object>>>
         // only if GetListDict returns an empty list.
         var invitedList = JsonParser.GetListDict(body, "guild_scout");
 
-        foreach (Dictionary<string, object> item in invitedList)
+        foreach (Dictionary<string, object> scout in invitedList)
         {
             // Each entry keeps only its player data; the rest of the scout record is dropped.
-            var userData = JsonParser.GetDict(item, "client_info_common");
+            var userData = JsonParser.GetDict(scout, "client_info_common");
             // Entries without "client_info_common" are skipped, so the result can be shorter than
             // the scout list.
             if (userData != null)

@@ -176,10 +176,10 @@ public class ActionWriter : BaseModel, UserModel, JsonSerializer
     /// </summary>
     public void AppendUpdate<T>(T obj, params IField[] list) where T : JsonSerializer
     {
-        Dictionary<string, object> item = new Dictionary<string, object>();
-        item.Add(MODEL, typeof(T).Name.ToString());
-        item.Add(ID, obj.GetId());
-        item.Add(ACTION, DataActionType.UPDATE.ToString());
+        Dictionary<string, object> change = new Dictionary<string, object>();
+        change.Add(MODEL, typeof(T).Name.ToString());
+        change.Add(ID, obj.GetId());
+        change.Add(ACTION, DataActionType.UPDATE.ToString());
         Dictionary<string, object> dict = new Dictionary<string, object>();
         Dictionary<string, object> beforeDict = new Dictionary<string, object>();
         for (int i = 0; i < list.Length; i++)
@@ -199,29 +199,29 @@ public class ActionWriter : BaseModel, UserModel, JsonSerializer
         }
         if (dict.Count > 0)
         {
-            item.Add(DATA, dict);
-            item.Add(DATA_BEFORE, beforeDict);
+            change.Add(DATA, dict);
+            change.Add(DATA_BEFORE, beforeDict);
         }
-        this.changeList.Add(item);
+        this.changeList.Add(change);
     }
 
     public void AppendInsert<T>(T obj) where T : JsonSerializer, UserModel
     {
-        Dictionary<string, object> item = new Dictionary<string, object>();
-        item.Add(MODEL, obj.GetType().Name);
-        item.Add(ID, obj.GetId());
-        item.Add(ACTION, DataActionType.INSERT.ToString());
-        item.Add(DATA, obj.ToDict());
-        this.changeList.Add(item);
+        Dictionary<string, object> change = new Dictionary<string, object>();
+        change.Add(MODEL, obj.GetType().Name);
+        change.Add(ID, obj.GetId());
+        change.Add(ACTION, DataActionType.INSERT.ToString());
+        change.Add(DATA, obj.ToDict());
+        this.changeList.Add(change);
     }
 
     public void AppendDelete<T>(T obj) where T : JsonSerializer
     {
-        Dictionary<string, object> item = new Dictionary<string, object>();
-        item.Add(MODEL, obj.GetType().Name);
-        item.Add(ID, obj.GetId());
-        item.Add(ACTION, DataActionType.DELETE.ToString());
-        this.changeList.Add(item);
+        Dictionary<string, object> change = new Dictionary<string, object>();
+        change.Add(MODEL, obj.GetType().Name);
+        change.Add(ID, obj.GetId());
+        change.Add(ACTION, DataActionType.DELETE.ToString());
+        this.changeList.Add(change);
     }
 
     /// <summary>

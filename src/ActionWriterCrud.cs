@@ -33,19 +33,19 @@ public class ActionWriterCrud : CRUD<ActionWriter>
             {
                 ThreadUtil.Run(() =>
                 {
-                    bool ret = StorageManager.InsertResource(tableName, id, ser, isUser);
+                    bool inserted = StorageManager.InsertResource(tableName, id, ser, isUser);
                     if (result != null)
                     {
-                        result.SetResult(ret);
+                        result.SetResult(inserted);
                     }
                     Loom.QueueOnMainThread(finishCallback);
                 }, null, null);
             } else
             {
-                bool ret = StorageManager.InsertResource(tableName, id, ser, isUser);
+                bool inserted = StorageManager.InsertResource(tableName, id, ser, isUser);
                 if (result != null)
                 {
-                    result.SetResult(ret);
+                    result.SetResult(inserted);
                 }
             }
         }
@@ -67,19 +67,19 @@ public class ActionWriterCrud : CRUD<ActionWriter>
                 {
                     ThreadUtil.Run(() =>
                     {
-                        bool ret = StorageManager.DeleteResource(tableName, id, isUser);
+                        bool deleted = StorageManager.DeleteResource(tableName, id, isUser);
                         if (result != null)
                         {
-                            result.SetResult(ret);
+                            result.SetResult(deleted);
                         }
                         Loom.QueueOnMainThread(finishCallback);
                     }, null, null);
                 } else
                 {
-                    bool ret = StorageManager.DeleteResource(tableName, id, isUser);
+                    bool deleted = StorageManager.DeleteResource(tableName, id, isUser);
                     if (result != null)
                     {
-                        result.SetResult(ret);
+                        result.SetResult(deleted);
                     }
                 }
             }

@@ -376,7 +376,7 @@ public class AniLoginStamp : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 		if (currentDay < listGameReward.Count)
 		{
-			var tmp = listItem[calculateIdx(currentDay)];
+			var currentDayItem = listItem[calculateIdx(currentDay)];
 			// The first half of the list (rounded down) is treated as the first row, e.g. 7
 			// rewards gives days 0-2.
 			if (currentDay < (int)(listGameReward.Count / 2f))
@@ -387,7 +387,7 @@ public class AniLoginStamp : MonoBehaviour
 			{
 				RewardHolder.transform.GetComponent<RectTransform>().transform.Find("SecondRow").SetAsLastSibling();
 			}
-			tmp.OnGetGift();
+			currentDayItem.OnGetGift();
 			StartCoroutine(SwitchNextDayComplete());
 		}
 		else if (actionButton != null)

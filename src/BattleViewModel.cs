@@ -203,9 +203,9 @@ public partial class BattleViewModel : SceneContext
     {
         if (Status == ContextStatus.SHOW)
         {
-            List<ContextEnum> list = new List<ContextEnum>();
-            list.Add(ContextEnum.DIALOG_MENU_BATTLE);
-            if (!SceneManager.Instance.IsShowingContext(list))
+            List<ContextEnum> menuContexts = new List<ContextEnum>();
+            menuContexts.Add(ContextEnum.DIALOG_MENU_BATTLE);
+            if (!SceneManager.Instance.IsShowingContext(menuContexts))
             {
                 battleCtr.battleUI.monsterPanel.OnMenu();
             }
