@@ -100,13 +100,11 @@ public class BannerService : DomainService <MasterBanner>
         List<MasterBanner> listAll = fda.GetListAll();
         UserFilterService userFilterService = SF.Get<UserFilterService>();
 
-        var res = listAll.Where(banner => banner.PageList.Contains(context))
+        return listAll.Where(banner => banner.PageList.Contains(context))
             .Where(banner => banner.DeviceTypeList.Contains(VersionControl.GetDeviceType().ToString()))
             .Where(banner => TimeHelper.InDate(banner.StartDate, banner.EndDate) && userFilterService.CheckValidUser(banner.UserFilterList) && (banner.UserArea == null || banner.UserArea.IsActived))
             .OrderBy(banner => banner.Priority)
             .FirstOrDefault();
-
-        return res;
     }
     /// <summary>
     /// Single pass that keeps the highest-Priority match. The cheap priority test runs first so
@@ -174,13 +172,12 @@ public class BannerService : DomainService <MasterBanner>
     {
         UserFilterService userFilterService = SF.Get<UserFilterService>();
 
-        var res = fda.GetListAll()
+        return fda.GetListAll()
             .Where(banner => banner.PageList.Contains(context))
             .Where(banner => (banner.DeviceTypeList.Contains(VersionControl.GetDeviceType().ToString()) || banner.DeviceTypeList.Contains(DeviceType.ALL.ToString())) && TimeHelper.InDate(banner.StartDate, banner.EndDate) &&
                              (banner.UserArea == null || banner.UserArea.IsActived) && userFilterService.CheckValidUser(banner.UserFilterList))
             .OrderByDescending(banner => banner.Priority)
             .ThenBy(banner => PrimitiveHelper.StringToInt(banner.GetId()))
             .ToList();
-        return res;
     }
 }

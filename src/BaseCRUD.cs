@@ -61,7 +61,6 @@ public abstract class BaseCRUD : ICRUD
     /// </summary>
     public T ConvertTo<T>() where T : BaseCRUD
     {
-        T res = this as T;
-        return res;
+        return this as T;
     }
 }
