@@ -39,8 +39,7 @@ public class APIActiveMyGuild : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns only the "body" object of the response; the other top-level keys are dropped.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     protected override API_GROUP_TYPE apiGroupType

@@ -21,7 +21,6 @@ public class APIAddToken : APIBase<bool>
     // サーバからの返答を解釈し、返却する値に変換
     public override bool PreProcess(Dictionary<string, object> dict) {
         Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-        bool success = JsonParser.GetBool(body, "success");
-        return success;
+        return JsonParser.GetBool(body, "success");
     }
 }

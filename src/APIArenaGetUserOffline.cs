@@ -34,7 +34,6 @@ public class APIArenaGetUserOffline : APIBase<Dictionary<string, object>>
     // サーバからの返答を解釈し、返却する値に変換
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 }

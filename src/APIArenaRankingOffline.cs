@@ -35,7 +35,6 @@ public class APIArenaRankingOffline : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess (Dictionary<string, object> dict)
 	{
 		// Callers receive only the "body" object, not the status envelope.
-		Dictionary<string, object> data = JsonParser.GetDict (dict, "body");
-		return data;
+		return JsonParser.GetDict (dict, "body");
 	}
 }

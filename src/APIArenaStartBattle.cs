@@ -35,7 +35,6 @@ public class APIArenaStartBattle : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess (Dictionary<string, object> dict)
 	{
 		// Strips the envelope so OnComplete receives only the "body" object.
-		Dictionary<string, object> data = JsonParser.GetDict (dict, "body");
-		return data;
+		return JsonParser.GetDict (dict, "body");
 	}
 }

@@ -35,7 +35,6 @@ public class APIArenaTop1All : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess (Dictionary<string, object> dict)
 	{
 		// Only the "body" object reaches OnComplete.
-		Dictionary<string, object> data = JsonParser.GetDict (dict, "body");
-		return data;
+		return JsonParser.GetDict (dict, "body");
 	}
 }

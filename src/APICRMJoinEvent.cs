@@ -44,7 +44,6 @@ public class APICRMJoinEvent : APIBase<Dictionary<string, object>>
 
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        return body;
+        return JsonParser.GetDict(dict, "body", null);
     }
 }

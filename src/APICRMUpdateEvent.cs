@@ -43,8 +43,7 @@ public class APICRMUpdateEvent : APIBase<Dictionary<string, object>>
     
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     #endregion

@@ -22,8 +22,7 @@ public class APICheatTestUnhandleError : APIBase<Dictionary<string, object>> {
 
 	public override string GetUrl() {
 		// With an empty query the URL still ends in a bare "?".
-		string str = string.Format(API_URL, SettingHelper.SERVER_URL) + "?" + query;
-		return str;
+		return string.Format(API_URL, SettingHelper.SERVER_URL) + "?" + query;
 	}
 
 	public override Dictionary<string, string> GetHeader(){
@@ -32,8 +31,7 @@ public class APICheatTestUnhandleError : APIBase<Dictionary<string, object>> {
 
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict) {
 		// Returns null when the response has no "body" dictionary.
-		Dictionary<string, object> body = JsonParser.GetDict (dict, "body", null);
-		return body;
+		return JsonParser.GetDict (dict, "body", null);
 	}
 
 }

@@ -39,8 +39,7 @@ public class APICheckGuildName : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns only the response "body" object, so the caller reads the check result from it.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     protected override API_GROUP_TYPE apiGroupType

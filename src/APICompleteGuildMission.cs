@@ -39,8 +39,7 @@ public class APICompleteGuildMission : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns only the response "body" object.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     /// <summary>

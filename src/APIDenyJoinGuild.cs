@@ -42,8 +42,7 @@ public class APIDenyJoinGuild : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns only the response "body" object.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     protected override API_GROUP_TYPE apiGroupType

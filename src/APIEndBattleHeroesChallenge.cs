@@ -74,8 +74,7 @@ public class APIEndBattleHeroesChallenge : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
 	{
 		// Only the "body" object of the response is returned.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	#endregion //API Methods

@@ -28,8 +28,7 @@ public class APIGetArenaPointHistory : APIBase<Dictionary<string, object>> {
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict) {
 		// Returns null when the response has no "body" dictionary, so callers must check before
 		// reading it.
-		Dictionary<string, object> body = JsonParser.GetDict (dict, "body", null);
-		return body;
+		return JsonParser.GetDict (dict, "body", null);
 	}
 
 }

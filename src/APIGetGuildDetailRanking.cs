@@ -57,8 +57,7 @@ public class APIGetGuildDetailRanking : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
 	{
 		// Only the "body" object of the ranking response is handed back.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	#endregion //API Methods

@@ -39,8 +39,7 @@ public class APIGetGuildHistory : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns the response "body" object as is; the caller reads the history entries from it.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     /// <summary>

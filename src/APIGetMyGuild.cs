@@ -39,8 +39,7 @@ public class APIGetMyGuild : APIBase<Dictionary<string, object>>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
         // Returns the response "body" object as is; the caller decides what a missing guild means.
-        var body = JsonParser.GetDict(dict, "body");
-        return body;
+        return JsonParser.GetDict(dict, "body");
     }
 
     protected override API_GROUP_TYPE apiGroupType

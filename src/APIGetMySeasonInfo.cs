@@ -57,8 +57,7 @@ public class APIGetMySeasonInfo : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
 	{
 		// Only the "body" object, which holds the season data, is returned.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	#endregion //API Methods

@@ -25,7 +25,6 @@ public class APIGetSessionKey : APIBase<string> {
 		Dictionary<string, object> body = JsonParser.GetDict (dict, "body", null);
 		// The key is camel case "sessionKey", unlike the snake case keys elsewhere; an empty
 		// string comes back if it is missing.
-		var session_key = JsonParser.GetString(body, "sessionKey", string.Empty);
-		return session_key;
+		return JsonParser.GetString(body, "sessionKey", string.Empty);
 	}
 }

@@ -78,8 +78,7 @@ public class APIListGuildMember : APIBase<Dictionary<string, object>>
 	{
 		// Only the "body" object of the response is returned, so callers never see fields outside
 		// it.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	#endregion //API Methods

@@ -75,8 +75,7 @@ public class APIListGuildRequesting : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
 	{
 		// Only the "body" object is passed on; the caller reads the request list from it.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	/// <summary>

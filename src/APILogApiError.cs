@@ -28,8 +28,7 @@ public class APILogApiError: APIBase<long> {
 	}
 
 	public override string GetUrl() {
-		string str = SettingHelper.LogRequestErrorApi() + "?" + query;
-		return str;
+		return SettingHelper.LogRequestErrorApi() + "?" + query;
 	}
 
 	/// <summary>

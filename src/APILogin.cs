@@ -26,7 +26,6 @@ public class APILogin : APIBase<Dictionary<string, object>> {
 
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict) {
 		// Returns null when the response has no "body" dictionary.
-		Dictionary<string, object> body = JsonParser.GetDict (dict, "body", null);
-		return body;
+		return JsonParser.GetDict (dict, "body", null);
 	}
 }

@@ -45,8 +45,7 @@ public class APIMultiSearchRoom : APIBase<bool>
         Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
         if (body != null)
         {
-            bool isRoomExtst = JsonParser.GetBool(body, "roomExist", false);
-            return isRoomExtst;
+            return JsonParser.GetBool(body, "roomExist", false);
         }
         return false;
     }

@@ -74,8 +74,7 @@ public class APIOverNewbieRank : APIBase<Dictionary<string, object>>
 	public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
 	{
 		// Only the "body" object is returned; status fields outside it are dropped here.
-		Dictionary<string, object> body = JsonParser.GetDict(dict, "body");
-		return body;
+		return JsonParser.GetDict(dict, "body");
 	}
 
 	#endregion //API Methods

@@ -26,8 +26,7 @@ public class APIProcessDeltaData : APIBase<Dictionary<string, object>>
 
     public override string GetUrl()
     {
-        string url = string.Format(API_PROCESS_DELTA_DATA, SettingHelper.SERVER_URL);
-        return url;
+        return string.Format(API_PROCESS_DELTA_DATA, SettingHelper.SERVER_URL);
     }
 
 

@@ -39,7 +39,6 @@ public class APIQuestHistory : APIBase<Dictionary<string, object>>
     /// </summary>
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        return body;
+        return JsonParser.GetDict(dict, "body", null);
     }
 }

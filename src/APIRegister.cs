@@ -37,7 +37,6 @@ public class APIRegister : APIBase<string>
     public override string PreProcess(Dictionary<string, object> dict)
     {
         Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        string userId = JsonParser.GetString(body, "user_id", string.Empty);
-        return userId;
+        return JsonParser.GetString(body, "user_id", string.Empty);
     }
 }

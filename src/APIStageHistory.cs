@@ -35,7 +35,6 @@ public class APIStageHistory : APIBase<Dictionary<string, object>>
 
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        return body;
+        return JsonParser.GetDict(dict, "body", null);
     }
 }

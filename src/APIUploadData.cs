@@ -33,7 +33,6 @@ public class APIUploadData : APIBase<long>
     {
         // A missing "last_sync_time" gives 0. Note it is read from the top level of the reply, not
         // from "body".
-        long last_sync_time = JsonParser.GetLong(dict, "last_sync_time", 0);
-        return last_sync_time;
+        return JsonParser.GetLong(dict, "last_sync_time", 0);
     }
 }

@@ -35,14 +35,12 @@ public class APIValidateBackup : APIBase<Dictionary<string, object>>
     /// </summary>
     public override Dictionary<string, string> GetHeader()
     {
-        var ret = HeaderHelper.BeforeLogin();
-        return ret;
+        return HeaderHelper.BeforeLogin();
     }
 
 
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        return body;
+        return JsonParser.GetDict(dict, "body", null);
     }
 }

@@ -32,7 +32,6 @@ public class APIVenturer : APIBase<Dictionary<string, object>>
 
     public override Dictionary<string, object> PreProcess(Dictionary<string, object> dict)
     {
-        Dictionary<string, object> body = JsonParser.GetDict(dict, "body", null);
-        return body;
+        return JsonParser.GetDict(dict, "body", null);
     }
 }
