@@ -146,7 +146,7 @@ public class AniGameTitle : MonoBehaviour
 		} else {
 			// A 503 status re-enables tapping without an error dialog; other failures show the API
 			// error, then re-enable tapping.
-			if(apiStatus != 503) {
+			if(apiStatus != GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE) {
 				SceneManager.Instance.ShowApiError(apiStatus,(object[] prms)=> {
 					isCanTap = true;
 				});

@@ -142,7 +142,7 @@ public  class AwakeViewModel: SceneContext {
             return;
         LockTabAwake(true);
 		// Any value other than 1 selects the OTHER tab.
-		AwakeType = awakeType == 1? AwakeType.RARE_GACHA: AwakeType.OTHER;
+		AwakeType = awakeType == (int)AwakeType.RARE_GACHA? AwakeType.RARE_GACHA: AwakeType.OTHER;
         StartCoroutine(ReloadMonsterBox());
     }
 
