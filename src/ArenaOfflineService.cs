@@ -1280,28 +1280,28 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
         if (data != null && data.StatusType == ArenaStatus.RECEIVED_REWARD) {
             var giftService = SF.Get<GiftboxService>();
             var giftList = new List<UserGift>();
-            var data2 = _rewardCrud.FindById(data.RankingRewardId);
-            if (data2 != null) {
+            var rankingReward = _rewardCrud.FindById(data.RankingRewardId);
+            if (rankingReward != null) {
                 giftList.AddRange(
-                    giftService.GameRewardToGift(data2, SourceTypeEnum.ARENA_REWARD, string.Empty, GameDefine.GIFT_ARENA_RANKING_OFFLINE));
+                    giftService.GameRewardToGift(rankingReward, SourceTypeEnum.ARENA_REWARD, string.Empty, GameDefine.GIFT_ARENA_RANKING_OFFLINE));
             }
 
-            var data3 = _rewardCrud.FindById(data.MvpPlayRewardId);
-            if (data3 != null) {
+            var mvpPlayReward = _rewardCrud.FindById(data.MvpPlayRewardId);
+            if (mvpPlayReward != null) {
                 giftList.AddRange(
-                    giftService.GameRewardToGift(data3, SourceTypeEnum.ARENA_MVP_BATTLE_TIMES, string.Empty, data3.Description));
+                    giftService.GameRewardToGift(mvpPlayReward, SourceTypeEnum.ARENA_MVP_BATTLE_TIMES, string.Empty, mvpPlayReward.Description));
             }
 
-            var data4 = _rewardCrud.FindById(data.MvpWinRewardId);
-            if (data4 != null) {
-                giftList.AddRange(giftService.GameRewardToGift(data4, SourceTypeEnum.ARENA_MVP_WIN_TIMES, string.Empty,
-                    data4.Description));
+            var mvpWinReward = _rewardCrud.FindById(data.MvpWinRewardId);
+            if (mvpWinReward != null) {
+                giftList.AddRange(giftService.GameRewardToGift(mvpWinReward, SourceTypeEnum.ARENA_MVP_WIN_TIMES, string.Empty,
+                    mvpWinReward.Description));
             }
 
-            var data5 = _rewardCrud.FindById(data.MvpDamageRewardId);
-            if (data5 != null) {
-                giftList.AddRange(giftService.GameRewardToGift(data5, SourceTypeEnum.ARENA_MVP_MAX_DAMAGE, string.Empty,
-                    data5.Description));
+            var mvpDamageReward = _rewardCrud.FindById(data.MvpDamageRewardId);
+            if (mvpDamageReward != null) {
+                giftList.AddRange(giftService.GameRewardToGift(mvpDamageReward, SourceTypeEnum.ARENA_MVP_MAX_DAMAGE, string.Empty,
+                    mvpDamageReward.Description));
             }
 
             foreach (var gift in giftList) {

@@ -570,23 +570,23 @@ public class AttachPrefab : NcAttachPrefab {
 	private void SetTexture(GameObject instance) {
 
 		//char cha_circle01
-		Transform tran = instance.transform.Find("offset/char");
-		Material material = (tran.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material;
+		Transform charTransform = instance.transform.Find("offset/char");
+		Material charMaterial = (charTransform.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material;
 
-		GameUtil.SetMaterialTexture(material, td);
+		GameUtil.SetMaterialTexture(charMaterial, td);
 
 		//clone_eff 01
-		Transform t = instance.transform.Find("offset/char/clone_eff");
-		if (null != t) {
-			Material material1 = (t.GetComponent(typeof(ParticleSystem)) as ParticleSystem).GetComponent<Renderer>().material;
-			GameUtil.SetMaterialTexture(material1, td);
+		Transform cloneEffTransform = instance.transform.Find("offset/char/clone_eff");
+		if (null != cloneEffTransform) {
+			Material cloneEffMaterial = (cloneEffTransform.GetComponent(typeof(ParticleSystem)) as ParticleSystem).GetComponent<Renderer>().material;
+			GameUtil.SetMaterialTexture(cloneEffMaterial, td);
 		}
 
 		//char char_black_shadow
-		Transform t2 = instance.transform.Find("offset/char/char_black_shadow");
-		if (null != t2) {
-			Material material2 = (t2.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material;
-			GameUtil.SetMaterialTexture(material2, td, "_Mask");
+		Transform shadowTransform = instance.transform.Find("offset/char/char_black_shadow");
+		if (null != shadowTransform) {
+			Material shadowMaterial = (shadowTransform.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material;
+			GameUtil.SetMaterialTexture(shadowMaterial, td, "_Mask");
 		}
 	}
 

@@ -828,8 +828,8 @@ public partial class BattleViewModel : SceneContext
         UserAchievementWrapper userAchievement = achievementService.FindOne();
         // Only characters owned by this user count toward achievements; a maximum is updated only
         // when beaten, and roulette cycles add to the total.
-        List<Character> monsters0 = battleCtr.model.Characters(battleCtr.Mine.team, true, true).Where(s => s.OwnerId == userInfo.Id).ToList();
-        Character maxDamageMonster = monsters0.OrderBy(s => s.HighestDamage).LastOrDefault();
+        List<Character> ownMonsters = battleCtr.model.Characters(battleCtr.Mine.team, true, true).Where(s => s.OwnerId == userInfo.Id).ToList();
+        Character maxDamageMonster = ownMonsters.OrderBy(s => s.HighestDamage).LastOrDefault();
         if (maxDamageMonster != null && userAchievement.MaxDamage < maxDamageMonster.HighestDamage)
         {
             userAchievement.MaxDamage = maxDamageMonster.HighestDamage;
@@ -838,13 +838,13 @@ public partial class BattleViewModel : SceneContext
             userAchievement.AreaName = SF.Get<StageService>().GetArea(battleCtr.model.stage.Id).Title;
         }
 
-        Character feverMonster = monsters0.OrderBy(s => s.HighestFeverHit).LastOrDefault();
+        Character feverMonster = ownMonsters.OrderBy(s => s.HighestFeverHit).LastOrDefault();
         if (feverMonster != null && userAchievement.NumberDriverModeMaxSet < feverMonster.HighestFeverHit)
         {
             userAchievement.NumberDriverModeMaxSet = feverMonster.HighestFeverHit;
         }
 
-        int totalRoullete = monsters0.Sum(s => s.TotalRouletteCycle);
+        int totalRoullete = ownMonsters.Sum(s => s.TotalRouletteCycle);
         userAchievement.TotalRoullete += totalRoullete;
     }
     #region Battle End
