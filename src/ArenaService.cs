@@ -1278,7 +1278,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		if (enemy != null)
 		{
 			var diedCharacterEnemy = enemyCharacters.Where(s => s.hp <= 0).ToList();
-			var item = new GachiResultData()
+			var enemyResult = new GachiResultData()
 			{
 				BoostItem = enemy.BoostItem,
 				MemId = enemy.Id,
@@ -1293,17 +1293,17 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 
 			// Win is 0 for a draw, 1 when this side's team won and 2 otherwise.
 			if (model.ArenaResultType == ArenaResultType.DRAW)
-				item.Win = 0;
+				enemyResult.Win = 0;
 			else
-				item.Win = model.BattleResult.TeamWin == enemy.team ? 1 : 2;
+				enemyResult.Win = model.BattleResult.TeamWin == enemy.team ? 1 : 2;
 
-			pbRequest.Result.Add(item);
+			pbRequest.Result.Add(enemyResult);
 
 			pbRequest.IsBotBattle = enemy.isBot;
 		}
 
 		var deadMonsters = characters.Where(s => s.hp <= 0).ToList();
-		var temp = new GachiResultData()
+		var mineResult = new GachiResultData()
 		{
 			BoostItem = mine.BoostItem,
 			MemId = mine.Id,
@@ -1316,11 +1316,11 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			DiedUserMonsterIds = deadMonsters.Select(s => s.userMonster.Id).ToList()
 		};
 		if (model.ArenaResultType == ArenaResultType.DRAW)
-			temp.Win = 0;
+			mineResult.Win = 0;
 		else
-			temp.Win = model.BattleResult.TeamWin == mine.team ? 1 : 2;
+			mineResult.Win = model.BattleResult.TeamWin == mine.team ? 1 : 2;
 
-		pbRequest.Result.Add(temp);
+		pbRequest.Result.Add(mineResult);
 
 		return pbRequest;
 	}
@@ -1805,25 +1805,25 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 	/// <param name="callBack"></param>
 	private void OnCompleteGetTopAllSeason(Dictionary<string, object> data, Action<List<ArenaRanking>> callBack)
 	{
-		var ret = ArenaRanking.ParseList(data.GetListDict("data"));
-		_topAllSeason = ret;
-		callBack.Invoke(ret);
+		var rankings = ArenaRanking.ParseList(data.GetListDict("data"));
+		_topAllSeason = rankings;
+		callBack.Invoke(rankings);
 	}
 
 	private void OnCompleteGetMvp(Dictionary<string, object> data, Action<List<ArenaRanking>> callBack, string seasonId)
 	{
-		var ret = ArenaRanking.ParseList(data.GetListDict("data"));
+		var rankings = ArenaRanking.ParseList(data.GetListDict("data"));
 		lock (string.Format(LockMvpCache, seasonId))
 		{
 			PreviousTimeCacheRanking = data.GetLong("ranking_time");
-			_mvpSeasonCache[seasonId] = ret;
+			_mvpSeasonCache[seasonId] = rankings;
 		}
-		callBack.Invoke(ret);
+		callBack.Invoke(rankings);
 	}
 
 	private void OnCompleteGetRanking(Dictionary<string, object> data, Action<List<ArenaRanking>> callBack, string seasonId, int fromRank = 0, int toRank = 0)
 	{
-		var ret = ArenaRanking.ParseList(data.GetListDict("data"));
+		var rankings = ArenaRanking.ParseList(data.GetListDict("data"));
 		lock (string.Format(LockRankingCache, seasonId))
 		{
 			// Every ranking response moves the shared refresh time used by the MVP and ranking
@@ -1831,7 +1831,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			PreviousTimeCacheRanking = data.GetLong("ranking_time");
 			if (_rankingSeasonCache.ContainsKey(seasonId))
 			{
-				foreach (var arenaRanking in ret)
+				foreach (var arenaRanking in rankings)
 				{
 					// A rank returned again replaces the cached entry, so the newest data wins.
 					if (_rankingSeasonCache[seasonId].ContainsKey(arenaRanking.ArenaRank))
@@ -1842,7 +1842,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			else
 			{
 				var rankingDict = new SortedDictionary<int, ArenaRanking>();
-				foreach (var arenaRanking in ret)
+				foreach (var arenaRanking in rankings)
 				{
 					// Within a single response the first entry for a rank is kept and any
 					// duplicate is ignored.
