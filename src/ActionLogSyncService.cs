@@ -94,19 +94,19 @@ public class ActionLogSyncService
 
 			bool done = false;
 			Dictionary<string, object> body = null;
-			List<ActionWriter> list = null;
-			CRUD<ActionWriter> c = CRUDFactory.GetCRUDByModel<ActionWriter>();
+			List<ActionWriter> actions = null;
+			CRUD<ActionWriter> actionCrud = CRUDFactory.GetCRUDByModel<ActionWriter>();
 
 			// The rows are read and the body is built off the main thread; the request is sent in
 			// the second callback.
 			ThreadUtil.ForceRun(() =>
 			{
-				list = c.GetListAll();
+				actions = actionCrud.GetListAll();
 
 				var objs = new List<object>();
-				foreach (var p in list)
+				foreach (var action in actions)
 				{
-					objs.Add(p.ToDict());
+					objs.Add(action.ToDict());
 				}
 
 				body = new Dictionary<string, object>
@@ -115,7 +115,7 @@ public class ActionLogSyncService
 				};
 			}, () =>
 			{
-				if (list != null && list.Count > 0)
+				if (actions != null && actions.Count > 0)
 				{
 					var api = new APIUploadActionLog();
 					api.OnComplete = (res) =>
@@ -126,9 +126,9 @@ public class ActionLogSyncService
 							// Only the rows that were sent are deleted, so records added during
 							// the upload stay stored for the next round.
 							StorageHelper.Begin();
-							foreach (var p in list)
+							foreach (var action in actions)
 							{
-								c.Delete(p);
+								actionCrud.Delete(action);
 							}
 							StorageHelper.Commit();
 							Logger.LogMe("END SYNC ACTION LOG time: " + body.ToString());
