@@ -923,12 +923,12 @@ public class AreaService : DomainService<UserArea>, IService {
             if (CheckNextTime > 0) {
                 time = time.AddDays(1d);
             }
-            // x counts the slots left before wrapping. For example, with 3 slots, a start at index
-            // 1 and i = 2: x = 0, so dayAdd = 0/3 + 1 = 1. At i = 5: x = -3, so dayAdd = 2.
-            var x = listTimes.Count - currentIndex - i;
+            // slotsLeft counts the slots left before wrapping. For example, with 3 slots, a start at index
+            // 1 and i = 2: slotsLeft = 0, so dayAdd = 0/3 + 1 = 1. At i = 5: slotsLeft = -3, so dayAdd = 2.
+            var slotsLeft = listTimes.Count - currentIndex - i;
             var dayAdd = 0;
-            if (x <= 0) {
-                dayAdd = (x * -1 / listTimes.Count) + 1;
+            if (slotsLeft <= 0) {
+                dayAdd = (slotsLeft * -1 / listTimes.Count) + 1;
             }
             time = time.AddDays(dayAdd);
             string value = string.Format(GameDefine.TIME_PVP_NOTIFY, string.Format("{0:00}", time.Month),

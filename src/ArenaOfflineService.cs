@@ -869,13 +869,13 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
             if (idx < list.Count && idx >= 0) {
                 for (var i = 0; i < 5; i++) {
                     var curTime = TimeHelper.GetJPTime();
-                    // temp is the number of windows left today after this one. Once it goes to
+                    // windowsLeft is the number of windows left today after this one. Once it goes to
                     // zero or below, the day offset grows by one for each full cycle. For example,
-                    // with 3 windows, start index 2 and i 1, temp is 0, so day is 1.
-                    var temp = list.Count - currentIdx - i;
+                    // with 3 windows, start index 2 and i 1, windowsLeft is 0, so day is 1.
+                    var windowsLeft = list.Count - currentIdx - i;
                     var day = 0;
-                    if (temp <= 0) {
-                        day = (temp * -1) / list.Count + 1;
+                    if (windowsLeft <= 0) {
+                        day = (windowsLeft * -1) / list.Count + 1;
                     }
 
                     curTime = curTime.AddDays(day);

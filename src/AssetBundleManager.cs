@@ -690,8 +690,8 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 		// fresh load.
 		if(dictGachaSkeleton.ContainsKey(resourceId))
 		{
-			SkeletonDataAsset temp;
-			if(dictGachaSkeleton.TryGetValue(resourceId,out temp) && temp != null)
+			SkeletonDataAsset cached;
+			if(dictGachaSkeleton.TryGetValue(resourceId,out cached) && cached != null)
 			{
 				ActionUtils.Exec(callBack, dictGachaSkeleton[resourceId]);
 				return;
