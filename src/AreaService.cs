@@ -63,8 +63,8 @@ public class AreaService : DomainService<UserArea>, IService {
         //Không cần tính hết tiến độ nên để ngoài StorageHelper
         ThreadUtil.Run(() => {
             StageService stageService = SF.Get<StageService>();
-            foreach (UserArea item in userAreaList) {
-                stageService.UpdateUserStage(item.MasterArea);
+            foreach (UserArea userArea in userAreaList) {
+                stageService.UpdateUserStage(userArea.MasterArea);
             }
         });
         if (isPreloadHelper) {
@@ -116,9 +116,9 @@ public class AreaService : DomainService<UserArea>, IService {
 
     IEnumerator UnlockGoolePlayAchivement() {
         IEnumerable<UserArea> completedAreas = GetAllList().Where(s => s.StatusType == QuestStatusTypeEnum.COMPLETED);
-        foreach (UserArea item in completedAreas) {
-            if (item != null && !string.IsNullOrEmpty(item.Id)) {
-                GooglePlayGamesManager.Instance.UnlockAchievement(item.Id);
+        foreach (UserArea userArea in completedAreas) {
+            if (userArea != null && !string.IsNullOrEmpty(userArea.Id)) {
+                GooglePlayGamesManager.Instance.UnlockAchievement(userArea.Id);
             }
         }
         yield return null;
@@ -150,8 +150,8 @@ public class AreaService : DomainService<UserArea>, IService {
 
     public void UpdateListArea(List<UserArea> listArea) {
         StorageHelper.Begin();
-        foreach (UserArea item in listArea) {
-            Update(item);
+        foreach (UserArea userArea in listArea) {
+            Update(userArea);
         }
         StorageHelper.Commit();
     }
@@ -321,8 +321,8 @@ public class AreaService : DomainService<UserArea>, IService {
     public void ExpireAreaTicket(string ticketId) {
         IEnumerable<UserArea> userAreaList = GetAllList().Where(a => (a.MasterArea.AreaType == AreaTypeEnum.EVENT || a.MasterArea.AreaType == AreaTypeEnum.TICKET || a.MasterArea.AreaType == AreaTypeEnum.MATERIAL) && a.MasterArea.TicketId == ticketId && !a.IsActiveTicketArea);
         StorageHelper.Begin();
-        foreach (UserArea item in userAreaList) {
-            ActiveArea(item.Id, false);
+        foreach (UserArea userArea in userAreaList) {
+            ActiveArea(userArea.Id, false);
         }
         StorageHelper.Commit();
     }
@@ -489,19 +489,19 @@ public class AreaService : DomainService<UserArea>, IService {
                     //Tìm những quest mở khóa được từ khi complete area
                     IEnumerable<UserArea> wAreasInAreaCondition = GetAllList().Where(a => a.MasterArea.AreaConditionList.Select(c => c.Id).Contains(areaId));
                     bool isShowArea = false;
-                    foreach (UserArea item in wAreasInAreaCondition) {
-                        if (item.MasterArea.AreaType == AreaTypeEnum.NORMAL && ValidateArea(item.Id).result == BusinessResult.SUCCESS) {
-                            stageService.UpdateUserStage(item.MasterArea);
+                    foreach (UserArea userArea in wAreasInAreaCondition) {
+                        if (userArea.MasterArea.AreaType == AreaTypeEnum.NORMAL && ValidateArea(userArea.Id).result == BusinessResult.SUCCESS) {
+                            stageService.UpdateUserStage(userArea.MasterArea);
                             if (!isShowArea) {
-                                SF.Get<UserPreferenceService>().SetString(GameDefine.AREA_NEW_RELEASE_ID, item.Id);
+                                SF.Get<UserPreferenceService>().SetString(GameDefine.AREA_NEW_RELEASE_ID, userArea.Id);
                                 isShowArea = true;
                             }
                         }
                     }
                     List<UserArea> lstNextAreaNew = GetListNormalAreaFuture();
-                    foreach (UserArea item in lstNextAreaNew) {
-                        if (!lstNextAreaOld.Contains(item)) {
-                            SF.Get<UserPreferenceService>().SetString(GameDefine.AREA_NEW_ADD_IN_LIST_ID, item.Id);
+                    foreach (UserArea userArea in lstNextAreaNew) {
+                        if (!lstNextAreaOld.Contains(userArea)) {
+                            SF.Get<UserPreferenceService>().SetString(GameDefine.AREA_NEW_ADD_IN_LIST_ID, userArea.Id);
                             break;
                         }
                     }
@@ -817,11 +817,11 @@ public class AreaService : DomainService<UserArea>, IService {
     public Dictionary<UserArea, long> GetListPushEvent() {
         Dictionary<UserArea, long> listPush = new Dictionary<UserArea, long>();
         List<UserArea> userAreas = GetListFutureEvent();
-        foreach (UserArea item in userAreas) {
+        foreach (UserArea userArea in userAreas) {
             // Timestamps are in milliseconds, so dividing by 1000 gives the seconds until the next
             // scheduled start.
-            long totalNotify = item.GetNearestFutureSchedule.Key - TimeHelper.CurrentTimeStamp();
-            listPush.Add(item, totalNotify / 1000);
+            long totalNotify = userArea.GetNearestFutureSchedule.Key - TimeHelper.CurrentTimeStamp();
+            listPush.Add(userArea, totalNotify / 1000);
         }
         return listPush;
     }
@@ -834,10 +834,10 @@ public class AreaService : DomainService<UserArea>, IService {
         IEnumerable<MasterGuerrillaQuest> lstQuest = guerrillaCrud.GetListAll().Where(a => userInfo.GroupTypeList.Contains(a.GroupType)
                                                                                      && TimeHelper.InDayOfWeek(a.DayOfWeekTypeList, DayOfWeekTypeEnum.NONE)
                                                                                      && TimeSpan.Parse(a.StartTime).TotalSeconds > current);
-        foreach (MasterGuerrillaQuest item in lstQuest) {
+        foreach (MasterGuerrillaQuest quest in lstQuest) {
             // Seconds remaining, e.g. a 21:00 start (75600 s) at 20:30 (73800 s) gives 1800.
-            long minPush = (long)(TimeSpan.Parse(item.StartTime).TotalSeconds - current);
-            listQuest.Add(item, minPush);
+            long minPush = (long)(TimeSpan.Parse(quest.StartTime).TotalSeconds - current);
+            listQuest.Add(quest, minPush);
         }
         return listQuest;
     }
@@ -1011,15 +1011,15 @@ public class AreaService : DomainService<UserArea>, IService {
         Dictionary<int, UserArea> lstArea = new Dictionary<int, UserArea>();
         List<string> monsterExist = new List<string>();
         StageService stageService = SF.Get<StageService>();
-        foreach (UserArea item in listArea) {
+        foreach (UserArea userArea in listArea) {
             // A special area anywhere in the list is returned at once, overriding every team-based
             // match.
-            if (item.MasterArea.AreaType == AreaTypeEnum.SPECIAL) {
-                return item;
+            if (userArea.MasterArea.AreaType == AreaTypeEnum.SPECIAL) {
+                return userArea;
             }
-            if (item.StatusType != QuestStatusTypeEnum.NEW && !item.IsLocked) {
+            if (userArea.StatusType != QuestStatusTypeEnum.NEW && !userArea.IsLocked) {
                 monsterExist.Clear();
-                foreach (ItemHintMonster itemHintMonster in item.MasterArea.MonsterList) {
+                foreach (ItemHintMonster itemHintMonster in userArea.MasterArea.MonsterList) {
                     for (int j = 0; j < monsterIdList.Count; j++) {
                         if (itemHintMonster.Id == monsterIdList[j]) {
                             monsterExist.Add(itemHintMonster.Id);
@@ -1027,7 +1027,7 @@ public class AreaService : DomainService<UserArea>, IService {
                     }
                 }
                 if (monsterExist.Count > 0) {
-                    List<string> stageIds = item.MasterArea.StageIds;
+                    List<string> stageIds = userArea.MasterArea.StageIds;
                     for (int i = 0; i < stageIds.Count; i++) {
                         MasterStage masterStage = stageService.FindMasterStage(stageIds[i]);
                         if (masterStage != null) {
@@ -1040,10 +1040,10 @@ public class AreaService : DomainService<UserArea>, IService {
                                             // index.
                                             if (k == 0) {
                                                 AreaRecommendState = 1;
-                                                return item;
+                                                return userArea;
                                             } else {
                                                 if (!lstArea.ContainsKey(k)) {
-                                                    lstArea.Add(k, item);
+                                                    lstArea.Add(k, userArea);
                                                 }
                                             }
                                         }
