@@ -271,11 +271,11 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 						var isHasNewReward = false;
 						var newReward = pointReward.PointRewardList
 							.Where(s => s.Num > userSeason.LastPointReward && s.Num <= userSeason.ArenaPoint).ToList();
-						foreach (var item in newReward)
+						foreach (var reward in newReward)
 						{
-							if (userSeason.PointRewardList.All(s => s.Num != item.Num))
+							if (userSeason.PointRewardList.All(s => s.Num != reward.Num))
 							{
-								userSeason.PointRewardList.Add(item);
+								userSeason.PointRewardList.Add(reward);
 								isHasNewReward = true;
 							}
 						}
@@ -604,12 +604,12 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		var listSeason = _seasonCrud.GetListAll();
 		MasterArenaSeason lastSeason = null;
 		long endSeason = 0;
-		foreach (var item in listSeason)
+		foreach (var season in listSeason)
 		{
-			if (item.EndSeasonDate > endSeason)
+			if (season.EndSeasonDate > endSeason)
 			{
-				endSeason = item.EndSeasonDate;
-				lastSeason = item;
+				endSeason = season.EndSeasonDate;
+				lastSeason = season;
 			}
 		}
 		return lastSeason;
@@ -1164,9 +1164,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			if (mvpDamageReward != null)
 				listRewards.AddRange(giftBoxService.GameRewardToGift(mvpDamageReward, SourceTypeEnum.ARENA_MVP_MAX_DAMAGE, string.Empty,
 					mvpDamageReward.Description));
-			foreach (var item in listRewards)
+			foreach (var gift in listRewards)
 			{
-				giftBoxService.SendGift(item);
+				giftBoxService.SendGift(gift);
 			}
 			userSeason.StatusType = ArenaStatus.DONE;
 			crud.Update(userSeason);
@@ -2259,16 +2259,16 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		// Boost items still waiting in finished missions or in the gift box are collected first,
 		// so they are included in the conversion.
 		var userMissions = missionService.FindUserMissions().Where(s => s.StatusType == MissionStatusTypeEnum.COMPLETED || s.StatusType == MissionStatusTypeEnum.EXPIRED || s.StatusType == MissionStatusTypeEnum.PRECOMPLETED).ToList();
-		foreach (var item in userMissions)
+		foreach (var userMission in userMissions)
 		{
-			if (item.MasterGameReward != null && item.MasterGameReward.ArenaBoostItem > 0)
-				missionService.ReceiveReward(item.Id, false);
+			if (userMission.MasterGameReward != null && userMission.MasterGameReward.ArenaBoostItem > 0)
+				missionService.ReceiveReward(userMission.Id, false);
 		}
 		var giftService = SF.Get<GiftboxService>();
 		var boostArena = giftService.GetListGift().Where(s => s.PresentType == RewardTypeEnum.ARENA_BOOST_ITEM).ToList();
-		foreach (var item in boostArena)
+		foreach (var gift in boostArena)
 		{
-			giftService.ReceiveGift(item.Id);
+			giftService.ReceiveGift(gift.Id);
 		}
 
 		var userInfo = _userInfoCrud.FindOne();
@@ -2362,11 +2362,11 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 				// nothing new qualifies.
 				var newReward = seasonPointReward.PointRewardList
 									.Where(s => s.Num > cache.LastPointReward && s.Num <= cache.ArenaPoint).ToList();
-				foreach (var item in newReward)
+				foreach (var reward in newReward)
 				{
-					if (cache.PointRewardList.All(s => s.Num != item.Num))
+					if (cache.PointRewardList.All(s => s.Num != reward.Num))
 					{
-						cache.PointRewardList.Add(item);
+						cache.PointRewardList.Add(reward);
 					}
 				}
 				cache.LastPointReward = cache.ArenaPoint;
@@ -2391,17 +2391,17 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 	{
 		var list = CRUDFactory.GetCRUDByModel<MasterArenaSeason>().GetListAll();
 		var now = TimeHelper.CurrentTimeStamp();
-		foreach (var item in list)
+		foreach (var season in list)
 		{
 			// Within a season: before EndDate is battle time, before SendRewardDate is statistic
 			// time, and after that reward time.
-			if (item.StartDate < now && now < item.EndSeasonDate)
+			if (season.StartDate < now && now < season.EndSeasonDate)
 			{
-				if (now < item.EndDate)
+				if (now < season.EndDate)
 				{
 					return ArenaSeasonTime.BATTLE_TIME;
 				}
-				else if (now < item.SendRewardDate)
+				else if (now < season.SendRewardDate)
 				{
 					return ArenaSeasonTime.STATISTIC_TIME;
 				}
@@ -2486,21 +2486,21 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					var classReward = _arenaClassCrud.FindById(masterSeason.ClassRewardId);
 					if (classReward != null)
 					{
-						foreach (var item in classReward.ClassRewardList)
+						foreach (var arenaClassReward in classReward.ClassRewardList)
 						{
-							if (item.ClassType == classType)
+							if (arenaClassReward.ClassType == classType)
 							{
-								_iconClassCache[seasonId][classType] = item.IconId;
+								_iconClassCache[seasonId][classType] = arenaClassReward.IconId;
 								break;
 							}
 						}
 
 						// A match in MainClassRewardList replaces one found in ClassRewardList.
-						foreach (var item in classReward.MainClassRewardList)
+						foreach (var arenaClassReward in classReward.MainClassRewardList)
 						{
-							if (item.ClassType == classType)
+							if (arenaClassReward.ClassType == classType)
 							{
-								_iconClassCache[seasonId][classType] = item.IconId;
+								_iconClassCache[seasonId][classType] = arenaClassReward.IconId;
 								break;
 							}
 						}
@@ -2574,9 +2574,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			// the start day.
 			while (timeX < seasonData.EndDate)
 			{
-				foreach (var item in lstPvpTime)
+				foreach (var pvpTime in lstPvpTime)
 				{
-					timeX = dayStart + (long)TimeSpan.Parse(item.StartTime).TotalMilliseconds;
+					timeX = dayStart + (long)TimeSpan.Parse(pvpTime.StartTime).TotalMilliseconds;
 					if (timeX > currentTime && timeX < seasonData.EndDate)
 					{
 						result.Add(timeX);
@@ -2671,12 +2671,12 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			if (masterArenaSeason.ListMasterArenaConditionForbid != null)
 			{
 				// A monster that matches any forbid condition makes the team invalid.
-				foreach (var it in userMonsterList)
+				foreach (var userMonster in userMonsterList)
 				{
-					if (it!=null)
+					if (userMonster!=null)
 						foreach (var masterArenaConditionForid in masterArenaSeason.ListMasterArenaConditionForbid)
 						{
-							bool resultCheck = isUserRequireValid(it, masterArenaConditionForid);
+							bool resultCheck = isUserRequireValid(userMonster, masterArenaConditionForid);
 							//nếu kiểm tra được đối tượng vi phạm luật
 							if (resultCheck)
 							{
@@ -2691,9 +2691,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 				{
 					var count = 0;
 					//kiểm tra số đếm đáp ứng đủ điều kiện.
-					foreach (var it in userMonsterList)
+					foreach (var userMonster in userMonsterList)
 					{
-						if (isUserRequireValid(it, masterArenaConditionRequird))
+						if (isUserRequireValid(userMonster, masterArenaConditionRequird))
 						{
 							count++;
 						}
