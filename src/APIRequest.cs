@@ -133,8 +133,8 @@ public class HTTPRequest : APIRequest {
 		// The file is always sent under the form field "userdb".
 		form.AddBinaryData ("userdb", fileData);
 		if (paramaters != null) {
-			foreach (var item in paramaters) {
-				form.AddField (item.Key, item.Value.ToString ());
+			foreach (var param in paramaters) {
+				form.AddField (param.Key, param.Value.ToString ());
 			}
 		}
 
@@ -142,10 +142,10 @@ public class HTTPRequest : APIRequest {
 		
 		// Form headers such as the multipart content type win over caller headers with the same
 		// key.
-		foreach (var item in headers)
+		foreach (var header in headers)
 		{
-			if (!formHeader.ContainsKey(item.Key))
-				formHeader.Add(item.Key, item.Value);
+			if (!formHeader.ContainsKey(header.Key))
+				formHeader.Add(header.Key, header.Value);
 		}
 
 		var www = new WWW (url, form.data, formHeader);

@@ -92,9 +92,9 @@ public class ActionWriterCrud : CRUD<ActionWriter>
     /// </summary>
     public override void DeleteList(List<string> list, CRUDActionResult result = null)
     {
-        foreach (var item in list)
+        foreach (var id in list)
         {
-            Delete(item, null, result);
+            Delete(id, null, result);
         }
     }
 

@@ -530,13 +530,13 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 		// Keys are collected first because removing entries while enumerating dictCacheSkeleton
 		// would throw.
 		List<string> listCacheUnused = new List<string> ();
-		foreach (var item in dictCacheSkeleton) {
-			if (!listUsedSkeletons.Contains(item.Key)) {
-				listCacheUnused.Add (item.Key);
+		foreach (var cacheEntry in dictCacheSkeleton) {
+			if (!listUsedSkeletons.Contains(cacheEntry.Key)) {
+				listCacheUnused.Add (cacheEntry.Key);
 			}
 		}
-		foreach (var item in listCacheUnused) {
-			DestroySkeleton (item);
+		foreach (var resourceId in listCacheUnused) {
+			DestroySkeleton (resourceId);
 		}
 	}
 

@@ -134,9 +134,9 @@ public class AttachPrefab : NcAttachPrefab {
 				// Each entry's texture is also overwritten with this.texture.
 				if(textureData != null) {
 					var indexCounter = 0;
-					foreach(var item in changeTextures) {
-						item.texture = this.texture;
-						var rd = GetMeshRendererByName(gameObject, item.name);
+					foreach(var changeTexture in changeTextures) {
+						changeTexture.texture = this.texture;
+						var rd = GetMeshRendererByName(gameObject, changeTexture.name);
 						if (rd != null) {
 							GameUtil.SetMaterialTexture(rd.material, textureData[indexCounter]);
 						}
@@ -393,8 +393,8 @@ public class AttachPrefab : NcAttachPrefab {
 			return;
 		}
 		if (null == m_CreateGameObjects) return;
-		foreach (var item in m_CreateGameObjects) {
-			GameUtil.DestroyObj(item);
+		foreach (var createdObject in m_CreateGameObjects) {
+			GameUtil.DestroyObj(createdObject);
 		}
 		ResetObjectIns();
 	}

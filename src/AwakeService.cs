@@ -763,16 +763,16 @@ public class AwakeService : DomainService<AppData.UserMonster>, BriteLix.IServic
         long timeOther = SF.Get<UserPreferenceService>().GetLong(GameDefine.NEW_MONSTER_AWAKE_OTHER);
         StorageHelper.Begin(true);
         var listUserMonsterRare = SF.Get<MonsterService>().GetAllMonsterAwake(AwakeType.RARE_GACHA);
-        foreach (var item in listUserMonsterRare)
+        foreach (var userMonster in listUserMonsterRare)
         {
-            if (CheckConditionAwakeMonster(item, AwakeType.RARE_GACHA) == ValidateAwake.Success)
+            if (CheckConditionAwakeMonster(userMonster, AwakeType.RARE_GACHA) == ValidateAwake.Success)
             {
-                if (item.NewAwakeTime == 0)
+                if (userMonster.NewAwakeTime == 0)
                 {
-                    item.NewAwakeTime = TimeHelper.CurrentTimeStamp();
-                    SF.Get<MonsterService>().Update(item,false);
+                    userMonster.NewAwakeTime = TimeHelper.CurrentTimeStamp();
+                    SF.Get<MonsterService>().Update(userMonster,false);
                 }
-                if (item.NewAwakeTime > timeRare)
+                if (userMonster.NewAwakeTime > timeRare)
                 {
                     // Show New Icon
                     isShowCheckNew = true;
@@ -780,24 +780,24 @@ public class AwakeService : DomainService<AppData.UserMonster>, BriteLix.IServic
             }
             else
             {
-                if (item.NewAwakeTime != 0)
+                if (userMonster.NewAwakeTime != 0)
                 {
-                    item.NewAwakeTime = 0;
-                    SF.Get<MonsterService>().Update(item, false);
+                    userMonster.NewAwakeTime = 0;
+                    SF.Get<MonsterService>().Update(userMonster, false);
                 }
             }
         }
         var listUserMonsterOther = SF.Get<MonsterService>().GetAllMonsterAwake(AwakeType.OTHER);
-        foreach (var item in listUserMonsterOther)
+        foreach (var userMonster in listUserMonsterOther)
         {
-            if (CheckConditionAwakeMonster(item, AwakeType.OTHER) == ValidateAwake.Success)
+            if (CheckConditionAwakeMonster(userMonster, AwakeType.OTHER) == ValidateAwake.Success)
             {
-                if (item.NewAwakeTime == 0)
+                if (userMonster.NewAwakeTime == 0)
                 {
-                    item.NewAwakeTime = TimeHelper.CurrentTimeStamp();
-                    SF.Get<MonsterService>().Update(item, false);
+                    userMonster.NewAwakeTime = TimeHelper.CurrentTimeStamp();
+                    SF.Get<MonsterService>().Update(userMonster, false);
                 }
-                if (item.NewAwakeTime > timeOther)
+                if (userMonster.NewAwakeTime > timeOther)
                 {
                     // Show New Icon
                     isShowCheckNew = true;
@@ -805,10 +805,10 @@ public class AwakeService : DomainService<AppData.UserMonster>, BriteLix.IServic
             }
             else
             {
-                if (item.NewAwakeTime != 0)
+                if (userMonster.NewAwakeTime != 0)
                 {
-                    item.NewAwakeTime = 0;
-                    SF.Get<MonsterService>().Update(item, false);
+                    userMonster.NewAwakeTime = 0;
+                    SF.Get<MonsterService>().Update(userMonster, false);
                 }
             }
         }
