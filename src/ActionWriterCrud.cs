@@ -59,9 +59,9 @@ public class ActionWriterCrud : CRUD<ActionWriter>
     {
         if (dict.ContainsKey(id))
         {
-            var obj = dict[id];
+            var action = dict[id];
             dict.Remove(id);
-            if (isPersistent && obj.IsPersistent)
+            if (isPersistent && action.IsPersistent)
             {
                 if (finishCallback != null)
                 {

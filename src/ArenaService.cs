@@ -1055,9 +1055,9 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					dt = dt.AddDays(tempDay);
 
 					var lstTime = lstPvpTime[count].StartTime.Split(':');
-					var h = PrimitiveHelper.StringToInt(lstTime[0]);
-					var m = PrimitiveHelper.StringToInt(lstTime[1]);
-					var time = new DateTime(dt.Year, dt.Month, dt.Day, h, m, 0);
+					var hour = PrimitiveHelper.StringToInt(lstTime[0]);
+					var minute = PrimitiveHelper.StringToInt(lstTime[1]);
+					var time = new DateTime(dt.Year, dt.Month, dt.Day, hour, minute, 0);
 					// Windows that start after the season's EndDate are left out, so near the end
 					// of a season the list can be shorter than five.
 					if (TimeHelper.ConvertDateTimeToMiliseconds(time) < TimeHelper.ParseJpTimeToLocalTime(currentSeason.EndDate))
@@ -1966,12 +1966,12 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			return;
 		var currentSeason = GetCurrentUserSeason();
 		if (currentSeason == null) return;
-		var dic = userArenaSeasonList.FirstOrDefault(s => s.SeasonId == currentSeason.Id);
-		if (dic == null) return;
+		var ranking = userArenaSeasonList.FirstOrDefault(s => s.SeasonId == currentSeason.Id);
+		if (ranking == null) return;
 		// Seasons that have already been rewarded are not overwritten by ranking data.
 		if (currentSeason.StatusType == ArenaStatus.PROGRESSING)
 		{
-			currentSeason.UpdateData(dic);
+			currentSeason.UpdateData(ranking);
 			crud.Update(currentSeason);
 		}
 	}
@@ -1983,19 +1983,19 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 	{
 		ThreadUtil.Run(() =>
 		{
-			var dic = crud.FindById(seasonId);
-			if (dic == null)
+			var userSeason = crud.FindById(seasonId);
+			if (userSeason == null)
 			{
-				dic = new UserArenaSeason();
-				dic.Id = seasonId;
-				dic.SeasonId = seasonId;
+				userSeason = new UserArenaSeason();
+				userSeason.Id = seasonId;
+				userSeason.SeasonId = seasonId;
 			}
 			// Only a season still in progress takes the server's data; the write runs on a
 			// background thread.
-			if (dic.StatusType == ArenaStatus.PROGRESSING)
+			if (userSeason.StatusType == ArenaStatus.PROGRESSING)
 			{
-				dic.ParseObjectFromServer(serverData, true);
-				crud.Update(dic);
+				userSeason.ParseObjectFromServer(serverData, true);
+				crud.Update(userSeason);
 			}
 		});
 	}

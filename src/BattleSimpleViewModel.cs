@@ -102,13 +102,13 @@ public class BattleSimpleViewModel : SceneContext
             AssetBundleManager.Instance.LoadSkeleton("241",
             delegate(SkeletonDataAsset dataAsset)
             {
-                float a = 0;
+                float appearDelay = 0;
                 foreach (var enemy in Battle.GameController.Instance.enemies)
                 {
                     // Staggers entry: first enemy appears at 1.0, next at 1.1, and so on.
-                    a += 0.1f;
+                    appearDelay += 0.1f;
                     enemy.Setup(dataAsset, null, null, null, null);
-                    enemy.Appear(0.9f+ a, true, true);
+                    enemy.Appear(0.9f+ appearDelay, true, true);
                 }
 
                 ShowPower();
