@@ -111,8 +111,7 @@ public class HTTPRequest : APIRequest {
 
 			int code;
 			var status = r.Match(headers["STATUS"]).Value;
-			var success = int.TryParse(status, out code);
-			if (!success) break;
+			if (!int.TryParse(status, out code)) break;
 			// Codes missing from Error, along with missing or unreadable headers, are reported as
 			// CONNECTION.
 			if (!Enum.IsDefined(typeof(Error), code)) break;

@@ -81,8 +81,7 @@ public class ActionLogSyncService
 		Logger.Log("SessionId: " + (string.IsNullOrEmpty(HeaderHelper.SessionId) ? "empty" : "set"));
 		// A missing token or session, or too many failures, ends the attempt at once without
 		// calling onComplete.
-		bool isTokensEmpty = string.IsNullOrEmpty(HeaderHelper.Token) || string.IsNullOrEmpty(HeaderHelper.SessionId) || _retry > MAX_RETRY;
-		if (isTokensEmpty)
+		if (string.IsNullOrEmpty(HeaderHelper.Token) || string.IsNullOrEmpty(HeaderHelper.SessionId) || _retry > MAX_RETRY)
 		{
 			Logger.Log("Cancel call action log");
 			yield break;

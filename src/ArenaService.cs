@@ -2676,9 +2676,8 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					if (userMonster!=null)
 						foreach (var masterArenaConditionForid in masterArenaSeason.ListMasterArenaConditionForbid)
 						{
-							bool resultCheck = isUserRequireValid(userMonster, masterArenaConditionForid);
 							//nếu kiểm tra được đối tượng vi phạm luật
-							if (resultCheck)
+							if (isUserRequireValid(userMonster, masterArenaConditionForid))
 							{
 								return false;
 							}
