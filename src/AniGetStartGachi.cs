@@ -315,12 +315,12 @@ public class AniGetStartGachi : MonoBehaviour
         {
             extraStar--;
         }
-        Dictionary<int, int> dic = CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne().GachiLevelStar;
+        Dictionary<int, int> levelStars = CRUDFactory.GetCRUDByModel<MasterAppSetting>().FindOne().GachiLevelStar;
         int remainder = 0;
         // The setting lookup is skipped at rank 25 and above, where remainder stays 0.
         if (rank < 25)
         {
-            remainder = dic[rank];
+            remainder = levelStars[rank];
         }
         // Converts the total star count into stars held within the current rank.
         int ownStar = oldStar - remainder;

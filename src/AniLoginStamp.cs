@@ -409,21 +409,21 @@ public class AniLoginStamp : MonoBehaviour
 		int nextDay = currentDay + 1;
 		if (nextDay <= listGameReward.Count - 1)
 		{
-			var item = listItem[calculateIdx(nextDay)];
-			MainThumb.sprite = item.ThumbIcon.sprite;
-			desc.text = item.description;
+			var nextDayItem = listItem[calculateIdx(nextDay)];
+			MainThumb.sprite = nextDayItem.ThumbIcon.sprite;
+			desc.text = nextDayItem.description;
 			if (aniTextEff.isInitialized)
 			{
 				aniTextEff.SetTrigger("NEXT");
 			}
 			// The skill frame appears only for skill items without a globalID that show a count,
 			// i.e. single-kind rewards.
-			if (string.IsNullOrEmpty(item.globalID))
+			if (string.IsNullOrEmpty(nextDayItem.globalID))
 			{
-				if (item.masterSkill != null && !string.IsNullOrEmpty(item.numOfItem))
+				if (nextDayItem.masterSkill != null && !string.IsNullOrEmpty(nextDayItem.numOfItem))
 				{
 					frameSkill.SetActive(true);
-					frameSkill.GetComponent<BindingContext>().DataInstance = item.masterSkill;
+					frameSkill.GetComponent<BindingContext>().DataInstance = nextDayItem.masterSkill;
 				}
 				else
 				{
@@ -435,7 +435,7 @@ public class AniLoginStamp : MonoBehaviour
 				frameSkill.SetActive(false);
 			}
 			yield return new WaitForSeconds(1f);
-			item.OnNextDay();
+			nextDayItem.OnNextDay();
 		}
 		// The button is enabled even when there is no next day.
 		if (actionButton != null)

@@ -638,13 +638,13 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 			Debug.LogError("Complete");
 		};
 		// The timeout fires after 5 s unless the wait on isLoadDone finishes first and aborts it.
-		Run r = Run.After(5, () => {
+		Run timeout = Run.After(5, () => {
 			Run.ShowMsgError("Battle", "ShowSkillEffect LoadResources TimeOut");
 			ActionUtils.Exec(loadComplete);
 			loadComplete = null;
 		});
 		StartCoroutine(load(()=>{
-			RunUtils.AbortSafe(r);
+			RunUtils.AbortSafe(timeout);
 			ActionUtils.Exec(loadComplete);
 		}));
 	}

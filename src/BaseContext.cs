@@ -484,9 +484,9 @@ public class BaseContext : CommonBehaviour
             // halfway; the last value is then set exactly to toAlpha.
             while (timeCount < transitionTime)
             {
-                Color col = SceneManager.Instance.ScreenFaderImg.color;
-                col.a = Mathf.Lerp(fromAlpha, toAlpha, timeCount / transitionTime);
-                SceneManager.Instance.ScreenFaderImg.color = col;
+                Color faderColor = SceneManager.Instance.ScreenFaderImg.color;
+                faderColor.a = Mathf.Lerp(fromAlpha, toAlpha, timeCount / transitionTime);
+                SceneManager.Instance.ScreenFaderImg.color = faderColor;
                 timeCount += Time.deltaTime;
                 yield return null;
             }
