@@ -101,13 +101,13 @@ public class AniGetStartGachi : MonoBehaviour
         {
             for (int i = 0; i < _curStar; i++)
             {
-                GameObject go = (GameObject)Instantiate(starPrefab);
-                go.SetActive(true);
-                go.transform.SetParent(starsHolder.transform);
-                go.transform.localPosition = Vector3.zero;
-                go.transform.localScale = Vector3.one;
-                _listStarsGO.Insert(i, go);
-                _listStarsAnim.Insert(i, go.GetComponent<Animator>());
+                GameObject star = Instantiate(starPrefab);
+                star.SetActive(true);
+                star.transform.SetParent(starsHolder.transform);
+                star.transform.localPosition = Vector3.zero;
+                star.transform.localScale = Vector3.one;
+                _listStarsGO.Insert(i, star);
+                _listStarsAnim.Insert(i, star.GetComponent<Animator>());
             }
             OnSetText(rankLabel, _rank.ToString());
         }

@@ -117,7 +117,7 @@ public class AniLoginStamp : MonoBehaviour
 			aniTextEff.SetTrigger("SHOW");
 		}
 		PlaySFX(sfxFlare, false, 0.5f);
-		GameObject goEff = (GameObject)UnityEngine.Object.Instantiate(FlareEffect);
+		GameObject goEff = UnityEngine.Object.Instantiate(FlareEffect);
 		goEff.transform.localPosition = new Vector3(1.2f, -1.13f, 0f);
 		goEff.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
 		goEff.SetActive(true);

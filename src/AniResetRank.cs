@@ -114,13 +114,13 @@ public class AniResetRank : MonoBehaviour
 		{
 			for (int i = 0; i < curStar; i++)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(starPrefab);
-				gameObject.SetActive(true);
-				gameObject.transform.SetParent(starsHolder.transform);
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localScale = Vector3.one;
-				_listStarsGO.Insert(i, gameObject);
-				_listStarsAnim.Insert(i, gameObject.GetComponent<Animator>());
+				GameObject star = UnityEngine.Object.Instantiate(starPrefab);
+				star.SetActive(true);
+				star.transform.SetParent(starsHolder.transform);
+				star.transform.localPosition = Vector3.zero;
+				star.transform.localScale = Vector3.one;
+				_listStarsGO.Insert(i, star);
+				_listStarsAnim.Insert(i, star.GetComponent<Animator>());
 			}
 			OnSetText(rankLabel, rank.ToString());
 		}

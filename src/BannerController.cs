@@ -308,7 +308,7 @@ public class BannerController : ModuleContext
 
     public void OnAddDot()
     {
-        GameObject itemDot = Instantiate(dotPrefab) as GameObject;
+        GameObject itemDot = Instantiate(dotPrefab);
         itemDot.transform.SetParent(dotHolder.transform, false);
         itemDot.transform.localScale = Vector3.one;
         itemDot.SetActive(true);
