@@ -1047,12 +1047,12 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					// Day offset example with two windows a day and index 1: i = 0 is today, i = 1
 					// and i = 2 are tomorrow, and i = 3 is the day after.
 					var dayCount = lstPvpTime.Count - index - i;
-					var tempDay = 0;
+					var dayOffset = 0;
 					if (dayCount <= 0)
 					{
-						tempDay = dayCount * -1 / lstPvpTime.Count + 1;
+						dayOffset = dayCount * -1 / lstPvpTime.Count + 1;
 					}
-					dt = dt.AddDays(tempDay);
+					dt = dt.AddDays(dayOffset);
 
 					var lstTime = lstPvpTime[count].StartTime.Split(':');
 					var hour = PrimitiveHelper.StringToInt(lstTime[0]);

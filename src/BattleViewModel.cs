@@ -292,8 +292,8 @@ public partial class BattleViewModel : SceneContext
                     }
                     // The room member list is copied, so later changes to the caller's list do not
                     // reach this screen.
-                    var tmpPlayers = args[5] as List<PlayerDto>;
-                    RoomMembers = new List<PlayerDto>(tmpPlayers);
+                    var roomPlayers = args[5] as List<PlayerDto>;
+                    RoomMembers = new List<PlayerDto>(roomPlayers);
                     if (masterArea != null && masterArea.AreaType == AreaTypeEnum.HEROES_CHALLENGE)
                     {
                         SF.Get<HeroesChallengeService>().UpdateResetDataHeroesChallenge(false, masterArea.Id, RoomMembers);
@@ -303,8 +303,8 @@ public partial class BattleViewModel : SceneContext
                     isMulti = false;
                     isHost = (bool)args[1];
                     UserMonsters = args[2] as Dictionary<UserMonster, string>;
-                    tmpPlayers = args[3] as List<PlayerDto>;
-                    RoomMembers = new List<PlayerDto>(tmpPlayers);
+                    roomPlayers = args[3] as List<PlayerDto>;
+                    RoomMembers = new List<PlayerDto>(roomPlayers);
                     List<UserMonster> notFoundOwner = new List<UserMonster>();
                     Dictionary<PlayerTeam, int> teamCnt = new Dictionary<PlayerTeam, int>();
                     // Each PvP team may field at most three monsters. A fourth or later monster
@@ -312,23 +312,23 @@ public partial class BattleViewModel : SceneContext
                     // room is reported but left in the dictionary.
                     foreach (var monster in UserMonsters)
                     {
-                        PlayerDto plTem = tmpPlayers.FirstOrDefault(m => m.Id.Equals(monster.Value));
-                        if (plTem != null)
+                        PlayerDto ownerPlayer = roomPlayers.FirstOrDefault(m => m.Id.Equals(monster.Value));
+                        if (ownerPlayer != null)
                         {
-                            if (!teamCnt.ContainsKey(plTem.Team))
+                            if (!teamCnt.ContainsKey(ownerPlayer.Team))
                             {
-                                teamCnt.Add(plTem.Team, 0);
+                                teamCnt.Add(ownerPlayer.Team, 0);
                             }
 
-                            if (teamCnt[plTem.Team] >= 3)
+                            if (teamCnt[ownerPlayer.Team] >= 3)
                             {
                                 notFoundOwner.Add(monster.Key);
-                                Run.ShowMsgError("PvP PassParam", string.Format("Team {0} NumMonster > 3", plTem.Team));
+                                Run.ShowMsgError("PvP PassParam", string.Format("Team {0} NumMonster > 3", ownerPlayer.Team));
 
                             }
                             else
                             {
-                                teamCnt[plTem.Team] = teamCnt[plTem.Team] + 1;
+                                teamCnt[ownerPlayer.Team] = teamCnt[ownerPlayer.Team] + 1;
                             }
                         }
                         else
@@ -496,16 +496,16 @@ public partial class BattleViewModel : SceneContext
                 break;
             case BattleType.MULTI:
                 ListMonster.Clear();
-                Dictionary<UserMonster, string> tmpMosters = new Dictionary<UserMonster, string>();
+                Dictionary<UserMonster, string> monsterOwners = new Dictionary<UserMonster, string>();
                 UserMonsters = SortMonster(UserMonsters);
                 foreach (KeyValuePair<UserMonster, string> monster in UserMonsters)
                 {
                     // Co-op owner values are rewritten from a bare player id to "id/id", so that
                     // the split on '/' in StageClear finds the player in index 1.
                     string owner = string.Format("{0}/{1}", monster.Value, monster.Value);
-                    tmpMosters.Add(monster.Key, owner);
+                    monsterOwners.Add(monster.Key, owner);
                 }
-                UserMonsters = tmpMosters;
+                UserMonsters = monsterOwners;
                 // Only the host fills the monster and wave lists; guests get them from the host
                 // through the battle controller.
                 if (isHost)
@@ -520,13 +520,13 @@ public partial class BattleViewModel : SceneContext
                 });
                 break;
             case BattleType.PVP:
-                Dictionary<UserMonster, string> tmpMostersPvp = new Dictionary<UserMonster, string>();
+                Dictionary<UserMonster, string> monsterOwnersPvp = new Dictionary<UserMonster, string>();
                 foreach (KeyValuePair<UserMonster, string> monster in UserMonsters)
                 {
                     string owner = string.Format("{0}/{1}", monster.Value, monster.Value);
-                    tmpMostersPvp.Add(monster.Key, owner);
+                    monsterOwnersPvp.Add(monster.Key, owner);
                 }
-                UserMonsters = tmpMostersPvp;
+                UserMonsters = monsterOwnersPvp;
                 if (isHost)
                 {
                     ListMonster.Clear();
@@ -582,14 +582,14 @@ public partial class BattleViewModel : SceneContext
                 // as StageClear treat it as co-op.
                 BattleInfo = BattleType.MULTI;
                 ListMonster.Clear();
-                Dictionary<UserMonster, string> tmpMostersBot = new Dictionary<UserMonster, string>();
+                Dictionary<UserMonster, string> monsterOwnersBot = new Dictionary<UserMonster, string>();
                 UserMonsters = SortMonster(UserMonsters);
                 foreach (KeyValuePair<UserMonster, string> monster in UserMonsters)
                 {
                     string owner = string.Format("{0}/{1}", monster.Value, monster.Value);
-                    tmpMostersBot.Add(monster.Key, owner);
+                    monsterOwnersBot.Add(monster.Key, owner);
                 }
-                UserMonsters = tmpMostersBot;
+                UserMonsters = monsterOwnersBot;
                 if (isHost)
                 {
                     ListMonster.AddRange(UserMonsters.Keys.ToList());
