@@ -34,11 +34,11 @@ public class AchievementService : DomainService<UserAchievement>
 
         foreach (var group in monsterGroup)
         {
-            UserMonsterCollection umc = userMonsterCollectionService.FindById(group.Key);
-            if (umc != null)
+            UserMonsterCollection monsterCollection = userMonsterCollectionService.FindById(group.Key);
+            if (monsterCollection != null)
             {
-                umc.UsedTimes += group.Count();
-                CrudMonsterCollection.Update(umc);
+                monsterCollection.UsedTimes += group.Count();
+                CrudMonsterCollection.Update(monsterCollection);
             }
         }
 

@@ -31,11 +31,11 @@ public class AniDropItem : MonoBehaviour
     {
         OnMoveItem(base.gameObject);
 
-        GameObject par = GameObject.Instantiate(particle);
-        par.transform.SetParent(this.transform);
-        par.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
-        par.transform.localPosition = Vector3.zero;
-        par.SetActive(true);
+        GameObject particleObject = GameObject.Instantiate(particle);
+        particleObject.transform.SetParent(this.transform);
+        particleObject.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+        particleObject.transform.localPosition = Vector3.zero;
+        particleObject.SetActive(true);
     }
     /// <summary>
     /// Hiding the item afterwards lets it be enabled again and replay DROP.
@@ -54,15 +54,15 @@ public class AniDropItem : MonoBehaviour
         this.typeItem = typeIndx;
         this._callBack = callBack;
         image.sprite = packs[typeItem];
-        Vector3 vec;
-        vec = new Vector3();
+        Vector3 controlPoint;
+        controlPoint = new Vector3();
         // Both control points sit at the midpoint moved 200 left. For example, start (0,0) and end
         // (400,400) give (200,200), then (0,200).
-        vec = Vector3.Lerp(start, end, 0.5f);
-        vec.x -= 200;
+        controlPoint = Vector3.Lerp(start, end, 0.5f);
+        controlPoint.x -= 200;
         vecPath[0] = start;
-        vecPath[1] = vec;
-        vecPath[2] = vec;
+        vecPath[1] = controlPoint;
+        vecPath[2] = controlPoint;
         vecPath[3] = end;
         this.transform.localPosition = start;
         this.transform.localScale = new Vector3(1, 1, 1);

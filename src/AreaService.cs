@@ -41,19 +41,19 @@ public class AreaService : DomainService<UserArea>, IService {
         } else if (areaType == AreaTypeEnum.MATERIAL) {
             userAreaList = userAreaList
             .Where(a => a.MasterArea.AreaType == AreaTypeEnum.MATERIAL || a.MasterArea.AreaType == AreaTypeEnum.GUERRILLA).ToList();
-            List<UserArea> temp = new List<UserArea>();
+            List<UserArea> filteredAreas = new List<UserArea>();
             foreach (UserArea a in userAreaList) {
                 BusinessResult result = ValidateArea(a.Id);
                 if (result.result == BusinessResult.SUCCESS) {
-                    temp.Add(a);
+                    filteredAreas.Add(a);
                 } else if (!(a.CurrentPlayTime >= a.MasterArea.LimitPlayTimes && a.MasterArea.ResetType == LimitBuyTypeEnum.NO_RESET)) {
                     if ((a.MasterArea.AreaType == AreaTypeEnum.MATERIAL && TimeHelper.InDate(a.MasterArea.StartDate, a.MasterArea.EndDate, null, 0)) ||
                         (a.MasterArea.AreaType == AreaTypeEnum.GUERRILLA && result.errorCode == BusinessResult.ERROR_CODE_AREA_EXPIRED_PLAY_TIMES)) {
-                        temp.Add(a);
+                        filteredAreas.Add(a);
                     }
                 }
             }
-            userAreaList = temp;
+            userAreaList = filteredAreas;
         } else {
             userAreaList = userAreaList
             .Where(a => a.MasterArea.AreaType == areaType && ValidateArea(a.Id).result == BusinessResult.SUCCESS).ToList();
