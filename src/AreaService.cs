@@ -428,7 +428,7 @@ public class AreaService : DomainService<UserArea>, IService {
         bool isCompleteArea = false;
         StageService stageService = SF.Get<StageService>();
         List<UserArea> lstNextAreaOld = new List<UserArea>();
-        Reward rew = null;
+        Reward firstClearReward = null;
         if (userArea != null) {
             // A special area's expiry window starts at its first cleared stage, if it was not
             // started before.
@@ -450,9 +450,9 @@ public class AreaService : DomainService<UserArea>, IService {
                     // only when that object is NONE or has Num 0.
                     if (userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NONE
                         && userArea.MasterArea.FirstClearRewadObj.Num > 0) {
-                        rew = userArea.MasterArea.FirstClearRewadObj;
+                        firstClearReward = userArea.MasterArea.FirstClearRewadObj;
                     } else if (userArea.MasterArea.FirstClearRewad > 0) {
-                        rew = new Reward() { RewardType = RewardTypeEnum.DIAMOND, Num = userArea.MasterArea.FirstClearRewad };
+                        firstClearReward = new Reward() { RewardType = RewardTypeEnum.DIAMOND, Num = userArea.MasterArea.FirstClearRewad };
                     }
                     // Reset Is Show Popup Introduce Area Reward
                     if (userArea.MasterArea != null && userArea.MasterArea.IsShowPopupIntroduce) {
@@ -508,7 +508,7 @@ public class AreaService : DomainService<UserArea>, IService {
                 }
             });
         }
-        return rew;
+        return firstClearReward;
     }
 
     /// <summary>
@@ -517,18 +517,18 @@ public class AreaService : DomainService<UserArea>, IService {
     /// </summary>
     public Reward GetFirstClearAreaRewards(string areaId) {
         UserArea userArea = _userAreaCrud.FindById(areaId, true);
-        Reward rew = null;
+        Reward firstClearReward = null;
         if (userArea != null && userArea.StatusType != QuestStatusTypeEnum.NEW) {
             if (userArea.UserStageList.All(s => s.StatusType == QuestStatusTypeEnum.COMPLETED)) {
                 if (userArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NONE
                     && userArea.MasterArea.FirstClearRewadObj.Num > 0) {
-                    rew = userArea.MasterArea.FirstClearRewadObj;
+                    firstClearReward = userArea.MasterArea.FirstClearRewadObj;
                 } else if (userArea.MasterArea.FirstClearRewad > 0) {
-                    rew = new Reward() { RewardType = RewardTypeEnum.DIAMOND, Num = userArea.MasterArea.FirstClearRewad };
+                    firstClearReward = new Reward() { RewardType = RewardTypeEnum.DIAMOND, Num = userArea.MasterArea.FirstClearRewad };
                 }
             }
         }
-        return rew;
+        return firstClearReward;
     }
 
     public bool IsShowFirstClearReward(string areaId) {
