@@ -111,7 +111,7 @@ public class BattleHistoryView : ModuleContext
         }
     }
 
-    public void UpdateData(int ranking, long score, List<AppData.UserMonster> list = null,
+    public void UpdateData(int ranking, long score, List<AppData.UserMonster> teamMonsters = null,
         AttributeTypeEnum AttributeTypeEnum = AttributeTypeEnum.NONE)
     {
         UpdateAttribute(AttributeTypeEnum);
@@ -123,13 +123,13 @@ public class BattleHistoryView : ModuleContext
 
         // The team shows only with exactly four monsters. Any other count sets IsHaveTeam false
         // and leaves the earlier UserMonster values in place.
-        if (list != null && list.Count == 4)
+        if (teamMonsters != null && teamMonsters.Count == 4)
         {
             IsHaveTeam = true;
-            UserMonster1 = list[0];
-            UserMonster2 = list[1];
-            UserMonster3 = list[2];
-            UserMonster4 = list[3];
+            UserMonster1 = teamMonsters[0];
+            UserMonster2 = teamMonsters[1];
+            UserMonster3 = teamMonsters[2];
+            UserMonster4 = teamMonsters[3];
         }
         else
         {
