@@ -174,21 +174,21 @@ public class ActionWriter : BaseModel, UserModel, JsonSerializer
     /// name given twice throws on Add. With no fields the item is still appended, only without data
     /// maps.
     /// </summary>
-    public void AppendUpdate<T>(T obj, params IField[] list) where T : JsonSerializer
+    public void AppendUpdate<T>(T obj, params IField[] fields) where T : JsonSerializer
     {
         Dictionary<string, object> change = new Dictionary<string, object>();
         change.Add(MODEL, typeof(T).Name.ToString());
         change.Add(ID, obj.GetId());
         change.Add(ACTION, DataActionType.UPDATE.ToString());
-        Dictionary<string, object> dict = new Dictionary<string, object>();
+        Dictionary<string, object> afterDict = new Dictionary<string, object>();
         Dictionary<string, object> beforeDict = new Dictionary<string, object>();
-        for (int i = 0; i < list.Length; i++)
+        for (int i = 0; i < fields.Length; i++)
         {
-            Dictionary<string, object> fieldDict = list[i].ToDict();
+            Dictionary<string, object> fieldDict = fields[i].ToDict();
             string props_name = fieldDict["prop"].ToString();
             object before_obj = fieldDict["before"];
             object after_obj = fieldDict["after"];
-            dict.Add(props_name, after_obj);
+            afterDict.Add(props_name, after_obj);
             beforeDict.Add(props_name, before_obj);
             // This is reference equality on boxed values, so equal numbers usually compare unequal
             // here and the log line fires mainly for the same reference or both null.
@@ -197,9 +197,9 @@ public class ActionWriter : BaseModel, UserModel, JsonSerializer
                 Logger.Log(string.Format("AppendUpdate may fail, before value and after value are equal, Action {2} model {0} id {1}", obj.GetType().Name, obj.GetId(), Type));
             }
         }
-        if (dict.Count > 0)
+        if (afterDict.Count > 0)
         {
-            change.Add(DATA, dict);
+            change.Add(DATA, afterDict);
             change.Add(DATA_BEFORE, beforeDict);
         }
         this.changeList.Add(change);
