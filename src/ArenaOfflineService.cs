@@ -580,15 +580,15 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
 
     private void OnCompleteGetAchievement(string userId, List<string> seasonList, Dictionary<string, object> data,
         Action<List<ArenaRanking>> callBack = null) {
-        var list = ArenaRanking.ParseList(JsonParser.GetListDict(data, "data"));
+        var rankings = ArenaRanking.ParseList(JsonParser.GetListDict(data, "data"));
         // This locks on a string that is built fresh each time. Separate calls get separate
         // objects unless the runtime interns them, so this lock does not guarantee mutual
         // exclusion.
         lock (string.Format(LockUserAchivement, userId)) {
             UserArenaSeason bestAchievement = new UserArenaSeason();
-            UpdateMyRanking(userId, list, bestAchievement);
+            UpdateMyRanking(userId, rankings, bestAchievement);
             if (callBack != null) {
-                callBack(list);
+                callBack(rankings);
             }
         }
     }
@@ -1119,14 +1119,14 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
 
     private void OnCompleteGetRanking(Dictionary<string, object> data, Action<List<ArenaRanking>> callBack,
         string seasonId, int fromRank = 0, int toRank = 0) {
-        var list = ArenaRanking.ParseList(JsonParser.GetListDict(data, "data"));
+        var rankings = ArenaRanking.ParseList(JsonParser.GetListDict(data, "data"));
         lock (string.Format(LockRankingCache, seasonId)) {
             // Moves the ranking expiry forward. A missing field makes the next GetListRanking
             // clear the cache.
             PreviousTimeCacheRanking = JsonParser.GetLong(data, "ranking_time", 0);
 
             if (_rankingSeasonCache.ContainsKey(seasonId)) {
-                foreach (var rank in list) {
+                foreach (var rank in rankings) {
                     if (_rankingSeasonCache[seasonId].ContainsKey(rank.ArenaRank)) {
                         _rankingSeasonCache[seasonId].Remove(rank.ArenaRank);
                     }
@@ -1135,7 +1135,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
                 }
             } else {
                 var rankNow = new SortedDictionary<int, ArenaRanking>();
-                foreach (var rank in list) {
+                foreach (var rank in rankings) {
                     // Duplicate ranks in one response keep the first entry, while merging into an
                     // existing cache keeps the last.
                     if (!rankNow.ContainsKey(rank.ArenaRank)) {
@@ -1276,29 +1276,29 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
     /// </summary>
     public void UpdateSeasonReward(string seasonId) {
         StorageHelper.Begin(true);
-        var data = _crudUserArenaSeason.FindById(seasonId, true);
-        if (data != null && data.StatusType == ArenaStatus.RECEIVED_REWARD) {
+        var userSeason = _crudUserArenaSeason.FindById(seasonId, true);
+        if (userSeason != null && userSeason.StatusType == ArenaStatus.RECEIVED_REWARD) {
             var giftService = SF.Get<GiftboxService>();
             var giftList = new List<UserGift>();
-            var rankingReward = _rewardCrud.FindById(data.RankingRewardId);
+            var rankingReward = _rewardCrud.FindById(userSeason.RankingRewardId);
             if (rankingReward != null) {
                 giftList.AddRange(
                     giftService.GameRewardToGift(rankingReward, SourceTypeEnum.ARENA_REWARD, string.Empty, GameDefine.GIFT_ARENA_RANKING_OFFLINE));
             }
 
-            var mvpPlayReward = _rewardCrud.FindById(data.MvpPlayRewardId);
+            var mvpPlayReward = _rewardCrud.FindById(userSeason.MvpPlayRewardId);
             if (mvpPlayReward != null) {
                 giftList.AddRange(
                     giftService.GameRewardToGift(mvpPlayReward, SourceTypeEnum.ARENA_MVP_BATTLE_TIMES, string.Empty, mvpPlayReward.Description));
             }
 
-            var mvpWinReward = _rewardCrud.FindById(data.MvpWinRewardId);
+            var mvpWinReward = _rewardCrud.FindById(userSeason.MvpWinRewardId);
             if (mvpWinReward != null) {
                 giftList.AddRange(giftService.GameRewardToGift(mvpWinReward, SourceTypeEnum.ARENA_MVP_WIN_TIMES, string.Empty,
                     mvpWinReward.Description));
             }
 
-            var mvpDamageReward = _rewardCrud.FindById(data.MvpDamageRewardId);
+            var mvpDamageReward = _rewardCrud.FindById(userSeason.MvpDamageRewardId);
             if (mvpDamageReward != null) {
                 giftList.AddRange(giftService.GameRewardToGift(mvpDamageReward, SourceTypeEnum.ARENA_MVP_MAX_DAMAGE, string.Empty,
                     mvpDamageReward.Description));
@@ -1308,8 +1308,8 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
                 giftService.SendGift(gift);
             }
 
-            data.StatusType = ArenaStatus.DONE;
-            _crudUserArenaSeason.Update(data);
+            userSeason.StatusType = ArenaStatus.DONE;
+            _crudUserArenaSeason.Update(userSeason);
         }
         StorageHelper.Commit(true);
         
