@@ -11,7 +11,7 @@ public class ActionLogSyncService
 {
 	private const int MAX_ACTION = 10;
 	private static GameObject hostObject = null;
-	private static AsyncComponent co;
+	private static AsyncComponent asyncComponent;
 	private const long TTL = 604800L;
 	private const long lastTime = 0L;
 	private const int TRIGGER_ACTION = 3;
@@ -39,12 +39,12 @@ public class ActionLogSyncService
 		{
 			hostObject = new GameObject("~ActionLogSyncService");
 			MonoBehaviour.DontDestroyOnLoad(hostObject);
-			co = hostObject.AddComponent<AsyncComponent>();
-			co.mainAction = () =>
+			asyncComponent = hostObject.AddComponent<AsyncComponent>();
+			asyncComponent.mainAction = () =>
 			{
-				co.StartCoroutine(Sync(() =>
+				asyncComponent.StartCoroutine(Sync(() =>
 				{
-					co.completeAction();
+					asyncComponent.completeAction();
 				}));
 			};
 		}
@@ -63,7 +63,7 @@ public class ActionLogSyncService
 		long countAll = CRUDFactory.GetCRUDByModel<ActionWriter>().GetListAll().Count;
 		if (countAll > 0)
 		{
-			co.StartCoroutine(Sync(() =>
+			asyncComponent.StartCoroutine(Sync(() =>
 			{
 				// Records added during the upload are counted again, and another round starts if
 				// any are left.
