@@ -654,8 +654,8 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 	{
 		CRUD<MasterResource> crud = CRUDFactory.GetCRUDByModel<MasterResource> ();
 		foreach (var spine in dictCacheSkeleton) {
-			SkeletonDataAsset sk = spine.Value as SkeletonDataAsset;
-			if (sk != null)
+			SkeletonDataAsset skeletonData = spine.Value;
+			if (skeletonData != null)
 				Debug.LogWarning ("ok rs " + spine.Key);
 			else {
 				Debug.LogError ("null rs " + spine.Key);
