@@ -668,14 +668,14 @@ public class AssetBundleManager : BriteLix.Singleton<AssetBundleManager> {
 		}
 	}
 
-	IEnumerator load(Action a)
+	IEnumerator load(Action onLoaded)
 	{
 		// This polls once per frame until isLoadDone is set elsewhere.
 		while(!isLoadDone)
 		{
 			yield return null;
 		}
-		ActionUtils.Exec(a);
+		ActionUtils.Exec(onLoaded);
 	}
 
 
