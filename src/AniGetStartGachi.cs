@@ -483,11 +483,11 @@ public class AniGetStartGachi : MonoBehaviour
         }
     }
 
-    private void PlaySFX(AudioSource audioSource, bool isDucking = true, float value = .5f)
+    private void PlaySFX(AudioSource audioSource, bool isDucking = true, float duckValue = .5f)
     {
         if (audioSource != null)
         {
-            SoundManager._Instance.PlayWithDucking(audioSource, isDucking, value);
+            SoundManager._Instance.PlayWithDucking(audioSource, isDucking, duckValue);
         }
     }
 }

@@ -73,11 +73,11 @@ public class AniRentalTimeline2 : MonoBehaviour
 		}
 	}
 
-	private void PlaySFX(AudioSource audioSource, bool isDucking = false, float value = 0.5f)
+	private void PlaySFX(AudioSource audioSource, bool isDucking = false, float duckValue = 0.5f)
 	{
 		if (audioSource != null)
 		{
-			SoundManager._Instance.PlayWithDucking(audioSource, isDucking, value);
+			SoundManager._Instance.PlayWithDucking(audioSource, isDucking, duckValue);
 		}
 	}
 }

@@ -273,11 +273,11 @@ public class AniResetRank : MonoBehaviour
 		}
 	}
 
-	private void PlaySFX(AudioSource audioSource, bool isDucking = true, float value = 0.5f)
+	private void PlaySFX(AudioSource audioSource, bool isDucking = true, float duckValue = 0.5f)
 	{
 		if (audioSource != null)
 		{
-			SoundManager._Instance.PlayWithDucking(audioSource, isDucking, value);
+			SoundManager._Instance.PlayWithDucking(audioSource, isDucking, duckValue);
 		}
 	}
 }
