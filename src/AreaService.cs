@@ -931,10 +931,10 @@ public class AreaService : DomainService<UserArea>, IService {
                 dayAdd = (slotsLeft * -1 / listTimes.Count) + 1;
             }
             time = time.AddDays(dayAdd);
-            string value = string.Format(GameDefine.TIME_PVP_NOTIFY, string.Format("{0:00}", time.Month),
+            string notifyText = string.Format(GameDefine.TIME_PVP_NOTIFY, string.Format("{0:00}", time.Month),
                                          string.Format("{0:00}", time.Day), listTimes[currentIndexBackup].StartTime,
                                          listTimes[currentIndexBackup].EndTime);
-            notifyTime.Add(value);
+            notifyTime.Add(notifyText);
             currentIndexBackup++;
             // Đủ vòng lập => set lại index 0
             if (currentIndexBackup >= listTimes.Count) {
