@@ -700,8 +700,7 @@ public partial class BattleViewModel : SceneContext
         LeanTween.value(gameObject, from, to, time)
             .setOnUpdate((float newVal) =>
             {
-                float tmpLeftoverTime = System.Convert.ToSingle(newVal);
-                LoadingCanvas.alpha = tmpLeftoverTime;
+                LoadingCanvas.alpha = newVal;
             }).setOnComplete(obj =>
             {
                 loading.SetActive(false);
@@ -1352,19 +1351,19 @@ public partial class BattleViewModel : SceneContext
     public static Dictionary<UserMonster, string> SortMonster(Dictionary<UserMonster, string> src)
     {
         Dictionary<UserMonster, string> dst = new Dictionary<UserMonster, string>();
-        var tmpGruops = src.GroupBy(p => p.Value);
-        if (tmpGruops.Any())
+        var ownerGroups = src.GroupBy(p => p.Value);
+        if (ownerGroups.Any())
         {
             // The longest group sets how many passes are made; shorter groups simply drop out once
             // their monsters run out.
-            int maxRows = tmpGruops.Max(x => x.Count());
+            int maxRows = ownerGroups.Max(x => x.Count());
             for (int i = 0; i < maxRows; i++)
             {
-                foreach (var g in tmpGruops)
+                foreach (var ownerGroup in ownerGroups)
                 {
-                    if (g.Count() > i)
+                    if (ownerGroup.Count() > i)
                     {
-                        dst.Add(g.ToList()[i].Key, g.ToList()[i].Value);
+                        dst.Add(ownerGroup.ToList()[i].Key, ownerGroup.ToList()[i].Value);
                     }
                 }
             }
