@@ -717,9 +717,9 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
             if (masterArenaSeason.ListMasterArenaConditionForbid != null) {
                 foreach (UserMonster userMonster in userMonsterList) {
                     if (userMonster != null) {
-                        foreach (MasterArenaCondition masterArenaCondition in masterArenaSeason
+                        foreach (MasterArenaCondition forbidCondition in masterArenaSeason
                             .ListMasterArenaConditionForbid) {
-                            if (this.isUserRequireValid(userMonster, masterArenaCondition)) {
+                            if (this.isUserRequireValid(userMonster, forbidCondition)) {
                                 return false;
                             }
                         }

@@ -2674,10 +2674,10 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 				foreach (var userMonster in userMonsterList)
 				{
 					if (userMonster!=null)
-						foreach (var masterArenaConditionForid in masterArenaSeason.ListMasterArenaConditionForbid)
+						foreach (var forbidCondition in masterArenaSeason.ListMasterArenaConditionForbid)
 						{
 							//nếu kiểm tra được đối tượng vi phạm luật
-							if (isUserRequireValid(userMonster, masterArenaConditionForid))
+							if (isUserRequireValid(userMonster, forbidCondition))
 							{
 								return false;
 							}
@@ -2686,20 +2686,20 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 			}
 			if (masterArenaSeason.ListMasterArenaConditionRequird != null)
 			{
-				foreach (var masterArenaConditionRequird in masterArenaSeason.ListMasterArenaConditionRequird)
+				foreach (var requiredCondition in masterArenaSeason.ListMasterArenaConditionRequird)
 				{
 					var count = 0;
 					//kiểm tra số đếm đáp ứng đủ điều kiện.
 					foreach (var userMonster in userMonsterList)
 					{
-						if (isUserRequireValid(userMonster, masterArenaConditionRequird))
+						if (isUserRequireValid(userMonster, requiredCondition))
 						{
 							count++;
 						}
 					}
 					// Each required condition needs at least MonsterRequireCondition matching
 					// monsters in the team.
-					if (count < masterArenaConditionRequird.MonsterRequireCondition)
+					if (count < requiredCondition.MonsterRequireCondition)
 					{
 						return false;
 					}
