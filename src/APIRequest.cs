@@ -99,7 +99,7 @@ public class HTTPRequest : APIRequest {
 	/// Pulls the first three digits out of the STATUS header, so "HTTP/1.1 503 Service Unavailable"
 	/// gives 503.
 	/// </summary>
-	public static readonly Regex r = new Regex(@"[0-9]{3}");
+	public static readonly Regex StatusCodeRegex = new Regex(@"[0-9]{3}");
 
 	public static Error ErrorCode(WWW www)
 	{
@@ -110,7 +110,7 @@ public class HTTPRequest : APIRequest {
 			if (!headers.ContainsKey("STATUS")) break;
 
 			int code;
-			var status = r.Match(headers["STATUS"]).Value;
+			var status = StatusCodeRegex.Match(headers["STATUS"]).Value;
 			if (!int.TryParse(status, out code)) break;
 			// Codes missing from Error, along with missing or unreadable headers, are reported as
 			// CONNECTION.
