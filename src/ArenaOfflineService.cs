@@ -658,7 +658,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
     /// Matches a monster against one condition. An empty list in any category matches everything,
     /// and all five categories must match.
     /// </summary>
-    public bool isUserRequireValid(UserMonster item, MasterArenaCondition masterArenaCondition) {
+    public bool isMatchingCondition(UserMonster item, MasterArenaCondition masterArenaCondition) {
         if (item != null && masterArenaCondition != null) {
             bool attributeOk = masterArenaCondition.AttributeTypeList.Count == 0;
             foreach (AttributeTypeEnum attributeTypeEnum in masterArenaCondition.AttributeTypeList) {
@@ -719,7 +719,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
                     if (userMonster != null) {
                         foreach (MasterArenaCondition forbidCondition in masterArenaSeason
                             .ListMasterArenaConditionForbid) {
-                            if (this.isUserRequireValid(userMonster, forbidCondition)) {
+                            if (this.isMatchingCondition(userMonster, forbidCondition)) {
                                 return false;
                             }
                         }
@@ -732,7 +732,7 @@ public partial class ArenaOfflineService : DomainService<UserArenaSeasonOffline>
                     .ListMasterArenaConditionRequird) {
                     int count = 0;
                     foreach (UserMonster userMonster in userMonsterList) {
-                        if (this.isUserRequireValid(userMonster, requiredCondition)) {
+                        if (this.isMatchingCondition(userMonster, requiredCondition)) {
                             count++;
                         }
                     }

@@ -2617,7 +2617,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 		return ContextBackgroundType.IMG_ARENA;
 	}
 
-	public bool isUserRequireValid(UserMonster item, MasterArenaCondition masterArenaCondition)
+	public bool isMatchingCondition(UserMonster item, MasterArenaCondition masterArenaCondition)
 	{
 		if (item != null && masterArenaCondition != null)
 		{
@@ -2677,7 +2677,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 						foreach (var forbidCondition in masterArenaSeason.ListMasterArenaConditionForbid)
 						{
 							//nếu kiểm tra được đối tượng vi phạm luật
-							if (isUserRequireValid(userMonster, forbidCondition))
+							if (isMatchingCondition(userMonster, forbidCondition))
 							{
 								return false;
 							}
@@ -2692,7 +2692,7 @@ public class ArenaService : DomainService<AppData.UserArenaSeason>, IService
 					//kiểm tra số đếm đáp ứng đủ điều kiện.
 					foreach (var userMonster in userMonsterList)
 					{
-						if (isUserRequireValid(userMonster, requiredCondition))
+						if (isMatchingCondition(userMonster, requiredCondition))
 						{
 							count++;
 						}
