@@ -501,7 +501,7 @@ public partial class MypageViewModel : SceneContext
             {
                 firstMission = missionService.GetUserMission(GameDefine.MISSION_VER2_1);
             }
-            // Status 0 means the first mission is not finished yet. Login bonus pop-ups show only
+            // Once the first mission is DONE, login bonus pop-ups show, but only
             // when no gift list or pending mission is waiting.
             if (firstMission != null && firstMission.StatusType == MissionStatusTypeEnum.DONE)
             {
