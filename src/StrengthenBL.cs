@@ -120,73 +120,73 @@ public class StrengthenBL : MonsterService
 			userMonster.UnlockSkillList = new List<string>(userMonster.UnlockSkillList);
 		}
 		strengthenBLResult.UserMonsterMaterial = eatMonsters;
-		long num = 0L;
-		int num2 = 0;
-		foreach (IGrouping<string, AppData.UserMonster> item in eatMonsters.GroupBy((AppData.UserMonster m) => m.MonsterId).ToList())
+		long totalExp = 0L;
+		int goldCost = 0;
+		foreach (IGrouping<string, AppData.UserMonster> monsterGroup in eatMonsters.GroupBy((AppData.UserMonster m) => m.MonsterId).ToList())
 		{
-			foreach (AppData.UserMonster item2 in item)
+			foreach (AppData.UserMonster eatMonster in monsterGroup)
 			{
-				AppData.UserMonster userMonster2 = crud.FindByIdFromDB(item2.Id);
-				if (userMonster2 == null)
+				AppData.UserMonster material = crud.FindByIdFromDB(eatMonster.Id);
+				if (material == null)
 				{
 					continue;
 				}
 				// Feeding a monster to itself is rejected before anything is counted.
-				if (userMonster2.Id == userMonster.Id)
+				if (material.Id == userMonster.Id)
 				{
 					strengthenBLResult.errorCode = BusinessResult.ERROR_CODE_DATA_INVALID;
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_DATA_INVALID;
 					return strengthenBLResult;
 				}
-				if (userMonster2.IsInTeam)
+				if (material.IsInTeam)
 				{
 					strengthenBLResult.errorCode = BusinessResult.ERROR_CODE_IS_IN_TEAM;
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_IS_IN_TEAM;
 					return strengthenBLResult;
 				}
-				if (userMonster2.RentalStatusType != 0)
+				if (material.RentalStatusType != 0)
 				{
 					strengthenBLResult.errorCode = BusinessResult.ERROR_CODE_IN_RENTAL;
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_IN_RENTAL;
 					return strengthenBLResult;
 				}
-				if (userMonster2.IsFavourite)
+				if (material.IsFavourite)
 				{
 					strengthenBLResult.errorCode = BusinessResult.ERROR_CODE_IS_IN_LOCK;
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_IS_IN_LOCK;
 					return strengthenBLResult;
 				}
-				AppData.MasterMonster masterMonster = CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindByIdFromDB(userMonster2.MonsterId);
+				AppData.MasterMonster masterMonster = CRUDFactory.GetCRUDByModel<AppData.MasterMonster>().FindByIdFromDB(material.MonsterId);
 				// A same-family material adds its own over-limit level plus one, clamped to 99,
 				// e.g. 97 + (2 + 1) becomes 99.
 				if (masterMonster.FamiyId == userMonster.MasterMonster.FamiyId && userMonster.OverLimitLevel < LIMIT_OVERLIMIT)
 				{
-					userMonster.OverLimitLevel += (ushort)(userMonster2.OverLimitLevel + 1);
+					userMonster.OverLimitLevel += (ushort)(material.OverLimitLevel + 1);
 					if (userMonster.OverLimitLevel > LIMIT_OVERLIMIT)
 					{
 						userMonster.OverLimitLevel = LIMIT_OVERLIMIT;
 					}
 				}
-				float num3 = (masterMonster.AttributeType == userMonster.AttributeType) ? 1.5f : 1f;
+				float attributeRate = (masterMonster.AttributeType == userMonster.AttributeType) ? 1.5f : 1f;
 				// Experience is master Exp times the material's level, times 1.5 when attributes
 				// match, e.g. 100 x 10 x 1.5 = 1500.
-				num += (long)((float)masterMonster.Exp * (float)userMonster2.Level * num3);
+				totalExp += (long)((float)masterMonster.Exp * (float)material.Level * attributeRate);
 				// The cost uses the level of the monster being strengthened, not the material's:
 				// 200 per material at level 5 adds 1000.
-				num2 += 200 * userMonster.Level;
+				goldCost += 200 * userMonster.Level;
 			}
-			AppData.UserMonster userMonster3 = item.FirstOrDefault();
-			if (userMonster3 != null)
+			AppData.UserMonster firstOfGroup = monsterGroup.FirstOrDefault();
+			if (firstOfGroup != null)
 			{
 				// The rarity constant is added once for each distinct MonsterId group, not once
 				// per material.
-				num2 += userMonster3.MasterMonster.RarityConstant;
+				goldCost += firstOfGroup.MasterMonster.RarityConstant;
 			}
 		}
 		if (_isPushMission)
 		{
 			// Mission-triggered strengthening costs no gold.
-			num2 = 0;
+			goldCost = 0;
 		}
 		strengthenBLResult.IsNewbieBonus = false;
 		AppData.MasterAppSetting masterAppSetting = CRUDFactory.GetCRUDByModel<AppData.MasterAppSetting>().FindOne();
@@ -195,15 +195,15 @@ public class StrengthenBL : MonsterService
 			strengthenBLResult.IsNewbieBonus = true;
 			// BonusExpStrengthen is a percentage, so 150 multiplies the experience by 1.5, and 50
 			// would halve it.
-			num = (long)((float)num * (masterAppSetting.BonusExpStrengthen / 100f));
+			totalExp = (long)((float)totalExp * (masterAppSetting.BonusExpStrengthen / 100f));
 		}
 		strengthenBLResult.OldDataMainMonster = strengthenMonster;
 		// This is only a preview on the clone; nothing is saved here.
-		StrengthenBLResult strengthenBLResult2 = MonsterLevelUp(userMonster, num, isSubmit: false);
-		strengthenBLResult.SkillUnlock = strengthenBLResult2.SkillUnlock;
-		strengthenBLResult.TotalExpCollect = num;
-		strengthenBLResult.UserBusinessResult = strengthenBLResult2.UserBusinessResult;
-		strengthenBLResult.GoldCost = num2;
+		StrengthenBLResult previewResult = MonsterLevelUp(userMonster, totalExp, isSubmit: false);
+		strengthenBLResult.SkillUnlock = previewResult.SkillUnlock;
+		strengthenBLResult.TotalExpCollect = totalExp;
+		strengthenBLResult.UserBusinessResult = previewResult.UserBusinessResult;
+		strengthenBLResult.GoldCost = goldCost;
 		crudUserInfo = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
 		AppData.UserInfo userInfo = crudUserInfo.FindOne();
 		// The gold check happens after the level-up preview, so a failed result still carries the
@@ -229,8 +229,8 @@ public class StrengthenBL : MonsterService
 		{
 			monster = crud.FindByIdFromDB(monster.Id);
 		}
-		List<string> list = new List<string>();
-		bool flag = false;
+		List<string> unlockedSkills = new List<string>();
+		bool isLevelUp = false;
 		while (totalExp > 0)
 		{
 			// Experience beyond max level is reported as OverExp and not kept on the monster.
@@ -249,17 +249,17 @@ public class StrengthenBL : MonsterService
 			totalExp -= monster.ExpLeftForNextLevel;
 			monster.Exp = 0L;
 			monster.Level++;
-			flag = true;
+			isLevelUp = true;
 			List<string> collection = (from s in monster.MasterMonster.ActiveSkillList
 				where s.Level == monster.Level
 				select s.SkillId).ToList();
-			list.AddRange(collection);
+			unlockedSkills.AddRange(collection);
 		}
 		if (monster.UnlockSkillList == null)
 		{
 			monster.UnlockSkillList = new List<string>();
 		}
-		monster.UnlockSkillList.AddRange(list);
+		monster.UnlockSkillList.AddRange(unlockedSkills);
 		// Family skills are granted only when this call reaches max level on a reborn, awakened
 		// monster; all skills with a level up to Awake are added.
 		if (monster.Level != level && monster.Level == monster.MaxLevel && monster.RebirthTime > 0 && monster.Awake > 0 && monster.MasterMonster != null && monster.MasterMonster.MasterMonsterFamily != null && monster.MasterMonster.MasterMonsterFamily.ActiveSkillList != null && monster.MasterMonster.MasterMonsterFamily.ActiveSkillList.Count > 0)
@@ -268,17 +268,17 @@ public class StrengthenBL : MonsterService
 			{
 				monster.UnlockSkillList = new List<string>();
 			}
-			List<string> list2 = (from s in monster.MasterMonster.MasterMonsterFamily.ActiveSkillList
+			List<string> familySkills = (from s in monster.MasterMonster.MasterMonsterFamily.ActiveSkillList
 				where s.Level <= monster.Awake
 				orderby s.Level
 				select s.SkillId).ToList();
-			if (list2 != null && list2.Count > 0)
+			if (familySkills != null && familySkills.Count > 0)
 			{
-				monster.UnlockSkillList.AddRange(list2);
-				list.AddRange(list2);
+				monster.UnlockSkillList.AddRange(familySkills);
+				unlockedSkills.AddRange(familySkills);
 			}
 		}
-		strengthenBLResult.SkillUnlock = list;
+		strengthenBLResult.SkillUnlock = unlockedSkills;
 		strengthenBLResult.TotalExpCollect = totalExp;
 		strengthenBLResult.UserBusinessResult = monster;
 		strengthenBLResult.result = BusinessResult.SUCCESS;
@@ -288,7 +288,7 @@ public class StrengthenBL : MonsterService
 			crud.Update(strengthenBLResult.UserBusinessResult);
 			MissionService missionService = SF.Get<MissionService>();
 			missionService.CheckCompleteMission(monster);
-			if (flag && strengthenBLResult.UserBusinessResult.IsMaxLevel)
+			if (isLevelUp && strengthenBLResult.UserBusinessResult.IsMaxLevel)
 			{
 				SF.Get<ChallengeMissionService>().CheckMaxLevelMonster(strengthenBLResult.UserBusinessResult);
 			}
@@ -302,12 +302,12 @@ public class StrengthenBL : MonsterService
 		Random random = new Random();
 		// Random.Next's upper bound is exclusive, so the draw is 1 to 99; with rates 5 and 10, a
 		// draw of 1 to 5 is BIG, 6 to 15 is GREAT, and the rest is NONE.
-		int num = random.Next(1, totalRate);
-		int num2 = 0;
+		int draw = random.Next(1, totalRate);
+		int rateSum = 0;
 		foreach (KeyValuePair<StrengthenTypeEnum, int> element in elements)
 		{
-			num2 += element.Value;
-			if (num <= num2)
+			rateSum += element.Value;
+			if (draw <= rateSum)
 			{
 				return element.Key;
 			}
@@ -336,8 +336,8 @@ public class StrengthenBL : MonsterService
 		StrengthenBLResult strengthenBLResult = result;
 		int totalRate = 100;
 		// The roll is stored on the result even when it is NONE.
-		StrengthenTypeEnum strengthenTypeEnum2 = (strengthenBLResult.StrengthenType = ProcessRandom(dictionary, totalRate));
-		switch (strengthenTypeEnum2)
+		StrengthenTypeEnum strengthenType = (strengthenBLResult.StrengthenType = ProcessRandom(dictionary, totalRate));
+		switch (strengthenType)
 		{
 		case StrengthenTypeEnum.BIG_SUCCESS:
 			// TotalExpCollect is scaled by a percentage and the level-up is then re-run on the
@@ -350,9 +350,9 @@ public class StrengthenBL : MonsterService
 		case StrengthenTypeEnum.NONE:
 			return;
 		}
-		StrengthenBLResult strengthenBLResult2 = MonsterLevelUp(result.UserBusinessResult, result.TotalExpCollect, isSubmit: false);
-		result.SkillUnlock = strengthenBLResult2.SkillUnlock;
-		result.UserBusinessResult = strengthenBLResult2.UserBusinessResult;
+		StrengthenBLResult levelUpResult = MonsterLevelUp(result.UserBusinessResult, result.TotalExpCollect, isSubmit: false);
+		result.SkillUnlock = levelUpResult.SkillUnlock;
+		result.UserBusinessResult = levelUpResult.UserBusinessResult;
 	}
 
 	private void Persist(StrengthenBLResult result)
@@ -437,22 +437,22 @@ public class StrengthenBL : MonsterService
 		}
 		foreach (KeyValuePair<string, int> item in dictionary)
 		{
-			global::GarveTec.SinkBuilder.SinkEntity item2 = new MonsterLog(TypeLogEnum.SINK, SF.Get<MonsterService>().FindMasterMonsterById(item.Key), item.Value, ActionLogType.STRENGTHEN.ToString()).GetSink();
-			list.Add(item2);
+			global::GarveTec.SinkBuilder.SinkEntity monsterSink = new MonsterLog(TypeLogEnum.SINK, SF.Get<MonsterService>().FindMasterMonsterById(item.Key), item.Value, ActionLogType.STRENGTHEN.ToString()).GetSink();
+			list.Add(monsterSink);
 		}
 		sinkBuilder.AppendEntities(EntityUtil.MinimizeList(list));
-		int num = EntityUtil.NumberChange(EntityTypeEnum.GOLD, list);
-		if (num > 0)
+		int goldSpent = EntityUtil.NumberChange(EntityTypeEnum.GOLD, list);
+		if (goldSpent > 0)
 		{
-			sinkBuilder.Append("gold_num", 0 - num);
+			sinkBuilder.Append("gold_num", 0 - goldSpent);
 			// userInfo already has the cost taken off, so the helper is given the amount in order
 			// to work back to the earlier balance.
-			sinkBuilder.Append("gold_before_balance", EntityUtil.NumberBeforeEvent((int)(long)userInfo.Gold, num, TypeLogEnum.SINK));
+			sinkBuilder.Append("gold_before_balance", EntityUtil.NumberBeforeEvent((int)(long)userInfo.Gold, goldSpent, TypeLogEnum.SINK));
 		}
-		Dictionary<string, object> dictionary2 = EntityUtil.ListDictMonsterSinkCustomParams(list);
-		foreach (KeyValuePair<string, object> item3 in dictionary2)
+		Dictionary<string, object> customParams = EntityUtil.ListDictMonsterSinkCustomParams(list);
+		foreach (KeyValuePair<string, object> param in customParams)
 		{
-			sinkBuilder.Append(item3.Key, item3.Value);
+			sinkBuilder.Append(param.Key, param.Value);
 		}
 		global::GarveTec.LANBETOLog.LogEvent(sinkBuilder);
 		UserDataSyncService.SyncForLogic(DataLogicType.STRENG_THEN);
