@@ -62,8 +62,8 @@ public class SellMonsterBL : IBusinessLogic
 			sellMonsterResult.result = BusinessResult.FAIL;
 			return sellMonsterResult;
 		}
-		int num = 0;
-		int num2 = 0;
+		int goldReceive = 0;
+		int medalReceive = 0;
 		foreach (AppData.UserMonster item in listMonsterId)
 		{
 			// Each monster is reloaded from storage; ids no longer found are skipped and add
@@ -83,15 +83,15 @@ public class SellMonsterBL : IBusinessLogic
 			AppData.MasterMonster masterMonster = masterMonsterCrud.FindByIdFromDB(userMonster.MonsterId);
 			// Gold and medals are the master price and RareMedal summed once per listed monster,
 			// e.g. two of a 300-gold, 2-medal monster give 600 gold and 4 medals.
-			num += masterMonster.Price;
-			num2 += masterMonster.RareMedal;
+			goldReceive += masterMonster.Price;
+			medalReceive += masterMonster.RareMedal;
 		}
 		sellMonsterResult.result = BusinessResult.SUCCESS;
 		sellMonsterResult.ListMonsterIdSold = listMonsterId;
-		userInfo.Gold += num;
-		userInfo.RareMedal += num2;
-		sellMonsterResult.GoldReceive = num;
-		sellMonsterResult.MedalReceive = num2;
+		userInfo.Gold += goldReceive;
+		userInfo.RareMedal += medalReceive;
+		sellMonsterResult.GoldReceive = goldReceive;
+		sellMonsterResult.MedalReceive = medalReceive;
 		return sellMonsterResult;
 	}
 
@@ -109,48 +109,48 @@ public class SellMonsterBL : IBusinessLogic
 		AppData.UserAchievementWrapper userAchievementWrapper = achievement.FindOne();
 		userAchievementWrapper.TotalGoldAcquired += result.GoldReceive;
 		global::GarveTec.SourceBuilder sourceBuilder = new global::GarveTec.SourceBuilder();
-		IList<global::GarveTec.SourceBuilder.SourceEntity> list = new List<global::GarveTec.SourceBuilder.SourceEntity>();
+		IList<global::GarveTec.SourceBuilder.SourceEntity> sources = new List<global::GarveTec.SourceBuilder.SourceEntity>();
 		global::GarveTec.SinkBuilder sinkBuilder = new global::GarveTec.SinkBuilder();
-		IList<global::GarveTec.SinkBuilder.SinkEntity> list2 = new List<global::GarveTec.SinkBuilder.SinkEntity>();
+		IList<global::GarveTec.SinkBuilder.SinkEntity> sinks = new List<global::GarveTec.SinkBuilder.SinkEntity>();
 		// Deletion and logging use the list given to the constructor, not the ids checked in
 		// ProcessLogic; Submit passes the same list to both.
 		foreach (AppData.UserMonster item in listMonster)
 		{
 			WritelogSellMonster(item);
 			userMonsterCrud.Delete(item.Id);
-			global::GarveTec.SinkBuilder.SinkEntity item2 = new MonsterLog(TypeLogEnum.SINK, item.MasterMonster, 1L, ActionLogType.SELL_MONSTER.ToString()).GetSink();
-			list2.Add(item2);
+			global::GarveTec.SinkBuilder.SinkEntity monsterSink = new MonsterLog(TypeLogEnum.SINK, item.MasterMonster, 1L, ActionLogType.SELL_MONSTER.ToString()).GetSink();
+			sinks.Add(monsterSink);
 		}
-		global::GarveTec.SourceBuilder.SourceEntity item3 = new DiamondGoldLog(TypeLogEnum.SOURCE, EntityTypeEnum.GOLD, result.GoldReceive, ActionLogType.SELL_MONSTER.ToString()).GetSource();
-		list.Add(item3);
+		global::GarveTec.SourceBuilder.SourceEntity goldSource = new DiamondGoldLog(TypeLogEnum.SOURCE, EntityTypeEnum.GOLD, result.GoldReceive, ActionLogType.SELL_MONSTER.ToString()).GetSource();
+		sources.Add(goldSource);
 		// Medals are logged as a source only when some were earned; gold is always logged, even at
 		// zero.
 		if (result.MedalReceive > 0)
 		{
 			global::GarveTec.SourceBuilder.SourceEntity sourceEntity = new global::GarveTec.SourceBuilder.SourceEntity("medal", EntityTypeEnum.MEDAL.ToString(), result.MedalReceive, ActionLogType.SELL_MONSTER.ToString());
 			sourceEntity.SetEntityName("Medal");
-			list.Add(sourceEntity);
+			sources.Add(sourceEntity);
 		}
-		sourceBuilder.AppendEntities(EntityUtil.MinimizeList(list));
-		sinkBuilder.AppendEntities(EntityUtil.MinimizeList(list2));
-		int num = EntityUtil.NumberChange(EntityTypeEnum.GOLD, list);
-		if (num > 0)
+		sourceBuilder.AppendEntities(EntityUtil.MinimizeList(sources));
+		sinkBuilder.AppendEntities(EntityUtil.MinimizeList(sinks));
+		int goldNum = EntityUtil.NumberChange(EntityTypeEnum.GOLD, sources);
+		if (goldNum > 0)
 		{
-			sourceBuilder.Append("gold_num", num);
+			sourceBuilder.Append("gold_num", goldNum);
 			// UserInfoResult already includes the credit, so the helper is given the amount in
 			// order to work back to the earlier balance.
-			sourceBuilder.Append("gold_before_balance", EntityUtil.NumberBeforeEvent((int)(long)result.UserInfoResult.Gold, num, TypeLogEnum.SOURCE));
+			sourceBuilder.Append("gold_before_balance", EntityUtil.NumberBeforeEvent((int)(long)result.UserInfoResult.Gold, goldNum, TypeLogEnum.SOURCE));
 		}
-		int num2 = EntityUtil.NumberChange(EntityTypeEnum.MEDAL, list);
-		if (num2 > 0)
+		int medalNum = EntityUtil.NumberChange(EntityTypeEnum.MEDAL, sources);
+		if (medalNum > 0)
 		{
-			sourceBuilder.Append("medal_num", num2);
-			sourceBuilder.Append("medal_before_balance", EntityUtil.NumberBeforeEvent((int)result.UserInfoResult.RareMedal, num2, TypeLogEnum.SOURCE));
+			sourceBuilder.Append("medal_num", medalNum);
+			sourceBuilder.Append("medal_before_balance", EntityUtil.NumberBeforeEvent((int)result.UserInfoResult.RareMedal, medalNum, TypeLogEnum.SOURCE));
 		}
-		Dictionary<string, object> dictionary = EntityUtil.ListDictMonsterSinkCustomParams(list2);
-		foreach (KeyValuePair<string, object> item4 in dictionary)
+		Dictionary<string, object> dictionary = EntityUtil.ListDictMonsterSinkCustomParams(sinks);
+		foreach (KeyValuePair<string, object> param in dictionary)
 		{
-			sinkBuilder.Append(item4.Key, item4.Value);
+			sinkBuilder.Append(param.Key, param.Value);
 		}
 		global::GarveTec.LANBETOLog.LogEvent(sourceBuilder);
 		global::GarveTec.LANBETOLog.LogEvent(sinkBuilder);
