@@ -322,7 +322,7 @@ public class SceneGachiTrainingViewModel : SceneGachiViewModel {
 
             // CurrentTeam is 1-based, hence the -1 when indexing listUserTeam. A team number of 0
             // would index -1 and throw.
-            var userTeam = ((LoopScrollViewGachiTraining)(object)scrControl).listUserTeam[scrControl.CurrentTeam - 1];
+            var userTeam = ((LoopScrollViewGachiTraining)scrControl).listUserTeam[scrControl.CurrentTeam - 1];
             var masterTip = trainingArenaService.GetArenaTip(ArenaTipTypeEnum.ARENA_TOP, userTeam.UserMonsterList, null);
             if (masterTip != null) {
                 IsShowTips = true;
@@ -448,7 +448,7 @@ public class SceneGachiTrainingViewModel : SceneGachiViewModel {
             int index = scrControl.CurrentTeam;
             Team = index;
             // Same 1-based team index as in checkShowTips.
-            CurTeam = ((LoopScrollViewGachiTraining)(object)scrControl).listUserTeam[index - 1];
+            CurTeam = ((LoopScrollViewGachiTraining)scrControl).listUserTeam[index - 1];
             IsShowAuto = index == scrControl.maxUserTeam;
             SetTotalIndex(CurTeam);
             checkShowTips();
@@ -703,7 +703,7 @@ public class SceneGachiTrainingViewModel : SceneGachiViewModel {
         CommonLogicManager.Instance.IsShowBannedPenlty = false;
         teamService.SetCurrentTeam(scrControl.CurrentTeam.ToString());
         // Same 1-based team index as in checkShowTips.
-        var selectedTeam = ((LoopScrollViewGachiTraining)(object)scrControl).listUserTeam[scrControl.CurrentTeam - 1];
+        var selectedTeam = ((LoopScrollViewGachiTraining)scrControl).listUserTeam[scrControl.CurrentTeam - 1];
         var validTeamInfo = this.teamService.IsValidTeam(selectedTeam, true);
         if (validTeamInfo.result == BusinessResult.SUCCESS) {
             Logger.Log("------------------Tap---------------"); 
