@@ -253,7 +253,7 @@ public class PvPSlotController : ModuleContext, IBinding
             return;
         }
 
-        var num = 0;
+        var selectedCount = 0;
 
         for (var i = 0; i < CurSlotInfo.SelectedMonster.Count; i++)
         {
@@ -268,8 +268,8 @@ public class PvPSlotController : ModuleContext, IBinding
             // selected, the badges show 1 and 2.
             if (monsters[i].isOn)
             {
-                num++;
-                SetMonsterNum(i, num);
+                selectedCount++;
+                SetMonsterNum(i, selectedCount);
             }
 
             preventUpdate = false;

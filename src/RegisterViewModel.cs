@@ -136,23 +136,23 @@ public class RegisterViewModel : DialogContext
 			SceneManager.Instance.ShowApiError(9002, null);
 			return;
 		}
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = this.NickName.text;
+		string title = string.Empty;
+		string content = string.Empty;
+		string nickName = this.NickName.text;
 		// The field is emptied before validation, so after a failed check the user starts from a
 		// blank name.
 		this.NickName.text = string.Empty;
-		bool flag = NicknameHelper.VaidationNickName(text3, ref text, ref text2);
-		if (!flag)
+		bool isValid = NicknameHelper.VaidationNickName(nickName, ref title, ref content);
+		if (!isValid)
 		{
 			SceneManager.Instance.ShowDialogWithoutHandle(ContextEnum.DIALOG_MESSAGE, null, new object[]
 			{
-				text,
-				text2
+				title,
+				content
 			});
 			return;
 		}
-		this.ChangeNickName(text3);
+		this.ChangeNickName(nickName);
 	}
 
 	public IEnumerator Register()

@@ -169,12 +169,12 @@ public class ResourceDownloader : MonoBehaviour
     // Run in sub thread pool. Since Unity API is not thread safe, avoid asking any Unity API.
     private void _WriteFile(object o)
     {
-        bool flag = false;
-        object[] array = o as object[];
-        byte[] bytes = array[0] as byte[];
-        string itemId = array[1] as string;
-        string path = array[2] as string;
-        ResourceDownloader comp = array[3] as ResourceDownloader;
+        bool isSuccess = false;
+        object[] args = o as object[];
+        byte[] bytes = args[0] as byte[];
+        string itemId = args[1] as string;
+        string path = args[2] as string;
+        ResourceDownloader comp = args[3] as ResourceDownloader;
 
         // This callback runs on the pool thread, so listeners that touch Unity objects must hand
         // off to the main thread themselves.
@@ -187,23 +187,23 @@ public class ResourceDownloader : MonoBehaviour
             // bytes differ.
             if (File.Exists(path))
             {
-                flag = true;
+                isSuccess = true;
             }
             else
             {
                 File.WriteAllBytes(path, bytes);
                 bytes = null;
-                flag = true;
+                isSuccess = true;
             }
-            this.Callback(flag, comp, itemId, strError);
+            this.Callback(isSuccess, comp, itemId, strError);
         }
         catch (Exception exception)
         {
-            flag = false;
+            isSuccess = false;
             strError = exception.Message;
             // The component is passed here too, since Callback calls comp.OnError when r is
             // false.
-            this.Callback(flag, comp, itemId, strError);
+            this.Callback(isSuccess, comp, itemId, strError);
         }
         bytes = null;
     }

@@ -432,12 +432,12 @@ public class SceneArenaResultViewModel : SceneContext
         int sB = BattlePt;
         soundCountup.Play(true);
 
-        RunUtil.RunLerp(this, countTime, num =>
+        RunUtil.RunLerp(this, countTime, progress =>
         {
 
-            // num is the lerp progress from RunLerp. The value is truncated on each tick, so the
-            // final step reaches sB + count only if num ends at 1.
-            BattlePt = sB + (int)(count * num);
+            // progress is the lerp progress from RunLerp. The value is truncated on each tick, so the
+            // final step reaches sB + count only if progress ends at 1.
+            BattlePt = sB + (int)(count * progress);
         });
 
         // The count-up sound stops after `wait` seconds, not after countTime. With a wait of 0.4
@@ -454,10 +454,10 @@ public class SceneArenaResultViewModel : SceneContext
         int sT = TotalPt;
         soundCountup.Play(true);
 
-        RunUtil.RunLerp(this, countTime, num =>
+        RunUtil.RunLerp(this, countTime, progress =>
         {
 
-            TotalPt = sT + (int)(count * num);
+            TotalPt = sT + (int)(count * progress);
         });
 
         yield return new WaitForSeconds(wait);
@@ -471,12 +471,12 @@ public class SceneArenaResultViewModel : SceneContext
         long sT = BestWinPt;
         soundCountup.Play(true);
 
-        RunUtil.RunLerp(this, countTime, num =>
+        RunUtil.RunLerp(this, countTime, progress =>
         {
 
             // count is cast to int before it is added, so the best-point difference must fit in an
             // int even though BestWinPt is a long.
-            BestWinPt = sT + (int)(count * num);
+            BestWinPt = sT + (int)(count * progress);
         });
 
         yield return new WaitForSeconds(wait);
