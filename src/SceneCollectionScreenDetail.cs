@@ -583,8 +583,8 @@ public class SceneCollectionScreenDetail : SceneContext
 			{
 				PlayBGSoundCollectionComple(UserCollectionReward.Id);
 			}
-			AppData.MasterCollectionConfig collectionConfig2 = SF.Get<CollectionRewardService>().CollectionConfig;
-			AssetBundleManager.Instance.LoadPrefab(collectionConfig2.TextFullCompleteAnimId, delegate(GameObject go)
+			AppData.MasterCollectionConfig collectionConfig = SF.Get<CollectionRewardService>().CollectionConfig;
+			AssetBundleManager.Instance.LoadPrefab(collectionConfig.TextFullCompleteAnimId, delegate(GameObject go)
 			{
 				if (go != null)
 				{
@@ -725,8 +725,8 @@ public class SceneCollectionScreenDetail : SceneContext
 		if (UserCollectionReward.AnimCollectedResult == AnimCollectedResultEnum.ALL || UserCollectionReward.AnimCollectedResult == AnimCollectedResultEnum.FULL_COMPLETE)
 		{
 			SceneManager.Instance.NotifyCustomEvent(CustomEventType.HIDE_MAINTAINCE);
-			AppData.MasterCollectionConfig collectionConfig2 = SF.Get<CollectionRewardService>().CollectionConfig;
-			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_ANIMATION_COLLECTION_COMPLETE, DialogContext.CreateCallBacks(OnClickOKFullAnimationComplete), 5f, collectionConfig2.FullCompleteAnimId, false);
+			AppData.MasterCollectionConfig collectionConfig = SF.Get<CollectionRewardService>().CollectionConfig;
+			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_ANIMATION_COLLECTION_COMPLETE, DialogContext.CreateCallBacks(OnClickOKFullAnimationComplete), 5f, collectionConfig.FullCompleteAnimId, false);
 			IsShowAnimation = false;
 			SceneManager.Instance.HeaderViewModel.BlockScreen = false;
 			yield break;
