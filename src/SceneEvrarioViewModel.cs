@@ -199,27 +199,27 @@ public class SceneEvrarioViewModel : SceneContext
 
         if (isPvpArenaRule)
         {
-            RectTransform rectTransform = (RectTransform)this.btnBg.transform;
-            rectTransform.sizeDelta = new Vector2(715f, 232f);
-            rectTransform.anchoredPosition = new Vector3(0f, -691f, 0f);
+            RectTransform bgRect = (RectTransform)this.btnBg.transform;
+            bgRect.sizeDelta = new Vector2(715f, 232f);
+            bgRect.anchoredPosition = new Vector3(0f, -691f, 0f);
 
-            RectTransform rectTransform2 = (RectTransform)this.btnCreate.transform;
-            rectTransform2.anchoredPosition = (new Vector3(348f, -117f, 0f));
+            RectTransform createRect = (RectTransform)this.btnCreate.transform;
+            createRect.anchoredPosition = (new Vector3(348f, -117f, 0f));
 
-            RectTransform rectTransform3 = (RectTransform)this.btnSearch.transform;
-            rectTransform3.anchoredPosition = new Vector3(-71f, -117f, 0f);
+            RectTransform searchRect = (RectTransform)this.btnSearch.transform;
+            searchRect.anchoredPosition = new Vector3(-71f, -117f, 0f);
         }
         else
         {
-            RectTransform rectTransform = (RectTransform)this.btnBg.transform;
-            rectTransform.sizeDelta = new Vector2(715f, 430f);
-            rectTransform.anchoredPosition = new Vector3(0f, -791f, 0f);
+            RectTransform bgRect = (RectTransform)this.btnBg.transform;
+            bgRect.sizeDelta = new Vector2(715f, 430f);
+            bgRect.anchoredPosition = new Vector3(0f, -791f, 0f);
 
-            RectTransform rectTransform2 = (RectTransform)this.btnCreate.transform;
-            rectTransform2.anchoredPosition = (new Vector3(348f, -315f, 0f));
+            RectTransform createRect = (RectTransform)this.btnCreate.transform;
+            createRect.anchoredPosition = (new Vector3(348f, -315f, 0f));
 
-            RectTransform rectTransform3 = (RectTransform)this.btnSearch.transform;
-            rectTransform3.anchoredPosition = new Vector3(-71f, -315f, 0f);
+            RectTransform searchRect = (RectTransform)this.btnSearch.transform;
+            searchRect.anchoredPosition = new Vector3(-71f, -315f, 0f);
         }
     }
 
