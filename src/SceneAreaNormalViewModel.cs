@@ -1300,15 +1300,15 @@ public class SceneAreaNormalViewModel : SceneContext
 							ListArrow.Add(go);
 						}
 
-						GameObject go2 = null;
-						go2 = GameObject.Instantiate(Mission[0]);
-						if (go2 != null)
+						GameObject stageArrow = null;
+						stageArrow = GameObject.Instantiate(Mission[0]);
+						if (stageArrow != null)
 						{
-							go2.transform.SetParent(ScrollViewStage.gameObject.transform, false);
-							go2.transform.localPosition = new Vector3(-220, (0 - 205), 0);
-							go2.SetActive(false);
-							go2.name = "ArrowStage";
-							ListArrow.Add(go2);
+							stageArrow.transform.SetParent(ScrollViewStage.gameObject.transform, false);
+							stageArrow.transform.localPosition = new Vector3(-220, (0 - 205), 0);
+							stageArrow.SetActive(false);
+							stageArrow.name = "ArrowStage";
+							ListArrow.Add(stageArrow);
 						}
 						break;
 					}

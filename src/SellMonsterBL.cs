@@ -170,8 +170,8 @@ public class SellMonsterBL : IBusinessLogic
 			ActionWriter actionWriter = ActionWriter.InitWithAction(medalExchangeAction);
 			actionWriter.Write();
 			MonsterSoldAction monsterSoldAction = new MonsterSoldAction(monster.Id, monster.MasterMonster.GetId(), monster.MasterMonster.RareMedal, monster.MasterMonster.Price);
-			ActionWriter actionWriter2 = ActionWriter.InitWithAction(monsterSoldAction);
-			actionWriter2.Write();
+			ActionWriter soldActionWriter = ActionWriter.InitWithAction(monsterSoldAction);
+			soldActionWriter.Write();
 		}
 	}
 

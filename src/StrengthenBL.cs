@@ -470,8 +470,8 @@ public class StrengthenBL : MonsterService
 			{
 				userDimension.IsStrengthened = true;
 				SF.Get<DimensionService>().Update(userDimension);
-				ActionWriter actionWriter2 = ActionWriter.InitWithAction(new TutorialAction(TutorialAction.TutorialLogPoint.TUTORIAL_MISSION_2_STEP_STRENGTHEN));
-				actionWriter2.Write();
+				ActionWriter tutorialActionWriter = ActionWriter.InitWithAction(new TutorialAction(TutorialAction.TutorialLogPoint.TUTORIAL_MISSION_2_STEP_STRENGTHEN));
+				tutorialActionWriter.Write();
 				global::GarveTec.LANBETOLogBuilder lanbeToLogBuilder = new global::GarveTec.LANBETOLogBuilder();
 				lanbeToLogBuilder.SetName("TUTORIAL");
 				lanbeToLogBuilder.Append("tutorial_point", TutorialAction.TutorialLogPoint.TUTORIAL_MISSION_2_STEP_STRENGTHEN.ToString());
