@@ -151,8 +151,7 @@ public class PathHelper
     public static string WWWPath(string path)
     {
         // Turns a file path into a file URI that WWW accepts.
-        string unityPath = new Uri(path).AbsoluteUri;
-        return unityPath;
+        return new Uri(path).AbsoluteUri;
     }
 
     public static string GetResourcePath(MasterResource masterResource)

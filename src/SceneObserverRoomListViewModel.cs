@@ -163,8 +163,7 @@ public class SceneObserverRoomListViewModel : SceneContext {
     public long GetMyPower()
     {
         UserTeam userTeam = teamService.GetCurrentTeam();
-        long power = (userTeam.TotalATK + userTeam.TotalDEF + userTeam.TotalHP + userTeam.TotalSpeed);
-        return power;
+        return (userTeam.TotalATK + userTeam.TotalDEF + userTeam.TotalHP + userTeam.TotalSpeed);
     }
 
     public void OnChangePassCode()

@@ -2533,8 +2533,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
         }
         else
         {
-            int effort = (addEffort + totalEffortValue) > GameDefine.LIMIT_EFFORT_VALUE ? GameDefine.LIMIT_EFFORT_VALUE - totalEffortValue : addEffort;
-            return effort;
+            return (addEffort + totalEffortValue) > GameDefine.LIMIT_EFFORT_VALUE ? GameDefine.LIMIT_EFFORT_VALUE - totalEffortValue : addEffort;
         }
     }
 
