@@ -142,8 +142,7 @@ public class RegisterViewModel : DialogContext
 		// The field is emptied before validation, so after a failed check the user starts from a
 		// blank name.
 		this.NickName.text = string.Empty;
-		bool isValid = NicknameHelper.VaidationNickName(nickName, ref title, ref content);
-		if (!isValid)
+		if (!NicknameHelper.VaidationNickName(nickName, ref title, ref content))
 		{
 			SceneManager.Instance.ShowDialogWithoutHandle(ContextEnum.DIALOG_MESSAGE, null, new object[]
 			{

@@ -357,8 +357,7 @@ public class SceneNoneGuildViewModel : SceneContext
             case 4:
                 // Create is entered only once unlocked. Otherwise the locked image is shown and
                 // the method returns, so the title and the frame stay on the current tab.
-                bool isUnLock = SF.Get<UserPreferenceService>().GetBool(IsUnLock, false);
-                if (isUnLock)
+                if (SF.Get<UserPreferenceService>().GetBool(IsUnLock, false))
                 {
                     CurrentTab = GuildTab.Create;
                 }

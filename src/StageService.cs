@@ -909,8 +909,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
         {
             numVenturerTemp += 10 - lstFriendForShow.Count;
         }
-        bool isDownloadedAllResources = ResourceHelper.IsDownloadedAllResource();
-        if (isDownloadedAllResources)
+        if (ResourceHelper.IsDownloadedAllResource())
         {
             // The venturer fetch runs in the background, so this call works with whatever is
             // cached now. Fresh results appear on a later call.

@@ -535,8 +535,7 @@ public class StageTutorial : Singleton<StageTutorial>
     public bool IsActive(StageTutorialEnum stage)
     {
         // A tutorial that is already finished is never active, whatever the stage.
-        bool isFinish = TutorialService.IsFinishStage(stage);
-        if (!isFinish)
+        if (!TutorialService.IsFinishStage(stage))
         {
             switch (stage)
             {
@@ -1268,8 +1267,7 @@ EnemySpecial2();
             playerRoulette.MoveUp(() =>
             {
                 var arrow = TutorialService.ShowArrow2(playerRoulette.itemCanvas, new Vector3(-80, 195, 0), new Vector3(-1, 1, 1));
-                var isLeft = !playerRoulette.IsRight();
-                if (isLeft)
+                if (!playerRoulette.IsRight())
                 {
                     arrow.transform.localScale = new Vector3(-1, 1, 1);
                 }

@@ -1029,11 +1029,9 @@ public class SyncViewModel : ModuleContext
     {
         // The memory warning is shown at most once per process, because the static flag survives
         // scene reloads.
-        bool didCheckMemory = didCheckMemorySize;
-        if (!didCheckMemory)
+        if (!didCheckMemorySize)
         {
-            bool isOK = DeviceHelper.IsDeviceMemoryOK();
-            if (!isOK)
+            if (!DeviceHelper.IsDeviceMemoryOK())
             {
                 bool wait = true;
 
@@ -2212,8 +2210,7 @@ public class SyncViewModel : ModuleContext
 
     private void SaveOverLimitMonster()
     {
-        bool firstLogicNewVersion = SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_FIRST_LOGIN_VERSION_2_2_4);
-        if (!firstLogicNewVersion)
+        if (!SF.Get<UserPreferenceService>().GetBool(GameDefine.IS_FIRST_LOGIN_VERSION_2_2_4))
         {
             StorageHelper.Begin();
             var userMonsters = SF.Get<MonsterService>().GetAllUserMonster().Where(c => c.MasterMonster != null);
@@ -2273,8 +2270,7 @@ public class SyncViewModel : ModuleContext
     /// </summary>
     private void ResyncTicketHistory()
     {
-        bool isResyncTicket = SF.Get<UserPreferenceService>().GetBool(GameDefine.RESYNC_TICKET_HISTORY);
-        if (!isResyncTicket)
+        if (!SF.Get<UserPreferenceService>().GetBool(GameDefine.RESYNC_TICKET_HISTORY))
         {
             StorageHelper.Begin();
 
@@ -2368,8 +2364,7 @@ public class SyncViewModel : ModuleContext
     private void ImproveMonsterBox()
     {
         UserPreferenceService userPreFservice = SF.Get<UserPreferenceService>();
-        bool isImprovedMonsterBox = userPreFservice.GetBool(GameDefine.IMPROVE_DEFAULT_MONSTER_BOX_USER);
-        if (!isImprovedMonsterBox)
+        if (!userPreFservice.GetBool(GameDefine.IMPROVE_DEFAULT_MONSTER_BOX_USER))
         {
             UserInfo userInfo = SF.Get<UserInfoService>().FindOne();
             if (userInfo != null)
