@@ -169,13 +169,13 @@ public class SceneEventStageSelectionViewModel : SceneContext
         {
             // A first clear reward shows only for event areas whose StatusType is not 0. By
             // default its count comes from FirstClearRewad.
-            IsShowAreaFirstClearReward = (CurSelectArea.StatusType != 0 && CurSelectArea.MasterArea.FirstClearRewad > 0);
+            IsShowAreaFirstClearReward = (CurSelectArea.StatusType != QuestStatusTypeEnum.COMPLETED && CurSelectArea.MasterArea.FirstClearRewad > 0);
             NumAreaFirstClearReward = CurSelectArea.MasterArea.FirstClearRewad;
             // When a reward object with a type is set, it takes over: the reward shows only if it
             // is diamonds with a positive Num, and Num becomes the count.
-            if (CurSelectArea.MasterArea.FirstClearRewadObj != null && CurSelectArea.MasterArea.FirstClearRewadObj.RewardType != 0)
+            if (CurSelectArea.MasterArea.FirstClearRewadObj != null && CurSelectArea.MasterArea.FirstClearRewadObj.RewardType != RewardTypeEnum.NONE)
             {
-                IsShowAreaFirstClearReward = (CurSelectArea.StatusType != 0 && CurSelectArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && CurSelectArea.MasterArea.FirstClearRewadObj.Num > 0);
+                IsShowAreaFirstClearReward = (CurSelectArea.StatusType != QuestStatusTypeEnum.COMPLETED && CurSelectArea.MasterArea.FirstClearRewadObj.RewardType == RewardTypeEnum.DIAMOND && CurSelectArea.MasterArea.FirstClearRewadObj.Num > 0);
                 NumAreaFirstClearReward = CurSelectArea.MasterArea.FirstClearRewadObj.Num;
             }
         }
@@ -349,7 +349,7 @@ public class SceneEventStageSelectionViewModel : SceneContext
                     // A started mission (StatusType not 0) gets the newer confirm dialog. A
                     // missing or unstarted one gets the low-stamina dialog. Both retry through
                     // OnRegenStamina.
-                    if (_UserMission != null && _UserMission.StatusType != 0)
+                    if (_UserMission != null && _UserMission.StatusType != MissionStatusTypeEnum.DONE)
                     {
                         SceneManager.Instance.ShowConfirmNewDialog(GameDefine.HEADER_NOT_ENOUGHT_STAMINA, GameDefine.TITLE_NOT_ENOUGH_STAMINA, GameDefine.CONTENT_NOT_ENOUGH_STAMINA, OnRegenStamina);
                     }
@@ -390,10 +390,10 @@ public class SceneEventStageSelectionViewModel : SceneContext
         {
             _UserMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
         }
-        // The diamond shop opens only when the mission exists and its StatusType is 0. Otherwise
+        // The diamond shop opens only when the mission exists and its StatusType is DONE. Otherwise
         // the shop is blocked with a forced message. The mission id depends on the push mission
         // version flag.
-        if (_UserMission != null && _UserMission.StatusType == 0)
+        if (_UserMission != null && _UserMission.StatusType == MissionStatusTypeEnum.DONE)
         {
             SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_BUY_DIAMOND);
         }
@@ -465,7 +465,7 @@ public class SceneEventStageSelectionViewModel : SceneContext
         {
             _UserMission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
         }
-        if (_UserMission != null && _UserMission.StatusType == 0)
+        if (_UserMission != null && _UserMission.StatusType == MissionStatusTypeEnum.DONE)
         {
             SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_BUY_DIAMOND);
         }
