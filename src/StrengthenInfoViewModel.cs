@@ -932,10 +932,10 @@ public class StrengthenInfoViewModel : SceneContext
             tempUserMission = missionService.GetUserMission(GameDefine.MISSION_VER2_2);
             // StatusType 0 is treated as a step that is done or not in progress. When it is 0, the
             // check falls through to the next mission step of the chain.
-            if (tempUserMission != null && (int) tempUserMission.StatusType == 0)
+            if (tempUserMission != null && tempUserMission.StatusType == MissionStatusTypeEnum.DONE)
             {
                 tempUserMission = missionService.GetUserMission(GameDefine.MISSION_VER2_10);
-                if (tempUserMission != null && (int)tempUserMission.StatusType == 0)
+                if (tempUserMission != null && tempUserMission.StatusType == MissionStatusTypeEnum.DONE)
                 {
                     tempUserMission = missionService.GetUserMission(GameDefine.MISSION_VER2_13);
                 }
@@ -943,7 +943,7 @@ public class StrengthenInfoViewModel : SceneContext
         }
 
         // The tutorial lock applies only to an active mission whose status is not 0.
-        if (tempUserMission != null && tempUserMission.IsActived && (int) tempUserMission.StatusType != 0)
+        if (tempUserMission != null && tempUserMission.IsActived && tempUserMission.StatusType != MissionStatusTypeEnum.DONE)
         {
             isInMission2 = true;
         }
