@@ -75,7 +75,7 @@ public class SellMonsterBL : IBusinessLogic
 			}
 			// One monster that is in a team or has a non-zero rental status fails the whole sale,
 			// and nothing is credited.
-			if (userMonster.IsInTeam || userMonster.RentalStatusType != 0)
+			if (userMonster.IsInTeam || userMonster.RentalStatusType != RentalStatusTypeEnum.NONE)
 			{
 				sellMonsterResult.result = BusinessResult.FAIL;
 				return sellMonsterResult;

@@ -144,7 +144,7 @@ public class StrengthenBL : MonsterService
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_IS_IN_TEAM;
 					return strengthenBLResult;
 				}
-				if (material.RentalStatusType != 0)
+				if (material.RentalStatusType != RentalStatusTypeEnum.NONE)
 				{
 					strengthenBLResult.errorCode = BusinessResult.ERROR_CODE_IN_RENTAL;
 					strengthenBLResult.errorMessage = BusinessResult.ERROR_MESSAGE_IN_RENTAL;
