@@ -1358,7 +1358,7 @@ public class SceneAreaNormalViewModel : SceneContext
 				{
 					var multiQuestType = DialogEnterBattleViewModel.QuestType.MultiNormal;
 					// QRCODE maps to the QR type, and any other non-zero value maps to Line.
-					if (multiType == 0)
+					if (multiType == MultiType.EVERYONE)
 						multiQuestType = DialogEnterBattleViewModel.QuestType.MultiNormal;
 					else if (multiType == MultiType.QRCODE)
 					{
