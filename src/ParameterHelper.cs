@@ -174,18 +174,18 @@ public class ParameterHelper {
 
 	public static string QueryGetString(IDictionary<string, object> dict)
 	{
-		List<string> array = new List<string>();
+		List<string> pairs = new List<string>();
 		
 		foreach (KeyValuePair<string, object> item in dict) 
 		{
 			if (item.Value != null) 
 			{
 				string keyValue = item.Key + "=" + WWW.EscapeURL(item.Value.ToString());
-				array.Add(keyValue);
+				pairs.Add(keyValue);
 			}
 		}
 		
-		return string.Join("&", array.ToArray());
+		return string.Join("&", pairs.ToArray());
 	}
 
 }
