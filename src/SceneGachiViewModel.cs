@@ -1117,13 +1117,13 @@ public class SceneGachiViewModel : SceneContext {
         }
         else if(seasonTime == ArenaSeasonTime.BATTLE_TIME && _isInBattleTime)
         {
-            string text = string.Empty;
+            string firstTime = string.Empty;
             List<string> lstTimes = arenaService.GetListGachiTime(true);
             if (lstTimes.Count > 0)
             {
-                text = lstTimes[0];
+                firstTime = lstTimes[0];
             }
-            SceneManager.Instance.ShowMessageDialog(GameDefine.BLOCK_ARENA_IN_TIME_TITLE, text);
+            SceneManager.Instance.ShowMessageDialog(GameDefine.BLOCK_ARENA_IN_TIME_TITLE, firstTime);
         }
         CheckPenalty();
     }
@@ -1761,11 +1761,11 @@ public class SceneGachiViewModel : SceneContext {
             title = GameDefine.ARENA_LEAGUE_MAIN_TITLE;
             BtnHistoryText = GameDefine.ARENA_LEAGUE_MAIN_HISTORY;
             BtnSeachText = IsPlayOff ? GameDefine.ARENA_LEAGUE_PLAY_OFF_PLAY : GameDefine.ARENA_LEAGUE_MASTER_PLAY;
-            var num = currentUser != null ? currentUser.NextPlayOffPoint - currentUser.ArenaPoint : 0;
-            MainPointRemain = string.Format("{0}", num);
+            var pointRemain = currentUser != null ? currentUser.NextPlayOffPoint - currentUser.ArenaPoint : 0;
+            MainPointRemain = string.Format("{0}", pointRemain);
             // The next-play-off badge appears only in main league, when the points still needed
             // are at or below PointShowBadge, and not on the last day.
-            IsShowMainPointRemain = currentUser != null && currentUser.IsMainLeague && num <= currentUser.PointShowBadge && !arenaService.CheckLastDaySeason(); 
+            IsShowMainPointRemain = currentUser != null && currentUser.IsMainLeague && pointRemain <= currentUser.PointShowBadge && !arenaService.CheckLastDaySeason(); 
             BackGround = ContextBackgroundType.IMG_ARENA;
             break;
             case ArenaLeagueTypeEnum.PLAYOFF:

@@ -457,12 +457,12 @@ public class SceneGuildChangeInfoViewModel : SceneContext {
     /// config is missing, so the diamond check then always passes.
     /// </summary>
     private int GetDiamond(bool isChangeName) {
-        int num = 0;
+        int diamond = 0;
         GuildConfig config = SF.Get<MasterAppSettingService>().GetConfig<GuildConfig>();
         if (config != null) {
-            num = isChangeName ? config.DiamondChangeGuildName : config.DiamondChangeGuildMark;
+            diamond = isChangeName ? config.DiamondChangeGuildName : config.DiamondChangeGuildMark;
         }
-        return num;
+        return diamond;
     }
 
     protected override FooterButtonType ActiveFooterButton {

@@ -39,7 +39,7 @@ public class ScenePvPSettingViewModel : SceneContext
 	{
 		base.PassParams(args);
 		List<PvPType> availableTypes;
-		bool flag = false;
+		bool isFirstSelected = false;
 		if(args != null && args.Length > 0)
 		{
 			// args[0] must be a List<PvPType>; any other type leaves availableTypes null and the
@@ -50,9 +50,9 @@ public class ScenePvPSettingViewModel : SceneContext
 				if (availableTypes.Contains(toggleValues[i]))
 				{
 					listBlock[i].SetActive(false);
-					if (!flag)
+					if (!isFirstSelected)
 					{
-						flag = true;
+						isFirstSelected = true;
                         // maxA and maxB are set here directly because setting isOn alone would not
                         // update them; only the first available type is selected.
                         OnSelectPvPType(i); // need to set maxAB => should not use delegate
