@@ -401,7 +401,7 @@ public class NewMonsterAniViewModel : SceneContext {
                         }
 
                         // The master X/Y offset is raised by 150 above the monster.
-                        newMonsterImg.gameObject.transform.localPosition = new Vector3((float) newMon.X, (float) newMon.Y + (float) offsetHeight, 0f);
+                        newMonsterImg.gameObject.transform.localPosition = new Vector3((float) newMon.X, (float) newMon.Y + offsetHeight, 0f);
                         newMonsterImg.gameObject.transform.localScale = new Vector3(zoomImg, zoomImg, zoomImg);
                         _nextMonsterId = nextMon.LargeImageId;
 
