@@ -321,7 +321,7 @@ public class QuestRewardMonsterController : ModuleContext
                         // During the tutorial the scene moves on only once the download has
                         // reached step 3 or download threads are off; otherwise the tap does
                         // nothing.
-                        if ((int)SF.Get<UserPreferenceService>().DownloadStep >= 3 || AppData.GameSetting.DownloadThread() == 0) {
+                        if (SF.Get<UserPreferenceService>().DownloadStep >= ResourceService.DownloadStepType.TUTORIAL_STEP_3 || AppData.GameSetting.DownloadThread() == 0) {
                             SceneManager.Instance.ClearCacheAfterBattle();
                             TutorialService.SetFinishStep(TutorialFinishStep.BATTLE);
                             SceneManager.Instance.SwitchState(ContextEnum.SCENE_MYPAGE);
