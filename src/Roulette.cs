@@ -382,10 +382,10 @@ public class Roulette : MonoBehaviour
             point = lIdx;
             // This recomputes the same cycle effect every frame only to test for poison death.
             // While that test holds, the finished run is never removed and no result is sent.
-            var effectResult1 = BattleLogic.CompleteRouletteCycle(character);
+            var effectResult = BattleLogic.CompleteRouletteCycle(character);
             // Finished FROM/TO runs are dequeued only when the character is not about to die of
             // poison. Otherwise the head run stays and the wheel holds its position.
-            if (!isPoison || effectResult1 == null || character.hp > Math.Abs(effectResult1.value) * roundCount)
+            if (!isPoison || effectResult == null || character.hp > Math.Abs(effectResult.value) * roundCount)
             {
                 if (runs.Count > 0 && run.timer >= run.duration)
                 {
@@ -396,13 +396,13 @@ public class Roulette : MonoBehaviour
                         // actually stopped, not from where it was queued.
                         if (runs.Count > 0)
                         {
-                            var run2 = runs[0];
-                            if (run2.type == RouletteRun.RunType.TO)
+                            var nextRun = runs[0];
+                            if (nextRun.type == RouletteRun.RunType.TO)
                             {
-                                run2.angle = AngleUtils.AngleOfFromTo(angle, run2.to, run2.dir);
+                                nextRun.angle = AngleUtils.AngleOfFromTo(angle, nextRun.to, nextRun.dir);
                             }
 
-                            run2.from = angle;
+                            nextRun.from = angle;
                         }
                         else
                         {

@@ -541,87 +541,87 @@ public class SceneGachiTrainingViewModel : SceneGachiViewModel {
     }
 
     public override void AddRewardItem(int pointArena, AppData.UserGift reward, int stateReward, string icon = "", bool isNoShowQuantity = false) {
-        var reward1 = new RewardArenaPointController();
+        var rewardController = new RewardArenaPointController();
 
-        reward1.RewardName = pointArena.ToString();
-        reward1.IsSkillJewel = false;
-        reward1.IconReward = string.IsNullOrEmpty(icon) ? TextureManager.PREFIX + "GIFT_" + reward.PresentType : icon;
+        rewardController.RewardName = pointArena.ToString();
+        rewardController.IsSkillJewel = false;
+        rewardController.IconReward = string.IsNullOrEmpty(icon) ? TextureManager.PREFIX + "GIFT_" + reward.PresentType : icon;
         if (reward.PresentType == RewardTypeEnum.ARENA_BOOST_ITEM) {
-            reward1.RewardQuantity = reward.ArenaBoostItem.ToString();
+            rewardController.RewardQuantity = reward.ArenaBoostItem.ToString();
 
         } else if (reward.PresentType == RewardTypeEnum.ARENA_MEDAL) {
-            reward1.RewardQuantity = reward.ArenaMedal.ToString();
+            rewardController.RewardQuantity = reward.ArenaMedal.ToString();
             
         } else if (reward.PresentType == RewardTypeEnum.DIAMOND) {
-            reward1.RewardQuantity = reward.Diamond.ToString();
+            rewardController.RewardQuantity = reward.Diamond.ToString();
             
         } else if (reward.PresentType == RewardTypeEnum.FRIEND_POINT) {
-            reward1.RewardQuantity = reward.FriendPoint.ToString();
+            rewardController.RewardQuantity = reward.FriendPoint.ToString();
             
         } else if (reward.PresentType == RewardTypeEnum.GOLD) {
-            reward1.RewardQuantity = reward.Gold.ToString();
+            rewardController.RewardQuantity = reward.Gold.ToString();
             
         } else if (reward.PresentType == RewardTypeEnum.JEWEL) {
             var skillJewel = reward.MasterSkillJewel;
             if(skillJewel != null) {
-                reward1.IsSkillJewel = true;
-                reward1.MasterData = skillJewel.MasterSkill;
-                reward1.RewardQuantity = reward.JewelObj.Num.ToString();
+                rewardController.IsSkillJewel = true;
+                rewardController.MasterData = skillJewel.MasterSkill;
+                rewardController.RewardQuantity = reward.JewelObj.Num.ToString();
             }
             
         } else if (reward.PresentType == RewardTypeEnum.MATERIAL) {
             var masterMaterial = reward.MasterMaterial;
             if (masterMaterial != null) {
-                reward1.RewardQuantity = reward.MaterialObj.Num.ToString();
+                rewardController.RewardQuantity = reward.MaterialObj.Num.ToString();
             }
         } else if (reward.PresentType == RewardTypeEnum.MONSTER) {
             var monster = reward.MasterMonster;
             if (monster != null) {
-                reward1.RewardQuantity = reward.MonsterObj.Num.ToString();
+                rewardController.RewardQuantity = reward.MonsterObj.Num.ToString();
             }
         } else if (reward.PresentType == RewardTypeEnum.RARE_MEDAL) {
-            reward1.RewardQuantity = reward.RareMedal.ToString();
+            rewardController.RewardQuantity = reward.RareMedal.ToString();
             
         } else if (reward.PresentType == RewardTypeEnum.TICKET) {
             var masterTicket = reward.MasterQuestTicket;
             if (masterTicket != null) {
-                reward1.RewardQuantity = reward.QuestTicketObj.Num.ToString();
+                rewardController.RewardQuantity = reward.QuestTicketObj.Num.ToString();
             }
         } else if (reward.PresentType == RewardTypeEnum.WAI_WAI_POINT || reward.PresentType == RewardTypeEnum.BATTLE_POINT) {
-            reward1.RewardQuantity = reward.EvraRioPoint.ToString();
+            rewardController.RewardQuantity = reward.EvraRioPoint.ToString();
                 
         } else if (reward.PresentType == RewardTypeEnum.GACHA_TICKET) {
             var masterGachaTicket = reward.MasterTicketGacha;
             if (masterGachaTicket != null) {
                 if (!string.IsNullOrEmpty(masterGachaTicket.ImageId)) {
-                   reward1.IconReward = masterGachaTicket.ImageId;
+                   rewardController.IconReward = masterGachaTicket.ImageId;
                 }
-                reward1.RewardName = masterGachaTicket.Title;
-                reward1.RewardQuantity = "1" + GameDefine.REWARD_UNIT_TICKET_RAREMEDAL;
+                rewardController.RewardName = masterGachaTicket.Title;
+                rewardController.RewardQuantity = "1" + GameDefine.REWARD_UNIT_TICKET_RAREMEDAL;
             }
         } else if (reward.PresentType == RewardTypeEnum.MONSTER_TICKET) {
             var script = reward.MasterSelectTicket;
             if (script != null) {
-                reward1.IconReward = script.ImageId;
-                reward1.RewardName = script.Title;
+                rewardController.IconReward = script.ImageId;
+                rewardController.RewardName = script.Title;
             }
-            reward1.RewardQuantity = "1" + GameDefine.REWARD_SELECT_TICKET_RAREMEDAL;
+            rewardController.RewardQuantity = "1" + GameDefine.REWARD_SELECT_TICKET_RAREMEDAL;
         }
 
         // Quantities of "1" or empty are hidden. This also blanks the ticket-unit suffix only when
         // the unit text is empty.
-        if (string.IsNullOrEmpty(reward1.RewardQuantity) || reward1.RewardQuantity == "1") {
-            reward1.RewardQuantity = string.Empty;
+        if (string.IsNullOrEmpty(rewardController.RewardQuantity) || rewardController.RewardQuantity == "1") {
+            rewardController.RewardQuantity = string.Empty;
         }
 
         // stateReward: 2 marks the next reward to earn, 1 a reward already reached, 0 a later one.
         if (stateReward == 2) {
-            reward1.IsCurrentReward = true;
+            rewardController.IsCurrentReward = true;
         } else if (stateReward == 1) {
-            reward1.IsReceiveReward = true;
+            rewardController.IsReceiveReward = true;
         }
 
-        CurrentRewardList.Add(reward1);
+        CurrentRewardList.Add(rewardController);
     }
     
     protected override void CreateRewarArenaPointItem(CommonObj.ItemNum item, int index) {
