@@ -44,12 +44,12 @@ public class RegisterViewModel : DialogContext
 		{
 			// Runs on each edit: trims, strips emoji, then writes the cleaned text back, so the
 			// field never keeps emoji or edge spaces.
-			string text = this.NickName.text.Trim();
-			text = NativeHelper.FilterEmoji(text);
+			string nickName = this.NickName.text.Trim();
+			nickName = NativeHelper.FilterEmoji(nickName);
 			// OK is enabled only when something is left after trimming and filtering, so an
 			// emoji-only name leaves it disabled.
-			this.ButtonOK.interactable = !string.IsNullOrEmpty(text);
-			this.NickName.text = text;
+			this.ButtonOK.interactable = !string.IsNullOrEmpty(nickName);
+			this.NickName.text = nickName;
 		}
 		catch (Exception ex)
 		{

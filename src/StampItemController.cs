@@ -164,8 +164,8 @@ public class StampItemController : ModuleContext, IBinding
 
         // When the text reaches 0 minutes, the timer stops and the whole screen refreshes so the
         // stamp list is rebuilt.
-        string text = string.Format(GameDefine.STAMP_SHOP_TIME, 0, GameDefine.STAMP_MINUTES);
-        if (RemainTime.Equals(text))
+        string zeroTimeText = string.Format(GameDefine.STAMP_SHOP_TIME, 0, GameDefine.STAMP_MINUTES);
+        if (RemainTime.Equals(zeroTimeText))
         {
             CancelInvoke("UpdateExpireTime");
             if (mainController != null)
