@@ -1227,11 +1227,11 @@ public class SceneMaterialQuestViewModel : SceneContext
         }
         else
         {
-            string text = areaService.GetTextAreaDaily(CurSelectArea);
-            if (!string.IsNullOrEmpty(text))
+            string timeAreaText = areaService.GetTextAreaDaily(CurSelectArea);
+            if (!string.IsNullOrEmpty(timeAreaText))
             {
                 SceneManager.Instance.ShowMessageDialog(" ",
-                    string.Format(GameDefine.RESET_PER_DAY_AREA, text));
+                    string.Format(GameDefine.RESET_PER_DAY_AREA, timeAreaText));
             }
             else if (CurSelectArea.MasterArea.ResetType == LimitBuyTypeEnum.DAILY)
             {

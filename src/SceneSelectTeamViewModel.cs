@@ -658,10 +658,10 @@ public class SceneSelectTeamViewModel : SceneContext
         var isExpired = !areaService.CheckInTimeArea(userArea);
         if (!IsTicketEvent && isExpired)
         {
-            string gu = areaService.GetTextAreaDailyAndGuerrillaQuest(userArea);
-            if (! string.IsNullOrEmpty(gu))
+            string timeAreaText = areaService.GetTextAreaDailyAndGuerrillaQuest(userArea);
+            if (! string.IsNullOrEmpty(timeAreaText))
             {
-                SceneManager.Instance.ShowMessageDialog(" ", string.Format(GameDefine.RESET_PER_DAY_AREA, gu), delegate (object[] p) { MoveToMypage(); });
+                SceneManager.Instance.ShowMessageDialog(" ", string.Format(GameDefine.RESET_PER_DAY_AREA, timeAreaText), delegate (object[] p) { MoveToMypage(); });
             }else
                 SceneManager.Instance.ShowMessageDialog(GameDefine.EXPIRED_AREA, string.Empty, delegate (object[] p) { MoveToMypage(); });
             return;
