@@ -280,12 +280,12 @@ public class SkillBoxViewModel : SceneContext
                 .setOnUpdate((float newVal) =>
                 {
                     float faval = System.Convert.ToSingle(newVal);
-                    Color uC = customMaterialForSkilLName.GetColor("_FaceColor");
-                    uC.a = faval;
-                    customMaterialForSkilLName.SetColor("_FaceColor", uC);
-                    Color u2 = customMaterialForSkilLName.GetColor("_UnderlayColor");
-                    u2.a = faval;
-                    customMaterialForSkilLName.SetColor("_UnderlayColor", u2);
+                    Color faceColor = customMaterialForSkilLName.GetColor("_FaceColor");
+                    faceColor.a = faval;
+                    customMaterialForSkilLName.SetColor("_FaceColor", faceColor);
+                    Color underlayColor = customMaterialForSkilLName.GetColor("_UnderlayColor");
+                    underlayColor.a = faval;
+                    customMaterialForSkilLName.SetColor("_UnderlayColor", underlayColor);
                     customMaterial.SetFloat("_Alpha", faval);
                 });
         leanTweenSkillName.setOnComplete(() =>
