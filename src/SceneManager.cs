@@ -635,19 +635,19 @@ public class SceneManager : Singleton<SceneManager> {
             if (!GetCache(contextEnum, out objNew)) {
                 ResourceRequest request = Resources.LoadAsync(GetPrefabScenePath(contextEnum));
                 yield return request;
-                GameObject obj = request.asset as GameObject;
+                GameObject prefab = request.asset as GameObject;
                 yield return null;
-                if (obj != null) {
+                if (prefab != null) {
                     // Add canvasgroup
-                    CanvasGroup cvrgroup = obj.GetComponent<CanvasGroup>();
+                    CanvasGroup cvrgroup = prefab.GetComponent<CanvasGroup>();
                     if (cvrgroup == null) {
-                        cvrgroup = obj.AddComponent<CanvasGroup>();
+                        cvrgroup = prefab.AddComponent<CanvasGroup>();
                     }
                     cvrgroup.alpha = 0;
 
-                    if (obj != null) {
-                        obj.transform.localScale = RootContext.transform.localScale;
-                        objNew = Instantiate(obj) as GameObject;
+                    if (prefab != null) {
+                        prefab.transform.localScale = RootContext.transform.localScale;
+                        objNew = Instantiate(prefab) as GameObject;
                         objNew.GetComponent<BaseContext>().SetParentAndReset(RootContext);
                         objNew.transform.localPosition = new Vector3(BaseContext.MOVE_DISTANCE,
                             objNew.transform.localPosition.y, objNew.transform.localPosition.z);
@@ -1095,10 +1095,10 @@ public class SceneManager : Singleton<SceneManager> {
     public void DidReceiveOpenScene(string param)
     {
         Logger.Log ("DidReceiveOpenScene: " + param);
-        var array = param.Split('&');
+        var parts = param.Split('&');
         var sceneName = param;
-        if (array.Any()) {
-            sceneName = array [0];
+        if (parts.Any()) {
+            sceneName = parts [0];
         }
         HeaderViewModel.OnHandleLink (sceneName);       
     }
@@ -2409,13 +2409,13 @@ public class SceneManager : Singleton<SceneManager> {
         ResourceRequest request = Resources.LoadAsync(prefabPath);
         yield return request;
 
-        GameObject obj = request.asset as GameObject;
+        GameObject prefab = request.asset as GameObject;
         yield return null;
-        if (obj != null)
+        if (prefab != null)
         {
-            obj.GetComponent<RectTransform>().localScale = RootContext.localScale;
+            prefab.GetComponent<RectTransform>().localScale = RootContext.localScale;
 
-            objNew = Instantiate(obj) as GameObject;
+            objNew = Instantiate(prefab) as GameObject;
 
             objNew.GetComponent<BaseContext>().SetParentAndReset(DialogTransform);
             DialogContext dialogContext = objNew.GetComponent<DialogContext>();
@@ -2543,9 +2543,9 @@ public class SceneManager : Singleton<SceneManager> {
             ResourceRequest request = Resources.LoadAsync (prefabPath);
             yield return request;
             
-            GameObject obj = request.asset as GameObject;
+            GameObject prefab = request.asset as GameObject;
             yield return null;
-            objNew = Instantiate (obj) as GameObject;
+            objNew = Instantiate (prefab) as GameObject;
             
             objNew.GetComponent<BaseContext> ().SetParentAndReset (DialogTransform);
         }
@@ -2664,9 +2664,9 @@ public class SceneManager : Singleton<SceneManager> {
         if (!GetCache(contextEnum, out objNew)) {
             ResourceRequest request = Resources.LoadAsync(GetPrefabScenePath(contextEnum));
             yield return request;
-            GameObject obj = request.asset as GameObject;
+            GameObject prefab = request.asset as GameObject;
             yield return null;
-            objNew = Instantiate(obj) as GameObject;
+            objNew = Instantiate(prefab) as GameObject;
             objNew.transform.parent = tfParent;
             objNew.transform.localScale = Vector3.one;
             objNew.transform.localPosition = position;
