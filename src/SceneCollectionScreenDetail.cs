@@ -894,8 +894,8 @@ public class SceneCollectionScreenDetail : SceneContext
 		{
 			// The dialog gets true only for the player's own collection when the reward has
 			// already been received.
-			bool myselft = IsMyself && !UserCollectionReward.IsNotReceivedReward();
-			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_COLLECTION_REWARD, null, UserCollectionReward.MasterCollectionReward.Title, UserCollectionReward.MasterCollectionReward.PopupRewardImageId, myselft);
+			bool myself = IsMyself && !UserCollectionReward.IsNotReceivedReward();
+			SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_COLLECTION_REWARD, null, UserCollectionReward.MasterCollectionReward.Title, UserCollectionReward.MasterCollectionReward.PopupRewardImageId, myself);
 		}
 	}
 
