@@ -246,9 +246,7 @@ public class QuestRewardMonsterController : ModuleContext
         // 値が0より大きく、フラグが未設定であること。また2.2.3以降であること
         bool isNewVersion = VersionControl.IsBetweenVersion(VersionControl.VERSION_2_2_3);
         bool isHaveEffortPartsReward = (firstMonster.CanShowEffortAnim || secondMonster.CanShowEffortAnim || thirdMonster.CanShowEffortAnim);
-        bool isShow = isNewVersion && isHaveEffortPartsReward && !isSetFlag;
-
-        return isShow;
+        return isNewVersion && isHaveEffortPartsReward && !isSetFlag;
     }
 
     /// <summary>

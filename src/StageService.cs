@@ -1577,9 +1577,7 @@ public partial class StageService : DomainService<UserStage>, BriteLix.IService
     {
         MasterStage stageInfo = stageCrud.FindById(stageId);
 
-        List<MasterStage.Wave> tempList = new List<MasterStage.Wave>(stageInfo.WaveList);
-
-        return tempList;
+        return new List<MasterStage.Wave>(stageInfo.WaveList);
     }
 
     /// <summary>
