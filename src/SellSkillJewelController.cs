@@ -257,7 +257,7 @@ public class SellSkillJewelController : SceneContext
         }
         foreach (var skillJewel in listSkillJewel) {
             // Rarity values above 3 count as rare and trigger the warning.
-            if ((int)skillJewel.RarityType > 3) {
+            if (skillJewel.RarityType > RarityTypeEnum.THREE) {
                 isSellingRareSkillJewel = true;
                 listRareSkillJewel.Add(skillJewel);
             }
