@@ -476,7 +476,7 @@ public class StorageManager
                                            table, FormatString(id), FormatString(content));
 
                 // True only when ExecuteNonQuery returns SQL_QUERY_OK. Any exception gives false.
-                return (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(cmd));
             }
             else
             {
@@ -484,7 +484,7 @@ public class StorageManager
                                            FormatString(content),
                                            KEY, FormatString(id));
 
-                return (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
@@ -562,7 +562,7 @@ public class StorageManager
         {
 
             string cmd = string.Format("DELETE FROM {0} WHERE {1}='{2}';", table, KEY, FormatString(id));
-            return (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(cmd));
+            return (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(cmd));
         }
         catch (Exception ex)
         {
@@ -576,7 +576,7 @@ public class StorageManager
         try
         {
             string cmd = string.Format("DELETE FROM {0};", table);
-            return (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(cmd));
+            return (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(cmd));
         }
         catch (Exception ex)
         {
@@ -648,7 +648,7 @@ public class StorageManager
             {
                 string data = row["data"].ToString();
 
-                bool ok = (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(data));
+                bool ok = (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(data));
                 if (!ok)
                 {
                     result = false;
@@ -675,7 +675,7 @@ public class StorageManager
             {
                 string data = row["data"].ToString();
 
-                bool ok = (((int)SQL_QUERY_OK) == SqlDB(isUser).ExecuteNonQuery(data));
+                bool ok = (SQL_QUERY_OK == SqlDB(isUser).ExecuteNonQuery(data));
                 if (!ok)
                 {
                     result = false;
@@ -723,14 +723,14 @@ public class StorageManager
             {
                 string cmd = string.Format("INSERT INTO {0} VALUES('{1}','{2}');",
                                            META_TABLE, DB_VERSION, version.ToString());
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
             else
             {
                 string cmd = string.Format("UPDATE {0} SET {1}='{2}' WHERE {3}='{4}';", META_TABLE, VALUE, version.ToString(),
                                            KEY, DB_VERSION);
 
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
@@ -770,14 +770,14 @@ public class StorageManager
             {
                 string cmd = string.Format("INSERT INTO {0} VALUES('{1}','{2}');",
                                            DATAVERSION_TABLE_NAME, MASTER_VERSION, version.ToString());
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
             else
             {
                 string cmd = string.Format("UPDATE {0} SET {1}='{2}' WHERE {3}='{4}';", DATAVERSION_TABLE_NAME, VALUE, version.ToString(),
                                            KEY, MASTER_VERSION);
 
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
@@ -908,14 +908,14 @@ public class StorageManager
             {
                 string cmd = string.Format("INSERT INTO {0} VALUES('{1}','{2}');",
                                            USER_PREF_TABLE_NAME, USER_ID, FormatString(userId));
-                return (((int)SQL_QUERY_OK) == SqlDB(true).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(true).ExecuteNonQuery(cmd));
             }
             else
             {
                 string cmd = string.Format("UPDATE {0} SET {1}='{2}' WHERE {3}='{4}';", USER_PREF_TABLE_NAME, VALUE,
                                            FormatString(userId),
                                            KEY, USER_ID);
-                return (((int)SQL_QUERY_OK) == SqlDB(true).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(true).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
@@ -955,14 +955,14 @@ public class StorageManager
             {
                 string cmd = string.Format("INSERT INTO {0} VALUES('{1}','{2}');",
                                            DATAVERSION_TABLE_NAME, RESOURCE_VERSION, version.ToString());
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
             else
             {
                 string cmd = string.Format("UPDATE {0} SET {1}='{2}' WHERE {3}='{4}';", DATAVERSION_TABLE_NAME, VALUE, version.ToString(),
                                            KEY, RESOURCE_VERSION);
 
-                return (((int)SQL_QUERY_OK) == SqlDB(false).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(false).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
@@ -1013,14 +1013,14 @@ public class StorageManager
             {
                 string cmd = string.Format("INSERT INTO {0} VALUES('{1}','{2}');",
                                            USER_PREF_TABLE_NAME, SERVER_DATA_VERSION, version.ToString());
-                return (((int)SQL_QUERY_OK) == SqlDB(isUser: true).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(isUser: true).ExecuteNonQuery(cmd));
             }
             else
             {
                 string cmd = string.Format("UPDATE {0} SET {1}='{2}' WHERE {3}='{4}';", USER_PREF_TABLE_NAME, VALUE, version.ToString(),
                                            KEY, SERVER_DATA_VERSION);
 
-                return (((int)SQL_QUERY_OK) == SqlDB(isUser: true).ExecuteNonQuery(cmd));
+                return (SQL_QUERY_OK == SqlDB(isUser: true).ExecuteNonQuery(cmd));
             }
         }
         catch (Exception ex)
