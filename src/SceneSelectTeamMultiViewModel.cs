@@ -1158,8 +1158,8 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 				// the first two members are read without null checks.
 				if (teamService.IsValidTeam (CurTeam.Id, false).result == BusinessResult.SUCCESS) {
 
-					AppData.MasterMonster userMonster1 = CurTeam.UserMonsterList [0].MasterMonster;
-					AppData.MasterMonster userMonster2 = CurTeam.UserMonsterList [1].MasterMonster;
+					AppData.MasterMonster masterMonster1 = CurTeam.UserMonsterList [0].MasterMonster;
+					AppData.MasterMonster masterMonster2 = CurTeam.UserMonsterList [1].MasterMonster;
 					bool isHaveCondition = true;
 					Logger.Log("Master stage: " + masterStage, string.Empty, string.Empty);
                     // A condition id of empty or "0" means the stage has no boss condition.
@@ -1169,8 +1169,8 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
 					{
                         AppData.MasterArea masterArea = stageService.GetArea (masterStage.Id);
 						Logger.Log("Master area: " + masterArea, string.Empty, string.Empty);
-                        if (stageService.ValidateConditionMonster (userMonster1.Id, masterStage.Id).result != BusinessResult.SUCCESS ||
-                            stageService.ValidateConditionMonster (userMonster2.Id, masterStage.Id).result != BusinessResult.SUCCESS) { //隊伍魔王條件未達成
+                        if (stageService.ValidateConditionMonster (masterMonster1.Id, masterStage.Id).result != BusinessResult.SUCCESS ||
+                            stageService.ValidateConditionMonster (masterMonster2.Id, masterStage.Id).result != BusinessResult.SUCCESS) { //隊伍魔王條件未達成
 
 							Logger.Log("MULTI~~~~~~~~~~~~~~~~~~~User enter lobby", string.Empty, string.Empty);
 							isHaveCondition = false;
@@ -1250,12 +1250,12 @@ public class SceneSelectTeamMultiViewModel : SceneContext {
                     bool isValidate = false;
                     if (!string.IsNullOrEmpty(userStage.MasterStage.StageConditionId) && !userStage.MasterStage.StageConditionId.Equals("0")) { //有魔王條件
                         if (teamService.IsValidTeam (CurTeam, false).result == BusinessResult.SUCCESS) {
-                            AppData.MasterMonster userMonster1 = CurTeam.UserMonsterList[0].MasterMonster;
-                            AppData.MasterMonster userMonster2 = CurTeam.UserMonsterList[1].MasterMonster;
+                            AppData.MasterMonster masterMonster1 = CurTeam.UserMonsterList[0].MasterMonster;
+                            AppData.MasterMonster masterMonster2 = CurTeam.UserMonsterList[1].MasterMonster;
 
                             AppData.MasterArea masterArea = stageService.GetArea(userStage.MasterStage.Id);
-                            if (stageService.ValidateConditionMonster(userMonster1.Id, userStage.MasterStage.Id).result != BusinessResult.SUCCESS ||
-                                stageService.ValidateConditionMonster(userMonster2.Id, userStage.MasterStage.Id).result != BusinessResult.SUCCESS) { //隊伍魔王條件未達成
+                            if (stageService.ValidateConditionMonster(masterMonster1.Id, userStage.MasterStage.Id).result != BusinessResult.SUCCESS ||
+                                stageService.ValidateConditionMonster(masterMonster2.Id, userStage.MasterStage.Id).result != BusinessResult.SUCCESS) { //隊伍魔王條件未達成
                                 SceneManager.Instance.ShowCustomDialog(ContextEnum.DIALOG_SHOW_CONDITION, DialogContext.CreateCallBacks(null, null, null), GameDefine.MULTI_QUEST_LIMIT_SELECTTEAM, false, userStage.MasterStage, false);
                             } else if (masterArea.AreaType == AreaTypeEnum.TICKET) { //隊伍子供和玩家條件相符
                                 isValidate = ValidateStage();
