@@ -1113,29 +1113,29 @@ public class SceneManager : Singleton<SceneManager> {
             }
             // Parse schema link to scene param and param
             if (schema.Contains("&")) {
-                string[] tmpArr = Regex.Split(schema, "&");
-                foreach (string item in tmpArr)
+                string[] pairs = Regex.Split(schema, "&");
+                foreach (string pair in pairs)
                 {
-                    if (item.Contains("scenename="))
+                    if (pair.Contains("scenename="))
                     {
-                        string[] tmpString1 = Regex.Split(item, "=");
-                        if (tmpString1.Length > 0)
+                        string[] keyValue = Regex.Split(pair, "=");
+                        if (keyValue.Length > 0)
                         {
-                            sceneNameOpenSceneFromSchema = tmpString1[1];
+                            sceneNameOpenSceneFromSchema = keyValue[1];
                         }
-                    } else if (item.StartsWith("param=")) {
-                        string[] tmpString1 = Regex.Split(item, "=");
-                        if (tmpString1.Length > 0) {
-                            paramOpenSceneFromSchema = tmpString1[1];
+                    } else if (pair.StartsWith("param=")) {
+                        string[] keyValue = Regex.Split(pair, "=");
+                        if (keyValue.Length > 0) {
+                            paramOpenSceneFromSchema = keyValue[1];
                         }
                     }
                 }
             }
             // example: monsterdrive:///scenename=SCENE_GACHA
             else if (schema.Contains("scenename=")) {
-                string[] tmpString1 = Regex.Split(schema, "=");
-                if (tmpString1.Length > 0) {
-                    sceneNameOpenSceneFromSchema = tmpString1[1];
+                string[] keyValue = Regex.Split(schema, "=");
+                if (keyValue.Length > 0) {
+                    sceneNameOpenSceneFromSchema = keyValue[1];
                 }
             }
 
