@@ -400,7 +400,7 @@ public class GuildInfoItemController : ModuleContext, IBinding
         else
         {
             // Any unlisted code falls back to the generic API error 9002.
-            SceneManager.Instance.ShowApiError(9002);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION);
         }
 
         SceneManager.Instance.HideLoading();

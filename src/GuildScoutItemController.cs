@@ -229,7 +229,7 @@ public class GuildScoutItemController : ModuleContext, IBinding
 		} else if (statusCode == GameDefine.GUILD_LIMIT_USER_LEFT_GUILD){
 			SceneManager.Instance.ShowCustomDialog (ContextEnum.DIALOG_MESSAGE_GUILD, null, GameDefine.JOIN_GUILD_ERROR_LIMIT_USER_LEFT_GUILD_TITLE, GameDefine.JOIN_GUILD_ERROR_LIMIT_USER_LEFT_GUILD_MSG);
 		} else {
-			SceneManager.Instance.ShowApiError (9002);
+			SceneManager.Instance.ShowApiError ((int)Error.CONNECTION);
 		}
 
 		SceneManager.Instance.HideLoading ();

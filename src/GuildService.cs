@@ -3481,7 +3481,7 @@ public class GuildService : DomainService<UserGuild>, IService
         SceneManager.Instance.HideLoading();
         // The 9002 error dialog is shown. When a retry is given, loading is shown again and the
         // retry runs after the player dismisses.
-        SceneManager.Instance.ShowApiError(9002, (args) =>
+        SceneManager.Instance.ShowApiError((int)Error.CONNECTION, (args) =>
         {
             if (retry != null)
             {

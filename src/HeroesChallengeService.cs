@@ -574,7 +574,7 @@ public partial class HeroesChallengeService : DomainService<UserHeroesChallenge>
     public void ShowMessage(Action retry = null)
     {
         SceneManager.Instance.HideLoading();
-        SceneManager.Instance.ShowApiError(9002, (args) =>
+        SceneManager.Instance.ShowApiError((int)Error.CONNECTION, (args) =>
         {
             if (retry != null)
             {

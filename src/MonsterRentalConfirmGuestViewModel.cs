@@ -150,7 +150,7 @@ public class MonsterRentalConfirmGuestViewModel : SceneContext
 			SceneManager.Instance.HideLoading();
 			isShowDisconnect = true;
 			RentalDataServer.isRentalTransaction = true;
-			SceneManager.Instance.ShowApiError(9002, new Callback(OnClickOKDisconnect));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new Callback(OnClickOKDisconnect));
 		}
 
 		if (MonsterSearchRentalListGuestViewModel.isCloseOrQuitRoom && rentalResult == null)
@@ -472,7 +472,7 @@ public class MonsterRentalConfirmGuestViewModel : SceneContext
 		yield return new WaitForSeconds(4.0f);
 		if (Application.internetReachability == NetworkReachability.NotReachable && rentalResult == null)
 		{
-			SceneManager.Instance.ShowApiError(9002, null);
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, null);
 			CheckTimeOut();
 		}
 		else

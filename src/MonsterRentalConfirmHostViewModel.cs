@@ -144,7 +144,7 @@ public class MonsterRentalConfirmHostViewModel : SceneContext
 			SceneManager.Instance.HideLoading();
 			isShowDisconnect = true;
 			RentalDataServer.isRentalTransaction = true;
-			SceneManager.Instance.ShowApiError(9002, new Callback(OnClickOKSuccessHost));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new Callback(OnClickOKSuccessHost));
 		}
 	}
 

@@ -175,7 +175,7 @@ public class MonsterRentalGPS : SceneContext
 		service.OnAppErrorCallBack = (e) =>
 		{
 			IsWaiting = false;
-			SceneManager.Instance.ShowApiError(9002, new Callback(OnClickOKGPSErr));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new Callback(OnClickOKGPSErr));
 		};
 		service.Connect(SettingHelper.GetRentalWSURL(userInfo.Nickname), true);
 	}

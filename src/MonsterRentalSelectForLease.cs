@@ -129,7 +129,7 @@ public class MonsterRentalSelectForLease : SceneContext
             monster.IsSelected = false;
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                SceneManager.Instance.ShowApiError(9002, new BaseContext.Callback(OnClickOK));
+                SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new BaseContext.Callback(OnClickOK));
             }
 
             else if (_isSelected)

@@ -149,7 +149,7 @@ public class MonsterRentalViewModel : SceneContext
     {
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			SceneManager.Instance.ShowApiError(9002, new BaseContext.Callback(OnClickOK));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new BaseContext.Callback(OnClickOK));
 		}
 		else
         	SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_MONSTER_RENTAL_FOR_RELEASE,0,0);
@@ -201,7 +201,7 @@ public class MonsterRentalViewModel : SceneContext
         {
 			// Lets the player try again after the network error.
 			_isProgress = true;
-            SceneManager.Instance.ShowApiError(9002, null);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION, null);
         }
         else
         {
@@ -314,7 +314,7 @@ public class MonsterRentalViewModel : SceneContext
 		api.OnErrorGUI = (apiRef, reason) =>
 		{
 			// Confirming the error requests again, with no cap on retries.
-			SceneManager.Instance.ShowApiError(9002, OnClickOKErrGetCurrentRental);
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, OnClickOKErrGetCurrentRental);
 		};
 		api.Request ();
     }

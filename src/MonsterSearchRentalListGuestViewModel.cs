@@ -172,7 +172,7 @@ public class MonsterSearchRentalListGuestViewModel : SceneContext
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			SceneManager.Instance.ShowApiError(9002, OnClickOK);
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, OnClickOK);
 			TimeOut ();
 			yield break;
 		}
@@ -265,7 +265,7 @@ public class MonsterSearchRentalListGuestViewModel : SceneContext
 
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			SceneManager.Instance.ShowApiError(9002, OnClickOK);
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, OnClickOK);
 			return;
 		}
 
@@ -379,7 +379,7 @@ public class MonsterSearchRentalListGuestViewModel : SceneContext
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             isShowDisconnect = true;
-            SceneManager.Instance.ShowApiError(9002, OnClickOKDisconnect);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION, OnClickOKDisconnect);
 
             return;
         }

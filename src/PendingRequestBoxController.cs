@@ -185,7 +185,7 @@ public class PendingRequestBoxController : SceneContext
 				SceneManager.Instance.ShowMessageDialog(string.Empty, GameDefine.ALREADY_FRIEND_MESSAGE, new BaseContext.Callback(OnCancelRequest));
 			}
 			else {
-				SceneManager.Instance.ShowApiError(9002,new BaseContext.Callback(OnCancelRequest));
+				SceneManager.Instance.ShowApiError((int)Error.CONNECTION,new BaseContext.Callback(OnCancelRequest));
 			}
 			// The list is rebuilt on every failure, so it always reflects the service's current
 			// state.
@@ -212,7 +212,7 @@ public class PendingRequestBoxController : SceneContext
 			}
 		}
 		else {
-			SceneManager.Instance.ShowApiError(9002,new BaseContext.Callback(OnCancelRequest));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION,new BaseContext.Callback(OnCancelRequest));
 			ResetScene();
 		}
 	}

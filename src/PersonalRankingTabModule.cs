@@ -779,7 +779,7 @@ public class PersonalRankingTabModule : BaseContext
     {
         // Only these two codes offer a retry dialog that repeats the whole info request. Any other
         // failure just hides loading, and isBlockCallAPI stays set.
-        if (code == 408 || code == 9002)
+        if (code == (int)Error.TIME_OUT || code == (int)Error.CONNECTION)
         {
             challengeService.ShowMessage(() => { GetMySeasonInfo(isTopAdd); });
         }

@@ -133,7 +133,7 @@ public class RegisterViewModel : DialogContext
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			SceneManager.Instance.ShowApiError(9002, null);
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION, null);
 			return;
 		}
 		string title = string.Empty;

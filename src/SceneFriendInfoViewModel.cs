@@ -340,7 +340,7 @@ public class SceneFriendInfoViewModel :SceneContext
 			
 			SceneManager.Instance.SwitchBackState();
 		} else {
-			SceneManager.Instance.ShowApiError(9002,new BaseContext.Callback(ShowResult));
+			SceneManager.Instance.ShowApiError((int)Error.CONNECTION,new BaseContext.Callback(ShowResult));
 		}
 	}
 	

@@ -276,7 +276,7 @@ public class SceneGoodJobMultiViewModel : SceneContext
             }
             else
             {
-                SceneManager.Instance.ShowApiError(9002, this.ShowResult);
+                SceneManager.Instance.ShowApiError((int)Error.CONNECTION, this.ShowResult);
             }
         }
     }

@@ -187,8 +187,8 @@ public class SceneGuildCreateViewModel : ModuleContext {
     /// </summary>
     private void OnGetGuildErr(int code, string meassge) {
         SceneManager.Instance.HideLoading();
-        if (code == 9002) {
-            SceneManager.Instance.ShowApiError(9002, new BaseContext.Callback((args) => {
+        if (code == (int)Error.CONNECTION) {
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION, new BaseContext.Callback((args) => {
                 SceneManager.Instance.ShowLoading(true, true);
                 SF.Get<GuildService>().GetMyGuildInfo(new System.Action<UserGuild, UserGuildMember>(this.OnGetGuild), new System.Action<int, string>(this.OnGetGuildErr));
             }));

@@ -81,7 +81,7 @@ public class SceneGuildHistoryViewModel : SceneContext
                     }
                     else
                     {
-                        SceneManager.Instance.ShowApiError(9002,delegate(object[] args)
+                        SceneManager.Instance.ShowApiError((int)Error.CONNECTION,delegate(object[] args)
                         {
                             waite = false;
                         });

@@ -194,7 +194,7 @@ public class SceneGuildMemberInfoViewModel : SceneContext
         }
         else
         {
-            SceneManager.Instance.ShowApiError(9002);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION);
         }
         SceneManager.Instance.HideLoading();
     }

@@ -2112,7 +2112,7 @@ public class SceneManager : Singleton<SceneManager> {
 			wait = false;
 		};
 		logApi.OnErrorGUI = (_logApi, s)=>{
-			done = _logApi.StatusCode != 9002;
+			done = _logApi.StatusCode != (int)Error.CONNECTION;
 			wait = false;
 		};
 		logApi.Request();
@@ -3273,7 +3273,7 @@ public class SceneManager : Singleton<SceneManager> {
         bool isNetWorkReachability = !(Application.internetReachability == NetworkReachability.NotReachable);
 
 		if (!isNetWorkReachability) {
-			Instance.ShowApiError (9002, null);
+			Instance.ShowApiError ((int)Error.CONNECTION, null);
             return false;
         }
         return true;
@@ -3458,7 +3458,7 @@ public class SceneManager : Singleton<SceneManager> {
 		do {
 			waite = true;
 			APICheckStatus api = new APICheckStatus ();
-            int statusCode = 9002;
+            int statusCode = (int)Error.CONNECTION;
             var url = api.GetUrl();
             api.OnComplete = delegate(Dictionary<string, object> data) {
                 statusCode = api.StatusCode;
@@ -3482,7 +3482,7 @@ public class SceneManager : Singleton<SceneManager> {
                 }
                 else
                 {
-                    if (apiRef.StatusCode != 9002)
+                    if (apiRef.StatusCode != (int)Error.CONNECTION)
                     {
                         countError++;
                     }

@@ -644,7 +644,7 @@ public class SceneSelectTeamViewModel : SceneContext
         }
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            SceneManager.Instance.ShowApiError(9002, null);
+            SceneManager.Instance.ShowApiError((int)Error.CONNECTION, null);
             // Both skip flags are cleared so the ticket and event prompts are asked again on the
             // next tap.
             SkipCheckTicketAgain = false;

@@ -310,7 +310,7 @@ public class SearchFriendController : SceneContext
 				SceneManager.Instance.ShowMessageDialog(string.Empty, GameDefine.ALREADY_REQUEST, ShowResult);
 			} else {
 				// Any unlisted error code falls through to the generic API error dialog.
-				SceneManager.Instance.ShowApiError(9002, ShowResult);
+				SceneManager.Instance.ShowApiError((int)Error.CONNECTION, ShowResult);
 			}
 		}
 	}

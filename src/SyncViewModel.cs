@@ -2346,7 +2346,7 @@ public class SyncViewModel : ModuleContext
     void OnGetGuildFail(int statusCode, string message)
     {
         // Guild fetch failures retry without limit; status 9002 first shows a maintenance dialog.
-        if (statusCode == 9002)
+        if (statusCode == (int)Error.CONNECTION)
         {
             SceneManager.Instance.ShowApiError(GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE, _params =>
             {

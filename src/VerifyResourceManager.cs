@@ -66,7 +66,7 @@ public class VerifyResourceManager
                 if (canShowUI)
                 {
                     SceneManager.Instance.HideLoading();
-                    SceneManager.Instance.ShowApiError(9002, (args) =>
+                    SceneManager.Instance.ShowApiError((int)Error.CONNECTION, (args) =>
                     {
                         waiteUserClick = false;
                     });
