@@ -270,7 +270,7 @@ public class SceneGoodJobMultiViewModel : SceneContext
                 SceneManager.Instance.ShowMessageDialog(GameDefine.ALREADY_REQUEST, string.Empty, this.ShowResult);
             }
             // the error is maintenance
-            else if (result.errorCode == 503 || result.errorCode == 426)
+            else if (result.errorCode == (int)Error.MAINTENANCE || result.errorCode == (int)Error.FORCE_UPDATE_APP)
             {
                 SceneManager.Instance.SkipShowSystemDialog = false;
             }

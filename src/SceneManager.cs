@@ -3474,7 +3474,7 @@ public class SceneManager : Singleton<SceneManager> {
             };
             api.OnErrorGUI = delegate(APIBase<Dictionary<string, object>> apiRef, string s) {
                 statusCode = api.StatusCode;
-                if (apiRef.StatusCode == 503)
+                if (apiRef.StatusCode == GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE)
                 {
                     didFinish = true;
                     waite = false;

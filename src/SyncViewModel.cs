@@ -1253,7 +1253,7 @@ public class SyncViewModel : ModuleContext
                 apiLogin.OnErrorGUI = (apiRequest, e) =>
                 {
                     SceneManager.Instance.HideLoading();
-                    if (apiRequest.StatusCode == 503)
+                    if (apiRequest.StatusCode == GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE)
                     {
                         retryUserId = false;
                         waitUserId = false;
@@ -2453,7 +2453,7 @@ public class SyncViewModel : ModuleContext
                 apiRegister.OnErrorGUI = (api, s) =>
                 {
                     SceneManager.Instance.HideLoading();
-                    if (api.StatusCode == 503)
+                    if (api.StatusCode == GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE)
                     {
                         retry = false;
                         wait = false;

@@ -256,7 +256,7 @@ public class TitleContentHandle : MonoBehaviour
                 }
             }, delegate (int status)
             {
-                if (status != 503 && !SceneManager.Instance.CheckMaintenScene(MaintenanceData.MaintenanMap[MaintenanContextEnum.BACKUP_DATA][0]))
+                if (status != GameDefine.SYSTEM_MAINTENANCE_STATUS_CODE && !SceneManager.Instance.CheckMaintenScene(MaintenanceData.MaintenanMap[MaintenanContextEnum.BACKUP_DATA][0]))
                 {
                     StartChangeDevice();
                 }
