@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 /// <summary>
-/// Request that posts to the guild join path and returns the response "body" object.
+/// Request that adds a player to the guild's blacklist and returns the response "body" object.
 /// </summary>
 public class APIAddBlackList : APIBase<Dictionary<string, object>>
 {
     #region public
 
     /// <summary>
-    /// Same path as APIJoinGuild and APICompleteGuildMission.
+    /// "{0}" is filled with SettingHelper.SERVER_URL when GetUrl is called.
     /// </summary>
-    public const string API_URL = "{0}/api/guild/join";
+    public const string API_URL = "{0}/api/guild/add_black_list";
 
     public APIAddBlackList()
     {

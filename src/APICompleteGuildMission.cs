@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 /// <summary>
-/// Request that posts to the guild join path and returns the response "body" object.
+/// Request that completes a guild mission and returns the response "body" object.
 /// </summary>
 public class APICompleteGuildMission : APIBase<Dictionary<string, object>>
 {
     #region public
 
     /// <summary>
-    /// Same path as APIJoinGuild and APIAddBlackList.
+    /// "{0}" is filled with SettingHelper.SERVER_URL when GetUrl is called.
     /// </summary>
-    public const string API_URL = "{0}/api/guild/join";
+    public const string API_URL = "{0}/api/guild/complete_mission";
 
     public APICompleteGuildMission()
     {

@@ -7,7 +7,7 @@ public class APIJoinGuild : APIBase<Dictionary<string, object>>
     #region public
 
     /// <summary>
-    /// Same path as APIAddBlackList and APICompleteGuildMission.
+    /// "{0}" is filled with SettingHelper.SERVER_URL when GetUrl is called.
     /// </summary>
     public const string API_URL = "{0}/api/guild/join";
 

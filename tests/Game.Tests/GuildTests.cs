@@ -546,6 +546,33 @@ public class GuildTests
         BackToMyPage();
     }
 
+    /// <summary>Putting a player on the guild's blacklist and completing a guild mission are requests of their own:
+    /// sent by a player without a guild, with a guild's id in the body, neither makes him a member of it or asks to join.</summary>
+    [Fact]
+    public void BlackListAndGuildMissionRequests_DoNotJoinTheGuild()
+    {
+        GuildRec g = OtherGuild("Gina", "Gina's");
+        Leave();
+        try
+        {
+            foreach (APIBase<System.Collections.Generic.Dictionary<string, object>> api in new APIBase<System.Collections.Generic.Dictionary<string, object>>[] { new APIAddBlackList(), new APICompleteGuildMission() })
+            {
+                bool done = false;
+                api.Body = new System.Collections.Generic.Dictionary<string, object> { { "guild_id", g.Id } };
+                api.OnComplete = reply => done = true;
+                api.OnErrorGUI = (apiRef, message) => done = true;
+                api.Request();
+                Assert.True(game.RunUntil(x => done, 600));
+                lock (St.SyncRoot)
+                {
+                    Assert.Null(g.Member(Me));
+                    Assert.False(g.Requests.ContainsKey(Me));
+                }
+            }
+        }
+        finally { Leave(); }
+    }
+
     static void Send(ClientWebSocket ws, Guildprotobuf.MessagePackage.MessageCode type, byte[] message)
     {
         byte[] pack = Guildprotobuf.MessagePackage.SerializeToBytes(new Guildprotobuf.MessagePackage { Type = type, Message = message, Version = 1 });
