@@ -354,6 +354,9 @@ public class UserInfoService : DomainService<UserInfo>,IService
         finishUpdateUserInfoCommon = false;
 
         Action<UserInfoResult> callBackFunct = res=>{
+            if (res.result != BusinessResult.SUCCESS) {
+                onErrorGUI(() => { }, (Error)res.errorCode);
+            }
         };
 
         // An empty list finishes straight away without a request.

@@ -330,4 +330,23 @@ public class AccountTests
         }
         BackToMyPage();
     }
+
+    /// <summary>The friends' profiles asked at login (UserInfoService.GetUserInfoCommon): a request the server refuses
+    /// reaches the caller's error handler.</summary>
+    [Fact]
+    public void FriendProfiles_ServerRefuses_CallerHearsTheError()
+    {
+        const string path = "/api/userinfo/getuserinfocommon";
+        ApiHandler served = game.Server.HandlerOf(path);
+        game.Server.Map(path, call => Envelope.Error(500, "refused"), Access.Token);
+        bool done = false;
+        Error? error = null;
+        try
+        {
+            Loom.Current.StartCoroutine(UserInfoService.GetUserInfoCommon(() => done = true, (resume, e) => error = e, Info.Id));
+            Assert.True(game.RunUntil(g => done, 600));
+        }
+        finally { game.Server.Map(path, served, Access.Token); }
+        Assert.Equal((Error)500, error);
+    }
 }
