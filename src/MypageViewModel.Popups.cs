@@ -431,8 +431,10 @@ public partial class MypageViewModel : SceneContext
 	public void CheckShowApealPOPUP()
 	{
 		AppData.UserInfo userInfo = SF.Get<UserInfoService>().FindOne();
-		// userInfo is read here before the null check below, so that check does not guard this
-		// line.
+		if (userInfo == null)
+		{
+			return;
+		}
 		DateTime currentRegisterDay = TimeHelper.ConvertTickToDayTime(userInfo.RegisterDate);
 		DateTime jpTimeMysteryShop = TimeHelper.GetJPTime();
 
