@@ -530,9 +530,8 @@ public class SceneArenaAutojoin : SceneContext
         }
 
         var userTeam = teamService.GetCurrentTeam();
-        // The season falls back to class C when none is found. currentUser, however, is still
-        // dereferenced here, so a missing season cannot be fully covered by that fallback.
-        MultiManager._Instance.JoinRoomPvP(roomType, roomId, null, userTeam.UserMonsterList, false, true, 0, userSeason.ArenaRank, userSeason.ArenaClass.ToString(), currentUser.StatusLeague.ToString(), userTeam.LimitDameArena);
+        // The season falls back to class C when none is found.
+        MultiManager._Instance.JoinRoomPvP(roomType, roomId, null, userTeam.UserMonsterList, false, true, 0, userSeason.ArenaRank, userSeason.ArenaClass.ToString(), userSeason.StatusLeague.ToString(), userTeam.LimitDameArena);
     }
 
     public void OnJoinRoomFail(uint errorCode)
@@ -644,7 +643,7 @@ public class SceneArenaAutojoin : SceneContext
         var team = SF.Get<TeamService>().GetCurrentTeam();
         
         MultiManager._Instance.CreateRoomPvP(roomType, MultiManager._Instance.Me.Nickname, null, team.UserMonsterList, 1, 1, false, false, 0,
-            userSeason.ArenaRank, userSeason.ArenaClass.ToString(), statusLeague: currentUser.StatusLeague.ToString(), arenaDameFactor: team.LimitDameArena);
+            userSeason.ArenaRank, userSeason.ArenaClass.ToString(), statusLeague: userSeason.StatusLeague.ToString(), arenaDameFactor: team.LimitDameArena);
     }
 
     public void OnCreatedRoom(Gameprotobuf.AcceptRoomMsg msg)
