@@ -92,8 +92,7 @@ public class BannerService : DomainService <MasterBanner>
     }
     
     /// <summary>
-    /// Returns only the lowest-Priority match, or null when nothing matches. Unlike the other
-    /// methods, this device filter checks only the exact device string and does not accept ALL.
+    /// Returns only the lowest-Priority match, or null when nothing matches.
     /// </summary>
     public MasterBanner GetBannerInContext(string context)
     {
@@ -101,7 +100,7 @@ public class BannerService : DomainService <MasterBanner>
         UserFilterService userFilterService = SF.Get<UserFilterService>();
 
         return listAll.Where(banner => banner.PageList.Contains(context))
-            .Where(banner => banner.DeviceTypeList.Contains(VersionControl.GetDeviceType().ToString()))
+            .Where(banner => banner.DeviceTypeList.Contains(VersionControl.GetDeviceType().ToString()) || banner.DeviceTypeList.Contains(DeviceType.ALL.ToString()))
             .Where(banner => TimeHelper.InDate(banner.StartDate, banner.EndDate) && userFilterService.CheckValidUser(banner.UserFilterList) && (banner.UserArea == null || banner.UserArea.IsActived))
             .OrderBy(banner => banner.Priority)
             .FirstOrDefault();
