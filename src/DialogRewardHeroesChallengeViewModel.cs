@@ -76,9 +76,9 @@ public class DialogRewardHeroesChallengeViewModel : DialogContext
         if (args != null && args.Length == 1)
         {
              ViewModeRewardHeroesChallenge type = (ViewModeRewardHeroesChallenge)args[0];
-            // PERSONAL shows the guild reward table and guild title; every other value shows the
+            // GUILD shows the guild reward table and guild title; every other value shows the
             // personal table. Keep both sides together if the enum changes.
-            if (type == ViewModeRewardHeroesChallenge.PERSONAL)
+            if (type == ViewModeRewardHeroesChallenge.GUILD)
             {
                 AppData.MasterHeroesChallenge personalCurrentSeason;
                 personalCurrentSeason = SF.Get<HeroesChallengeService>().GetCurrentSeason();
