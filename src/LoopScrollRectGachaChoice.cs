@@ -77,7 +77,9 @@ public class LoopScrollRectGachaChoice : ScrollRect
 
     private RectTransform NewItemAtEnd()
     {
-        Add(ref itemTypeEnd);
+        // The current first sibling moves to the end, and the item after it becomes the first.
+        itemTypeEnd = itemTypeStart;
+        Add(ref itemTypeStart);
 
         RectTransform newItem = InstantiateNextItem(itemTypeEnd);
         newItem.SetAsLastSibling();
