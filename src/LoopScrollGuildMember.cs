@@ -42,13 +42,13 @@ public class ItemGuildMember : ModuleContext
             return;
         }
 
-        // Reloads only when the slot was empty or the animation differs, so reassigning a member
-        // with the same monster keeps the loaded skeleton and only rebinds the data. A member
-        // whose MasterMonster is null is ignored here unless the slot was empty.
+        // Reloads only when the slot was empty, the member has no MasterMonster or the animation
+        // differs, so reassigning a member with the same monster keeps the loaded skeleton and
+        // only rebinds the data.
         if (UserGuildMember == null || (
             userGuildMember != null &&
-            userGuildMember.UserInfo.FriendMonster.MasterMonster != null &&
-            userGuildMember.UserInfo.FriendMonster.MasterMonster.AnimationId != animationId
+            (userGuildMember.UserInfo.FriendMonster.MasterMonster == null ||
+            userGuildMember.UserInfo.FriendMonster.MasterMonster.AnimationId != animationId)
             ))
         {
             // Hidden until the new skeleton arrives so the old monster does not show under the new
