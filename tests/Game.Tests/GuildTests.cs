@@ -336,10 +336,17 @@ public class GuildTests
         System.Collections.Generic.List<AppData.GuildRanking> rows = guilds.lstGuildRanking.GetObjects().Cast<AppData.GuildRanking>().ToList();
         Assert.Equal(new[] { "Dragons", "Larks" }, rows.Select(r => r.GuildInfo.GuildName).Take(2));
         Assert.Equal(500, rows[0].CurrentScore);
+        // Each tab's reward button opens its own reward table.
+        Step("OnClickRewardBtn");
+        Assert.Equal(GameDefine.TITLE_REWARD_HC_GUILD, Assert.IsType<DialogRewardHeroesChallengeViewModel>(game.TopDialog).Title);
+        Step("OnClickClose");
         // The personal ranking of the season lists Bob first.
         Step("OnClickTab", "1");
         PersonalRankingTabModule people = game.CurrentScreen.GetComponentInChildren<PersonalRankingTabModule>();
         Assert.Equal("Bob", people.lstPersonalRanking.GetObjects().Cast<AppData.PersonalRanking>().First().UserInfo.Nickname);
+        Step("OnClickRewardBtn");
+        Assert.Equal(GameDefine.TITLE_REWARD_HC_PERSONAL, Assert.IsType<DialogRewardHeroesChallengeViewModel>(game.TopDialog).Title);
+        Step("OnClickClose");
         BackToMyPage();
     }
 
@@ -584,5 +591,23 @@ public class GuildTests
         byte[] buf = new byte[65536];
         WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(buf), new CancellationTokenSource(5000).Token).Result;
         return Guildprotobuf.MessagePackage.Deserialize(buf.Take(r.Count).ToArray());
+    }
+
+    /// <summary>A member carousel slot given another member shows that member, whether the partner monster's animation
+    /// is the same as the shown one or the partner has no master row.</summary>
+    [Fact]
+    public void GuildMemberSlotShowsTheNewMember()
+    {
+        ItemGuildMember slot = new UnityEngine.GameObject("slot").AddComponent<ItemGuildMember>();
+        slot.characterMeshRenderer = slot.gameObject.AddComponent<UnityEngine.MeshRenderer>();
+        slot.ImageMeshControl = slot.gameObject.AddComponent<ImageMeshControl>();
+        Func<string, AppData.UserGuildMember> member = id => new AppData.UserGuildMember { UserInfo = new AppData.UserInfoCommon { FriendMonster = new AppData.UserMonster { MonsterId = id } } };
+        AppData.UserGuildMember same = member("61"), none = member("-9");
+        slot.UpdateData(member("61"));
+        slot.UpdateData(same);
+        Assert.Same(same, slot.UserGuildMember);
+        slot.UpdateData(none);
+        Assert.Same(none, slot.UserGuildMember);
+        UnityEngine.Object.Destroy(slot.gameObject);
     }
 }
