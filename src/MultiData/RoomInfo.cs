@@ -63,8 +63,7 @@ namespace MultiData
 			else
 				stageColorTag = "<#FFFFFFFF>";
 
-			// Starts false so that rooms whose condition check returns early never report a rank
-			// limit.
+			// Starts false so that rooms that fail their condition never report a rank limit.
 			LimitRank = false;
 
 			this.StageName = stageColorTag + this.MasterStage.Title + "</color>";
@@ -296,15 +295,8 @@ namespace MultiData
 		public void ReloadCheckCondition(UserTeam currentTeam)
 		{
 
-			// RequireCondition is true when the room does not match the given team; in that case
-			// the lock, rank limit, blink flags and message fields keep whatever values they had
-			// before this call.
+			// RequireCondition is true when the room does not match the given team.
 			RequireCondition = !MultiManager._Instance.IsMatchingRoom(showRoom, currentTeam);
-
-			if (RequireCondition) 
-			{
-				return;
-			}
 
 			if (UserStage != null) {
 				IsLockStage = SF.Get<MissionService>().IsLockStage(UserStage);
@@ -316,8 +308,7 @@ namespace MultiData
 						IsLockStage = true;
 					}
 				}
-				// Unreachable as written, because the early return above leaves RequireCondition
-				// false whenever this point is reached.
+				// A locked stage shows as locked rather than as failing the room's condition.
 				if (IsLockStage && RequireCondition)
 				{
 					RequireCondition = false;
@@ -326,8 +317,9 @@ namespace MultiData
 				IsLockStage = false;
 			}
 
-			// LimitRank and LimitRankText are set only here; if the stage is locked or has no user
-			// stage, LimitRank keeps its earlier value, which the first constructor sets to false.
+			// LimitRank and LimitRankText are set only here; if the room fails its condition, the
+			// stage is locked or has no user stage, LimitRank keeps its earlier value, which the
+			// first constructor sets to false.
 			if (UserStage != null && !RequireCondition && !IsLockStage) {
 				LimitRank = UserStage.IsLimitRank;
 				LimitRankText = String.Format (GameDefine.LIMIT_RANK_TEXT, UserStage.MasterStage.LimitUserRank);

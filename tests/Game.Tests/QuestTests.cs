@@ -473,4 +473,19 @@ public class QuestTests
     }
 
     void TryTap(string path, params object[] args) { try { game.Tap(path, args); } catch (System.Exception) { } }
+
+    // A room whose filters the team does not meet (a room with no attribute filter matches no team) still shows its
+    // host's message, greyed, and its blink and difficulty flags.
+    [Fact]
+    public void RoomOutsideTheTeamShowsItsMessage()
+    {
+        BattleProto.PlayerData host = new BattleProto.PlayerData { ListUserMonster = new System.Collections.Generic.List<BattleProto.UserMonster>() };
+        host.ListUserMonster.Add(new BattleProto.UserMonster { Id = "bob-61", MonsterId = "61", Level = 1, Hp = 500, Atk = 80, Def = 40, Speed = 50 });
+        Gameprotobuf.ShownRoom shown = new Gameprotobuf.ShownRoom { RoomId = "r-9", RoomName = "Bob", StageId = "1", CustomData = BattleProto.PlayerData.SerializeToBytes(host), Message = "Hi all" };
+        MultiData.RoomInfo room = new MultiData.RoomInfo(shown, false, SF.Get<TeamService>().GetCurrentTeam());
+        Assert.True(room.RequireCondition);
+        Assert.True(room.ShowMessage);
+        Assert.Equal("<#B2B2B2FF>Hi all", room.ShortMessage);
+        Assert.True(room.IsShowBlinkObject);
+    }
 }
