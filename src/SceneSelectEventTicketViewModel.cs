@@ -1,3 +1,4 @@
+using System.Linq;
 using AppData;
 using Foundation.Databinding.Model;
 
@@ -291,38 +292,35 @@ public class SceneSelectEventTicketViewModel : SceneContext
     public void ResetMonsterList()
     {
         bool isChanged = false;
-        int index = 0;
 
-        // Walks the areas in the same order and with the same filters as PassParams, so index
-        // stays aligned with MonsterDropsList. Areas with no master monster, or failing with any
-        // error other than expiry, are skipped without advancing index. If the two filters ever
-        // differ, index points at the wrong entry or runs past the end.
+        // Walks the areas with the same filters as PassParams and updates each area's own entry.
+        // Areas with no master monster or no entry in MonsterDropsList, or failing with any error
+        // other than expiry, change nothing.
         for (int i = 0; i < userQuestTicket.UserAreaEventList.Count; ++i)
         {
             UserArea userArea = userQuestTicket.UserAreaEventList[i];
             MasterMonster monster = monsterService.FindMasterMonsterById(userArea.MasterArea.DropMonsterId);
+            MonsterEventTicketDrop drop = MonsterDropsList.FirstOrDefault(m => m.AreaId == userArea.MasterArea.Id);
             if (monster != null)
             {
                 BusinessResult result = areaService.ValidateArea(userArea.Id);
                 if (result.result == BusinessResult.SUCCESS)
                 {
-                    if (!MonsterDropsList[index].IsEventRunning)
+                    if (drop != null && !drop.IsEventRunning)
                     {
-                        MonsterDropsList[index].IsEventRunning = true;
+                        drop.IsEventRunning = true;
                         isChanged = true;
                     }
-                    index++;
                 }
                 else
                 {
                     if (result.errorMessage == BusinessResult.ERROR_MESSAGE_AREA_EXPIRED)
                     {
-                        if (MonsterDropsList[index].IsEventRunning)
+                        if (drop != null && drop.IsEventRunning)
                         {
-                            MonsterDropsList[index].IsEventRunning = false;
+                            drop.IsEventRunning = false;
                             isChanged = true;
                         }
-                        index++;
                     }
                 }
             }

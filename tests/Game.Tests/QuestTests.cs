@@ -488,4 +488,48 @@ public class QuestTests
         Assert.Equal("<#B2B2B2FF>Hi all", room.ShortMessage);
         Assert.True(room.IsShowBlinkObject);
     }
+
+    // A ticket's event areas (the test's own master rows, ticket 51): 9501 waits for area 9599, so the ticket's screen
+    // lists only 9502. With 9599 cleared while 9502's banner is open, closing the banner keeps 9502's entry running.
+    [Fact]
+    public void TicketEventListKeepsItsEntriesAfterTheBanner()
+    {
+        var areas = CRUDFactory.GetCRUDByModel<AppData.MasterArea>();
+        CRUD<AppData.UserArea> userAreas = CRUDFactory.GetCRUDByModel<AppData.UserArea>();
+        string[] rows =
+        {
+            "{\"id\":\"9599\",\"title\":\"Gate\",\"area_type\":\"NORMAL\",\"attribute_type\":\"FIRE\",\"is_single\":true,\"priority\":0,\"monster_list\":[],\"date_list\":[],\"area_condition_list\":[],\"stage_list\":[],\"monster_recommend_list\":[]}",
+            "{\"id\":\"9501\",\"title\":\"Gated Fair\",\"area_type\":\"EVENT\",\"attribute_type\":\"FIRE\",\"is_single\":true,\"priority\":0,\"ticket_id\":\"51\",\"drop_monster_id\":\"1006\",\"start_date\":1796000000000,\"end_date\":1893456000000,\"monster_list\":[],\"date_list\":[],\"area_condition_list\":[{\"id\":\"9599\"}],\"stage_list\":[],\"monster_recommend_list\":[]}",
+            "{\"id\":\"9502\",\"title\":\"Open Fair\",\"area_type\":\"EVENT\",\"attribute_type\":\"FIRE\",\"is_single\":true,\"priority\":0,\"ticket_id\":\"51\",\"drop_monster_id\":\"1006\",\"start_date\":1796000000000,\"end_date\":1893456000000,\"monster_list\":[],\"date_list\":[],\"area_condition_list\":[],\"stage_list\":[],\"monster_recommend_list\":[]}",
+        };
+        foreach (string row in rows)
+        {
+            AppData.MasterArea area = new AppData.MasterArea();
+            area.Deserialize(row);
+            areas.Insert(area);
+            SF.Get<AreaService>().ActiveArea(area.Id, false);
+        }
+        try
+        {
+            AppData.UserQuestTicket ticket = CRUDFactory.GetCRUDByModel<AppData.UserQuestTicket>().FindById("51") ?? new AppData.UserQuestTicket { Id = "51" };
+            SceneManager.Instance.SwitchStateWithRef(ContextEnum.SCENE_SELECT_EVENT_TICKET, ticket, true);
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_SELECT_EVENT_TICKET && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+            game.RunUntilIdle();
+            SceneSelectEventTicketViewModel screen = (SceneSelectEventTicketViewModel)game.CurrentScreen;
+            Assert.Equal(new[] { "9502" }, screen.MonsterDropsList.Select(d => d.AreaId));
+            game.Tap("MonsterList/Item 0:Press");
+            Assert.True(game.RunUntil(g => g.TopDialog is DialogEventBannerViewModel && g.TopDialog.Status == BaseContext.ContextStatus.SHOW, 600));
+            AppData.UserArea gate = userAreas.FindById("9599");
+            typeof(AppData.UserArea).GetProperty("StatusType").SetValue(gate, QuestStatusTypeEnum.COMPLETED); // as clearing its stages does
+            userAreas.Update(gate);
+            game.Tap("OnCancelClick");
+            Assert.True(game.RunUntil(g => g.TopDialog == null, 600));
+            Assert.Equal(new[] { ("9502", true) }, screen.MonsterDropsList.Select(d => (d.AreaId, d.IsEventRunning)));
+        }
+        finally
+        {
+            foreach (string id in new[] { "9599", "9501", "9502" }) { areas.Delete(id); userAreas.Delete(id); }
+        }
+        Back();
+    }
 }
