@@ -136,6 +136,9 @@ public class GachaCampaignService : DomainService<UserGachaCampaign>, BriteLix.I
         }
         //check device
         DeviceTypeEnum device = DeviceTypeEnum.ANDROID;
+        #if UNITY_IPHONE || UNITY_IOS
+        device = DeviceTypeEnum.IOS;
+        #endif
         if (gachaCampaign.DeviceType != device && gachaCampaign.DeviceType != DeviceTypeEnum.ALL)
         {
             result.result = BusinessResult.FAIL;
