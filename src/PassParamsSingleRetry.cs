@@ -188,12 +188,12 @@ public class PassParamsSingleRetry
         if (this.KillerMonster != null && this.KillerMonster.MasterMonster != null)
         {
             // キラーもんすたーと表示
-            args = new object[] { this.UserArea, this.UserStage, this.IsTicketEvent };
+            args = new object[] { this.UserArea, this.UserStage, this.IsTicketEvent, this.KillerMonster };
         }
         else
         {
             // キラーもんすたー非表示
-            args = new object[] { this.UserArea, this.UserStage, this.IsTicketEvent, this.KillerMonster };
+            args = new object[] { this.UserArea, this.UserStage, this.IsTicketEvent };
         }
 
         return args;

@@ -532,4 +532,16 @@ public class QuestTests
         }
         Back();
     }
+
+    // Back from the team check of a retry, the helper selection gets the killer monster (one with master data).
+    [Fact]
+    public void RetryBackToHelpersKeepsTheKillerMonster()
+    {
+        AppData.UserStage stage = SF.Get<StageService>().FindById("1", true);
+        AppData.UserMonster killer = new AppData.UserMonster { MonsterId = "1001" };
+        Assert.NotNull(killer.MasterMonster);
+        object[] args = new PassParamsSingleRetry(null, SF.Get<AreaService>().GetUserArea(stage.AreaId), stage, false, killer, ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW).CovertToPassParamsHelper();
+        Assert.Same(killer, args[3]);
+    }
+
 }
