@@ -436,13 +436,12 @@ public partial class BattleViewModel : SceneContext
         {
             case BattleType.SINGLE:
                 ListMonster.Clear();
-                ListMonster.AddRange(UserMonsterList);
+                ListMonster.AddRange(UserMonsterList == null || UserMonsterList.Count == 0 ? TeamService.GetCurrentTeam().UserMonsterList : UserMonsterList);
                 // The friend's monster is always added after the player's team, so the friend must
                 // be set for a single battle.
                 ListMonster.Add(userFriend.FriendMonster);
-                // The fallback team is chosen only after ListMonster has been filled, so
-                // ListMonster and UserMonsters can be built from different lists when no team was
-                // passed in.
+                // When no team was passed in, ListMonster above and UserMonsters below both take
+                // the current team.
                 if (UserMonsterList == null || UserMonsterList.Count == 0)
                 {
                     UserMonsterList = TeamService.GetCurrentTeam().UserMonsterList;

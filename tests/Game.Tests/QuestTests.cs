@@ -544,4 +544,23 @@ public class QuestTests
         Assert.Same(killer, args[3]);
     }
 
+    // A single battle started with no team list fights with the current team, then the helper's monster.
+    [Fact]
+    public void SingleBattleWithoutATeamListTakesTheCurrentTeam()
+    {
+        OpenQuests(game, "OnNormalClick", ContextEnum.SCENE_NORMAL_QUEST_AREA_NEW);
+        game.Tap("AreaList/000000[0]:OnClickArea");
+        game.RunUntilIdle();
+        SetStamina(10);
+        game.Tap("OnThisStageClick", "@ListStageForIndex[0]");
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_HELPER_SELECTION && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 3000));
+        game.RunUntilIdle();
+        AppData.UserInfoCommon helper = ((SceneHelperSelectionViewModel)game.CurrentScreen).HelperList[0];
+        AppData.UserStage stage = SF.Get<StageService>().FindById("1", true);
+        SceneManager.Instance.SwitchState(ContextEnum.SCENE_BATTLE, Battle.BattleType.SINGLE, SF.Get<AreaService>().GetUserArea(stage.AreaId), stage, helper, false, new System.Collections.Generic.List<AppData.UserMonster>());
+        Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_BATTLE && g.CurrentScreen.Status == BaseContext.ContextStatus.SHOW, 6000));
+        Assert.Equal(SF.Get<TeamService>().GetCurrentTeam().UserMonsterList.Select(m => m.Id).Append(helper.FriendMonster.Id), ((BattleViewModel)game.CurrentScreen).ListMonster.Select(m => m.Id));
+        Assert.True(game.RunUntil(g => UnityEngine.Object.FindObjectsOfType<ImproveTipBattleViewModel>().Length == 0, 600));
+        LeaveBattle();
+    }
 }
