@@ -477,8 +477,7 @@ public class StrengthenInfoViewModel : SceneContext
         if (listSacrificedMonster.Count > 0)
         {
             bool isFavourite = false;
-            // This walks the list backwards and removes at most one favourite per call, then
-            // breaks. A second favourite stays until the next BeforeShow.
+            // This walks the list backwards and removes every favourite.
             for (int i = listSacrificedMonster.Count - 1; i >= 0; i--)
             {
                 // The flag is re-read from the service, because the monster may have been marked
@@ -493,7 +492,6 @@ public class StrengthenInfoViewModel : SceneContext
                     mainController.preListMonster.Remove(listSacrificedMonster[i]);
                     listSacrificedMonster.Remove(listSacrificedMonster[i]);
                     isFavourite = true;
-                    break;
                 }
             }
             if (isFavourite)

@@ -725,4 +725,32 @@ public class MonsterTests
         Assert.Equal(shown.Take(known).Select(i => i.userMonster.Rarity).OrderByDescending(r => r), shown.Take(known).Select(i => i.userMonster.Rarity));
         Home();
     }
+
+    void Favourite(bool on, params UserMonster[] chosen)
+    {
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        foreach (UserMonster m in chosen) { UserMonster held = monsters.FindById(m.Id); held.IsFavourite = on; monsters.Update(held); }
+    }
+
+    // Two chosen materials marked favourite before the info screen shows: both leave the choice, so neither is consumed.
+    [Fact]
+    public void StrengthenInfoDropsEveryFavouriteMaterial()
+    {
+        UserMonster baseMonster = Give("1001"), one = Give("1002"), two = Give("1003");
+        Footer(2);
+        TapAndWait("BtnStrengthen:SwitchWithRef");
+        ClickIcon(baseMonster);
+        TapAndWait("OnClickYesBtn");
+        TapAndWait("SelectSacrificedMonster");
+        ClickIcon(one);
+        ClickIcon(two);
+        Favourite(true, one, two);
+        TapAndWait("ConfirmSelectMonster");
+        Assert.Equal(ContextEnum.SCENE_STRENGTHEN_INFO, game.CurrentScreenEnum);
+        Assert.Empty(((StrengthenInfoViewModel)game.CurrentScreen).listSacrificedMonster);
+        Assert.Empty(UnityEngine.Object.FindObjectOfType<StrengthenBoxController>().listSacrificedMonster);
+        Favourite(false, one, two);
+        Home();
+    }
+
 }
