@@ -440,10 +440,9 @@ public class StrengthenBoxController : SceneContext
             this.mainController.SetMainBoxSize();
             this.IsShowInfo = true;
             bool haveFavorite = false;
-            // Walks backwards so RemoveAt(i) does not shift the entries still to be visited. Once
-            // one favourite has been found and removed, the rest of the pass does nothing, so at
-            // most one favourite is dropped per reset. Non-favourite entries are replaced with the
-            // icon's current UserMonster so that later lookups see fresh data.
+            // Walks backwards so RemoveAt(i) does not shift the entries still to be visited. Every
+            // favourite is dropped. Non-favourite entries are replaced with the icon's current
+            // UserMonster so that later lookups see fresh data.
             for (int i = preListMonster.Count - 1; i >= 0; i--)
             {
                 if(!haveFavorite)
@@ -454,7 +453,6 @@ public class StrengthenBoxController : SceneContext
                         {
                             if (curIconController.IsFavorite)
                             {
-                                haveFavorite = true;
                                 preListMonster.RemoveAt(i);
                             }
                             else
@@ -551,7 +549,6 @@ public class StrengthenBoxController : SceneContext
                         {
                             if (curIconController.IsFavorite)
                             {
-                                haveFavorite = true;
                                 preListMonster.RemoveAt(i);
                             }
                             else

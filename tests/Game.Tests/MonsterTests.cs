@@ -753,4 +753,26 @@ public class MonsterTests
         Home();
     }
 
+    // Two chosen materials marked favourite before the material box opens again: both leave the box's choice.
+    [Fact]
+    public void StrengthenBoxDropsEveryFavouriteMaterial()
+    {
+        UserMonster baseMonster = Give("1001"), one = Give("1002"), two = Give("1003");
+        Footer(2);
+        TapAndWait("BtnStrengthen:SwitchWithRef");
+        ClickIcon(baseMonster);
+        TapAndWait("OnClickYesBtn");
+        TapAndWait("SelectSacrificedMonster");
+        ClickIcon(one);
+        ClickIcon(two);
+        TapAndWait("ConfirmSelectMonster");
+        Assert.Equal(2, ((StrengthenInfoViewModel)game.CurrentScreen).listSacrificedMonster.Count);
+        Favourite(true, one, two);
+        TapAndWait("SelectSacrificedMonster");
+        Assert.Equal(ContextEnum.SCENE_STRENGTHEN, game.CurrentScreenEnum);
+        Assert.Empty(UnityEngine.Object.FindObjectOfType<StrengthenBoxController>().listSacrificedMonster);
+        Favourite(false, one, two);
+        Home();
+    }
+
 }
