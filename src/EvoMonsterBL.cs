@@ -117,11 +117,15 @@ public class EvoMonsterBL : IBusinessLogic
 		if (result.result == BusinessResult.SUCCESS)
 		{
 			// Persisting happens only on success. The old record is deleted and the new one
-			// inserted, every record in evoMaterials is deleted as a whole, and then the gold
-			// balance is saved.
+			// inserted, each recipe entry's Num is taken from its record in evoMaterials, and then
+			// the gold balance is saved.
 			crudUserMonster.Delete(result.UserMonsterOld, (System.Action)null, (CRUDActionResult)null);
 			crudUserMonster.Insert(result.UserMonsterNew, null, null);
-			crudUserMaterial.DeleteList(evoMaterials, (CRUDActionResult)null);
+			foreach (AppData.MasterMaterialPattern.Material current in result.MaterialPattern.MaterialList)
+			{
+				evoMaterials.First(o => o.Id == current.Id && o.Quantity >= current.Num).Quantity -= current.Num;
+			}
+			crudUserMaterial.UpdateList(evoMaterials, (CRUDActionResult)null);
 			crudUserInfo.Update(result.UserInfoResult, null, null);
 		}
 	}

@@ -775,4 +775,29 @@ public class MonsterTests
         Home();
     }
 
+    // The evolution business logic with two of the recipe's material (pattern 3001 asks one): one is left.
+    [Fact]
+    public void EvolutionLogicTakesOnlyTheRecipeQuantity()
+    {
+        UserMonster m = Give("1004");
+        Present("material:2:2", "gold:1000");
+        CRUD<UserInfo> users = CRUDFactory.GetCRUDByModel<UserInfo>();
+        CRUD<UserMonster> monsters = CRUDFactory.GetCRUDByModel<UserMonster>();
+        CRUD<UserMaterial> userMaterials = CRUDFactory.GetCRUDByModel<UserMaterial>();
+        UserInfo me = users.FindOne();
+        long gold = me.Gold;
+        UserMaterial held = userMaterials.FindById("2");
+        int mats = held.Quantity;
+        EvoMonsterBL.EvoMonsterBLResult result = (EvoMonsterBL.EvoMonsterBLResult)new EvoMonsterBL(me, monsters.FindById(m.Id),
+            new System.Collections.Generic.List<UserMaterial> { held }, CRUDFactory.GetCRUDByModel<MasterMaterialPattern>().FindById("3001")).Submit();
+        Assert.Equal(BusinessResult.SUCCESS, result.result);
+        Assert.Equal(mats - 1, SF.Get<MaterialService>().GetUserMaterialCount("2"));
+        // Only the local records were changed: put back as the server holds them.
+        monsters.Delete(result.UserMonsterNew);
+        monsters.Insert(m);
+        held.Quantity = mats;
+        userMaterials.Update(held);
+        me.Gold = gold;
+        users.Update(me);
+    }
 }
