@@ -1614,30 +1614,30 @@ public class MissionService : DomainService<MasterMission>, BriteLix.IService
                         mm.ConditionType == MissionConditionTypeEnum.TOTAL_LOGIN ||
                         mm.ConditionType == MissionConditionTypeEnum.MONSTER_OVERLIMIT_N)
                     {
-                        CheckCompleteMission(mm.ConditionType, missionId, null);
+                        CheckCompleteMission(mm.ConditionType, um.Id, null);
                     }
                     else if (mm.ConditionType == MissionConditionTypeEnum.RENTAL_N)
                     {
-                        CompleteMissionRental(missionId);
+                        CompleteMissionRental(um.Id);
                     }
                     else if (mm.ConditionType == MissionConditionTypeEnum.BE_RENTAL_N)
                     {
-                        CompleteMissionBERental(missionId);
+                        CompleteMissionBERental(um.Id);
                     }
                 }
 
                     //re-check for push mission v1.3.0
                     if (mm.ConditionType == MissionConditionTypeEnum.FUSION && mm.MissionType == MissionTypeEnum.PUSH_MISSION)
                     {
-                        CheckCompletePushMissionFusion(missionId);
+                        CheckCompletePushMissionFusion(um.Id);
                     }
                     else if (mm.ConditionType == MissionConditionTypeEnum.MONSTER_OVERLIMIT_LEVEL)
                     {
-                        CheckCompleteMission(mm.ConditionType, missionId);
+                        CheckCompleteMission(mm.ConditionType, um.Id);
                     }
                     else if (um.IsEventArenaMission)
                     {
-                        CheckMissionArena(missionId);
+                        CheckMissionArena(um.Id);
                     }
                 else if (mm.ConditionType == MissionConditionTypeEnum.DAILY_LOGIN)
                 {

@@ -218,6 +218,31 @@ public class MissionTests
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
 
+    // A main mission (the test's own rows) whose unfinished sub mission asks for stage 1, cleared by the first guide:
+    // re-checking the main mission completes the sub, and with it the main.
+    [Fact]
+    public void ReCheckOfAMainMissionCompletesItsSubMission()
+    {
+        var masters = CRUDFactory.GetCRUDByModel<AppData.MasterMission>();
+        var users = CRUDFactory.GetCRUDByModel<AppData.UserMission>();
+        AppData.MasterMission main = new AppData.MasterMission();
+        main.Deserialize("{\"id\":\"8401\",\"title\":\"Main\",\"mission_type\":\"NORMAL_MISSION\",\"condition_type\":\"NONE\",\"page_type\":\"PAGE_1\",\"sub_type\":\"MAIN\",\"device_type\":\"ALL\",\"reward_id\":\"900901\",\"mission_sub_list\":[{\"id\":\"8402\"}],\"stage_list\":[],\"monster_list\":[],\"skill_list\":[],\"mission_list\":[],\"area_list\":[],\"message_list\":[],\"redirect_url_list\":[]}");
+        AppData.MasterMission sub = new AppData.MasterMission();
+        sub.Deserialize("{\"id\":\"8402\",\"title\":\"Sub\",\"mission_type\":\"NORMAL_MISSION\",\"condition_type\":\"QUEST_CLEAR\",\"stage_id\":\"1\",\"page_type\":\"PAGE_1\",\"sub_type\":\"SUB\",\"device_type\":\"ALL\",\"reward_id\":\"900901\",\"mission_sub_list\":[],\"stage_list\":[],\"monster_list\":[],\"skill_list\":[],\"mission_list\":[],\"area_list\":[],\"message_list\":[],\"redirect_url_list\":[]}");
+        masters.Insert(main);
+        masters.Insert(sub);
+        users.Insert(new AppData.UserMission { Id = "8401", StatusType = MissionStatusTypeEnum.NEW, IsActived = true });
+        users.Insert(new AppData.UserMission { Id = "8402", StatusType = MissionStatusTypeEnum.NEW, IsActived = true });
+        try
+        {
+            SF.Get<MissionService>().ReCheckMission("8401");
+            Assert.Equal(MissionStatusTypeEnum.COMPLETED, users.FindById("8402").StatusType);
+            Assert.Equal(MissionStatusTypeEnum.COMPLETED, users.FindById("8401").StatusType);
+            game.RunUntilIdle();
+        }
+        finally { users.Delete("8401"); users.Delete("8402"); masters.Delete("8401"); masters.Delete("8402"); }
+    }
+
     // The dialog on top, once the day's campaign-gacha offer that may come first is closed.
     T Shown<T>() where T : DialogContext
     {
