@@ -197,9 +197,13 @@ public class EventNotifier<TClass> where TClass: class
       foreach (var kv in new List<KeyValuePair<long, Listener>>(map))
       {
         var listener = kv.Value;
-        // Hard cast: a listener registered with a different T than this Notify call throws
+        // A Listener<object> (a parameterless listener, or Listen<object>) takes a payload of any T.
+        // Any other listener registered with a different T than this Notify call throws
         // InvalidCastException. Example: Listen<int>("x", ...) then Notify<string>("x", "a").
-        var callback = ((Listener<T>)listener).Callback;
+        var untyped = listener as Listener<object>;
+        var callback = untyped == null || listener is Listener<T>
+          ? ((Listener<T>)listener).Callback
+          : d => untyped.Callback?.Invoke(d);
 
         if (callback != null)
         {

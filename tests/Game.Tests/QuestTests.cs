@@ -343,6 +343,19 @@ public class QuestTests
         }
     }
 
+    // The battle's events: a parameterless listener hears an event sent with a payload, and the listener after it too.
+    [Fact]
+    public void ParameterlessListenerHearsAnEventWithAPayload()
+    {
+        EventNotifier<QuestTests> events = new EventNotifier<QuestTests>();
+        int heard = 0;
+        string got = null;
+        events.Listen("X", () => heard++);
+        events.Listen<string>("X", s => got = s);
+        Assert.True(events.Notify("X", "a"));
+        Assert.Equal((1, "a"), (heard, got));
+    }
+
     [Fact]
     public void HelperHistoryLeavesOutTheAsker()
     {
