@@ -80,7 +80,7 @@ public class CommonService
 
     public static float RandomRangeFloat(float min, float max, int seed = 0)
     {
-        return (float)(GetRandom(seed).NextDouble() * (max + 1 - min) + min);
+        return (float)(GetRandom(seed).NextDouble() * (max - min) + min);
     }
 
     public static System.Random GetRandom(int seed = 0)

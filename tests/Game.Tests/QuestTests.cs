@@ -356,6 +356,13 @@ public class QuestTests
         Assert.Equal((1, "a"), (heard, got));
     }
 
+    // CommonService's float range stays within its bounds.
+    [Fact]
+    public void FloatRangeStaysWithinItsBounds()
+    {
+        for (int i = 0; i < 20; i++) Assert.InRange(CommonService.RandomRangeFloat(0f, 0.5f, 424242), 0f, 0.5f);
+    }
+
     [Fact]
     public void HelperHistoryLeavesOutTheAsker()
     {
