@@ -39,6 +39,7 @@ public class SceneGoodJobMultiViewModel : SceneContext
     Dictionary<string, KeyValuePair<int, int>> firstMeetDict = new Dictionary<string, KeyValuePair<int, int>>();
     public GridLayoutGroup GridLayoutGroup;
     bool isClearCache = false;
+    private const string FIRST_MEET_DIAMOND_GIVEN = "FIRST_MEET_DIAMOND_GIVEN";
     public bool IsShowArrow
     {
         get { return _isShowArrow; }
@@ -72,13 +73,17 @@ public class SceneGoodJobMultiViewModel : SceneContext
         }
         
         // When the mission is completed, the free diamonds go up by 3 and are written to the
-        // repository each time this runs, so repeated PassParams calls add the bonus again.
+        // repository once; the preference keeps later PassParams calls from adding the bonus again.
         if (userMission != null && userMission.StatusType == MissionStatusTypeEnum.COMPLETED)
         {
             IsShowArrow = true;
             isShowIntroduce = true;
-            userInfo.SetDiamondFree(userInfo.DiamondFree + 3);
-            repo.Update(userInfo);
+            if (!SF.Get<UserPreferenceService>().GetBool(FIRST_MEET_DIAMOND_GIVEN))
+            {
+                userInfo.SetDiamondFree(userInfo.DiamondFree + 3);
+                repo.Update(userInfo);
+                SF.Get<UserPreferenceService>().SetBool(FIRST_MEET_DIAMOND_GIVEN, true);
+            }
         }
 
         // Both casts use "as", so a wrong type in args[0] or args[1] gives null and the loop or
