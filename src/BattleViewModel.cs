@@ -435,17 +435,17 @@ public partial class BattleViewModel : SceneContext
         switch (BattleInfo)
         {
             case BattleType.SINGLE:
-                ListMonster.Clear();
-                ListMonster.AddRange(UserMonsterList == null || UserMonsterList.Count == 0 ? TeamService.GetCurrentTeam().UserMonsterList : UserMonsterList);
-                // The friend's monster is always added after the player's team, so the friend must
-                // be set for a single battle.
-                ListMonster.Add(userFriend.FriendMonster);
-                // When no team was passed in, ListMonster above and UserMonsters below both take
-                // the current team.
+                // When no team was passed in, ListMonster and UserMonsters both take the current
+                // team.
                 if (UserMonsterList == null || UserMonsterList.Count == 0)
                 {
                     UserMonsterList = TeamService.GetCurrentTeam().UserMonsterList;
                 }
+                ListMonster.Clear();
+                ListMonster.AddRange(UserMonsterList);
+                // The friend's monster is always added after the player's team, so the friend must
+                // be set for a single battle.
+                ListMonster.Add(userFriend.FriendMonster);
                 if (!TutorialManager.IsFinishTutorial)
                 {
                     ListWave = StageService.GetWaves(userStage.MasterStage.Id);
