@@ -439,30 +439,25 @@ public class StrengthenBoxController : SceneContext
             this.mainController.TotalTicketBerry = GetTotalTicketBerry();
             this.mainController.SetMainBoxSize();
             this.IsShowInfo = true;
-            bool haveFavorite = false;
             // Walks backwards so RemoveAt(i) does not shift the entries still to be visited. Every
             // favourite is dropped. Non-favourite entries are replaced with the icon's current
             // UserMonster so that later lookups see fresh data.
             for (int i = preListMonster.Count - 1; i >= 0; i--)
             {
-                if(!haveFavorite)
+                foreach (MonsterIconController curIconController in mainController.monsterListMain)
                 {
-                    foreach (MonsterIconController curIconController in mainController.monsterListMain)
+                    if (preListMonster[i].Id == curIconController.UserMonster.Id)
                     {
-                        if (preListMonster[i].Id == curIconController.UserMonster.Id)
+                        if (curIconController.IsFavorite)
                         {
-                            if (curIconController.IsFavorite)
-                            {
-                                preListMonster.RemoveAt(i);
-                            }
-                            else
-                            {
-                                preListMonster[i] = curIconController.UserMonster;
-                            }
-                            break;
+                            preListMonster.RemoveAt(i);
                         }
+                        else
+                        {
+                            preListMonster[i] = curIconController.UserMonster;
+                        }
+                        break;
                     }
-                    
                 }
             }
 
@@ -538,27 +533,22 @@ public class StrengthenBoxController : SceneContext
                 this.curMonsterController = null;
             }
             this.mainController.CurStrengthenController = curMonsterController;
-            bool haveFavorite = false;
             for (int i = preListMonster.Count - 1; i >= 0; i--)
             {
-                if (!haveFavorite)
+                foreach (MonsterIconController curIconController in mainController.monsterListMain)
                 {
-                    foreach (MonsterIconController curIconController in mainController.monsterListMain)
+                    if (preListMonster[i].Id == curIconController.UserMonster.Id)
                     {
-                        if (preListMonster[i].Id == curIconController.UserMonster.Id)
+                        if (curIconController.IsFavorite)
                         {
-                            if (curIconController.IsFavorite)
-                            {
-                                preListMonster.RemoveAt(i);
-                            }
-                            else
-                            {
-                                preListMonster[i] = curIconController.UserMonster;
-                            }
-                            break;
+                            preListMonster.RemoveAt(i);
                         }
+                        else
+                        {
+                            preListMonster[i] = curIconController.UserMonster;
+                        }
+                        break;
                     }
-
                 }
             }
 
