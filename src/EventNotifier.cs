@@ -200,10 +200,9 @@ public class EventNotifier<TClass> where TClass: class
         // A Listener<object> (a parameterless listener, or Listen<object>) takes a payload of any T.
         // Any other listener registered with a different T than this Notify call throws
         // InvalidCastException. Example: Listen<int>("x", ...) then Notify<string>("x", "a").
-        var untyped = listener as Listener<object>;
-        var callback = untyped == null || listener is Listener<T>
-          ? ((Listener<T>)listener).Callback
-          : d => untyped.Callback?.Invoke(d);
+        var callback = listener is Listener<T> typed
+          ? typed.Callback
+          : d => ((Listener<object>)listener).Callback?.Invoke(d);
 
         if (callback != null)
         {
