@@ -732,9 +732,8 @@ public class MonsterTests
         foreach (UserMonster m in chosen) { UserMonster held = monsters.FindById(m.Id); held.IsFavourite = on; monsters.Update(held); }
     }
 
-    // Two chosen materials marked favourite before the info screen shows: both leave the choice, so neither is consumed.
-    [Fact]
-    public void StrengthenInfoDropsEveryFavouriteMaterial()
+    // From the strengthen screen: a base monster and two new materials chosen in the material box.
+    (UserMonster, UserMonster) ChooseTwoMaterials()
     {
         UserMonster baseMonster = Give("1001"), one = Give("1002"), two = Give("1003");
         Footer(2);
@@ -744,6 +743,14 @@ public class MonsterTests
         TapAndWait("SelectSacrificedMonster");
         ClickIcon(one);
         ClickIcon(two);
+        return (one, two);
+    }
+
+    // Two chosen materials marked favourite before the info screen shows: both leave the choice, so neither is consumed.
+    [Fact]
+    public void StrengthenInfoDropsEveryFavouriteMaterial()
+    {
+        (UserMonster one, UserMonster two) = ChooseTwoMaterials();
         Favourite(true, one, two);
         TapAndWait("ConfirmSelectMonster");
         Assert.Equal(ContextEnum.SCENE_STRENGTHEN_INFO, game.CurrentScreenEnum);
@@ -757,14 +764,7 @@ public class MonsterTests
     [Fact]
     public void StrengthenBoxDropsEveryFavouriteMaterial()
     {
-        UserMonster baseMonster = Give("1001"), one = Give("1002"), two = Give("1003");
-        Footer(2);
-        TapAndWait("BtnStrengthen:SwitchWithRef");
-        ClickIcon(baseMonster);
-        TapAndWait("OnClickYesBtn");
-        TapAndWait("SelectSacrificedMonster");
-        ClickIcon(one);
-        ClickIcon(two);
+        (UserMonster one, UserMonster two) = ChooseTwoMaterials();
         TapAndWait("ConfirmSelectMonster");
         Assert.Equal(2, ((StrengthenInfoViewModel)game.CurrentScreen).listSacrificedMonster.Count);
         Favourite(true, one, two);
