@@ -150,6 +150,13 @@ public class ResourceService
                     segment = nextSegment;
                     contentToParse = null;
                 }));
+                // A segment that failed to parse shows the error GUI; resume fetches it again.
+                if(error)
+                {
+                    error = false;
+                    guiError = true;
+                    onErrorGUI.Invoke(resume, Error.INVALID_DATA, string.Empty);
+                }
             }
         }
         

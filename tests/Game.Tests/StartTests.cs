@@ -67,4 +67,29 @@ public class StartTests
             StorageManager.CreateTableIfNotExist(empty[0], false);
         }
     }
+
+    // The start's resource list sync (ResourceService.FetchMetaResource): a segment that fails to parse (here one
+    // without its data list) reaches the caller's error handler, and its retry fetches the segment again and ends.
+    [Fact]
+    public void MetaResourceSync_SegmentFailsToParse_CallerHearsTheErrorAndRetries()
+    {
+        const string path = "/api/data/sync_resource";
+        GameServer.ApiHandler served = game.Server.HandlerOf(path);
+        game.Server.Map(path, call => GameServer.Envelope.Ok(call, new System.Text.Json.Nodes.JsonObject { ["end_of_data"] = true }), GameServer.Access.Token, alwaysEncrypt: true);
+        bool done = false;
+        Error? error = null;
+        try
+        {
+            Loom.Current.StartCoroutine(ResourceService.FetchMetaResource(() => done = true, (resume, e, message) =>
+            {
+                error = e;
+                game.Server.Map(path, served, GameServer.Access.Token, alwaysEncrypt: true);
+                resume();
+            }, (item, total) => { }));
+            Assert.True(game.RunUntil(g => done, 600));
+        }
+        finally { game.Server.Map(path, served, GameServer.Access.Token, alwaysEncrypt: true); }
+        Assert.Equal(Error.INVALID_DATA, error);
+        game.RunUntilIdle();
+    }
 }
