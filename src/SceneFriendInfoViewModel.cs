@@ -257,43 +257,43 @@ public class SceneFriendInfoViewModel :SceneContext
 				GuildInfo = string.Format(GameDefine.GUILD_COUNT_MEMBER,UserInfoCommonFriend.GuildMemberCount,SF.Get<GuildService>().MaxGuildMemberUI(UserInfoCommonFriend.GuildNewbie));
 			}
 		}
-		// This reads UserCommon without the null check used above.
-		userFriendName = userFriend.UserCommon.Nickname;
+		// Without common info (not fetched yet) the profile fields stay empty.
+		userFriendName = userFriend.UserCommon?.Nickname;
 		
 		userFriendMonster = userFriend.FriendMonster;
-		Rank = userFriend.UserCommon.Rank;
-		UserFriendShogo = userFriend.UserCommon.Shougo;
-		ClassIcon = userFriend.UserCommon.ClassIcon;
+		Rank = userFriend.UserCommon?.Rank ?? 0;
+		UserFriendShogo = userFriend.UserCommon?.Shougo;
+		ClassIcon = userFriend.UserCommon?.ClassIcon;
 		
 		try{
 			// Parsing to a number lets the custom format group digits, for example "12345678"
 			// becomes "012 345 678". If parsing throws, the string is passed to the same format
 			// instead.
-			double cusId = double.Parse(userFriend.UserCommon.CustomerId);
+			double cusId = double.Parse(userFriend.UserCommon?.CustomerId);
 			FriendId = string.Format("{0:000 000 000}", cusId);
 		}
 		catch{
-			FriendId = string.Format("{0:000 000 000}", userFriend.UserCommon.CustomerId);
+			FriendId = string.Format("{0:000 000 000}", userFriend.UserCommon?.CustomerId);
 		}
 		
 		
 			
 		IsFavorite = userFriend.IsFavorite;
-		GoodJob = userFriend.UserCommon.GoodJob;
+		GoodJob = userFriend.UserCommon?.GoodJob ?? 0;
 		OnCheckFavorite();
 		
 		// This sets the lock through HasScout. The branch below then reassigns the lock, but that
 		// assignment is ignored while HasScout is true.
 		HasScout = SF.Get<GuildService>().CanScout();
-		CanScout = SF.Get<GuildService>().CanScoutUser(userFriend.UserCommon);
+		CanScout = userFriend.UserCommon != null && SF.Get<GuildService>().CanScoutUser(userFriend.UserCommon);
 		
 		if (SceneManager.Instance.IsBlockAllFooter()){
 			IsLockCollectionReward = true;
 			HasCollection = false;
 		}
 		else {
-			IsLockCollectionReward = !userFriend.UserCommon.CanViewCollection;
-			HasCollection = userFriend.UserCommon.CanViewCollection;
+			IsLockCollectionReward = !(userFriend.UserCommon?.CanViewCollection ?? false);
+			HasCollection = userFriend.UserCommon?.CanViewCollection ?? false;
 		}
 		
 		if (userFriend.IsNew) {

@@ -383,4 +383,28 @@ public class FriendTests
         Assert.Equal(RentalStatusTypeEnum.NONE, lent.RentalStatusType); // the lease ended: the monster is the player's again
         ShopTests.Home(game);
     }
+
+    // A friend the friend sync brings (as at login) before the game has fetched his profile: his info opens, with the
+    // profile empty, and he can be removed.
+    [Fact]
+    public void FriendInfoOpensBeforeTheProfileIsFetched()
+    {
+        GameServer.User me = game.Server.State.FindUser(CRUDFactory.GetCRUDByModel<AppData.UserInfo>().FindOne().Id);
+        GameServer.User erin = Register("Erin", "900000041");
+        lock (game.Server.State.SyncRoot) { erin.Friends.Add(me.UserId); me.Friends.Add(erin.UserId); }
+        SyncUserFriend.Sync();
+        Assert.True(game.RunUntil(g => Local(erin.UserId) != null && Local(erin.UserId).FriendStatusType == FriendStatusTypeEnum.FRIEND, 600));
+        Assert.Null(Local(erin.UserId).UserCommon);
+
+        ShopTests.Footer(game, 5, ContextEnum.SCENE_FRIEND);
+        ShopTests.Screen(game, "BtnFriendList:SwitchNow", ContextEnum.SCENE_FRIEND_FULL_LIST);
+        Info(erin.UserId);
+        Assert.Equal(erin.UserId, ((SceneFriendInfoViewModel)game.CurrentScreen).userFriend.Id);
+        game.Tap("OnRemoveFriend");
+        ShopTests.Dialog<DialogConfirmNewTypeViewModel>(game);
+        ShopTests.Ok(game);
+        Assert.True(game.RunUntil(g => !me.Friends.Contains(erin.UserId), 600));
+        while (game.TopDialog != null) ShopTests.Ok(game);
+        ShopTests.Home(game);
+    }
 }
