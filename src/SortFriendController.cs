@@ -173,12 +173,12 @@ public class SortFriendController : ModuleContext, IBinding
     }
     #endregion
     /// <summary>
-    /// CurFriendInfo.UserCommon and FriendMonster must be non-null; only CurFriendInfo itself is
-    /// checked.
+    /// A friend whose common info is not fetched yet (null UserCommon, so no FriendMonster) is
+    /// left as it is.
     /// </summary>
     public void CheckSortType()
     {
-        if (CurFriendInfo != null)
+        if (CurFriendInfo != null && CurFriendInfo.UserCommon != null)
         {
             IsShowGuildObj = false;
             IsShowSameGuild = false;

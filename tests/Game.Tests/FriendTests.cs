@@ -398,6 +398,7 @@ public class FriendTests
 
         ShopTests.Footer(game, 5, ContextEnum.SCENE_FRIEND);
         ShopTests.Screen(game, "BtnFriendList:SwitchNow", ContextEnum.SCENE_FRIEND_FULL_LIST);
+        Assert.True(game.RunUntil(g => ((FriendListController)g.CurrentScreen).FriendListControl.Exists(r => r.CurFriendInfo.Id == erin.UserId), 600)); // his row shows
         Info(erin.UserId);
         Assert.Equal(erin.UserId, ((SceneFriendInfoViewModel)game.CurrentScreen).userFriend.Id);
         game.Tap("OnRemoveFriend");
