@@ -347,12 +347,12 @@ public class SceneHeroesChallengeRankingViewModel : SceneContext
                     lstAreaObject[i + 1].gameObject.SetActive(true);
                     lstAreaObject[i + 1].AreaId = areaReturnId;
                     lstAreaObject[i + 1].InitData();
-                    // Stops once the last slot is filled, e.g. with 4 slots, after writing slot 3
-                    // (i = 2) the loop ends, so extra areas are dropped.
-                    if (lstAreaObject.Count <= i + 2)
-                    {
-                        break;
-                    }
+                }
+                // Stops once the last slot is reached, filled or left hidden, e.g. with 4 slots,
+                // after slot 3 (i = 2) the loop ends, so extra areas are dropped.
+                if (lstAreaObject.Count <= i + 2)
+                {
+                    break;
                 }
             }
         }

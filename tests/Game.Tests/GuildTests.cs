@@ -610,4 +610,41 @@ public class GuildTests
         Assert.Same(none, slot.UserGuildMember);
         UnityEngine.Object.Destroy(slot.gameObject);
     }
+
+    /// <summary>A season whose areas (sorted by attribute) hold a global entry at the fifth place, before two more
+    /// areas: the ranking screen shows the global button and the four areas before it, and leaves the last slot hidden.</summary>
+    [Fact]
+    public void HeroesChallengeRankingWithAGlobalAreaBeforeTheLastSlot()
+    {
+        Leave();
+        var seasons = CRUDFactory.GetCRUDByModel<AppData.MasterHeroesChallenge>();
+        var areas = CRUDFactory.GetCRUDByModel<AppData.MasterArea>();
+        string[] ids = { "9501", "9502", "9503", "9504", GameDefine.AREA_ID_GLOBAL, "9506", "9507" };
+        string[] attributes = { "FIRE", "WATER", "TREE", "LIGHT", "DARK", "SLEEP", "WAKEUP" };
+        AppData.MasterHeroesChallenge season = new AppData.MasterHeroesChallenge();
+        season.Deserialize("{\"id\":\"5\",\"title\":\"Heroes 5\",\"description\":\"\",\"start_date\":1000000000000,\"end_date\":1893456000000,\"send_reward_date\":1893556000000,\"end_season_date\":1893656000000,\"score_reward_id\":\"\",\"guild_ranking_reward_id\":\"\",\"personal_ranking_reward_id\":\"\",\"area_data_list\":[" + string.Join(",", ids.Select(id => "{\"id\":\"" + id + "\"}")) + "]}");
+        seasons.Insert(season);
+        for (int i = 0; i < ids.Length; i++)
+        {
+            AppData.MasterArea area = new AppData.MasterArea();
+            area.Deserialize("{\"id\":\"" + ids[i] + "\",\"title\":\"Area " + i + "\",\"area_type\":\"HEROES_CHALLENGE\",\"attribute_type\":\"" + attributes[i] + "\",\"is_single\":true,\"is_multi\":true,\"priority\":1,\"start_date\":1000000000000,\"end_date\":1893456000000,\"monster_list\":[],\"date_list\":[],\"area_condition_list\":[],\"stage_list\":[],\"monster_recommend_list\":[]}");
+            areas.Insert(area);
+        }
+        try
+        {
+            OpenGuild(ContextEnum.SCENE_NONE_GUILD);
+            Step("OnClickBanner");
+            SceneHeroesChallengeRankingViewModel ranking = Assert.IsType<SceneHeroesChallengeRankingViewModel>(game.CurrentScreen);
+            Assert.Equal(BaseContext.ContextStatus.SHOW, ranking.Status);
+            Assert.Equal("5", ranking.SeasonGetData);
+            Assert.Equal(new[] { true, true, true, true, true, false }, ranking.lstAreaObject.Select(b => b.gameObject.activeSelf));
+            Assert.Equal(new[] { GameDefine.AREA_ID_GLOBAL, "9501", "9502", "9503", "9504" }, ranking.lstAreaObject.Take(5).Select(b => b.AreaId));
+        }
+        finally
+        {
+            seasons.Delete(season.Id);
+            foreach (string id in ids) areas.Delete(id);
+        }
+        BackToMyPage();
+    }
 }
