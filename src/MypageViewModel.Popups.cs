@@ -484,9 +484,9 @@ public partial class MypageViewModel : SceneContext
 	public void OnClickMoveToGacha(params object[] args)
 	{
 		AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-		// Gacha opens only after the v2 gate mission is cleared. Otherwise the lock message is
-		// shown.
-		if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
+		// Gacha opens once the v2 gate mission is cleared, or when the user has no record of it
+		// (as the footer leaves it unlocked). Otherwise the lock message is shown.
+		if (mission == null || mission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchState(ContextEnum.SCENE_GACHA);
 		}

@@ -334,4 +334,38 @@ public class MissionTests
         Assert.Equal(MissionStatusTypeEnum.DONE, SF.Get<ChallengeMissionService>().GetUserGroupChallengeMission("1").StatusType);
         Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
     }
+
+    // Day 30 of a player 10 days after registering: My Page shows the login appeal dialog that leads to the gacha. The
+    // gate mission 105 has no record here, which leaves the gacha open (as the footer is): closing it opens the gacha.
+    [Fact]
+    public void Day30LoginDialogOpensTheGachaWithNoGateMissionRecord()
+    {
+        Assert.Null(SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5));
+        var infos = CRUDFactory.GetCRUDByModel<AppData.UserInfo>();
+        AppData.UserInfo info = infos.FindOne();
+        object logins = typeof(AppData.UserInfo).GetProperty("TotalLogin").GetValue(info);
+        long registered = info.RegisterDate;
+        typeof(AppData.UserInfo).GetProperty("TotalLogin").SetValue(info, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)30);
+        typeof(AppData.UserInfo).GetProperty("RegisterDate").SetValue(info, registered - 10L * 24 * 3600 * 1000);
+        infos.Update(info);
+        try
+        {
+            Footer(0);
+            Footer(1);
+            DialogIntroduceLoginRewardViewModel day30 = Shown<DialogIntroduceLoginRewardViewModel>();
+            Assert.Equal(ShowIntroduceType.Day30, day30.ShowIntroduceType);
+            Assert.True(game.RunUntil(g => day30.AlphaButton == 1f, 600));
+            game.Tap("OnClickClose");
+            Assert.True(game.RunUntil(g => g.CurrentScreenEnum == ContextEnum.SCENE_GACHA, 600));
+            game.RunUntilIdle();
+        }
+        finally
+        {
+            typeof(AppData.UserInfo).GetProperty("TotalLogin").SetValue(info, logins);
+            typeof(AppData.UserInfo).GetProperty("RegisterDate").SetValue(info, registered);
+            infos.Update(info);
+        }
+        Footer(1);
+        Assert.Equal(ContextEnum.SCENE_MYPAGE, game.CurrentScreenEnum);
+    }
 }
