@@ -499,7 +499,7 @@ public partial class MypageViewModel : SceneContext
 	public void OnClickMoveToSpecialShop(params object[] args)
 	{
 		AppData.UserMission mission = SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5);
-		if (mission != null && mission.StatusType == MissionStatusTypeEnum.DONE)
+		if (mission == null || mission.StatusType == MissionStatusTypeEnum.DONE)
 		{
 			SceneManager.Instance.SwitchState(ContextEnum.SCENE_SPECIAL_SHOP);
 		}

@@ -416,4 +416,37 @@ public class ShopTests
         }
         finally { shops.Delete(pack.Id); }
     }
+
+    // Day 15 of a player 10 days after registering: after the login appeal dialog, My Page shows the special shop
+    // dialog. The gate mission 105 has no record here, which leaves the shops open (as the footer is): closing it
+    // opens the special shop.
+    [Fact]
+    public void Day15SpecialShopDialogOpensTheShopWithNoGateMissionRecord()
+    {
+        Assert.Null(SF.Get<MissionService>().GetUserMission(GameDefine.MISSION_VER2_5));
+        AppData.UserInfo u = User();
+        object logins = typeof(AppData.UserInfo).GetProperty("TotalLogin").GetValue(u);
+        long registered = u.RegisterDate;
+        typeof(AppData.UserInfo).GetProperty("TotalLogin").SetValue(u, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)15);
+        typeof(AppData.UserInfo).GetProperty("RegisterDate").SetValue(u, registered - 10L * 24 * 3600 * 1000);
+        CRUDFactory.GetCRUDByModel<AppData.UserInfo>().Update(u);
+        try
+        {
+            Footer(game, 0, ContextEnum.SCENE_HOME_MENU);
+            Footer(game, 1, ContextEnum.SCENE_MYPAGE);
+            DialogIntroduceLoginRewardViewModel login = Dialog<DialogIntroduceLoginRewardViewModel>(game);
+            Assert.True(game.RunUntil(g => login.AlphaButton == 1f, 600));
+            Ok(game);
+            DialogOneTimeSpecialShopViewModel special = Dialog<DialogOneTimeSpecialShopViewModel>(game);
+            Assert.True(game.RunUntil(g => special.AlphaButton == 1f, 600));
+            Screen(game, "OnClickClose", ContextEnum.SCENE_SPECIAL_SHOP);
+        }
+        finally
+        {
+            typeof(AppData.UserInfo).GetProperty("TotalLogin").SetValue(u, logins);
+            typeof(AppData.UserInfo).GetProperty("RegisterDate").SetValue(u, registered);
+            CRUDFactory.GetCRUDByModel<AppData.UserInfo>().Update(u);
+        }
+        Home(game);
+    }
 }
